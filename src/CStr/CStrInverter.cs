@@ -1,0 +1,174 @@
+using ZalmeMex.Features.Strings;
+
+namespace ZalmeMex.CStr
+{
+    /// <summary>
+    /// Holds the inverter status texts, measurement labels and warning and error labels. The fields
+    /// are initialised in the order they are declared, and none is null once the class has been
+    /// touched.
+    /// </summary>
+    public static class CStrInverter
+    {
+        public static readonly StrPtr LoadingConfigurationfromT2SChangesNotAllowed;
+
+        public static readonly StrPtr T2SConfigurationLoadedChangesNowAllowed;
+
+        public static readonly StrPtr SavingConfigurationToT2S;
+
+        public static readonly StrPtr ConfigurationSavedToT2S;
+
+        public static readonly StrPtr ConfigurationInvalidNotAcceptedByT2S;
+
+        public static readonly StrPtr NumberOfModulesDeliveringOutput;
+
+        public static readonly StrPtr NumberOfModulesManuallyOff;
+
+        public static readonly StrPtr NumberOfModuleInFailure;
+
+        public static readonly StrPtr NumberOfModuleNotSeenbyT2S;
+
+        public static readonly StrPtr LoadPositionRegardingInputPowerSource;
+
+        public static readonly StrPtr LoadingRatioAvailablePowerW;
+
+        public static readonly StrPtr LoadingRatioAvailablePowerVA;
+
+        public static readonly StrPtr LoadingRatioInstalledPowerW;
+
+        public static readonly StrPtr LoadingRatioInstalledPowerVA;
+
+        public static readonly StrPtr LoadingRatioW;
+
+        public static readonly StrPtr LoadingRatioVA;
+
+        public static readonly StrPtr DCInputPower;
+
+        public static readonly StrPtr ACInputPowerW;
+
+        public static readonly StrPtr ACInputPowerVA;
+
+        public static readonly StrPtr NumberOfModuleSeen;
+
+        public static readonly StrPtr InputRatioOnDc;
+
+        public static readonly StrPtr InputCurrentFromTheGrid;
+
+        public static readonly StrPtr InverterChargerCurrent;
+
+        public static readonly StrPtr InverterBuyCurrent;
+
+        public static readonly StrPtr InverterSellCurrent;
+
+        public static readonly StrPtr TemperatureCompensatedTargetBatteryVoltage;
+
+        public static readonly StrPtr TransformerTemperature;
+
+        public static readonly StrPtr CapacitorTemperature;
+
+        public static readonly StrPtr FetTemperature;
+
+        public static readonly StrPtr InverterMode;
+
+        public static readonly StrPtr SellStatus;
+
+        public static readonly StrPtr ControlStatus;
+
+        public static readonly StrPtr GtiWarnings;
+
+        public static readonly StrPtr AcInputFrequencyTooHigh;
+
+        public static readonly StrPtr AcInputFrequencyTooLow;
+
+        public static readonly StrPtr AcInputVoltageTooHigh;
+
+        public static readonly StrPtr AcInputVoltageTooLow;
+
+        public static readonly StrPtr AcInputCurrentExceedsMax;
+
+        public static readonly StrPtr TemperatureSensorBad;
+
+        public static readonly StrPtr CoolingFanFault;
+
+        public static readonly StrPtr GtiErrors;
+
+        public static readonly StrPtr LowACOutputvoltage;
+
+        public static readonly StrPtr StackingError;
+
+        public static readonly StrPtr OverTemperatureError;
+
+        public static readonly StrPtr LowBatteryVoltage;
+
+        public static readonly StrPtr PhaseLoss;
+
+        public static readonly StrPtr HighBatteryVoltage;
+
+        public static readonly StrPtr ACOutputShorted;
+
+        public static readonly StrPtr ACBackfeed;
+
+        static CStrInverter()
+        {
+            // The five configuration-transfer messages use StrPtr.NewSpecific instead of
+            // StrPtr.New, so they are registered differently from the labels below them. Keep that
+            // factory if any of them is edited or one is added.
+            LoadingConfigurationfromT2SChangesNotAllowed = StrPtr.NewSpecific("Loading Configuration from T2S - Changes Not Allowed");
+            T2SConfigurationLoadedChangesNowAllowed = StrPtr.NewSpecific("T2S Configuration Loaded - Changes Now Allowed");
+            SavingConfigurationToT2S = StrPtr.NewSpecific("Saving Configuration to T2S");
+            ConfigurationSavedToT2S = StrPtr.NewSpecific("Configuration Saved to T2S");
+            ConfigurationInvalidNotAcceptedByT2S = StrPtr.NewSpecific("Configuration Invalid - Not Accepted by T2S");
+            NumberOfModulesDeliveringOutput = StrPtr.New("Number Of Modules delivering output");
+            NumberOfModulesManuallyOff = StrPtr.New("Number Of Modules manually off");
+            NumberOfModuleInFailure = StrPtr.New("Number Of Module In Failure");
+            NumberOfModuleNotSeenbyT2S = StrPtr.New("Number Of Module not seen by T2S");
+            LoadPositionRegardingInputPowerSource = StrPtr.New("Load Position regarding input power source");
+            // The W and VA pairs are separate entries so that real power and apparent power can be
+            // labelled apart. Folding a pair into one entry would leave one of the two readings
+            // without its own text.
+            LoadingRatioAvailablePowerW = StrPtr.New("Loading Ratio - Available Power in W");
+            LoadingRatioAvailablePowerVA = StrPtr.New("Loading Ratio - Available Power in VA");
+            LoadingRatioInstalledPowerW = StrPtr.New("Loading Ratio - Installed Power in W");
+            LoadingRatioInstalledPowerVA = StrPtr.New("Loading Ratio - Installed Power in VA");
+            LoadingRatioW = StrPtr.New("Loading Ratio in W");
+            LoadingRatioVA = StrPtr.New("Loading Ratio in VA");
+            DCInputPower = StrPtr.New("DC Input Power");
+            ACInputPowerW = StrPtr.New("AC Input Power in W");
+            ACInputPowerVA = StrPtr.New("AC Input Power in VA");
+            NumberOfModuleSeen = StrPtr.New("Number Of Module Seen");
+            InputRatioOnDc = StrPtr.New("Input Ratio On DC");
+            InputCurrentFromTheGrid = StrPtr.New("Input Current From The Grid");
+            InverterChargerCurrent = StrPtr.New("Inverter Charger Current");
+            InverterBuyCurrent = StrPtr.New("Inverter Buy Current");
+            InverterSellCurrent = StrPtr.New("Inverter Sell Current");
+            TemperatureCompensatedTargetBatteryVoltage = StrPtr.New("Temperature Compensated Target Battery Voltage");
+            TransformerTemperature = StrPtr.New("Transformer Temperature");
+            CapacitorTemperature = StrPtr.New("Capacitor Temperature");
+            FetTemperature = StrPtr.New("FET Temperature");
+            InverterMode = StrPtr.New("Inverter Mode");
+            SellStatus = StrPtr.New("Sell Status");
+            ControlStatus = StrPtr.New("Control Status");
+            // GtiWarnings and GtiErrors read like group headings. The entries after each one
+            // appear to name the individual conditions in that group.
+            GtiWarnings = StrPtr.New("GTI Warnings");
+            AcInputFrequencyTooHigh = StrPtr.New("AC Input Frequency Too High");
+            AcInputFrequencyTooLow = StrPtr.New("AC Input Frequency Too Low");
+            AcInputVoltageTooHigh = StrPtr.New("AC Input Voltage Too High");
+            AcInputVoltageTooLow = StrPtr.New("AC Input Voltage Too Low");
+            AcInputCurrentExceedsMax = StrPtr.New("AC Input Current Exceeds Max");
+            TemperatureSensorBad = StrPtr.New("Temperature Sensor Bad");
+            CoolingFanFault = StrPtr.New("Cooling Fan Fault");
+            GtiErrors = StrPtr.New("GTI Errors");
+            // The text reads "Voltage" with a capital V while the field name uses a lower-case v.
+            // Callers refer to the field name, so the text can be corrected without touching any
+            // reference.
+            LowACOutputvoltage = StrPtr.New("Low AC Output Voltage");
+            StackingError = StrPtr.New("Stacking Error");
+            OverTemperatureError = StrPtr.New("Over Temperature Error");
+            LowBatteryVoltage = StrPtr.New("Low Battery Voltage");
+            PhaseLoss = StrPtr.New("Phase Loss");
+            HighBatteryVoltage = StrPtr.New("High Battery Voltage");
+            ACOutputShorted = StrPtr.New("AC Output Shorted");
+            ACBackfeed = StrPtr.New("AC Backfeed");
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Entry;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Monitoring.Control;
+
+namespace ZalmeMex.CanOpen
+{
+	/// <summary>
+	/// Object dictionary entry exposing its raw CANopen value as a uint through a pair of get and
+	/// set converters.
+	/// </summary>
+	public class OdEntUInt : OdEnt, IEntryUInt
+	{
+		public SomeDelegates.OdUIntDelegate OnGetSetUIntDelegate;
+
+		public OdEntUInt(CanOpenNode aCONode, string key, ushort anIndex, byte aSubIndex, byte alength, int aRefreshTimeMilliseconds, SomeDelegates.OdUIntDelegate anOnGetSetDelegate) : base(aCONode, key, anIndex, aSubIndex, alength, aRefreshTimeMilliseconds)
+		{
+			OnGetSetUIntDelegate = anOnGetSetDelegate;
+		}
+
+		public uint Value
+		{
+			get
+			{
+				if (OnGetSetUIntDelegate.GetDelegate != null) { return OnGetSetUIntDelegate.GetDelegate(CoEntValue); }
+				return 0;
+			}
+			set
+			{
+				// Unlike the int entry, this setter does not check for a set converter before
+				// writing.
+				Write(value);
+			}
+		}
+
+		/// <summary>
+		/// Stores the converted value locally without sending it and marks the entry valid. A set
+		/// converter must be present.
+		/// </summary>
+		public void EmulValue(uint avalue) {
+			CoEntValue = OnGetSetUIntDelegate.SetDelegate(avalue);
+			Valid = true;
+		}
+
+		public override string GetString => Value.ToString(CompasStaticVars.TheNumberFormat);
+
+		public override object GetObject => Value;
+	}
+}

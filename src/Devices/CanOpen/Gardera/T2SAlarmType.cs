@@ -1,0 +1,38 @@
+using System;
+using System.ComponentModel.Design.Serialization;
+using Microsoft.SqlServer.Server;
+using ZalmeMex.Collections;
+using ZalmeMex.Devices.CanOpen.Landatra.Dc;
+using ZalmeMex.Devices.Mcu;
+using ZalmeMex.Elements;
+using ZalmeMex.Entry;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.CanOpen;
+using ZalmeMex.Features.Inventory;
+using ZalmeMex.Features.IoMgr;
+using ZalmeMex.Features.Log;
+using ZalmeMex.Features.Specific.TELLETIA;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.Features.Time;
+using ZalmeMex.Products;
+using ZalmeMex.Types.Convert;
+using ConvEntCfk;
+using Object = System.Object;
+
+namespace ZalmeMex.Devices.CanOpen.Gardera
+{
+	/// <summary>
+	/// Values are implicit from 0 in declaration order, so reordering changes the stored numbers.
+	/// </summary>
+	public enum T2SAlarmType
+	{
+		System,
+		Module,
+		Both,
+		Specific,
+		Site,
+		Dc,
+		Battery,
+		SBP
+	}
+}

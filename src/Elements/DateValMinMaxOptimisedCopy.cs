@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+
+using Alpha.Tools;
+
+
+
+namespace ZalmeMex.Elements
+{
+    /// <summary>
+    /// This structure allows a pair Date, value to used for eg charting
+    /// </summary>
+    public class DateValMinMaxOptimisedCopy
+    {
+
+        public List<uint> DatesAsTick;
+
+        public SmartFloatList Values;
+
+        private bool _hasMinMax;
+
+        /// <summary>
+        /// Dates come from the first and last entries, so the series is assumed to be in time
+        /// order. Values takes precedence; DatesAsTick is used only when Values is null or empty.
+        /// </summary>
+        public ChartInfo GetChartInfo()
+        {
+            ChartInfo ci = new ChartInfo();
+            if (Values != null && Values.Count > 0)
+            {
+                ci.MinDate = Values[0].Time;
+                ci.MaxDate = Values[Values.Count - 1].Time;
+            }
+            else
+                if (DatesAsTick != null && DatesAsTick.Count > 0)
+                {
+                    // Ticks are stored as uint and turned into dates through
+                    // DeltaDataRecord.FromTimeStamp1970.
+                    ci.MinDate = DeltaDataRecord.FromTimeStamp1970(DatesAsTick[0]);
+                    ci.MaxDate = DeltaDataRecord.FromTimeStamp1970(DatesAsTick[DatesAsTick.Count - 1]);
+                }
+            // With no data in either list, MinDate and MaxDate keep ChartInfo's defaults.
+            return ci;
+        }
+
+        public float MinOffAll
+        {
+            get
+            {
+                // If Values is null, the result stays float.MaxValue, so callers must treat that
+                // as "no minimum".
+                float ret = float.MaxValue;
+                if (Values != null)
+                    if (Values.MinVal < ret)
+                        ret = Values.MinVal;
+                return ret;
+            }
+        }
+
+        public float MaxOffAll
+        {
+            get
+            {
+                // If Values is null, the result stays float.MinValue, which callers must treat as
+                // "no maximum".
+                float ret = float.MinValue;
+                if (Values != null)
+                    if (Values.MaxVal > ret)
+                        ret = Values.MaxVal;
+                return ret;
+            }
+        }
+
+        public bool HasMinMax
+        {
+            get { return _hasMinMax; }
+            private set { _hasMinMax = value; }
+        }
+
+        public DateValMinMaxOptimisedCopy(int sizeInit, bool hasMinMax, bool dateTimeAsTick1970)
+        {
+            HasMinMax = hasMinMax;
+
+            Values = new SmartFloatList(sizeInit);
+            // DatesAsTick is created only when dates are kept as 1970-based ticks; otherwise it
+            // stays null.
+            if (dateTimeAsTick1970)
+            {
+                DatesAsTick = new List<uint>(sizeInit);
+            }
+            Values = new SmartFloatList(sizeInit);
+        }
+
+        /// <summary>
+        /// The count comes from Values whenever it is non-null, even if DatesAsTick holds more
+        /// entries.
+        /// </summary>
+        public int Size
+        {
+            get
+            {
+                if (Values != null)
+                    return Values.Count;
+                else
+                    if (DatesAsTick != null)
+                        return DatesAsTick.Count;
+                    else return 0;
+            }
+        }
+
+    }
+}

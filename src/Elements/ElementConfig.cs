@@ -1,0 +1,582 @@
+using System;
+using System.Xml;
+using ZalmeMex.Equipments;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Entry;
+using ZalmeMex.Registration;
+
+namespace ZalmeMex.Elements
+{
+	/// <summary>
+	/// Description of ElementConfig.
+	/// </summary>
+	public class ElementConfigBase : IElementNameGroupSubGroup, IElementId
+	{
+		public uint Id { get; set; }
+		
+		public string ElementName { get { return "config"; } }
+
+		public string Name { get; set; }//can be changed by the user
+		
+		
+		public string GroupNameConcat { get { return Group+" "+Name; }}
+
+		public bool Disabled{ get; set; }
+		
+		public string stringValue { get; set; }
+		
+		public string Group { get; set; }
+
+		public string Subgroup {get; set;}
+
+		public ElementConfigBase(uint anid, string aName)
+		{
+			Id = anid;
+			Name = aName;
+		}
+		
+		//Represents Name Group Subgroup value Control or Config elements
+		public void AddXMLText(XmlWriter xmlWriter)
+		{
+			xmlWriter.WriteStartElement("config");
+			
+			xmlWriter.WriteStartAttribute("id");
+			xmlWriter.WriteString(Id.ToString(CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteEndAttribute();
+			
+			xmlWriter.WriteStartAttribute("name");
+			xmlWriter.WriteString(Name);
+			xmlWriter.WriteEndAttribute();
+			
+			// An empty group or subgroup is left out of the XML.
+			if(Group!="")
+			{
+				xmlWriter.WriteStartAttribute("group");
+				xmlWriter.WriteString(Group);
+				xmlWriter.WriteEndAttribute();
+			}
+			
+			if(Subgroup!="")
+			{
+				xmlWriter.WriteStartAttribute("subgroup");
+				xmlWriter.WriteString(Subgroup);
+				xmlWriter.WriteEndAttribute();
+			}
+
+			xmlWriter.WriteString(stringValue);
+			xmlWriter.WriteEndElement();
+		}
+
+
+	}
+
+
+
+	/// <summary>
+	/// Description of ElementConfig.
+	/// </summary>
+	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault,  IEntry
+	{
+		public SomeEnum.Unit Unit;//normally none, but can be set different than the entry
+		
+		public SomeEnum.ECType MyECType;
+		
+		public static bool LogConfigurationChanges=true;
+
+
+		MyGetDelegate _get;
+		MySetDelegate _set;
+		
+		
+		public delegate string[] GetArrayOfAvailableArguments();
+
+		public delegate string MyGetDelegate();
+
+		public delegate SomeEnum.SetValueCode MySetDelegate(string astring);
+
+		public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments;
+		
+
+		//can not be changed by the user
+		public string NameDef { get; set; }
+		public string GroupDef { get; set; }
+		public string SubGroupDef { get; set; }
+		
+
+		//System help
+		protected string _help;
+		
+		public string HelpRange;
+
+		public string Help
+		{
+			get {
+				// An empty help string is shown as "No information".
+				if(_help=="")
+					return "No information";
+				return _help;
+			}
+			set {
+				_help=value;
+			}
+		}
+
+		
+
+		public IEntryW EntryConfig;
+		
+		
+		
+		public SomeEnum.LicOptions RequLic;
+
+		public string Get()
+		{
+			// An attached entry takes priority over the get delegate. With neither, the value is
+			// an empty string.
+			if(EntryConfig!=null)
+				return EntryConfig.ValueString;
+
+			return  _get!=null?_get():"";
+		}
+		
+		public void LoadFromElementConfigBase(ElementConfigBase eb, MyLicence lic)
+		{
+			Name=eb.Name;
+			if(!string.IsNullOrEmpty(eb.Group))
+				Group=eb.Group;
+			
+			if(!string.IsNullOrEmpty(eb.Subgroup))
+				Subgroup=eb.Subgroup;
+			
+			// Restored values still go through the licence check, so a missing option blocks them.
+			SetIfLicenceIsOk(eb.stringValue, lic);
+		}
+		
+		public void CopyToElementConfigBase(ElementConfigBase eab)
+		{
+			eab.Name=Name;
+			eab.Group=Group;
+			eab.Subgroup=Subgroup;
+			eab.stringValue=Get();
+		}
+		
+		public void LoadFromEquConfig(Equipment equ)
+		{
+			// A value saved earlier for this id overrides the defaults.
+			if(equ.EquipmentConfig.TableConfigBase.Contains(Id))
+			{
+				ElementConfigBase eb= equ.EquipmentConfig.TableConfigBase[Id];
+				LoadFromElementConfigBase(eb, equ.CompasMonitoringGlobals.MyLicense);
+			}
+		}
+		
+		
+		public void InitConfig(uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, string ahelp, string ahelpRange)
+		{
+			Id=anid;
+			Name=aName;
+			
+			
+			NameDef=aName;
+			GroupDef=agroup;
+			SubGroupDef=asubgroup;
+
+
+			Group=agroup;
+			Subgroup=asubgroup;
+
+			
+			Unit=aunit;
+			
+			Help=ahelp;
+			HelpRange=ahelpRange;
+		}
+
+
+		
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                     string agroup, string asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, 
+		                     string ahelp): base(anid, aName)
+		{
+
+			InitConfig( anid,aName,agroup,  asubgroup,  aunit,  
+			           ahelp,  "");
+			
+			_get=null;
+			
+			_set=null;
+
+			EntryConfig=iconfig;
+			
+			// For float entries the range text is built from the entry's min, max and value.
+			if(iconfig is EntFloatCf){
+				EntFloatCf  c=iconfig as EntFloatCf;
+				HelpRange=SomeFunctions.Range(c.Min,c.Max,c.Value);
+			}
+
+
+
+			LinkWithEquipment(equipment);
+		}
+
+		
+		#region Link
+
+		public void LinkWithEquipment(Equipment equ)
+		{
+			if(equ==null)
+				return;
+
+			//this is used to recover settings from previous execs
+			LoadFromEquConfig(equ);
+
+			//after load, because we want to set up the configuration
+			equ.TableConfig.AddOrReplace(this);
+		}
+
+		public void UnLinkFromEquipment(Equipment equ)
+		{
+			if(equ==null)
+				return;
+
+			equ.TableConfig.RemoveIfExist(this);
+			
+			// Also drops the saved settings for this id, so they are not restored again.
+			equ.EquipmentConfig.TableConfigBase.RemoveIfExist(Id);
+		}
+
+		#endregion
+
+
+
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                     string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                     string ahelp, string ahelpRange):  base(anid, aName)
+		{
+			InitConfig( anid,aName,agroup,  asubgroup,  aunit,  
+			           ahelp,  ahelpRange);
+			
+			_get=gd;
+			
+			_set=sd;
+
+			Help=ahelp;
+
+			LinkWithEquipment(equipment);
+		}
+		
+		
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, 
+		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                      string ahelp, string ahelpRange):  base(anid, aName)
+		{
+			InitConfig( anid,aName,agroup,  asubgroup,  aunit,  
+			           ahelp,  ahelpRange);
+			
+			_get=gd;
+			
+			_set=sd;
+			
+			Help=ahelp;
+
+			linkableElements.Add(this);
+		}
+
+		#region complete
+
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                          string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                          SomeEnum.ECType ecType,  string ahelp, string ahelpRange): this (equipment, anid, aName, 
+		                          agroup, asubgroup, aunit,  gd, sd, 
+		                          ahelp, ahelpRange)
+		{
+			MyECType=ecType;
+		}
+		
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, 
+		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                      SomeEnum.ECType ecType,  string ahelp, string ahelpRange): this(linkableElements, anid, aName, 
+		                      agroup, asubgroup, aunit,  gd, sd, 
+		                      ahelp,  ahelpRange)
+		{
+			MyECType=ecType;
+		}
+
+		public void AddToCollection(CollectionOfElements<ElementConfig> list)
+		{
+			if(list!=null)
+				list.Add(this);
+		}
+		#endregion
+
+		
+		#region licenses
+		
+		//to place a licence
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                      string ahelp, string ahelpRange,  SomeEnum.ECType ecType, SomeEnum.LicOptions alic): this (equipment, anid, aName, 
+		                      agroup, asubgroup, aunit,  gd, sd, 
+		                      ahelp, ahelpRange)
+		{
+			MyECType=ecType;
+
+			RequLic=alic;
+		}		
+		//to place a licence
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                       string ahelp, string ahelpRange,  SomeEnum.LicOptions alic): this (equipment, anid, aName, 
+		                      agroup, asubgroup, aunit,  gd, sd, 
+		                       ahelp, ahelpRange)
+		{
+
+			RequLic=alic;
+		}
+		#endregion
+
+		
+		public SomeEnum.SetValueCode Set(string str)
+		{
+			if(EntryConfig!=null)
+			{
+				if(EntryConfig.SetFromString(str))
+					return SomeEnum.SetValueCode.Ok;
+				
+				return SomeEnum.SetValueCode.InvalidData;
+			}
+			
+			// With no entry and no setter, the element is read-only.
+			return _set!=null? _set(str): SomeEnum.SetValueCode.ReadOnlyVariable;
+		}
+		
+		
+		public SomeEnum.SetValueCode SetLogged(string astring, Equipment anEqu)
+		{
+			// The old value is captured before Set so the log can show old -> new.
+			string oldSt=this.Get();
+			
+			SomeEnum.SetValueCode sc=Set(astring );
+			
+			if(sc==SomeEnum.SetValueCode.Ok )
+			{
+				string newSt=this.Get();
+				if(LogConfigurationChanges)
+				{
+					anEqu.AddEvent(new ElementEvent(anEqu.GetUniqueEventId(),  "Configuration Changed: "+Name+" ("+Id.ToString(CompasStaticVars.TheCultureInfo)+"): "+oldSt+" -> "+newSt, SomeEnum.SeverityType.None));
+				}
+				
+				// Any successful change marks the configuration for saving, even when logging is
+				// off.
+				anEqu.CompasMonitoringGlobals.ConfigurationMustBeSaved=true;
+			}
+			
+			
+			return sc;
+		}
+		
+		public SomeEnum.SetValueCode SetIfLicenceIsOkAndLog(string astring, Equipment anEqu, MyLicence myLicense)
+		{
+			// Elements with no required option can always be set. Otherwise the licence must hold
+			// that option.
+			if(RequLic!=SomeEnum.LicOptions.none)//if need some especific licences
+			{
+				if(myLicense.HasOption( RequLic) )
+				{
+					return (SetLogged(astring,  anEqu)  );
+				}
+				
+				return SomeEnum.SetValueCode.NeedLicense ;
+			}
+			
+			return SetLogged(astring,  anEqu);
+		}
+		
+		public SomeEnum.SetValueCode SetIfLicenceIsOk(string astring, MyLicence myLicense)
+		{
+			if(RequLic!=SomeEnum.LicOptions.none)//if need some especific licences
+			{
+				if(myLicense.HasOption( RequLic) )
+				{
+					return Set(astring);
+				}
+				
+				return SomeEnum.SetValueCode.NeedLicense ;
+			}
+			
+			return Set(astring);
+		}
+
+		public SomeEnum.SetValueCode RestGet(string subElement, ref string value)
+		{
+			switch(subElement)
+			{
+				case "name":
+					value=Name;
+					break;
+				case "group":
+					value=Group;
+					break;
+				case "subgroup":
+					value=Subgroup;
+					break;
+				case "unit":
+					value=SomeEnum.UnitToString(Unit);
+					break;
+				case "value":
+				// An empty sub-element means the value.
+				case "":
+					value=Get();
+					break;
+				default:
+					return SomeEnum.SetValueCode.NotFound;
+			}
+
+			return SomeEnum.SetValueCode.Ok;
+		}
+
+		public SomeEnum.SetValueCode RestPut(string subElement,  string value, Equipment equ)
+		{
+			SomeEnum.SetValueCode sc=SomeEnum.SetValueCode.NotFound;
+			
+			switch(subElement)
+			{
+				case "name":
+					Name=value;
+					sc=SomeEnum.SetValueCode.Ok;
+					break;
+				case "group":
+					Group=value;
+					sc=SomeEnum.SetValueCode.Ok;
+					break;
+				case "subgroup":
+					Subgroup=value;
+					sc=SomeEnum.SetValueCode.Ok;
+					break;
+				case "value":
+				case "":
+					// Writing the value goes through the licence check and logging. Name, group
+					// and subgroup do not.
+					return SetIfLicenceIsOkAndLog(value, equ, equ.CompasMonitoringGlobals.MyLicense);
+			}
+			
+			return sc;
+		}
+
+
+
+		public void ResetDefaultNameGroupSubGroup()
+		{
+			ResetDefaultName();
+			ResetDefaultGroup();
+			ResetDefaultSubGroup();
+		}
+
+
+		public void ResetDefaultName()
+		{
+			Name=NameDef;
+		}
+		public void ResetDefaultGroup()
+		{
+			Group=GroupDef;
+		}
+		public void ResetDefaultSubGroup()
+		{
+			Subgroup=SubGroupDef;
+		}
+
+		//Represents Name Group Subgroup value Control or Config elements
+		public void AddXMLText(XmlWriter xmlWriter,  bool gethelp, bool getLicInfo)
+		{
+			// Disabled elements are left out of the XML entirely.
+			if(Disabled)
+				return;
+			
+			xmlWriter.WriteStartElement("config");
+
+			xmlWriter.WriteStartAttribute("id");
+			xmlWriter.WriteString(Id.ToString(CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteEndAttribute();
+
+			xmlWriter.WriteStartAttribute("name");
+			xmlWriter.WriteString(Name);
+			xmlWriter.WriteEndAttribute();
+
+			if(!string.IsNullOrEmpty(Group))
+			{
+				xmlWriter.WriteStartAttribute("group");
+				xmlWriter.WriteString(Group);
+				xmlWriter.WriteEndAttribute();
+			}
+			
+			if(!string.IsNullOrEmpty(Subgroup))
+			{
+				xmlWriter.WriteStartAttribute("subgroup");
+				xmlWriter.WriteString(Subgroup);
+				xmlWriter.WriteEndAttribute();
+			}
+			
+			if(Unit!=SomeEnum.Unit.None)
+			{
+				xmlWriter.WriteStartAttribute("unit");
+				xmlWriter.WriteString(SomeEnum.UnitToString(Unit));
+				xmlWriter.WriteEndAttribute();
+			}
+
+			
+
+
+			// Help and range are written only when help was set, and only if requested.
+			if(_help!=null)
+			{
+				if(gethelp && _help!="")
+				{
+					xmlWriter.WriteStartAttribute("help");
+					xmlWriter.WriteString(_help);
+					xmlWriter.WriteEndAttribute();
+				}
+
+				if(gethelp && HelpRange!=null && HelpRange!="")
+				{
+					xmlWriter.WriteStartAttribute("range");
+					xmlWriter.WriteString(HelpRange);
+					xmlWriter.WriteEndAttribute();
+				}
+			}
+
+			if(getLicInfo)
+			{
+				xmlWriter.WriteStartAttribute("license");
+				xmlWriter.WriteString(SomeEnum.LicOptionsToString(RequLic));
+				xmlWriter.WriteEndAttribute();
+			}
+
+			xmlWriter.WriteString(Get());
+			xmlWriter.WriteEndElement();
+		}
+		
+		#region IEntry implementations
+		
+		public string Key 
+		{
+			// For example, id 101 gives the key "config101".
+			get{ return "config"+Id; }
+		}
+		
+		public string ValueString
+		{
+			get{ return Get();}
+		}
+		
+		
+		public object Obj
+		{
+			get	
+			{
+				return Get();
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,304 @@
+using System;
+using ZalmeMex.Equipments;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Proxi;
+using ZalmeMex.Registration;
+using System.Xml;
+
+namespace ZalmeMex.Elements
+{
+    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault
+    {
+        public delegate CompasStaticVars.SetValueCode AFunction( string value );
+
+        public delegate string GetArgument();
+
+        public delegate string[] GetArrayOfAvailableArguments();
+
+        readonly AFunction _myFunction = null;
+
+        public GetArgument MyGetArgument       = null;
+        public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments = null;
+        public bool Arguments;
+        public CompasStaticVars.LicOptions RequLic         = CompasStaticVars.LicOptions.No;
+        public CompasStaticVars.ECType MyECType           = CompasStaticVars.ECType.Undefined;
+        protected string _help                   = "";
+
+        public string NameDef { get; set; }
+        public string GroupDef { get; set; }
+        public string SubGroupDef { get; set; }
+
+#region IElementGroupSubGroup Members
+
+        public string Help
+        {
+            get
+            {
+                // Readers get a placeholder for empty help, but AddXmlText reads the field
+                // directly, so the placeholder never reaches the XML.
+                if (_help == "")
+                {
+                    return "No information";
+                }
+                else
+                {
+                    return _help;
+                }
+            }
+            set { _help = value; }
+        }
+
+#endregion
+
+        public void InitControl(uint anid, string aName,
+            string agroup, string asubgroup,
+            string ahelp, bool arguments)
+        {
+            // The Def values keep the construction-time name and grouping so the Reset methods can
+            // restore them after remote renames.
+            NameDef = aName;
+            Group = agroup;
+            GroupDef = agroup;
+            Subgroup = asubgroup;
+            SubGroupDef = asubgroup;
+            Help = ahelp;
+            Arguments = arguments;
+        }
+
+        public ElementControl(Equipment equ, uint anid, string aName,
+            string agroup, string asubgroup,
+            AFunction afunction,
+            string ahelp, bool arguments,
+            GetArgument myGetArg)
+            : base(anid, aName)
+        {
+            InitControl(anid, aName, agroup, asubgroup, ahelp, arguments);
+            _myFunction = afunction;
+            MyGetArgument = myGetArg;
+            LinkWithEquipment(equ);
+        }
+
+        public void LinkWithEquipment(Equipment equ)
+        {
+            if (equ == null) return;
+            // Registration replaces any existing entry, then the saved name and grouping, if any,
+            // overwrite the defaults.
+            equ.TableControl.AddOrReplace(this);
+            LoadFromEquConfig(equ);
+        }
+
+        public void UnLinkFromEquipment(Equipment equ)
+        {
+            if (equ == null) return;
+            equ.TableControl.RemoveIfExist(this);
+            // Unlinking also drops the saved config entry, so a later relink starts from the
+            // construction defaults.
+            equ.EquipmentConfig.TableControlBase.RemoveIfExist(Id);
+        }
+
+        /// <summary>
+        /// This overload only adds the control to the given collection; it neither registers with
+        /// equipment nor restores saved config.
+        /// </summary>
+        public ElementControl(LinkableElements linkableElements, uint anid, string aName,
+            string agroup, string asubgroup,
+            AFunction afunction,
+            string ahelp, bool arguments,
+            GetArgument myGetArg)
+            : base(anid, aName)
+        {
+            InitControl(anid, aName, agroup, asubgroup, ahelp, arguments);
+            _myFunction = afunction;
+            MyGetArgument = myGetArg;
+            linkableElements.Add(this);
+        }
+
+        public void LoadFromEquConfig(Equipment equ)
+        {
+            // With no saved entry for this Id the construction values stay in place.
+            if (equ.EquipmentConfig.TableControlBase.Contains(Id))
+            {
+                ElementControlBase eb = equ.EquipmentConfig.TableControlBase[Id];
+                LoadFromElementControlBase(eb, equ.CompasMonitoringGlobals.MyLicense);
+            }
+        }
+
+        /// <summary>
+        /// RequLic is assigned only after the chained constructor has already registered the
+        /// control and restored its saved config, so nothing in that path can see the licence
+        /// requirement.
+        /// </summary>
+        public ElementControl(Equipment equ, uint anid, string aName,
+                              string agroup, string asubgroup,
+                              AFunction afunction,
+                              string ahelp, bool arguments,
+                              GetArgument myGetArg,
+                              CompasStaticVars.LicOptions alic)
+            : this(equ, anid, aName, agroup, asubgroup, afunction, ahelp, arguments, myGetArg)
+        {
+            RequLic = alic;
+        }
+
+        /// <summary>
+        /// Restores all three values captured at construction, undoing any remote put or loaded
+        /// config.
+        /// </summary>
+        public void ResetDefaultNameGroupSubGroup()
+        {
+            ResetDefaultName();
+            ResetDefaultGroup();
+            ResetDefaultSubGroup();
+        }
+
+        public void ResetDefaultName()
+        {
+            Name = NameDef;
+        }
+
+        public void ResetDefaultGroup()
+        {
+            Group = GroupDef;
+        }
+
+        public void ResetDefaultSubGroup()
+        {
+            Subgroup = SubGroupDef;
+        }
+
+#region Rest
+
+        public CompasStaticVars.SetValueCode ExecuteIfLicenceIsOk(string astring, MyLicence myLicense)
+        {
+            // A control built without an action reports ReadOnlyVariable, before any licence
+            // check.
+            if (_myFunction == null) return CompasStaticVars.SetValueCode.ReadOnlyVariable;
+            // LicOptions.No means no licence is needed; any other option must be held by the
+            // licence or NeedLicense is returned without running the action.
+            if (RequLic != CompasStaticVars.LicOptions.No)
+            {
+                if (myLicense.HasOption(RequLic))
+                    return _myFunction(astring);
+                else
+                    return CompasStaticVars.SetValueCode.NeedLicense;
+            }
+            else
+                return _myFunction(astring);
+        }
+
+        public CompasStaticVars.SetValueCode RestGet(string subElement,
+                                                     ref string value, MyLicence lic)
+        {
+            switch (subElement)
+            {
+                case "name":
+                    value = Name;
+                    break;
+                case "group":
+                    value = Group;
+                    break;
+                case "subgroup":
+                    value = Subgroup;
+                    break;
+                case "value":
+                // An empty sub-element means the value itself; a control has no readable value, so
+                // a get yields an empty string with Ok.
+                case "":
+                    value = "";
+                    break;
+                default:
+                    return CompasStaticVars.SetValueCode.NotFound;
+            }
+            return CompasStaticVars.SetValueCode.Ok;
+        }
+
+        public CompasStaticVars.SetValueCode RestPut(
+            string subElement, string value, Equipment equ)
+        {
+            // Unknown sub-elements fall through and return NotFound.
+            CompasStaticVars.SetValueCode res = CompasStaticVars.SetValueCode.NotFound;
+            switch (subElement)
+            {
+                case "name":
+                    Name = value;
+                    res = CompasStaticVars.SetValueCode.Ok;
+                    break;
+                case "group":
+                    Group = value;
+                    res = CompasStaticVars.SetValueCode.Ok;
+                    break;
+                case "subgroup":
+                    Subgroup = value;
+                    res = CompasStaticVars.SetValueCode.Ok;
+                    break;
+                case "value":
+                case "":
+                    // Putting to "value" or to the bare element runs the action with the put
+                    // string as its argument, through the licence check of the linked equipment.
+                    return ExecuteIfLicenceIsOk(value, equ.CompasMonitoringGlobals.MyLicense);
+                default:
+                    break;
+            }
+            return res;
+        }
+
+        #endregion
+
+        public void LoadFromElementControlBase(ElementControlBase eb, MyLicence lic)
+        {
+            Name = eb.Name;
+            // The saved name is always applied, even when empty, but an empty or null saved group
+            // or subgroup keeps the current value, usually the construction default.
+            if (!String.IsNullOrEmpty(eb.Group)) Group = eb.Group;
+            if (!String.IsNullOrEmpty(eb.Subgroup)) Subgroup = eb.Subgroup;
+        }
+
+        public void CopyToElementControlBase(ElementControlBase eab)
+        {
+            eab.Name = Name;
+            eab.Group = Group;
+            eab.Subgroup = Subgroup;
+        }
+
+        public void AddXmlText(XmlWriter xmlWriter, bool gethelp, bool getLicInfo)
+        {
+            // A disabled control writes no element at all, not even an empty one.
+            if (Disabled) return;
+            xmlWriter.WriteStartElement("control");
+            xmlWriter.WriteStartAttribute("id");
+            xmlWriter.WriteString(Id.ToString(CompasStaticVars.TheCultureInfo));
+            xmlWriter.WriteEndAttribute();
+            xmlWriter.WriteStartAttribute("name");
+            xmlWriter.WriteString(Name);
+            xmlWriter.WriteEndAttribute();
+            // Empty group and subgroup are left out rather than written as empty attributes.
+            if (Group != "")
+            {
+                xmlWriter.WriteStartAttribute("group");
+                xmlWriter.WriteString(Group);
+                xmlWriter.WriteEndAttribute();
+            }
+            if (Subgroup != "")
+            {
+                xmlWriter.WriteStartAttribute("subgroup");
+                xmlWriter.WriteString(Subgroup);
+                xmlWriter.WriteEndAttribute();
+            }
+            if (_help != null)
+                if (gethelp && _help != "")
+                {
+                    xmlWriter.WriteStartAttribute("help");
+                    xmlWriter.WriteString(_help);
+                    xmlWriter.WriteEndAttribute();
+                }
+            if (getLicInfo)
+            {
+                // The license attribute is written whenever asked for, including when no option is
+                // required.
+                xmlWriter.WriteStartAttribute("license");
+                xmlWriter.WriteString(CompasStaticVars.LicOptionsToString(RequLic));
+                xmlWriter.WriteEndAttribute();
+            }
+            xmlWriter.WriteEndElement();
+        }
+    }
+}

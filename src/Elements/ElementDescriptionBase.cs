@@ -1,0 +1,130 @@
+using ZalmeMex.Monitoring;
+using System.Runtime.CompilerServices;
+using System.Xml;
+
+namespace ZalmeMex.Elements
+{
+	public class ElementDescriptionBase : IElementNameGroupSubGroup, IElementId
+	{
+		public string StringValue;
+
+		private uint _id;
+
+		private string _name;
+
+		private string _group;
+
+		private string _subgroup;
+
+		private bool _disabled;
+
+		public string ElementName
+		{
+			get
+			{
+				return "description";
+			}
+		}
+
+		public uint Id
+		{
+			get
+			{
+				return _id;
+			}
+			set
+			{
+				_id = value;
+			}
+		}
+
+		public string Name
+		{
+			get
+			{
+				return _name;
+			}
+			set
+			{
+				_name = value;
+			}
+		}
+
+		public string Group {
+			get
+			{
+				return _group;
+			}
+			set
+			{
+				_group = value;
+			}
+		}
+
+		public string Subgroup {
+			get
+			{
+				return _subgroup;
+			}
+			set
+			{
+				_subgroup = value;
+			}
+		}
+
+		public string GroupNameConcat
+		{
+			get
+			{
+				return string.Concat(Group, " ", Name);
+			}
+		}
+
+		public ElementDescriptionBase(uint anid, string aName)
+		{
+			Id = anid;
+			Name = aName;
+		}
+
+		public ElementDescriptionBase()
+		{
+		}
+
+		public bool Disabled
+		{
+			get
+			{
+				return _disabled;
+			}
+			set
+			{
+				_disabled = value;
+			}
+		}
+
+		public void AddXmlText(XmlWriter xmlwriter)
+		{
+			xmlwriter.WriteStartElement("description");
+			xmlwriter.WriteStartAttribute("id");
+			xmlwriter.WriteString(Id.ToString(CompasStaticVars.TheCultureInfo));
+			xmlwriter.WriteEndAttribute();
+			xmlwriter.WriteStartAttribute("name");
+			xmlwriter.WriteString(Name);
+			xmlwriter.WriteEndAttribute();
+			if (Group != "")
+			{
+				xmlwriter.WriteStartAttribute("group");
+				xmlwriter.WriteString(Group);
+				xmlwriter.WriteEndAttribute();
+			}
+			if (Subgroup != "")
+			{
+				xmlwriter.WriteStartAttribute("subgroup");
+				xmlwriter.WriteString(Subgroup);
+				xmlwriter.WriteEndAttribute();
+			}
+			xmlwriter.WriteString(StringValue);
+			xmlwriter.WriteEndElement();
+		}
+	}
+}

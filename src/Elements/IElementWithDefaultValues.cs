@@ -1,0 +1,10 @@
+using ZalmeMex.Features.CfDisk;
+using ZalmeMex.Features.Strings;
+
+namespace ZalmeMex.Elements
+{
+	public interface IElementWithDefaultValues
+	{
+		DefaultNameGroupSubgroupSubgroup2 DefaultStrings { get; set; }
+	}
+}

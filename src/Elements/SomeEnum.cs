@@ -1,0 +1,618 @@
+#region "Imports"
+using System;
+
+#endregion
+
+
+namespace ZalmeMex.Elements {
+    /// <summary>
+    /// The SomeEnum class is a class of functions converting enumerated types to strings
+    /// </summary>
+    /// <remarks>
+    /// This class is a container of enumarated types. Ex.: <see cref="SomeEnum.Status"/>.
+    /// This class has several useful static methods like <see cref="SomeEnum.StatusToString(SomeEnum.Status)"/>.
+    /// This is a base class.
+    /// </remarks>
+    public static class SomeEnum {
+        /// <summary>
+        /// Alarm status.
+        /// </summary>
+        /// <remarks>
+        /// An alarm can be <see cref="SomeEnum.Status.Normal"/>, <see cref="SomeEnum.Status.Alarms"/>,
+        /// <see cref="SomeEnum.Status.Absent"/> or <see cref="SomeEnum.Status.Unknown"/>.
+        /// </remarks>
+        public enum Status {
+            /// <summary>
+            /// The numeric values are fixed, so code that stores or compares a status as an integer
+            /// keeps working only while Normal stays 0 and Unknown stays 3.
+            /// </summary>
+            Normal = 0,
+            Alarms = 1,
+            Absent = 2,
+            Unknown = 3
+        }
+
+        /// <summary>
+        /// Type of message received.
+        /// </summary>
+        public enum PostStatus {
+            /// <summary>
+            /// No values are given, so members are numbered from 0 in declaration order; inserting
+            /// a member shifts every later value.
+            /// </summary>
+            Busy,
+            Ok,
+            Error,
+            Timeout,
+            ConnectFailure
+        }
+        /// <summary>
+        /// Type of warning.
+        /// </summary>
+        /// <remarks>
+        /// A warning (or alarm) can be a <see cref="SomeEnum.SeverityType.None"/>,
+        ///  <see cref="SomeEnum.SeverityType.Warning"/>, <see cref="SomeEnum.SeverityType.Minor"/>, or
+        /// <see cref="SomeEnum.SeverityType.Major"/>.
+        /// </remarks>
+        public enum SeverityType {
+            /// <summary>
+            /// Severities are compared with greater-than when picking the highest alarm, so the
+            /// numeric order from Disabled up to Critical is the ranking and must be kept.
+            /// </summary>
+            Disabled = -1,
+            None = 0,
+            Warning = 1,
+            Minor = 2,
+            Major = 3,
+            Critical = 4
+        }
+
+        /// <summary>
+        /// Unit or no unit, ...
+        /// </summary>
+        public enum Unit {
+            /// <summary>
+            /// Members after None take consecutive values, so adding a unit anywhere but the end
+            /// renumbers the rest.
+            /// </summary>
+            None = 0,
+            DegreeCelcius,
+            DegreeKelvin,
+            Degree,
+            Volt,
+            VA,
+            mVolt,
+            Ampere,
+            mAmpere,
+            Watt,
+            RPM,
+            Percent,
+            day,
+            hour,
+            minute,
+            second,
+            millisecond,
+            kJ,
+            AmpereSecond,
+            AmpereHour,
+            kiloOctet,
+            mVbyDegreeC,
+            kWh,
+            kW,
+            kvar,
+            kvarh,
+            kVA,
+            hertz,
+            MB,
+        }
+        /// <summary>
+        /// Specifies the status of the DCM.<para/>
+        /// </summary>
+        public enum DCMode {
+            /// <summary>
+            /// Float mode.
+            /// </summary>
+            Float = 0,
+            /// <summary>
+            /// Equalize mode.
+            /// </summary>
+            Equalize,
+            /// <summary>
+            /// Battery test mode.
+            /// </summary>
+            BatteryTest,
+            /// <summary>
+            /// AC mains failure.
+            /// </summary>
+            ACFailure,
+            /// <summary>
+            /// Slave and Safe have no display text of their own beyond what DCModeToString gives
+            /// them.
+            /// </summary>
+            Slave,
+            Safe
+        }
+        /// <summary>
+        /// Status of the battery test, if any is in progress
+        /// </summary>
+        public enum BatteryTestState {
+            /// <summary>
+            /// No battery test ever occured
+            /// </summary>
+            NeverTested,
+            /// <summary>
+            /// Battery test was succesfull
+            /// </summary>
+            Success,
+            /// <summary>
+            /// Battery test is in progress
+            /// </summary>
+            OnGoing,
+            /// <summary>
+            /// The battery test has failed because the test time was out
+            /// </summary>
+            FailedTimeout,
+            /// <summary>
+            /// The battery test has failed because the Voltage on the bus was too low to start the test
+            /// </summary>
+            FailedVbusTooLow,
+            /// <summary>
+            /// The battery test has failed because the load current shunt was too low
+            /// </summary>
+            FailedLoadTooLow,
+            /// <summary>
+            /// The battery test has failed because the mains went down
+            /// </summary>
+            FailedACFailure,
+            /// <summary>
+            /// The battery test has failed because the user canceled the test
+            /// </summary>
+            FailedCanceled,
+            /// <summary>
+            /// The battery test has failed because the DCM lvd opened
+            /// </summary>
+            FailedLVDOpened,
+        }
+        /// <summary>
+        /// Set Value code.
+        /// </summary>
+        public enum SetValueCode {
+            /// <summary>
+            /// ok. Predefined.
+            /// </summary>
+            Ok = 0,
+            /// <summary>
+            /// Bad access level. Predefined.
+            /// </summary>
+            AccessDenied,
+            /// <summary>
+            /// Bad data format. Predefined.
+            /// </summary>
+            InvalidData,
+            /// <summary>
+            /// Try set a R/O variable. Predefined.
+            /// </summary>
+            ReadOnlyVariable,
+            /// <summary>
+            /// Variable not found. Predefined.
+            /// </summary>
+            NotFound,
+            /// <summary>
+            /// Execute a command. Predefined.
+            /// </summary>
+            CommandExecuted,
+            /// <summary>
+            /// Executing a command. Predefined.
+            /// </summary>
+            CommandExecuting,
+            /// <summary>
+            /// Command error. Predefined.
+            /// </summary>
+            CommandError,
+            /// <summary>
+            /// Command canceled. Predefined.
+            /// </summary>
+            CommandCanceled,
+            /// <summary>
+            /// BadArgument: Usefull for commands with arguments.
+            /// </summary>
+            BadArgument,
+            /// <summary>
+            /// Access denied because no License. Predefined
+            /// </summary>
+            NeedLicense,
+            /// <summary>
+            /// Any other
+            /// </summary>
+            Custom
+        }
+
+        /// <summary>
+        /// ElementConfigurable's type.
+        /// </summary>
+        public enum ECType {
+                /// <summary>
+                /// ElementConfigurable types are numbered from Standard = 0 in declaration order;
+                /// Custom stays last.
+                /// </summary>
+                Standard = 0,
+                Boolean,
+                SevType,
+                SNMPTrapVersion,
+                WebAuthentification,
+                SNMPMinSecurity,
+                Snmpv3AuthAlgorithm,
+                Snmpv3EncAlgorithm,
+                Snmpv3AuthtrapAlgorithm,
+                Pm9CSystemType,
+                Pm9CTypeOfPowerDemand,
+                EthernetMode,
+            Custom
+        }
+        /// <summary>
+        /// Type of event.
+        /// </summary>
+        public enum EventType {
+            /// <summary>
+            /// StringToEventType reads back only some of these names, so values outside that set do
+            /// not survive a text round trip.
+            /// </summary>
+            Information = 0,
+            AlarmSet,
+            AlarmClear,
+            ConfigurationModified,
+            ColdStart
+        } 
+        /// <summary>
+        /// Type of graphic options from the licence
+        /// </summary>
+        public enum LicOptions {
+            /// <summary>
+            /// Basic is 0 and is also the text returned for any value not matched in
+            /// LicOptionsToString.
+            /// </summary>
+            Basic = 0,
+            Battery,
+            Asset,
+            Plc,
+            Debug,
+            Modbus,
+            UnderDev
+        }
+        /// <summary>
+        /// Type of status for an NCAC or an NCAC's child.
+        /// </summary>
+        public enum DevStatus {
+            /// <summary>
+            /// Ok is the default value of the type, so an unset DevStatus reads as Ok.
+            /// </summary>
+            Ok = 0,
+            Absent,
+            Removed
+        }
+
+        /// <summary>
+        /// Any value not listed, including Basic or an out-of-range cast, returns "basic".
+        /// </summary>
+        public static string LicOptionsToString(LicOptions lic) {
+            switch (lic) {
+                case LicOptions.Battery:
+                    return "battery";
+                case LicOptions.Asset:
+                    return "asset";
+                case LicOptions.Debug:
+                    return "debug";
+                case LicOptions.Modbus:
+                    return "modbus";
+                case LicOptions.Plc:
+                    return "plc";
+                case LicOptions.UnderDev:
+                    return "underdev";
+                default:
+                    return "basic";
+            }
+        }
+        /// <summary>
+        /// <see cref="SomeEnum.Status"/> to string convertor.
+        /// </summary>
+        public static string StatusToString(Status value) {
+            // Values outside the enum, such as a cast integer, fall through to "unknown", the same
+            // text as Status.Unknown.
+            switch (value) {
+                case Status.Normal:
+                    return "normal";
+                case Status.Absent:
+                    return "absent";
+                case Status.Alarms:
+                    return "alarms";
+                default:
+                    return "unknown";
+            }
+
+        }
+
+        /// <summary>
+        /// <see cref="SomeEnum.DevStatus"/> to string convertor.
+        /// </summary>
+        public static string DevStatusToString(DevStatus value) {
+            // Removed is the only capitalised result, and Ok is shown as "normal" to match
+            // StatusToString.
+            switch (value) {
+                case DevStatus.Ok:
+                    return "normal";
+                case DevStatus.Absent:
+                    return "absent";
+                case DevStatus.Removed:
+                    return "Removed";
+                default:
+                    return "unknown";
+            }
+        }
+        /// <summary>
+        /// <see cref="SomeEnum.SeverityType"/> to string convertor.
+        /// </summary>
+        public static string SeverityTypeToString(SeverityType value) {
+            // None and any unknown value both give "none", so the text cannot tell the two apart.
+            switch (value) {
+                case SeverityType.Critical:
+                    return "critical";
+                case SeverityType.Major:
+                    return "major";
+                case SeverityType.Minor:
+                    return "minor";
+                case SeverityType.Warning:
+                    return "warning";
+                case SeverityType.Disabled:
+                    return "disabled";
+                default:
+                    return "none";
+            }
+        }
+        /// <summary>
+        /// String to <see cref="SomeEnum.SeverityType"/> conveter.<para/>
+        /// Lower/upper case indifferent.
+        /// </summary>
+        public static SeverityType ParseSeverityType(string value) {
+            // No upper case
+            value = value.ToLower();
+            // Disabled has no text accepted here, so "disabled" from SeverityTypeToString parses
+            // back as None rather than Disabled.
+            if (value == "none") {
+                return SeverityType.None;
+            }
+            if (value == "warning") {
+                return SeverityType.Warning;
+            }
+            if (value == "minor") {
+                return SeverityType.Minor;
+            }
+            if (value == "major") {
+                return SeverityType.Major;
+            }
+            if (value == "critical") {
+                return SeverityType.Critical;
+            }
+            // Unrecognised text maps to None instead of throwing; a null argument throws in
+            // ToLower before reaching this point.
+            return SeverityType.None;
+        }
+        /// <summary>
+        /// String to severity level 0..9.
+        /// </summary>
+        public static int ParseSeverityLevel(string asev) {
+            // Any parse failure, including null, empty or overflowing text, is caught and gives
+            // level 0.
+            try {
+                int n = int.Parse(asev);
+                // Only 0 to 9 pass; for example "12" or "-1" become 0, the same as a missing
+                // level.
+                if (n >= 0 && n < 10)
+                    return n;
+                else
+                    return 0;
+            }
+            catch(Exception) {
+                return 0;
+            }
+
+        }
+        /// <summary>
+        /// <see cref="SomeEnum.Unit"/> to string convertor.
+        /// </summary>
+        public static string UnitToString(Unit value) {
+            // Units with no case here, including None, get an empty string, so the caller shows a
+            // bare number.
+            switch (value) {
+                case Unit.Ampere:
+                    return "Ampere";
+                case Unit.mAmpere:
+                    return "mAmpere";
+                case Unit.Degree:
+                    return "degree";
+                case Unit.DegreeCelcius:
+                    return "degree C";
+                case Unit.DegreeKelvin:
+                    return "degree K";
+                case Unit.Volt:
+                    return "Volt";
+                case Unit.VA:
+                    return "VA";
+                case Unit.hertz:
+                    return "Hz";
+                case Unit.mVolt:
+                    return "mVolt";
+                case Unit.Watt:
+                    return "Watt";
+                case Unit.RPM:
+                    return "RPM";
+                case Unit.Percent:
+                    return "%";
+                case Unit.day:
+                    return "day";
+                case Unit.hour:
+                    return "hour";
+                case Unit.minute:
+                    return "minute";
+                case Unit.second:
+                    return "second";
+                case Unit.millisecond:
+                    return "millisecond";
+                case Unit.kJ:
+                    return "kJ";
+                case Unit.AmpereHour:
+                    return "Ah";
+                case Unit.AmpereSecond:
+                    return "As";
+                case Unit.kiloOctet:
+                    return "Kb";
+                case Unit.mVbyDegreeC:
+                    return "mV/degree";
+                case Unit.kWh:
+                    return "kWh";
+                case Unit.kW:
+                    return "kW";
+                case Unit.kVA:
+                    return "kVA";
+                case Unit.kvar:
+                    return "kvar";
+                case Unit.kvarh:
+                    return "kvarh";
+                case Unit.MB:
+                    return "MBytes";
+                default:
+                    return "";
+            }
+        }
+
+        /// <summary>
+        /// <b>(BETA)</b> To <see cref="SomeEnum.DCMode"/> convertor.
+        /// </summary>
+        public static string DCModeToString(DCMode value) {
+            // Unknown values are shown as "Float", the same as Float mode itself.
+            switch (value) {
+                case DCMode.Float:
+                    return "Float";
+                case DCMode.Equalize:
+                    return "Equalize";
+                case DCMode.BatteryTest:
+                    return "Battery Test";
+                case DCMode.ACFailure:
+                    return "Mains Failure";
+                case DCMode.Slave:
+                    return "Slave";
+                case DCMode.Safe:
+                    return "Safe";
+                default:
+                    return "Float";
+            }
+        }
+        /// <summary>
+        /// <b>(BETA)</b> <see cref="SomeEnum.BatteryTestState"/> to string convertor.
+        /// </summary>
+        public static string BatteryTestStateToString(BatteryTestState value) {
+            // Unknown values are shown as "Never Tested", so a bad cast looks like a battery never
+            // tested.
+            switch (value) {
+                case BatteryTestState.NeverTested:
+                    return "Never Tested";
+                case BatteryTestState.Success:
+                    return "Success";
+                case BatteryTestState.OnGoing:
+                    return "On Going";
+                case BatteryTestState.FailedTimeout:
+                    return "Failed : Timeout";
+                case BatteryTestState.FailedVbusTooLow:
+                    return "Failed : Bus Voltage Too Low";
+                case BatteryTestState.FailedLoadTooLow:
+                    return "Failed : Load Too Low";
+                case BatteryTestState.FailedACFailure:
+                    return "Failed : Mains Failure";
+                case BatteryTestState.FailedCanceled:
+                    return "Failed : Canceled";
+                case BatteryTestState.FailedLVDOpened:
+                    return "Failed : LVD Opened";
+                default:
+                    return "Never Tested";
+            }
+        }
+        /// <summary>
+        /// <see cref="SomeEnum.SetValueCode"/> to string.
+        /// </summary>
+        public static string SetValueCodeToString(SetValueCode value) {
+            // Some codes use underscores and others spaces; the exact texts are what callers see,
+            // so they are kept as written.
+            switch (value) {
+                case SetValueCode.AccessDenied:
+                    return "ACCESS_DENIED";
+                case SetValueCode.BadArgument:
+                    return "BAD_ARGUMENT";
+                case SetValueCode.CommandError:
+                    return "COMMAND_ERROR";
+                case SetValueCode.CommandExecuted:
+                    return "COMMAND_EXECUTED";
+                case SetValueCode.CommandExecuting:
+                    return "COMMAND_EXECUTING";
+                case SetValueCode.CommandCanceled:
+                    return "COMMAND_CANCELED";
+                case SetValueCode.InvalidData:
+                    return "INVALID DATA";
+                case SetValueCode.NotFound:
+                    return "NOT FOUND";
+                case SetValueCode.NeedLicense:
+                    return "NEED LICENSE";
+                case SetValueCode.Ok:
+                    return "OK";
+                case SetValueCode.ReadOnlyVariable:
+                    return "READ_ONLY_VARIABLE";
+                case SetValueCode.Custom:
+                    // Custom returns the shared static CustomValue, so the text depends on
+                    // whatever was last assigned to it.
+                    return CustomValue;
+                default:
+                    return "OK";
+            }
+        }
+        /// <summary>
+        /// Static and shared by all callers; it starts empty, so Custom shows nothing until set.
+        /// </summary>
+        public static string CustomValue = "";
+        /// <summary>
+        /// <see cref="SomeEnum.EventType"/> to string conveter.
+        /// </summary>
+        public static string EventTypeToString(EventType anEventType) {
+            // Only values outside the enum reach "error".
+            switch (anEventType) {
+                case EventType.AlarmSet:
+                    return "alarm set";
+                case EventType.AlarmClear:
+                    return "alarm clear";
+                case EventType.Information:
+                    return "information";
+                case EventType.ConfigurationModified:
+                    return "configuration change";
+                case EventType.ColdStart:
+                    return "cold start";
+                default:
+                    return "error";
+            }
+        }
+        /// <summary>
+        /// String to <see cref="SomeEnum.EventType"/> conveter.
+        /// </summary>
+        public static EventType StringToEventType(string astring) {
+            // Comparison is exact and case-sensitive, unlike ParseSeverityType; "configuration
+            // change" and "cold start" are not matched.
+            if (astring == "alarm set") {
+                return EventType.AlarmSet;
+            }
+            if (astring == "alarm clear") {
+                return EventType.AlarmClear;
+            }
+            if (astring == "information") {
+                return EventType.Information;
+            }
+            // Anything unmatched, including null, falls back to Information.
+            return EventType.Information;
+        }
+    }
+}

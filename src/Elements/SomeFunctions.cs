@@ -1,0 +1,298 @@
+using System;
+using System.Net;
+using System.Globalization;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.Elements
+{
+    static internal class SomeFunctions
+    {
+        static public string TrueFalseRange(Boolean def)
+        {
+            return "True/False (" + def.ToString(CompasStaticVars.TheCultureInfo) + ")";
+        }
+
+        /// <summary>
+        /// Produces "min/max (default)". If any of the three is null, the result is an empty
+        /// string. Non-float values use their own ToString.
+        /// </summary>
+        static public string Range(object min, object max, object defa)
+        {
+            if (defa is float && min is float && max is float)
+            {
+                return ((float)min).ToString(CompasStaticVars.TheNumberFormat) + "/" + ((float)max).ToString(CompasStaticVars.TheCultureInfo) + " (" + ((float)defa).ToString(CompasStaticVars.TheCultureInfo) + ")";
+            }
+            else if (min != null && max != null && defa != null)
+            {
+                return min + "/" + max + " (" + defa + ")";
+            }
+            else
+            {
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Bit numbers outside 0..31 return false rather than throwing. Bit 31 of -1 is true
+        /// because the mask equals int.MinValue.
+        /// </summary>
+        static public bool GetBitOfInt(int theInt, int bitnumber)
+        {
+            if (bitnumber >= 0 && bitnumber < 32)
+            {
+                int mask = 1 << bitnumber;
+                return (theInt & mask) == mask;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        static public int BoolToInt(bool a)
+        {
+            if (a)
+                return 1;
+            return 0;
+        }
+
+        /// <summary>
+        /// Reads a 16-bit two's complement value, so 65535 gives -1 and 32768 gives -32768. Input
+        /// is expected within 0..65535.
+        /// </summary>
+        static public int ConvertUint16ToInt(uint temp)
+        {
+            if (temp > 32767)
+            {
+                return (int)temp - 65536;
+            }
+            else
+            {
+                return (int)temp;
+            }
+        }
+
+        /// <summary>
+        /// Any non-zero value is true.
+        /// </summary>
+        static public bool ByteToBool(int temp)
+        {
+            if (temp == 0) return false;
+            return true;
+        }
+
+        static public bool ByteToBool(uint temp)
+        {
+            if (temp == 0) return false;
+            return true;
+        }
+
+        static public bool CheckIP(string anIP)
+        {
+            // A null string makes IPAddress.Parse throw and returns false. Short forms such as
+            // "10" parse and are accepted.
+            if (anIP == "") return true;  // empty IP is accepted.
+            try
+            {
+                IPAddress a = IPAddress.Parse(anIP);
+            }
+            catch (System.Exception)
+            { return false;}
+
+            return true;
+        }
+
+        /// <summary>
+        /// Only digits and '-' pass the first check, so '+', spaces and decimal points are refused.
+        /// Empty, null or overflowing input is caught and returns false. refToInt is written only
+        /// on success.
+        /// </summary>
+        static public bool TryParseAndWriteInt(string astring, ref Int32 refToInt, Boolean allowSign, Int32 minvalue, Int32 maxvalue)
+        {
+            try
+            {
+                char[] test = astring.ToCharArray();
+                foreach (char ch in test)
+                {
+                    if (!(ch >= '0' && ch <= '9') && ch != '-')
+                        return false;
+                }
+
+                Int32 temp = 0;
+
+                if (allowSign)
+                    temp = Int32.Parse(astring, System.Globalization.NumberStyles.AllowLeadingSign, CompasStaticVars.TheNumberFormat);
+                else
+                    temp = Int32.Parse(astring, CompasStaticVars.TheNumberFormat);
+
+                if (temp >= minvalue && temp <= maxvalue)
+                {
+                    refToInt = temp;
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
+        /// <summary>
+        /// Only digits pass, so any sign is refused. Empty input, null input and values above
+        /// UInt32.MaxValue return false, and refToUInt is left unchanged.
+        /// </summary>
+        static public bool TryParseAndWriteUInt(string astring, ref UInt32 refToUInt, UInt32 minvalue, UInt32 maxvalue)
+        {
+            try
+            {
+                char[] test = astring.ToCharArray();
+                foreach (char ch in test)
+                {
+                    if (!(ch >= '0' && ch <= '9')) return false;
+                }
+                UInt32 temp = UInt32.Parse(astring);
+                if (temp >= minvalue && temp <= maxvalue)
+                {
+                    refToUInt = temp;
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
+        /// <summary>
+        /// There is no character filter here. The default parse style accepts surrounding spaces
+        /// and a leading '+', and negative values overflow and return false.
+        /// </summary>
+        static public bool TryParseAndWriteUShort(string astring, ref UInt16 refToUInt, UInt16 minvalue, UInt16 maxvalue)
+        {
+            try
+            {
+                UInt16 temp = UInt16.Parse(astring);
+                if (temp >= minvalue && temp <= maxvalue)
+                {
+                    refToUInt = temp;
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
+        static public bool TryParseAndWriteFloat(string astring, ref float refToFloat, float minvalue, float maxvalue)
+        {
+            try
+            {
+                float temp = 0;
+                // A parsed NaN fails both bound comparisons and is refused.
+                temp = float.Parse(astring, CompasStaticVars.TheNumberFormat);
+                if (temp >= minvalue && temp <= maxvalue)
+                {
+                    refToFloat = temp;
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
+        static public bool TryParseAndWriteBoolean(string astring, ref bool refToBool)
+        {
+            try
+            {
+                // The match ignores case. Null input is caught and returns false.
+                if (astring.ToUpper() == "TRUE")
+                {
+                    refToBool = true;
+                    return true;
+                }
+                else if (astring.ToUpper() == "FALSE")
+                {
+                    refToBool = false;
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
+        /// <summary>
+        /// Levels rise in steps of two from Warning to Critical. Any other severity gives 0.
+        /// </summary>
+        static public int DefaultConvertSeverityTypeToLevel(SomeEnum.SeverityType asevtype)
+        {
+            if (asevtype == SomeEnum.SeverityType.Warning)
+            {
+                return 2;
+            }
+            else if (asevtype == SomeEnum.SeverityType.Minor)
+            {
+                return 4;
+            }
+            else if (asevtype == SomeEnum.SeverityType.Major)
+            {
+                return 6;
+            }
+            else if (asevtype == SomeEnum.SeverityType.Critical)
+            {
+                return 8;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Packs the chars little-endian with a in the lowest byte. ('A','B','C','D') gives
+        /// 0x44434241. Each char is expected below 256, or it spills into the next byte.
+        /// </summary>
+        static public int Convert4Chars(char a, char b, char c, char d)
+        {
+            int result = d * 256 * 256 * 256 + c * 256 * 256 + b * 256 + a;
+            return result;
+        }
+
+        /// <summary>
+        /// Will return true ONLY if the searched path equals before of after ""/nn/". If part of a biggger number, will return false
+        /// </summary>
+        /// <param name="stringToSearch">A string to search. Must end with a / "x/"</param>
+        static public bool CheckIfPathStartsWith(string searchedPathString, string stringToSearch)
+        {
+            // The match must end at a non-digit. Searching "3/1" matches "3/1" and "3/1/x" but not
+            // "3/12".
+            if (searchedPathString.StartsWith(stringToSearch))
+            {
+                if (searchedPathString.Length == stringToSearch.Length)
+                {
+                    return true;
+                }
+                else if (searchedPathString.Length > stringToSearch.Length)
+                {
+                    char test = searchedPathString[stringToSearch.Length];
+                    if (test < '0' || test > '9') return true;
+                }
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using ZalmeMex.Entry.Features;
+using ZalmeMex.Features.CanBus;
+
+namespace ZalmeMex.Entry
+{
+	public interface IEntryBoolR : IEntryBool, IEntry
+	{
+		void Update(bool value);
+
+		void UpdateFrom(IEntryBool entry);
+	}
+}

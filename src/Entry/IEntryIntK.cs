@@ -1,0 +1,9 @@
+using ConvertEntU32K;
+
+namespace ZalmeMex.Entry
+{
+	public interface IEntryIntK : IEntryK, IEntry, IKey
+	{
+		int Value { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZalmeMex.Entry
+{
+	public interface IFormat
+	{
+		string Format { get; }
+	}
+}

@@ -1,0 +1,9 @@
+using ZalmeMex.Elements.SomeEnum;
+
+namespace ZalmeMex.Entry
+{
+	public interface IPreCheck<T>
+	{
+		DelPreCheck<T> Precheck { get; }
+	}
+}

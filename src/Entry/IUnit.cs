@@ -1,0 +1,11 @@
+using ZalmeMex.Elements;
+using ZalmeMex.Entry.Features;
+using ZalmeMex.Features.Strings;
+
+namespace ZalmeMex.Entry
+{
+	public interface IUnit
+	{
+		Unit Unit { get; }
+	}
+}

@@ -1,0 +1,72 @@
+using System;
+
+using System.Xml;
+
+using ZalmeMex.Elements;
+using ZalmeMex.Features.Inventory;
+using ZalmeMex.Features.Protocols.Scan;
+
+namespace ZalmeMex.EquipmentBase
+{
+	public class DeviceInfoEquipment : DeviceInfo
+	{
+		static public string Prefix = "Equ";
+		public string Tag;
+		public uint Id;
+		public uint ParentIndex;
+		
+		public DeviceInfoEquipment()
+		{
+			TypePrefix = Prefix;
+		}
+
+		/// <summary>
+		/// Index is written before the other attributes; Status comes from the device passed in,
+		/// not from this object.
+		/// </summary>
+		public override bool SaveSpecificInfoToXmlNode(IDevice idev, XmlWriter xmlwriter)
+		{
+			xmlwriter.WriteStartElement(Prefix);
+
+			xmlwriter.WriteStartAttribute("Index");
+			xmlwriter.WriteString(Index.ToString());
+			xmlwriter.WriteEndAttribute();
+
+			AddAttribute(xmlwriter, "Tag", Tag);
+			AddAttribute(xmlwriter, "Id", Id.ToString());
+			AddAttribute(xmlwriter, "ParentIndex", ParentIndex.ToString());
+			AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus).Str);
+			
+			xmlwriter.WriteEndElement();
+			return true;
+		}
+
+		public override bool LoadSpecificInfoFromXmlNode(XmlReader xmlReader)
+		{
+			string indexStr = xmlReader.GetAttribute("Index");
+			Tag = xmlReader.GetAttribute("Tag");
+			string parentIndexStr = xmlReader.GetAttribute("ParentIndex");
+			string idStr = xmlReader.GetAttribute("Id");
+
+			// Index, Tag and Id are required; ParentIndex is optional and keeps its current value
+			// when absent.
+			if (indexStr == null || Tag == null || idStr == null)	return false;
+			uint indexUint = 0;
+			// Index must parse within 1 to 10000, but the parsed value is not stored and Index is
+			// set to 0.
+			if (!SomeFunctions.TryParseAndWriteUInt(indexStr, ref indexUint, 1, 10000)) return false;
+			Index = 0;
+			if (parentIndexStr != null && !SomeFunctions.TryParseAndWriteUInt(parentIndexStr, ref ParentIndex, 0, 10000)) return false;
+			// Id must parse within 1 to 10000; a failure here can leave Tag and ParentIndex
+			// already updated.
+			if (!SomeFunctions.TryParseAndWriteUInt(idStr, ref Id, 1, 10000)) return false;
+			return true;
+		}
+
+		public override string ToStringSummary()
+		{
+			return Key.Str + "(" + Tag + "-" + Id + ")";
+		}
+
+	}
+}

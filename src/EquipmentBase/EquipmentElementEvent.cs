@@ -1,0 +1,20 @@
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+
+namespace ZalmeMex.EquipmentBase
+{
+/// <summary>
+/// Pairs an event with the equipment it belongs to.
+/// </summary>
+public class EquipmentElementEvent
+{
+	public Equipment Equipment;
+	public ElementEvent ElementEvent;
+
+	public EquipmentElementEvent(Equipment anEqu, ElementEvent anEe)
+	{
+		Equipment = anEqu;
+		ElementEvent = anEe;
+	}
+}
+}

@@ -1,0 +1,656 @@
+using System;
+using System.Globalization;
+using System.Runtime.CompilerServices;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+using ZalmeMex.Enum;
+using ZalmeMex.Globals;
+using ZalmeMex.Helpers;
+using ZalmeMex.IHM;
+using ZalmeMex.Models;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Monitoring.RemoteElements;
+using ZalmeMex.Strings;
+
+namespace ZalmeMex.EquipmentProxy
+{
+    public partial class ProxyDcSystemCar : ProxyDcSystem
+    {
+        #region Commands
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode amm(string value)
+        {
+            // Boost termination time is written only within the configured boost min..max; TrySet
+            // maps parse failure to an error code.
+            return TrySet(value.TryParseAndWriteUInt(ref _sysModel.MyConfigBoost.TerminationTime, _sysModel.MyConfigBoostMin.TerminationTime, _sysModel.MyConfigBoostMax.TerminationTime));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amn()
+        {
+            // Serialized with the same helper format that the setter parses back.
+            return UintListToString(ListRectifierRescueBranchDeclared);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode amo(string value)
+        {
+            // The declared rescue-branch list is replaced from the text and Ok is always returned;
+            // the text is not checked here for bad or duplicate entries.
+            UpdateListFromString(value, ref ListRectifierRescueBranchDeclared);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amp()
+        {
+
+            // Returns the text of the test type's string pointer, which the setter compares
+            // against.
+            return SomeEnum.BatteryTestTypeToStrPtr(_sysModel.MyConfigTestBat.TestType).ToString();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode amq(string value)
+        {
+            // Only the exact Capacity or Time strings are accepted; matching is case-sensitive and
+            // anything else, including empty text, is BadArgument with the type left unchanged.
+            if (value == CStr.DcSyst.BatteryTestTypeCapacity.Str)
+            {
+                _sysModel.MyConfigTestBat.TestType = SomeEnum.BatteryTestType.Capacity;
+                return SomeEnum.SetValueCode.Ok;
+            }
+
+            if (value == CStr.DcSyst.BatteryTestTypeTime.Str)
+            {
+                _sysModel.MyConfigTestBat.TestType = SomeEnum.BatteryTestType.Time;
+                return SomeEnum.SetValueCode.Ok;
+            }
+
+            return SomeEnum.SetValueCode.BadArgument;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amr()
+        {
+            // Floats are always written with two decimals in the shared number format, so the
+            // setters can parse the same text back.
+            return _sysModel.MyConfigTestBat.EndVoltage.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode ams(string value)
+        {
+
+            // The lower bound is the larger of the configured test minimum and the LVD disconnect
+            // voltage, so a battery test cannot be set to end below the point where the load would
+            // be disconnected. Example: minimum 44.00 and LVD 45.50 give an accepted range
+            // starting at 45.50.
+            return TrySet(value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.EndVoltage, Math.Max(_sysModel.MyConfigTestBatMin.EndVoltage, _sysModel.MyConfigVbus.LVDDisconnectVoltage), _sysModel.MyConfigTestBatMax.EndVoltage));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amt()
+        {
+            return _sysModel.MyConfigTestBat.DischargeRatioCapacity.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode amu(string value)
+        {
+            // Discharge capacity ratio is limited to the configured test min..max, like the other
+            // battery-test parameters below.
+            return TrySet(
+                value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeRatioCapacity,
+                    _sysModel.MyConfigTestBatMin.DischargeRatioCapacity,
+                    _sysModel.MyConfigTestBatMax.DischargeRatioCapacity));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amv()
+        {
+            return _sysModel.MyConfigTestBat.DaysPeriod.ToString(CompasStaticVars.TheCultureInfo);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode amw(string value)
+        {
+            return TrySet(
+                value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.DaysPeriod,
+                    _sysModel.MyConfigTestBatMin.DaysPeriod, _sysModel.MyConfigTestBatMax.DaysPeriod));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amx()
+        {
+            return _sysModel.MyConfigTestBat.DischargeCurrent.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode amy(string value)
+        {
+            return TrySet(
+                value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeCurrent,
+                    _sysModel.MyConfigTestBatMin.DischargeCurrent, _sysModel.MyConfigTestBatMax.DischargeCurrent));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string amz()
+        {
+            return _sysModel.MyConfigTestBat.DischargeCurrentMin.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode ana(string value)
+        {
+            return TrySet(
+                value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeCurrentMin,
+                    _sysModel.MyConfigTestBatMin.DischargeCurrentMin,
+                    _sysModel.MyConfigTestBatMax.DischargeCurrentMin));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string anb()
+        {
+            return _sysModel.MyConfigTestBat.TimeOutInMinutes.ToString(CompasStaticVars.TheCultureInfo);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anc(string value)
+        {
+            return TrySet(
+                value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.TimeOutInMinutes, _sysModel.MyConfigTestBatMin.TimeOutInMinutes, _sysModel.MyConfigTestBatMax.TimeOutInMinutes));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string ane()
+        {
+            return _sysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes.ToString(CompasStaticVars.TheCultureInfo);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anf(string value)
+        {
+            return TrySet(
+                value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes,
+                    _sysModel.MyConfigTestBatMin.OnlyAfterNoACfailMinutes,
+                    _sysModel.MyConfigTestBatMax.OnlyAfterNoACfailMinutes));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string ang()
+        {
+            return _sysModel.MyConfigTestBat.CronRule;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anh(string value)
+        {
+            // The cron rule is validated by SetCronRule; a rejected rule gives InvalidData.
+            return !_sysModel.MyConfigTestBat.SetCronRule(value)
+                ? SomeEnum.SetValueCode.InvalidData
+                : SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string ani()
+        {
+            return Ea25DigitalInput1.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anj(string value)
+        {
+            // The name pointer is swapped only when the text differs, keeping the current pointer
+            // for an unchanged name. The same pattern repeats for each of the eleven digital
+            // inputs.
+            Ea25DigitalInput1.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea25DigitalInput1.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string ank()
+        {
+            return Ea26DigitalInput2.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anl(string value)
+        {
+            Ea26DigitalInput2.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea26DigitalInput2.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string anm()
+        {
+            return Ea27DigitalInput3.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode ann(string value)
+        {
+            Ea27DigitalInput3.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea27DigitalInput3.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string ano()
+        {
+            return Ea28DigitalInput4.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anp(string value)
+        {
+            Ea28DigitalInput4.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea28DigitalInput4.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string anq()
+        {
+            return Ea29DigitalInput5.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anr(string value)
+        {
+            Ea29DigitalInput5.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea29DigitalInput5.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string ans()
+        {
+            return Ea30DigitalInput6.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode ant(string value)
+        {
+            Ea30DigitalInput6.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea30DigitalInput6.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string anu()
+        {
+            return Ea31DigitalInput7.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anv(string value)
+        {
+            Ea31DigitalInput7.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea31DigitalInput7.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string anw()
+        {
+            return Ea32DigitalInput8.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anx(string value)
+        {
+            Ea32DigitalInput8.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea32DigitalInput8.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string any()
+        {
+            return Ea33DigitalInput9.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode anz(string value)
+        {
+            Ea33DigitalInput9.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea33DigitalInput9.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aoa()
+        {
+            return Ea34DigitalInput10.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aob(string value)
+        {
+            Ea34DigitalInput10.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea34DigitalInput10.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aoc()
+        {
+            return Ea35DigitalInput11.NamePtr.Str;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aod(string value)
+        {
+            Ea35DigitalInput11.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea35DigitalInput11.NamePtr);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aoe()
+        {
+            return _temperatureAmbientConfLow.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aof(string value)
+        {
+            // The low limit accepts -50..20 and the high limit 5..100, so the two ranges overlap
+            // from 5 to 20; low and high are not compared with each other.
+            return TrySet(value.TryParseAndWriteFloat(ref _temperatureAmbientConfLow, -50, 20));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aog()
+        {
+            return _temperatureAmbientConfHigh.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aoh(string value)
+        {
+            // The parse result is not passed to TrySet; text that fails or falls outside 5..100
+            // leaves the high limit unchanged but still answers Ok.
+            value.TryParseAndWriteFloat(ref _temperatureAmbientConfHigh, 5, 100);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aoi()
+        {
+            return _temperatureAmbientConfHysteresis.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aoj(string value)
+        {
+            // Hysteresis accepted in 0..10; a failed parse is reported through TrySet, unlike the
+            // high limit.
+            return TrySet(value.TryParseAndWriteFloat(ref _temperatureAmbientConfHysteresis, 0, 10)); 
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aok()
+        {
+            return _maxHumidity.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aol(string value)
+        {
+            // Failure is not reported here either: out-of-range or unparsable text keeps the
+            // previous maximum humidity and returns Ok. Nothing ties it to the minimum humidity.
+            value.TryParseAndWriteFloat(ref _maxHumidity, 0, 100);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aom()
+        {
+            return _minHumidity.ToString("F2", CompasStaticVars.TheNumberFormat);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aon(string value)
+        {
+            // Same as the maximum: 0..100 accepted, any other input silently ignored with Ok. The
+            // minimum is not checked against the maximum.
+            value.TryParseAndWriteFloat(ref _minHumidity, 0, 100);
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string aoo()
+        {
+            return MyDcSystem.TableEventMaxLengthByRectifier.ToString(CompasStaticVars.TheCultureInfo);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aop(string value)
+        {
+            // Stores the new per-rectifier event-table size only when the text parses and lies in
+            // 10..1000; otherwise the old size is kept, yet Ok is still returned.
+            value.TryParseAndWriteUInt(ref MyDcSystem.TableEventMaxLengthByRectifier, 10, 1000);
+            // We clean the array if the length is lower
+            MyDcSystem.CleanRectifierEvents();
+            return SomeEnum.SetValueCode.Ok;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aoq(string value)
+        {
+            // Every command below refuses to act with CommandCanceled until the application
+            // reports it is ready.
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            CmdBackToFloat();
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string aor()
+        {
+            return "String 1";
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string aos()
+        {
+            return "String 1";
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aot(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            CmdStartBoost();
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aou(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            // The forced-open flag is kept until the cancel command clears it; each request also
+            // logs a major information event for the LVD.
+            TheBatteryVar.ForceOpenLvd = true;
+            DCsyst.AddEvent(new ElementEvent(0, CStr.Event.ManualLVDOpenRequest, CStr.DcSyst.LVD, null, SomeEnum.SeverityType.Major, SomeEnum.EventType.Information));
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aov(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            // Clearing the flag does not close the LVD directly; it only withdraws the manual open
+            // request, which is logged.
+            TheBatteryVar.ForceOpenLvd = false;
+            DCsyst.AddEvent(new ElementEvent(0, CStr.Event.ManualLVDOpenRequestCanceled, CStr.DcSyst.LVD, null, SomeEnum.SeverityType.Major, SomeEnum.EventType.Information));
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aow(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            CmdCorrectIbatOffset();
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aox(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            CmdResetBatCurrentIntegration();
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aoy(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            CmdResetLastBatTestState();
+            return SomeEnum.SetValueCode.CommandExecuted;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode aoz(string value)
+        {
+
+            // Distinguishes a refused command (not ready) from a failed save (CommandError).
+            return !ApplicationOk ? SomeEnum.SetValueCode.CommandCanceled :
+                CmdSaveConfig() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode apa(string value)
+        {
+            try
+            {
+                if (!ApplicationOk)
+                {
+                    return SomeEnum.SetValueCode.CommandCanceled;
+                }
+                uint theValue = 0;
+                // Checked before parsing, so with no master node an argument is never validated
+                // and the command is refused as canceled.
+                if (MyNodeMcuMaster == null)
+                {
+                    return SomeEnum.SetValueCode.CommandCanceled;
+                }
+                // Only 0..100 is accepted; any other text gives BadArgument and nothing is written
+                // to the node.
+                if (value.TryParseAndWriteUInt(ref theValue, 0, 100))
+                {
+                    // Factory access is written first so that the specific-ID write that follows
+                    // is accepted by the node; keep this order.
+                    MyNodeMcuMaster.CoSetFactoryAccess.Write(4660u);
+                    MyNodeMcuMaster.CoConfSoftSpecificId.Write(theValue);
+                    // The save result is ignored here, so a failed save still reports
+                    // CommandExecuted.
+                    CmdSaveConfig();
+                    // Flags the controller for reboot so the new software ID takes effect after
+                    // restart.
+                    CompasMonitoringGlobals.ControllerHelper.MustReboot = true;
+                    return SomeEnum.SetValueCode.CommandExecuted;
+                }
+                return SomeEnum.SetValueCode.BadArgument;
+            }
+            catch
+            {
+                return SomeEnum.SetValueCode.BadArgument;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string apb()
+        {
+            // Without a master node the ID reads as "0", invariant culture so the digits never
+            // take a locale format.
+            return MyNodeMcuMaster != null ? MyNodeMcuMaster.CoConfSoftSpecificId.Value.ToString(CultureInfo.InvariantCulture) : "0";
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode apc(string value)
+        {
+            if (!ApplicationOk)
+            {
+                return SomeEnum.SetValueCode.CommandCanceled;
+            }
+            try
+            {
+                // uint.Parse throws on empty, negative, non-numeric or overflowing text; the catch
+                // turns all of these into BadArgument. No range limit applies beyond the uint
+                // range.
+                uint localValue = uint.Parse(value);
+                CmdSetCounterDig4(localValue);
+                return SomeEnum.SetValueCode.CommandExecuted;
+            }
+            catch { }
+            return SomeEnum.SetValueCode.BadArgument;
+
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string apd()
+        {
+            // Returns an empty string, not "0", when there is no master node.
+            return MyNodeMcuMaster != null
+                ?
+                MyNodeMcuMaster.CoCounterDig4.Value.ToString(CompasStaticVars.TheCultureInfo)
+                : "";
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private SomeEnum.SetValueCode ape(string value)
+        {
+            try
+            {
+                if (!ApplicationOk)
+                {
+                    return SomeEnum.SetValueCode.CommandCanceled;
+                }
+                uint localValue = 0;
+                // Pulse length accepted in 0..3600; a bad or out-of-range value gives InvalidData,
+                // not BadArgument.
+                if (value.TryParseAndWriteUInt(ref localValue, 0, 3600))
+                {
+                    // The pulse is only stored when a master node exists; the answer is
+                    // CommandExecuting because the pulse runs after this call returns.
+                    if (MyNodeMcuMaster != null)
+                    {
+                        CounterRelayPulse1 = localValue;
+                        return SomeEnum.SetValueCode.CommandExecuting;
+                    }
+                    else { return SomeEnum.SetValueCode.InvalidData; }
+                }
+                return SomeEnum.SetValueCode.InvalidData;
+            }
+            catch { }
+            return SomeEnum.SetValueCode.BadArgument;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string apf()
+        {
+            return "5";
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,86 @@
+using ZalmeMex.Equipments;
+using ZalmeMex.Elements;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Inventory;
+
+namespace ZalmeMex.EquipmentProxy
+{
+    public class ProxySensorsAndActuators : ProxyEquipment
+    {
+        public bool KeepAlive;
+        public IDevice MyExtNode;
+        public SensorsAndActuators MySensorsAndActuators;
+
+        /// <summary>
+        /// Each link marks the equipment present and logs a major cold-start event, even if a node
+        /// was already linked.
+        /// </summary>
+        public void LinkWithNode(CanOpenNode node)
+        {
+            BindedEqu.InitTableAll();
+            MyExtNode = node;
+            MyExtNode.EquipmentSimpleLink = BindedEqu;
+            MyExtNode.AutoCreateEquipmentTables(BindedEqu);
+            BindedEqu.Present = true;
+            BindedEqu.AddEvent(new ElementEvent(BindedEqu.GetUniqueEventId(), "Sensors And Actuators started", SomeEnum.SeverityType.Major, SomeEnum.EventType.ColdStart));
+
+        }
+
+        public ProxySensorsAndActuators(SensorsAndActuators saa) :base (saa)
+        {
+
+            MySensorsAndActuators = saa;
+            MySensorsAndActuators.ProxySA = this;
+            MySensorsAndActuators.AutoRemoveIfAbsent = true;
+        }
+
+        public override void InitTableDescription()
+        {
+            TableDescription.Clear();
+            BindedEqu.AddStandardEquipmentDescriptionReference(11, 12);
+        }
+        public override void InitTableAlarm()
+        {
+            TableAlarm.Clear();
+
+        }
+
+        public override void InitTableData()
+        {
+            TableData.Clear();
+        }
+
+        public override void InitTableConfig()
+        {
+            TableConfig.Clear();
+            BindedEqu.AddStandardEquipmentConfig();
+        }
+
+        public override void InitTableControl()
+        {
+            TableControl.Clear();
+            BindedEqu.AddStandardEquipmentControl();
+        }
+
+        public override void RefreshSlow()
+        {
+
+            // With no linked node, Present keeps its last value.
+            if (MyExtNode != null)
+            {
+                MyExtNode.RefreshSlow();
+                // Presence is decided after the node's own slow refresh, so it reflects
+                // availability from that refresh.
+                if (MyExtNode.IsAvailable == false)
+                {
+                    BindedEqu.Present = false;
+                    return;
+                }
+                BindedEqu.Present = true;
+            }
+        }
+
+    }
+
+
+}

@@ -1,0 +1,36 @@
+using System.Windows.Forms;
+
+using ZalmeMex;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Elements;
+
+namespace ZalmeMex.Equipments
+{
+    /// <summary>
+    /// A StringBattery
+    /// </summary>
+    public partial class BatteryString : Equipment
+    {
+        /// <summary>
+        /// The battery string BELONG to a DCSystem
+        /// </summary>
+        public DCSystem MyDcSystem = null;
+
+        public ZalmeMex.EquipmentProxy.ProxyBatteryString ProxyBs;
+
+        /// <summary>
+        /// Returns the battery string already in the device inventory, or builds a new one. A
+        /// parent that is not a DCSystem is passed to the constructor as null.
+        /// </summary>
+        public static BatteryString CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        {
+            BatteryString result = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoBattery, anID, equUid) as BatteryString;
+            if (result == null)
+            {
+                DCSystem dcsysParent = parent as DCSystem;
+                result = new BatteryString(anID, dcsysParent, equUid);
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZalmeMex.CanOpen;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.EquipmentProxy;
+using ZalmeMex.Inventory;
+using ZalmeMex.Monitoring;
+using ZalmeMex.SnmpDevices;
+
+namespace ZalmeMex.Equipments
+{
+    /// <summary>
+    /// This class represents the Power System.
+    /// It is made of a MCU and rectifier modules.
+    /// </summary>
+    public partial class DCSystem : Equipment
+    {
+        public Dictionary<uint, Rectifier> DicoOfRectifiers;
+        public Dictionary<uint, BatteryString> DicoOfBattery;
+        public List<VodEntry> ListVodDCSystem;
+
+        private ProxyDCSystemCAR _proxyDCSystemCar;
+        private ProxyDCSystemCordex _proxyDCSystemCor;
+        private ProxyDCSystemCXC _proxyDcSystemCxc;
+
+        #region ProxyDCSystemCar Automatic handling
+
+        public uint _tableEventMaxLengthByRectifier;
+
+        public ProxyDCSystemCAR ProxyDCSystemCar
+        {
+            get
+            { return _proxyDCSystemCar; }
+        }
+
+        /// <summary>
+        /// Creates the proxy on first need. Later calls keep the same instance, so state gathered
+        /// from earlier nodes is kept. The Cordex and CXC checks below follow the same rule.
+        /// </summary>
+        public void CheckProxyCar()
+        {
+            if (_proxyDCSystemCar == null) _proxyDCSystemCar = new ProxyDCSystemCAR(this);
+        }
+
+        #endregion
+
+        #region ProxyDCSystemCor Automatic handling
+
+        public ProxyDCSystemCordex ProxyDCSystemCor
+        {
+            get
+            { return _proxyDCSystemCor; }
+        }
+
+        public void CheckProxyCordex()
+        {
+            if (_proxyDCSystemCor == null) _proxyDCSystemCor = new ProxyDCSystemCordex(this);
+        }
+
+        #endregion
+
+        #region ProxyDCSystemCxc Automatic handling
+
+        public ProxyDCSystemCXC ProxyDcSystemCxc
+        {
+            get
+            { return _proxyDcSystemCxc; }
+        }
+
+        public void CheckProxyCxc()
+        {
+            if (_proxyDcSystemCxc == null) _proxyDcSystemCxc = new ProxyDCSystemCXC(this);
+        }
+
+        #endregion
+
+        public static DCSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        {
+            var dcs = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoDCSystem, anID, equUid) as DCSystem;
+            if (dcs == null)
+                dcs = new DCSystem(parent, anID, equUid);
+
+            return dcs;
+        }
+
+        /// <summary>
+        /// Unlike CreateOrGetFromDeviceInventory, this returns null when no matching DCSystem is
+        /// found.
+        /// </summary>
+        public static DCSystem Get(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        {
+            var dcs = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoDCSystem, anID, equUid) as DCSystem;
+            return dcs;
+        }
+
+        /// <summary>
+        /// Routes a newly detected device to the proxy that matches its type. The method returns
+        /// true only when the device was taken.
+        /// </summary>
+        public override bool NotifyNewIDevice(IDevice devNew)
+        {
+            if (devNew is NodeMCU)
+            {
+                NodeMCU newmcu = (NodeMCU)devNew;
+
+                // The CAR proxy is created even when this MCU is then refused.
+                CheckProxyCar();
+
+                // An MCU that is neither in codec mode nor assigned as a slave becomes the master.
+                if ((newmcu.CodcMode.Value != (uint)NodeMCU.CodcModeSystem.SYSTEM_WITH_CODEC && !newmcu.IsAssignedAsSlave)) // will be true if NOT codc and if not new slave device
+                {
+                    _proxyDCSystemCar.InitWithNodeMCU(newmcu);
+                    
+                    return true;
+                }
+                else if (_proxyDCSystemCar.MyNodeMCUMaster != null &&
+                         newmcu.MyNodeId == _proxyDCSystemCar.MyNodeMCUMaster.MyNodeId + 1 + _proxyDCSystemCar.MyNodesMCUSlave.Count)
+                {
+                    // Slaves must arrive in consecutive node ids after the master. With master id
+                    // 10 and two slaves already added, only id 13 is accepted. Any other MCU falls
+                    // through and returns false.
+                    _proxyDCSystemCar.AddMcuSlave(newmcu);
+                    return true;
+                }
+            }
+
+            //Case Cordex
+            if (devNew is NodeExtensionAdio10Mcu)
+            {
+                var ucc = (NodeExtensionAdio10Mcu)devNew;
+                CheckProxyCordex();
+
+                uint saId = 0;
+                // The Cordex node is stored under the id found in the system definition, not under
+                // its own node id.
+                CompasMonitoringGlobals.Devices.MySystemDefinition.GetDCConfigWithSaNodeId(ucc.MyNodeId, out saId);
+
+                _proxyDCSystemCor.AddOrUpdateNodeUcc(saId, ucc);
+
+                return true;
+            }
+
+            //Case CXC
+            if (devNew is SnmpDeviceCXCForDCSystem)
+            {
+                var dcsys = (SnmpDeviceCXCForDCSystem)devNew;
+                CheckProxyCxc();
+                // After this init, the CXC case still reaches the final return false.
+                _proxyDcSystemCxc.InitWithCXC(dcsys);
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// When a CAR proxy exists, validity follows that proxy. A Cordex proxy alone counts as
+        /// valid. A CXC proxy alone does not.
+        /// </summary>
+        public bool EquipmentIsValid
+        {
+            get
+            {
+                if (ProxyDCSystemCar != null) return ProxyDCSystemCar.EquipmentIsValid;
+                if (ProxyDCSystemCor != null) return true;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the three typed dictionaries from the current sub-equipment list.
+        /// </summary>
+        public override void ExecuteOnSubEquipmentListChanged()
+        {
+            UpdateDicoOfType(ref DicoOfSensorsAndActuators);
+            UpdateDicoOfType(ref DicoOfRectifiers);
+            UpdateDicoOfType(ref DicoOfBattery);
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZalmeMex.Equipments
+{
+    public class EquStdInfo
+    {
+        public readonly string SNMPName ="undefined";
+        public readonly string Shortname = "none";
+        public readonly string TagName;
+        public readonly string DisplayName;
+        public readonly UInt32 SNMPRelOid;
+        public GetEquip GetEquipment;
+        public bool MustSaveAndLoadConfig = true;
+        
+        public delegate Equipment GetEquip(Monitoring.CompasGlobals compasGlobals, Equipment parent, uint id, uint equUid);
+        /// <summary>
+        /// Static initializers run in textual order, so this list must stay declared above the Info
+        /// fields below; otherwise their constructors would add to a null list.
+        /// </summary>
+        public static List<EquStdInfo> ListOfEquStdInfo = new List<EquStdInfo>();
+
+        private static List<string> _tagNames=null;
+
+        public static List<string> TagNames 
+        {
+            get
+            {
+                // Built once on first read, after all static Info entries have registered. Entries
+                // added later are not listed. Duplicate tags appear twice; "emulator" is listed
+                // twice.
+                if (_tagNames == null)
+                {
+                    _tagNames = new List<string>();
+                    foreach (EquStdInfo esi in ListOfEquStdInfo)
+                        _tagNames.Add(esi.TagName);
+                }
+                return _tagNames;
+            }
+        }
+
+
+        /// <summary>
+        /// Tags are compared with ordinal, case-sensitive equality, and the first registered match
+        /// wins. Returns null for an unknown tag.
+        /// </summary>
+        public static Equipment GetTypedEquipmentOfType(Monitoring.CompasGlobals compasGlobals, string tag, Equipment parent, uint id, uint equUid)
+        {
+            foreach (EquStdInfo esi in ListOfEquStdInfo)
+                if (esi.TagName == tag)
+                    return esi.GetEquipment(compasGlobals, parent, id, equUid);
+            return null;
+        }
+
+        /// <summary>
+        /// Same first-match rule. For "emulator" this returns InfoNodeEmulator, never InfoEmulator.
+        /// </summary>
+        public static EquStdInfo GetEquStdInfoOfType(string tag)
+        {
+            foreach (EquStdInfo esi in ListOfEquStdInfo)
+                if (esi.TagName == tag)
+                    return esi;
+            return null;
+        }
+
+
+        /// <summary>
+        /// Registers itself in the given list, so creating an instance is enough to make the type
+        /// known. The field defaults for SNMPName and Shortname are always overwritten here.
+        /// </summary>
+        public EquStdInfo(List<EquStdInfo> listOfEquStdInfo,
+            string displayName,
+            string tagName,
+            string snmpName,
+            uint snmpRelOid, string shortName, GetEquip getEquip)
+        {
+            DisplayName = displayName;
+            TagName = tagName;
+            SNMPName = snmpName;
+            Shortname = shortName;
+            SNMPRelOid = snmpRelOid;
+            GetEquipment = getEquip;
+
+            listOfEquStdInfo.Add(this);
+        }
+
+        /// <summary>
+        /// Relative OIDs are not unique. Several types share 20 or 21, so only the tag identifies a
+        /// type.
+        /// </summary>
+        public static EquStdInfo InfoSite =
+            new EquStdInfo(ListOfEquStdInfo, "Site", "site", "s", 0, "s", Site.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoEnergySystem =
+            new EquStdInfo(ListOfEquStdInfo, "Energy System", "energy_system", "es", 20, "es", EnergySystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoDCSystem =
+            new EquStdInfo(ListOfEquStdInfo, "DC System", "dc_system", "dc", 20, "dc", DCSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoDCSystemConverter =
+            new EquStdInfo(ListOfEquStdInfo, "DC System Converter", "dc_system_conv", "dcdc", 23, "dcdc", DCSystemConverter.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoSensorsAndActuators =
+            new EquStdInfo(ListOfEquStdInfo, "Sensors And Actuators", "sensors_actuators", "sa", 21, "sa", SensorsAndActuators.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoRemoteSite =
+            new EquStdInfo(ListOfEquStdInfo, "Remote Site", "remote_site", "rs", 21, "rs", RemoteSite.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoBattery =
+            new EquStdInfo(ListOfEquStdInfo, "Battery", "battery", "bat", 21, "bat", BatteryString.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoNodeEmulator =
+            new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "ne", 999, "ne", EquipmentNodeEmulator.CreateOrGetFromDeviceInventory);
+       public static EquStdInfo InfoConverter =
+            new EquStdInfo(ListOfEquStdInfo, "Converter", "converter", "co", 22, "co", Converter.CreateOrGetFromDeviceInventory);
+        /// <summary>
+        /// The object initializer runs after the constructor has already registered the entry, so
+        /// the flag is set on the listed instance.
+        /// </summary>
+        public static EquStdInfo InfoInverter =
+            new EquStdInfo(ListOfEquStdInfo, "Inverter", "inverter", "inv", 20, "inv", Inverter.CreateOrGetFromDeviceInventory) { MustSaveAndLoadConfig = false };
+        public static EquStdInfo InfoRectifier =
+            new EquStdInfo(ListOfEquStdInfo, "Rectifier", "rectifier", "re", 20, "re", Rectifier.CreateOrGetFromDeviceInventory) { MustSaveAndLoadConfig = false };
+        public static EquStdInfo InfoInverterSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Inverter System", "inverter_system", "invs", 25, "invs", InverterSystem.CreateOrGetFromDeviceInventory);
+
+        public static EquStdInfo InfoRemotePowerFeedingSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Remote Power Feeding System", "remote_power_feeding_system", "rem_feed_syst", 28, "rpfs", RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory);
+
+        public static EquStdInfo InfoUpConverterSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Up Converter System", "up_converter_system", "upconvs", 20, "upconvs", UpConverterSystem.CreateOrGetFromDeviceInventory);
+
+        public static EquStdInfo InfoEmulator =
+            new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null);
+    }
+}

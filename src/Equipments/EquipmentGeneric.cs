@@ -1,0 +1,25 @@
+using ZalmeMex.Entry;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Abstractions;
+using ZalmeMex.Behaviours.Database;
+using ZalmeMex.Features.Database;
+using ZalmeMex.ChargeAtHomeStore;
+using System.Data.SQLite;
+using ZalmeMex.Features.Database.LocalFile;
+using ZalmeMex.Features.Inventory;
+using ZalmeMex.Entry.Extensions;
+
+namespace ZalmeMex.Equipments
+{
+    /// <summary>
+    /// Equipment with no type-specific members; everything comes from the base constructor, which
+    /// receives the parent, the standard info and both identifiers unchanged.
+    /// </summary>
+    public class EquipmentGeneric : Equipment
+    {
+        public EquipmentGeneric(Equipment es, EquStdInfo  info, uint id,uint equId) : base(es, info, id,equId)
+        {
+        }
+    }
+}

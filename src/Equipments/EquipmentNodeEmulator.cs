@@ -1,0 +1,57 @@
+using ZalmeMex.Monitoring;
+using ZalmeMex.Resources;
+using ZalmeMex.StringStuff;
+using ZalmeMex.SystemUtilities;
+using ZalmeMex.TcpIpModbusServer;
+using ZalmeMex.SnmpAgent;
+using ZalmeMex.CanOpen;
+using ZalmeMex.Elements;
+using ZalmeMex.Protocol.Protocol.Message.Policy;
+using ZalmeMex.Protocol.Protocol.Message;
+using ZalmeMex.Monitoring.Alarms;
+using ZalmeMex.StorageEFServices;
+using ZalmeMex.ModbusTCP.ModbusServer;
+using ZalmeMex.ProtocolRPCCompasServiceLib;
+using ZalmeMex.CAN.NetAPI;
+using ZalmeMex.CAN.NetComInterface;
+using ZalmeMex.Emulation;
+using ZalmeMex.InventoryManager;
+using ZalmeMex.Inventory;
+using ZalmeMex.Emulation.Nodes;
+
+
+namespace ZalmeMex.Equipments
+{
+    public partial class EquipmentNodeEmulator : Equipment
+    {
+
+
+
+        /// <summary>
+        /// Returns the emulator node already held in the device inventory for this parent, id and
+        /// uid, or builds a new one when the lookup finds nothing of this type.
+        /// </summary>
+        public static EquipmentNodeEmulator CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        {
+            EquipmentNodeEmulator forReturn;
+
+            // The lookup passes EquStdInfo.InfoBattery, so an inventory entry is only reused if it
+            // is an EquipmentNodeEmulator; any other type yields null through the "as" cast.
+            forReturn = Equipment.FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoBattery, anID, equUid) as EquipmentNodeEmulator;
+            if (forReturn == null)
+            {
+                // When parent is not a Site this is null and the new node is built with a null
+                // site.
+                Site aSite = parent as Site;
+                forReturn = new EquipmentNodeEmulator(aSite, anID, equUid);
+            }
+
+            return forReturn;
+
+        }
+
+
+
+    }
+
+}

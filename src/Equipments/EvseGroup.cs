@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using ZalmeMex.Entry;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Abstractions;
+using ZalmeMex.Behaviours.Database;
+using ZalmeMex.Features.Database;
+using ZalmeMex.ChargeAtHomeStore;
+using System.Data.SQLite;
+using ZalmeMex.Features.Database.LocalFile;
+
+using ZalmeMex.Entry.Extensions;
+
+namespace ZalmeMex.Equipments
+{
+	public partial class EvseGroup : Equipment
+	{
+		/*** membres ***/
+		public Dictionary<uint, EvseEqu>	DicoOfEvseEqus;
+
+
+		/// <summary>
+		/// Looks in the inventory first; only a miss builds a new group.
+		/// </summary>
+		public static EvseGroup CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
+		{
+			EvseGroup result = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoEvseGroup, anId, equUid) as EvseGroup;
+
+			if ( result == null )
+			{
+				// The cast throws InvalidCastException when the parent is not an EvseSystem, and
+				// only on this creation path.
+				result = new EvseGroup(compasGlobal, (EvseSystem)parent, anId, equUid);
+			
+			}
+			return result;
+		}
+
+		protected override void ExecuteOnSubEquipmentListChanged()
+		{
+			// Rebuilds the charger dictionary from the current child list; passed by ref so the
+			// field itself can be replaced.
+			UpdateDicoOfType<EvseEqu>(ref DicoOfEvseEqus);
+		}
+	}
+}

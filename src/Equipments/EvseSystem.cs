@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using ZalmeMex.Entry;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Abstractions;
+using ZalmeMex.Behaviours.Database;
+using ZalmeMex.Features.Database;
+using ZalmeMex.ChargeAtHomeStore;
+using System.Data.SQLite;
+using ZalmeMex.Features.Database.LocalFile;
+
+using ZalmeMex.Entry.Extensions;
+
+namespace ZalmeMex.Equipments
+{
+    public partial class EvseSystem : Equipment
+    {
+        /*** membres ***/
+
+        public Dictionary<uint, EvseGroup> DicoOfEvseGroups;
+        /// <summary>
+        /// Looks in the inventory first and only creates on a miss, so repeated calls return the
+        /// same system.
+        /// </summary>
+        public static EvseSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
+        {
+            EvseSystem result = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoEvseSystem, anId, equUid) as EvseSystem;
+
+            if ( result == null )
+            {
+                // The parent must be a Site here; any other type throws InvalidCastException on
+                // creation.
+                result = new EvseSystem(compasGlobal, (Site)parent, anId, equUid);
+            }
+            return result;
+        }
+
+        protected override void ExecuteOnSubEquipmentListChanged()
+        {
+            // Keeps DicoOfEvseGroups in step with the child list each time it changes.
+            UpdateDicoOfType<EvseGroup>(ref DicoOfEvseGroups);
+        }
+    }
+}

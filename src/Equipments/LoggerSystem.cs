@@ -1,0 +1,30 @@
+using ZalmeMex.Entry;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Abstractions;
+using ZalmeMex.Behaviours.Database;
+using ZalmeMex.Features.Database;
+using ZalmeMex.ChargeAtHomeStore;
+using System.Data.SQLite;
+using ZalmeMex.Features.Database.LocalFile;
+using ZalmeMex.Features.Inventory;
+
+namespace ZalmeMex.Equipments
+{
+    public partial class LoggerSystem : Equipment
+    {
+        /*** membres ***/
+        public static LoggerSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
+        {
+            // A miss in the inventory, or an entry of another type, leads to creation.
+            LoggerSystem result = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoLoggerSystem, anId, equUid) as LoggerSystem;
+
+            if (result == null)
+            {
+                // The parent must be a Site; any other type throws InvalidCastException.
+                result = new LoggerSystem(compasGlobal, (Site)parent, anId, equUid);
+            }
+            return result;
+        }
+    }
+}

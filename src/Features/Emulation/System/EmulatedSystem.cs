@@ -1,0 +1,23 @@
+using ZalmeMex.Features.Emulation.Nodes;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.Features.Emulation.System
+{
+    public class EmulatedSystem
+    {
+        protected readonly CompasGlobals CompasGlobals;
+
+        protected EmulatedSystem(CompasGlobals compasGlobals)
+        {
+            this.CompasGlobals = compasGlobals;
+            // This runs before any derived constructor body, so the object is already in the list
+            // even if that body later throws.
+            CompasGlobals.SiteEmulator.ListOfEmulatedSystem.Add(this);
+        }
+
+        public virtual void RefreshEmulation()
+        {
+        }
+
+    }
+}

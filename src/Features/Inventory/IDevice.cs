@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using ZalmeMex.Collections;
+using ZalmeMex.Constants.Xdm;
+using ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.Entry;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.Feature;
+using ConvEntString;
+using global::Compas.PublicLibs.Main;
+
+namespace ZalmeMex.Features.Inventory
+{
+	/// <summary>
+	/// EqualTo compares devices by identity rather than by reference; IdForSorting gives a stable
+	/// order.
+	/// </summary>
+	public interface IDevice
+	{
+		DeviceInfo Info { get; }
+
+		CollectionIEntry<IEntryK> Entries { get; }
+
+		List<LinkableElements> CollectionOfLinkable { get; }
+
+		void RefreshSlow();
+
+		EquipmentBase.Equipment EquipmentSimpleLink { get; set; }
+
+		bool IsAvailable { get; }
+
+		DevStatus DevStatus { get; }
+
+		bool EqualTo(IDevice idev);
+
+		uint IdForSorting { get; }
+	}
+	public interface IDeviceWithSerialAndSoft : IDevice
+	{
+		IEntryString SerialNumber { get; }
+
+		IEntryString SoftwareVersion { get; }
+
+		IEntryString SysDefaultReference { get; }
+	}
+}

@@ -1,0 +1,17 @@
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Entry;
+
+namespace ZalmeMex.Features.IoMgr
+{
+    public class TempLk : IoModeLk<IEntryFloatR>
+    {
+        public static string Battery = "Battery";
+        public static string Ambient = "Ambient";
+        public static string Custom = "Custom";
+
+
+        public TempLk(Equipment equ, string name, uint id) : base(equ, name, id)
+        {
+        }
+    }
+}

@@ -1,0 +1,570 @@
+using System;
+using System.Globalization;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using ZalmeMex.CustLibs.jsonCF;
+using ZalmeMex.CustLibs.Mqtt;
+using ZalmeMex.CustLibs.Mqtt.Messages;
+using ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.Entry;
+using ZalmeMex.Features.Authentication;
+using ZalmeMex.Features.Feature;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Features.Time;
+using ZalmeMex.Features.WebSrv;
+using ZalmeMex.Helpers;
+using ZalmeMex.Optimization;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Macs;
+using Org.BouncyCastle.Crypto.Parameters;
+
+namespace ZalmeMex.Features.Mqtt
+{
+	public class CompasMqtt : CompasFeatureWithThread
+	{
+		public enum BrokerMode
+		{
+			Armada,
+			Azure
+		}
+
+		public struct MqttHttpRequest
+		{
+			public string PostResponseTo;
+
+			public byte[] HttpRequest;
+		}
+
+		public readonly LinkableMqttAgent LinkableMqttAgent;
+
+		public readonly EntBoolCf MqttEnabled;
+
+		public readonly EntStringCf MqttServer;
+
+		public readonly EntUintCf MqttPort;
+
+		public readonly EntStringCf MqttCluster;
+
+		public readonly EntStringCfDelegates MqttCredential;
+
+		public readonly EntBoolCf MqttSecured;
+
+		public readonly EntBoolCf MqttPostEnabled;
+
+		internal readonly UserInfo Credential = new UserInfo();
+
+		private bool _needRestart;
+
+		private HttpRequestProcessor _httpRequestProcessor;
+
+		private MqttClient _client;
+
+		private string _clientId;
+
+		private string _server;
+
+		private uint _port;
+
+		private string _login;
+
+		private string _password;
+
+		private bool _enabled;
+
+		private bool _secured;
+
+		private string _cluster;
+
+		private BrokerMode _brokerMode;
+
+		private int connectCounter;
+
+		private string mac;
+
+		private string _topicRequest;
+
+		private string _topicRequestTunnel;
+
+		private int _counterConnect;
+
+		private bool _initDone;
+
+		public string LastExceptionMsg;
+
+		private bool _first;
+
+		public override string FeatureDescription()
+		{
+			return "Implement MQTT client";
+		}
+
+		public bool PostIsRequiredAndPossible()
+		{
+			return MqttEnabled.Value && MqttPostEnabled.Value && IsConnected();
+		}
+
+		protected override void StopFeature()
+		{
+			CompasThread.StopThread();
+			Disconnect();
+		}
+
+		public void RefreshElements()
+		{
+			LinkableMqttAgent.Enable(MqttEnabled.Value);
+			if (!MqttEnabled.Value && _enabled)
+			{
+				RefreshConfig();
+			}
+		}
+
+		public void RefreshConfig()
+		{
+			if (MqttEnabled.Value)
+			{
+				_needRestart = true;
+			}
+			else if (!MqttEnabled.Value && _enabled)
+			{
+				_needRestart = true;
+			}
+			_enabled = MqttEnabled.Value;
+		}
+
+
+		public int Id { get; private set; }
+
+
+		protected override void InitFeature()
+		{
+			_httpRequestProcessor = new HttpRequestProcessor(base.CompasGlobals, base.CompasGlobals.WebServer);
+		}
+
+		public string GetState()
+		{
+			if (_client == null)
+			{
+				return "Disabled";
+			}
+			if (_client.IsConnected)
+			{
+				return "Connected";
+			}
+			return "Disconnected";
+		}
+
+		public bool IsConnected()
+		{
+			if (_client != null)
+			{
+				return _client.IsConnected;
+			}
+			return false;
+		}
+
+		public bool ConnectionFailure()
+		{
+			if (_counterConnect > 0 && _enabled)
+			{
+				if (_client != null)
+				{
+					return !_client.IsConnected;
+				}
+				return true;
+			}
+			return false;
+		}
+
+		private void Disconnect()
+		{
+			if (_client != null)
+			{
+				try
+				{
+					if (_client.IsConnected)
+					{
+						base.Logger.Notice("Disconnecting");
+						_counterConnect = 0;
+						_client.Disconnect();
+						base.Logger.Notice("Disconnected");
+					}
+				}
+				catch (Exception ex)
+				{
+					base.Logger.Exception(ex);
+				}
+			}
+		}
+
+		public static byte[] HashHmacSha256(string text, string key)
+		{
+			HMac hMac = new HMac(new Sha256Digest());
+			hMac.Init(new KeyParameter(Convert.FromBase64String(key)));
+			byte[] array = new byte[hMac.GetMacSize()];
+			byte[] bytes = Encoding.UTF8.GetBytes(text);
+			hMac.BlockUpdate(bytes, 0, bytes.Length);
+			hMac.DoFinal(array, 0);
+			return array;
+		}
+
+		public static string GenerateSasToken(string resourceUri, string key, string policyName, int expiryInSeconds)
+		{
+			TimeSpan timeSpan = TimeMgr.DateTimeProvider.UtcNow - new DateTime(1970, 1, 1);
+			string text = Convert.ToString((int)timeSpan.TotalSeconds + expiryInSeconds);
+			string text2 = HttpUtility.UrlEncode(resourceUri) + "\n" + text;
+			string text3 = Convert.ToBase64String(HashHmacSha256(text2, key));
+			string text4 = string.Format(CultureInfo.InvariantCulture, "SharedAccessSignature sr={0}&sig={1}&se={2}", HttpUtility.UrlEncode(resourceUri), HttpUtility.UrlEncode(text3), text);
+			if (!string.IsNullOrEmpty(policyName))
+			{
+				text4 = text4 + "&skn=" + policyName;
+			}
+			return text4;
+		}
+
+		private bool Connect()
+		{
+			connectCounter++;
+			mac = base.CompasGlobals.NetworkConfig.MacAddressString;
+			try
+			{
+				int num;
+				if ((_server.IndexOf("azure-devices", StringComparison.Ordinal) != -1))
+				{
+					_brokerMode = BrokerMode.Azure;
+					_clientId = _cluster + "#" + mac;
+					string text = _server + "/" + _clientId + "/?api-version=2021-04-12";
+					string password = GenerateSasToken(_server + "/devices/" + _clientId, _password, null, 60);
+					_topicRequest = "$iothub/methods/POST/";
+					num = _client.Connect(_clientId, text, password);
+					if (num == 0)
+					{
+						Console.WriteLine(DateTimeOptimized.ToStringKindUtcToIso(TimeMgr.CachedNow, ETimeZone.Local) + " Connected on Azure");
+					}
+				}
+				else
+				{
+					if (PlatformMgr.CompasMode == CompasMode.PcEmulator)
+					{
+						string strA = PlatformMgr.CompasExeFile.ToLower();
+						string text2 = "compas";
+						if (strA.IndexOf("inview") != -1)
+						{
+							text2 += ".inview";
+						}
+						else if (strA.IndexOf("ng") != -1)
+						{
+							text2 += ".ng";
+						}
+
+						_clientId = text2 + ":c:" + _cluster + ":m:" + mac;
+					}
+					else
+					{
+						_clientId = mac;
+					}
+					_topicRequest = _cluster + "/compas/" + mac + "/http_request/";
+					_topicRequestTunnel = _cluster + "/compas/" + mac + "/tcp_up/";
+					num = _client.Connect(_clientId, _cluster + "|" + _login, _password);
+				}
+				base.Logger.Notice("Connected to Mqtt Server: " + _server + " (" + num + ")");
+				string[] topics = new string[2]
+				{
+					_topicRequest + "#",
+					_topicRequestTunnel + "#"
+				};
+				byte[] qosLevels = new byte[2]
+				{
+					1,
+					2
+				};
+				_client.Subscribe(topics, qosLevels);
+				_counterConnect++;
+				return _client.IsConnected;
+			}
+			catch (Exception ex)
+			{
+				string arg;
+				if (ex.InnerException != null)
+				{
+					arg = ex.InnerException.Message;
+					if (ex.InnerException is System.Net.Sockets.SocketException ex2)
+					{
+						LastExceptionMsg = "Socket error code: " + ex2.ErrorCode;
+					}
+				}
+				else
+				{
+					arg = ex.Message;
+				}
+				base.Logger.Error("Failure: " + arg);
+				_counterConnect++;
+				return false;
+			}
+		}
+
+		private void ManageConnection()
+		{
+			if (base.CompasGlobals.NetworkConfig.WaitForWanMgr)
+			{
+				base.Logger.Info("Waiting for Wan Mgr to run");
+				return;
+			}
+			if (!_enabled)
+			{
+				return;
+			}
+			try
+			{
+				if (!_initDone)
+				{
+					_port = MqttPort.Value;
+					_server = MqttServer.Value;
+					_login = Credential.Username;
+					_password = Credential.DecryptedPassword;
+					_secured = MqttSecured.Value;
+					_cluster = MqttCluster.Value;
+					_needRestart = false;
+					if (_client != null)
+					{
+						_client.MqttMsgPublishReceived -= ClientMqttMsgPublishReceived;
+						_client.ConnectionClosed -= ClientConnectionClosed;
+						_client = null;
+					}
+					base.Logger.Notice(string.Concat("Init MQTT configuration (", _server, ":", _port, " on ", _cluster, " - Secured: ", _secured, ")"));
+					_client = new MqttClient(base.Logger, _server, (int)_port, _secured, (X509Certificate)null, (X509Certificate)null, MqttSslProtocols.TLSv1_2);
+					_client.MqttMsgPublishReceived += ClientMqttMsgPublishReceived;
+					_client.ConnectionClosed += ClientConnectionClosed;
+					base.Logger.Notice("MQTT Client Created");
+					_initDone = true;
+				}
+				if (_needRestart)
+				{
+					_needRestart = false;
+					Disconnect();
+					_initDone = false;
+					return;
+				}
+				if (!_client.IsConnected)
+				{
+					base.Logger.Notice("Trying to Connect");
+					if (!Connect())
+					{
+						base.Logger.Error("Connection Failure - Check cluster/log/pass - LastError: " + LastExceptionMsg);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				base.Logger.Exception(ex);
+				if (!CompasThread.MustBeStopped)
+				{
+					LastExceptionMsg = ex.Message;
+					Thread.Sleep(10000);
+				}
+			}
+		}
+
+		public void UpdateEnabled()
+		{
+			_enabled = MqttEnabled.Value;
+		}
+
+		private void MqttThreadLoop()
+		{
+			if (_first)
+			{
+				UpdateEnabled();
+				_first = false;
+			}
+
+			ManageConnection();
+		}
+
+		public bool PublishEvent(byte[] postBytes)
+		{
+			string topic = _cluster + "/compas/" + mac + "/xml_post/";
+			try
+			{
+				_client.Publish(topic, postBytes);
+				return true;
+			}
+			catch (Exception e)
+			{
+				base.Logger.Exception(e);
+				return false;
+			}
+		}
+
+		public bool PublishLegacyCompasHeartBeatIfConnected()
+		{
+			try
+			{
+				if (!IsConnected())
+				{
+					return false;
+				}
+				_client.Publish(_cluster + "/compas/heartbeat", Encoding.UTF8.GetBytes(_clientId));
+				return true;
+			}
+			catch (Exception e)
+			{
+				base.Logger.Exception(e);
+				return false;
+			}
+		}
+
+		public bool PublishInCLusterCompasClientIdIfConnected(string subTopic, byte[] postBytes)
+		{
+			try
+			{
+				if (!IsConnected())
+				{
+					return false;
+				}
+				string topic = _cluster + "/compas/" + mac + "/";
+				_client.Publish(topic + subTopic, postBytes);
+				return true;
+			}
+			catch (Exception e)
+			{
+				base.Logger.Exception(e);
+				return false;
+			}
+		}
+
+		public bool PublishInCLusterCompasTunnelClientIdIfConnected(string subTopic, byte[] postBytes)
+		{
+			try
+			{
+				if (!IsConnected())
+				{
+					return false;
+				}
+				string topic = _cluster + "/compas/" + mac + "/tcp_down/";
+				_client.Publish(topic + subTopic, postBytes);
+				return true;
+			}
+			catch (Exception e)
+			{
+				base.Logger.Exception(e);
+				return false;
+			}
+		}
+
+		public bool PublishInCLusterIfConnected(string subTopic, byte[] postBytes)
+		{
+			try
+			{
+				if (!IsConnected())
+				{
+					return false;
+				}
+				string topic = _cluster + "/";
+				_client.Publish(topic + subTopic, postBytes);
+				return true;
+			}
+			catch (Exception e)
+			{
+				base.Logger.Exception(e);
+				return false;
+			}
+		}
+
+		private void ClientConnectionClosed(object sender, EventArgs e)
+		{
+			base.Logger.Notice("Mqtt Connection Lost");
+		}
+
+		private void ClientMqttMsgPublishReceived(object sender, MqttMsgPublishEventArgs e)
+		{
+			if (!e.Topic.StartsWith(_topicRequest))
+			{
+				return;
+			}
+
+			try
+			{
+				if (_brokerMode == BrokerMode.Azure)
+				{
+					if (e.Topic.IndexOf("/POST/HttpRequest/", StringComparison.Ordinal) != -1)
+					{
+						string @string = Encoding.UTF8.GetString(e.Message, 0, e.Message.Length);
+						using (JsonReader reader = new JsonReader(@string))
+						{
+							MqttHttpRequest mqttHttpRequest = JsonDeserializer.Deserialize<MqttHttpRequest>(reader);
+							HttpReq httpReq = new HttpReq(mqttHttpRequest.HttpRequest, base.CompasGlobals);
+							if (httpReq.Valid)
+							{
+								Console.WriteLine(httpReq.Path);
+								ResponseHttp response = _httpRequestProcessor.GetResponse(httpReq);
+								string arg = "{\"status\":200, \"payload\":\"OK\"}";
+								string topic = e.Topic.Replace("/POST/HttpRequest/", "/res/200/");
+								byte[] bytes = Encoding.UTF8.GetBytes(arg);
+								_client.Publish(topic, bytes);
+								WebRequestSimple.PostRawBody(mqttHttpRequest.PostResponseTo, response.GetMemoryStream().ToArray(), 30000);
+							}
+						}
+					}
+					else if (e.Topic.IndexOf("/POST/Echo/", StringComparison.Ordinal) != -1)
+					{
+						string @string = Encoding.UTF8.GetString(e.Message, 1, e.Message.Length - 2);
+						string text = e.Topic.Replace("/POST/Echo/", "/res/200/");
+						string payload = @string;
+						string s = "{\"status\":200, \"payload\":\"" + payload + "\"}";
+						_client.Publish(text, Encoding.UTF8.GetBytes(s));
+					}
+				}
+				else
+				{
+					HttpReq httpReq2 = new HttpReq(e.Message, base.CompasGlobals);
+					if (httpReq2.Valid)
+					{
+						ResponseHttp response2 = _httpRequestProcessor.GetResponse(httpReq2);
+						if (response2 != null)
+						{
+							_client.Publish(e.Topic.Replace("request", "response"), response2.GetMemoryStream().ToArray());
+						}
+						else
+						{
+							_client.Publish(e.Topic.Replace("request", "response"), Encoding.UTF8.GetBytes("ERROR"));
+						}
+					}
+				}
+			}
+			catch (Exception e2)
+			{
+				base.Logger.Exception(e2);
+			}
+		}
+
+		public override void ThreadFunction()
+		{
+			MqttThreadLoop();
+		}
+
+		public void OnRouteChange(string from, string to)
+		{
+			if (MqttEnabled.Value)
+			{
+				if (!base.CompasGlobals.NetworkConfig.WaitForWanMgr)
+				{
+					base.Logger.Notice("Changing local connection from " + from + " to " + to);
+					_needRestart = true;
+					StopWaiting();
+				}
+			}
+		}
+
+		private SetValueCode Password_Delegate_Set(string value)
+		{
+			string[] array = value.Split(':');
+			if (array.Length > 2 || (string.IsNullOrEmpty(value)))
+			{
+				return SetValueCode.BadArgument;
+			}
+			Credential.UpdateFromConfigmWithoutGroup(value, base.Logger);
+			return SetValueCode.Ok;
+		}
+	}
+}

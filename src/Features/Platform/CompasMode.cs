@@ -1,0 +1,21 @@
+using Microsoft.Win32;
+using ZalmeMex.Features.Log;
+using ZalmeMex.Features.Ethernet;
+using ZalmeMex.Features.Platform;
+
+namespace ZalmeMex.Features.Platform
+{
+	/// <summary>
+	/// Undefined is -1 and Cf is 0; the others follow in order, so append new modes at the end.
+	/// </summary>
+	public enum CompasMode
+	{
+		Undefined = -1,
+		Cf,
+		Pc,
+		CfEmulator,
+		PcEmulator,
+		UnitTest,
+		Linux
+	}
+}

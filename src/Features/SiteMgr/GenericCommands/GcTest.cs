@@ -1,0 +1,20 @@
+using ZalmeMex.Elements;
+using ZalmeMex.Log;
+using ZalmeMex.Features.Script;
+
+namespace ZalmeMex.Features.SiteMgr.GenericCommands  
+{
+  public class GcTest : GenericCommand
+  {
+    public GcTest() : base("TEST", "Specific Test Command") { }
+
+    public override SomeEnum.SetValueCode Run(string args, Compas.Monitoring.CompasGlobals cg)
+    {
+      // Only logs the name and arguments, and always reports success.
+      cg.SiteMgr.Logger.Notice("Specific Command: " + this.Name + " args: " + args);
+
+      return SomeEnum.SetValueCode.CommandExecuted;
+    }
+
+  }
+}

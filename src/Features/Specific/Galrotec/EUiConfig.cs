@@ -1,0 +1,10 @@
+using ZalmeMex.Features.Strings;
+
+namespace ZalmeMex.Features.Specific.Galrotec
+{
+	public enum EUiConfig
+	{
+		Standard =0,
+		Priledex = 1
+	}
+}

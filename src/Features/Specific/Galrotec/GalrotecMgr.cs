@@ -1,0 +1,43 @@
+using System.Windows.Forms;
+using ZalmeMex.Devices;
+using ZalmeMex.Features.Content;
+using ZalmeMex.Features.Feature;
+using ZalmeMex.Features.Html.Home;
+using ZalmeMex.Features.License;
+using ZalmeMex.Features.User;
+using ZalmeMex.Logging;
+using ZalmeMex.Monitoring;
+using ZalmeMex.TableData;
+
+namespace ZalmeMex.Features.Specific.Galrotec
+{
+    /// <summary>
+    /// Galrotec service management
+    /// </summary>
+    public class GalrotecMgr : CompasFeature
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="compasGlobals">CompasGlobals</param>
+        public GalrotecMgr(CompasGlobals compasGlobals)
+            : base(compasGlobals, "Galrotec", null)
+        {
+            // The feature is tied to this license.
+            RequiredLicense = LicInfo.Galrotec;
+        }
+
+        /// <summary>
+        /// Initializes the feature.
+        /// </summary>
+        protected override void InitFeature()
+        {
+            // dashboard
+            CompasGlobals.ContentMgr.Dashboard = HtmlV2DashboardGalrotec.AppendDashboardGalrotec;
+            // Replaces the dashboard, application name and footer styling for this customer mode.
+            CompasGlobals.ContentMgr.ApplicationName = "UCC";
+            CompasGlobals.ContentMgr.RemoveFooterLogo = true;
+            CompasGlobals.ContentMgr.FooterClass = "footerJALBELIO";
+        }
+    }
+}

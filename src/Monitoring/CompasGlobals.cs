@@ -1,0 +1,603 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using ZalmeMex.Authentication;
+using ZalmeMex.Can;
+using ZalmeMex.Elements;
+using ZalmeMex.Emulation.Site;
+using ZalmeMex.Equipments;
+using ZalmeMex.Helpers;
+using ZalmeMex.Inventory;
+using ZalmeMex.Inventory.Physical;
+using ZalmeMex.Modbus.Device;
+using ZalmeMex.PLC;
+using ZalmeMex.Registration;
+using ZalmeMex.SnmpDevices;
+using ZalmeMex.SnmpLib;
+using ZalmeMex.TimeLib;
+using ZalmeMex.WebSrv;
+using EventLogDataNs;
+
+namespace ZalmeMex.Monitoring
+{
+    /// <summary>
+    /// Contains threads, devices, Equipments, statistic data, parameters... All the stuff needed to be static in the application.
+    /// </summary>
+    public class CompasGlobals
+    {
+        /// <summary>
+        /// Created on first read, not in the constructor, and passed this object.
+        /// </summary>
+        private CxcHpThreads _threads;
+
+        public CxcHpThreads Threads
+        {
+            get
+            {
+                if (_threads == null)
+                {
+                    _threads = new CxcHpThreads(this);
+                }
+                return (_threads);
+            }
+            
+        }
+
+        /// <summary>
+        /// list of devices in usage
+        /// </summary>
+        public DeviceInventory Devices;
+
+        ZalmeMex.Equipments.Parts.PartsCollectionGlobal m_Parts;
+
+        /// <summary>
+        /// Created on first read rather than in the constructor.
+        /// </summary>
+        public ZalmeMex.Equipments.Parts.PartsCollectionGlobal Parts
+        {
+            get
+            {
+                if (m_Parts == null)
+                {
+                    m_Parts = new ZalmeMex.Equipments.Parts.PartsCollectionGlobal();
+                }
+                return (m_Parts);
+            }            
+        }
+
+        ZalmeMex.Inventory.Physical.PhysicalInventory m_Physical;
+        /// <summary>
+        /// Created on first read and passed this object.
+        /// </summary>
+        public ZalmeMex.Inventory.Physical.PhysicalInventory Physical
+        {
+            get
+            {
+                if (m_Physical == null)
+                {
+                    m_Physical = new ZalmeMex.Inventory.Physical.PhysicalInventory(this);
+                }
+                return (m_Physical);
+            }
+        }
+
+       /// <summary>
+        /// contains the messages needing a log
+        /// </summary>
+        public CompasDebug Debug;
+        public ZalmeMex.TimeLib.Time Time;
+        public ZalmeMex.WebSrv.Content.DojoGenerator DojoGenerator;  
+        public ZalmeMex.WebSrv.Content.HtmlGenerator HtmlGenerator;  
+        public ZalmeMex.WebSrv.Content.XmlGenerator XMLGenerator;
+        public ZalmeMex.WebSrv.Content.TxtGenerator TxtGenerator;  
+ 
+        public ZalmeMex.SnmpLib.Snmp Snmp;
+        public ZalmeMex.OperatingSystem.NetConnection NetConnection;
+        public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
+        public List<LogicalCANChannel> CANChannels;
+        public List<PhysicalCANChannel> PhysicalCANChannels;
+        public Authenticator Authenticator;
+        public XmlEventPoster XmlEventPoster;
+        public Manual Manual;
+        public MyLicence MyLicense;
+        public WebServer Webserver;
+        public WaitTicks WaitTicks;
+        public SiteEmulation SiteEmulator;
+        /// <summary>
+        /// Initialised here, so it is never null before the constructor runs.
+        /// </summary>
+        public List<EventToAppend> ListEventsToAppend = new List<EventToAppend>();
+        /// <summary>
+        /// Stays "UNKNOWN" until assigned elsewhere.
+        /// </summary>
+        public String BspVersion = "UNKNOWN";
+        
+        public bool ConfigurationMustBeSaved;
+
+        /// <summary>
+        /// TickCount when launching the application (used to calculate threads refreshing).
+        /// </summary>
+        public Int32 TickLoopThreadRedreshStart = System.Environment.TickCount;               
+        public Int32 TickLoopThreadRedresh;        
+        public Int32 TickTemp;
+        public Int32 TickAskCANOpenRefresh ;                
+        public Int32 TickCheckNodes;
+        public Int32 TickSlowRefresh;
+        public Int32 TickRecordsLastShiftSeconds;
+        public Int32 TickRecordsLastShiftMinutes;
+        public Int32 TickRecordsLastShiftHours;
+        public Int32 TickRecordsLastShiftDays;
+        public Int32 TickSendPostEvents; 
+        
+        public Int32 TickStartMax;  
+        public int  TickDelayMax = 30000;                      // used on start to wait all Lon Nodes are in Rate
+        public Int32 TickLoopThreadRedreshMax; 
+        
+        public Int32 TickAskCANOpenRefreshMax;                        
+        public Int32 TickCheckNodesMax;
+        public Int32 TickSlowRefreshMax; 
+        public Int32 TickRecordsLastShiftSecondsMax ;
+        public Int32 TickRecordsLastShiftMinutesMax ;
+        public Int32 TickRecordsLastShiftHoursMax ;
+        public Int32 TickRecordsLastShiftDaysMax ;
+        public Int32 TickSendPostEventsMax  ;
+
+        public int AutoArchivePeriodInHour;
+        public int AutoArchivePeriodInHourCounter; // counter incremented, reset when archive occurs
+
+        public bool MustStartNewInventory;
+
+        public ZalmeMex.SnmpDevices.SnmpTrapMgr SnmpTrapManager;       //manager of the SnmpTrap
+        public bool MustDeleteOldFileEvents = false;
+
+        public bool MustRecreateEventsFlatFile = false;
+
+        //Variable for Events sending
+        public bool EventPostActivated =  true;       // true: must be sent if available - false: can't be sent
+
+        public bool StructureNeedRefresh;   
+        public string DefaultAdminPassword = "<default-admin-password>";
+        public bool WebSecurityEnabled = true;
+     
+        public Site Site;
+        public readonly EquipmentConfig SiteConfig;
+        public List<ElementDataRecord> ElementDataRecords; // list of data records
+        public ModbusTcpSlave TheModbusSlave;
+        /// <summary>
+        /// new DateTime(0) equals DateTime.MinValue, so until assigned this is earlier than any
+        /// real shift time.
+        /// </summary>
+        public DateTime RecordsLastShiftSeconds = new DateTime(0);
+        public DateTime RecordsLastShiftMinutes = new DateTime(0);
+        public DateTime RecordsLastShiftHours = new DateTime(0);
+        public DateTime RecordsLastShiftDays = new DateTime(0);
+
+        private List<PlcVariable> aqp;
+
+        public List<PlcVariable> TablePlcVariable
+        {
+            get { return aqp; }
+            set { aqp = value; }
+        }
+
+
+        
+        /// <summary>
+        /// CompasGlobals constructor
+        /// </summary>
+        public CompasGlobals(List<ICanDriverPhy> possibleCANDrivers)
+        {
+            // SiteConfig is readonly, so it can only be assigned here, and it is built before the
+            // other members.
+            SiteConfig = new EquipmentConfig(this, null, EquStdInfo.InfoSite, 1);
+            Devices = new DeviceInventory(this);
+            Debug = new CompasDebug(this);
+            Time = new ZalmeMex.TimeLib.Time(this);
+            // Physical CAN channels are discovered first because the logical channels are
+            // configured from that list.
+            PhysicalCANChannels = PhysicalCANChannel.DiscoverPhysicalCANChannels(this, possibleCANDrivers);
+            CANChannels = LogicalCANChannel.ConfigureLogicalCANChannels(this, PhysicalCANChannels);
+            Snmp = new ZalmeMex.SnmpLib.Snmp(this);
+            SnmpTrapManager = new ZalmeMex.SnmpDevices.SnmpTrapMgr(this);
+            NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
+            Authenticator = new Authenticator(this);
+            XmlEventPoster = new XmlEventPoster(this);
+            MyLicense = new ZalmeMex.Registration.MyLicence(this);
+            Webserver = new ZalmeMex.WebSrv.WebServer(this);
+            NetworkConfig = new ZalmeMex.OperatingSystem.NetworkConfig(this);
+            WaitTicks = new WaitTicks();
+            ElementDataRecords = new List<ElementDataRecord>();
+
+          
+
+            // Every content generator and the manual are created after Webserver, and each one
+            // calls its own set-up right after creation.
+            HtmlGenerator = new ZalmeMex.WebSrv.Content.HtmlGenerator(this);
+            HtmlGenerator.SetUpWebServer();
+            DojoGenerator = new ZalmeMex.WebSrv.Content.DojoGenerator(this);
+            DojoGenerator.SetUpWebServer();
+            XMLGenerator = new ZalmeMex.WebSrv.Content.XmlGenerator(this);
+            XMLGenerator.SetUpWebServer();
+            TxtGenerator = new ZalmeMex.WebSrv.Content.TxtGenerator(this);
+            TxtGenerator.SetUpWebServer();
+            Manual = new Manual(this);
+            Manual.SetUpWebserver();
+
+            // The PLC variable table starts empty. The public setter can later replace it,
+            // including with null.
+            TablePlcVariable = new List<PlcVariable>();
+        }
+
+        
+        /// <summary>
+        /// Goes to node in XML doc; node name corresopnds to xpath; ex:evnt/alarms ou dino['@id=1']/dino['@id=2']; USING CULTUREINFO ENGLISH (US)
+        /// </summary>
+        /// <param name="filepath"></param>
+        /// <param name="xpath"></param>
+        /// <returns>XmlReader</returns>
+        public XmlReader GetXMLReaderAndGoToXpath(String filepath, String xpath)
+        {
+            // Returns null when the file is absent, when any segment is not found, or on an
+            // exception. Otherwise the caller receives an open reader positioned on the last
+            // matched element and must close it.
+            XmlReader xreader = null;
+            try
+            {
+                if (System.IO.File.Exists(filepath))
+                {         
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    // Fragment conformance lets the reader accept a file with more than one
+                    // top-level element.
+                    settings.ConformanceLevel = System.Xml.ConformanceLevel.Fragment;
+                    settings.IgnoreWhitespace = true;
+                    settings.IgnoreComments = true;
+                    xreader = XmlReader.Create(filepath, settings);
+
+                    // A leading slash is dropped, so "/evnt/alarms" and "evnt/alarms" both split
+                    // into ["evnt", "alarms"].
+                    if (xpath.StartsWith("/"))
+                        xpath = xpath.Substring(1);
+                    
+                    String[] xpathTab = xpath.Split('/');
+                    // An empty path, or just "/", returns the reader before the first node without
+                    // moving it.
+                    if (xpathTab[0] == "")
+                        return xreader;
+                    
+                    for (int i = 0; i < xpathTab.Length;i++ )
+                    {
+                        Int32 id = -1;
+                        String tmp = xpathTab[i];
+                        // A segment may carry an id filter in the form name[@id=N]. For
+                        // "dino[@id=12]", Pos is 4, the text after "[@id=" is "12]", the last
+                        // character is cut to leave "12", and the element name becomes "dino".
+                        Int32 Pos = xpathTab[i].IndexOf("[@id=");
+                        if ((Pos != -1) && xpathTab[i].EndsWith("]"))
+                        {
+                            String idFound = xpathTab[i].Substring(Pos + "[@id=".Length);
+                            idFound = idFound.Substring(0, idFound.Length - 1);
+                            SomeFunctions.TryParseAndWriteInt(idFound, ref id, false, 0,Int32.MaxValue);
+                            tmp = xpathTab[i].Substring(0, Pos);
+                        }
+
+                        bool found = false;
+                        while (!found)
+                        {
+                            // ReadToFollowing searches forward in document order, not only among
+                            // the children of the previous match. A later segment can therefore
+                            // match an element outside the one found before it.
+                            if (xreader.ReadToFollowing(tmp) == false)
+                            {
+                                xreader.Close();
+                                return null;
+                            }
+
+                            if (id != -1)
+                            {
+                                String att = xreader.GetAttribute("id");
+                                // The id attribute is compared as text against the id formatted
+                                // with the shared culture, so an attribute written as "012" does
+                                // not match id 12. A non-matching element is skipped and the
+                                // search moves on to the next element with the same name.
+                                if (att == id.ToString(CompasStaticVars.TheCultureInfo))
+                                    found = true;
+                                // A "site" segment with an id filter is taken at its first
+                                // occurrence, whatever its id attribute holds.
+                                if (tmp == "site") // always OK because site is very friable !!!!
+                                    found = true;
+                            }
+                            else
+                                found = true;                        
+                        }                          
+                    }
+                }
+                return xreader;
+            }
+            catch (System.Exception e)
+            {
+                if (xreader != null)
+                    xreader.Close();
+                Debug.AddToListExceptions(e);
+                return null;
+            }
+        }
+
+
+        /// <summary>
+        /// returns the configuration file path. Settles for the first configuration file in FLASH\\Factory if not present in FLASH\\user
+        /// </summary>
+        /// <returns>the configuration file path (ex: D:Compas\\Flash\\User\\configuration_B250.xml) if found, or an empty string</returns>
+        public String GetXMLConfigurationFilePath()
+        {
+            // The User copy always takes precedence over any Factory file. An empty string means
+            // no file was found or the folder listing failed.
+            String path = CompasStaticVars.FlashPath + "\\User\\configuration.xml";
+            try
+            {
+                if (System.IO.File.Exists(path))
+                    return path;
+                else
+                {
+                    if (System.IO.Directory.Exists(CompasStaticVars.FlashPath + "\\Factory"))
+                    {
+                        try
+                        {
+                            // The Factory fallback returns the first file whose full path contains
+                            // "configuration" and ends with ".xml". Both tests are case-sensitive,
+                            // and Directory.GetFiles gives no ordering guarantee, so the choice
+                            // among several candidates is not fixed.
+                            String[] list = System.IO.Directory.GetFiles(CompasStaticVars.FlashPath + "\\Factory");
+                            for (int i = 0; i < list.Length; i++)
+                            {
+                                if (list[i].IndexOf("configuration") != -1)
+                                    if (list[i].EndsWith(".xml"))
+                                        return list[i];
+                            }
+                            return "";
+                        }
+                        catch
+                        {
+                            return "";
+                        }
+                    }
+                    return "";
+                }
+            }
+            catch (System.Exception e)
+            {
+                Debug.AddToListExceptions(e);
+                return "";
+            }
+        }
+
+
+        /// <summary>
+        /// returns the custom element file path. Settles for the first custom element file in FLASH\\Factory if not present in FLASH\\user
+        /// </summary>
+        /// <returns>the custom element file path (ex: D:Compas\\Flash\\User\\custom_element_B250.xml) if found, or an empty string</returns>
+        public String GetXMLCustomElementsFilePath()
+        {
+            String path = CompasStaticVars.FlashPath + "\\User\\custom_elements.xml";
+            try
+            {
+                if (System.IO.File.Exists(path))
+                    return path;
+                else
+                {
+                    if (System.IO.Directory.Exists(CompasStaticVars.FlashPath + "\\Factory"))
+                    {
+                        try
+                        {
+                            // Same rule as the configuration lookup: the first path containing
+                            // "custom_elements" and ending with ".xml", tested case-sensitively
+                            // and in the order GetFiles returns.
+                            String[] list = System.IO.Directory.GetFiles(CompasStaticVars.FlashPath + "\\Factory");
+                            for (int i = 0; i < list.Length;i++ )
+                            {
+                                if (list[i].IndexOf("custom_elements") != -1)
+                                    if (list[i].EndsWith(".xml"))
+                                        return list[i];                                    
+                            }
+                            return "";
+                        }
+                        catch
+                        {
+                            return "";
+                        }
+                    }
+                    return "";
+                }
+            }
+            catch (System.Exception e)
+            {
+                Debug.AddToListExceptions(e);
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty string when the file is absent but null on an exception, so callers
+        /// must handle both.
+        /// </summary>
+        public String GetFilePathEventsFlat()
+        {
+            String pathf = CompasStaticVars.FlashPath + "\\User\\events_flat.xml";
+            try
+            {
+                if (System.IO.File.Exists(pathf))
+                    return pathf;
+                
+                return "";
+            }
+            catch (System.Exception e)
+            {
+                Debug.AddToListExceptions(e);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty string when the file is absent but null on an exception, so callers
+        /// must handle both.
+        /// </summary>
+        public String GetFilePathEventsOld()
+        {
+            String patho = CompasStaticVars.FlashPath + "\\User\\events.xml";
+            try
+            {
+                if (System.IO.File.Exists(patho))
+                    return patho;
+
+                return "";
+            }
+            catch (System.Exception e)
+            {
+                Debug.AddToListExceptions(e);
+                return null;
+            }
+        }
+
+
+        /// <summary>
+        /// returns the DataRecords file path (ex: c:\COMPAS_FLASH\User\data_records.xml)
+        /// </summary>
+        /// <returns>The DataRecords file path (ex: c:\COMPAS_FLASH\User\data_records.xml). Null if an exception occurs.</returns>
+        public String GetXMLDocDataRecordsUserFilePath()
+        {
+            // No Factory fallback here; only the User folder is checked.
+            String pathf = CompasStaticVars.FlashPath + "\\User\\data_records.xml";
+            try
+            {
+                if (System.IO.File.Exists(pathf))
+                    return pathf;
+                return "";
+            }
+            catch (System.Exception e)
+            {
+                Debug.AddToListExceptions(e);
+                return null;
+            }
+        }
+
+
+        /// <summary>
+        /// set up the CompasStaticVars.FlashPath variable (ex: "\\FlashDisk";"D:\\COMPAS_FLASH";"\\NOR Flash")
+        /// </summary>
+        public void UpdateFlashPath()
+        {
+            // FlashPath must be set before any of the file path lookups run, since they all build
+            // on it. On the compact framework no folders are created; "\\FlashDisk" is chosen
+            // whenever "\\NOR Flash" is absent.
+            if (CompasStaticVars.IsRunningOnCf)
+            {
+                if (System.IO.Directory.Exists("\\NOR Flash"))
+                    CompasStaticVars.FlashPath = "\\NOR Flash";
+                else
+                    CompasStaticVars.FlashPath = "\\FlashDisk";
+            }
+            else
+            {
+                // PC, emulator and unit-test modes use a fixed folder on drive C and create it
+                // with its user, factory and user\firmware subfolders. The parent is created
+                // before each child.
+                if (CompasStaticVars.CompasMode == CompasMode.Pc ||
+                    CompasStaticVars.CompasMode == CompasMode.PcEmulator ||
+                    CompasStaticVars.CompasMode == CompasMode.UnitTest)
+                {
+                    if (!System.IO.Directory.Exists("c:\\COMPAS_FLASH"))
+                        System.IO.Directory.CreateDirectory("c:\\COMPAS_FLASH");
+
+                    if (!System.IO.Directory.Exists("c:\\COMPAS_FLASH\\user"))
+                        System.IO.Directory.CreateDirectory("c:\\COMPAS_FLASH\\user");
+
+                    if (!System.IO.Directory.Exists("c:\\COMPAS_FLASH\\factory"))
+                        System.IO.Directory.CreateDirectory("c:\\COMPAS_FLASH\\factory");
+
+                    if (!System.IO.Directory.Exists("c:\\COMPAS_FLASH\\user\\firmware"))
+                        System.IO.Directory.CreateDirectory("c:\\COMPAS_FLASH\\user\\firmware");
+
+                    CompasStaticVars.FlashPath = "c:\\COMPAS_FLASH";
+                }
+                else
+                {
+                    // Any other desktop mode uses "..", which resolves against the current working
+                    // directory, so the storage location moves with the launch folder.
+                    CompasStaticVars.FlashPath = "..";
+
+                    if (!System.IO.Directory.Exists(CompasStaticVars.FlashPath))
+                        System.IO.Directory.CreateDirectory(CompasStaticVars.FlashPath);
+
+                    if (!System.IO.Directory.Exists(CompasStaticVars.FlashPath + "\\user"))
+                        System.IO.Directory.CreateDirectory(CompasStaticVars.FlashPath + "\\user");
+
+                    if (!System.IO.Directory.Exists(CompasStaticVars.FlashPath + "\\factory"))
+                        System.IO.Directory.CreateDirectory(CompasStaticVars.FlashPath + "\\factory");
+
+                    if (!System.IO.Directory.Exists(CompasStaticVars.FlashPath + "\\user\\firmware"))
+                        System.IO.Directory.CreateDirectory(CompasStaticVars.FlashPath + "\\user\\firmware");
+                }
+            }
+        }
+
+        /// <summary>
+        /// number of data records sizes added (seconds)
+        /// </summary>
+        /// <returns>number of data records sizes added (seconds)</returns>
+        public int GetSizeRecordsSeconds()
+        {
+            // Returns zero for an empty list. The sum uses unchecked int arithmetic by default, so
+            // it wraps instead of throwing on overflow.
+            int size = 0;
+
+            for (int i = 0; i < ElementDataRecords.Count; i++)
+                size += ElementDataRecords[i].SizeLastSeconds;
+
+            return size;
+        }
+
+        /// <summary>
+        /// number of data records sizes added (minutes)
+        /// </summary>
+        /// <returns>number of data records sizes added (minutes)</returns>
+        public int GetSizeRecordsMinutes()
+        {
+            // Returns zero for an empty list. The sum is unchecked int arithmetic.
+            int size = 0;
+
+            for (int i = 0; i < ElementDataRecords.Count; i++)
+                size += ElementDataRecords[i].SizeLastMinutes;
+
+            return size;
+        }
+
+        /// <summary>
+        /// number of data records sizes added (hours)
+        /// </summary>
+        /// <returns>number of data records sizes added (hours)</returns>
+        public int GetSizeRecordsHours()
+        {
+            // Returns zero for an empty list. The sum is unchecked int arithmetic.
+            int size = 0;
+
+            for (int i = 0; i < ElementDataRecords.Count; i++)
+                size += ElementDataRecords[i].SizeLastHours;
+
+            return size;
+        }
+
+        /// <summary>
+        /// number of data records sizes added (days)
+        /// </summary>
+        /// <returns>number of data records sizes added (days)</returns>
+        public int GetSizeRecordsDays()
+        {
+            // Returns zero for an empty list. The sum is unchecked int arithmetic.
+            int size = 0;
+
+            for (int i = 0; i < ElementDataRecords.Count; i++)
+                size += ElementDataRecords[i].SizeLastDays;
+            return size;
+        }
+    }
+}

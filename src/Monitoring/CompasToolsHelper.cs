@@ -1,0 +1,69 @@
+using ZalmeMex.Features.Files;
+using System;
+
+namespace ZalmeMex.Monitoring
+{
+    /// <summary>
+    /// Start the compas monitoring specifically for tools functions (ex: system for upgrading products)
+    /// </summary>
+    public static class CompasToolsHelper
+    {
+        public static int Start(OsPlatform.IOsPlatform platform, string[] args, string baseFolder)
+        {
+            Console.WriteLine("STARTING COMPAS TOOLS");
+
+            // The feature mode and local folder are set before CompasMonitoring is built.
+            CompasGlobals.FeatureMode = CompasGlobals.EFeatureMode.Tools;
+            FileMgr.OverrideLocalFolder = baseFolder;
+            var monitoring = new CompasMonitoring(platform, new CoreFeaturesOptions());
+
+            var compasGlobals = monitoring.CompasGlobals;
+
+            // Expects args[1] to be "-bootloader" and args[2] to hold the bootloader command;
+            // args[0] is not read here.
+            if (args.Length < 3)
+            {
+                Console.WriteLine("Invalid tools command");
+                return -1;
+            }
+
+            if (args[1] == "-bootloader")
+            {
+                Console.WriteLine("Starting bootloader with command: " + args[2]);
+                compasGlobals.FeatureMgr.StartRegisteredFeatures();
+                // Waits 3 s after starting the features before the bootloader command is issued.
+                System.Threading.Thread.Sleep(3000);
+
+                var retv = compasGlobals.CanBootloader.StartBootloadFromString(args[2]);
+                // Only CommandExecuting counts as accepted; any other code stops the application
+                // and returns -1.
+                if (retv != Elements.SomeEnum.SetValueCode.CommandExecuting)
+                {
+                    Console.WriteLine("ERROR " + retv.ToString());
+                    monitoring.StopApplication();
+                    return -1;
+                }
+
+                //wait for bootloader task completion
+                while (compasGlobals.CanBootloader.IsActive)
+                {
+                    Console.WriteLine(compasGlobals.CanBootloader.GetProgressInfo());
+                    System.Threading.Thread.Sleep(1000);
+                }
+
+                compasGlobals.FeatureMgr.StopRegisteredFeatures();
+
+                // SUCCESS is printed once the bootloader stops being active; its final result is
+                // not checked here.
+                Console.WriteLine("SUCCESS");
+
+                return 0;
+            }
+            else
+            {
+                Console.WriteLine("Invalid tools command");
+                return -1;
+            }
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using ZalmeMex.Features.Files;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Features.Threads;
+using ZalmeMex.Features.WebSrv.HttpsServer;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.OsPlatform
+{
+	/// <summary>
+	/// Runs compas_https.exe as a TLS front end that accepts on the HTTPS port and forwards to the
+	/// local HTTP port.
+	/// </summary>
+	internal class WinStunnel : IDisposable
+	{
+		private uint _httpPort;
+		private uint _httpsPort;
+		private string _certPath;
+		private TlsVersion _minTlsVersion;
+        public Thread ThreadHttps;
+        private Process _procHttps;
+        private readonly CompasGlobals _compasGlobals;
+        private string _runningFolder;
+
+        public WinStunnel(CompasGlobals compasGlobals)
+        {
+            _httpPort = 80;
+            _httpsPort = 443;
+            _certPath = "";
+            _runningFolder = @"\Compas";
+            _compasGlobals = compasGlobals;
+        }
+
+        /// <summary>
+        /// A zero HTTPS port means stop. The first non-zero call starts the worker thread; later
+        /// calls rewrite the settings and kill the process so the loop restarts it with them.
+        /// </summary>
+        public void CheckState(uint httpsPort, uint httpPort, string certPath, TlsVersion minTlsVersion)
+        {
+            _httpsPort = httpsPort;
+            _httpPort = httpPort;
+            _certPath = certPath;
+            _minTlsVersion = minTlsVersion;
+            if (_httpsPort != 0)
+            {
+                if (ThreadHttps == null)
+                {
+                    ThreadHttps = CompasThreads.CreateThread(Https, ThreadPriority.BelowNormal, "Https");
+                    ThreadHttps.Start();
+                }
+                else
+                {
+                    try
+                    {
+                        WriteConfigFileAndCertif();
+                        if (_procHttps != null)
+                            _procHttps.Kill();
+                    }
+                    catch (Exception ex)
+                    {
+                        _compasGlobals.LogMgr.Logger.Exception(ex);
+                    }
+                }
+            }
+            else
+            {
+                try
+                {
+                    // The port was just set to 0, so the loop in Https exits after this kill
+                    // instead of restarting.
+                    if ((ThreadHttps != null) && (_procHttps != null))
+                        _procHttps.Kill();
+                }
+                catch (Exception ex)
+                {
+                    _compasGlobals.LogMgr.Logger.Exception(ex);
+                }
+            }
+        }
+
+        private void Https()
+        {
+            try
+            {
+                // Setup runs only when the executable is absent from the current folder, so an
+                // existing install keeps its files.
+                if (!File.Exists(_runningFolder + @"\compas_https.exe"))
+                {
+                    if (PlatformMgr.CompasMode == CompasMode.PcEmulator)
+                        _runningFolder = _compasGlobals.FileMgr.GetFullPath("");
+                    if (!Directory.Exists(_runningFolder))
+                        Directory.CreateDirectory(_runningFolder);
+                    if (PlatformMgr.CompasMode == CompasMode.Pc)
+                        CompressionHelper.ExtractFilesToFolder("ZalmeMex.EmbeddedResources.BinariesZipped.zip", new List<string> {"libeay32.dll", "ssleay32.dll", "compas_https.exe", "compas.pem"}, _runningFolder, true);
+                    WriteConfigFileAndCertif();
+                }
+            }
+            catch (Exception ex)
+            {
+                _compasGlobals.LogMgr.Logger.Exception(ex);
+            }
+            // In Pc mode the files are prepared but no process is started or supervised here.
+            if(PlatformMgr.CompasMode == CompasMode.Pc)
+                return;
+            var info = new ProcessStartInfo {Arguments = _runningFolder + @"\compas_https.conf", FileName = _runningFolder + @"\compas_https.exe"};
+            // Restarts the process each time it exits, with a 500 ms pause, until the HTTPS port
+            // is set to 0.
+            while (_httpsPort != 0)
+            {
+                try
+                {
+                    _compasGlobals.LogMgr.Logger.Notice("Starting Https Server");
+                    if (!File.Exists(_runningFolder + @"\compas_https.exe"))
+                        break;
+                    _procHttps = Process.Start(info);
+                    if (_procHttps != null)
+                    {
+                        _compasGlobals.LogMgr.Logger.Notice("Started Https Server");
+                        _procHttps.WaitForExit();
+                        var exitCode = _procHttps.ExitCode;
+                        _compasGlobals.LogMgr.Logger.Notice("Https Server exited with code " + exitCode);
+                        if (_httpsPort == 0)
+                        {
+                            _compasGlobals.LogMgr.Logger.Notice("Https Server not restarting as port = 0");
+                            break;
+                        }
+                        Thread.Sleep(500);
+                        _compasGlobals.LogMgr.Logger.Notice("Restarting Https Server (" + exitCode + ")");
+                    }
+                }
+                catch(Exception ex)
+                {
+                    _compasGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+                    // Recursion restarts setup and the loop after a failure; each new failure adds
+                    // a stack frame.
+                    Https();
+                }
+            }
+        }
+
+	    private string ConfigFile {
+            get { return _runningFolder + @"\compas_https.conf"; }
+        }
+
+        private void WriteConfigFileAndCertif()
+        {
+            try
+            {
+                // With no certificate path the existing compas.pem is kept.
+                if (!string.IsNullOrEmpty(_certPath))
+                    File.Copy(_certPath, _runningFolder + @"\compas.pem", true);
+                // Old settings are deleted first so the file holds only the lines written below.
+                if (File.Exists(ConfigFile))
+                    File.Delete(ConfigFile);
+                using (var streamWriter = File.CreateText(ConfigFile))
+                {
+                    streamWriter.WriteLine("cert = " + _runningFolder + @"\compas.pem");
+                    streamWriter.WriteLine("debug = 1");
+                    streamWriter.WriteLine("output = https.log");
+                    // These two options depend on the HttpsServer setting, while the TLSv1 and
+                    // TLSv1.1 options below depend on the value passed to CheckState.
+                    if (_compasGlobals.HttpsServer.EntTlsMinVersion.Value > TlsVersion.Tlsv10)
+                        streamWriter.WriteLine("options = NO_SSLv2");
+                    if (_compasGlobals.HttpsServer.EntTlsMinVersion.Value > TlsVersion.Tlsv11)
+                        streamWriter.WriteLine("options = NO_SSLv3");
+                    if (_minTlsVersion > TlsVersion.Tlsv20)
+                        streamWriter.WriteLine("options = NO_TLSv1");
+                    if (_minTlsVersion > TlsVersion.Tlsv21)
+                        streamWriter.WriteLine("options = NO_TLSv1.1");
+                    streamWriter.WriteLine("");
+                    streamWriter.WriteLine("[https]");
+                    streamWriter.WriteLine("accept  = " + _httpsPort);
+                    // Traffic is only forwarded to the loopback address, so the HTTP server need
+                    // not be reachable from outside.
+                    streamWriter.WriteLine("connect = 127.0.0.1:" + _httpPort);
+                    streamWriter.WriteLine("TIMEOUTclose = 0");
+                    streamWriter.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                _compasGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+            }
+        }
+
+        public void Dispose()
+        {
+            // Asks the process to close instead of killing it; any error is ignored during
+            // dispose.
+            if (_procHttps != null)
+                try
+                {
+                    _procHttps.CloseMainWindow();
+                }
+                catch (Exception)
+                {
+                }
+        }
+    }
+}

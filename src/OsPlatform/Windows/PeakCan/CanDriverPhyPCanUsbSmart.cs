@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Alpha.CompasPc.PeakCan;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Time;
+
+namespace ZalmeMex.OsPlatform.Windows.PeakCan
+{
+    /// <summary>
+    /// Same driver as the plain PCAN USB one, but reinitialises when the bit rate changes and can
+    /// wait for a single reply.
+    /// </summary>
+    public class CanDriverPhyPCanUsbSmart : ICanDriverPhy, ICanDriverPhySmart
+    {
+        public byte CANDriverId { get { return _mDriverId; } }
+            
+        public uint CanKbps
+        {
+            get { return _canKbps; }
+            set
+            {
+                _canKbps = value;
+                // Reopens the channel only if the last init succeeded, so the new rate takes
+                // effect at once; otherwise it applies at the next Init.
+                if (success)
+                {
+                    PCANBasic.Uninitialize((int) TPCANHandle.PCAN_USBBUS1);
+                    InitPeakUsb();
+                }
+            }
+        }
+
+        public bool Init()
+        {
+            return InitPeakUsb();
+        }
+
+        public void Stop()
+        {
+
+        }
+
+        bool InitPeakUsb()
+        {
+            if (_tryingToInit) return false;  // cut possible recursive calls
+            _tryingToInit = true;
+            // Cleared first so a failed or thrown init leaves the channel marked as not open.
+            success = false;
+            try
+            {
+                // Only 250 and 500 are recognised; any other value falls back to 125 kbit/s.
+                TPCANBaudrate KBPsSpeed = TPCANBaudrate.PCAN_BAUD_125K;
+                if (_canKbps == 250)
+                    KBPsSpeed = TPCANBaudrate.PCAN_BAUD_250K;
+                else if (_canKbps == 500)
+                    KBPsSpeed = TPCANBaudrate.PCAN_BAUD_500K;
+                TpcanStatus status = PCANBasic.Initialize((int) TPCANHandle.PCAN_USBBUS1, KBPsSpeed);
+
+                //Activate Channel detection
+                UInt32 iBuffer = (UInt32)1;
+                // Issued even when Initialize failed; its own status is ignored.
+                PCANBasic.SetValue((int)TPCANHandle.PCAN_USBBUS1, TPCANParameter.PCAN_CHANNEL_IDENTIFYING, ref iBuffer, 1);
+
+                if (status != TpcanStatus.PCAN_ERROR_OK)
+                {
+                    StringBuilder strError = new StringBuilder(256);
+                    PCANBasic.GetErrorText(status, 0x00, strError);
+                    Console.WriteLine("PCAN_USB.Init error: {0}", strError.ToString());
+                    success = false;
+                }
+                else
+                {
+                    _mDriverId = 0;
+                    success = true;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("PCAN_USB.Init error: {0}", e.Message);
+                success = false;
+            }
+            _tryingToInit = false;
+            return success;
+        }
+
+        public int SendCanMsg(CanMsg canmsg, byte bufId)
+        {
+            // Basic message sending
+            TpcanStatus stsResult;
+            StringBuilder strBuff = new StringBuilder(256);
+
+            var pcanmsg = new TPCANMsg();
+            pcanmsg.ID = canmsg.Id;
+            if (canmsg.MsgType == (byte)CANMsgType.Extended)
+                pcanmsg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_EXTENDED;
+            else if (canmsg.MsgType == (byte)CANMsgType.Rtr)
+                pcanmsg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_RTR;
+            else
+                pcanmsg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_STANDARD;
+            pcanmsg.LEN = canmsg.Length;
+            // The data array is assigned, not copied, so the PCAN message refers to the same
+            // buffer as canmsg.
+            pcanmsg.DATA = canmsg.Data;
+
+            // The message is sent to the configured hardware
+            stsResult = PCANBasic.Write((int)TPCANHandle.PCAN_USBBUS1, ref pcanmsg);
+
+            if (stsResult != TpcanStatus.PCAN_ERROR_OK)
+            {
+                PCANBasic.GetErrorText(stsResult, 0, strBuff);
+                Console.WriteLine(strBuff.ToString());
+                // Resetting the channel after a failed write clears its queues, discarding pending
+                // messages.
+                PCANBasic.Reset((int)TPCANHandle.PCAN_USBBUS1);
+                return -1;
+            }
+
+            return 1;
+        }
+
+        /// <summary>
+        /// Individual failures are not reported; always returns 1. Null entries are skipped but
+        /// still take part in the 1 ms pause.
+        /// </summary>
+        public int SendCanMsgs(CanMsg[] canMsgs, byte bufId)
+        {
+            for (var i = 0; i < canMsgs.Length; i++)
+            {
+                if (canMsgs[i] != null)
+                {
+                    SendCanMsg(canMsgs[i], 1);
+                }
+
+                if (i > 0)
+                {
+                    System.Threading.Thread.Sleep(1);
+                }
+            }
+            return 1;
+        }
+
+        public List<CanMsg> ReadCanMsgs()
+        {
+            int iRxStatus;
+
+            List<CanMsg> canMsgs = null;
+
+            // We read the queue looking for messages. 
+            // Quit when there are no more messages.
+            do
+            {
+                CanMsg msg = null;
+                
+                // We execute the "Read" function of the PCANBasic
+                iRxStatus = ReadCanMsg(out msg);
+                // Stops at the first -1, which covers an empty queue, a read error and an
+                // unsupported frame; returns null when nothing was read.
+                if (iRxStatus >= 0)
+                {
+                    if (canMsgs == null)
+                    {
+                        canMsgs = new List<CanMsg>();
+                    }
+                    canMsgs.Add(msg);
+                }
+            }
+            while ((iRxStatus > 0));
+            return canMsgs;
+        }
+
+        public int ReadCanMsg(out CanMsg canMsg)
+        {
+            canMsg = null;
+            TpcanStatus stsResult;
+            TPCANMsg pcanmsg;
+            StringBuilder strBuff = new StringBuilder(256);
+
+            stsResult = PCANBasic.Read((int)TPCANHandle.PCAN_USBBUS1, out pcanmsg);
+            if (stsResult == TpcanStatus.PCAN_ERROR_OK)
+            {
+                // Only classic frames are converted; any other type, such as CAN FD, is dropped.
+                if ((pcanmsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_EXTENDED) || (pcanmsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_STANDARD) || (pcanmsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_RTR))
+                {
+                    canMsg = CanMsg.CreateFactory();
+                    canMsg.Id = (UInt32)pcanmsg.ID;
+                    canMsg.MsgType = (Byte)pcanmsg.MSGTYPE;
+                    canMsg.Length = (Byte)pcanmsg.LEN;
+                    for (int i = 0; i < canMsg.Length; i++)
+                    {
+                        canMsg.Data[i] = pcanmsg.DATA[i];
+                    }
+                    return 1;
+                }
+                else
+                {
+                    // CAN FD message arrived
+                    // We don't care about it. This Interface doesn't support CAN FD
+                    return -1;
+                }
+            }
+            else if (stsResult != TpcanStatus.PCAN_ERROR_QRCVEMPTY)
+            {
+                PCANBasic.GetErrorText(stsResult, 0, strBuff);
+                Console.WriteLine(strBuff.ToString());
+            }
+            return -1;
+        }
+
+        public void GetEflgCounter(ref int rx0Ovr, ref int rx1Ovr, ref int txb0, ref int txep, ref int rxep, ref int txwar, ref int rxwar, ref int ewarn)
+        {
+        }
+
+        public void GetStatistics(out byte canOk, out int sentCounter, out int receivedCounter, out float cpuUsage)
+        {
+            canOk = 1;
+            sentCounter = 0;
+            receivedCounter = 0;
+            cpuUsage = 0;
+        }
+
+        /// <summary>
+        /// Polls every 1 ms and returns the first classic frame received, or null when the timeout
+        /// expires; any frame counts, not only a matching reply.
+        /// </summary>
+        public CanMsg WaitForCanMsg(int timeoutMs)
+        {
+            // wait for any returned canMes.
+            var t0 = Environment.TickCount;
+            var waitMs = 1;
+
+            while (!TimeMgr.CachedTimeIsUp(t0, timeoutMs))
+            {
+                CanMsg retVal;
+                ReadCanMsg(out retVal);
+                if (retVal != null)
+                {
+                    return retVal;
+                }
+                System.Threading.Thread.Sleep(waitMs);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Nothing updates the statistics object, so Stats stays at its initial values.
+        /// </summary>
+        public void UpdateStats()
+        {
+        }
+
+        public CanDeviceStats Stats
+        {
+            get { return _stats; }
+        }
+
+        public CanDriverPhyPCanUsbSmart()
+        {
+			_canKbps = 125;
+            _stats = new CanDeviceStats();
+        }
+
+        private byte _mDriverId;
+        private uint _canKbps;
+        private bool _tryingToInit;
+        private bool success;
+        private CanDeviceStats _stats;
+    }
+}
