@@ -573,6 +573,20 @@ namespace ZalmeMex.Elements {
             }
         }
         /// <summary>
+        /// True for the codes that mean the value was taken or the command runs.
+        /// </summary>
+        public static bool SetValueSuccess(SetValueCode value) {
+            return value == SetValueCode.Ok || value == SetValueCode.CommandExecuted || value == SetValueCode.CommandExecuting;
+        }
+        /// <summary>
+        /// Refuses a value outside [min, max]: the text of the code gets the valid range and the
+        /// code becomes <see cref="SetValueCode.Custom"/>, shown through <see cref="CustomValue"/>.
+        /// </summary>
+        public static SetValueCode NotInValidRange(this SetValueCode value, string min, string max) {
+            CustomValue = SetValueCodeToString(value) + " (valid range: " + min + " .. " + max + ")";
+            return SetValueCode.Custom;
+        }
+        /// <summary>
         /// Static and shared by all callers; it starts empty, so Custom shows nothing until set.
         /// </summary>
         public static string CustomValue = "";

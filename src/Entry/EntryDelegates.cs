@@ -1,5 +1,4 @@
-using ZalmeMex.CustLibs.Interface;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Entry
 {

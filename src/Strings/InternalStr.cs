@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
 
-namespace ZalmeMex.Strings
+namespace ZalmeMex.Features.Strings
 {
     /// <summary>
     /// A fixed text key whose translation is always the key itself.
@@ -45,6 +47,11 @@ namespace ZalmeMex.Strings
 
         public string Str { get {return _str;}  }
         public string Translate(string lang) { return _str; }
+        public UInt32 UsageCounter { get; private set; }
+        public void IncrementUsageCounter() { ++UsageCounter; }
+        public string ValueString { get { return _str; } }
+        public object Obj { get { return _str; } }
+        public EEntState EntState { get { return EEntState.Valid; } }
 
         /// <summary>
         /// The list holds only the table and summary views added in the static constructor; the
@@ -133,7 +140,10 @@ namespace ZalmeMex.Strings
         }
 
         }
+}
 
+namespace ZalmeMex.Strings
+{
     public class StrPrtCollection : System.Collections.ObjectModel.KeyedCollection<String, StrPtr>
     {
         protected override string GetKeyForItem(StrPtr item)

@@ -1,0 +1,7 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryBool : IEntry
+	{
+		bool Value { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryFloat : IEntry
+	{
+		float Value { get; }
+	}
+}

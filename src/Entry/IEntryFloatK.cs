@@ -1,0 +1,6 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryFloatK : IEntryFloat, IEntryK, IEntry, IKey
+	{
+	}
+}

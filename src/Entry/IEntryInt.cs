@@ -1,0 +1,7 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryInt : IEntry
+	{
+		int Value { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryString : IEntry
+	{
+		string Value { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryUInt : IEntry
+	{
+		uint Value { get; }
+	}
+}

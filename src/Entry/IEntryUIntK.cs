@@ -1,0 +1,6 @@
+namespace ZalmeMex.Entry
+{
+	public interface IEntryUIntK : IEntryUInt, IEntryK, IEntry, IKey
+	{
+	}
+}
