@@ -1,6 +1,5 @@
 using System;
 using ZalmeMex.Entry;
-using ZalmeMex.ProtocolHandler;
 using ZalmeMex.Abstractions;
 
 // AC in module

@@ -1,6 +1,4 @@
 using ZalmeMex.Entry;
-using ZalmeMex.ProtocolHandler;
-using ZalmeMex.Signals;
 
 // AC out module
 

@@ -1,7 +1,4 @@
-using ZalmeMex.Battery;
 using ZalmeMex.Entry;
-using ZalmeMex.Serialize.Xml;
-using Alpha.General.Environment;
 
 namespace ZalmeMex.Abstractions
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 
-using ZalmeMex.Emulator.Components;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.CStr

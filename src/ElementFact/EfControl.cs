@@ -1,9 +1,5 @@
 namespace ZalmeMex.ElementFact
 {
-    using Compas.CanOpen;
-    using Compas.Elements;
-    using Compas.Monitoring;
-    using Compas.Strings;
 
     internal static class EfControl
     {

@@ -1,8 +1,5 @@
 namespace ZalmeMex.ElementFact
 {
-    using Compas.Elements;
-    using Compas.Entry;
-    using Compas.Strings;
 
     internal static class EfData
     {

@@ -1,13 +1,9 @@
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Strings;
-using ConvEntString;
-using ConvertEntU32K;
-using global::Compas.PublicLibs.Main;
 using ZalmeMex.Collections;
 using ZalmeMex.Entry;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Constants;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Log;
 using Element = ZalmeMex.Elements.Element;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Common;
 
 namespace ZalmeMex.Elements
 {

@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.Common;
-using ZalmeMex.Statistics;
 using ZalmeMex.Strings;
-using ZalmeMex.Per;
 
 namespace ZalmeMex.Elements
 {

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Text;
 using System.Xml;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Statistics;
 using ZalmeMex.Strings;
-using ZalmeMex.Per;
 using System.IO;
 
 namespace ZalmeMex.Elements

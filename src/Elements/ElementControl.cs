@@ -1,7 +1,6 @@
 using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Proxi;
 using ZalmeMex.Registration;
 using System.Xml;
 

@@ -1,10 +1,8 @@
 using System.Text;
 using System.Xml;
-using ZalmeMex.Commands.Access;
 using ZalmeMex.Entry;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
-using ZalmeMex.Props;
 using ZalmeMex.Strings;
 using ZalmeMex.WebSrv;
 using ZalmeMex.WebSrv.Content;

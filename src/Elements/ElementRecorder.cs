@@ -5,15 +5,11 @@ using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Snmp;
-using ZalmeMex.Features.SSH;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Constants.Xdm;
 using ZalmeMex.Features.Csv;
-using ConvEntString;
-using ConvertEntU32K;
 using Element = ZalmeMex.Elements.Element;
 
 namespace ZalmeMex.Elements

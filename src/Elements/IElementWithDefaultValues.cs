@@ -1,4 +1,3 @@
-using ZalmeMex.Features.CfDisk;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements

@@ -75,13 +75,13 @@ namespace ZalmeMex.Elements
         /// <summary>
         /// Any non-zero value is true.
         /// </summary>
-        static public bool ByteToBool(int temp)
+        static public bool ByteToBool(this int temp)
         {
             if (temp == 0) return false;
             return true;
         }
 
-        static public bool ByteToBool(uint temp)
+        static public bool ByteToBool(this uint temp)
         {
             if (temp == 0) return false;
             return true;
@@ -107,7 +107,7 @@ namespace ZalmeMex.Elements
         /// Empty, null or overflowing input is caught and returns false. refToInt is written only
         /// on success.
         /// </summary>
-        static public bool TryParseAndWriteInt(string astring, ref Int32 refToInt, Boolean allowSign, Int32 minvalue, Int32 maxvalue)
+        static public bool TryParseAndWriteInt(this string astring, ref Int32 refToInt, Boolean allowSign, Int32 minvalue, Int32 maxvalue)
         {
             try
             {
@@ -143,7 +143,7 @@ namespace ZalmeMex.Elements
         /// Only digits pass, so any sign is refused. Empty input, null input and values above
         /// UInt32.MaxValue return false, and refToUInt is left unchanged.
         /// </summary>
-        static public bool TryParseAndWriteUInt(string astring, ref UInt32 refToUInt, UInt32 minvalue, UInt32 maxvalue)
+        static public bool TryParseAndWriteUInt(this string astring, ref UInt32 refToUInt, UInt32 minvalue, UInt32 maxvalue)
         {
             try
             {
@@ -171,7 +171,7 @@ namespace ZalmeMex.Elements
         /// There is no character filter here. The default parse style accepts surrounding spaces
         /// and a leading '+', and negative values overflow and return false.
         /// </summary>
-        static public bool TryParseAndWriteUShort(string astring, ref UInt16 refToUInt, UInt16 minvalue, UInt16 maxvalue)
+        static public bool TryParseAndWriteUShort(this string astring, ref UInt16 refToUInt, UInt16 minvalue, UInt16 maxvalue)
         {
             try
             {
@@ -190,7 +190,7 @@ namespace ZalmeMex.Elements
             { return false;}
         }
 
-        static public bool TryParseAndWriteFloat(string astring, ref float refToFloat, float minvalue, float maxvalue)
+        static public bool TryParseAndWriteFloat(this string astring, ref float refToFloat, float minvalue, float maxvalue)
         {
             try
             {
@@ -211,7 +211,7 @@ namespace ZalmeMex.Elements
             { return false;}
         }
 
-        static public bool TryParseAndWriteBoolean(string astring, ref bool refToBool)
+        static public bool TryParseAndWriteBoolean(this string astring, ref bool refToBool)
         {
             try
             {

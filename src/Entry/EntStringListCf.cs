@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Tools;
 using ZalmeMex.Elements;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Tools;
 using ZalmeMex.CStr;
 using ZalmeMex.Features.Time;
 

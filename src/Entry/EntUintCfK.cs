@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Tools;
 
 namespace ZalmeMex.Entry
 {

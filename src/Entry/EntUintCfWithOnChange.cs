@@ -2,7 +2,6 @@ using System;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Tools;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 
 namespace ZalmeMex.Entry

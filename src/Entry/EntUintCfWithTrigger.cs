@@ -1,7 +1,6 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.Meta;
 using ZalmeMex.Features.Strings;
 using System;
 using System.Runtime.CompilerServices;

@@ -1,16 +1,6 @@
-using Alpha.Commands.PlcCode;
-using ZalmeMex.Commands.Access;
-using ZalmeMex.Common;
 using ZalmeMex.Elements;
-using ZalmeMex.Entry.DispatcherRetrieval;
-using ZalmeMex.Entry.Visitor;
-using ZalmeMex.EtsiNs21;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
-using ZalmeMex.Layout;
-using ZalmeMex.Load;
-using ZalmeMex.Persistence;
-using ZalmeMex.Props;
 using ZalmeMex.Strings;
 using ZalmeMex.WebSrv;
 

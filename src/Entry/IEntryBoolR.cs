@@ -1,4 +1,3 @@
-using ZalmeMex.Entry.Features;
 using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.Entry

@@ -2,8 +2,6 @@ using System;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Snmp;
 using ZalmeMex.Features.Strings;
-using ConvEntString;
-using global::Compas.PublicLibs.Main;
 
 namespace ZalmeMex.Entry
 {

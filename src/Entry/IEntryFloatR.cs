@@ -1,4 +1,3 @@
-using ConvEntCfk;
 
 namespace ZalmeMex.Entry
 {

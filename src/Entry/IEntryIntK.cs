@@ -1,4 +1,3 @@
-using ConvertEntU32K;
 
 namespace ZalmeMex.Entry
 {

@@ -1,6 +1,5 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Entry.Features;
 
 namespace ZalmeMex.Entry
 {

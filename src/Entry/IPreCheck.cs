@@ -1,4 +1,4 @@
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Entry
 {

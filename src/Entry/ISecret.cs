@@ -1,9 +1,6 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Entry.Features;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Strings;
-using ConvEntString;
-using global::Compas.PublicLibs.Main;
 
 namespace ZalmeMex.Entry
 {

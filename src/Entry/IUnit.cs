@@ -1,5 +1,4 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Entry.Features;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Entry

@@ -4,7 +4,6 @@ using System.Xml;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.Protocols.Scan;
 
 namespace ZalmeMex.EquipmentBase
 {

@@ -5,7 +5,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Protocols.Scan;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentBase

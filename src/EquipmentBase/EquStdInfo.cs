@@ -1,13 +1,8 @@
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.Types;
 using ZalmeMex.Equipments;
-using ZalmeMex.EquipmentBase.PLC;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.GraphHistory;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.Requests;
-using ZalmeMex.Monitoring.Requests.SnmpRequest;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System;
-using ZalmeMex.CustLibs.ExpressionEvaluation;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;

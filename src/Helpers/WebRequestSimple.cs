@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Net;
 using System.IO;
-using ZalmeMex.Features.Logger;
 
 namespace ZalmeMex.Helpers
 {

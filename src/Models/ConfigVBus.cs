@@ -1,5 +1,3 @@
-using ZalmeMex.Core.Interfaces;
-using ZalmeMex.Inventory.ConfigVarIds;
 
 namespace ZalmeMex.Models
 {

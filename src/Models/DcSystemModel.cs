@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Models
 {

@@ -2,7 +2,6 @@ namespace ZalmeMex.Features.Strings
 {
     using System;
     using System.Collections.Generic;
-    using Minenor.Entry;
 
     public class StrPtrWithParams : IStrPtr, IFormattable, IEntry
     {

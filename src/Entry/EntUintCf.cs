@@ -1,0 +1,51 @@
+using ZalmeMex.Elements;
+using ZalmeMex.Features.Inventory;
+using ZalmeMex.Features.Strings;
+
+namespace ZalmeMex.Entry
+{
+	/// <summary>
+	/// Unsigned setting that only takes values within [Min, Max].
+	/// </summary>
+	public class EntUintCf : EntUInt, IEntryW, IMinMax
+	{
+		public uint Min;
+		public uint Max;
+
+		public EntUintCf (uint value, uint min, uint max)
+			: base(value)
+		{
+			Min = min;
+			Max = max;
+		}
+
+		public object MinObj {
+			get { return Min; }
+		}
+
+		public object MaxObj {
+			get { return Max; }
+		}
+
+		public bool Convert (string value, out uint converted)
+		{
+			converted = 0;
+			return SomeFunctions.TryParseAndWriteUInt (value, ref converted, Min, Max);
+		}
+
+		public virtual SomeEnum.SetValueCode SetFromString (string value)
+		{
+			uint converted;
+			if (Convert (value, out converted)) {
+				Value = converted;
+				return SomeEnum.SetValueCode.Ok;
+			}
+			return SomeEnum.SetValueCode.InvalidData.NotInValidRange (Min.ToString (StringMgr.TheCultureInfo), Max.ToString (StringMgr.TheCultureInfo));
+		}
+
+		public static EntUintCfK[] GetArrayEntUintCf (IDevice dev, string uidPrefix, uint[] vArray, uint vMin, uint vMax)
+		{
+			return EntUintCfK.GetArrayEntUintCf (dev, uidPrefix, vArray, vMin, vMax);
+		}
+	}
+}
