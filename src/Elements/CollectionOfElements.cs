@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace ZalmeMex.Elements
+{
+	/// <summary>
+	/// Elements of one table of an equipment, in the order they were added and found by their id.
+	/// The cached copies are rebuilt after each change, so readers can walk them while the table
+	/// changes.
+	/// </summary>
+	public class CollectionOfElements<T> : KeyedCollection<uint, T> where T : IElementId
+	{
+		private readonly object _lock = new object ();
+		private T[] _itemsCopy;
+		private uint[] _keysCopy;
+
+		protected override uint GetKeyForItem (T item)
+		{
+			return item.Id;
+		}
+
+		public T GetByKeyNullIfNotFound (uint id)
+		{
+			T item;
+			if (Dictionary != null) {
+				if (Dictionary.TryGetValue (id, out item))
+					return item;
+				return default(T);
+			}
+			foreach (T t in Items) {
+				if (t.Id == id)
+					return t;
+			}
+			return default(T);
+		}
+
+		/// <summary>
+		/// Adds the element, or puts it in place of the element of the same id.
+		/// </summary>
+		public void AddOrReplace (T elem)
+		{
+			if (Contains (elem.Id)) {
+				int index = IndexOf (this [elem.Id]);
+				SetItem (index, elem);
+			} else {
+				Add (elem);
+			}
+		}
+
+		public bool RemoveIfExist (T elem)
+		{
+			return Contains (elem.Id) && Remove (elem.Id);
+		}
+
+		public bool RemoveIfExist (uint id)
+		{
+			return Contains (id) && Remove (id);
+		}
+
+		public List<uint> ListOfKeys {
+			get {
+				var keys = new List<uint> (Count);
+				foreach (T t in Items)
+					keys.Add (t.Id);
+				return keys;
+			}
+		}
+
+		public uint[] ListOfKeysCached {
+			get {
+				lock (_lock) {
+					if (_keysCopy == null)
+						_keysCopy = ListOfKeys.ToArray ();
+					return _keysCopy;
+				}
+			}
+		}
+
+		public T[] ItemsCopyCached {
+			get {
+				lock (_lock) {
+					if (_itemsCopy == null) {
+						_itemsCopy = new T[Count];
+						Items.CopyTo (_itemsCopy, 0);
+					}
+					return _itemsCopy;
+				}
+			}
+		}
+
+		private void Changed ()
+		{
+			lock (_lock) {
+				_itemsCopy = null;
+				_keysCopy = null;
+			}
+		}
+
+		protected override void InsertItem (int index, T item)
+		{
+			base.InsertItem (index, item);
+			Changed ();
+		}
+
+		protected override void SetItem (int index, T item)
+		{
+			base.SetItem (index, item);
+			Changed ();
+		}
+
+		protected override void RemoveItem (int index)
+		{
+			base.RemoveItem (index);
+			Changed ();
+		}
+
+		protected override void ClearItems ()
+		{
+			base.ClearItems ();
+			Changed ();
+		}
+	}
+}

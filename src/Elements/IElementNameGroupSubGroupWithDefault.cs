@@ -1,0 +1,29 @@
+using ZalmeMex.Equipments;
+
+namespace ZalmeMex.Elements
+{
+	/// <summary>
+	/// An element whose name, group and subgroup can be renamed and reset to their defaults, and
+	/// that joins or leaves the tables of an equipment.
+	/// </summary>
+	public interface IElementNameGroupSubGroupWithDefault : IElementNameGroupSubGroup, IElementId
+	{
+		string NameDef { get; set; }
+
+		string GroupDef { get; set; }
+
+		string SubGroupDef { get; set; }
+
+		void ResetDefaultName();
+
+		void ResetDefaultGroup();
+
+		void ResetDefaultSubGroup();
+
+		void ResetDefaultNameGroupSubGroup();
+
+		void LinkWithEquipment(Equipment equ);
+
+		void UnLinkFromEquipment(Equipment equ);
+	}
+}
