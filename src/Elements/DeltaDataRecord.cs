@@ -14,6 +14,8 @@ using ZalmeMex.Optimization;
 // ReSharper disable LocalVariableHidesMember
 
 // ReSharper disable InconsistentNaming
+using ZalmeMex.Helpers;
+
 namespace ZalmeMex.Elements
 {
     public class DeltaDataRecord : CountObject

@@ -4,6 +4,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.License;
 
 namespace ZalmeMex.Elements
 {
@@ -576,6 +577,11 @@ namespace ZalmeMex.Elements
 			{
 				return Get();
 			}
+		}
+
+		public EEntState EntState
+		{
+			get { return EEntState.Valid; }
 		}
 		#endregion
 	}

@@ -2,13 +2,14 @@ using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.License;
 using System.Xml;
 
 namespace ZalmeMex.Elements
 {
     public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault
     {
-        public delegate CompasStaticVars.SetValueCode AFunction( string value );
+        public delegate SomeEnum.SetValueCode AFunction( string value );
 
         public delegate string GetArgument();
 
@@ -19,8 +20,8 @@ namespace ZalmeMex.Elements
         public GetArgument MyGetArgument       = null;
         public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments = null;
         public bool Arguments;
-        public CompasStaticVars.LicOptions RequLic         = CompasStaticVars.LicOptions.No;
-        public CompasStaticVars.ECType MyECType           = CompasStaticVars.ECType.Undefined;
+        public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
+        public SomeEnum.ECType MyECType           = SomeEnum.ECType.Undefined;
         protected string _help                   = "";
 
         public string NameDef { get; set; }
@@ -132,7 +133,7 @@ namespace ZalmeMex.Elements
                               AFunction afunction,
                               string ahelp, bool arguments,
                               GetArgument myGetArg,
-                              CompasStaticVars.LicOptions alic)
+                              SomeEnum.LicOptions alic)
             : this(equ, anid, aName, agroup, asubgroup, afunction, ahelp, arguments, myGetArg)
         {
             RequLic = alic;
@@ -166,25 +167,25 @@ namespace ZalmeMex.Elements
 
 #region Rest
 
-        public CompasStaticVars.SetValueCode ExecuteIfLicenceIsOk(string astring, MyLicence myLicense)
+        public SomeEnum.SetValueCode ExecuteIfLicenceIsOk(string astring, MyLicence myLicense)
         {
             // A control built without an action reports ReadOnlyVariable, before any licence
             // check.
-            if (_myFunction == null) return CompasStaticVars.SetValueCode.ReadOnlyVariable;
+            if (_myFunction == null) return SomeEnum.SetValueCode.ReadOnlyVariable;
             // LicOptions.No means no licence is needed; any other option must be held by the
             // licence or NeedLicense is returned without running the action.
-            if (RequLic != CompasStaticVars.LicOptions.No)
+            if (RequLic != SomeEnum.LicOptions.No)
             {
                 if (myLicense.HasOption(RequLic))
                     return _myFunction(astring);
                 else
-                    return CompasStaticVars.SetValueCode.NeedLicense;
+                    return SomeEnum.SetValueCode.NeedLicense;
             }
             else
                 return _myFunction(astring);
         }
 
-        public CompasStaticVars.SetValueCode RestGet(string subElement,
+        public SomeEnum.SetValueCode RestGet(string subElement,
                                                      ref string value, MyLicence lic)
         {
             switch (subElement)
@@ -205,29 +206,29 @@ namespace ZalmeMex.Elements
                     value = "";
                     break;
                 default:
-                    return CompasStaticVars.SetValueCode.NotFound;
+                    return SomeEnum.SetValueCode.NotFound;
             }
-            return CompasStaticVars.SetValueCode.Ok;
+            return SomeEnum.SetValueCode.Ok;
         }
 
-        public CompasStaticVars.SetValueCode RestPut(
+        public SomeEnum.SetValueCode RestPut(
             string subElement, string value, Equipment equ)
         {
             // Unknown sub-elements fall through and return NotFound.
-            CompasStaticVars.SetValueCode res = CompasStaticVars.SetValueCode.NotFound;
+            SomeEnum.SetValueCode res = SomeEnum.SetValueCode.NotFound;
             switch (subElement)
             {
                 case "name":
                     Name = value;
-                    res = CompasStaticVars.SetValueCode.Ok;
+                    res = SomeEnum.SetValueCode.Ok;
                     break;
                 case "group":
                     Group = value;
-                    res = CompasStaticVars.SetValueCode.Ok;
+                    res = SomeEnum.SetValueCode.Ok;
                     break;
                 case "subgroup":
                     Subgroup = value;
-                    res = CompasStaticVars.SetValueCode.Ok;
+                    res = SomeEnum.SetValueCode.Ok;
                     break;
                 case "value":
                 case "":

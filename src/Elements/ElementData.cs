@@ -4,6 +4,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.License;
 
 namespace ZalmeMex.Elements
 {
@@ -145,6 +146,34 @@ namespace ZalmeMex.Elements
             _getObject = (() => TheIdata.Obj);
             InitElementData(anid, aName, agroup, asubgroup, aunit, null, _getObject, recordActiveDef, ahelp);
             linkableElements.Add(this);
+        }
+
+        /// <summary>
+        /// Recording is on from the start for every mode but DisabledByDefault.
+        /// </summary>
+        static bool IsRecordActive(RecordMode recordMode)
+        {
+            return recordMode != RecordMode.DisabledByDefault;
+        }
+
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
+        {
+        }
+
+        public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(linkableElements, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, idata, IsRecordActive(recordMode), ahelp)
+        {
+        }
+
+        public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(linkableElements, anid, aName, agroup, asubgroup, aunit, idata, IsRecordActive(recordMode), ahelp)
+        {
         }
 
         public void LinkWithEquipment(Equipment equ)
@@ -371,6 +400,11 @@ namespace ZalmeMex.Elements
             {
                 return this.GetObject();
             }
+        }
+
+        public EEntState EntState
+        {
+            get { return TheIdata != null ? TheIdata.EntState : EEntState.Valid; }
         }
     }
 }

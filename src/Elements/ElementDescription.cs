@@ -6,7 +6,8 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
-using SomeEnum = ZalmeMex.SomeEnum;
+using ZalmeMex.Features.License;
+using SomeEnum = ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Elements
 {
@@ -354,6 +355,8 @@ namespace ZalmeMex.Elements
         public string ValueString { get => Get(); }
 
         public object Obj { get => Get(); }
+
+        public EEntState EntState { get => EEntState.Valid; }
     }
 
 

@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Text;
 using System.Xml;
 using ZalmeMex.CStr;
+using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Elements
 {

@@ -10,7 +10,6 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Csv;
-using Element = ZalmeMex.Elements.Element;
 
 namespace ZalmeMex.Elements
 {

@@ -1,7 +1,8 @@
 using System;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
-using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Entry
 {
@@ -9,10 +10,10 @@ namespace ZalmeMex.Entry
     /// An editable float setting with limits that registers itself in the device's entries under
     /// its key when constructed.
     /// </summary>
-    public class EntFloatCf : IEntryFloat, IEntryW, IEntry
+    public class EntFloatCf : IEntryFloat, IEntryW, IEntryK, IEntry, IKey, IFormat
     {
-        private string key;
-        public String Key { get { return key; } set { key = value; } }
+        private IStrPtr key;
+        public IStrPtr Key { get { return key; } set { key = value; } }
 
         private float val;
         public float Value { get {return val; } set { val = value; } }
@@ -27,20 +28,40 @@ namespace ZalmeMex.Entry
         public float Min = float.MinValue;
         public float Max = float.MaxValue;
         public bool Signed = true;
-        public string Format="";
+        public string Format { get; set; } = "";
+
+        public EEntState EntState { get; set; }
 
         public EntFloatCf(IDevice dev, string uid, float value, float min, float max, bool signed, string format)
         {
-            Key = uid;
+            Key = InternalStr.New(uid);
             Value = value;
             this.Min = min;
             this.Max = max;
             this.Signed = signed;
             this.Format = format;
-            dev.Entries.Add(Key, this);
+            if (dev != null) dev.Entries.Add(this);
         }
 
-        public bool SetFromString(string value)
+        public EntFloatCf(float value, float min, float max, string format)
+        {
+            Value = value;
+            this.Min = min;
+            this.Max = max;
+            this.Format = format;
+        }
+
+        public EntFloatCf(IDevice dev, string uid, float value, float min, float max, string format)
+            : this(dev, uid, value, min, max, min < 0, format)
+        {
+        }
+
+        public bool Convert(string value, ref float converted)
+        {
+            return SomeFunctions.TryParseAndWriteFloat(value, ref converted, Min, Max);
+        }
+
+        public virtual SomeEnum.SetValueCode SetFromString(string value)
         {
             float val = 0;
             // Min and Max are passed to the parser. Value changes only when it returns true;
@@ -48,11 +69,11 @@ namespace ZalmeMex.Entry
             if (SomeFunctions.TryParseAndWriteFloat(value, ref val, Min, Max))
             {
                 this.Value = val;
-                return true;
+                return SomeEnum.SetValueCode.Ok;
             }
             else
             {
-                return false;
+                return SomeEnum.SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, StringMgr.TheNumberFormat), Max.ToString(Format, StringMgr.TheNumberFormat));
             }
         }
 

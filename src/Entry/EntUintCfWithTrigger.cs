@@ -13,7 +13,7 @@ namespace ZalmeMex.Entry
     /// </summary>
     public class EntUintCfWithTrigger : IEntryW, IEntryUInt, IEntry
     {
-        public OnChange OnChange;
+        public DelOnChange OnChange;
         public uint Min;
         public uint Max;
 
@@ -41,6 +41,11 @@ namespace ZalmeMex.Entry
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return (this as IEntryUInt).Value.ToString(StringMgr.TheNumberFormat); }
+        }
+
+        public EEntState EntState
+        {
+            get { return EEntState.Valid; }
         }
 
         public object Obj
@@ -84,13 +89,13 @@ namespace ZalmeMex.Entry
         // please keep the NoInlining to ease debugging
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EntUintCfWithTrigger
-          (IDevice dev, string uid /* permanent*/, uint value, uint min, uint max, OnChange onchange)
+          (IDevice dev, string uid /* permanent*/, uint value, uint min, uint max, DelOnChange onchange)
         {
             // The constructor assigns Value directly and never calls OnChange, so the initial
             // value triggers nothing.
             OnChange = onchange;
 
-            (this as IEntry).Key = InternalStr.New(uid);
+            Key = InternalStr.New(uid);
             (this as IEntryUInt).Value = value;
             Min = min;
             Max = max;
@@ -100,9 +105,9 @@ namespace ZalmeMex.Entry
             if (dev != null)
             {
                 //remove the old one first
-                if (dev.Entries.Contains((this as IEntry).Key))
+                if (dev.Entries.Contains(Key))
                 {
-                    dev.Entries.Remove((this as IEntry).Key);
+                    dev.Entries.Remove(Key);
                 }
             }
 

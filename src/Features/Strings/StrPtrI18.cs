@@ -50,6 +50,10 @@ namespace ZalmeMex.Features.Strings
         string _strEn;
 
 
+        public EEntState EntState { get { return EEntState.Valid; } }
+        public void IncrementUsageCounter() { ++UsageCounter; }
+        public UInt32 UsageCounter { get; private set; }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private StrPtrI18(string i18, string strEn)
         {

@@ -2,6 +2,7 @@ namespace ZalmeMex.Features.Strings
 {
     using System;
     using System.Collections.Generic;
+    using ZalmeMex.Entry;
 
     public class StrPtrWithParams : IStrPtr, IFormattable, IEntry
     {
