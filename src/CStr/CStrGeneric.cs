@@ -1640,5 +1640,13 @@ namespace ZalmeMex.CStr
         public static readonly StrPtr DCModeChanged;
         public static readonly StrPtr MainsFailure;
         #endregion
+
+        #region Texts the callers use
+        public readonly static StrPtr ACInputGroup = StrPtr.New("AC Input Group");
+        public readonly static StrPtr ACOutputGroup = StrPtr.New("AC Output Group");
+        public readonly static StrPtr DCInputGroup = StrPtr.New("DC Input Group");
+        public readonly static StrPtr OutputCurrent = StrPtr.New("Output Current");
+        public readonly static StrPtr OutputPower = StrPtr.New("Output Power");
+        #endregion
     }
 }

@@ -170,5 +170,45 @@ namespace ZalmeMex.CStr
             ACOutputShorted = StrPtr.New("AC Output Shorted");
             ACBackfeed = StrPtr.New("AC Backfeed");
         }
+
+        #region Texts the callers use
+        public readonly static StrPtr ACInput = StrPtr.New("AC Input");
+        public readonly static StrPtr ACInputStatus = StrPtr.New("AC Input Status");
+        public readonly static StrPtr ACOutputStatus = StrPtr.New("AC Output Status");
+        public readonly static StrPtr AmountOfReduncancyConfigured = StrPtr.New("Amount Of Reduncancy Configured");
+        public readonly static StrPtr ApplyConfiguration = StrPtr.New("Apply Configuration");
+        public readonly static StrPtr AvailablePowerVA = StrPtr.New("Available Power VA");
+        public readonly static StrPtr AvailablePowerW = StrPtr.New("Available Power W");
+        public readonly static StrPtr DCInput = StrPtr.New("DC Input");
+        public readonly static StrPtr DCInputStatus = StrPtr.New("DC Input Status");
+        public readonly static StrPtr DCOutputStatus = StrPtr.New("DC Output Status");
+        public readonly static StrPtr InputApparentPower = StrPtr.New("Input Apparent Power");
+        public readonly static StrPtr InputFrequency = StrPtr.New("Input Frequency");
+        public readonly static StrPtr InstalledPowerVA = StrPtr.New("Installed Power VA");
+        public readonly static StrPtr InstalledPowerW = StrPtr.New("Installed Power W");
+        public readonly static StrPtr InverterFunctions = StrPtr.New("Inverter Functions");
+        public readonly static StrPtr InviewGateway = StrPtr.New("Inview Gateway");
+        public readonly static StrPtr InviewGatewayIpAddress = StrPtr.New("Inview Gateway Ip Address");
+        public readonly static StrPtr InviewGatewaySerialNumber = StrPtr.New("Inview Gateway Serial Number");
+        public readonly static StrPtr InviewGatewaySoftwareVersion = StrPtr.New("Inview Gateway Software Version");
+        public readonly static StrPtr LiveConfiguration = StrPtr.New("Live Configuration");
+        public readonly static StrPtr ModuleStatus = StrPtr.New("Module Status");
+        public readonly static StrPtr MofifyIpAddress = StrPtr.New("Mofify Ip Address");
+        public readonly static StrPtr NominalACVoltage = StrPtr.New("Nominal AC Voltage");
+        public readonly static StrPtr NominalDCVoltage = StrPtr.New("Nominal DC Voltage");
+        public readonly static StrPtr NominalPowerInVA = StrPtr.New("Nominal Power In VA");
+        public readonly static StrPtr NominalPowerInWatt = StrPtr.New("Nominal Power In Watt");
+        public readonly static StrPtr NumberModulesACInputOk = StrPtr.New("Number Modules AC Input Ok");
+        public readonly static StrPtr NumberModulesFailure = StrPtr.New("Number Modules Failure");
+        public readonly static StrPtr NumberOfModulesConfigured = StrPtr.New("Number Of Modules Configured");
+        public readonly static StrPtr OutputApparentPower = StrPtr.New("Output Apparent Power");
+        public readonly static StrPtr OutputFrequency = StrPtr.New("Output Frequency");
+        public readonly static StrPtr ResetFanLifeElapsedAlarm = StrPtr.New("Reset Fan Life Elapsed Alarm");
+        public readonly static StrPtr SetDcPowerPoint = StrPtr.New("Set Dc Power Point");
+        public readonly static StrPtr SetDcVoltagePoint = StrPtr.New("Set Dc Voltage Point");
+        public readonly static StrPtr StartLocateInverter = StrPtr.New("Start Locate Inverter");
+        public readonly static StrPtr TurnOffModule = StrPtr.New("Turn Off Module");
+        public readonly static StrPtr TurnOnModule = StrPtr.New("Turn On Module");
+        #endregion
     }
 }

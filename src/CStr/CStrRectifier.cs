@@ -41,5 +41,10 @@ namespace ZalmeMex.CStr
             PowerLimit = StrPtr.New("Power Limit");
             PowerLimitHelp = StrPtr.NewHelp("The rectifier output power is at the maximum.");
         }
+
+        #region Texts the callers use
+        public readonly static StrPtr LocateRectifierClear = StrPtr.New("Locate Rectifier Clear");
+        public readonly static StrPtr OutputVoltage = StrPtr.New("Output Voltage");
+        #endregion
     }
 }

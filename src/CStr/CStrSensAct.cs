@@ -190,5 +190,32 @@ namespace ZalmeMex.CStr
         /// formats no argument and always names reader 1.
         /// </summary>
         public readonly static StrPtr AccessRequestBadgeReader1 =                                    StrPtr.New("Access Request Badge Reader 1");
+
+        #region Texts the callers use
+        public readonly static StrPtr AmbientTemperature = StrPtr.New("Ambient Temperature");
+        public readonly static StrPtr CabinetHumidityHigh = StrPtr.New("Cabinet Humidity High");
+        public readonly static StrPtr CabinetHumidityLow = StrPtr.New("Cabinet Humidity Low");
+        public readonly static StrPtr Deenergized = StrPtr.New("Deenergized");
+        public readonly static StrPtr DigitalInput10NormallyClosed = StrPtr.New("Digital Input 10 Normally Closed");
+        public readonly static StrPtr DigitalInput11NormallyClosed = StrPtr.New("Digital Input 11 Normally Closed");
+        public readonly static StrPtr DigitalInput1NormallyClosed = StrPtr.New("Digital Input 1 Normally Closed");
+        public readonly static StrPtr DigitalInput2NormallyClosed = StrPtr.New("Digital Input 2 Normally Closed");
+        public readonly static StrPtr DigitalInput3NormallyClosed = StrPtr.New("Digital Input 3 Normally Closed");
+        public readonly static StrPtr DigitalInput4NormallyClosed = StrPtr.New("Digital Input 4 Normally Closed");
+        public readonly static StrPtr DigitalInput5NormallyClosed = StrPtr.New("Digital Input 5 Normally Closed");
+        public readonly static StrPtr DigitalInput6NormallyClosed = StrPtr.New("Digital Input 6 Normally Closed");
+        public readonly static StrPtr DigitalInput7NormallyClosed = StrPtr.New("Digital Input 7 Normally Closed");
+        public readonly static StrPtr DigitalInput8NormallyClosed = StrPtr.New("Digital Input 8 Normally Closed");
+        public readonly static StrPtr DigitalInput9NormallyClosed = StrPtr.New("Digital Input 9 Normally Closed");
+        public readonly static StrPtr DigitalInputXName = StrPtr.New("Digital Input {0} Name");
+        public readonly static StrPtr DigitalInputs = StrPtr.New("Digital Inputs");
+        public readonly static StrPtr HumiditySensor = StrPtr.New("Humidity Sensor");
+        public readonly static StrPtr InvertRelayYStateForXSeconds = StrPtr.New("Invert Relay Y State For {0} Seconds");
+        public readonly static StrPtr Relay1State = StrPtr.New("Relay 1 State");
+        public readonly static StrPtr Relay2State = StrPtr.New("Relay 2 State");
+        public readonly static StrPtr Relay3State = StrPtr.New("Relay 3 State");
+        public readonly static StrPtr Relay4State = StrPtr.New("Relay 4 State");
+        public readonly static StrPtr Shunt1 = StrPtr.New("Shunt 1");
+        #endregion
     }
 }
