@@ -1,3 +1,5 @@
+using ZalmeMex.Features.Snmp;
+
 namespace ZalmeMex.SnmpLib {
     /// <summary>
     /// An SNMP value carried as text, paired with its type tag.

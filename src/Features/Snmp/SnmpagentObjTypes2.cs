@@ -1,17 +1,10 @@
 using System;
-using ConvEntString;
-using Lextm.SharpSnmpLib;
-using Lextm.SharpSnmpLib.Security;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Specific;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Utility;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Csv;
-using ZalmeMex.Info;
-using ZalmeMex.Products;
-using ZalmeMex.Types.Convert;
 
 namespace ZalmeMex.Features.Snmp
 {

@@ -1,5 +1,4 @@
 using ZalmeMex.Features.Authentication;
-using ZalmeMex.Features.Specific.Telvolor;
 
 namespace ZalmeMex.Features.Snmp
 {
