@@ -8,8 +8,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.Modbus.Device;
-using ZalmeMex.Streams;
-using Alpha.CompasEmulator.Common;
 
 // ReSharper disable once CheckNamespace
 namespace ZalmeMex.EthernetDevices

@@ -1,13 +1,9 @@
 using System;
 using ZalmeMex.Elements;
-using ZalmeMex.Language;
 using ZalmeMex.Entry;
-using ZalmeMex.Rs485;
 using ZalmeMex.Modbus;
-using ZalmeMex.Elements.ElementDataSomeTypes;
 using ZalmeMex.Strings;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Tools;
 
 namespace ZalmeMex.ModbusDevices
 {

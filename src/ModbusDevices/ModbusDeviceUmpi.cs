@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZalmeMex.Strings;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Rs485;
 using ZalmeMex.Modbus;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.EquLinkables;

@@ -1,7 +1,6 @@
 using ZalmeMex.Elements;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Registration;
-using ZalmeMex.Skins;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.Mqtt

@@ -9,7 +9,7 @@ using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Serial
 {

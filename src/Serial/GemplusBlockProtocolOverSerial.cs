@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Devices.AccessControlGemprox;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Serial

@@ -1,6 +1,5 @@
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
-using ZalmeMex.SnmpDevices.Logic;
 
 namespace ZalmeMex.SnmpDevices
 {

@@ -1,6 +1,6 @@
 using nsoftware.IPWorksSSNMP;
 using ZalmeMex.Entry;
-using ZalmeMex.CanOpen.SomeDelegates;
+using static ZalmeMex.CanOpen.SomeDelegates;
 
 namespace ZalmeMex.SnmpDevices
 {

@@ -1,5 +1,5 @@
 using System;
-using ZalmeMex.CanOpen.SomeDelegates;
+using static ZalmeMex.CanOpen.SomeDelegates;
 using nsoftware.IPWorksSSNMP;
 
 namespace ZalmeMex.SnmpDevices

@@ -6,29 +6,12 @@ namespace ZalmeMex.EthernetDevices.SunSpec
     using System.Net.NetworkInformation;
 
     using ZalmeMex.Inventory;
-    using ZalmeMex.Online;
     using ZalmeMex.Elements;
     using ZalmeMex.Equipments;
     using ZalmeMex.Strings;
-
-    using ZalmeMex.Data.PrintEntry;
-    using ZalmeMex.Data.Lev2.LogicalDevice;
-    using ZalmeMex.Alarms.MyAlarms;
-    using ZalmeMex.Alarms;
-    using ZalmeMex.Data.Common;
-    using ZalmeMex.Data.Lev2;
     using ZalmeMex.Entry;
 
     using ZalmeMex.EthernetDevices;
-    using ZalmeMex.Network.Modbus;
-    using ZalmeMex.Network.Snmp;
-    using ZalmeMex.Network.Util;
-    using ZalmeMex.Network.Util.Basic;
-    using ZalmeMex.Ethernet.Modbus;
-    using ZalmeMex.Network.Web;
-    using ZalmeMex.Network.Telnet;
-
-    using ZalmeMex.EthernetDevices.Unknowns;
 
     using ZalmeMex.EthernetDevices.SunSpec.Blocks;
 

@@ -5,10 +5,8 @@ using System.Threading;
 
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
-using ZalmeMex.Due.GenericDue;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Content;
-using ZalmeMex.Features.Ethernet.DevMbcWrapper;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Features.Feature;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Ethernet.DevModbus;

@@ -1,5 +1,5 @@
-using ZalmeMex.CustLibs.Modbus.Device;
-using ZalmeMex.CustLibs.Modbus.Message;
+using ZalmeMex.Modbus.Device;
+using ZalmeMex.Modbus.Message;
 using ZalmeMex.Features.Snmp;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Modbus;

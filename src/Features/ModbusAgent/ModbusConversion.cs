@@ -1,17 +1,10 @@
 using System;
-using ConvEntString;
-using ConvertEntU32K;
-using IniParserSpace;
-using ZalmeMex.CustLibs.Modbus.Message;
+using ZalmeMex.Modbus.Message;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Modbus;
-using ZalmeMex.Features.Specific.TELLETIA;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Time;
-using ZalmeMex.Utility;
 
 namespace ZalmeMex.Features.ModbusAgent
 {

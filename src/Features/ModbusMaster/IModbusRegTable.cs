@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Text;
-using ZalmeMex.CustLibs.Modbus.Message;
+using ZalmeMex.Modbus.Message;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Authentication;
@@ -10,14 +10,9 @@ using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Csv;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Snmp;
-using ZalmeMex.Features.Specific.Reportcc;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Modbus;
-using ZalmeMex.Products;
-using ZalmeMex.Utility;
-using ConvEntPercent;
-using ConvertEntU32K;
 
 namespace ZalmeMex.Features.ModbusMaster
 {

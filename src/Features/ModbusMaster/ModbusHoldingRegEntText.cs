@@ -1,7 +1,7 @@
 namespace ZalmeMex.Features.ModbusMaster
 {
     using System;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Entry;
 
     public class ModbusHoldingRegEntText : ModbusUShortRegEntry, IEntryString, IEntry

@@ -1,4 +1,4 @@
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.Features.ModbusMaster

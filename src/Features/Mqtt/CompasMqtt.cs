@@ -6,7 +6,7 @@ using System.Threading;
 using ZalmeMex.CustLibs.jsonCF;
 using ZalmeMex.CustLibs.Mqtt;
 using ZalmeMex.CustLibs.Mqtt.Messages;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Feature;

@@ -7,7 +7,6 @@ using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.WebSrv;
-using ZalmeMex.Log;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
 

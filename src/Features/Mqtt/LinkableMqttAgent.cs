@@ -1,10 +1,9 @@
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.EntryDelegates;
-using ZalmeMex.Features.Html.HtmlV2Wizards;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;

@@ -8,9 +8,8 @@ using ZalmeMex.Features.Authentication;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Snmp;
-using ZalmeMex.MonitoringBase;
 using ZalmeMex.Features.Time;
-using ZalmeMex.EquipmentBase.EquApi;
+using static ZalmeMex.EquipmentBase.EquApi;
 using ZalmeMex.Optimization;
 
 

@@ -1,5 +1,4 @@
-using ZalmeMex.Elements.Equipment;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Monitoring;
 

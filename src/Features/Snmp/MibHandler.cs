@@ -1,4 +1,4 @@
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.Authentication;
 
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 

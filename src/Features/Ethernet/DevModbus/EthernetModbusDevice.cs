@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using ZalmeMex.CustLibs.Modbus.Device;
+using ZalmeMex.Modbus.Device;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Log;

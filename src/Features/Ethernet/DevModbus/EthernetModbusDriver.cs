@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Diagnostics;
-using ZalmeMex.CustLibs.Modbus;
-using ZalmeMex.CustLibs.Modbus.Device;
+using ZalmeMex.Modbus;
+using ZalmeMex.Modbus.Device;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.ModbusMaster;
 

@@ -3,7 +3,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
     using System;
     using System.Collections.Generic;
     using ZalmeMex.Collections;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.EquipmentBase;
     using ZalmeMex.Entry;
     using ZalmeMex.Features.Inventory;
