@@ -18,7 +18,7 @@ namespace ZalmeMex.WebSrv
         {
             string header;
 
-            if (Authenticator.TheAuthenticationMode == AuthenticationMode.NoAuthentication)
+            if (Authenticator.TheAuthenticationMode == Authenticator.AuthenticationMode.BasicAccess)
             {
                 header = "HTTP/1.1 " + (int)StatusCode + " " + StatusDescription + " \r\n" +
                          "WWW-Authenticate: Basic realm=\"Compas\" " + "\r\n" +

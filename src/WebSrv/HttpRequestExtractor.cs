@@ -1,5 +1,5 @@
 using ZalmeMex.Monitoring;
-using ZalmeMex.TimeLib;
+using ZalmeMex.Features.Time;
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;

@@ -143,7 +143,7 @@ namespace ZalmeMex.WebSrv.Content
 			}
 			SomeEnum.SetValueCode value = this._compasMonitoringGlobals.Site.GetValue(path, ref empty, info.AuthID);
 			strB.Append(empty);
-			if (value != SomeEnum.SetValueCode.NoError)
+			if (value != SomeEnum.SetValueCode.Ok)
 			{
 				if (value == SomeEnum.SetValueCode.AccessDenied)
 				{
