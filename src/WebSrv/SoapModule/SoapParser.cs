@@ -142,7 +142,7 @@ namespace ZalmeMex.WebSrv.SoapModule
 					continue;
 				}
 				int wColonAt = wStrList[i].IndexOf(":", 0, weqAt);
-				SoapAttribute wAttrib = default(SoapAttribute);
+				SoapAttribute wAttrib = new SoapAttribute();
 				wAttrib.elementValue = ExtractStringQuotes(wStrList[i].Substring(weqAt + 1, wStrList[i].Length - (weqAt + 1)));
 				if (wColonAt > 0)
 				{
