@@ -46,7 +46,7 @@ namespace ZalmeMex.CustLibs.jsonCF
         /// <param name="instance">instance to serialize</param>
         /// <param name="withReturnAndIndent">is true if serialization is to have a Return and indented format</param>
         /// <returns>a JSON string</returns>
-        public static String Serialize(Object instance, bool withReturnAndIndent)
+        public static String Serialize(Object instance, bool withReturnAndIndent = false)
         {
             // Passes an empty prefix rather than null, so the prefixed overload always receives a
             // string.

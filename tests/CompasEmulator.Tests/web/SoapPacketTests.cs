@@ -1,0 +1,29 @@
+using Xunit;
+using ZalmeMex.WebSrv.SoapModule;
+
+namespace CompasEmulator.Tests
+{
+    public class SoapPacketTests
+    {
+        [Fact]
+        public void SoapEnvelopeGivesTheMethodAndItsParameters()
+        {
+            const string envelope =
+                "<soap:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" " +
+                "xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">\r\n" +
+                "  <soap:Body>\r\n" +
+                "    <SetValue xmlns=\"http://tempuri.org/\"><path>site/config/3</path><value>12</value></SetValue>\r\n" +
+                "  </soap:Body>\r\n" +
+                "</soap:Envelope>";
+
+            string method;
+            string[] names;
+            string[] values;
+            new SoapPacketExtractor().ProcessSoapPacket(envelope, out method, out names, out values);
+
+            Assert.Equal("SetValue", method);
+            Assert.Equal(new[] { "path", "value" }, names);
+            Assert.Equal(new[] { "site/config/3", "12" }, values);
+        }
+    }
+}
