@@ -8,6 +8,7 @@ namespace ZalmeMex.WebSrv.Content
   using System.Threading;
   using ZalmeMex.Monitoring;
   using ZalmeMex.Helpers;
+  using ZalmeMex.Features.Platform;
   using Microsoft.Win32;
 
   static class EmbeddedRessources
@@ -125,11 +126,11 @@ namespace ZalmeMex.WebSrv.Content
         {
           dojoFile = dojoDLL;
         }
-        else if (CompasStaticVars.CompasMode != CompasModes.Terminal && Directory.Exists(dojoPathPC) && File.Exists(dojoPathPC + @"\" + dojoDLL))
+        else if (CompasStaticVars.CompasMode != CompasMode.Cf && Directory.Exists(dojoPathPC) && File.Exists(dojoPathPC + @"\" + dojoDLL))
         {
           dojoFile = dojoPathPC + @"\" + dojoDLL;
         }
-        else if (CompasStaticVars.CompasMode == CompasModes.Terminal && Directory.Exists(dojoPath) && File.Exists(dojoPath + @"\" + dojoDLL))
+        else if (CompasStaticVars.CompasMode == CompasMode.Cf && Directory.Exists(dojoPath) && File.Exists(dojoPath + @"\" + dojoDLL))
         {
           File.Copy(dojoPath + @"\" + dojoDLL, dojoPath2, true);
           dojoFile = dojoDLL;

@@ -63,7 +63,7 @@ namespace ZalmeMex.WebSrv.Content
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Byte[] GetRessourceFromWebFolder(String name)
         {
-            return GetRessource(CompasGlobals.DefaultWebFolder + name);
+            return GetRessource(CompasStaticVars.DefaultWebFolder + name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -11,6 +11,7 @@ using ZalmeMex.OperatingSystem;
 using ZalmeMex.Strings;
 using ZalmeMex.WebSrv.Content;
 using ZalmeMex.Authentication;
+using ZalmeMex.Features.Files;
 
 
 namespace ZalmeMex.WebSrv.Content {

@@ -6,6 +6,7 @@ using ZalmeMex.Can;
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
 using ZalmeMex.OperatingSystem;
+using ZalmeMex.Features.Files;
 
 namespace ZalmeMex.WebSrv.Content
 {

@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using System.IO;
 using ZalmeMex.OperatingSystem;
+using ZalmeMex.Features.Files;
 using ZalmeMex.WebSrv;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
