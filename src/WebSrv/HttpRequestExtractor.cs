@@ -1,5 +1,5 @@
 using ZalmeMex.Monitoring;
-using ZalmeMex.Features.Time;
+using ZalmeMex.TimeLib;
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
