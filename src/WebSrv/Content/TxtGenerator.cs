@@ -6,6 +6,7 @@ using ZalmeMex.Can;
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
 using ZalmeMex.OperatingSystem;
+using ZalmeMex.Features.Files;
 
 namespace ZalmeMex.WebSrv.Content
 {
@@ -143,7 +144,7 @@ namespace ZalmeMex.WebSrv.Content
 			}
 			SomeEnum.SetValueCode value = this._compasMonitoringGlobals.Site.GetValue(path, ref empty, info.AuthID);
 			strB.Append(empty);
-			if (value != SomeEnum.SetValueCode.NoError)
+			if (value != SomeEnum.SetValueCode.Ok)
 			{
 				if (value == SomeEnum.SetValueCode.AccessDenied)
 				{
