@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Text;
 using ZalmeMex.Can;
+using ZalmeMex.Features.CanBus;
 using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Monitoring

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using ZalmeMex.Can;
+using ZalmeMex.Features.CanBus;
 using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Monitoring

@@ -7,6 +7,7 @@ using ZalmeMex.Can;
 using ZalmeMex.Elements;
 using ZalmeMex.Emulation.Site;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
 using ZalmeMex.Inventory.Physical;
@@ -17,7 +18,6 @@ using ZalmeMex.SnmpDevices;
 using ZalmeMex.SnmpLib;
 using ZalmeMex.TimeLib;
 using ZalmeMex.WebSrv;
-using EventLogDataNs;
 
 namespace ZalmeMex.Monitoring
 {
@@ -186,7 +186,7 @@ namespace ZalmeMex.Monitoring
         /// <summary>
         /// CompasGlobals constructor
         /// </summary>
-        public CompasGlobals(List<ICanDriverPhy> possibleCANDrivers)
+        public CompasGlobals(List<ZalmeMex.Features.CanBus.ICanDriverPhy> possibleCANDrivers)
         {
             // SiteConfig is readonly, so it can only be assigned here, and it is built before the
             // other members.

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.OperatingSystem;
+using ZalmeMex.OsPlatform;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.Monitoring
@@ -13,9 +15,9 @@ public class CompasMonitoring
     public CompasGlobals CompasMonitoringGlobals;
 
 
-    public CompasMonitoring(List<ZalmeMex.Can.ICanDriverPhy> possibleCanDrivers)
+    public CompasMonitoring(IOsPlatform osPlatform)
     {
-        CompasMonitoringGlobals = new CompasGlobals(possibleCanDrivers);
+        CompasMonitoringGlobals = new CompasGlobals(osPlatform.CanDriversPhy);
     }
 
     /// <summary>

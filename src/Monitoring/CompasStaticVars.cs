@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using ZalmeMex.Features.Platform;
 
 
 namespace ZalmeMex.Monitoring
@@ -29,6 +30,44 @@ namespace ZalmeMex.Monitoring
                 }
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Same test as IsEmulatingCan, under the name the web pages and Modbus devices read.
+        /// </summary>
+        public static bool IsEmulationMode
+        {
+            get { return IsEmulatingCan; }
+        }
+
+        /// <summary>
+        /// Tick count and local time as the rest of the program reads them. This version runs no
+        /// refresh loop of its own, so each read takes the current value.
+        /// </summary>
+        public static int CachedTickCount
+        {
+            get { return Environment.TickCount; }
+        }
+
+        public static DateTime CachedNow
+        {
+            get { return DateTime.Now; }
+        }
+
+        /// <summary>
+        /// The unsigned cast keeps the elapsed time right across the wrap of the tick count.
+        /// </summary>
+        public static bool CachedTimeIsUp(int startTick, int millisecond)
+        {
+            UInt32 timeElapsed = (UInt32)(CachedTickCount - startTick);
+            return timeElapsed >= millisecond;
+        }
+
+        /// <summary>
+        /// Nothing is held between reads (see CachedTickCount), so there is nothing to refresh.
+        /// </summary>
+        public static void RefreshCachedEnvironment()
+        {
         }
 
         /// <summary>

@@ -6,11 +6,10 @@ using System.Net.Sockets;
 using System.Text;
 using ZalmeMex.Can;
 using ZalmeMex.ModbusDevice;
-using ZalmeMex.Output;
-using ZalmeMex.Part;
 using ZalmeMex.TimeLib;
 using ZalmeMex.Modbus.Device;
 using ZalmeMex.Elements;
+using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.Monitoring
 {

@@ -33,7 +33,7 @@ namespace Alpha.CompasEmulator
         {
             // for pc emulator:
             ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(AcceptAllCertifications);
-            PlatformMgr.CompasMode = CompasMode.PcEmulator;
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
 
             // Two emulated CAN channels, numbered 0 and 1.
             var canDrivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };

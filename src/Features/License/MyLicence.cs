@@ -11,9 +11,10 @@ using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Features.License;
 
 
-namespace ZalmeMex.Features.License
+namespace ZalmeMex.Registration
 {
     /// <summary>
     /// Keeps the set of enabled options, which is rebuilt from the license key files found in the
@@ -63,7 +64,7 @@ namespace ZalmeMex.Features.License
                     strb.Append("<td>" + lk.MacAddress + "</td>");
                     // Validity is evaluated against the current MAC address every time the table
                     // is rendered.
-                    strb.Append("<td>" + lk.IsValid(CompasGlobals.NetworkConfig.MacAddressString) + "</td>");
+                    strb.Append("<td>" + lk.Valid + "</td>");
                     strb.Append ("</tr>");
                 }
             strb.Append ("</tbody></table>");
@@ -137,11 +138,19 @@ namespace ZalmeMex.Features.License
         }
 
         /// <summary>
+        /// The option of the enum is the licence of the same name (SomeEnum.LicOptionsToString).
+        /// </summary>
+        public bool HasOption(SomeEnum.LicOptions aLicOption)
+        {
+            return HasOption(LicInfo.LicInfos[SomeEnum.LicOptionsToString(aLicOption)]);
+        }
+
+        /// <summary>
         /// Does nothing outside the two emulator modes, and never adds an option twice.
         /// </summary>
         internal void AddOptionForEmulatorMode(LicInfo option)
         {
-            if (PlatformMgr.CompasMode == CompasMode.PcEmulator || PlatformMgr.CompasMode == CompasMode.CfEmulator)
+            if (CompasStaticVars.CompasMode == CompasMode.PcEmulator || CompasStaticVars.CompasMode == CompasMode.CfEmulator)
             {
                 if (!_listOptions.Contains(option))
                     _listOptions.Add(option);
@@ -230,8 +239,8 @@ namespace ZalmeMex.Features.License
 
             try{
 
-                var licenseFiles = GetLicenceFile(CompasGlobals.FileMgr.GetFullPathUser ("\\"));
-                licenseFiles.AddRange(GetLicenceFile(CompasGlobals.FileMgr.GetFullPath ("\\factory\\")));
+                var licenseFiles = GetLicenceFile(CompasStaticVars.FlashPath + "\\user");
+                licenseFiles.AddRange(GetLicenceFile(CompasStaticVars.FlashPath + "\\factory"));
 
                 foreach (var file in licenseFiles)
                 {
@@ -239,7 +248,7 @@ namespace ZalmeMex.Features.License
                     // still load.
                     try
                     {
-                        var licenceKey = new LicenseKey(file);
+                        var licenceKey = new LicenseKey(file, CompasGlobals.NetConnection.MacAddressString);
                         _licenseKeys.Add(licenceKey);
                     }
                     catch (Exception e)
@@ -261,22 +270,20 @@ namespace ZalmeMex.Features.License
             // With no key files at all, the default options depend on the platform mode and the
             // board, instead of on any key.
             if(_licenseKeys.Count == 0){
-                if(PlatformMgr.CompasMode != default(CompasMode)){
+                if(CompasStaticVars.CompasMode != default(CompasMode)){
                     AddLicIfNotExist (LicInfo.Battery);
                     AddLicIfNotExist (LicInfo.Asset);
                     AddLicIfNotExist (LicInfo.Ultimate);
-                }else if(PlatformMgr.TheSomBoard == default(TheSomBoard)){
+                }else if(CompasStaticVars.ThePXA == CompasStaticVars.PXA.PXA270){
                     AddLicIfNotExist (LicInfo.Gold);
                 }
             }else{
                 // Only keys that match this controller's MAC address contribute options.
                 foreach(var key in _licenseKeys){
-                    if(key.IsValid(CompasGlobals.NetworkConfig.MacAddressString))
+                    if(key.Valid)
                         AddOptions (key.Options);
                 }
             }
-            // Features are asked to update so that they see the new option set.
-            CompasGlobals.FeatureMgr.RequestFeatureUpdate();
 
         }
         public void BindDa11(Equipment bindedEqu){

@@ -1,10 +1,10 @@
 using System;
+using ZalmeMex.Monitoring;
 
-namespace ZalmeMex.Features.Time
+namespace ZalmeMex.TimeLib
 {
     /// <summary>
-    /// Measures a timeout against the cached tick count, so it advances only as often as
-    /// TimeMgr.RefreshCachedEnvironment runs.
+    /// Measures a timeout against the tick count of CompasStaticVars.
     /// </summary>
     public class WaitForTicks
     {
@@ -24,7 +24,7 @@ namespace ZalmeMex.Features.Time
                 throw new ArgumentOutOfRangeException("time", "Cannot wait for more than Int32.MaxValue milliseconds");
             }
             _maxTicks = (UInt32)totalMilliseconds;
-            _startTicks = TimeMgr.CachedTickCount;
+            _startTicks = CompasStaticVars.CachedTickCount;
         }
 
         public bool TimeIsUp
@@ -32,7 +32,7 @@ namespace ZalmeMex.Features.Time
             get
             {
                 // The unsigned cast keeps the elapsed time correct across the tick-count wrap.
-                UInt32 passedTime = (UInt32)(TimeMgr.CachedTickCount - _startTicks);
+                UInt32 passedTime = (UInt32)(CompasStaticVars.CachedTickCount - _startTicks);
                 return passedTime >= _maxTicks;
             }
         }

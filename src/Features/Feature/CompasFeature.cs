@@ -1,0 +1,137 @@
+using ZalmeMex.Features.Log;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.Features.Feature
+{
+    /// <summary>
+    /// Base of one feature of the controller: it is initialised once (InitFeatureAndSetDone), told
+    /// when every feature is up (AfterAllFeaturesStarted) and stopped at the end. Each feature may
+    /// keep its own log (InitLogger, Logger).
+    /// </summary>
+    public abstract class CompasFeature : ICompasFeature, IHaveMyLogger
+    {
+        private readonly CompasGlobals _compasGlobals;
+        private readonly string _featureName;
+        private CircularLog _logger;
+
+        /// <summary>
+        /// Features this one needs; they are initialised before it.
+        /// </summary>
+        public readonly CompasFeature[] Dependencies;
+
+        protected CompasFeature(CompasGlobals compasGlobals, string featureName, CompasFeature[] dependencies)
+        {
+            _compasGlobals = compasGlobals;
+            _featureName = featureName;
+            Dependencies = dependencies;
+        }
+
+        protected CompasFeature(CompasGlobals compasGlobals, string featureName)
+            : this(compasGlobals, featureName, null)
+        {
+        }
+
+        public CompasGlobals CompasGlobals
+        {
+            get { return _compasGlobals; }
+        }
+
+        public string FeatureName
+        {
+            get { return _featureName; }
+        }
+
+        public bool InitDone { get; private set; }
+
+        public bool OnAllFeaturesStartedDone { get; private set; }
+
+        public bool IsExtensionFeature { get; set; }
+
+        public string ExtensionArguments { get; set; }
+
+        /// <summary>
+        /// Until InitLogger is called, the feature logs under its own name with room for 100
+        /// entries.
+        /// </summary>
+        public CircularLog Logger
+        {
+            get
+            {
+                if (_logger == null)
+                {
+                    _logger = new CircularLog(_featureName, 100);
+                }
+                return _logger;
+            }
+        }
+
+        protected void InitLogger(string name, int size)
+        {
+            _logger = new CircularLog(name, size);
+        }
+
+        public abstract string FeatureDescription();
+
+        protected virtual void InitFeature()
+        {
+        }
+
+        protected virtual void OnAllFeaturesStarted()
+        {
+        }
+
+        protected virtual void StopFeature()
+        {
+        }
+
+        /// <summary>
+        /// Runs InitFeature once; dependencies not yet initialised are initialised first.
+        /// </summary>
+        public void InitFeatureAndSetDone()
+        {
+            if (InitDone)
+            {
+                return;
+            }
+            if (Dependencies != null)
+            {
+                foreach (CompasFeature dependency in Dependencies)
+                {
+                    if (dependency != null)
+                    {
+                        dependency.InitFeatureAndSetDone();
+                    }
+                }
+            }
+            InitFeature();
+            InitDone = true;
+        }
+
+        public void AfterAllFeaturesStarted()
+        {
+            if (OnAllFeaturesStartedDone)
+            {
+                return;
+            }
+            OnAllFeaturesStarted();
+            OnAllFeaturesStartedDone = true;
+        }
+
+        public virtual void Stop()
+        {
+            StopFeature();
+        }
+
+        public string GetFeatureInfoString()
+        {
+            return _featureName + ": " + FeatureDescription();
+        }
+
+        public string GetFeatureContentString()
+        {
+            var text = new System.Text.StringBuilder();
+            Logger.AppendTextDebug(text);
+            return text.ToString();
+        }
+    }
+}
