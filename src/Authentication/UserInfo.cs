@@ -1,4 +1,3 @@
-using System;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -23,9 +22,9 @@ namespace ZalmeMex.Authentication
             Username = username;
             Password = password;
             EncPassword = password;
-            lock (Authenticator.Md5)
+            using (MD5 md5 = MD5.Create())
             {
-                Hash = Authenticator.Md5.ComputeHash(Authenticator.Encoding.GetBytes(password));
+                Hash = md5.ComputeHash(new UTF8Encoding(false, false).GetBytes(password));
             }
         }
 
@@ -34,7 +33,12 @@ namespace ZalmeMex.Authentication
         /// </summary>
         public void SetHashAndResetPassword(string hexHash)
         {
-            Hash = Authenticator.HexToBytes(hexHash);
+            var hash = new byte[hexHash.Length / 2];
+            for (int i = 0; i < hash.Length; i++)
+            {
+                hash[i] = byte.Parse(hexHash.Substring(2 * i, 2), System.Globalization.NumberStyles.HexNumber);
+            }
+            Hash = hash;
             Password = "";
             EncPassword = "";
         }
