@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 namespace ZalmeMex.ChangeLog
 {
 	/// <summary>
@@ -26,6 +27,25 @@ namespace ZalmeMex.ChangeLog
 			InitializeChangeLog();
 		}
 		#endregion
+
+		/// <summary>
+		/// Writes the change log as an HTML table, newest release first, one row per change.
+		/// </summary>
+		public static void AppendChangesHtml(StringBuilder html)
+		{
+			var changes = new Changes();
+			html.Append("<table class='table table-condensed'><tbody>");
+			html.Append("<tr><th>Version</th><th>Date</th><th>Type</th><th>Change</th></tr>");
+			for (int i = changes.ListOfChanges.Count - 1; i >= 0; i--)
+			{
+				Change change = changes.ListOfChanges[i];
+				html.Append("<tr><td>" + change.Version.Version + " " + change.Version.Reference + (change.Version.Comment != "" ? " (" + change.Version.Comment + ")" : "") + "</td>");
+				html.Append("<td>" + change.Version.Date.ToString("yyyy-MM-dd") + "</td>");
+				html.Append("<td>" + change.Type + "</td>");
+				html.Append("<td>" + System.Web.HttpUtility.HtmlEncode(change.Text) + "</td></tr>");
+			}
+			html.Append("</tbody></table>");
+		}
 		
 		#region Initial
 		/// <summary>

@@ -1,3 +1,5 @@
+using System.IO.Abstractions;
+
 namespace ZalmeMex.CustLibs.SystemIOAbstractions
 {
 	/// <summary>
