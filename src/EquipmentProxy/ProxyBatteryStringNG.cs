@@ -6,7 +6,7 @@ using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.SerialBus;

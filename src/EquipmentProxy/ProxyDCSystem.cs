@@ -1,40 +1,19 @@
 using System.Collections.Generic;
 
-using ZalmeMex.Configuration;
 using ZalmeMex.Elements;
-using ZalmeMex.ElementsServices;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Profiles;
-using ZalmeMex.Protocol;
-using ZalmeMex.Protocol.Protocol;
-using ZalmeMex.Statistics;
-using ZalmeMex.SystemUtilities;
-using ZalmeMex.StringStuff;
-using ZalmeMex.Resources;
-using ZalmeMex.Protocol.Protocol.Message;
-using ZalmeMex.Protocol.Protocol.Message.Policy;
-using ZalmeMex.Monitoring.Alarms;
-using ZalmeMex.PostApplicationEvent.EventDef;
-using ZalmeMex.Storage;
-using ZalmeMex.CommandRecordEF;
-using ZalmeMex.StorageEFServices;
-using ZalmeMex.ModbusTCP.ModbusServer;
-using ZalmeMex.CAN.NetAPI;
-using ZalmeMex.CAN.NetComInterface;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Modbus.Data;
-using ZalmeMex.InventoryManager;
-using ZalmeMex.Monitoring.History;
 
 
 
 namespace ZalmeMex.EquipmentProxy
 {
-    public class ProxyDCSystem :  ProxyEquipment
+    public class ProxyDcSystem :  ProxyEquipment
     {
 
-        public Equipments.DCSystem MyDCSystem;
+        public Equipments.DcSystem MyDcSystem;
 
 
         /// <summary>
@@ -49,16 +28,16 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
-        /// The guard checks BindedEqu but reads MyDCSystem; both are the same object once the
+        /// The guard checks BindedEqu but reads MyDcSystem; both are the same object once the
         /// constructor has run.
         /// </summary>
-        public List<VodEntry> ListVodDCSystem
+        public List<VodEntry> ListVodDcSystem
         {
             get
             {
                 if (this.BindedEqu != null)
                 {
-                    return this.MyDCSystem.ListVodDCSystem;
+                    return this.MyDcSystem.ListVodDcSystem;
                 }
 
                 return null;
@@ -67,16 +46,16 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
-        /// The base constructor binds the equipment before MyDCSystem is assigned, so any code it
-        /// runs sees MyDCSystem as null.
+        /// The base constructor binds the equipment before MyDcSystem is assigned, so any code it
+        /// runs sees MyDcSystem as null.
         /// </summary>
-        public ProxyDCSystem(DCSystem dcsystem):base(dcsystem)
+        public ProxyDcSystem(DcSystem dcsystem):base(dcsystem)
         {
 
             this.FirstRectNodeID = 1;
             this.LastRectNodeID = 100;
 
-            MyDCSystem = dcsystem;
+            MyDcSystem = dcsystem;
 
         }
 
@@ -85,7 +64,7 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         public Dictionary<uint, Rectifier> DicoOfRectifiers
         {
-            get { return this.MyDCSystem.DicoOfRectifiers; }
+            get { return this.MyDcSystem.DicoOfRectifiers; }
         }
 
     }

@@ -4,11 +4,9 @@ using System.Windows.Forms;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
-using ZalmeMex.ListOfProtocolItems;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
 
-using Alpha.Cngs.Abstraction;
 
 namespace ZalmeMex.EquipmentProxy
 {

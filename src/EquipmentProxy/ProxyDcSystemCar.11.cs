@@ -3,30 +3,15 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Cans;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Registration;
-using ZalmeMex.Registers;
 using ZalmeMex.Strings;
-using ZalmeMex.Tests;
-using ZalmeMex.Utils;
-using ZalmeMex.Values;
-using ZalmeMex.EntryImp;
-using ZalmeMex.Dcs;
-using ZalmeMex.Mss;
 using ZalmeMex.Entry;
 using ElmtStrType = ZalmeMex.Elements.ElementValueStringDescription.StringType;
 using ValStrType = ZalmeMex.IntValStrings.StringType;
-using ZalmeMex.CanOpen.Em1;
-using ZalmeMex.CanOpen.Hmi2;
-using ZalmeMex.CanOpen.Sensors;
-using ZalmeMex.State;
-using ZalmeMex.Client.Open.Js;
-using ZalmeMex.Requests;
-using ZalmeMex.Availabilities;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,11 +1,9 @@
 using System;
 using ZalmeMex.Elements;
-using ZalmeMex.EquipmentProxiesLib;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Services;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy

@@ -4,13 +4,9 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Enum;
-using ZalmeMex.Globals;
 using ZalmeMex.Helpers;
-using ZalmeMex.IHM;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.RemoteElements;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy

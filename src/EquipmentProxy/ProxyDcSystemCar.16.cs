@@ -1,5 +1,4 @@
 using System;
-using ZalmeMex.Model;
 using System.Windows.Forms;
 using System.Security.AccessControl;
 using ZalmeMex.Monitoring;

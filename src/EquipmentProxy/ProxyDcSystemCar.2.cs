@@ -3,28 +3,18 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Lib;
-using ZalmeMex.Storage;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using System.Diagnostics;
 using ZalmeMex.Elements;
 using ZalmeMex.Models;
-using ZalmeMex.MonitoringLogic;
 using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Entry;
-using ZalmeMex.Storage.Egs;
 using ZalmeMex.Strings;
-using ZalmeMex.TimeLib;
-using ZalmeMex.Licensing;
 using ZalmeMex.Registration;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Genes.TestItem;
-using ZalmeMex.Genes.CanOpen;
-using ZalmeMex.Are;
-using ZalmeMex.Sqlite;
+using static ZalmeMex.Elements.SomeEnum;
 #endregion
 
 namespace ZalmeMex.EquipmentProxy

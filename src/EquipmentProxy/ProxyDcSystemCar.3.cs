@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.Alarms;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
-using ZalmeMex.Equipments.Batteries;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Plc;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
-using ZalmeMex.TimeLib;
-using Alpha.Enum;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,13 +1,8 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Globals;
 using ZalmeMex.Models;
-using ZalmeMex.Nodes;
 using ZalmeMex.Entry;
 using ZalmeMex.Strings;
-using ZalmeMex.Tools;
-using ZalmeMex.Tools.Buffers;
-using ZalmeMex.Tools.IO;
 using System.Runtime.CompilerServices;
 
 namespace ZalmeMex.EquipmentProxy

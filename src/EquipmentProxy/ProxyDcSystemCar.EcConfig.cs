@@ -1,25 +1,11 @@
 using System;
 using System.Runtime.CompilerServices;
-using Alpha.Common;
-using Alpha.Common.Names;
-using ZalmeMex.ComNetwork.Cn2Dlib.Frames;
-using ZalmeMex.ComNetwork.Cn2Dlib.Sgi;
-using ZalmeMex.ComNetwork.Cn2DProtocolV1;
 using ZalmeMex.Elements;
-using ZalmeMex.Entities;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
-using ZalmeMex.Graph;
 using ZalmeMex.Models;
-using ZalmeMex.Plugins.OfferMngr;
 using ZalmeMex.Registration;
-using ZalmeMex.Static;
-using ZalmeMex.static_pkg;
 using ZalmeMex.Strings;
-using ZalmeMex.Systems;
-using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
-using AlphaNameSpace;
-using ZalmeMex.Replay;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,27 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Binary;
-using ZalmeMex.CAB;
 using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.CanOpen.VodEntry;
-using ZalmeMex.Configuration;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Equipments.Battery;
-using ZalmeMex.Equipments.Sensors;
-using ZalmeMex.Equipments.SiteManagers;
 using ZalmeMex.EquLinkables.Ixdefen;
-using ZalmeMex.EquLinkables.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.ExpressionEvaluation;
-using ZalmeMex.HardwareInterface;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.TimeLib;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.EquipmentProxy {
 	public partial class ProxyDcSystemCar : ProxyDcSystem {

@@ -8,9 +8,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.Use;
 using ZalmeMex.ExpressionEvaluation;
-using ZalmeMex.Debug;
 
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,6 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Models;
 using System.Windows.Forms;
-using ZalmeMex.General;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 

@@ -4,7 +4,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
-using ZalmeMex.Valuables;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -6,17 +6,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Can;
-using ZalmeMex.CanOpen.Master;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Debug;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.EquipmentProxyInterfaces;
-using ZalmeMex.Records;
-using ZalmeMex.RecordsActions;
 using ZalmeMex.Registration;
-using ZalmeMex.TimeLib;
 
 using ZalmeMex.Strings;
 

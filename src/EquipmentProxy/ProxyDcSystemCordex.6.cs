@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.CanOpen;
-using ZalmeMex.Elements.AlarmLogic;
 using ZalmeMex.Monitoring;
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Alarms;
 using ZalmeMex.Equipments;
-using ZalmeMex.Exchangers;
 using ZalmeMex.Elements;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;

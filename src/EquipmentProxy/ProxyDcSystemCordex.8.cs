@@ -2,15 +2,10 @@ using System;
 using System.Runtime.CompilerServices;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
-using ZalmeMex.General;
-using ZalmeMex.GeneralProxy;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.Battery;
-using ZalmeMex.Monitoring.Events;
-using ZalmeMex.Monitoring.SlowTasks.Cordex;
 namespace ZalmeMex.EquipmentProxy {
 public partial class ProxyDcSystemCordex : ProxyDcSystem {
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,13 +1,9 @@
 namespace ZalmeMex.EquipmentProxy {
-	using ZalmeMex.Alarms;
 	using ZalmeMex.CStr;
 	using ZalmeMex.EquipmentBase;
 	using ZalmeMex.Features.CanOpen;
-	using ZalmeMex.Infra.Base;
 	using ZalmeMex.Features.CanOpen.OdEntries;
 	using ZalmeMex.Features.ModbusAgent;
-	using ZalmeMex.Files;
-	using ZalmeMex.Infra.Util;
 	using ZalmeMex.Models;
 
 	using System;
@@ -15,12 +11,7 @@ namespace ZalmeMex.EquipmentProxy {
 	using System.Windows.Forms;
 
 	using ZalmeMex.Elements;
-	using ZalmeMex.Elements.SomeEnum;
-	using Features.Html.HtmlV2Wizards;
-	using Features.Platform;
-	using Abstractions;
-	using Features.License;
-	using Features.Time;
+	using static ZalmeMex.Elements.SomeEnum;
 	using ZalmeMex.Entry; 
 	using ZalmeMex.Equipments;
 	using ZalmeMex.Features.Strings;

@@ -2,22 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using ZalmeMex.Abstractions;
-using ZalmeMex.Abstractions.CompasHelpers;
-using ZalmeMex.CompasSpecificRequirements;
 using ZalmeMex.Devices;
-using ZalmeMex.Devices.CanOpen.Landatra.Adio;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Strings.Files;
 using ZalmeMex.Features.Time;
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -11,7 +11,6 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Tools;
 
 namespace ZalmeMex.EquipmentProxy
 {

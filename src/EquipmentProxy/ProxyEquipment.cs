@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZalmeMex.DB;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation;
 

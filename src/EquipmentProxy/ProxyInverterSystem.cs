@@ -1,25 +1,11 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Utils;
-using ZalmeMex.Utils.Database;
-using ZalmeMex.Utils.Files;
-using ZalmeMex.Utils.Logging.LogFile;
-using Alpha.Obvoza.Compas.Elements;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Databases.DB_Solar;
-using ZalmeMex.Features.LiveIndexChanger;
-using ZalmeMex.Linker;
 using ZalmeMex.CStr;
-using Alpha.Obvoza.Elements.CustomSave;
-using Alpha.Obvoza.Linker;
 
 
-using ZalmeMex.Boot;
 using ZalmeMex.Equipments;
-using ZalmeMex.SideFileManager;
-using ZalmeMex.UserControls.FlexTable;
-using Alpha.Obvoza.Compas.Elements.CustomElements;
 
 
 

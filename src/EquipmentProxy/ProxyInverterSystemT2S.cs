@@ -1,7 +1,6 @@
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Modbus.Maps.T2SSystem;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -3,7 +3,6 @@ using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Commands;
 using ZalmeMex.Equipments;
 
 

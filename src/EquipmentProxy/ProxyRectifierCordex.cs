@@ -89,7 +89,7 @@ namespace ZalmeMex.EquipmentProxy
         /// Gets the proxy of the DC System containing the rectifier.
         /// </summary>
         /// <value>The proxy DC.</value>
-        public ProxyDCSystemCordex ProxyDcCor { get { return MyRectifier.MyDCSystem.ProxyDCSystemCor; } }
+        public ProxyDcSystemCordex ProxyDcCor { get { return MyRectifier.MyDCSystem.ProxyDCSystemCor; } }
 
         /// <summary>
         /// The rectifier CAN Node

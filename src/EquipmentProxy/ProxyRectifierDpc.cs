@@ -3,11 +3,7 @@ using ZalmeMex.Strings;
 using ZalmeMex.Dpc;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
-using ZalmeMex.Threading;
-using ZalmeMex.Logger;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Utils;
-using ZalmeMex.Entry.BooleanTransform;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using ZalmeMex.Equipments;
-using ZalmeMex.ComProtocols;
 using ZalmeMex.Entry;
 using ZalmeMex.Elements;
-using ZalmeMex.CanOpen.Messages;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.CanOpen.Agents;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,14 +1,10 @@
 using System.Collections.Generic;
-using ZalmeMex.Alarms;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
-using ZalmeMex.EquipmentInstances;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.Controls;
 using ZalmeMex.Entry;
-using ZalmeMex.FileAcces;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -2,9 +2,7 @@ using System;
 using System.Windows.Forms;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Protocols;
 using ZalmeMex.Elements;
-using ZalmeMex.Managers;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,6 +1,5 @@
 using System;
 
-using Alpha.Cngs.Abstraction;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Helpers;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Articles;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
@@ -9,7 +8,6 @@ using ZalmeMex.EquLinkables;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
-using ZalmeMex.Resources.Strings;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy

@@ -9,11 +9,8 @@ using ZalmeMex.Equipments;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Network;
 using ZalmeMex.Registration;
-using ZalmeMex.RunTime;
 using ZalmeMex.Strings;
-using ZalmeMex.TimeLib;
 
 namespace ZalmeMex.EquipmentProxy
 {

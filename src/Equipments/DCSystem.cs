@@ -20,15 +20,15 @@ namespace ZalmeMex.Equipments
         public Dictionary<uint, BatteryString> DicoOfBattery;
         public List<VodEntry> ListVodDCSystem;
 
-        private ProxyDCSystemCAR _proxyDCSystemCar;
-        private ProxyDCSystemCordex _proxyDCSystemCor;
-        private ProxyDCSystemCXC _proxyDcSystemCxc;
+        private ProxyDcSystemCar _proxyDCSystemCar;
+        private ProxyDcSystemCordex _proxyDCSystemCor;
+        private ProxyDcSystemCxc _proxyDcSystemCxc;
 
         #region ProxyDCSystemCar Automatic handling
 
         public uint _tableEventMaxLengthByRectifier;
 
-        public ProxyDCSystemCAR ProxyDCSystemCar
+        public ProxyDcSystemCar ProxyDCSystemCar
         {
             get
             { return _proxyDCSystemCar; }
@@ -40,14 +40,14 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public void CheckProxyCar()
         {
-            if (_proxyDCSystemCar == null) _proxyDCSystemCar = new ProxyDCSystemCAR(this);
+            if (_proxyDCSystemCar == null) _proxyDCSystemCar = new ProxyDcSystemCar(this);
         }
 
         #endregion
 
         #region ProxyDCSystemCor Automatic handling
 
-        public ProxyDCSystemCordex ProxyDCSystemCor
+        public ProxyDcSystemCordex ProxyDCSystemCor
         {
             get
             { return _proxyDCSystemCor; }
@@ -55,14 +55,14 @@ namespace ZalmeMex.Equipments
 
         public void CheckProxyCordex()
         {
-            if (_proxyDCSystemCor == null) _proxyDCSystemCor = new ProxyDCSystemCordex(this);
+            if (_proxyDCSystemCor == null) _proxyDCSystemCor = new ProxyDcSystemCordex(this);
         }
 
         #endregion
 
         #region ProxyDCSystemCxc Automatic handling
 
-        public ProxyDCSystemCXC ProxyDcSystemCxc
+        public ProxyDcSystemCxc ProxyDcSystemCxc
         {
             get
             { return _proxyDcSystemCxc; }
@@ -70,7 +70,7 @@ namespace ZalmeMex.Equipments
 
         public void CheckProxyCxc()
         {
-            if (_proxyDcSystemCxc == null) _proxyDcSystemCxc = new ProxyDCSystemCXC(this);
+            if (_proxyDcSystemCxc == null) _proxyDcSystemCxc = new ProxyDcSystemCxc(this);
         }
 
         #endregion
@@ -110,12 +110,12 @@ namespace ZalmeMex.Equipments
                 // An MCU that is neither in codec mode nor assigned as a slave becomes the master.
                 if ((newmcu.CodcMode.Value != (uint)NodeMCU.CodcModeSystem.SYSTEM_WITH_CODEC && !newmcu.IsAssignedAsSlave)) // will be true if NOT codc and if not new slave device
                 {
-                    _proxyDCSystemCar.InitWithNodeMCU(newmcu);
+                    _proxyDCSystemCar.InitWithNodeMcu(newmcu);
                     
                     return true;
                 }
-                else if (_proxyDCSystemCar.MyNodeMCUMaster != null &&
-                         newmcu.MyNodeId == _proxyDCSystemCar.MyNodeMCUMaster.MyNodeId + 1 + _proxyDCSystemCar.MyNodesMCUSlave.Count)
+                else if (_proxyDCSystemCar.MyNodeMcuMaster != null &&
+                         newmcu.MyNodeId == _proxyDCSystemCar.MyNodeMcuMaster.MyNodeId + 1 + _proxyDCSystemCar.MyNodesMcuSlave.Count)
                 {
                     // Slaves must arrive in consecutive node ids after the master. With master id
                     // 10 and two slaves already added, only id 13 is accepted. Any other MCU falls
@@ -147,7 +147,7 @@ namespace ZalmeMex.Equipments
                 var dcsys = (SnmpDeviceCXCForDCSystem)devNew;
                 CheckProxyCxc();
                 // After this init, the CXC case still reaches the final return false.
-                _proxyDcSystemCxc.InitWithCXC(dcsys);
+                _proxyDcSystemCxc.InitWithCxc(dcsys);
             }
 
             return false;

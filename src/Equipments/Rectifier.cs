@@ -10,9 +10,9 @@ namespace ZalmeMex.Equipments
     public partial class Rectifier : Equipment
     {
         public DCSystem MyDCSystem;
-        ProxyRectifierCAR _proxyRectifierCar = null;
+        ProxyRectifierCar _proxyRectifierCar = null;
         ProxyRectifierCordex _proxyRectifierCordex = null;
-        public ProxyRectifierCAR ProxyRectifierCar { get { return _proxyRectifierCar; } }
+        public ProxyRectifierCar ProxyRectifierCar { get { return _proxyRectifierCar; } }
         public ProxyRectifierCordex ProxyRectifierCordex { get { return _proxyRectifierCordex; } }
         
         /// <summary>
@@ -116,7 +116,7 @@ namespace ZalmeMex.Equipments
         {
             if (ProxyRectifierCar == null)
             {
-                _proxyRectifierCar = new ProxyRectifierCAR(this);
+                _proxyRectifierCar = new ProxyRectifierCar(this);
             }
         }
     }
