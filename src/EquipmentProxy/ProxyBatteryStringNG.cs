@@ -11,6 +11,7 @@ using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

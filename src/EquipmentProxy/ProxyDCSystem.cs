@@ -5,6 +5,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Modbus.Data;
+using ZalmeMex.Features.CanOpen.OdEntries;
 
 
 

@@ -1,7 +1,7 @@
 
 namespace ZalmeMex.EquipmentProxy
 {
-	public partial class ProxyDcSystemCordex : ProxyDcSystem
+	public partial class ProxyDCSystemCordex : ProxyDCSystem
 	{
 		/// <summary>
 		/// Returns 0 both when the alarm is unknown and when it is mapped to relay 0, so callers
@@ -29,6 +29,41 @@ namespace ZalmeMex.EquipmentProxy
 				if (DicoOfRectifiers.ContainsKey(rectId)) { return DicoOfRectifiers[rectId].ProxyRectifierCordex.OutputCurrent; }
 				return 0;
 			} catch (System.Exception) { return 0; }
+		}
+
+		public enum LoadShareState
+		{
+			Done,
+			RequestingCurrentUpdate,
+		}
+
+		public struct Battery
+		{
+			public float Current;
+			public float Power;
+			public float Temperature;
+		}
+
+		public struct Output
+		{
+			public float Voltage;
+			public float Current;
+			public float CurrentPhase0;
+			public float CurrentPhase1;
+			public float CurrentPhase2;
+			public float CurrentPhase3;
+			public float CurrentMax;
+			public float CurrentMaxNominal;
+			public float CurrentMaxNominalOnlyActive;
+			public float Power;
+			public float PowerPhase0;
+			public float PowerPhase1;
+			public float PowerPhase2;
+			public float PowerPhase3;
+			public float PowerMax;
+			public float PowerMaxNominal;
+			public float PowerLoad;
+			public float CurrentLoad;
 		}
 	}
 }

@@ -4,6 +4,7 @@ using ZalmeMex.Strings;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

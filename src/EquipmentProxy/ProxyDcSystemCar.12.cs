@@ -1,5 +1,6 @@
 using ZalmeMex.CanOpen;
 using ZalmeMex.Models;
+using ZalmeMex.Features.CanOpen.OdEntries;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -11,7 +11,7 @@ namespace ZalmeMex.EquipmentProxy
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         /// <summary>
-        /// Store FloatParamConfigUBusHigh property on the DCSystemModel
+        /// Store FloatParamConfigUBusHigh property on the DcSystemModel
         /// </summary>
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         SomeEnum.SetValueCode SetVbusHigh(string value)
@@ -97,7 +97,7 @@ namespace ZalmeMex.EquipmentProxy
             // the NiMH link unchanged.
             if (value == CStr.DcSyst.LeadAcid.Str)
             {
-                this._sysModel.MyBatteryType = DCSystemModel.BatteryType.LeadAcid;
+                this._sysModel.MyBatteryType = DcSystemModel.BatteryType.LeadAcid;
                 // Moving to lead-acid releases the NiMH link only if one exists, so setting
                 // lead-acid twice in a row does nothing on the second call.
                 if (linkableNiMh != null)
@@ -113,7 +113,7 @@ namespace ZalmeMex.EquipmentProxy
             }
             if (value == CStr.DcSyst.NiMH.Str)
             {
-                this._sysModel.MyBatteryType = DCSystemModel.BatteryType.NiMh;
+                this._sysModel.MyBatteryType = DcSystemModel.BatteryType.NiMh;
                 // The link is created only when none exists, so repeated NiMH selections never
                 // stack a second link on the same equipment.
                 if (linkableNiMh == null)
@@ -201,7 +201,7 @@ namespace ZalmeMex.EquipmentProxy
             // case-sensitive substring match. The stored value is the model name, not the input,
             // so "XYZ-1 rev2" stores "XYZ-1". If one model name contains another, the result
             // depends on the dictionary's enumeration order.
-            foreach (RectifierModel rectModel in RectifierModel.ListOfRectifierModels.Values)
+            foreach (RectifierModel rectModel in Models.RectifierModel.ListOfRectifierModels.Values)
             {
                 if (value.IndexOf(rectModel.Name, StringComparison.Ordinal) != -1)
                 {

@@ -15,6 +15,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.Strings;
 using ZalmeMex.Registration;
 using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.Time;
 #endregion
 
 namespace ZalmeMex.EquipmentProxy
@@ -29,7 +31,7 @@ namespace ZalmeMex.EquipmentProxy
         {
 			MyNodesMcuSlave = new List<NodeMcu>();
 
-            _sysModel = DCSystemModel.DCSystem4X850W;
+            _sysModel = DcSystemModel.DcSystem4X850W;
 
             // Until InitConfig knows the controller, defaults are one rack of 6 rectifiers, all
             // present. The rectifier model is set to be detected.
@@ -284,11 +286,11 @@ namespace ZalmeMex.EquipmentProxy
             // The current state is kept as previous before the reset. String 2 is reset only when
             // multiple strings are supported. Local states change even when no master node exists.
             _myPreviousBatteryTestState = _myBatteryTestState;
-            _myBatteryTestState = BatteryTestState.NeverTested;
+            _myBatteryTestState = SomeEnum.BatteryTestState.NeverTested;
             if (ProxyOptions.SupportMultipleString)
             {
                 _myPreviousBatteryTestState2 = _myBatteryTestState2;
-                _myBatteryTestState2 = BatteryTestState.NeverTested;
+                _myBatteryTestState2 = SomeEnum.BatteryTestState.NeverTested;
             }
 
             if (MyNodeMcuMaster == null)
@@ -355,8 +357,8 @@ namespace ZalmeMex.EquipmentProxy
 
             if (McuModel == PellaNors.MCU1848M6)
             {
-                TheRectifierModel = RectifierModel.CAR1848TN;
-                _sysModel = DCSystemModel.DCSystem6X1800W;
+                TheRectifierModel = Models.RectifierModel.CAR1848TN;
+                _sysModel = DcSystemModel.DcSystem6X1800W;
                 ManageRemoteWithAnalog = true;
             }
             else if (McuModel == PellaNors.MCU_1X6 || McuModel == PellaNors.MCU_1X6M3)
@@ -365,13 +367,13 @@ namespace ZalmeMex.EquipmentProxy
                 // selects the 48 V one.
                 if (MyNodeMcuMaster.CfgValue == 1)
                 {
-                    TheRectifierModel = RectifierModel.CAR24V;
-                    _sysModel = DCSystemModel.DCSystem_6X1500W24V;
+                    TheRectifierModel = Models.RectifierModel.CAR24V;
+                    _sysModel = DcSystemModel.DcSystem6X1500W24V;
                 }
                 else
                 {
-                    TheRectifierModel = RectifierModel.CAR1848TN;
-                    _sysModel = DCSystemModel.DCSystem6X1800W;
+                    TheRectifierModel = Models.RectifierModel.CAR1848TN;
+                    _sysModel = DcSystemModel.DcSystem6X1800W;
                 }
 
                 ManageRemoteWithAnalog = true;
@@ -379,8 +381,8 @@ namespace ZalmeMex.EquipmentProxy
             }
 			else if(McuModel  == PellaNors.MCU3048M6)
 			{
-				TheRectifierModel = RectifierModel.CAR2648TN;
-                _sysModel = DCSystemModel.DCSystem6X2600W;
+				TheRectifierModel = Models.RectifierModel.CAR2648TN;
+                _sysModel = DcSystemModel.DcSystem6X2600W;
 
                 if (MyNodeMcuMaster != null)
                 {
@@ -389,61 +391,61 @@ namespace ZalmeMex.EquipmentProxy
 			}
 			else if(McuModel  == PellaNors.MCU1848M3)
 			{
-				TheRectifierModel = RectifierModel.CAR1848TN;
-                _sysModel = DCSystemModel.DCSystem3X1800W;
+				TheRectifierModel = Models.RectifierModel.CAR1848TN;
+                _sysModel = DcSystemModel.DcSystem3X1800W;
                 ManageRemoteWithAnalog = true;
 			}
 			else if(McuModel  == PellaNors.MCU_1X6M3)
 			{
-				TheRectifierModel = RectifierModel.CAR1848TN;
-                _sysModel = DCSystemModel.DCSystem3X1800W;
+				TheRectifierModel = Models.RectifierModel.CAR1848TN;
+                _sysModel = DcSystemModel.DcSystem3X1800W;
                 ManageRemoteWithAnalog = true;
 			}
 			else if(McuModel == PellaNors.MCU30110M6)
 			{
-				TheRectifierModel = RectifierModel.CAR_3KW110V;
-                _sysModel = DCSystemModel.DCSystem_6X3KW110V;
+				TheRectifierModel = Models.RectifierModel.CAR_3KW110V;
+                _sysModel = DcSystemModel.DcSystem6X3Kw110V;
                 ManageRemoteWithAnalog = false;
 			}
             else if (McuModel == PellaNors.MCU3096)
             {
-                TheRectifierModel = RectifierModel.CAR_3KW96V;
-                _sysModel = DCSystemModel.DCSystem_6X3KW96V;
+                TheRectifierModel = Models.RectifierModel.CAR_3KW96V;
+                _sysModel = DcSystemModel.DcSystem6X3Kw96V;
                 ManageRemoteWithAnalog = true;
             }
             else if (McuModel == PellaNors.MCU0024)
             {
-                TheRectifierModel = RectifierModel.CAR24V;
-                _sysModel = DCSystemModel.DCSystem_6X1500W24V;
+                TheRectifierModel = Models.RectifierModel.CAR24V;
+                _sysModel = DcSystemModel.DcSystem6X1500W24V;
                 ManageRemoteWithAnalog = true;
             }
             else if (McuModel == PellaNors.MCU0948M4 || McuModel == PellaNors.MCU0948Dw || McuModel == PellaNors.MCU0948M4NG)
             {
-                TheRectifierModel = RectifierModel.CAR0948TN;
-                _sysModel = DCSystemModel.DCSystem4X850W;
+                TheRectifierModel = Models.RectifierModel.CAR0948TN;
+                _sysModel = DcSystemModel.DcSystem4X850W;
             }
             else if (McuModel == PellaNors.MCU0548M4)
             {
-                TheRectifierModel = RectifierModel.CAR0548TN;
-                _sysModel = DCSystemModel.DCSystem4X500W;
+                TheRectifierModel = Models.RectifierModel.CAR0548TN;
+                _sysModel = DcSystemModel.DcSystem4X500W;
                 ManageRemoteWithAnalog = true;
             }
             else if ((McuModel == PellaNors.MCU0348M4) || (McuModel == PellaNors.MCU0348M4NG))
             {
-                TheRectifierModel = RectifierModel.ECOR0348TN;
-                _sysModel = DCSystemModel.DCSystem250W;
+                TheRectifierModel = Models.RectifierModel.ECOR0348TN;
+                _sysModel = DcSystemModel.DcSystem250W;
                 ManageRemoteWithAnalog = true;
             }
             else if (McuModel == PellaNors.MCU30125)
             {
-                TheRectifierModel = RectifierModel.CAR_3KW110V;
-                _sysModel = DCSystemModel.DCSystem_6X3KW125V;
+                TheRectifierModel = Models.RectifierModel.CAR_3KW110V;
+                _sysModel = DcSystemModel.DcSystem6X3Kw125V;
                 ManageRemoteWithAnalog = true;
             }
             else if (McuModel == PellaNors.Adio12Mcu)
             {
-                TheRectifierModel = RectifierModel.CAR1048TN;
-                _sysModel = DCSystemModel.DCSystem4X850W;
+                TheRectifierModel = Models.RectifierModel.CAR1048TN;
+                _sysModel = DcSystemModel.DcSystem4X850W;
                 if (MyNodeMcuMaster != null)
                 {
                     MyNodeMcuMaster.SetNumberOfAnalogRectifierCurrent(0);
@@ -451,7 +453,7 @@ namespace ZalmeMex.EquipmentProxy
             }
             else if (McuModel == PellaNors.MCU300Vdc)
             {
-                _sysModel = DCSystemModel.DCSystem_6X3KW300V;
+                _sysModel = DcSystemModel.DcSystem6X3Kw300V;
                 _rescueBranchDisconnectionAllowed = false;
                 BindedEqu.AutoRemoveIfAbsent = false;
                 _sysModel.MyConfigTestBat.TestType = Elements.SomeEnum.BatteryTestType.Time;
@@ -459,11 +461,11 @@ namespace ZalmeMex.EquipmentProxy
             else if (McuModel == null)
             {
                 // default to CAR24
-                _sysModel = DCSystemModel.DCSystem_6X1500W24V;
+                _sysModel = DcSystemModel.DcSystem6X1500W24V;
 
                 if (CompasMonitoringGlobals.MyLicense.HasOption(LicInfo.Beldatia))
                 {
-                    _sysModel = DCSystemModel.DcSystem3X1500W53Vto120V;
+                    _sysModel = DcSystemModel.DcSystem3X1500W53Vto120V;
                 }
 
             }

@@ -11,6 +11,8 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Entry;
 using ZalmeMex.Models ;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy {
     public partial class ProxyDcSystemCar : ProxyDcSystem {
@@ -73,7 +75,7 @@ namespace ZalmeMex.EquipmentProxy {
 
                     if ((MyNodeMcuMaster != null) && MyNodeMcuMaster.CoBatteryTestState.Valid) {
 
-                        BatteryTestState batTestState1or1and2or3or4 = BatteryTestState.NeverTested;
+                        BatteryTestState batTestState1or1and2or3or4 = SomeEnum.BatteryTestState.NeverTested;
                         if (lastBatTestOptions == BatTestOptions.None || lastBatTestOptions == BatTestOptions.Bat1) {
                             // The low nibble carries string 1's result and the next nibble string
                             // 2's; e.g. 0x21 gives state 1 for string 1 and state 2 for string 2.
@@ -96,19 +98,19 @@ namespace ZalmeMex.EquipmentProxy {
                 } else {
                     if (_myDcMode == DCMode.BatteryTest) {
                         if (lastBatTestOptions == BatTestOptions.None || lastBatTestOptions == BatTestOptions.Bat1) {
-                            _myBatteryTestState = BatteryTestState.OnGoing;
+                            _myBatteryTestState = SomeEnum.BatteryTestState.OnGoing;
                         } else if (ProxyOptions.McuManage2BatteryStringWith2LvdsAndOneShunt && lastBatTestOptions == BatTestOptions.Bat2) {
-                            _myBatteryTestState2 = BatteryTestState.OnGoing;
+                            _myBatteryTestState2 = SomeEnum.BatteryTestState.OnGoing;
                         }
                     } else {
                         // Leaving test mode without the exit flag being set marks an ongoing test
                         // as cancelled; string 2 is checked only when string 1 was not ongoing.
-                        if (_myBatteryTestState == BatteryTestState.OnGoing) {
-                            _myBatteryTestState = BatteryTestState.FailedCanceled;
+                        if (_myBatteryTestState == SomeEnum.BatteryTestState.OnGoing) {
+                            _myBatteryTestState = SomeEnum.BatteryTestState.FailedCanceled;
 
                         } else {
-                            if (_myBatteryTestState2 == BatteryTestState.OnGoing) {
-                                _myBatteryTestState2 = BatteryTestState.FailedCanceled;
+                            if (_myBatteryTestState2 == SomeEnum.BatteryTestState.OnGoing) {
+                                _myBatteryTestState2 = SomeEnum.BatteryTestState.FailedCanceled;
                             }
 
                         }
@@ -137,7 +139,7 @@ namespace ZalmeMex.EquipmentProxy {
             // The bus voltage setpoint is broadcast by this process only in full-CAN mode without
             // an MCU, and never for the 6X1500W24V model.
             if (!ProxyOptions.ModeWithMcu && ProxyOptions.ModeFullCan) {
-                if (!(_sysModel == DCSystemModel.DCSystem_6X1500W24V))
+                if (!(_sysModel == DcSystemModel.DcSystem6X1500W24V))
                     SendTPdoBusVoltage();
             }
 
@@ -227,8 +229,8 @@ namespace ZalmeMex.EquipmentProxy {
 
             // For time-based tests, ending on timeout means the full duration was held, so it
             // counts as success.
-            if ((this._sysModel.MyConfigTestBat.TestType == BatteryTestType.Time) && (bat == BatteryTestState.FailedTimeout)) {
-                return BatteryTestState.Success;
+            if ((this._sysModel.MyConfigTestBat.TestType == BatteryTestType.Time) && (bat == SomeEnum.BatteryTestState.FailedTimeout)) {
+                return SomeEnum.BatteryTestState.Success;
             }
 
             return bat;
@@ -248,7 +250,7 @@ namespace ZalmeMex.EquipmentProxy {
 
             // For NiMH the MCU supplies charge and integration; the integration arrives in
             // ampere-seconds and is divided by 3600 to give ampere-hours.
-            if (this._sysModel.MyBatteryType == DCSystemModel.BatteryType.NiMh) {
+            if (this._sysModel.MyBatteryType == DcSystemModel.BatteryType.NiMh) {
                 this._batteryChargeCapacity = this.MyNodeMcuMaster.CoBatteryChargeCapacity.Value;
                 this._actualBatteryCurrentIntegrationAh = this.MyNodeMcuMaster.CoActualBatteryCurrentIntegrationAs.Value / 3600;
                 float ttCurrent = TheOutput.CurrentLoad;

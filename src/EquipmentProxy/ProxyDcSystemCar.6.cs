@@ -6,6 +6,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Strings;
+using ZalmeMex.EquipmentBase;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -4,6 +4,7 @@ using ZalmeMex.Models;
 using ZalmeMex.Entry;
 using ZalmeMex.Strings;
 using System.Runtime.CompilerServices;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

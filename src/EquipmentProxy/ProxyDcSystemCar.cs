@@ -12,6 +12,9 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.CanOpen.OdEntries;
+using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy {
 	public partial class ProxyDcSystemCar : ProxyDcSystem {
@@ -26,7 +29,7 @@ namespace ZalmeMex.EquipmentProxy {
 		public PellaNorMCU McuModel;
 		public RectifierModel TheRectifierModel;
 
-		private DCSystemModel _sysModel;
+		private DcSystemModel _sysModel;
 
 		private string _rectifierModelDefinedConfig;
 		public string RectifierModelDefinedConfig {

@@ -11,6 +11,8 @@ using ZalmeMex.Strings;
 using ZalmeMex.ExpressionEvaluation;
 
 using System.Runtime.CompilerServices;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.EquipmentProxy
     {

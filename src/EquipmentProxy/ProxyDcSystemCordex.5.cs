@@ -13,6 +13,8 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 
 using ZalmeMex.Strings;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Time;
 
 #endregion
 

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.CanOpen.OdEntries;
 namespace ZalmeMex.EquipmentProxy
 {
     public partial class ProxyDcSystemCordex : ProxyDcSystem

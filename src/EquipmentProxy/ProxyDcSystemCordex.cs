@@ -16,6 +16,8 @@ using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Inventory;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy
 {
@@ -23,7 +25,7 @@ namespace ZalmeMex.EquipmentProxy
     {
 
         #region [ "Variables" ]
-        public DCSystemModel SysModel = DCSystemModel.DCSystem6X4KW48VAlpha;
+        public DcSystemModel SysModel = DcSystemModel.DcSystem6X4Kw48VAlpha;
         public DCMode MyDCMode;
         public DCMode MyPreviousDCMode;
 

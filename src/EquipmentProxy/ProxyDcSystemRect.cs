@@ -1,3 +1,6 @@
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.CStr;
 	using ZalmeMex.EquipmentBase;

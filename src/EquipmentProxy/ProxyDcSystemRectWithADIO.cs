@@ -13,6 +13,8 @@ using ZalmeMex.Features.Time;
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -11,6 +11,8 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {

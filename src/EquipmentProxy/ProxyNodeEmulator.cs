@@ -4,6 +4,7 @@ using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Emulation.Nodes;
 
 
 namespace ZalmeMex.EquipmentProxy

@@ -4,6 +4,7 @@ using ZalmeMex.Dpc;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using System.Runtime.CompilerServices;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

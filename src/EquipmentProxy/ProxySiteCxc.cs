@@ -6,6 +6,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.SnmpDevices;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.SiteMgr;
 
 namespace ZalmeMex.EquipmentProxy {
     /// <summary>

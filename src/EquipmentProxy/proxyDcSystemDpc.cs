@@ -11,6 +11,9 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy
 {
@@ -90,7 +93,7 @@ namespace ZalmeMex.EquipmentProxy
             _tickstampLastEqualizeEnd = CompasStaticVars.CachedTickCount;
             _timeLastEqualizeEnd = new DateTime();
 
-            SysModel = DCSystemModel.DCSystem6X2600W;
+            SysModel = DcSystemModel.DcSystem6X2600W;
 
             // The battery current integration is refreshed every 30 s. See RefreshSlow.
             _waitTimeoutBatteryIntegration = new WaitForTicks(TimeSpan.FromSeconds(30));
@@ -828,7 +831,7 @@ namespace ZalmeMex.EquipmentProxy
         bool _crossedEqualizeCurrentThresold = false;
         int _tickEquCrossedCurrentThresold;
 
-        public DCSystemModel SysModel;
+        public DcSystemModel SysModel;
         public ProxyDcSystemCordex.Output TheOutput;
         public ProxyDcSystemCordex.Battery TheBattery;
 
