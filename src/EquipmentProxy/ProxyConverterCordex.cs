@@ -17,7 +17,7 @@ namespace ZalmeMex.EquipmentProxy
     {
         public NodeConverterCordex MyCANConverter;
         private readonly CordexBooleanSettings _cordexBooleanSettings;
-        public ProxyDCSystemConverterCordex ProxyDcConverter => MyConverter.MyDCSystemConverter.ProxyDCSystemConverterCordex;
+        public ProxyDcSystemConverterCordex ProxyDcConverter => MyConverter.MyDCSystemConverter.ProxyDCSystemConverterCordex;
         public Converter MyConverter;
 
         #region CASH_ALARM_TABLES

@@ -13,14 +13,14 @@ namespace ZalmeMex.Equipments {
         public Dictionary<uint, Converter> DicoOfConverters;
 
         #region Accès aux variables propre à l'équipement
-        private ProxyDCSystemConverterCordex _ProxyDCSystemConverterCordex;
+        private ProxyDcSystemConverterCordex _ProxyDCSystemConverterCordex;
         /// <summary>
         /// The proxy is created on first access, and that same instance is returned afterwards.
         /// </summary>
-        public ProxyDCSystemConverterCordex ProxyDCSystemConverterCordex {
+        public ProxyDcSystemConverterCordex ProxyDCSystemConverterCordex {
             get {
                 if (_ProxyDCSystemConverterCordex == null) {
-                    _ProxyDCSystemConverterCordex = new ProxyDCSystemConverterCordex(this);
+                    _ProxyDCSystemConverterCordex = new ProxyDcSystemConverterCordex(this);
                 }
                 return _ProxyDCSystemConverterCordex;
             }
