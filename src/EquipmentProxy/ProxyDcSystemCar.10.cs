@@ -27,7 +27,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.Gen.System,    //Group
         null,           //SubGroup
         SomeEnum.Unit.NoneNumber,  //UnitType
-        GetDCMode, GetDCMode, //GET
+        GetDcModeString, GetDcModeValue, //GET
         RecordMode.DisabledByDefault,   //Record mode
         "The DC system can have 5 values: 'Float'(0), 'Equalize'(1), 'Battery Test'(2), 'Ac Failure'(3) or 'Safe'(5)");
       new ElementData(
@@ -37,7 +37,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.Gen.System,    //Group
         null,           //SubGroup
         SomeEnum.Unit.NoneNumber,  //UnitType
-        GetPreviousDCMode, GetPreviousDCMode, //GET
+        GetPreviousDcModeString, GetPreviousDcModeValue, //GET
         RecordMode.DisabledByDefault,   //Record mode
         "The previous value of the DC Mode : 'Float'(0), 'Equalize'(1), 'Battery Test'(2), 'Ac Failure'(3) or 'Safe'(5)");
       // The element is created disabled. The field keeps a reference so other code can enable it.
@@ -48,7 +48,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.Gen.System,//Group
         null,       //SubGroup
         SomeEnum.Unit.NoneNumber,  //UnitType
-        GetEdNimhBatteryMode, GetEdNimhBatteryMode, //GET
+        GetNimhBatModeString, GetNimhBatModeValue, //GET
         RecordMode.DisabledByDefault,   //Record mode
         "") { Disabled = true };
       // Bus voltage is one of the values recorded during battery tests, and ids 11 and 21 drive
@@ -60,7 +60,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.DCBus,    //Group
         null,           //SubGroup
         SomeEnum.Unit.Volt,  //UnitType
-        GetDCBusVoltage, GetDCBusVoltage, //GET
+        GetOutputVoltageString, GetOutputVoltageValue, //GET
         RecordMode.MandatoryForBatTest,   //Record mode
         "The DC bus voltage in volt.") { DataType = CStr.DataTypes.Voltage60 };
 
@@ -71,7 +71,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.Gen.System,    //Group
         null,
         SomeEnum.Unit.Percent,  //U
-        GetPowerDeliveredRatio, GetPowerDeliveredRatio, //GET
+        GetDcSystemLoadString, GetDcSystemLoadValue, //GET
         RecordMode.DisabledByDefault,
         "This is the ratio of the delivered power divided by the installed power, in %.");
 
@@ -84,7 +84,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.ACBus,    //Group
           null,           //SubGroup
           SomeEnum.Unit.minute,  //U
-          GetDcSystemMinutesSinceLastACFailureBegin, GetDcSystemMinutesSinceLastACFailureBegin,//GET
+          GetMinutesSinceLastAcFailBeginString, GetMinutesSinceLastAcFailBeginValue,//GET
           RecordMode.DisabledByDefault,
           "The number of minute since the last AC Failure begin");
         new ElementData(BindedEqu,  //Category
@@ -93,7 +93,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.ACBus,    //Group
           null,           //SubGroup
           SomeEnum.Unit.minute,  //U
-          GetDcSystemMinutesSinceLastACFailureEnd, GetDcSystemMinutesSinceLastACFailureEnd,//GET
+          GetMinutesSinceLastAcFailEndString, GetMinutesSinceLastAcFailEndValue,//GET
           RecordMode.DisabledByDefault,
           "The number of minute since the last AC Failure end");
       }
@@ -107,7 +107,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         null,           //SubGroup
         SomeEnum.Unit.Watt,  //U
-        GetDcPowerDeliveredByRectifiers, GetDcPowerDeliveredByRectifiers, //GET
+        GetOutputPowerString, GetOutputPowerValue, //GET
         RecordMode.EnabledByDefault,
         "The sum of the delivered rectifier power") { DataType = CStr.DataTypes.Watt };
 
@@ -118,7 +118,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         null,           //SubGroup
         SomeEnum.Unit.Ampere, //U
-        GetDcCurrentDeliveredByRectifiers, GetDcCurrentDeliveredByRectifiers, //GET
+        GetOutputCurrentString, GetOutputCurrentValue, //GET
         RecordMode.EnabledByDefault,
         "The sum of the delivered rectifier current");
 
@@ -129,7 +129,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         null,           //SubGroup
         SomeEnum.Unit.Watt,  //U
-        GetDcPowerDeliverableByRectifiers, GetDcPowerDeliverableByRectifiers, //GET
+        GetOutputPowerMaxString, GetOutputPowerMaxValue, //GET
         RecordMode.DisabledByDefault,
         "The sum of the deliverable rectifier power");
 
@@ -140,7 +140,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         null,           //SubGroup
         SomeEnum.Unit.Ampere,  //U
-        GetDcCurrentDeliverableByRectifiers, GetDcCurrentDeliverableByRectifiers, //GET
+        GetOutputCurrentMaxString, GetOutputCurrentMaxValue, //GET
         RecordMode.DisabledByDefault,
         "The sum of the deliverable rectifier current");
 
@@ -155,7 +155,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Watt,  //U
-          GetRescueBranchDcPowerDeliveredByRectifiers, GetRescueBranchDcPowerDeliveredByRectifiers, //GET
+          GetConverterPowerString, GetConverterPowerValue, //GET
           RecordMode.EnabledByDefault,
           "The sum of the delivered rectifier power")
         { DataType = CStr.DataTypes.Watt };
@@ -166,7 +166,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Ampere,  //U
-          GetRescueBranchDcCurrentDeliveredByRectifiers, GetRescueBranchDcCurrentDeliveredByRectifiers, //GET
+          GetConverterCurrentString, GetConverterCurrentValue, //GET
           RecordMode.EnabledByDefault,
           "The sum of the delivered rectifier current") { };
 
@@ -176,7 +176,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Watt,  //U
-          GetRescueBranchDcPowerDeliverableByRectifiers, GetRescueBranchDcPowerDeliverableByRectifiers, //GET
+          GetConverterPowerMaxString, GetConverterPowerMaxValue, //GET
           RecordMode.DisabledByDefault,
           "The sum of the deliverable rectifier power")
         { DataType = CStr.DataTypes.Watt };
@@ -187,7 +187,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Ampere,  //U
-          GetRescueBranchDcCurrentDeliverableByRectifiers, GetRescueBranchDcCurrentDeliverableByRectifiers, //GET
+          GetConverterCurrentMaxString, GetConverterCurrentMaxValue, //GET
           RecordMode.DisabledByDefault,
           "The sum of the deliverable rectifier current");
       }
@@ -202,7 +202,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Rectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetAllocatedNumberOfRectifiers, GetAllocatedNumberOfRectifiers, //GET
+          GetNumberRectMaxTotalString, GetNumberRectMaxTotalValue, //GET
           RecordMode.DisabledByDefault,//record mode
           "The maximum possible number of rectifier in this dc system") { TheModbusConversion = ModbusConversion.CastAsShort };
       }
@@ -215,7 +215,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         CStr.DcSyst.Numbers,    //SubGroup
         SomeEnum.Unit.NoneNumber,  //U
-        GetNumberOfPresentRectifiers, GetNumberOfPresentRectifiers, //GET
+        GetNumberRectPresentString, GetNumberRectPresentValue, //GET
         RecordMode.DisabledByDefault,//record mode
         "The actual number of present rectifier in this dc system") { TheModbusConversion = ModbusConversion.CastAsShort };
 
@@ -228,7 +228,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Rectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfAbsentRectifiers, GetNumberOfAbsentRectifiers, //GET
+          GetNumberRectAbsentString, GetNumberRectAbsentValue, //GET
           RecordMode.DisabledByDefault,//record mode
           "The actual number of absent rectifier in this dc system") { TheModbusConversion = ModbusConversion.CastAsShort };
       }
@@ -239,7 +239,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         CStr.DcSyst.Numbers,    //SubGroup
         SomeEnum.Unit.NoneNumber,  //U
-        GetNumberOfActiveRectifier, GetNumberOfActiveRectifier, //GET
+        GetNumberRectActiveString, GetNumberRectActiveValue, //GET
         RecordMode.DisabledByDefault,
         "The actual number of active rectifier in this dc system. An active rectifier is a rectifier which is present, DC OK, AC OK and not in remote off.") { TheModbusConversion = ModbusConversion.CastAsShort };
 
@@ -253,7 +253,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Rectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfRectifierInAcFailure, GetNumberOfRectifierInAcFailure, //GET
+          GetNumberRectAcFailString, GetNumberRectAcFailValue, //GET
           RecordMode.DisabledByDefault,
           "The actual number or rectifier in AC Failure.")
         { TheModbusConversion = ModbusConversion.CastAsShort };
@@ -265,7 +265,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         CStr.DcSyst.Numbers,    //SubGroup
         SomeEnum.Unit.NoneNumber,  //U
-        GetNumberOfRectifierInDcFail, GetNumberOfRectifierInDcFail, //GET
+        GetNumberRectDcFailString, GetNumberRectDcFailValue, //GET
         RecordMode.DisabledByDefault,
         "The actual number or rectifier with DC Failure.")
       { TheModbusConversion = ModbusConversion.CastAsShort };
@@ -276,7 +276,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         CStr.DcSyst.Numbers,    //SubGroup
         SomeEnum.Unit.NoneNumber,  //U
-        GetNumberOfRectifierInRemoteOff, GetNumberOfRectifierInRemoteOff, //GET
+        GetNumberRectRemoteOffString, GetNumberRectRemoteOffValue, //GET
         RecordMode.DisabledByDefault,
         "The actual number or rectifier in remote off.")
       { TheModbusConversion = ModbusConversion.CastAsShort };
@@ -287,7 +287,7 @@ namespace ZalmeMex.EquipmentProxy
         CStr.DcSyst.Rectifiers,    //Group
         CStr.DcSyst.Numbers,    //SubGroup
         SomeEnum.Unit.NoneNumber,  //U
-        GetNumberOfRectifierInOverTemperature, GetNumberOfRectifierInOverTemperature, //GET
+        GetNumberRectOvtString, GetNumberRectOvtValue, //GET
         RecordMode.DisabledByDefault,
         "The actual number or rectifier in Over Temperature.")
       { TheModbusConversion = ModbusConversion.CastAsShort };
@@ -342,7 +342,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Load,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Watt,  // U
-          GetLoadWatt, GetLoadWatt, //GET
+          GetLoadPowerString, GetLoadPowerValue, //GET
           RecordMode.EnabledByDefault,
           "Estimation of the load power consumption");
 
@@ -353,7 +353,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Load,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Ampere, //U
-          GetLoadCurrent, GetLoadCurrent, //GET
+          GetLoadCurrentString, GetLoadCurrentValue, //GET
           RecordMode.EnabledByDefault,
           "Estimation of the load current consumption");
 
@@ -365,7 +365,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Ampere, //U
-          GetBattCurr, GetBattCurr, //GET
+          GetBatteryCurrentString, GetBatteryCurrentValue, //GET
           RecordMode.MandatoryForBatTest,
           "Measurement of the battery input current. A negative value means that the battery is discharging");
 
@@ -375,7 +375,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           null,           //SubGroup
           SomeEnum.Unit.Watt,  //U
-          GetBattPower, GetBattPower, //GET
+          GetBatteryPowerString, GetBatteryPowerValue, //GET
           RecordMode.EnabledByDefault,
           "Measurement of the battery input power. A negative value means that the battery is discharging");
 
@@ -390,7 +390,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.DcSyst.Battery,    //Group
             null,           //SubGroup
             SomeEnum.Unit.Ampere, //U
-            GetBattCurrString1, GetBattCurrString1, //GET
+            GetBatteryString1CurrentString, GetBatteryString1CurrentValue, //GET
             RecordMode.EnabledByDefault,
             "Measurement of the battery 1 input current. A negative value means that the battery is discharging");
 
@@ -401,7 +401,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.DcSyst.Battery,    //Group
             null,           //SubGroup
             SomeEnum.Unit.Ampere, //U
-            GetBattCurrString2, GetBattCurrString2, //GET
+            BatteryTestFinalVoltage, BatteryTestFinalVoltage_Obj2, //GET
             RecordMode.EnabledByDefault,
             "Measurement of the battery 2 input current. A negative value means that the battery is discharging");
 
@@ -412,7 +412,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.DcSyst.Battery,    //Group
             null,           //SubGroup
             SomeEnum.Unit.Ampere, //U
-            GetBattCurrString3, GetBattCurrString3, //GET
+            BatteryTestUnknown, BatteryTestUnknown_Obj3, //GET
             RecordMode.EnabledByDefault,
             "Measurement of the battery 3 input current. A negative value means that the battery is discharging");
         }
@@ -428,7 +428,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.DcSyst.Battery,                  //Group
             null,                     //SubGroup
             SomeEnum.Unit.Percent,            //Unit
-            GetVoltageOffsetForShuntRegulation, GetVoltageOffsetForShuntRegulation,//GET
+            BatteryTestLvdMidVoltageOffset, BatteryTestLvdMidVoltageOffset_Obj,//GET
             RecordMode.DisabledByDefault,
             "") { TheModbusConversion = ModbusConversion.NotSupported };
         }
@@ -439,7 +439,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,//Group
           CStr.Sensact.Temperature, //SubGroup
           SomeEnum.Unit.Temperature,   // U
-          GetBatteryTemperature, GetBatteryTemperature, //GET
+          BatteryAmbiantTemperature, BatteryAmbiantTemperature_Obj, //GET
           RecordMode.MandatoryForBatTest,
           "The battery temperature") { DataType = CStr.DataTypes.Temperature };
 
@@ -460,10 +460,10 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.BatteryTest,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetBatteryTestState, GetBatteryTestState, //GET
+          BatteryTestState, BatteryTestState_Obj, //GET
           RecordMode.DisabledByDefault,
           "This is about the result of the last battery test. 10 values are possible : 'Never Tested'(0), 'Success'(1), 'On Going'(2), 'Failed: Timeout'(3), 'Failed: Vbus Too Low'(4), 'Failed: Load Too Low'(5), 'Failed: Ac Failure'(6), 'Failed: Canceled' (7), 'Failed: Lvd Opened'(8), 'Failed: No Battery'(9)") { TheModbusConversion = ModbusConversion.CastAsShort }.
-          FctInitState = new ElementConfig.MySetDelegate(InitBatteryTestState);
+          FctInitState = new ElementConfig.MySetDelegate(BatteryTestState_Set);
 
         // The field keeps a reference so the element can be updated later. FctInitState supplies
         // the value when the element's state is initialised.
@@ -476,7 +476,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.Percent,  //UnitType
           _lastBatTestDischargedCapacity, //content
           RecordMode.DisabledByDefault,
-          "This is the battery capacity, in percent, discharged during the last battery test. This value is updated at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(SetLastBatTestCap) };
+          "This is the battery capacity, in percent, discharged during the last battery test. This value is updated at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestCapacity_Set) };
 
         _edDischargedCapacity =
         new ElementData(BindedEqu,      //Category
@@ -487,7 +487,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.AmpereHour,  //UnitType
           _lastBatTestDischargedCapacityAh, //content
           RecordMode.DisabledByDefault,
-          "This is the battery capacity, in ampere hour, discharged during the last battery test. This value is updated at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(SetLastBatTestCapa) };
+          "This is the battery capacity, in ampere hour, discharged during the last battery test. This value is updated at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestCapacityAh_Set) };
 
         _edBattTestFinalVoltage =
         new ElementData(BindedEqu,  //Category
@@ -498,7 +498,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.Volt,  //UnitType
           _lastBatTestFinalVoltage, //content
           RecordMode.DisabledByDefault,
-          "This is the bus voltage at the end of the last battery test. This value is updated at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(SetLastBatteryTestFinalVoltage) };
+          "This is the bus voltage at the end of the last battery test. This value is updated at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestFinalVoltage_Set) };
 
         _edLastBatteryTestTime =
         new ElementData(BindedEqu,  //Category
@@ -509,7 +509,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.minute,  //UnitType
           _lastBatteryTestDuration, //content
           RecordMode.DisabledByDefault,
-          "The duration of the last battery test. This value is updated at the end of the battery test. This value can't be higher than 1440 minutes (24 hours).") { FctInitState = new ElementConfig.MySetDelegate(SetLastBatteryTestDuration) };
+          "The duration of the last battery test. This value is updated at the end of the battery test. This value can't be higher than 1440 minutes (24 hours).") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestDurationMin_Set) };
 
         // Ids 77 to 81 form the "previous" copy of ids 73 to 76 and 72. The descriptions say each
         // value shifts in when a battery test ends.
@@ -521,7 +521,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.Percent,  //UnitType
           _previousBatTestDischargedCapacity, //content
           RecordMode.DisabledByDefault,
-          "This is the battery capacity, in percent, discharged during the previous battery test. This value is shifted at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(SetPreviousBatTestCap) };
+          "This is the battery capacity, in percent, discharged during the previous battery test. This value is shifted at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestCapacity_PrevSet) };
 
         new ElementData(BindedEqu,      //Category
           78,              //ElementId
@@ -531,7 +531,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.AmpereHour,  //UnitType
           _previousBatTestDischargedCapacityAh, //content
           RecordMode.DisabledByDefault,
-          "This is the battery capacity, in ampere hour, discharged during the previous battery test. This value is shifted at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(SetPreviousBatTestCapa) };
+          "This is the battery capacity, in ampere hour, discharged during the previous battery test. This value is shifted at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestCapacityAh_PrevSet) };
 
         new ElementData(BindedEqu,  //Category
           79, //ElementId
@@ -541,7 +541,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.Volt,  //UnitType
           _previousBatTestFinalVoltage, //content
           RecordMode.DisabledByDefault,
-          "This is the bus voltage at the end of the previous battery test. This value is shifted at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(SetPreviousBatteryTestFinalVoltage) };
+          "This is the bus voltage at the end of the previous battery test. This value is shifted at the end of the battery test.") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestFinalVoltage_PrevSet) };
 
         new ElementData(BindedEqu,  //Category
           80, //ElementId
@@ -551,7 +551,7 @@ namespace ZalmeMex.EquipmentProxy
           SomeEnum.Unit.minute,  //UnitType
           _previousBatteryTestDuration, //content
           RecordMode.DisabledByDefault,
-          "The duration of the previous battery test. This value is shifted at the end of the battery test. This value can't be higher than 1440 minutes (24 hours).") { FctInitState = new ElementConfig.MySetDelegate(SetPreviousBatteryTestDuration) };
+          "The duration of the previous battery test. This value is shifted at the end of the battery test. This value can't be higher than 1440 minutes (24 hours).") { FctInitState = new ElementConfig.MySetDelegate(BatteryTestDurationMin_PrevSet) };
 
         // This follows the same rule as label: in two-string mode, element 81 is string 1's
         // previous state and string 2's previous state is id 87.
@@ -568,10 +568,10 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.BatteryTest,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //UnitType
-          GetPreviousBatteryTestState, GetPreviousBatteryTestState, //GET
+          BatteryPreviousTestState, BatteryPreviousTestState_Obj, //GET
           RecordMode.DisabledByDefault,
           "The result of the previous battery test - 10 values are possible: 'Never Tested'(0), 'Success'(1), 'On Going'(2), 'Failed: Timeout'(3), 'Failed: Vbus Too Low'(4), 'Failed: Load Too Low'(5), 'Failed: Ac Failure'(6), 'Failed: Canceled', 'Failed: Lvd Opened'(8), 'Failed: No Battery'(9)") { TheModbusConversion = ModbusConversion.CastAsShort }.
-          FctInitState = new ElementConfig.MySetDelegate(InitPreviousBatteryTestState);
+          FctInitState = new ElementConfig.MySetDelegate(BatteryPreviousTestState_Set);
 
         new ElementData(BindedEqu,  //Category
           82, //ElementId
@@ -579,7 +579,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.BatteryTest,    //SubGroup
           SomeEnum.Unit.minute,  //UnitType
-          GetMinutesSinceLastTestBattery, GetMinutesSinceLastTestBattery, //GET
+          BatteryTestMinutesSinceLvdOpenedEnded, BatteryTestMinutesSinceLvdOpenedEnded_Obj, //GET
           RecordMode.DisabledByDefault,
           "The number of minute since the end of last battery test");
 
@@ -591,7 +591,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.BatteryTest,    //SubGroup
           SomeEnum.Unit.dateYMDHMS,  // byte/sbyte[6] //UnitType
-          GetNextScheduledBatteryTest, SetNextScheduledBatteryTest, //GET
+          BatteryTestMinutesUntilNextRegularBatteryTest, BatteryTestMinutesUntilNextRegularBatteryTest_Obj, //GET
           RecordMode.DisabledByDefault,
           "The date and time of the next time the scheduled battery test will run") { TheModbusConversion = ModbusConversion.NotSupported };
 
@@ -605,10 +605,10 @@ namespace ZalmeMex.EquipmentProxy
             CStr.DcSyst.Battery,    //Group
             CStr.DcSyst.BatteryTest,    //SubGroup
             SomeEnum.Unit.NoneNumber,  //UnitType
-            GetBatteryTestState2, GetBatteryTestState2, //GET
+            BatteryTestState2, BatteryTestState2_Obj, //GET
             RecordMode.DisabledByDefault,
             "The result of the previous battery test - 10 values are possible: 'Never Tested'(0), 'Success'(1), 'On Going'(2), 'Failed: Timeout'(3), 'Failed: Vbus Too Low'(4), 'Failed: Load Too Low'(5), 'Failed: Ac Failure'(6), 'Failed: Canceled', 'Failed: Lvd Opened'(8), 'Failed: No Battery'(9)") { TheModbusConversion = ModbusConversion.CastAsShort }.
-            FctInitState = new ElementConfig.MySetDelegate(InitBatteryTestState2);
+            FctInitState = new ElementConfig.MySetDelegate(BatteryTestState2_Set);
 
           new ElementData(BindedEqu,      //Category
             87,              //ElementId
@@ -616,10 +616,10 @@ namespace ZalmeMex.EquipmentProxy
             CStr.DcSyst.Battery,    //Group
             CStr.DcSyst.BatteryTest,    //SubGroup
             SomeEnum.Unit.NoneNumber,  //UnitType
-            GetPreviousBatteryTestState2, GetPreviousBatteryTestState2, //GET
+            BatteryPreviousTestState2, BatteryPreviousTestState2_Obj, //GET
             RecordMode.DisabledByDefault,
             "The result of the previous battery test") { TheModbusConversion = ModbusConversion.CastAsShort }.
-            FctInitState = new ElementConfig.MySetDelegate(InitPreviousBatteryTestState2);
+            FctInitState = new ElementConfig.MySetDelegate(BatteryPreviousTestState2_Set);
         }
 
         // These three autonomy values are created here and then disabled at the end of the method
@@ -631,7 +631,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.Autonomy,    //SubGroup
           SomeEnum.Unit.PercentagePerDay,  //UnitType
-          GetBatteryChargeCapacity, GetBatteryChargeCapacity, //GET
+          BatteryTestChargeCapacity, BatteryTestChargeCapacity_Obj, //GET
           RecordMode.DisabledByDefault,
           "The battery charge capacity, calculated by integration of the current.");
 
@@ -642,7 +642,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.Autonomy,    //SubGroup
           SomeEnum.Unit.minute,  //UnitType
-          GetCalcAutonomy, GetCalcAutonomy, //GET
+          BatteryAutonomy1, BatteryAutonomy1_Obj, //GET
           RecordMode.DisabledByDefault,
           "Calculation of the remaining autonomy. This value can change following the load of your system and the maximal depth of dicharge configuration (CF39).");
 
@@ -653,7 +653,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.Autonomy,    //SubGroup
           SomeEnum.Unit.AmpereTime,  //UnitType
-          GetBatteryCurrentIntegration, GetBatteryCurrentIntegration, //GET
+          BatteryActualBatteryCurrentIntegrationAh, BatteryActualBatteryCurrentIntegrationAh_Obj, //GET
           RecordMode.DisabledByDefault,
           "Actual value of the integration of the current, in Ampere * hour");
 
@@ -664,7 +664,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.LVD,    //Group
           null,    //SubGroup
           SomeEnum.Unit.OpenedOrClosed,  //UnitType
-          GetLVDState, GetLVDState, //GET
+          LvdStateString, LvdStateString_Obj, //GET
           RecordMode.DisabledByDefault,
           "Actual state of the LVD");
 
@@ -683,7 +683,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Relays,    //Group
           CStr.Sensact.Relay1,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //UnitType
-          GetRelay1State, GetRelay1State, //GET
+          RelayString1, RelayObj1, //GET
           RecordMode.DisabledByDefault,
           "Actual state of the Relay 1")
         { TheModbusConversion = ModbusConversion.AsEnergized };
@@ -696,7 +696,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Relays,    //Group
           CStr.Sensact.Relay2,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //UnitType
-          GetRelay2State, GetRelay2State, //GET
+          RelayString2, RelayObj2, //GET
           RecordMode.DisabledByDefault,
           "Actual state of the Relay 2")
         { TheModbusConversion = ModbusConversion.AsEnergized };
@@ -709,7 +709,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Relays,    //Group
           CStr.Sensact.Relay3,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //UnitType
-          GetRelay3State, GetRelay3State, //GET
+          RelayString3, RelayObj3, //GET
           RecordMode.DisabledByDefault,
           "Actual state of the Relay 3")
         { TheModbusConversion = ModbusConversion.AsEnergized };
@@ -722,7 +722,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Relays,    //Group
           CStr.Sensact.Relay4,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //UnitType
-          GetRelay4State, GetRelay4State, //GET
+          RelayString4, RelayObj4, //GET
           RecordMode.DisabledByDefault,
           "Actual state of the Relay 4")
         { TheModbusConversion = ModbusConversion.AsEnergized };
@@ -741,7 +741,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.SmartEnergy,                      //Group
           null,                         //SubGroup
           SomeEnum.Unit.NoneNumber,         //UnitType
-          GetOptimizedNumberOfActiveRectifiers, GetOptimizedNumberOfActiveRectifiers, //GET
+          BatteryMinutesSinceLastAcFailEndVirt, BatteryMinutesSinceLastAcFailEndVirt_Obj, //GET
           RecordMode.DisabledByDefault,
           "The optimal number of ON rectifier for Efficiency Optimization ", LicInfo.Asset);
         _EdSystemLossWithoutOptimisation =
@@ -751,7 +751,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.SmartEnergy,                      //Group
           null,                         //SubGroup
           SomeEnum.Unit.Watt,           //UnitType
-          GetSystemLossWithoutOpti, GetSystemLossWithoutOpti, //GET
+          NumberRectMaxEmittingPowerCurrentVirt, NumberRectMaxEmittingPowerCurrentVirt_Obj, //GET
           RecordMode.DisabledByDefault,
           "Estimation of the losses without optimisation", LicInfo.UnderDev);
         _EdSystemLossWithOptimisation =
@@ -761,7 +761,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.SmartEnergy,                      //Group
           null,                         //SubGroup
           SomeEnum.Unit.Watt,           //UnitType
-          GetSystemLossWithOpti, GetSystemLossWithOpti, //GET
+          SystemLossWithOptimizationString, SystemLossWithOptimization_Obj, //GET
           RecordMode.DisabledByDefault,
           "Estimation of the losses with optimisation", LicInfo.UnderDev);
         new ElementData(BindedEqu,      //Category
@@ -770,7 +770,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.SmartEnergy,                      //Group
           null,                         //SubGroup
           SomeEnum.Unit.OpenedOrClosed,  //UnitType
-          GetRectifierModelUsedForCalculation, GetRectifierModelUsedForCalculation, //GET
+          RectifierModel, unknown_Obj, //GET
           RecordMode.DisabledByDefault,
           "The rectifier model used", LicInfo.Asset);
         _EdSystemLossWithOptimisation =
@@ -780,7 +780,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.SmartEnergy,                      //Group
           null,                         //SubGroup
           SomeEnum.Unit.Watt,           //UnitType
-          GetSmartEnergySavings, GetSmartEnergySavings, //GET
+          CalculatedDcSavings, CalculatedDcSavings_Obj, //GET
           RecordMode.DisabledByDefault,
           "Estimation of the losses with optimisation", LicInfo.Asset);
       }
@@ -796,7 +796,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfPresentRescueBranchRectifiers, GetNumberOfPresentRescueBranchRectifiers, //GET
+          ds_numberDcPoweredRectPresent, ds_numberDcPoweredRectPresent_Obj, //GET
           RecordMode.DisabledByDefault,
           "The actual number of present DC-POWERED rectifier in this dc system");
 
@@ -806,7 +806,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfActiveRescueBranchRectifier, GetNumberOfActiveRescueBranchRectifier, //GET
+          ds_numberDcPoweredRectActive, ds_numberDcPoweredRectActive_Obj, //GET
           RecordMode.DisabledByDefault,
           "The actual number of active DC-POWERED rectifier in this dc system. An active rectifier is a rectifier which is present, DC OK, AC OK and not in remote off.");
 
@@ -816,7 +816,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfRescueBranchRectifierInInputFail, GetNumberOfRescueBranchRectifierInInputFail, //GET
+          ds_numberDcPoweredRectInputFail, ds_numberDcPoweredRectInputFail_Obj, //GET
           RecordMode.DisabledByDefault,
           "The actual number or DC-POWERED rectifier in AC Failure.");
 
@@ -826,7 +826,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfRescueBranchRectifierInOverloadFail, GetNumberOfRescueBranchRectifierInOverloadFail, //GET
+          ds_numberDcPoweredRectDcFail, ds_numberDcPoweredRectDcFail_Obj, //GET
           RecordMode.DisabledByDefault,
           "The actual number or DC-POWERED rectifier with DC Failure.");
 
@@ -836,7 +836,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfRescueBranchRectifierInRemoteOff, GetNumberOfRescueBranchRectifierInRemoteOff, //GET
+          ds_numberDcPoweredRectRemoteOff, ds_numberDcPoweredRectRemoteOff_Obj, //GET
           RecordMode.DisabledByDefault,
           "The actual number or DC-POWERED rectifier in remote off.");
 
@@ -846,7 +846,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.RescueBranchRectifiers,    //Group
           CStr.DcSyst.Numbers,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
-          GetNumberOfRescueBranchRectifierInOverTemperature, GetNumberOfRescueBranchRectifierInOverTemperature, //GET
+          ds_numberDcPoweredRectOvt, ds_numberDcPoweredRectOvt_Obj, //GET
           RecordMode.DisabledByDefault,
           "The actual number or DC-POWERED rectifier in Over Temperature.");
       }
@@ -860,7 +860,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Sensors,//Group
           CStr.Sensact.Temperature, //SubGroup
           SomeEnum.Unit.Temperature,   // U
-          GetAmbiantTemperature, GetAmbiantTemperature, //GET
+          AmbiantTemperature, AmbiantTemperature_Obj, //GET
           RecordMode.EnabledByDefault,
           "The ambiant temperature (second temperature sense)") { DataType = CStr.DataTypes.Temperature };
       }
@@ -874,7 +874,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Sensors,    //Group
           CStr.Sensact.HumiditySensor,    //SubGroup
           SomeEnum.Unit.RelativeHumidity,   // U
-          GetRelativeHumidity, GetRelativeHumidity, //GET
+          AmbiantHumidity, AmbiantHumidity_Obj, //GET
           RecordMode.EnabledByDefault,
           "The relative humidity in the cabinet") { DataType = CStr.DataTypes.RelativeHumidity };
       }
@@ -890,7 +890,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(1), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetMPSense1, GetMPSense1, //GET
+            BattV1, BattV1_Obj, //GET
             RecordMode.EnabledByDefault,
             "The voltage measured by the sense 1. Can be used for battery symmetry measurement. Calculation can be done with the PLC") { DataType = CStr.DataTypes.Voltage60 };
         _edSense2 = new ElementData(BindedEqu, //Category
@@ -899,7 +899,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(2), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetMPSense2, GetMPSense2, //GET
+            BattV2, BattV2_Obj, //GET
             RecordMode.EnabledByDefault,
             "The voltage measured by the sense 2. Can be used for battery symmetry measurement. Calculation can be done with the PLC") { DataType = CStr.DataTypes.Voltage60 };
         _edSense3 = new ElementData(BindedEqu, //Category
@@ -908,7 +908,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(3), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetMPSense3, GetMPSense3, //GET
+            BattV3, BattV3_Obj, //GET
             RecordMode.EnabledByDefault,
             "The voltage measured by the sense 3. Can be used for battery symmetry measurement. Calculation can be done with the PLC") { DataType = CStr.DataTypes.Voltage60 };
       }
@@ -922,7 +922,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(1), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetDiSense1, GetDiSense1, //GET
+            BattVb1, BattVb1_Obj, //GET
             RecordMode.EnabledByDefault,
             "The voltage measured at battery string 1") { DataType = CStr.DataTypes.Voltage60 };
         _edSense2 = new ElementData(BindedEqu, //Category
@@ -931,7 +931,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(2), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetDiSense2, GetDiSense2, //GET
+            BattVb2, BattVb2_Obj, //GET
             RecordMode.EnabledByDefault,
             "The voltage measured at battery string 2") { DataType = CStr.DataTypes.Voltage60 };
         // Sense 3 keeps its generic name in the two-string layout because it is not tied to a
@@ -942,7 +942,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(3), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetDiSense3, GetDiSense3, //GET
+            BattVb3, BattVb3_Obj, //GET
             RecordMode.EnabledByDefault,
             "The voltage measured by the sense 3. Can be used freely") { DataType = CStr.DataTypes.Voltage60 };
       }
@@ -960,7 +960,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(4), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetSenseDig1_Val,GetSenseDig1_Val, //GET
+            BattVb4, BattVb4_Obj, //GET
             RecordMode.EnabledByDefault,
             "The diffenrential voltage measured bewteen the earth and the middle of the battery string") { DataType = CStr.DataTypes.Voltage60 };
           _edOut1_VOLT_SENSOR = new ElementData(BindedEqu, //Category
@@ -969,7 +969,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(5), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetSenseDig2_Val,GetSenseDig2_Val, //GET
+            BattVb5, BattVb5_Obj, //GET
             RecordMode.EnabledByDefault,
             "The first 24V voltage measurement") { DataType = CStr.DataTypes.Voltage60 };
           // The description names elements 163 and 11 by id. Renumbering sense 3 or the bus
@@ -981,7 +981,7 @@ namespace ZalmeMex.EquipmentProxy
             CStr.Sensact.Sensors,           //Group
             CStr.Sensact.VoltageX.Resolve(6), //SubGroup
             SomeEnum.Unit.Voltage,        //Unit
-            GetSenseDig3_Val,GetSenseDig3_Val, //GET
+            BattVb6, BattVb6_Obj, //GET
             RecordMode.EnabledByDefault,
             "This value is the result of @(data163)-(@(data11)-1.2)*0.98 which is directly computed inside the MCU since the values need to be actual when computed together. The result has to be evaluated inside a PLC.") { DataType = CStr.DataTypes.Voltage60 };
         }
@@ -996,7 +996,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.Sensors,                  //Group
           CStr.Sensact.PulseCounterX.Resolve(4), //SubGroup
           SomeEnum.Unit.NoneNumber,   // U
-          GetPulseCounter4_Cnt, GetPulseCounter4_Cnt, //GET
+          ds_AcFailCounter, ds_AcFailCounter_Obj, //GET
           RecordMode.DisabledByDefault,
           "The counter value of the digital input 4.") { TheModbusConversion = ModbusConversion.CastAsShort };
       }

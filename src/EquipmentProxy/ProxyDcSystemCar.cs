@@ -551,6 +551,14 @@ namespace ZalmeMex.EquipmentProxy {
 		private ElementData _edBattTestFinalVoltage;
 		private ElementData _edLastBatteryTestTime;
 		private ElementData EdNimhBatteryMode;
+		private ElementData _edTempAmbient;
+		private ElementData _edHumiditySensor;
+		private ElementData _edSense1;
+		private ElementData _edSense2;
+		private ElementData _edSense3;
+		private ElementData _edOut0GroundIso;
+		private ElementData _edOut1_VOLT_SENSOR;
+		private ElementData _edOut2_DISCHRES_FAIL;
 	
 		// ReSharper disable ArrangeTypeMemberModifiers
 		public ElementAlarm Ea01DcBusExtraLow;
