@@ -26,7 +26,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 /// backtofloat
                 ECO_BackToFloat = new EC(BindedEqu, 1, CS.DcSyst.BackToFloat,
-                                        CS.Gen.System, null, ControlBackToFloat, 
+                                        CS.Gen.System, null, aoq, 
                                         "The dc system must go back in floating mode.", false, null) {AccessibleFromModbus = true};
                 /// StartBattTest
                 ECO_StartBattTest = new EC(BindedEqu, 2, CS.DcSyst.StartBatteryTest,
@@ -40,7 +40,7 @@ namespace ZalmeMex.EquipmentProxy
                 {
 		            ECO_StartBattTest.MyEcType = ES.ECType.Custom;
 		            ECO_StartBattTest.Arguments = true;
-		            ECO_StartBattTest.MyGetArgument = GetStringsQBattery;
+		            ECO_StartBattTest.MyGetArgument = aor;
                     ECO_StartBattTest.MyGetArrayOfAvailableArguments = BatteryTestOptions;
                 }
                 /// ForceBattTest
@@ -55,42 +55,42 @@ namespace ZalmeMex.EquipmentProxy
                 {
                     ECO_ForceBattTest.MyEcType = ES.ECType.Custom;
                     ECO_ForceBattTest.Arguments = true;
-                    ECO_ForceBattTest.MyGetArgument = GetStringsQBattery;
+                    ECO_ForceBattTest.MyGetArgument = aos;
                     ECO_ForceBattTest.MyGetArrayOfAvailableArguments = BatteryTestOptions;
                 }
                 /// StartBoost
                 if (ProxyOptions.McuCanManageBoost)
                     ECO_StartBoostMode = new EC(BindedEqu, 4, CS.DcSyst.StartBoostMode,
-                                              CS.Gen.System, null, StartBoostMode,
+                                              CS.Gen.System, null, aot,
                                               "The dc system must go in boost mode.", false, null, LicInfo.Battery)
                                             {AccessibleFromModbus = true};
 
                 
                 /// OpenTheLVD
                 ECO_OpenTheLVD = new EC(BindedEqu, 11, CS.DcSyst.OpenTheLVD, CS.DcSyst.LVD, null,
-                                       OpenTheLVD,
+                                       aou,
                                        "Try to open the LVD. It could not work if the LVD is electronic, and the request will be canceled after 15 sec.",
                                        false, null) {AccessibleFromModbus = true};
                 
                 /// CloseTheLVD
                 ECO_CloseTheLVD = new EC(BindedEqu, 12, CS.DcSyst.CloseTheLVD, CS.DcSyst.LVD,
-                                        null, CloseTheLVD, "The LVD must be closed", false, null)
+                                        null, aov, "The LVD must be closed", false, null)
                                       {AccessibleFromModbus = true};
                 
                 /// CorrectBatteryCurrentOffset
                 EC Ec;
-                Ec = new EC(BindedEqu, 21, CS.DcSyst.CorrectBatteryCurrentOffset, CS.DcSyst.Battery, null, CorrectBattCurrentOffSet, "", false, null);
+                Ec = new EC(BindedEqu, 21, CS.DcSyst.CorrectBatteryCurrentOffset, CS.DcSyst.Battery, null, aow, "", false, null);
                 Ec.AccessibleFromModbus = true;
                 // The null check comes first because McuModel may be unset when IsIn is called.
                 if (McuModel != null && McuModel.IsIn(PellaNors.Adio12Mcu))
                 {
                     /// ResetCrg_BatteryCurrentIntegration
-                    Ec = new EC(BindedEqu, 31, CS.DcSyst.ResetBatteryCurrentIntegration, CS.DcSyst.Battery, null, Reset12Mcu_BatteryCurrentIntegration, "Reset the integration of the battery current.", false, null);
+                    Ec = new EC(BindedEqu, 31, CS.DcSyst.ResetBatteryCurrentIntegration, CS.DcSyst.Battery, null, aox, "Reset the integration of the battery current.", false, null);
                     Ec.AccessibleFromModbus = true;
                 }
                 /// ResetLastBatTestState
                 ECO_ResetLastBatTestState = new EC(BindedEqu, 41,CS.DcSyst.ResetLastBatteryTestState,
-                    CS.DcSyst.Battery, null, ResetLastBatTestState, "Reset the state of the last battery test. If an alarm 'Battery Last Test Failed' is set, the alarm will be cleared.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
+                    CS.DcSyst.Battery, null, aoy, "Reset the state of the last battery test. If an alarm 'Battery Last Test Failed' is set, the alarm will be cleared.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
 
                 // Per-string commands 47 to 50 exist only in the two-string configuration; the
                 // generic commands 2 and 3 stay available alongside them.
@@ -101,51 +101,51 @@ namespace ZalmeMex.EquipmentProxy
                     ECO_ForceBattTest1 = new EC(BindedEqu, 49, StrPtrWithParams.New(CS.DcSyst.ForceBatteryStringXTest, 1), CS.DcSyst.Battery, null, ForceBatTest1, "The dc system must start a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
                     ECO_ForceBattTest2 = new EC(BindedEqu, 50, StrPtrWithParams.New(CS.DcSyst.ForceBatteryStringXTest, 2), CS.DcSyst.Battery, null, ForceBatTest2, "The dc system must start a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
                 }
-                ECO_SaveConfigurationInMCU = new EC(BindedEqu, 51, CS.DcSyst.SaveConfigurationInMCU, CS._site.Save, null, SaveConfigurationInMcu, "Save configuration parameters in the MCU microcontroller. If comp@s is not present, the system will be correctly managed.", false, null) { AccessibleFromModbus = true };
+                ECO_SaveConfigurationInMCU = new EC(BindedEqu, 51, CS.DcSyst.SaveConfigurationInMCU, CS._site.Save, null, aoz, "Save configuration parameters in the MCU microcontroller. If comp@s is not present, the system will be correctly managed.", false, null) { AccessibleFromModbus = true };
                 
                 /// SetMCUSpecificConfigurationId Control
-                Ec = new EC(BindedEqu, 55, CS.DcSyst.SetMCUSpecificConfigurationId, CS.Gen.Advanced, CS.DcSyst.Factory, ResetMCUSpecificConfigurationId, "This control allows to reconfigure the MCU to support specific hardware configuration, with embedded distribution for example", true, GetSetMCUSpecificConfigurationId );
+                Ec = new EC(BindedEqu, 55, CS.DcSyst.SetMCUSpecificConfigurationId, CS.Gen.Advanced, CS.DcSyst.Factory, apa, "This control allows to reconfigure the MCU to support specific hardware configuration, with embedded distribution for example", true, apb );
                 // This factory reconfiguration control takes an argument and is kept off Modbus.
                 Ec.AccessibleFromModbus = false;
                 if (ProxyOptions.McuHasCounter4)
-                    ECO_SetCounterValue = new EC(BindedEqu, 61, StrPtrWithParams.New(CS.DcSyst.SetDigitalInputXCounterValue, 4), CS.Sensact.DigitalInputs, CS.Sensact.DigitalInput4, C_Counter, "Set Counter Value", true, GetCounterInputArgument ) { AccessibleFromModbus = false };
+                    ECO_SetCounterValue = new EC(BindedEqu, 61, StrPtrWithParams.New(CS.DcSyst.SetDigitalInputXCounterValue, 4), CS.Sensact.DigitalInputs, CS.Sensact.DigitalInput4, apc, "Set Counter Value", true, apd ) { AccessibleFromModbus = false };
 
 							
 				ECO_GeneratePulseForXSecondsOnDryAlarm1 = new EC ( BindedEqu , 111
 													, StrPtrWithParams.New( CS.Sensact.InvertRelayYStateForXSeconds , 1 )
 													, CS.Sensact.Relays
 													, CS.Sensact.Relay1
-													, C_PulseForXSecondsOnDryAlarm1
+													, ape
 													, "Generate Pulse on relay 1"
 													, true 
-													, GetRelayPulseArgument ) { AccessibleFromModbus = false } ;
+													, apf ) { AccessibleFromModbus = false } ;
 
 				ECO_GeneratePulseForXSecondsOnDryAlarm2 = new EC ( BindedEqu , 112
 													, StrPtrWithParams.New( CS.Sensact.InvertRelayYStateForXSeconds , 2 )
 													, CS.Sensact.Relays
 													, CS.Sensact.Relay2
-													, C_PulseForXSecondsOnDryAlarm2
+													, SetEsa13PulseCounterRelay2
 													, "Generate Pulse on relay 2"
 													, true 
-													, GetRelayPulseArgument ) { AccessibleFromModbus = false } ;
+													, GetEsa13PulseCounterRelay2Default ) { AccessibleFromModbus = false } ;
 	
 				ECO_GeneratePulseForXSecondsOnDryAlarm3 = new EC ( BindedEqu , 113
 													, StrPtrWithParams.New( CS.Sensact.InvertRelayYStateForXSeconds , 3 )
 													, CS.Sensact.Relays
 													, CS.Sensact.Relay3
-													, C_PulseForXSecondsOnDryAlarm3
+													, SetEsa14PulseCounterRelay3
 													, "Generate Pulse on relay 3"
 													, true 
-													, GetRelayPulseArgument ) { AccessibleFromModbus = false } ;
+													, GetEsa14PulseCounterRelay3Default ) { AccessibleFromModbus = false } ;
 
 				ECO_GeneratePulseForXSecondsOnDryAlarm4 = new EC ( BindedEqu , 114
 													, StrPtrWithParams.New( CS.Sensact.InvertRelayYStateForXSeconds , 4 )
 													, CS.Sensact.Relays
 													, CS.Sensact.Relay4
-													, C_PulseForXSecondsOnDryAlarm4
+													, SetEsa15PulseCounterRelay4
 													, "Generate Pulse on relay 4"
 													, true 
-													, GetRelayPulseArgument ) { AccessibleFromModbus = false } ;
+													, GetEsa15PulseCounterRelay4Default ) { AccessibleFromModbus = false } ;
 
             }
 
@@ -154,7 +154,7 @@ namespace ZalmeMex.EquipmentProxy
 			if ( McuModel == PellaNors.Adio12Mcu )
             {
                 EC Ec;
-                Ec = new EC(BindedEqu, 200, CS.DcSyst.EnableMultiStringManagement, CS.DcSyst.Battery, null, SetManageMultiStringWith1Lvd, "This control allows to reconfigure the MCU to support specific hardware configuration, with embedded distribution for example", true, GetBooleanArgument, LicInfo.Battery) { AccessibleFromModbus = false };
+                Ec = new EC(BindedEqu, 200, CS.DcSyst.EnableMultiStringManagement, CS.DcSyst.Battery, null, SetEsa16OptionMultiplesStrings, "This control allows to reconfigure the MCU to support specific hardware configuration, with embedded distribution for example", true, GetEsa16OptionMultiplesStrings, LicInfo.Battery) { AccessibleFromModbus = false };
             }
 			// Commands 201 to 204 let the supervising application drive the heartbeat and
 			// rescue-branch permission over Modbus.
