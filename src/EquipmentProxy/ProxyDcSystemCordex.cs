@@ -1,29 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Files;
 using ZalmeMex.Strings;
 using ZalmeMex.Models;
 using System.Web;
 using System.Xml.Serialization;
 using ZalmeMex.CanOpen;
-using ZalmeMex.CanOpen.LibProfileDictionary;
-using ZalmeMex.Math;
-using ZalmeMex.Security;
-using ZalmeMex.Transformers;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Server2013;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Protocol;
-using ZalmeMex.TimeLib;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Inventory;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy
 {
@@ -31,7 +25,7 @@ namespace ZalmeMex.EquipmentProxy
     {
 
         #region [ "Variables" ]
-        public DCSystemModel SysModel = DCSystemModel.DCSystem6X4KW48VAlpha;
+        public DcSystemModel SysModel = DcSystemModel.DcSystem6X4Kw48VAlpha;
         public DCMode MyDCMode;
         public DCMode MyPreviousDCMode;
 

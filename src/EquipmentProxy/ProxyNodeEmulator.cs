@@ -3,8 +3,8 @@ using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Commands;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Emulation.Nodes;
 
 
 namespace ZalmeMex.EquipmentProxy

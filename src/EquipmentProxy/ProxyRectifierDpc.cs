@@ -3,11 +3,8 @@ using ZalmeMex.Strings;
 using ZalmeMex.Dpc;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
-using ZalmeMex.Threading;
-using ZalmeMex.Logger;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Utils;
-using ZalmeMex.Entry.BooleanTransform;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
