@@ -16,6 +16,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
+using ZalmeMex.OneWire;
 
 namespace ZalmeMex.Devices.Usb
 {

@@ -3,12 +3,13 @@ using System.Globalization;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.License;
 using ZalmeMex.CStr;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Gardera
 {

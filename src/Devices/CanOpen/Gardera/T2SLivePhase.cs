@@ -2,14 +2,13 @@ using System;
 using System.Globalization;
 using ZalmeMex.Abstractions;
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.CanOpen.Abstractions.T2S;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.CanOpen.OdEntries.Abstractions;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Gardera
 {

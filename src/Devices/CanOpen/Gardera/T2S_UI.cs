@@ -1,16 +1,15 @@
 using ZalmeMex.Abstractions;
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.Objects;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.CanOpen;
-using ZalmeMex.Features.ObjectDictionary;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
 using System;
 using System.Collections.Generic;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Gardera
 {

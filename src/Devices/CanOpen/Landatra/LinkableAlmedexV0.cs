@@ -3,6 +3,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
+using ZalmeMex.Strings;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

@@ -4,7 +4,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

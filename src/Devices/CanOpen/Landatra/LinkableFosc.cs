@@ -6,7 +6,6 @@ using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 using System;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Elements.Specials;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.ElementControl;
-using ZalmeMex.Equipments.PowerSupply;
-using ZalmeMex.Equipments.PowerSupply.DcDc;
+using static ZalmeMex.Elements.ElementControl;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Inventory;
@@ -14,7 +12,7 @@ using ZalmeMex.Features.Strings;
 using ZalmeMex.Models;
 using System;
 using ZalmeMex.Collections;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra

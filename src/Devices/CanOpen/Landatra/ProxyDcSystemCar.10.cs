@@ -5,23 +5,18 @@ using System.Windows.Threading;
 using AlphaModels = ZalmeMex.Models;
 using PellaNors = ZalmeMex.Models.PellaNors;
 
-using _ALARM_TABLES_;
 
 
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.Strings.AMultilingualString;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.NMT.EnumNet;
-using ZalmeMex.Common;
 using System.Runtime.CompilerServices;
 using System.Collections;
-using ZalmeMex.Features.Colors;
 using ZalmeMex.Devices;
 using System.Drawing.Printing;
 using ZalmeMex.Elements;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.EquipmentProxy;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra

@@ -3,30 +3,14 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 
 using ZalmeMex;
-using ZalmeMex.Util;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Elements;
 using ZalmeMex.CStr;
-using ZalmeMex.Nodes;
-using ZalmeMex.Display;
-using ZalmeMex.Display.CCI;
-using ZalmeMex.Features.Solution;
-using ZalmeMex.Features.AlarmHistoryDialog;
-using ZalmeMex.Cci;
 using ZalmeMex.Devices.CanOpen;
-using ZalmeMex.Devices.CanOpen.EDS;
-using ZalmeMex.Commands;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.IO;
-using ZalmeMex.Entry.History;
-using ZalmeMex.Features.Files.Library;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.MenuBar;
-using ZalmeMex.Features.PanelStatus;
-using ZalmeMex.Features.ProductInformation;
-using ZalmeMex.Features.PermissionManagement;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

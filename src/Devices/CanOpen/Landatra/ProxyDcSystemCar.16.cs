@@ -5,7 +5,7 @@ using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Strings;
 using System.Runtime.CompilerServices;
 
-using ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
+using static ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

@@ -1,17 +1,8 @@
-using ZalmeMex.CopMgr;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Events.Compas.Eq.Messages;
-using ZalmeMex.Events.Compas.Eq.Messages.Landatra;
-using ZalmeMex.Events.CompasPages;
-using ZalmeMex.Features.Draw;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Models;
-using ZalmeMex.PiecesHmi;
-using ZalmeMex.Runtime;
-using ZalmeMex.Sysmenus;
-using ZalmeMex.Tabs;
-using ZalmeMex.TextWriter;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

@@ -2,24 +2,12 @@
 using System;
 
 using Alpha;
-using Alpha.Pixel;
-using ZalmeMex.Commun;
 using ZalmeMex.Features;
-using ZalmeMex.Features.Params;
-using ZalmeMex.Features.Alarms;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.ObjectProxy.Visitor;
 
 using ZalmeMex.Features.Strings;
 using ZalmeMex.CStr;
-using ZalmeMex.ObjectProxy;
 
-using ZalmeMex.Features.Commuting.Transit;
-using ZalmeMex.Features.History;
-using ZalmeMex.Features.Messaging;
-using ZalmeMex.Features.Messaging.Reports;
-using ZalmeMex.Features.Params.IO;
-using ZalmeMex.Features.XMLTransfer;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra {
     public partial class ProxyDcSystemCar: ProxyDcSystem

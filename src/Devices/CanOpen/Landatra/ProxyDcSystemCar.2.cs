@@ -4,16 +4,14 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.Devices;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.DebugAndLog;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.Tools;
 using ZalmeMex.Models;
-using ZalmeMex.Peripherals.Switch;
+using ZalmeMex.CanOpen.Nodes;
 
 #endregion
 

@@ -8,18 +8,12 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Models;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.Misc;
 using ZalmeMex.Features.Strings;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Debug;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.CanOpen.Msgs;
-using Alpha.Utils.Misc;
-using ZalmeMex.Capabilities.Detectors;
-using ZalmeMex.Featured.Misc;
-using ZalmeMex.Models.CanNetworks;
 
 #endregion
 

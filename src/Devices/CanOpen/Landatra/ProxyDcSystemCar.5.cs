@@ -1,11 +1,10 @@
 using System;
 using ZalmeMex.Elements;
 using System.Collections.Generic;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using System.Windows.Forms;
 using ZalmeMex.Features.CanOpen;
-using ZalmeMex.Features.IO;
 using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra

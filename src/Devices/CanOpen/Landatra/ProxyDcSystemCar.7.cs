@@ -1,48 +1,10 @@
 using System;
 using System.Windows.Forms;
-using Alpha.Automation;
-using ZalmeMex.Agents;
-using ZalmeMex.Communications;
-using ZalmeMex.Communications.Canopen;
 using ZalmeMex.Devices;
-using ZalmeMex.Devices.WriteCF;
-using ZalmeMex.Devices.WriteCF.ppx;
-using ZalmeMex.ECom;
-using ZalmeMex.EComAndWeb;
 using ZalmeMex.EquipmentBase;
-using ZalmeMex.Equipments.Rectifiers;
-using ZalmeMex.Equipments.Subracks;
-using ZalmeMex.Event.Events;
-using ZalmeMex.EventLogWeb;
-using ZalmeMex.EventLogWeb.Configuration.Accepter.Global;
-using ZalmeMex.ExceptionManagement;
-using ZalmeMex.External;
-using ZalmeMex.External.EventRecorder;
-using ZalmeMex.External.Strings;
-using ZalmeMex.Extrapolations;
-using ZalmeMex.Framework.Delegates;
-using ZalmeMex.Framework.Exceptions;
-using ZalmeMex.Framework.Generics;
-using ZalmeMex.Framework.IO;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Janitors;
-using ZalmeMex.Jobs;
-using ZalmeMex.License;
 using ZalmeMex.Models;
-using ZalmeMex.Protocol.CheckSum;
-using ZalmeMex.Protocol.Protocols;
-using ZalmeMex.PS;
-using ZalmeMex.Security;
-using ZalmeMex.Sensors;
-using ZalmeMex.Supervision;
-using ZalmeMex.Threads;
-using ZalmeMex.Timing;
-using ZalmeMex.Tools;
-using ZalmeMex.Variable;
-using ZalmeMex.Variable.Strings;
-using ZalmeMex.WebServices;
-using ZalmeMex.TLS;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features;
@@ -57,7 +19,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
     /// subcategory, a unit, a getter, a setter, a help text and a range or default. Which numbers
     /// exist depends on ProxyOptions and McuModel, so gaps in the numbering are normal.
     /// </summary>
-    public class ProxyDcSystemCar : ProxyDcSystem
+    public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         #region Private methods
         /// <summary>

@@ -1,23 +1,14 @@
 using System;
 using ZalmeMex.Features.License;
 using ZalmeMex.Elements;
-using ZalmeMex.CmScoopAlarm;
-using ZalmeMex.PowerSource;
-using ZalmeMex.Tools;
-using ZalmeMex.MessageAlarmHistory;
 
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Models;
-using ZalmeMex.Functional;
 using ZalmeMex.Entry;
-using ZalmeMex.Communicate;
-using Alpha.CompasConstant;
-using ZalmeMex.WorderList;
 using ZalmeMex.CStr;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.CanOpen;
-using ZalmeMex.EquipmentBuffer.Settings;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

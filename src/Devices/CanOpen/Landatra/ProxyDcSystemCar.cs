@@ -7,7 +7,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
     using ZalmeMex;
     using ZalmeMex.CStr;
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Entry;
     using ZalmeMex.EquipmentBase;
     using ZalmeMex.EquipmentProxy;
@@ -15,8 +15,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
     using ZalmeMex.Features.CanOpen.OdEntries;
     using ZalmeMex.Features.Strings;
     using ZalmeMex.Features.Time;
-    using ZalmeMex.Interfaces;
     using ZalmeMex.Models;
+    using ZalmeMex.CanOpen.Nodes;
 
     public partial class ProxyDcSystemCar : ProxyDcSystem
 	{

@@ -1,17 +1,11 @@
 using System;
 using System.Runtime.CompilerServices;
 using ZalmeMex;
-using ZalmeMex.Alarms;
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.CanOpen.CustomComs;
-using ZalmeMex.Devices.CanOpen.Models;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
-using ZalmeMex.Commands;
 using ZalmeMex.Elements;
-using ZalmeMex.Enumerations.MessageCodes.Config;
-using ZalmeMex.Enumerations.StatusCodes.ConnectionStatus;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Models;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;

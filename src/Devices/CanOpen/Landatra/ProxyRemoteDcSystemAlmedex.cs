@@ -1,23 +1,13 @@
 using System;
 using System.Collections.Generic;
-using ZalmeMex.Devices.CanOpen.Drivers.DeviceBrowsers;
-using ZalmeMex.Data;
-using ZalmeMex.DbPreload;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Globals;
-using ZalmeMex.Views;
 using ZalmeMex.CStr;
-using ZalmeMex.FosPrimitives;
 using ZalmeMex.Inventory;
-using ZalmeMex.Plugins;
-using ZalmeMex.Util.Monitoring;
 using ZalmeMex.Collections;
-using ZalmeMex.Exceptions;
-using ZalmeMex.Devices.CanOpen.Drivers.Encoders;
 
 
 namespace ZalmeMex.Devices.CanOpen.Landatra

@@ -4,13 +4,10 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.CStr;
-using ZalmeMex.CObject;
-using ZalmeMex.Features.Logging;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.ElementControl;
+using static ZalmeMex.Elements.ElementControl;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Devices.CanOpen.Interface;
 
 
 

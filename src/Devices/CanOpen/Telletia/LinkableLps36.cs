@@ -2,6 +2,8 @@ using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.EquipmentProxy;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia
 {

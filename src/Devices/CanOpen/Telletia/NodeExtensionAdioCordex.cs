@@ -1,7 +1,6 @@
 using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.CStr;
-using ZalmeMex.CStr.ApiDeprecated;
 using ZalmeMex.Devices.CanOpen.Landatra;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
@@ -11,8 +10,8 @@ using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.UpdateFirmware;
 using System.Collections.Generic;
+using ZalmeMex.EquLinkables.Ixdefen;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia {
     public class NodeExtensionAdioCordex:NodeExtension {

@@ -1,6 +1,5 @@
 using System;
 using ZalmeMex.Entry;
-using ZalmeMex.PrimitiveTypes;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
@@ -8,8 +7,6 @@ using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
-using ZalmeMex.Packages;
-using ZalmeMex.Features.Iid;
 using ZalmeMex.Collections;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia

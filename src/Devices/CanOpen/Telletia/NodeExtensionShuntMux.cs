@@ -10,7 +10,6 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.Msg;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia

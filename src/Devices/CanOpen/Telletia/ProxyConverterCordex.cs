@@ -6,19 +6,13 @@ using ZalmeMex.Equipments;
 using ZalmeMex.CStr;
 
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Tables;
 using ZalmeMex.Features.License;
 using ZalmeMex.Entry;
-using ZalmeMex.General;
-using ZalmeMex.Devices.CanOpen.CiA;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.CanOpen;
-using ZalmeMex.Features.CanOpen.NodeCommands.ByNodeId;
-using ZalmeMex.Settings;
-using ZalmeMex.Features.Devices.CanOpen.Features;
 using ZalmeMex.Devices.CanOpen.Telletia;
-using ZalmeMex.Devices.UsbKey.Basic;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia {
 	/// <summary>

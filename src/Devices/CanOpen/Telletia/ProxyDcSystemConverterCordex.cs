@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
-using ZalmeMex.CanMgt;
 using ZalmeMex.CStr;
-using ZalmeMex.DeviceInventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Logs;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Items.Threads;
 using ZalmeMex.Models;
-using Alpha.Men;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia
 {

@@ -13,6 +13,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
     using ZalmeMex.Features.License;
     using ZalmeMex.Features.Platform;
     using ZalmeMex.Features.Strings;
+    using ZalmeMex.CanOpen.Nodes;
 
     public class ProxyRectifierCordex : ProxyEquipment
     {

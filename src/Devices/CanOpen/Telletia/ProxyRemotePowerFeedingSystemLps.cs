@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZalmeMex.System;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
@@ -7,17 +6,12 @@ using ZalmeMex.EquipmentBase;
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Alarm;
-using ZalmeMex.Features.Drawing;
 using ZalmeMex.Features.Time;
-using ZalmeMex.DC;
-using ZalmeMex.Link;
-using ZalmeMex.SDV;
 
 
 using ZalmeMex.Devices.CanOpen.Landatra;
 using ZalmeMex.Devices.CanOpen.Landatra.Remote;
-using ZalmeMex.SDV.Extensions;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia
 {

@@ -7,7 +7,6 @@ using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.IoMgr;
 using ZalmeMex.Features.Log;
-using ZalmeMex.Features.Specific.TELLETIA;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Products;

@@ -4,6 +4,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
 using cm = System.Runtime.CompilerServices;
+using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {

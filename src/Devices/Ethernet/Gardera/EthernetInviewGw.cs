@@ -4,7 +4,7 @@ using System.Net;
 using System.Text;
 using ZalmeMex.CustLibs.CborLight;
 using ZalmeMex.CustLibs.jsonCF;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Ethernet;

@@ -10,9 +10,7 @@ using ZalmeMex.CStr;
 using System.Reflection;
 using System.Windows.Forms;
 using HydraObject;
-using ZalmeMex.Features.Trace;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CustLibs.TrueProducts;
 using System.Text;
 using ZalmeMex.CustLibs.CborLight;
 

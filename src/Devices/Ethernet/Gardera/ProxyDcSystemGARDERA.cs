@@ -8,16 +8,15 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Features.AccessManagement;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Models;
-using ZalmeMex.Tools;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {
     using CStr = ZalmeMex.CStr.CStrDcSys;
+    using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 
     public class ProxyDcSystemGardera : ProxyDcSystemWithAdio
     {

@@ -6,18 +6,15 @@ using ZalmeMex.CStr;
 using ZalmeMex.Devices.CanOpen.Gardera;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.Inventory.LocalFeature;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Platform.UiImpl;
 using nsoftware.IPWorksSSNMP;
-using TSDyn;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {

@@ -2,8 +2,6 @@ using ZalmeMex.CStr;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.BaseBcmFeatures;
-using ZalmeMex.Features.Elements;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;

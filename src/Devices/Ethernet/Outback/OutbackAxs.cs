@@ -6,7 +6,7 @@ using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.CStr;
@@ -15,6 +15,7 @@ using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster.Sunspec;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
+using ZalmeMex.Strings;
 
 namespace ZalmeMex.Devices.Ethernet.Outback
 {

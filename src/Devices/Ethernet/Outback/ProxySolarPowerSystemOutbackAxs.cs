@@ -2,7 +2,6 @@
 
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
-using ZalmeMex.Enums;
 
 #endregion
 

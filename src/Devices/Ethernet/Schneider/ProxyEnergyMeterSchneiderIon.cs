@@ -1,5 +1,3 @@
-using ZalmeMex.EquipmentPlugins.EnergyMeter;
-using ZalmeMex.Enums.All;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.CStr;

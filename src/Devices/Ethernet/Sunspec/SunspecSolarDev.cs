@@ -5,7 +5,6 @@ using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster.Sunspec;
-using ZalmeMex.Features.SolarPowerSystem;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Elements;
 using ZalmeMex.Abstractions;

@@ -4,9 +4,6 @@ namespace ZalmeMex.Devices.Ethernet.Telletia
 	using ZalmeMex.Features.Inventory;
 	using ZalmeMex.Features.Ethernet;
 	using ZalmeMex.Features.Ethernet.DevSnmp;
-	using ZalmeMex.Features.AlarmJournal;
-	using ZalmeMex.Features.HistoryData;
-	using ZalmeMex.Features.HistoryData.DataSets;
 	using ZalmeMex.Equipments;
 
 	/// <summary>

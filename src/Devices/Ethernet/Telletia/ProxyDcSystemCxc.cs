@@ -1,8 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 
-using ZalmeMex.Protocols.Devices.Ethernet.Snmp;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;

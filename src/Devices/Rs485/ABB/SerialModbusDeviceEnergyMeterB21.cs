@@ -1,4 +1,3 @@
-using ZalmeMex.Entry.DerivedEntries;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster;

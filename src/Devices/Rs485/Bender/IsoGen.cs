@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;

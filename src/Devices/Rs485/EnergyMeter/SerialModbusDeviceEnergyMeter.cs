@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using ZalmeMex.Configuration;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
@@ -8,10 +7,8 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.ModbusMaster;
-using ZalmeMex.Features.Mvvm;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.UnityRegion;
 using ZalmeMex.Monitoring;
 using static ZalmeMex.Elements.SomeEnum;
 

@@ -3,20 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
-using ZalmeMex.Drivers.CanOpen.CanOpenDrivers;
-using ZalmeMex.Drivers.CanOpen.CanPortDrivers;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.Frameworks;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Timers;
 using ZalmeMex.CStr;
 
 namespace ZalmeMex.Devices.Rs485.Gemprox

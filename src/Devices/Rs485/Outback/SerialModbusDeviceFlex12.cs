@@ -2,7 +2,7 @@ using System;
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;

@@ -1,9 +1,8 @@
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using ZalmeMex.Devices.CanOpen.Landatra;
-using ZalmeMex.Devices.Network.Polarium;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Inventory;

@@ -3,8 +3,6 @@
 using ZalmeMex.Abstractions;
 using ZalmeMex.Collections;
 using ZalmeMex.CustLibs.Modbus.Device;
-using ZalmeMex.Domain;
-using ZalmeMex.Elements.Structure;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevModbus;
@@ -12,7 +10,7 @@ using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 

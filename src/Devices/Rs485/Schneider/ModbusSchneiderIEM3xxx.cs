@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using ZalmeMex.Abstractions;
 using ZalmeMex.Devices.Rs485.EnergyMeter;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Equipments;

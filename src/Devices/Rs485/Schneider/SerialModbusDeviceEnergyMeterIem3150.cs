@@ -1,27 +1,19 @@
 using System.Windows.Forms;
 
-using Alpha.Cmp.Properties;
 using ZalmeMex.Abstractions;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Devices.Rs485;
 using ZalmeMex.Devices.Rs485.EnergyMeter;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Elements.WinFormViewer;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Features.Cmds;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster;
-using ZalmeMex.Features.Options;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.WinformOrganizer;
 using ZalmeMex.Monitoring;
-using ZalmeMex.ModBus;
-using Alpha.Config.Com.ProtocolAlpha;
-using Alpha.Engine.Graph;
 
 using ZalmeMex.CStr;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Devices.CanOpen.Landatra;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanBus;
@@ -15,7 +15,7 @@ using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.CStr;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc

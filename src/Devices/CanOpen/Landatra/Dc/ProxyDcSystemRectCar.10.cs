@@ -1,12 +1,8 @@
 using System;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
-using ZalmeMex.Features.MgrAlarm;
+using static ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Tracking;
-using ZalmeMex.Features.Various;
-using ZalmeMex.Message;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {
@@ -237,74 +233,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
         #region CONSTRUCTORS
         public partial class Options
         {
-            /// <summary>
-            /// Hardware capability flags describe which features the emulated controller exposes.
-            /// Their values are set outside this part of the class.
-            /// </summary>
-            public bool HasV1V2V3;
-            public bool HasV1V2For2BatStrings;
-            /// <summary>
-            /// The count of digital inputs on the controller.
-            /// </summary>
-            public int NumberOfDigitalInput;
-            /// <summary>
-            /// The count of relays. The relay entries above only cover indices 1 to 32.
-            /// </summary>
-            public int NumberOfRelays;
-            public bool SupportMultipleString;
-            public bool ShuntRangeIsConfigurable;
-            public bool HumiditySensor;
-            public bool MonitorPhases;
-            public bool MainsHighAlarm;
-            public bool HasPld;
-            public bool ModeFullCan;
-            public bool McuCanManageBoost;
-            public bool McuManageBattery;
-            public bool McuManage2BatteryStringWith2LvdsAndOneShunt;
-            public bool ModeWithMcu;
-            public bool McuHasAmbientTemperature;
             public bool McuHasHumiditySensor;
-            public bool McuHasCounter4;
-            public bool McuHasAnalogRectifierInfo;
-            public bool AllowSmartEnergy;
-            public bool SupportRescueBranch;
-            public bool ShowAllRectifiersNumbers;
-            public bool McuSupportNiMh;
 
-            /// <summary>
-            /// Selects a site-specific variant. None is the default because it is the first member
-            /// and has value 0.
-            /// </summary>
-            public enum ESpecificConfig
-            {
-                None,
-                PhaseSequencer,
-                RailwayCar83V,
-                IranTehranBusMto,
-                IranRailway48Vdc,
-                SpecificKuzaiRmp,
-                IranRailway64Vdc,
-                SpecificBaseStation,
-                SpecificBaseStation48V,
-                SpecificGrandBuilding,
-                SpecificBaseStation96v,
-                SpecificBaseStation165v,
-                SpecificBaseStation165v2MCU,
-                SpecificBaseStation165v3MCU,
-                SpecificRailway64v3MCU,
-                SpecificRURuralSchool,
-                SpecificCameraMaster,
-                SpecificVerticalFarm,
-                SpecificSubmarine,
-                SpecificSecuritySD3Dio,
-                SpecificSecuritySD6Dio
-            }
-
-            /// <summary>
-            /// Has no setter in this part of the class, so the field stays at None unless other
-            /// code in the class assigns it.
-            /// </summary>
-            ESpecificConfig _specificConfig;
             public ESpecificConfig SpecificConfig { get { return _specificConfig; } }
         }
         #endregion

@@ -1,22 +1,11 @@
 #region
 
 using ZalmeMex.CStr;
-using ZalmeMex.CStr.CStrApi;
-using ZalmeMex.CStr.CStrGeneric;
-using ZalmeMex.Corba.CAN_Client;
+using static ZalmeMex.CStr.CStrGeneric;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.ErrorManager;
-using ZalmeMex.Features.Generic.DiagnosSystem.BatteryTestRoutine;
-using ZalmeMex.Features.Message;
-using ZalmeMex.Features.Message.BoardAndAttribute;
-using ZalmeMex.Features.Settings.UserSettingMgr;
-using ZalmeMex.Features.Settings.UserSettings;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Diagnostics;
-using ZalmeMex.StampedMessages;
-using ZalmeMex.Features.Generic.Heap; 
 
 #endregion
 

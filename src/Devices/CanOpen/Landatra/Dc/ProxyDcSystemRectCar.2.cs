@@ -1,31 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalmeMex.Alarm;
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Models;
-using ZalmeMex.Features.File;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Devices.TempSensors;
 using ZalmeMex.Abstractions;
-using ZalmeMex.MeasurementSetSystem;
-using ZalmeMex.MainBase;
-using ZalmeMex.Configuration;
 using ZalmeMex.Products;
-using ZalmeMex.Elements.SomeClasses;
-using ZalmeMex.Features.CanOpen.OdNodes;
-using AlphaWebDashboardClient.WebClient;
-using AlphaWebDashboardClient.WebClient.Models;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using ZalmeMex.Abstractions;
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.CanOpen.Landatra.Rect;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
@@ -17,7 +16,6 @@ using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Modbus.Entries;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Mgr;
 using ZalmeMex.Models;
 using ZalmeMex.Products;
 

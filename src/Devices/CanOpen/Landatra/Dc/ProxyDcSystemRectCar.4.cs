@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Devices.CanOpen.Landatra.Adio;
-using ZalmeMex.Devices.CanOpen.Generic;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
-using ZalmeMex.Equipments.Can;
 using ZalmeMex.Features;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Models;
-using ZalmeMex.Models.CANOpen;
 using Action = System.Action;
 using ValueType=ZalmeMex.Equipments.ValueType;
 

@@ -3,28 +3,14 @@
 using System;
 using System.Windows.Forms;
 
-using ZalmeMex.BaseClasses;
 using ZalmeMex.Products;
 using ZalmeMex.Elements;
-using ZalmeMex.Equipment;
 using ZalmeMex.Abstractions;
-using ZalmeMex.Interfaces;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using CStr = ZalmeMex.CStr;
-using ZalmeMex.CollectionsById;
 using ZalmeMex.Devices;
-using ZalmeMex.Devices.CAN;
-using ZalmeMex.Devices.CAN.ControllerArea;
-using ZalmeMex.Devices.CAN.SeltaroDevices;
-using ZalmeMex.LogMgr;
 using ZalmeMex.Features.License;
-using ZalmeMex.Commands.MCU300Vdc;
-using ZalmeMex.EquipmentEvents;
-using ZalmeMex.EvAlarms;
-using ZalmeMex.Tools;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Win32;
-using ZalmeMex.EquResources;
 using ZalmeMex.Entry;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 

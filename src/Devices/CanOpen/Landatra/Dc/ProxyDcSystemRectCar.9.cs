@@ -1,17 +1,13 @@
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.CanOpen.Landatra.Dc.DcModes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.StoredState;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
-using ZalmeMex.Alarms;
+using static ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Features.Alarms.CommonAlarms;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.State;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {

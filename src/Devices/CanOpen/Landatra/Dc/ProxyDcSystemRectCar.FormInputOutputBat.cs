@@ -1,10 +1,9 @@
 using System;
 using System.Windows.Forms;
-using ZalmeMex.CStr.CStrPanelMeasurements;
-using ZalmeMex.CStr.CStrPanelSystemDc;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.CanOpen.Nodes;
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {
     /// <summary>

@@ -1,10 +1,8 @@
 #region
 
 using System.Windows.Forms;
-using ZalmeMex.CStr.CStrApi;
-using ZalmeMex.CStr.CStrGeneric;
+using static ZalmeMex.CStr.CStrGeneric;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
-using ZalmeMex.Features.Message.BoardAndAttribute;
 using ZalmeMex.Features.Strings;
 
 #endregion

@@ -1,11 +1,11 @@
 #region
 
-using ZalmeMex.Corba.CAN_Client;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Elements;
 
 
 using ZalmeMex.Products;
+using ZalmeMex.CanOpen.Nodes;
 #endregion
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
@@ -18,7 +18,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
         /// <summary>
         ///     Options sitchable depending on mcu's model
         /// </summary>
-        public class Options
+        public partial class Options
         {
             /// <summary>
             /// Only set to Sp0123 when the soft specific id is 3 on the 0948M4 family or the 1000W

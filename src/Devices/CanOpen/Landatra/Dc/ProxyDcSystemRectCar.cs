@@ -7,28 +7,15 @@ using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.Communication;
-using ZalmeMex.Features.Core;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.BasicMath;
-using ZalmeMex.Features.ExceptionHandling;
 using ZalmeMex.Features.CanOpen;
-using ZalmeMex.Features.CanOpen.NodeProcess;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.Schedule;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.TimeBase;
-using ZalmeMex.Features.Updates;
-using ZalmeMex.Entry.Histo.HistoTypes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
-using ZalmeMex.InventoryMgrBase;
 using ZalmeMex.Products;
-using ZalmeMex.Scripting;
-using ComTools;
-using MessageManager;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
-using ZalmeMex.Features.Logger.LogToFile;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {

@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using ZalmeMex.Devices.CanOpen.Telletia;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Childs;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 

@@ -7,8 +7,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Globals;
-using ZalmeMex.Tools;
 using System.Runtime.CompilerServices;
 using System.Text;
 
