@@ -56,7 +56,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
 			// One fast table spanning 2999 to 3084 (86 registers), so a single poll covers
 			// currents, voltages, powers and power factor. Any register added here must stay
 			// inside that span.
-			var tableMeasurements = new ModbusHoldingRegTable(modbusDevice, 2999, 86, MeterEntries.RefreshSpeedMsFast) { AllowChangeRefreshSpeed = true };
+			var tableMeasurements = new ModbusHoldingRegTable(modbusDevice, 2999, 86, (uint)MeterEntries.RefreshSpeedMsFast) { AllowChangeRefreshSpeed = true };
 			MeterEntries.I1 = tableMeasurements.RegisterEntryFloat(2999, 2);
 			PhaseA.EntCurrent = MeterEntries.I1;
 			MeterEntries.I2 = tableMeasurements.RegisterEntryFloat(3001, 2);
