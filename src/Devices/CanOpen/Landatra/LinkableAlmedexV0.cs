@@ -3,7 +3,6 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
-using ZalmeMex.Strings;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra
 {

@@ -1,5 +1,5 @@
 using System;
-using ZalmeMex.CustLibs.CborLight;
+using PeterO.Cbor;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
-using ZalmeMex.CustLibs.CborLight;
+using PeterO.Cbor;
 using ZalmeMex.CustLibs.jsonCF;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using HydraObject;
 using System.Runtime.CompilerServices;
 using System.Text;
-using ZalmeMex.CustLibs.CborLight;
+using PeterO.Cbor;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {

@@ -15,7 +15,6 @@ using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster.Sunspec;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
-using ZalmeMex.Strings;
 
 namespace ZalmeMex.Devices.Ethernet.Outback
 {

@@ -40,6 +40,17 @@ namespace ZalmeMex.Devices.Rs485.EnergyMeter
 		}
 
 		/// <summary>
+		/// A meter behind a SAM extension node: its subtype is the node's driver key, so the base
+		/// creates no serial driver, and the node, which is the Modbus driver, polls it.
+		/// </summary>
+		protected SerialModbusDeviceEnergyMeter(CanOpen.Landatra.Dc.NodeExtensionSam aConode, byte address, string type, CompasGlobals compasMonitoringGlobals)
+			: base(new DeviceInfoRs485(0, address, type, aConode.DriverKey()), compasMonitoringGlobals)
+		{
+			MeterEntries = new EntMeterEntries();
+			SetModbusDriverIfNot(aConode);
+		}
+
+		/// <summary>
 		/// This function is called after addressing with all valid registers
 		/// </summary>
 		public override void CreateTables()
