@@ -14,7 +14,6 @@ using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
-using nsoftware.IPWorksSSNMP;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {
@@ -95,7 +94,7 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
             // SNMP v1 with the read community "public" is fixed here and overrides what the base
             // class set up.
             EntReadCommunity.Value = "public";
-            SnmpVersion = SnmpmgrSNMPVersions.snmpverV1;
+            SnmpVersion = ESnmpVersion.V1;
             // One OID per GET request; the device is polled entry by entry.
             MaxGetInOneRequest = 1;
 
