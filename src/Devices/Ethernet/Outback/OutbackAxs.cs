@@ -6,7 +6,7 @@ using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.CStr;
