@@ -1,9 +1,10 @@
 using System;
-using ZalmeMex.CustLibs.CborLight;
+using PeterO.Cbor;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
 using cm = System.Runtime.CompilerServices;
+using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {
