@@ -6,6 +6,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Emulation;
+using ZalmeMex.Features.CanBus;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Can
@@ -30,7 +31,7 @@ namespace ZalmeMex.Can
         public readonly List<CANOpen> m_CANOpens;
 
         private readonly int m_ChannelID;
-        public readonly Bootloader m_Bootloader;
+        public readonly Bootloader.Bootloader m_Bootloader;
         public readonly EmulationOfNodes EmulationOfNodes;
 
         public readonly Dictionary<uint, CanOpenNode> DicoCanOpenNode;
@@ -50,7 +51,7 @@ namespace ZalmeMex.Can
 
             SameChannelAndNodeID = true;
             m_ChannelID = newChannelID;
-            m_Bootloader = new Bootloader(m_CompasMonitoringGlobals);
+            m_Bootloader = new Bootloader.Bootloader(m_CompasMonitoringGlobals);
             EmulationOfNodes = new EmulationOfNodes(m_CompasMonitoringGlobals, m_CANOpens);
             // One handler serves the node events of every bus and fills the single
             // DicoCanOpenNode, so nodes from all buses share one dictionary keyed by node ID.

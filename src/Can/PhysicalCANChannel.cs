@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
+using ZalmeMex.Features.CanBus;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Can
@@ -30,7 +31,7 @@ namespace ZalmeMex.Can
         /// </summary>
         public uint CANDriverID
         {
-            get { return _canDriverPhy.CANDriverID; }
+            get { return _canDriverPhy.CANDriverId; }
         }
 
         private Emulation.EmulationOfNodes _emulationHandler;
@@ -51,12 +52,15 @@ namespace ZalmeMex.Can
 
         public void OsGetBspVersionInfoWithKernel(ref int versionId, ref int versionMaj, ref int versionMin)
         {
-            _canDriverPhy.IOS_GetBSPVersionInfoWithKernel(ref versionId, ref versionMaj, ref versionMin);
+            CanDriverEmulated canDriverEmulated = _canDriverPhy as CanDriverEmulated;
+            if (canDriverEmulated != null)
+                canDriverEmulated.OsGetBspVersionInfoWithKernel(ref versionId, ref versionMaj, ref versionMin);
         }
 
         public void SetMajorMinorStatus(byte minorMajorStatus)
         {
-            _canDriverPhy.ISetMajorMinorStatus(minorMajorStatus);
+            // The drivers of ZalmeMex.Features.CanBus have no major/minor status output: nothing to
+            // pass on.
         }
 
         /// <summary>
@@ -275,7 +279,7 @@ namespace ZalmeMex.Can
                             if (_theHighPrioritySendCanMsgQueue.Count == 1)
                             {
                                 CanMsg theMsg = _theHighPrioritySendCanMsgQueue[0];
-                                if (_canDriverPhy.ISendCANMsg((int)theMsg.Id, theMsg.Length, theMsg.Data, theMsg.MsgType, CanDriverMsgIndex.FIFO_PRIO) != -1)
+                                if (_canDriverPhy.SendCanMsg(theMsg, CanDriverMsgIndex.FIFO_PRIO) != -1)
                                 {
                                     _sentCounterCompas++;
                                     try
@@ -314,7 +318,7 @@ namespace ZalmeMex.Can
                                         datas[i * 8 + j] = _theHighPrioritySendCanMsgQueue[i].Data[j];
                                     types[i] = _theHighPrioritySendCanMsgQueue[i].MsgType;
                                 }
-                                if (_canDriverPhy.ISendCANMsgs(length, ids, lens, datas, types, CanDriverMsgIndex.FIFO_PRIO) != -1)
+                                if (_canDriverPhy.SendCanMsgs(_theHighPrioritySendCanMsgQueue.GetRange(0, length).ToArray(), CanDriverMsgIndex.FIFO_PRIO) != -1)
                                 {
                                     // The batch was taken from the front of the list and the lock
                                     // is still held, so removing index 0 once per sent message
@@ -348,7 +352,7 @@ namespace ZalmeMex.Can
                             if (_theMediumPrioritySendCanMsgQueue.Count == 1)
                             {
                                 CanMsg theMsg = _theMediumPrioritySendCanMsgQueue[0];
-                                if (_canDriverPhy.ISendCANMsg((int)theMsg.Id, theMsg.Length, theMsg.Data, theMsg.MsgType, CanDriverMsgIndex.FIFO_MEDIUM) != -1)
+                                if (_canDriverPhy.SendCanMsg(theMsg, CanDriverMsgIndex.FIFO_MEDIUM) != -1)
                                 {
                                     _sentCounterCompas++;
                                     try
@@ -382,7 +386,7 @@ namespace ZalmeMex.Can
                                         datas[i * 8 + j] = _theMediumPrioritySendCanMsgQueue[i].Data[j];
                                     types[i] = _theMediumPrioritySendCanMsgQueue[i].MsgType;
                                 }
-                                if (_canDriverPhy.ISendCANMsgs(length, ids, lens, datas, types, CanDriverMsgIndex.FIFO_MEDIUM) != -1)
+                                if (_canDriverPhy.SendCanMsgs(_theMediumPrioritySendCanMsgQueue.GetRange(0, length).ToArray(), CanDriverMsgIndex.FIFO_MEDIUM) != -1)
                                 {
                                     for (int j = 0; j < length; j++)
                                     {
@@ -408,7 +412,7 @@ namespace ZalmeMex.Can
                             if (_theLowPrioritySendCanMsgQueue.Count == 1)
                             {
                                 CanMsg theMsg = _theLowPrioritySendCanMsgQueue[0];
-                                if (_canDriverPhy.ISendCANMsg((int)theMsg.Id, theMsg.Length, theMsg.Data, theMsg.MsgType, CanDriverMsgIndex.FIFO_LOW) != -1)
+                                if (_canDriverPhy.SendCanMsg(theMsg, CanDriverMsgIndex.FIFO_LOW) != -1)
                                 {
                                     _sentCounterCompas++;
                                     try
@@ -440,7 +444,7 @@ namespace ZalmeMex.Can
                                         datas[i * 8 + j] = _theLowPrioritySendCanMsgQueue[i].Data[j];
                                     types[i] = _theLowPrioritySendCanMsgQueue[i].MsgType;
                                 }
-                                if (_canDriverPhy.ISendCANMsgs(length, ids, lens, datas, types, CanDriverMsgIndex.FIFO_LOW) != -1)
+                                if (_canDriverPhy.SendCanMsgs(_theLowPrioritySendCanMsgQueue.GetRange(0, length).ToArray(), CanDriverMsgIndex.FIFO_LOW) != -1)
                                 {
                                     for (int j = 0; j < length; j++)
                                     {
@@ -459,18 +463,13 @@ namespace ZalmeMex.Can
                         }
                     }
 
-                    int res = -1;
-                    do
+                    // The driver hands over what it received since the last call, or null when
+                    // nothing came in.
+                    List<CanMsg> receivedCanMsgs = _canDriverPhy.ReadCanMsgs();
+                    if (receivedCanMsgs != null)
                     {
-                        int id = 0;
-                        byte len = 0;
-                        byte[] dat = new byte[8];
-                        byte type = 0;
-                        // A fresh 8-byte buffer is used for every read.
-                        res = _canDriverPhy.IReadCANMsg(ref id, ref len, dat, ref type);
-                        if (res != -1)
+                        foreach (CanMsg receivedCanMsg in receivedCanMsgs)
                         {
-                            CanMsg receivedCanMsg = new CanMsg((UInt32)id, len, dat, type);
                             lock (_theReceivedCanMsgQueue)
                             {
                                 _compasMonitoringGlobals.Debug.AddToListDebugCanAll(receivedCanMsg, "RX  ");
@@ -478,11 +477,16 @@ namespace ZalmeMex.Can
                                 _receivedCounterCompas++;
                             }
                         }
-                    } while (res > 0);
+                    }
 
+                    // Only drivers with error counters and statistics (ICanDriverPhyCE) report
+                    // them; for the others the bus keeps its last state.
+                    ICanDriverPhyCE canDriverPhyCe = _canDriverPhy as ICanDriverPhyCE;
+                    if (canDriverPhyCe != null)
+                    {
                     // The argument order follows the driver's signature, with Rx0Ovr before
                     // Rx1Ovr, not the field order of EflgCounter.
-                    _canDriverPhy.IGetEFLG_Counter(ref _theEflgCounter.Rx0Ovr,
+                    canDriverPhyCe.GetEflgCounter(ref _theEflgCounter.Rx0Ovr,
                                                    ref _theEflgCounter.Rx1Ovr,
                                                    ref _theEflgCounter.Txb0,
                                                    ref _theEflgCounter.Txep,
@@ -494,10 +498,10 @@ namespace ZalmeMex.Can
                     int sentCounterDriver = 0;
                     int receivedCounterDriver = 0;
                     float cpuLoad = 0f;
-                    _canDriverPhy.IGetStat(ref canBusOk,
-                                           ref sentCounterDriver,
-                                           ref receivedCounterDriver,
-                                           ref cpuLoad);
+                    canDriverPhyCe.GetStatistics(out canBusOk,
+                                           out sentCounterDriver,
+                                           out receivedCounterDriver,
+                                           out cpuLoad);
 
                     // The CPU load reported by the driver is pushed to the site proxy on every
                     // driver mode poll.
@@ -506,6 +510,7 @@ namespace ZalmeMex.Can
                     _canBusOk = canBusOk;
                     _sentCounterDriver = sentCounterDriver;
                     _receivedCounterDriver = receivedCounterDriver;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -559,6 +564,41 @@ namespace ZalmeMex.Can
         {
             return (_theHighPrioritySendCanMsgQueue.Count);
         }
+
+        #region IPhysicalCANChannel
+        public byte CanDriverId
+        {
+            get { return _canDriverPhy.CANDriverId; }
+        }
+
+        public int GetQueuedMsgToSendHpSize()
+        {
+            return GetQueuedMsgToSendHPSize();
+        }
+
+        public StringBuilder GetHtmlCanInfo()
+        {
+            return GetHTMLCanInfo();
+        }
+
+        /// <summary>
+        /// 1 for the "CanUsbLib" driver, 0 for every other one.
+        /// </summary>
+        public int GetTypeOfDriver()
+        {
+            if (_canDriverPhy.GetType().Name == "CanUsbLib")
+                return 1;
+            return 0;
+        }
+
+        /// <summary>
+        /// Bus state details come only from smart drivers.
+        /// </summary>
+        public bool HaveBusDetails()
+        {
+            return _canDriverPhy is ICanDriverPhySmart;
+        }
+        #endregion IPhysicalCANChannel
 
         /// <summary>
         /// The queue length row counts the low and medium queues only. The Sent and Received rows

@@ -13,7 +13,7 @@ namespace ZalmeMex.Can
         /// Each message is forwarded unchanged to the dpcSystem decoder through the shared globals,
         /// so that device must exist when this runs.
         /// </summary>
-        public void DecodeCanOpenMsg(global::ZalmeMex.Can.CanMsg msg)
+        public void DecodeCanOpenMsg(global::ZalmeMex.Features.CanBus.CanMsg msg)
         {
             _compasMonitoringGlobals.Devices.dpcSystem.DecodeCanOpenMsg(msg);
         }

@@ -2,6 +2,8 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using ZalmeMex.Can;
+using ZalmeMex.Can.Bootloader;
+using ZalmeMex.Features.CanBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Emulation;
@@ -1029,6 +1031,26 @@ namespace ZalmeMex.CanOpen
         public int GetQueuedMsgToSendHPSize()
         {
             return physicalCANChannel.GetQueuedMsgToSendHPSize();
+        }
+        public byte CanDriverId
+        {
+            get { return physicalCANChannel.CanDriverId; }
+        }
+        public int GetQueuedMsgToSendHpSize()
+        {
+            return physicalCANChannel.GetQueuedMsgToSendHpSize();
+        }
+        public StringBuilder GetHtmlCanInfo()
+        {
+            return physicalCANChannel.GetHtmlCanInfo();
+        }
+        public int GetTypeOfDriver()
+        {
+            return physicalCANChannel.GetTypeOfDriver();
+        }
+        public bool HaveBusDetails()
+        {
+            return physicalCANChannel.HaveBusDetails();
         }
         public StringBuilder GetHTMLCanInfo()
         {

@@ -9,6 +9,7 @@ namespace ZalmeMex.CanOpen
     using ZalmeMex.Models;
     using ZalmeMex.Monitoring;
     using ZalmeMex.TimeLib;
+    using ZalmeMex.Features.CanBus;
 
     /// <summary>
     /// The LSS protocol is base on the dichotomy.

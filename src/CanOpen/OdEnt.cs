@@ -3,7 +3,7 @@ namespace ZalmeMex.CanOpen
     using System;
     using ZalmeMex.CanOpen.Nodes;
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Entry;
     using ZalmeMex.Monitoring;
 

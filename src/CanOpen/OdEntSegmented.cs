@@ -5,6 +5,7 @@ using System.Text;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Entry;
+using ZalmeMex.Features.CanBus;
 
 #endregion
 

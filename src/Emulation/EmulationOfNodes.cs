@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Timers;
-using ZalmeMex.Automation;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Modbus.Utility;
+using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.Emulation
 {

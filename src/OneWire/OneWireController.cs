@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Equipments;

@@ -12,7 +12,8 @@ namespace ZalmeMex.Can.Bootloader
     using ZalmeMex.CanOpen.Nodes;
     using ZalmeMex.Collections;
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
+    using ZalmeMex.Features.CanBus;
     using ZalmeMex.Monitoring;
     using ZalmeMex.Strings;
     using ZalmeMex.WebSrv.Content.HtmlV2;

@@ -7,7 +7,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;

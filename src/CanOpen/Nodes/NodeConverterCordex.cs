@@ -1,7 +1,7 @@
 using System;
 using ZalmeMex.Can;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -7,7 +7,7 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 using ZalmeMex.Entry;

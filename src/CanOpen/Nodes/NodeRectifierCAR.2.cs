@@ -1,7 +1,7 @@
 namespace ZalmeMex.CanOpen.Nodes
 {
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Equipments;
     using ZalmeMex.Models;
     using Compas.Inventory;

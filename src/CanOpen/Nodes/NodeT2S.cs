@@ -4,10 +4,10 @@ using System.Text;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using System.Globalization;
 #pragma warning disable 1591
 namespace ZalmeMex.CanOpen.Nodes

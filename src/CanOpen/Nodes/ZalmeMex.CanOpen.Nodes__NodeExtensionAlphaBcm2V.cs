@@ -4,7 +4,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using System.Xml.Serialization;
 
 namespace ZalmeMex.CanOpen.Nodes {

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 
 #endregion

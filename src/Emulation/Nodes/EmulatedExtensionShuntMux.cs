@@ -2,7 +2,7 @@ using Alpha.CanOpenUtils;
 using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Messages;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using Alpha.Utils;
 using System;

@@ -28,7 +28,7 @@ namespace ZalmeMex.Features.CanBus
             MsgType = MsgtypeStandard;
 		}
 
-		private CanMsg(uint id, byte length, byte[] data, byte msgType)
+		public CanMsg(uint id, byte length, byte[] data, byte msgType)
 		{
 			this.Id = id;
 			this.Data = data;

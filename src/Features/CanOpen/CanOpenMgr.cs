@@ -9,7 +9,7 @@ using ZalmeMex.CStr;
 using ZalmeMex.Devices.CanOpen.Landatra;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanBus;

@@ -18,7 +18,7 @@ using ZalmeMex.Features.License;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
 

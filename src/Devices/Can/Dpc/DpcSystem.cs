@@ -12,7 +12,7 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 
 #endregion
 

@@ -10,7 +10,7 @@ namespace ZalmeMex.Devices.Can.Dpc
     using ZalmeMex.Abstractions;
     using ZalmeMex.CStr;
     using ZalmeMex.Features.Strings;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Features.Log;
     using ZalmeMex.Features.Time;
     using ZalmeMex.Features.IO;

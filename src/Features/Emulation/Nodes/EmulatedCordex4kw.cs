@@ -1,6 +1,6 @@
 using ZalmeMex.Devices.CanOpen.Telletia;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Emulation.Nodes

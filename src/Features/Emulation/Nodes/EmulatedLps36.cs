@@ -1,7 +1,7 @@
 using ZalmeMex.Devices.CanOpen.Telletia;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Emulation.Nodes

@@ -5,7 +5,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Devices.CanOpen.Landatra.Hmi;
 using ZalmeMex.Features.Emulation.Site;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Devices.CanOpen;
 using ZalmeMex.Models.Products;
 using ZalmeMex.Features.Path.Fact;
