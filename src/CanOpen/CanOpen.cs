@@ -1,9 +1,12 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Text;
 using System.Collections.Generic;
 using ZalmeMex.Can;
 using ZalmeMex.Can.Bootloader;
-using ZalmeMex.Features.CanBus;
+using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
+using IPhysicalCANChannel = ZalmeMex.Features.CanBus.IPhysicalCANChannel;
+using NodeCompas = ZalmeMex.CanOpen.Nodes.NodeCompas;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Emulation;

@@ -9,7 +9,7 @@ namespace ZalmeMex.CanOpen
     using ZalmeMex.Models;
     using ZalmeMex.Monitoring;
     using ZalmeMex.TimeLib;
-    using ZalmeMex.Features.CanBus;
+    using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
     /// <summary>
     /// The LSS protocol is base on the dichotomy.

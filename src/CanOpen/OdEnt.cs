@@ -232,5 +232,7 @@ namespace ZalmeMex.CanOpen
         public string ValueString { get { return GetString; } }
 
         public object Obj { get { return GetObject; } }
+
+        public EEntState EntState { get { return Valid ? EEntState.Valid : EEntState.Invalid; } }
     }
 }

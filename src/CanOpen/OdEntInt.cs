@@ -1,6 +1,5 @@
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.Control;
 
 namespace ZalmeMex.CanOpen
 {

@@ -5,7 +5,7 @@ using System.Text;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.CanBus;
+using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Entry;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.Control;
 
 namespace ZalmeMex.CanOpen
 {

@@ -12,7 +12,7 @@ namespace ZalmeMex.Dpc
     using EquipmentProxy;
     using EquLinkables;
     using Inventory;
-    using ZalmeMex.Features.CanBus;
+    using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
     /// <summary>
     /// Polls DPC rectifiers (0x102 protocol) and MPPT controllers (0x107 protocol) on CAN, creating

@@ -7,7 +7,7 @@ using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Modbus.Utility;
-using ZalmeMex.Features.CanBus;
+using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
 namespace ZalmeMex.Emulation
 {

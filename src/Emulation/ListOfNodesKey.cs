@@ -1,6 +1,6 @@
 namespace ZalmeMex.Emulation
 {
-    public struct ListOfNodesKey : System.IComparable
+    public struct ListOfNodesKey : global::System.IComparable
     {
         uint nodeID;
         uint CANDriverID;

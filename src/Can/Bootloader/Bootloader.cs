@@ -13,7 +13,7 @@ namespace ZalmeMex.Can.Bootloader
     using ZalmeMex.Collections;
     using ZalmeMex.Elements;
     using static ZalmeMex.Elements.SomeEnum;
-    using ZalmeMex.Features.CanBus;
+    using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
     using ZalmeMex.Monitoring;
     using ZalmeMex.Strings;
     using ZalmeMex.WebSrv.Content.HtmlV2;

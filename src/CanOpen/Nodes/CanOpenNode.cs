@@ -1,4 +1,5 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 
 namespace ZalmeMex.CanOpen.Nodes {
@@ -168,7 +169,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 				Dictionary<String,Type> aListOfTypes = new Dictionary<String,Type>();
 			   aListOfTypes.Add(   "RectCordex"		, typeof(NodeRectifierCordex));
 			   aListOfTypes.Add(   "ConvCordex"                        ,typeof(NodeConverterCordex)     );
-			   aListOfTypes.Add(   "MCU"                               ,typeof(NodeMCU)	                );
+			   aListOfTypes.Add(   "MCU"                               ,typeof(NodeMcu)	                );
 			   aListOfTypes.Add(   "1"               ,typeof(NodeExtensionAdio7)		);
 			   aListOfTypes.Add(   "2"               ,typeof(NodeExtensionAdio8)		);
 			   aListOfTypes.Add(   "3"               ,typeof(NodeExtensionSam       ) );
@@ -177,9 +178,9 @@ namespace ZalmeMex.CanOpen.Nodes {
 			   aListOfTypes.Add(   "6"        ,typeof(NodeExtensionAdio10Mcu  ) );
 			   aListOfTypes.Add(   "7",typeof(NodeExtensionAlphaBcm2V ) );
 			   aListOfTypes.Add(   "8"             ,typeof(NodeCentral				 ) );
-			   aListOfTypes.Add(   "9"              ,typeof(NodeCDM					 ) );
+			   aListOfTypes.Add(   "9"              ,typeof(NodeCdm					 ) );
 			   aListOfTypes.Add(   "10"              ,typeof(NodeExtensionBiom       ) );
-			   aListOfTypes.Add(   "11"            ,typeof(NodeLVD					 ) );
+			   aListOfTypes.Add(   "11"            ,typeof(NodeLvd					 ) );
 			   aListOfTypes.Add(   "12"            ,typeof(NodeT2S					 ) );
 			   
 			   
@@ -767,7 +768,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		}
 		
 		public void SendEmulValue(OdEnt anEntry) {
-			ZalmeMex.Can.CanMsg canMsg = new ZalmeMex.Can.CanMsg();
+			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			// 0x580 plus the node id is the SDO response identifier for that node, so the emulated
 			// reply looks as if the device sent it.
 			canMsg.Id = (uint) (MyNodeId + 0x580);
@@ -801,7 +802,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			return;
 		}
 		
-		public void EmulNextSegmentedSdoDownloadResponse (ZalmeMex.Can.CanMsg canMsg)
+		public void EmulNextSegmentedSdoDownloadResponse (ZalmeMex.Features.CanBus.CanMsg canMsg)
 		{
 			if(BusyOdEntSegmented.IsLastSegmentToTransmit()) {
 				
@@ -814,7 +815,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			}
 		}
 		
-		public void	EmulSegmentedSdoDownloadResponse (ZalmeMex.Can.CanMsg canMsg)
+		public void	EmulSegmentedSdoDownloadResponse (ZalmeMex.Features.CanBus.CanMsg canMsg)
 		{
 			int indexHL = canMsg.Data[2]<<8;
 			indexHL = indexHL + canMsg.Data[1];
@@ -853,7 +854,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			// real silent device would send nothing.
 			if(!CANOpen.DicoCanOpenNode.ContainsKey(id)) return;
 			if(CANOpen.DicoCanOpenNode[id].HeartBeatTimeOut) return;
-			ZalmeMex.Can.CanMsg canMsg = new ZalmeMex.Can.CanMsg();
+			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			canMsg.Id = (ushort) (id + 0x580);
 			canMsg.Length = 8;
 			canMsg.Data[0]=0x00;
@@ -876,7 +877,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		public void	EmulSdoDownloadResponseSegmentedLastSegment(uint id, bool toggle, byte size, Byte[] dataToBeTransmited) {
 			if(!CANOpen.DicoCanOpenNode.ContainsKey(id)) return;
 			if(CANOpen.DicoCanOpenNode[id].HeartBeatTimeOut) return;
-			ZalmeMex.Can.CanMsg canMsg = new ZalmeMex.Can.CanMsg();
+			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			canMsg.Id = (ushort) (id + 0x580);
 			canMsg.Length = (byte) (1+size);
 			// The command byte holds the unused byte count shifted left by one plus the

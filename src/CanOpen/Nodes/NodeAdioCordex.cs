@@ -1,4 +1,5 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZalmeMex.CanOpen.Nodes.Ats;

@@ -1,4 +1,5 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;

@@ -1,4 +1,5 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Can;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;

@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Xml.Serialization;
 using ZalmeMex.CanOpen.CanOpenServer;
 using ZalmeMex.Elements;

@@ -1,6 +1,7 @@
 namespace ZalmeMex.CanOpen.Nodes
 {
   using System.Collections.Generic;
+  using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
   using System;
   using Elements;
   using ZalmeMex.Equipments;

@@ -1,4 +1,5 @@
 using ZalmeMex.Commons;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Html;

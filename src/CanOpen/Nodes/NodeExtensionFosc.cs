@@ -1,4 +1,5 @@
 using ZalmeMex.Elements;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables.Ixdefen;

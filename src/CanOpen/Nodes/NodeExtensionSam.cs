@@ -1,4 +1,5 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Threading;
 using System.Windows.Forms;
 using ZalmeMex.CanOpen.Equipments;
@@ -897,6 +898,19 @@ namespace ZalmeMex.CanOpen.Nodes
                                "The tilt-X and tilt-Y must be calibrated to 0 with the actual tilt.");
         }
 
+        #endregion
+
+        #region Modbus RS485
+        /// <summary>
+        /// RS485 configuration given by the emulation (EmulatedCaptinFa) before any command from
+        /// the web client.
+        /// </summary>
+        public string ConfigRs485 = "";
+
+        public void ForceRs485Config(string config)
+        {
+            ConfigRs485 = config;
+        }
         #endregion
     }
 }

@@ -1,4 +1,5 @@
 using System.Globalization;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using ZalmeMex.CanOpen.CanOpenServer;

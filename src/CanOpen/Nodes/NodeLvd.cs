@@ -1,4 +1,5 @@
 using ZalmeMex.Inventory;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.CanOpen.Nodes

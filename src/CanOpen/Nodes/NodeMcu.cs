@@ -1,6 +1,7 @@
 namespace ZalmeMex.CanOpen.Nodes
 {
     using System;
+    using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
     using System.Runtime.CompilerServices;
 
     using ZalmeMex.Elements;
@@ -15,6 +16,19 @@ namespace ZalmeMex.CanOpen.Nodes
     /// </summary>
     public class NodeMcu : CanOpenNode
     {
+        /// <summary>
+        /// Values the MCU gives in its DC mode entries (the numbering of SomeEnum.DCMode: Psu,
+        /// running on the battery, is the mains failure mode).
+        /// </summary>
+        public static class OmcDefinitions
+        {
+            public enum DcMode : uint
+            {
+                Float = 0,
+                Psu = 3
+            }
+        }
+
         public OdEntUInt CodcMode;
         public OdEntUInt CoPreviousDcMode;
         public OdEntUInt CoNumberRectMax;

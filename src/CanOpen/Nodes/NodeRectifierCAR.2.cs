@@ -1,6 +1,8 @@
+using Compas = ZalmeMex;
 namespace ZalmeMex.CanOpen.Nodes
 {
     using ZalmeMex.Elements;
+    using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
     using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Equipments;
     using ZalmeMex.Models;

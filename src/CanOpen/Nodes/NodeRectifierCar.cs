@@ -1,4 +1,6 @@
+using Compas = ZalmeMex;
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;

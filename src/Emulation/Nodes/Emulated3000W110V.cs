@@ -11,13 +11,9 @@ namespace ZalmeMex.Emulation.Nodes
     using global::System.Reflection;
     using global::System.Threading;
 
-    using ZalmeMex.Ui;
     using ZalmeMex.Devices;
     using ZalmeMex.Monitoring;
-    using ZalmeMex.Exceptions;
     using ZalmeMex.Inventory;
-    using ZalmeMex.Monitoring.CanOpen;
-    using ZalmeMex.Monitoring.Tcp;
     using ZalmeMex.CanOpen;
     using ZalmeMex.CanOpen.Nodes;
 

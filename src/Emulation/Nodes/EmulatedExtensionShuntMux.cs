@@ -1,10 +1,7 @@
-using Alpha.CanOpenUtils;
 using ZalmeMex.CanOpen;
-using ZalmeMex.CanOpen.Messages;
 using ZalmeMex.CanOpen.Nodes;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
-using Alpha.Utils;
 using System;
 using System.Collections.Generic;
 

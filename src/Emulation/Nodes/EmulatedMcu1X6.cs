@@ -1,19 +1,16 @@
 using System.Collections.Generic;
 using ZalmeMex.Can;
-using ZalmeMex.Rectifiers.Cordex;
-using ZalmeMex.Comm;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
-using ZalmeMex.Mail;
 
 namespace ZalmeMex.Emulation.Nodes
 {
 	public class EmulatedMcu1X6: EmulatedNode
 	{
-		public NodeMCU MyNode;
+		public NodeMcu MyNode;
 		
 		public int Dcload;
 
@@ -32,7 +29,7 @@ namespace ZalmeMex.Emulation.Nodes
 
 			
 			// The node's CANopen model is created with default emulated device info for this id.
-			MyNode = new NodeMCU (this.CompasMonitoringGlobals, localCANOpen, DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(id));
+			MyNode = new NodeMcu (this.CompasMonitoringGlobals, localCANOpen, DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(id));
 
 			
 			this.MyCanOpenNode = this.MyNode;

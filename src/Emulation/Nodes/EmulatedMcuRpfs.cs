@@ -1,3 +1,4 @@
+using Compas = ZalmeMex;
 namespace ZalmeMex.Emulation.Nodes
 {
     using Compas.CanOpen.Nodes;

@@ -1,3 +1,5 @@
+using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
+using SiteEmulationInfo = ZalmeMex.Features.Emulation.Site.SiteEmulationInfo;
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;
@@ -36,13 +38,13 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 1, "1x CAPTIN FA/BW 850W", "MCU0948 + 4xCAR0948 + SAM0948",
                       delegate()
                       {
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4);
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4, "");
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 2, "1x CAPTIN FA/BW 1000W", "MCU0948 + 4xCAR1048 + SAM0948",
                       delegate()
                       {
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR1048TN1A, 4);
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR1048TN1A, 4, "");
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 3, "2x CAPTIN FA/BW", "2xMCU0948 + 8xCAR0948 + 2xSAM0948",
@@ -50,23 +52,23 @@ namespace ZalmeMex.Emulation.Site
                       {
                           // Each instance gets its own first value (1 and 2) and four rectifiers,
                           // which gives the 8xCAR0948 of the summary.
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4);
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 2, Models.PellaNors.RectCAR0948TN, 4);
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4, "");
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 2, Models.PellaNors.RectCAR0948TN, 4, "");
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 4, "4x CAPTIN FA/BW 850W", "4xMCU0948 + 16xCAR0948 + 4SAM0948",
                       delegate()
                       {
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4);
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 2, Models.PellaNors.RectCAR0948TN, 4);
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 3, Models.PellaNors.RectCAR0948TN, 4);
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 4, Models.PellaNors.RectCAR0948TN, 4);
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4, "");
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 2, Models.PellaNors.RectCAR0948TN, 4, "");
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 3, Models.PellaNors.RectCAR0948TN, 4, "");
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 4, Models.PellaNors.RectCAR0948TN, 4, "");
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 5, "1X CAPTIN FA/BW 850W", "MCU0948 + 2xCAR0948 + SAM0948",
                       delegate()
                       {
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 2);
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 2, "");
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 11, "DC System CAR2648TN", "3xMCU3048 + 90xCAR2648",
@@ -152,7 +154,7 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 42, "Remote Power Feeding", "6xCEM03 + 1xCAPTIN FA",
                       delegate()
                       {
-                          new EmulatedCaptinFA(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4);
+                          new EmulatedCaptinFa(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR0948TN, 4, "");
                           new EmulatedSystemRemotePowerFeeding(this.CompasMonitoringGlobals);
                       });
             new SiteEmulationInfo(this.SiteEmulationInfos, 51, "Extension Adio 7 - 8 - 9 - 10", "",

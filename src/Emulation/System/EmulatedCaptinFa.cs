@@ -5,13 +5,10 @@ namespace ZalmeMex.Emulation.System
     using global::System;
 
     using ZalmeMex.Emulation.Nodes;
-    using ZalmeMex.Ui;
+    using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
     using ZalmeMex.Devices;
     using ZalmeMex.Monitoring;
-    using ZalmeMex.Exceptions;
     using ZalmeMex.Inventory;
-    using ZalmeMex.Monitoring.CanOpen;
-    using ZalmeMex.Monitoring.Tcp;
     using ZalmeMex.CanOpen;
     using ZalmeMex.CanOpen.Nodes;
 

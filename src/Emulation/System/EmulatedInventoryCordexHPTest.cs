@@ -1,9 +1,6 @@
-using ZalmeMex.Core;
+using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Models;
-using ZalmeMex.CanOpen.CanOpenFrame;
 using ZalmeMex.CanOpen;
-using ZalmeMex.PowerMng;
-using ZalmeMex.CanOpen.PdoData;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;

@@ -1,5 +1,5 @@
+using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Can;
-using ZalmeMex.PlcOpen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Emulation.Nodes;
 

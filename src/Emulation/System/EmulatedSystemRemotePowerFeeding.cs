@@ -1,7 +1,7 @@
 #region using directives
+using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Emulation.Nodes;
-using ZalmeMex.Equipments.RemoteFeeding;
 #endregion
 
 namespace ZalmeMex.Emulation.System

@@ -1,3 +1,4 @@
+using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;

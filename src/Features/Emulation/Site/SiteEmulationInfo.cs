@@ -10,7 +10,7 @@ namespace ZalmeMex.Features.Emulation.Site
         public readonly string Name;
         public readonly string DevicesSummary;
         public Monitoring.FeaturesHelpers.FeaturePack FeaturesPack;
-        public delegate void CreateDevicesFunction(CompasGlobals compasGlobals);
+        public delegate void CreateDevicesFunction();
         public readonly CreateDevicesFunction CreateDevicesFunct;
 
         /// <summary>

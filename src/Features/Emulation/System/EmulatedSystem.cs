@@ -7,6 +7,14 @@ namespace ZalmeMex.Features.Emulation.System
     {
         protected readonly CompasGlobals CompasGlobals;
 
+        /// <summary>
+        /// The systems of ZalmeMex.Emulation.System read the globals under this name.
+        /// </summary>
+        protected CompasGlobals CompasMonitoringGlobals
+        {
+            get { return CompasGlobals; }
+        }
+
         protected EmulatedSystem(CompasGlobals compasGlobals)
         {
             this.CompasGlobals = compasGlobals;
