@@ -8,7 +8,8 @@ namespace ZalmeMex.CanOpen
     using ZalmeMex.Inventory;
     using ZalmeMex.Models;
     using ZalmeMex.Monitoring;
-    using ZalmeMex.TimeLib;
+    using ZalmeMex.Features.Time;
+    using LssDeviceInfo = ZalmeMex.Features.CanOpen.Lss.LssDeviceInfo;
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public OdEntSegmented			OdNewFirmwareObject;
 		public bool				BootloaderMode;
 		public int				HeartBeatTime100Ms;
-		public ZalmeMex.TimeLib.WaitForTicks	WaitHeartBeatTimeOut;
+		public ZalmeMex.Features.Time.WaitForTicks	WaitHeartBeatTimeOut;
 		public int				MsBetweenHeartBeat;
 		public int				TickLastCANMsgReceived;
 		public int				TickLastRequest;	
@@ -161,7 +161,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 				// The timeout is rebuilt on every heartbeat; the time since the previous wait
 				// started gives the measured interval between heartbeats, e.g. HeartBeatTime100Ms
 				// 100 gives a 10 000 ms wait.
-				WaitHeartBeatTimeOut = new ZalmeMex.TimeLib.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
+				WaitHeartBeatTimeOut = new ZalmeMex.Features.Time.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
 			}
 			
 			public	static Dictionary<String,Type>	GetListOfTYpes()
@@ -353,6 +353,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 					InfoCO.EquIndex = equipmentSimpleLink.Info.Index;
 				} else {
 					InfoCO.EquIndex = 0;
+					SetAsNew();
 				}
 			}
 		}
@@ -1257,6 +1258,19 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		
 		public virtual	void AutoCreateEquipmentTables(Equipments.Equipment equipment) {
 			// Default
+		}
+		
+		/// <summary>
+		/// Hook for the nodes that bind their inputs and outputs to a sensors-and-actuators
+		/// equipment; the default binds nothing.
+		/// </summary>
+		public virtual void BindWithSensorsAndActuators(Equipments.SensorsAndActuators equipment) {
+		}
+		
+		/// <summary>
+		/// Hook called when the node loses its equipment link; the default keeps nothing to reset.
+		/// </summary>
+		public virtual void SetAsNew() {
 		}
 		
 		public bool IsSegementedEntry(int key)

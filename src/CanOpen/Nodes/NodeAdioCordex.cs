@@ -2,7 +2,6 @@ using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CanOpen.Nodes.Ats;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables.Ixdefen;

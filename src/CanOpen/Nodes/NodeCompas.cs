@@ -1,9 +1,6 @@
 #region
 
 using ZalmeMex.Can;
-using ZalmeMex.CanOpen.OdEntries;
-using ZalmeMex.CanOpen.OdObjects;
-using ZalmeMex.Equipments.ConverterEquip;
 using ZalmeMex.Monitoring;
 
 #endregion

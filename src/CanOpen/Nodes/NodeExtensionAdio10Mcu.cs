@@ -1,7 +1,6 @@
 using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
-using ZalmeMex.CanOpen.Tables;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Xml.Serialization;
-using ZalmeMex.CanOpen.CanOpenServer;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;

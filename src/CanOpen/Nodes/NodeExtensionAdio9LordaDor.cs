@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Event;
 using ZalmeMex.Entry;
 using ZalmeMex.Inventory;
 using ZalmeMex.Equipments;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using ZalmeMex.CanOpen.CanOpenServer;
 using ZalmeMex.Elements;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Inventory;

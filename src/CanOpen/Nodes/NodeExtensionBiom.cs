@@ -1,8 +1,6 @@
-using ZalmeMex.Commons;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation;
-using ZalmeMex.Html;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;

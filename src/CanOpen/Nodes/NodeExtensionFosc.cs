@@ -5,7 +5,6 @@ using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Signalers;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes

@@ -2,16 +2,13 @@ using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Threading;
 using System.Windows.Forms;
-using ZalmeMex.CanOpen.Equipments;
-using ZalmeMex.CanOpen.Equipments.Powers;
-using ZalmeMex.CanOpen.Monitoring;
+using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
-using ZalmeMex.TimeLib;
+using ZalmeMex.Features.Time;
 
-using ZalmeMex.AlarmsFramework.Conditions;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 

@@ -2,7 +2,6 @@ using System.Globalization;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using ZalmeMex.CanOpen.CanOpenServer;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
-using ZalmeMex.CanOpen.Nodes.Ats;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;

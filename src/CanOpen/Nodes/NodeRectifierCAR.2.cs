@@ -33,7 +33,7 @@ namespace ZalmeMex.CanOpen.Nodes
         public OdEntUInt OdClearshorterror;
         public OdEntUInt OdRemoteOffByCAN;
         public OdEntFloat OdOutputvoltageCAN;
-        public CARStatus MyState = new CARStatus();
+        public CarStatus MyState = new CarStatus();
         public ElementData EdInputVoltage;
         public ElementData EdTemperature;
         public ElementData EdTemperatureMaxReached;

@@ -4,8 +4,6 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using System.Collections.Generic;
 #if CECOMPLET
-using ZalmeMex.Mins;
-using ZalmeMex.Setups;
 #endif
 
 namespace ZalmeMex.CanOpen.Nodes

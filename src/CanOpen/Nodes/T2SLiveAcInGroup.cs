@@ -1,7 +1,6 @@
 using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Tools;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

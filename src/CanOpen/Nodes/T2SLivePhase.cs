@@ -1,5 +1,4 @@
 using System;
-using ZalmeMex.CanOpen.Objects;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;

@@ -1,3 +1,4 @@
+using BcmType = ZalmeMex.Devices.CanOpen.Telletia.BcmType;
 using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;

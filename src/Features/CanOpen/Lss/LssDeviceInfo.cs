@@ -20,6 +20,16 @@ namespace ZalmeMex.Features.CanOpen.Lss
 
         public uint AdditionalInformation; // read by the input params for compass
 
+        /// <summary>
+        /// The phase a device is cabled on, which the inventory (DeviceInfoCanOpenNode) keeps in
+        /// the additional information.
+        /// </summary>
+        public uint Phase
+        {
+            get { return AdditionalInformation; }
+            set { AdditionalInformation = value; }
+        }
+
         public bool ReallyConfigured;
 
         public LssDeviceInfo(byte driverId, uint vendorId, uint productId, uint revisionNumber, uint serialNumber, byte nodeId, uint additionalInformation)
