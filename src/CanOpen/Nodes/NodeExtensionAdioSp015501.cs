@@ -1,7 +1,7 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CanOpen.Nodes.Ats;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables.Ixdefen;

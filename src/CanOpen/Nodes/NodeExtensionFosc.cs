@@ -1,10 +1,10 @@
 using ZalmeMex.Elements;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Signalers;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes

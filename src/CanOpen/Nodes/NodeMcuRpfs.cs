@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
-using ZalmeMex.CanOpen.Nodes.Ats;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
