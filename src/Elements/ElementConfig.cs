@@ -4,7 +4,6 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
-using ZalmeMex.Features.License;
 
 namespace ZalmeMex.Elements
 {

@@ -6,7 +6,6 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
-using ZalmeMex.Features.License;
 using SomeEnum = ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Elements

@@ -277,7 +277,12 @@ namespace ZalmeMex.Elements {
             Plc,
             Debug,
             Modbus,
-            UnderDev
+            UnderDev,
+            /// <summary>
+            /// Older names of Basic, read by the elements: no licence option is needed.
+            /// </summary>
+            None = Basic,
+            No = Basic
         }
         /// <summary>
         /// Type of status for an NCAC or an NCAC's child.

@@ -1,4 +1,5 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 
 namespace ZalmeMex.CanOpen.Nodes {
@@ -11,7 +12,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public OdEntSegmented			OdNewFirmwareObject;
 		public bool				BootloaderMode;
 		public int				HeartBeatTime100Ms;
-		public ZalmeMex.TimeLib.WaitForTicks	WaitHeartBeatTimeOut;
+		public ZalmeMex.Features.Time.WaitForTicks	WaitHeartBeatTimeOut;
 		public int				MsBetweenHeartBeat;
 		public int				TickLastCANMsgReceived;
 		public int				TickLastRequest;	
@@ -160,7 +161,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 				// The timeout is rebuilt on every heartbeat; the time since the previous wait
 				// started gives the measured interval between heartbeats, e.g. HeartBeatTime100Ms
 				// 100 gives a 10 000 ms wait.
-				WaitHeartBeatTimeOut = new ZalmeMex.TimeLib.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
+				WaitHeartBeatTimeOut = new ZalmeMex.Features.Time.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
 			}
 			
 			public	static Dictionary<String,Type>	GetListOfTYpes()
@@ -168,7 +169,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 				Dictionary<String,Type> aListOfTypes = new Dictionary<String,Type>();
 			   aListOfTypes.Add(   "RectCordex"		, typeof(NodeRectifierCordex));
 			   aListOfTypes.Add(   "ConvCordex"                        ,typeof(NodeConverterCordex)     );
-			   aListOfTypes.Add(   "MCU"                               ,typeof(NodeMCU)	                );
+			   aListOfTypes.Add(   "MCU"                               ,typeof(NodeMcu)	                );
 			   aListOfTypes.Add(   "1"               ,typeof(NodeExtensionAdio7)		);
 			   aListOfTypes.Add(   "2"               ,typeof(NodeExtensionAdio8)		);
 			   aListOfTypes.Add(   "3"               ,typeof(NodeExtensionSam       ) );
@@ -177,9 +178,9 @@ namespace ZalmeMex.CanOpen.Nodes {
 			   aListOfTypes.Add(   "6"        ,typeof(NodeExtensionAdio10Mcu  ) );
 			   aListOfTypes.Add(   "7",typeof(NodeExtensionAlphaBcm2V ) );
 			   aListOfTypes.Add(   "8"             ,typeof(NodeCentral				 ) );
-			   aListOfTypes.Add(   "9"              ,typeof(NodeCDM					 ) );
+			   aListOfTypes.Add(   "9"              ,typeof(NodeCdm					 ) );
 			   aListOfTypes.Add(   "10"              ,typeof(NodeExtensionBiom       ) );
-			   aListOfTypes.Add(   "11"            ,typeof(NodeLVD					 ) );
+			   aListOfTypes.Add(   "11"            ,typeof(NodeLvd					 ) );
 			   aListOfTypes.Add(   "12"            ,typeof(NodeT2S					 ) );
 			   
 			   
@@ -352,6 +353,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 					InfoCO.EquIndex = equipmentSimpleLink.Info.Index;
 				} else {
 					InfoCO.EquIndex = 0;
+					SetAsNew();
 				}
 			}
 		}
@@ -767,7 +769,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		}
 		
 		public void SendEmulValue(OdEnt anEntry) {
-			ZalmeMex.Can.CanMsg canMsg = new ZalmeMex.Can.CanMsg();
+			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			// 0x580 plus the node id is the SDO response identifier for that node, so the emulated
 			// reply looks as if the device sent it.
 			canMsg.Id = (uint) (MyNodeId + 0x580);
@@ -801,7 +803,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			return;
 		}
 		
-		public void EmulNextSegmentedSdoDownloadResponse (ZalmeMex.Can.CanMsg canMsg)
+		public void EmulNextSegmentedSdoDownloadResponse (ZalmeMex.Features.CanBus.CanMsg canMsg)
 		{
 			if(BusyOdEntSegmented.IsLastSegmentToTransmit()) {
 				
@@ -814,7 +816,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			}
 		}
 		
-		public void	EmulSegmentedSdoDownloadResponse (ZalmeMex.Can.CanMsg canMsg)
+		public void	EmulSegmentedSdoDownloadResponse (ZalmeMex.Features.CanBus.CanMsg canMsg)
 		{
 			int indexHL = canMsg.Data[2]<<8;
 			indexHL = indexHL + canMsg.Data[1];
@@ -853,7 +855,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			// real silent device would send nothing.
 			if(!CANOpen.DicoCanOpenNode.ContainsKey(id)) return;
 			if(CANOpen.DicoCanOpenNode[id].HeartBeatTimeOut) return;
-			ZalmeMex.Can.CanMsg canMsg = new ZalmeMex.Can.CanMsg();
+			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			canMsg.Id = (ushort) (id + 0x580);
 			canMsg.Length = 8;
 			canMsg.Data[0]=0x00;
@@ -876,7 +878,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		public void	EmulSdoDownloadResponseSegmentedLastSegment(uint id, bool toggle, byte size, Byte[] dataToBeTransmited) {
 			if(!CANOpen.DicoCanOpenNode.ContainsKey(id)) return;
 			if(CANOpen.DicoCanOpenNode[id].HeartBeatTimeOut) return;
-			ZalmeMex.Can.CanMsg canMsg = new ZalmeMex.Can.CanMsg();
+			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			canMsg.Id = (ushort) (id + 0x580);
 			canMsg.Length = (byte) (1+size);
 			// The command byte holds the unused byte count shifted left by one plus the
@@ -1256,6 +1258,19 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		
 		public virtual	void AutoCreateEquipmentTables(Equipments.Equipment equipment) {
 			// Default
+		}
+		
+		/// <summary>
+		/// Hook for the nodes that bind their inputs and outputs to a sensors-and-actuators
+		/// equipment; the default binds nothing.
+		/// </summary>
+		public virtual void BindWithSensorsAndActuators(Equipments.SensorsAndActuators equipment) {
+		}
+		
+		/// <summary>
+		/// Hook called when the node loses its equipment link; the default keeps nothing to reset.
+		/// </summary>
+		public virtual void SetAsNew() {
 		}
 		
 		public bool IsSegementedEntry(int key)

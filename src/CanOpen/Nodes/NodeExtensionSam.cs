@@ -1,16 +1,14 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Threading;
 using System.Windows.Forms;
-using ZalmeMex.CanOpen.Equipments;
-using ZalmeMex.CanOpen.Equipments.Powers;
-using ZalmeMex.CanOpen.Monitoring;
+using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
-using ZalmeMex.TimeLib;
+using ZalmeMex.Features.Time;
 
-using ZalmeMex.AlarmsFramework.Conditions;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 
@@ -897,6 +895,19 @@ namespace ZalmeMex.CanOpen.Nodes
                                "The tilt-X and tilt-Y must be calibrated to 0 with the actual tilt.");
         }
 
+        #endregion
+
+        #region Modbus RS485
+        /// <summary>
+        /// RS485 configuration given by the emulation (EmulatedCaptinFa) before any command from
+        /// the web client.
+        /// </summary>
+        public string ConfigRs485 = "";
+
+        public void ForceRs485Config(string config)
+        {
+            ConfigRs485 = config;
+        }
         #endregion
     }
 }
