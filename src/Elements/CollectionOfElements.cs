@@ -57,6 +57,13 @@ namespace ZalmeMex.Elements
 			return Contains (id) && Remove (id);
 		}
 
+		/// <summary>
+		/// The elements in the order they were added (the list the collection keeps).
+		/// </summary>
+		public List<T> List {
+			get { return (List<T>)Items; }
+		}
+
 		public List<uint> ListOfKeys {
 			get {
 				var keys = new List<uint> (Count);

@@ -35,6 +35,11 @@ namespace ZalmeMex.Elements
 
 		public SomeEnum.EventType EventType;
 
+		/// <summary>
+		/// The alarm that set or cleared, for the events of an alarm; null for the others.
+		/// </summary>
+		public ElementAlarm TheAlarm;
+
 		public string ElementName
 		{
 			get { return "event"; }
@@ -52,7 +57,7 @@ namespace ZalmeMex.Elements
 			Name = aName;
 			Group = agroup ?? "";
 			Subgroup = asubgroup ?? "";
-			Time = DateTime.UtcNow;
+			Time = DateTime.Now;
 			TheEventSeverityType = aSeverityType;
 			TheEventSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
 			EventType = anEventType;
@@ -76,6 +81,35 @@ namespace ZalmeMex.Elements
 		public ElementEvent(uint anid, string aName, SomeEnum.SeverityType aSeverityType, SomeEnum.EventType anEventType)
 			: this(anid, aName, null, null, aSeverityType, anEventType)
 		{
+		}
+
+		public ElementEvent(uint anid, string aName, SomeEnum.SeverityType aSeverityType, int aSeverityLevel, DateTime aTime)
+			: this(anid, aName, aSeverityType, aSeverityLevel, SomeEnum.EventType.Information, aTime)
+		{
+		}
+
+		public ElementEvent(uint anid, string aName, SomeEnum.SeverityType aSeverityType, int aSeverityLevel, SomeEnum.EventType anEventType, DateTime aTime)
+			: this(anid, aName, null, null, aSeverityType, anEventType)
+		{
+			TheEventSeverityLevel = aSeverityLevel;
+			Time = aTime;
+		}
+
+		/// <summary>
+		/// Event of an alarm that sets or clears: it takes the name, group, severity and level of
+		/// the alarm.
+		/// </summary>
+		public ElementEvent(uint anid, ElementAlarm anAlarm, SomeEnum.EventType anEventType)
+			: this(anid, anAlarm.Name, anAlarm.Group, anAlarm.Subgroup, anAlarm.SeverityType, anEventType)
+		{
+			TheAlarm = anAlarm;
+			TheEventSeverityLevel = anAlarm.SeverityLevel;
+		}
+
+		public ElementEvent(uint anid, ElementAlarm anAlarm, SomeEnum.EventType anEventType, DateTime aTime)
+			: this(anid, anAlarm, anEventType)
+		{
+			Time = aTime;
 		}
 
 		public ElementEvent(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.SeverityType aSeverityType, SomeEnum.EventType anEventType)

@@ -297,6 +297,35 @@ namespace ZalmeMex.Elements {
         }
 
         /// <summary>
+        /// How an energy meter is wired: single phase or three phases, with or without neutral
+        /// (N) and between lines (LL); TriphaseLLL2i measures two currents only.
+        /// </summary>
+        public enum MeterMode {
+            NoCurrentMode,
+            MonophaseLN,
+            MonophaseLL,
+            MonophaseLLN,
+            MonophaseLLLN,
+            TriphaseLLL,
+            TriphaseLLL2i,
+            TriphaseLLLN
+        }
+        /// <summary>
+        /// How a text is coded in device registers; the "r" forms are read as raw bytes, without
+        /// swapping the two bytes of each register.
+        /// </summary>
+        public enum Encoding {
+            ASCII,
+            ASCIIr,
+            UTF8,
+            UTF8r,
+            Serial_XdYdZZZ,
+            Version_XXYYT,
+            SchneiderVersionAsUShortXYTTT,
+            GalrotecTecTag
+        }
+
+        /// <summary>
         /// Any value not listed, including Basic or an out-of-range cast, returns "basic".
         /// </summary>
         public static string LicOptionsToString(LicOptions lic) {

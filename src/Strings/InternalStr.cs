@@ -54,6 +54,20 @@ namespace ZalmeMex.Features.Strings
         public EEntState EntState { get { return EEntState.Valid; } }
 
         /// <summary>
+        /// Appends every internal string, one per line.
+        /// </summary>
+        public static void AppendInternaltrings(System.Text.StringBuilder strB)
+        {
+            lock (AllStrPr)
+            {
+                foreach (var str in AllStrPr)
+                {
+                    strB.Append(str.Str + "\r\n");
+                }
+            }
+        }
+
+        /// <summary>
         /// The list holds only the table and summary views added in the static constructor; the
         /// other views declared here are not in it.
         /// </summary>
