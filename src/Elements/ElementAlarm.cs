@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements
 {
@@ -361,6 +362,52 @@ namespace ZalmeMex.Elements
             InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
             linkable.Add(this);
         }
+        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+            : this(equ, anID, ElementData.Text(aName), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
+        {
+        }
+
+        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+            : this(linkable, anID, ElementData.Text(aName), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
+        {
+        }
+
+        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+            : this(equ, anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
+        {
+        }
+
+        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, IStrPtr group, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+            : this(linkable, anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
+        {
+        }
+
+        /// <summary>
+        /// Alarm of an equipment with a subgroup: the subgroup is set before the stored
+        /// configuration of the alarm is loaded.
+        /// </summary>
+        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+        {
+            StartTime = new DateTime(0);
+            StopTime = new DateTime(0);
+            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
+            InitAlarm(anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
+            Subgroup = ElementData.Text(subgroup) ?? "";
+            SubGroupDef = Subgroup;
+            LinkWithEquipment(equ);
+        }
+
+        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+        {
+            StartTime = new DateTime(0);
+            StopTime = new DateTime(0);
+            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
+            InitAlarm(anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
+            Subgroup = ElementData.Text(subgroup) ?? "";
+            SubGroupDef = Subgroup;
+            linkable.Add(this);
+        }
+
         /// <summary>
         /// Method used to insert an alarm inside an alarm collection
         /// </summary>

@@ -8,6 +8,7 @@ using System.IO;
 
 namespace ZalmeMex.Elements
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Holds a per-minute snapshot of battery current, bus voltage and temperature from the start
     /// of a discharge up to now, and saves it as a CSV log.

@@ -3,6 +3,7 @@ using System.Xml;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Registration;
 
 namespace ZalmeMex.Elements
@@ -282,6 +283,36 @@ namespace ZalmeMex.Elements
 			linkableElements.Add(this);
 		}
 
+		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  IEntryW iconfig, string ahelp)
+			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
+		{
+		}
+
+		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp)
+			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, iconfig, ahelp)
+		{
+		}
+
+		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
+		{
+		}
+
 		#region complete
 
 		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
@@ -340,7 +371,7 @@ namespace ZalmeMex.Elements
 		{
 			if(EntryConfig!=null)
 			{
-				if(EntryConfig.SetFromString(str))
+				if(SomeEnum.SetValueSuccess(EntryConfig.SetFromString(str)))
 					return SomeEnum.SetValueCode.Ok;
 				
 				return SomeEnum.SetValueCode.InvalidData;
@@ -379,7 +410,7 @@ namespace ZalmeMex.Elements
 		{
 			// Elements with no required option can always be set. Otherwise the licence must hold
 			// that option.
-			if(RequLic!=SomeEnum.LicOptions.none)//if need some especific licences
+			if(RequLic!=SomeEnum.LicOptions.None)//if need some especific licences
 			{
 				if(myLicense.HasOption( RequLic) )
 				{
@@ -394,7 +425,7 @@ namespace ZalmeMex.Elements
 		
 		public SomeEnum.SetValueCode SetIfLicenceIsOk(string astring, MyLicence myLicense)
 		{
-			if(RequLic!=SomeEnum.LicOptions.none)//if need some especific licences
+			if(RequLic!=SomeEnum.LicOptions.None)//if need some especific licences
 			{
 				if(myLicense.HasOption( RequLic) )
 				{

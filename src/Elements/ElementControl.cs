@@ -294,7 +294,7 @@ namespace ZalmeMex.Elements
                 // The license attribute is written whenever asked for, including when no option is
                 // required.
                 xmlWriter.WriteStartAttribute("license");
-                xmlWriter.WriteString(CompasStaticVars.LicOptionsToString(RequLic));
+                xmlWriter.WriteString(SomeEnum.LicOptionsToString(RequLic));
                 xmlWriter.WriteEndAttribute();
             }
             xmlWriter.WriteEndElement();

@@ -13,6 +13,14 @@ namespace ZalmeMex.Elements
     // this provide all the time records of this values
     public class ElementDataRecord
     {
+        /// <summary>
+        /// A new, empty record sample.
+        /// </summary>
+        public static DateAvMinMax FactoryDateAvMinMax()
+        {
+            return new DateAvMinMax();
+        }
+
         // pointer to the related element data 
         public ElementData RelatedData;
         
@@ -864,7 +872,7 @@ namespace ZalmeMex.Elements
             { xmlwriter.WriteStartAttribute("subgroup"); xmlwriter.WriteString(this.RelatedDataBase.Subgroup); xmlwriter.WriteEndAttribute(); }
             // The unit is written only when RelatedData exists and has a unit, so the attribute
             // can be missing.
-            if ((RelatedData != null) && (RelatedData.Unit != SomeEnum.TheUnit.none))
+            if ((RelatedData != null) && (RelatedData.Unit != SomeEnum.Unit.None))
             { xmlwriter.WriteStartAttribute("unit"); xmlwriter.WriteString(SomeEnum.UnitToString(RelatedData.Unit)); xmlwriter.WriteEndAttribute(); }
 
              // The "s" format is the sortable local time without a zone, for example

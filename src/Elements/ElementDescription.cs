@@ -5,6 +5,7 @@ using ZalmeMex;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Registration;
 using SomeEnum = ZalmeMex.Elements.SomeEnum;
 
@@ -191,6 +192,26 @@ namespace ZalmeMex.Elements
         {
             InitDescription(anid, aName, agroup, asubgroup, gd, sd, ahelp);
             linkableElements.Add(this);
+        }
+
+        public ElementDescription(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, IEntry entry, string ahelp = "")
+            : this(equ, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), () => entry.ValueString, null, ahelp)
+        {
+        }
+
+        public ElementDescription(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, IEntry entry, string ahelp = "")
+            : this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), () => entry.ValueString, null, ahelp)
+        {
+        }
+
+        public ElementDescription(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, ElementDescription.MyGetDelegate gd, string ahelp = "")
+            : this(equ, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), gd, null, ahelp)
+        {
+        }
+
+        public ElementDescription(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, ElementDescription.MyGetDelegate gd, string ahelp = "")
+            : this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), gd, null, ahelp)
+        {
         }
 
         public void LinkWithEquipment(Equipment equ)

@@ -15,6 +15,8 @@ namespace ZalmeMex.Elements
         MultiplyBy100,
         DivideBy10,
         DivideBy100,
-        AsEnergized
+        AsEnergized,
+        Boolean,
+        AsPlc
     }
 }

@@ -211,6 +211,19 @@ namespace ZalmeMex.Elements
             { return false;}
         }
 
+        static public bool TryParseAndWriteDateTime(this string astring, ref DateTime refToDateTime)
+        {
+            try
+            {
+                // The value is written only when the whole text reads as a date and time.
+                DateTime temp = DateTime.Parse(astring, CompasStaticVars.TheCultureInfo);
+                refToDateTime = temp;
+                return true;
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
         static public bool TryParseAndWriteBoolean(this string astring, ref bool refToBool)
         {
             try

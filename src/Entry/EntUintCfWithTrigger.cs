@@ -11,7 +11,7 @@ namespace ZalmeMex.Entry
     /// Configuration entry holding a whole-number value bounded by Min and Max, which calls
     /// OnChange when a parsed string changes the stored value.
     /// </summary>
-    public class EntUintCfWithTrigger : IEntryW, IEntryUInt, IEntry
+    public class EntUintCfWithTrigger : IEntryW, IEntryUInt, IEntryK, IEntry
     {
         public DelOnChange OnChange;
         public uint Min;
@@ -40,7 +40,7 @@ namespace ZalmeMex.Entry
         {
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return (this as IEntryUInt).Value.ToString(StringMgr.TheNumberFormat); }
+            get { return Value.ToString(StringMgr.TheNumberFormat); }
         }
 
         public EEntState EntState
@@ -52,7 +52,7 @@ namespace ZalmeMex.Entry
         {
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return (this as IEntryUInt).Value; }
+            get { return Value; }
         }
 
         // please keep the NoInlining to ease debugging
@@ -68,14 +68,14 @@ namespace ZalmeMex.Entry
             {
                 // OnChange fires only when the value differs, so writing the same value again
                 // triggers nothing but still returns Ok.
-                if ((this as IEntryUInt).Value != newvalue)
+                if (Value != newvalue)
                 {
-                    (this as IEntryUInt).Value = newvalue;
+                    Value = newvalue;
                     if (OnChange != null) {OnChange();}
                 }
                 else
                 {
-                    (this as IEntryUInt).Value = newvalue;
+                    Value = newvalue;
                 }
 
                 return SetValueCode.Ok;
@@ -96,7 +96,7 @@ namespace ZalmeMex.Entry
             OnChange = onchange;
 
             Key = InternalStr.New(uid);
-            (this as IEntryUInt).Value = value;
+            Value = value;
             Min = min;
             Max = max;
 

@@ -57,6 +57,15 @@ namespace ZalmeMex.Features.Strings
             if (string.IsNullOrEmpty(item.Str)) GC.KeepAlive(name);
         }
 
+        /// <summary>
+        /// Opens a section of the string table (for example "Equipments"): the returned text
+        /// names it and is kept out of the translations.
+        /// </summary>
+        public static StrPtr StartTag(string sectionName)
+        {
+            return StrPtr.NewApi(sectionName);
+        }
+
         public static void CheckAllStringsAreLoaded()
         {
             Load("General", CStrGeneric.CanBus);
