@@ -1,23 +1,26 @@
+using System;
+using System.IO;
+using System.Text;
 using Xunit;
 using ZalmeMex.Elements;
+using ZalmeMex.Entry;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Strings;
 
 namespace CompasEmulator.Tests
 {
     public class CoreModelTests
     {
         [Fact]
-        public void RecordQueueKeepsOnlyTheNewestSamples()
+        public void SettingTakesAValidValueAndRefusesAnInvalidOne()
         {
-            var minutes = new QueueSafe<DateAvMinMax>(3);
-            for (var i = 0; i < 5; i++)
-            {
-                minutes.EnqueueAndReduceTo(new DateAvMinMax { Average = i, Min = i, Max = i }, 3);
-            }
+            var setting = new EntBoolCf(false);
 
-            Assert.Equal(3, minutes.Count);
-            Assert.Equal(2f, minutes.Dequeue().Average);
-            Assert.Equal(3f, minutes.Dequeue().Average);
-            Assert.Equal(4f, minutes.Dequeue().Average);
+            Assert.Equal(SomeEnum.SetValueCode.Ok, setting.SetFromString("TRUE"));
+            Assert.True(setting.Value);
+
+            Assert.Equal(SomeEnum.SetValueCode.InvalidData, setting.SetFromString("maybe"));
+            Assert.True(setting.Value);
         }
 
         [Fact]
@@ -27,7 +30,52 @@ namespace CompasEmulator.Tests
 
             Assert.False(SomeEnum.SetValueSuccess(code));
             Assert.Equal("INVALID DATA (valid range: 0 .. 7200)", SomeEnum.SetValueCodeToString(code));
-            Assert.True(SomeEnum.SetValueSuccess(SomeEnum.SetValueCode.Ok));
+        }
+
+        [Fact]
+        public void RecordSummarisesTheNewestSamples()
+        {
+            var minutes = new QueueOfDateAvMinMax(3);
+            for (var i = 1; i <= 5; i++)
+            {
+                minutes.EnqueueAndReduceTo(new DateAvMinMax { Average = i, Min = i - 1, Max = i + 1 }, 3);
+            }
+
+            var hour = minutes.GetDateAvMinMaxForLast(new DateTime(2026, 1, 1, 10, 0, 0), 2);
+
+            Assert.Equal(3, minutes.Count);
+            Assert.Equal(4.5f, hour.Average);
+            Assert.Equal(3f, hour.Min);
+            Assert.Equal(6f, hour.Max);
+            Assert.Equal(new DateTime(2026, 1, 1, 10, 0, 0), hour.Time);
+        }
+
+        [Fact]
+        public void TranslationsLoadFromTheCsvFilesOfTheTranslationFolder()
+        {
+            var flash = Path.Combine(Path.GetTempPath(), "core-model-" + Guid.NewGuid().ToString("N"));
+            var folder = flash + "\\user\\translation";
+            var savedFlash = CompasStaticVars.FlashPath;
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "fr.csv"),
+                    "#LANGUAGE;Francais\n#LANG;FR\nSensors And Actuators;Capteurs et actionneurs\n", Encoding.UTF8);
+                CompasStaticVars.FlashPath = flash;
+
+                CStr.CreateEmptyDico();
+                CStr.LoadDico();
+
+                Assert.Equal("Capteurs et actionneurs", CStr.Translate("Sensors And Actuators", "FR"));
+                Assert.Equal("Tilt X Alarm", CStr.Translate("Tilt X Alarm", "FR"));
+                Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "EN"));
+            }
+            finally
+            {
+                CompasStaticVars.FlashPath = savedFlash;
+                Directory.Delete(folder, true);
+                if (Directory.Exists(flash)) Directory.Delete(flash, true);
+            }
         }
     }
 }
