@@ -2,16 +2,16 @@ using System ;
 using System . Collections . Generic ;
 using System . Linq ;
 using System . Text ;
-using Alpha . Compas . Features . Inventory ;
-using Alpha . Compas . Entry ;
-using Alpha . Compas . Elements ;
-using Alpha . Compas . Features . Strings ;
+using ZalmeMex . Features . Inventory ;
+using ZalmeMex . Entry ;
+using ZalmeMex . Elements ;
+using ZalmeMex . Features . Strings ;
 using System . Xml ;
 using System . Xml . Schema ;
-using Alpha . Compas . Features . CanOpen . Lss ;
-using Alpha . Compas . Features . Emulation . Nodes ;
-using Alpha . Compas . Features . CanOpen ;
-namespace Alpha . Compas . Features . CanBus
+using ZalmeMex . Features . CanOpen . Lss ;
+using ZalmeMex . Features . Emulation . Nodes ;
+using ZalmeMex . Features . CanOpen ;
+namespace ZalmeMex . Features . CanBus
 {
 	/// <summary>
 	/// Inventory details of one CAN node, written as attributes of an element named by TypePrefix,

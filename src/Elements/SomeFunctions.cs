@@ -190,6 +190,25 @@ namespace ZalmeMex.Elements
             { return false;}
         }
 
+        static public bool TryParseAndWriteUInt8(this string astring, ref Byte refToByte, Byte minvalue, Byte maxvalue)
+        {
+            try
+            {
+                Byte temp = Byte.Parse(astring);
+                if (temp >= minvalue && temp <= maxvalue)
+                {
+                    refToByte = temp;
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (System.Exception)
+            { return false;}
+        }
+
         static public bool TryParseAndWriteFloat(this string astring, ref float refToFloat, float minvalue, float maxvalue)
         {
             try
