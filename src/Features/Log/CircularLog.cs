@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using ZalmeMex.Features.CanBus;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 
@@ -84,7 +83,10 @@ namespace ZalmeMex.Features.Log
             Add(LogEntryLevel.Debug, text);
         }
 
-        public void DebugCan(CanMsg msg, string bufInfo)
+        /// <summary>
+        /// A CAN frame (CanMsg) with the buffer it went through, written with the frame's ToString.
+        /// </summary>
+        public void DebugCan(object msg, string bufInfo)
         {
             if (NeedLog(LogEntryLevel.Debug))
             {

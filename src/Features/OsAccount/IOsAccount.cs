@@ -1,8 +1,6 @@
-using ConvEntString;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.SSH;
 
 namespace ZalmeMex.Features.OsAccount
 {
