@@ -106,9 +106,9 @@ public class CompasMonitoring
 
             // Language
             CompasMonitoringGlobals.Debug.AddToListDebug("Creating Translation Dictionnary");
-            CStr.CreateEmptyDico();
+            Strings.CStr.CreateEmptyDico();
             CompasMonitoringGlobals.Debug.AddToListDebug("Loading Translation Dictionnary");
-            CStr.LoadDico();
+            Strings.CStr.LoadDico();
 
             // Inventory
             CompasMonitoringGlobals.Debug.AddToListDebug("Loading Inventory");

@@ -1,26 +1,8 @@
 using System;
 using ZalmeMex.Features;
-using ZalmeMex.Features.Modbus;
 using ZalmeMex.Features.Mqtt;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.REST;
-using ZalmeMex.Platforms.Std.Mqtt;
-using ZalmeMex.Features.OpcUa;
-using ZalmeMex.Features.Archive;
-using ZalmeMex.Features.Link;
-using ZalmeMex.Features.JSON;
-using ZalmeMex.Features.BacNet;
-using ZalmeMex.Features.BacNet.Config;
-using ZalmeMex.Features.MicroHardCf;
-using ZalmeMex.Features.MicroHard;
-using ZalmeMex.Platforms.ET1;
 using ZalmeMex.Features.CanOpen;
-using ZalmeMex.Features.CanOpen.Features;
-using ZalmeMex.Features.CanOpen.Autoscan;
-using ZalmeMex.Features.CanOpen.Configuration;
-using ZalmeMex.Features.Discord;
-using ZalmeMex.Features.Alarms.BitMask;
-using ZalmeMex.Features.UpgradeableModules.UpgradeableModule;
 
 namespace ZalmeMex.Monitoring
 {

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using Microsoft.Win32;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 using ZalmeMex.TimeLib;
 

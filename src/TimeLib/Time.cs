@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Win32;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.TimeLib
@@ -47,6 +48,20 @@ namespace ZalmeMex.TimeLib
                 timeZones.Add(timeZone.Id);
             }
             return timeZones;
+        }
+
+        /// <summary>
+        /// Writes a registry key, given by its predefined handle (0x80000002 is
+        /// HKEY_LOCAL_MACHINE, 0x80000001 HKEY_CURRENT_USER), to its store, so that changes made
+        /// under it are kept.
+        /// </summary>
+        public static void RegFlushKey(uint hKey)
+        {
+            RegistryKey key = hKey == 0x80000002 ? Registry.LocalMachine : hKey == 0x80000001 ? Registry.CurrentUser : null;
+            if (key != null)
+            {
+                key.Flush();
+            }
         }
 
         /// <summary>

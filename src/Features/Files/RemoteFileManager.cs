@@ -1,8 +1,7 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Xml;
-using ZalmeMex.Elements.Sys;
-using ZalmeMex.Features.Xml;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Files
@@ -12,7 +11,7 @@ namespace ZalmeMex.Features.Files
         private static string[] GetFileListForFolder(string folder, CompasGlobals compasMonitoringGlobals)
         {
             string relPath = folder.Replace('-', '\\');
-            relPath = compasMonitoringGlobals.FileMgr.GetFullPath(@"\" + relPath);
+            relPath = CompasStaticVars.FlashPath + @"\" + relPath;
             string[] filesInDir = null;
             if (Directory.Exists(relPath))
                 filesInDir = Directory.GetFiles(relPath);
@@ -24,7 +23,7 @@ namespace ZalmeMex.Features.Files
             var ret = "";
             try
             {
-                var rootPath = compasMonitoringGlobals.FileMgr.GetFullPath(@"\");
+                var rootPath = CompasStaticVars.FlashPath + @"\";
                 var folders = new string[] { "user", "user-firmware", "user-upload", "user-scripts",
                     "user-website", "user-certificate", "user-trust_store", "user-vpn", "factory", "records" };
                 for (var i = 0; i < folders.Length; i++)
@@ -51,10 +50,36 @@ namespace ZalmeMex.Features.Files
             return ret;
         }
 
+        /// <summary>
+        /// The page of the files of the flash disk (manage_files.html): a download link for each
+        /// file of GetListOfAllFilesInFlashDisk, and the form that uploads a file to the
+        /// user\upload folder (upload.cgi).
+        /// </summary>
+        public static string GetHtml(CompasGlobals compasMonitoringGlobals)
+        {
+            var html = new StringBuilder();
+            html.Append("<h3>Files</h3><ul>");
+            var files = GetListOfAllFilesInFlashDisk(compasMonitoringGlobals).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var url in files)
+            {
+                if (url.StartsWith("files/"))
+                    html.Append("<li><a href=\"" + url + "\">" + System.Web.HttpUtility.HtmlEncode(url.Substring("files/".Length)) + "</a></li>");
+                else
+                    html.Append("<li>" + System.Web.HttpUtility.HtmlEncode(url) + "</li>");
+            }
+            html.Append("</ul>");
+            html.Append("<h3>Upload a file to the user upload folder</h3>");
+            html.Append("<form action=\"upload.cgi\" enctype=\"multipart/form-data\" method=\"post\" accept-charset=\"utf-8\">");
+            html.Append("<input type=\"file\" name=\"datafile\" size=\"45\"/> ");
+            html.Append("<input type=\"submit\" value=\"Upload\"/>");
+            html.Append("</form>");
+            return html.ToString();
+        }
+
         public static MemoryStream GetXmlFiles(CompasGlobals compasMonitoringGlobals)
         {
             var ms = new MemoryStream();
-            using (var xw = XmlWriter.Create(ms, XmlGenerator.DefaultXmlWriterSettings))
+            using (var xw = XmlWriter.Create(ms, new XmlWriterSettings { CloseOutput = false, Encoding = new UTF8Encoding(false), Indent = true }))
             {
                 xw.WriteStartDocument(true);
                 AddXmlFilesInfo(xw, compasMonitoringGlobals);
@@ -86,13 +111,13 @@ namespace ZalmeMex.Features.Files
             {
                 var fileInfo = new FileInfo(file);
                 xmlWriter.WriteStartElement("file");
-                var rootPath = compasMonitoringGlobals.FileMgr.GetFullPath(@"\");
+                var rootPath = CompasStaticVars.FlashPath + @"\";
                 var urlStr = "files/" + file.Substring(rootPath.Length);
                 urlStr = urlStr.Replace(@"\", "/");
                 xmlWriter.WriteAttributeString("path", file);
                 xmlWriter.WriteAttributeString("relative_url", urlStr);
                 xmlWriter.WriteAttributeString("name", fileInfo.Name);
-                xmlWriter.WriteAttributeString("length", fileInfo.Length.ToString(Strings.StringMgr.TheCultureInfo));
+                xmlWriter.WriteAttributeString("length", fileInfo.Length.ToString(CompasStaticVars.TheCultureInfo));
                 xmlWriter.WriteEndElement();
             }
         }

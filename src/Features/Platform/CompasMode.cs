@@ -16,6 +16,10 @@ namespace ZalmeMex.Features.Platform
 		CfEmulator,
 		PcEmulator,
 		UnitTest,
-		Linux
+		Linux,
+		/// <summary>
+		/// The name the older parts of the program give the controller itself: the same as Cf.
+		/// </summary>
+		Normal = Cf
 	}
 }
