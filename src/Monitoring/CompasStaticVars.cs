@@ -81,6 +81,12 @@ namespace ZalmeMex.Monitoring
         public static PXA ThePXA = PXA.PXA300;
         public static string EthChipName = "DM90001";
 
+        /// <summary>
+        /// Version of the platform (operating system) the program runs on, as the platform
+        /// reports it.
+        /// </summary>
+        public static string BspVersion = "UNKNOWN";
+
         public static String FlashPath = "\\FlashDisk";
         public static String DefaultWebFolder = "Compas/";
 

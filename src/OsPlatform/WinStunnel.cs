@@ -6,7 +6,7 @@ using System.Threading;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Threads;
-using ZalmeMex.Features.WebSrv.HttpsServer;
+using static ZalmeMex.Features.WebSrv.HttpsServer;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.OsPlatform

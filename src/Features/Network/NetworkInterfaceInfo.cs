@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
 
 namespace ZalmeMex.Features.Network{
     public class NetworkInterfaceInfo

@@ -10,14 +10,12 @@ using ZalmeMex.Entry;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Log;
-using ZalmeMex.Features.Network;
+using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
 using ZalmeMex.Features.OsAccount;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.WebSrv.HttpsServer;
-using ZalmeMex.Glb;
+using static ZalmeMex.Features.WebSrv.HttpsServer;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Utility.Win32;
 using Alpha.CompasPc.PeakCan;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 
@@ -155,7 +153,7 @@ namespace ZalmeMex.OsPlatform.Windows
                 Console.WriteLine("Cannot register exit event: I guess you like Apple ... ");
             }
 
-            PlatformMgr.BspVersion = Environment.OSVersion.VersionString;
+            CompasStaticVars.BspVersion = Environment.OSVersion.VersionString;
             CanDriversPhy = canDrivers;
         }
 
@@ -170,9 +168,9 @@ namespace ZalmeMex.OsPlatform.Windows
             // shutdown steps.
             if (CompasGlobals != null)
             {
-                CompasGlobals.FileMgr.AppendToFlashDebug("Compas " + PlatformMgr.EntCompasAssemblyVersion.Value + " is stopping");
-                CompasGlobals.FeatureMgr.StopRegisteredFeatures();
-                CompasGlobals.FileMgr.AppendToFlashDebug("Compas " + PlatformMgr.EntCompasAssemblyVersion.Value + " has stopped");
+                CompasGlobals.Debug.AddToListDebug("Compas " + Assembly.GetExecutingAssembly().GetName().Version + " is stopping");
+                CompasGlobals.Threads.StopAllThreads();
+                CompasGlobals.Debug.AddToListDebug("Compas " + Assembly.GetExecutingAssembly().GetName().Version + " has stopped");
             }
         }
 
@@ -349,7 +347,7 @@ namespace ZalmeMex.OsPlatform.Windows
             networkConfig.NetworkInterfaceInfoPrimary.Ipv4Mask = "255.255.255.0";
             // In PC modes the MAC is built from the emulation id so that several emulators get
             // distinct addresses.
-            if (PlatformMgr.CompasMode == CompasMode.PcEmulator || PlatformMgr.CompasMode == CompasMode.Pc)
+            if (CompasStaticVars.CompasMode == CompasMode.PcEmulator || CompasStaticVars.CompasMode == CompasMode.Pc)
             {
                 //just to have unique MAC for vf emu
                 var uniqueId = (int)CompasGlobals.SiteEmulator.UniqueIdForEmulation;
@@ -545,7 +543,7 @@ namespace ZalmeMex.OsPlatform.Windows
         /// </summary>
         public Dictionary<string, IOsAccount> GetOsAccounts()
         {
-            if (PlatformMgr.IsEmulationMode)
+            if (CompasStaticVars.IsEmulationMode)
             {
                 // The lock keeps concurrent first calls from building two dictionaries; the shared
                 // lock object is static while the dictionary is per instance.
