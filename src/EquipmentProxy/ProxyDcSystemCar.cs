@@ -1,27 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Binary;
-using ZalmeMex.CAB;
 using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.CanOpen.VodEntry;
-using ZalmeMex.Configuration;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Equipments.Battery;
-using ZalmeMex.Equipments.Sensors;
-using ZalmeMex.Equipments.SiteManagers;
 using ZalmeMex.EquLinkables.Ixdefen;
-using ZalmeMex.EquLinkables.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.ExpressionEvaluation;
-using ZalmeMex.HardwareInterface;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.TimeLib;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.CanOpen.OdEntries;
+using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy {
 	public partial class ProxyDcSystemCar : ProxyDcSystem {
@@ -36,7 +29,7 @@ namespace ZalmeMex.EquipmentProxy {
 		public PellaNorMCU McuModel;
 		public RectifierModel TheRectifierModel;
 
-		private DCSystemModel _sysModel;
+		private DcSystemModel _sysModel;
 
 		private string _rectifierModelDefinedConfig;
 		public string RectifierModelDefinedConfig {
@@ -558,6 +551,14 @@ namespace ZalmeMex.EquipmentProxy {
 		private ElementData _edBattTestFinalVoltage;
 		private ElementData _edLastBatteryTestTime;
 		private ElementData EdNimhBatteryMode;
+		private ElementData _edTempAmbient;
+		private ElementData _edHumiditySensor;
+		private ElementData _edSense1;
+		private ElementData _edSense2;
+		private ElementData _edSense3;
+		private ElementData _edOut0GroundIso;
+		private ElementData _edOut1_VOLT_SENSOR;
+		private ElementData _edOut2_DISCHRES_FAIL;
 	
 		// ReSharper disable ArrangeTypeMemberModifiers
 		public ElementAlarm Ea01DcBusExtraLow;

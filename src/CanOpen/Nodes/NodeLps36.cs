@@ -1,13 +1,13 @@
 using System.Globalization;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using ZalmeMex.CanOpen.CanOpenServer;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 using ZalmeMex.Entry;

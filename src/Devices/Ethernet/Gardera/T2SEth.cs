@@ -6,18 +6,14 @@ using ZalmeMex.CStr;
 using ZalmeMex.Devices.CanOpen.Gardera;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.Inventory.LocalFeature;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Platform.UiImpl;
-using nsoftware.IPWorksSSNMP;
-using TSDyn;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {
@@ -98,7 +94,7 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
             // SNMP v1 with the read community "public" is fixed here and overrides what the base
             // class set up.
             EntReadCommunity.Value = "public";
-            SnmpVersion = SnmpmgrSNMPVersions.snmpverV1;
+            SnmpVersion = ESnmpVersion.V1;
             // One OID per GET request; the device is polled entry by entry.
             MaxGetInOneRequest = 1;
 
