@@ -7,7 +7,7 @@ using ZalmeMex.CStr;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Monitoring;
-using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
