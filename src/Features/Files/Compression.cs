@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CustLibs.IonicZip.Zip;
-using ZalmeMex.CustLibs.IonicZip.Zlib;
+using Ionic.Zip;
+using Ionic.Zlib;
 using ZalmeMex.Features.Files;
 
 namespace ZalmeMex.Features.Files

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using ZalmeMex.CustLibs.IonicZip.Zip;
-using ZalmeMex.CustLibs.IonicZip.Zlib;
+using Ionic.Zip;
+using Ionic.Zlib;
 using ZalmeMex.Features.Log;
 
 namespace ZalmeMex.Features.Files

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
-using ZalmeMex.CustLibs.IonicZip.Zip;
-using ZalmeMex.CustLibs.IonicZip.Zlib;
-using ZalmeMex.Features.Web;
+using Ionic.Zip;
+using Ionic.Zlib;
 
 namespace ZalmeMex.Features.Files
 {

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using ZalmeMex.CustLibs.IonicZip.Zip;
-using ZalmeMex.CustLibs.IonicZip.Zlib;
-using ZalmeMex.Features.Web;
+using Ionic.Zip;
+using Ionic.Zlib;
 
 namespace ZalmeMex.Features.Files
 {

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using ZalmeMex.CustLibs.IonicZip.Zip;
+using Ionic.Zip;
 using ZalmeMex.Elements;
 using ZalmeMex.Elements.Schedule;
 using ZalmeMex.Elements.SomeEnum;

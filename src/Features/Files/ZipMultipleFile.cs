@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using ZalmeMex.CustLibs.IonicZip.Zip;
+using Ionic.Zip;
 
 namespace ZalmeMex.Features.Files
 {
