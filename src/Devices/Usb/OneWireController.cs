@@ -10,12 +10,13 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.Usb;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.CustLibs.DalSemi.Adapter;
-using ZalmeMex.CustLibs.DalSemi;
+using ZalmeMex.OneWire.DalSemi.Adapter;
+using ZalmeMex.OneWire.DalSemi;
 using ZalmeMex.Monitoring;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
+using ZalmeMex.OneWire;
 
 namespace ZalmeMex.Devices.Usb
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using ZalmeMex.Configuration;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
@@ -8,10 +7,8 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.ModbusMaster;
-using ZalmeMex.Features.Mvvm;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.UnityRegion;
 using ZalmeMex.Monitoring;
 using static ZalmeMex.Elements.SomeEnum;
 
@@ -40,6 +37,17 @@ namespace ZalmeMex.Devices.Rs485.EnergyMeter
 		protected SerialModbusDeviceEnergyMeter(DeviceInfoRs485 info, CompasGlobals compasMonitoringGlobals) : base(info, compasMonitoringGlobals)
 		{
 			MeterEntries = new EntMeterEntries();
+		}
+
+		/// <summary>
+		/// A meter behind a SAM extension node: its subtype is the node's driver key, so the base
+		/// creates no serial driver, and the node, which is the Modbus driver, polls it.
+		/// </summary>
+		protected SerialModbusDeviceEnergyMeter(CanOpen.Landatra.Dc.NodeExtensionSam aConode, byte address, string type, CompasGlobals compasMonitoringGlobals)
+			: base(new DeviceInfoRs485(0, address, type, aConode.DriverKey()), compasMonitoringGlobals)
+		{
+			MeterEntries = new EntMeterEntries();
+			SetModbusDriverIfNot(aConode);
 		}
 
 		/// <summary>
