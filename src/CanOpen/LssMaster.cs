@@ -8,7 +8,7 @@ namespace ZalmeMex.CanOpen
     using ZalmeMex.Inventory;
     using ZalmeMex.Models;
     using ZalmeMex.Monitoring;
-    using ZalmeMex.Features.Time;
+    using ZalmeMex.TimeLib;
     using LssDeviceInfo = ZalmeMex.Features.CanOpen.Lss.LssDeviceInfo;
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 

@@ -449,5 +449,7 @@ namespace ZalmeMex.CanOpen
     public string ValueString => GetEntryAsString();
 
     public object Obj => GetEntryAsString();
+
+    public EEntState EntState => Valid ? EEntState.Valid : EEntState.Invalid;
   }
 }

@@ -12,7 +12,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public OdEntSegmented			OdNewFirmwareObject;
 		public bool				BootloaderMode;
 		public int				HeartBeatTime100Ms;
-		public ZalmeMex.Features.Time.WaitForTicks	WaitHeartBeatTimeOut;
+		public ZalmeMex.TimeLib.WaitForTicks	WaitHeartBeatTimeOut;
 		public int				MsBetweenHeartBeat;
 		public int				TickLastCANMsgReceived;
 		public int				TickLastRequest;	
@@ -161,7 +161,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 				// The timeout is rebuilt on every heartbeat; the time since the previous wait
 				// started gives the measured interval between heartbeats, e.g. HeartBeatTime100Ms
 				// 100 gives a 10 000 ms wait.
-				WaitHeartBeatTimeOut = new ZalmeMex.Features.Time.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
+				WaitHeartBeatTimeOut = new ZalmeMex.TimeLib.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
 			}
 			
 			public	static Dictionary<String,Type>	GetListOfTYpes()

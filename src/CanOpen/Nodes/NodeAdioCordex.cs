@@ -403,22 +403,22 @@ namespace ZalmeMex.CanOpen.Nodes
             return InfoCo.NodeId.ToString(CompasStaticVars.TheCultureInfo);
         }
 
-        public override IEntry HwInfo
+        public override string HwInfo
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return odManufacturerHardwareVersion; }
+            get { return odManufacturerHardwareVersion.ValueString; }
         }
 
-        public override IEntry SwInfo
+        public override string SwInfo
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return odManufacturerSoftwareVersion; }
+            get { return odManufacturerSoftwareVersion.ValueString; }
         }
 
-        public override IEntry ProductName
+        public override string ProductName
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return odManufacturerDeviceName; }
+            get { return odManufacturerDeviceName.ValueString; }
         }
     }
 }

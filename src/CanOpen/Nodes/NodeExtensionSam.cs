@@ -7,7 +7,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
-using ZalmeMex.Features.Time;
+using ZalmeMex.TimeLib;
 
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;

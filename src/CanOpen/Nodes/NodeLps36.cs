@@ -271,22 +271,22 @@ namespace ZalmeMex.CanOpen.Nodes
         /// Hardware, software and product name come from the segmented string entries read on the
         /// two-hour cycle.
         /// </summary>
-        public override IEntry HwInfo
+        public override string HwInfo
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return OdManufacturerHardwareVersion; }
+            get { return OdManufacturerHardwareVersion.ValueString; }
         }
 
-        public override IEntry SwInfo
+        public override string SwInfo
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return OdManufacturerSoftwareVersion; }
+            get { return OdManufacturerSoftwareVersion.ValueString; }
         }
 
-        public override IEntry ProductName
+        public override string ProductName
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return OdManufacturerDeviceName; }
+            get { return OdManufacturerDeviceName.ValueString; }
         }
     }
 }
