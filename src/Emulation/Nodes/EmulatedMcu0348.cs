@@ -3,6 +3,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
+using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
 namespace ZalmeMex.Emulation.Nodes
 {

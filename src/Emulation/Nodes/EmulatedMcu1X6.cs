@@ -5,6 +5,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
+using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
 namespace ZalmeMex.Emulation.Nodes
 {
@@ -39,10 +40,10 @@ namespace ZalmeMex.Emulation.Nodes
 			
 			// The float voltage configured here also sets the bus voltage and the current
 			// calculations in RefreshValues.
-			MyNode.COConfVbusFloat25.EmulValue(54);
+			MyNode.CoConfVbusFloat25.EmulValue(54);
 			
-			MyNode.CODigitalInputs.EmulValue(0);
-			MyNode.COConfSoftSpecificID.EmulValue(1);
+			MyNode.CoDigitalInputs.EmulValue(0);
+			MyNode.CoConfSoftSpecificId.EmulValue(1);
 			
 			//current first values
 			RefreshValues();
@@ -55,76 +56,74 @@ namespace ZalmeMex.Emulation.Nodes
 		/// </summary>
 		public void RefreshValues()
 		{
-			MyNode.CONumberRectMax.EmulValue(4);
-			MyNode.CONumberRectPresent.EmulValue(NumberOfRect);
+			MyNode.CoNumberRectMax.EmulValue(4);
+			MyNode.CoNumberRectPresent.EmulValue(NumberOfRect);
 			// Assumes a maximum of 4 rectifiers, so NumberOfRect must not exceed 4.
-			MyNode.CONumberRectAbsent.EmulValue(4-NumberOfRect);
+			MyNode.CoNumberRectAbsent.EmulValue(4-NumberOfRect);
 
 			if(ACFailure)
 			{
-				MyNode.CONumberRectActive.EmulValue(0);
-				MyNode.CONumberRectACFail.EmulValue(NumberOfRect);
+				MyNode.CoNumberRectActive.EmulValue(0);
+				MyNode.CoNumberRectAcFail.EmulValue(NumberOfRect);
 
-				MyNode.COIrectifiers.EmulValue(0);
+				MyNode.CoIRectifiers.EmulValue(0);
 
 				// During AC failure the battery feeds the load, so its current is negative. For
 				// example, -55*8.5/54*4 ≈ -34.6 A.
-				MyNode.COIbat.EmulValue(- Dcload * 8.5f / MyNode.COConfVbusFloat25.Value * NumberOfRect);
+				MyNode.CoIBat.EmulValue(- Dcload * 8.5f / MyNode.CoConfVbusFloat25.Value * NumberOfRect);
 
-				MyNode.COVbus.EmulValue(49);
+				MyNode.CoVbus.EmulValue(49);
 
-				MyNode.COAlarmStateVector.EmulValue(32);
+				MyNode.CoAlarmStateVector.EmulValue(32);
 
 				// The alarm vector is also pushed as PDO2, so listeners see it as if the node had
 				// sent it.
-				EmulatePdo2(MyNode.COAlarmStateVector.Value);
+				EmulatePdo2(MyNode.CoAlarmStateVector.Value);
 				
 				MyNode.CodcMode.EmulValue(3);
-				MyNode.COPreviousDCMode.EmulValue(0);
+				MyNode.CoPreviousDcMode.EmulValue(0);
 				
-				EmulatePdo1((byte)MyNode.CodcMode.Value, (byte)MyNode.COPreviousDCMode.Value);
+				EmulatePdo1((byte)MyNode.CodcMode.Value, (byte)MyNode.CoPreviousDcMode.Value);
 			}
 			else
 			{
-				MyNode.CONumberRectActive.EmulValue(NumberOfRect);
-				MyNode.CONumberRectACFail.EmulValue(0);
+				MyNode.CoNumberRectActive.EmulValue(NumberOfRect);
+				MyNode.CoNumberRectAcFail.EmulValue(0);
 				
 				// The rectifiers supply both load and battery charging. For example,
 				// (55+10)*8.5/54*4 ≈ 40.9 A.
-				MyNode.COIrectifiers.EmulValue((Dcload+Batload) * 8.5f / MyNode.COConfVbusFloat25.Value  * NumberOfRect);
+				MyNode.CoIRectifiers.EmulValue((Dcload+Batload) * 8.5f / MyNode.CoConfVbusFloat25.Value  * NumberOfRect);
 
-				MyNode.COIbat.EmulValue(Batload * 8.5f  / MyNode.COConfVbusFloat25.Value * NumberOfRect);
+				MyNode.CoIBat.EmulValue(Batload * 8.5f  / MyNode.CoConfVbusFloat25.Value * NumberOfRect);
 
 
-				MyNode.COVbus.EmulValue(MyNode.COConfVbusFloat25.Value);
+				MyNode.CoVbus.EmulValue(MyNode.CoConfVbusFloat25.Value);
 				
-				MyNode.COAlarmStateVector.EmulValue(0);
+				MyNode.CoAlarmStateVector.EmulValue(0);
 				
-				EmulatePdo2(MyNode.COAlarmStateVector.Value);
+				EmulatePdo2(MyNode.CoAlarmStateVector.Value);
 
 				
 				MyNode.CodcMode.EmulValue(0);
-				MyNode.COPreviousDCMode.EmulValue(3);
+				MyNode.CoPreviousDcMode.EmulValue(3);
 				
-				EmulatePdo1((byte)MyNode.CodcMode.Value, (byte)MyNode.COPreviousDCMode.Value);
+				EmulatePdo1((byte)MyNode.CodcMode.Value, (byte)MyNode.CoPreviousDcMode.Value);
 			}
 
-			MyNode.CONumberRectRemoteOff.EmulValue(0);
-			MyNode.CONumberRectDCFail.EmulValue(0);
-			MyNode.CONumberRectOvt.EmulValue(0);
+			MyNode.CoNumberRectRemoteOff.EmulValue(0);
+			MyNode.CoNumberRectDcFail.EmulValue(0);
+			MyNode.CoNumberRectOvt.EmulValue(0);
 			
-			MyNode.COMinutesSinceLastACFailBegin.EmulValue(10);
-			MyNode.COMinutesSinceLastACFailEnd.EmulValue(10);
-			MyNode.COMinutesSinceLastBatteryTest.EmulValue(1000);
+			MyNode.CoMinutesSinceLastAcFailBegin.EmulValue(10);
+			MyNode.CoMinutesSinceLastAcFailEnd.EmulValue(10);
 			
-			MyNode.COBatteryTestState.EmulValue(0);
-			MyNode.COBatteryPreviousTestState.EmulValue(0);
-			MyNode.COBatteryChargeCapacity.EmulValue(100);
-			MyNode.COCalculatedMinutesAutonomy.EmulValue(90);
+			MyNode.CoBatteryTestState.EmulValue(0);
+			MyNode.CoBatteryChargeCapacity.EmulValue(100);
+			MyNode.CoCalculatedMinutesAutonomy.EmulValue(90);
 			
 			
-			MyNode.COActualBatteryCurrentIntegrationAs.EmulValue(200);
-			MyNode.COTempBat.EmulValue(25);
+			MyNode.CoActualBatteryCurrentIntegrationAs.EmulValue(200);
+			MyNode.CoTempBat.EmulValue(25);
 
 
 			// Builds a bitmask with one bit per present rectifier. For example, 4 rectifiers give
@@ -134,16 +133,16 @@ namespace ZalmeMex.Emulation.Nodes
 				i1+=(uint)(1<<i);
 			}
 			
-			MyNode.CORectPresent.EmulValue(i1);
-			MyNode.CORectDCFail.EmulValue(0);
-			MyNode.CORectOvt.EmulValue(0);
+			MyNode.CoRectPresent.EmulValue(i1);
+			MyNode.CoRectDcFail.EmulValue(0);
+			MyNode.CoRectOvt.EmulValue(0);
 
 			if(ACFailure)
-				MyNode.CORectACFail.EmulValue(i1);
+				MyNode.CoRectAcFail.EmulValue(i1);
 			else
-				MyNode.CORectACFail.EmulValue(0);
+				MyNode.CoRectAcFail.EmulValue(0);
 
-			MyNode.CORectRemoteOff.EmulValue(0);
+			MyNode.CoRectRemoteOff.EmulValue(0);
 		}
 
 		

@@ -44,6 +44,14 @@ namespace ZalmeMex.Features.CanOpen.Lss
         }
 
         /// <summary>
+        /// Without a driver id (driver 0), as the LSS device models make their emulated devices.
+        /// </summary>
+        public LssDeviceInfo(uint vendorId, uint productId, uint revisionNumber, uint serialNumber, byte nodeId, uint additionalInformation)
+            : this(0, vendorId, productId, revisionNumber, serialNumber, nodeId, additionalInformation)
+        {
+        }
+
+        /// <summary>
         /// The first field combines driver and node as DriverId * 1000 + NodeId, e.g. driver 2,
         /// node 5 gives 2005; GetLssDeviceInfo reverses this.
         /// </summary>

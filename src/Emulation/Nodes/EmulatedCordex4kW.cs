@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using ZalmeMex.CanOpen;
+using ZalmeMex.CanOpen.Nodes;
+using static ZalmeMex.Models.LssDevs;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.Emulation.Nodes
+{
+    /// <summary>
+    /// Emulated Cordex 4 kW rectifier: an LSS node with a random serial number that gives only its
+    /// product code and name.
+    /// </summary>
+    public class EmulatedCordex4kW : EmulatedNode
+    {
+        private readonly NodeRectifierCordex _myNode;
+
+        public EmulatedCordex4kW(CompasGlobals compasMonitoringGlobals, CANOpen localCANOpen,
+            Dictionary<ListOfNodesKey, EmulatedNode> listOfNodes, uint nodeID)
+            : base(compasMonitoringGlobals, localCANOpen, listOfNodes, nodeID)
+        {
+            var deviceInfoCanOpenNode = LssCordex.GetRandomDeviceInfo(localCANOpen.CANDriverID, nodeID, 0x24);
+            deviceInfoCanOpenNode.Emulated = true;
+            _myNode = new NodeRectifierCordex(CompasMonitoringGlobals, localCANOpen, deviceInfoCanOpenNode);
+            MyCanOpenNode = _myNode;
+            _myNode.TheObjDictStdDeviceEntry.OdProductCode.EmulValue(deviceInfoCanOpenNode.LssInfo.ProductId);
+            _myNode.OdManufacturerDeviceName.EmulValue("Cordex 4KW");
+        }
+    }
+}
