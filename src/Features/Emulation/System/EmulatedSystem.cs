@@ -15,6 +15,25 @@ namespace ZalmeMex.Features.Emulation.System
             get { return CompasGlobals; }
         }
 
+        protected CompasGlobals _compasMonitoringGlobals
+        {
+            get { return CompasGlobals; }
+        }
+
+        /// <summary>
+        /// The CANopen buses of the first logical CAN channel, where the systems of
+        /// ZalmeMex.Emulation.System put their nodes.
+        /// </summary>
+        protected global::System.Collections.Generic.List<ZalmeMex.CanOpen.CANOpen> CanOpenList
+        {
+            get { return CompasGlobals.CANChannels[0].CANOpenChannels; }
+        }
+
+        protected global::System.Collections.Generic.Dictionary<ZalmeMex.Emulation.ListOfNodesKey, ZalmeMex.Emulation.Nodes.EmulatedNode> ListOfCanOpenNodes
+        {
+            get { return CompasGlobals.CANChannels[0].EmulationOfNodes.ListOfNodes; }
+        }
+
         protected EmulatedSystem(CompasGlobals compasGlobals)
         {
             this.CompasGlobals = compasGlobals;
