@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.Entry;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Dpc
 {
@@ -187,6 +188,21 @@ namespace ZalmeMex.Dpc
         /// Renvoie le temps depuis lequel a été reçu la dernière donnée
         /// </summary>
         public int TimeMsSinceLastUpdate { get; set; }
+
+        uint IRefresh.TimeMsSinceLastUpdate
+        {
+            get { return (uint)TimeMsSinceLastUpdate; }
+        }
+
+        bool IRefresh.Valid
+        {
+            get { return Valid; }
+        }
+
+        public EEntState EntState
+        {
+            get { return Valid ? EEntState.Valid : EEntState.Invalid; }
+        }
 
         /// <summary>
         /// Indique si la donnée a déjà pu être reçue depuis les 10 dernières secondes

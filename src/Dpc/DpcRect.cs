@@ -6,9 +6,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
-using ZalmeMex.Gauging;
 using ZalmeMex.Inventory;
-using ZalmeMex.Logging;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Dpc

@@ -2,6 +2,7 @@ using System.Globalization;
 using ZalmeMex.Entry;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.OneWire
 {
@@ -44,5 +45,14 @@ namespace ZalmeMex.OneWire
         /// </summary>
         public int TimeMsSinceLastRequest { get { return CompasStaticVars.CachedTickCount - LastRequestTime; } }
         public int TimeMsSinceLastUpdate { get { return CompasStaticVars.CachedTickCount - LastUpdateTime; } }
+
+        uint IRefresh.TimeMsSinceLastUpdate { get { return (uint)TimeMsSinceLastUpdate; } }
+
+        /// <summary>
+        /// Valid once a real value has come (the value starts as NaN).
+        /// </summary>
+        public bool Valid { get { return !float.IsNaN(_value); } }
+
+        public EEntState EntState { get { return Valid ? EEntState.Valid : EEntState.Invalid; } }
     }
 }

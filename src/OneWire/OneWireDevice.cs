@@ -4,6 +4,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.OneWire.DalSemi.Adapter;
 using ZalmeMex.OneWire.DalSemi.Utils;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.OneWire
 {
