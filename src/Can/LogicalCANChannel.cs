@@ -661,18 +661,15 @@ namespace ZalmeMex.Can
         public StringBuilder GetHTMLBootloaderInfo(Boolean javascript)
         {
             StringBuilder str = new StringBuilder();
-            str = m_Bootloader.GetHtmlBootloaderStatusInfo();
+            str = m_Bootloader.GetHtmlBootloaderStatusInfoV2();
             foreach (CANOpen cocm in m_CANOpens)
             {
-                str.Append(m_Bootloader.GetHtmlBootloaderNodeInfo(javascript, cocm));
+                str.Append(m_Bootloader.GetHtmlBootloaderNodeInfoV2(cocm));
             }
             foreach (CANOpen cocm in m_CANOpens)
             {
-                str.Append(m_Bootloader.GetHtmlBootloaderAllCompatibleInfo(javascript, cocm));
+                str.Append(m_Bootloader.GetHtmlBootloaderAllCompatibleInfoV2(cocm));
             }
-
-            str.Append(m_Bootloader.GetHtmlBootloaderOtherInfo(javascript));
-            m_Bootloader.GetHtmlBootloaderTitle(ref str);
             return str;
         }
     }

@@ -52,7 +52,7 @@ namespace ZalmeMex.Can
 
         public void OsGetBspVersionInfoWithKernel(ref int versionId, ref int versionMaj, ref int versionMin)
         {
-            CanDriverEmulated canDriverEmulated = _canDriverPhy as CanDriverEmulated;
+            ZalmeMex.Features.CanBus.CanDriverEmulated canDriverEmulated = _canDriverPhy as ZalmeMex.Features.CanBus.CanDriverEmulated;
             if (canDriverEmulated != null)
                 canDriverEmulated.OsGetBspVersionInfoWithKernel(ref versionId, ref versionMaj, ref versionMin);
         }

@@ -8,6 +8,7 @@ namespace ZalmeMex.CanOpen
     using ZalmeMex.Inventory;
     using ZalmeMex.Models;
     using ZalmeMex.Monitoring;
+    using ZalmeMex.Features.Platform;
     using ZalmeMex.TimeLib;
     using LssDeviceInfo = ZalmeMex.Features.CanOpen.Lss.LssDeviceInfo;
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
@@ -966,7 +967,7 @@ namespace ZalmeMex.CanOpen
                             {
                                 this._CANOpen._Bootloader.WaitBeforeTryingToLaunchNextBootload = true;
                                 this._CANOpen._Bootloader.TheNodeId = 0;
-                                this._CANOpen._Bootloader.State = BootloadState.WaitingBootloaderSetup;
+                                this._CANOpen._Bootloader.State = ZalmeMex.Can.Bootloader.Bootloader.States.WaitingBootloaderSetup;
                             }
 
                             this.WaitTimeOut = null;

@@ -22,6 +22,11 @@ namespace ZalmeMex.CanOpen
         public int LastRequestTime;
         public int LastUpdateTime;
         public bool WriteSuccess = true;
+        /// <summary>
+        /// Set when the node refused a value because of its type or length (abort 0x06070010), so
+        /// that entry is not written again.
+        /// </summary>
+        public bool WriteError;
         public bool UpdateReceived;
         public bool Valid;
         public uint SdoAbortErrorCode;

@@ -17,6 +17,13 @@ namespace ZalmeMex.CanOpen
 			OnGetSetUIntDelegate = anOnGetSetDelegate;
 		}
 
+		/// <summary>
+		/// Entry whose value is the raw value itself.
+		/// </summary>
+		public OdEntUInt(CanOpenNode aCONode, string key, ushort anIndex, byte aSubIndex, byte alength, int aRefreshTimeMilliseconds) : this(aCONode, key, anIndex, aSubIndex, alength, aRefreshTimeMilliseconds, SomeDelegates.OdUIntDelegateNothing)
+		{
+		}
+
 		public uint Value
 		{
 			get

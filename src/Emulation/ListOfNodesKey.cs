@@ -25,7 +25,7 @@ namespace ZalmeMex.Emulation
                     result = this.CANDriverID.CompareTo(temp.CANDriverID);
                 return result;
             }
-            throw new System.ArgumentException("object is not a ListOfNodesKey");
+            throw new global::System.ArgumentException("object is not a ListOfNodesKey");
         }
     }
 }

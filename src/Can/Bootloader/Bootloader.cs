@@ -38,6 +38,18 @@ namespace ZalmeMex.Can.Bootloader
 
         public int State;
 
+        /// <summary>
+        /// States set by the CANopen side around a bootload (after the download's own 0 to 10, 99
+        /// being a cancelled one): the last command is sent, the node's bootloader is awaited, the
+        /// node is seen again through LSS.
+        /// </summary>
+        public static class States
+        {
+            public const int BootloadCommandSent = 11;
+            public const int WaitingBootloaderSetup = 12;
+            public const int DetectedThroughLss = 13;
+        }
+
         public byte TheNodeId;
 
         private TypeOfBootload _typoOfCurrentBootload;
@@ -99,7 +111,7 @@ namespace ZalmeMex.Can.Bootloader
                 _bootloadTasksQueue.Clear();
                 if (_typoOfCurrentBootload == TypeOfBootload.CaAcan || _typoOfCurrentBootload == TypeOfBootload.BeTi)
                 {
-                    if (_canOpen.DicoCanOpenNode.Contains(TheNodeId) && _canOpen.DicoCanOpenNode[TheNodeId].OdNewFirmwareObject != null)
+                    if (_canOpen.DicoCanOpenNode.ContainsKey(TheNodeId) && _canOpen.DicoCanOpenNode[TheNodeId].OdNewFirmwareObject != null)
                     {
                         _canOpen.DicoCanOpenNode[TheNodeId].OdNewFirmwareObject.TerminateSegmentTransmission();
                     }
@@ -158,7 +170,7 @@ namespace ZalmeMex.Can.Bootloader
                     lock (localCanOpen.DicoCanOpenNode)
                     {
                         var filesDone = new List<int>();
-                        foreach (CanOpenNode theNode in localCanOpen.DicoCanOpenNode)
+                        foreach (CanOpenNode theNode in localCanOpen.DicoCanOpenNode.Values)
                         {
                             for (int currentFileEntry = 0; currentFileEntry < fileEntries.Length; currentFileEntry++)
                             {
@@ -251,7 +263,7 @@ namespace ZalmeMex.Can.Bootloader
 
                 lock (localCanOpen.DicoCanOpenNode)
                 {
-                    foreach (CanOpenNode theNode in localCanOpen.DicoCanOpenNode)
+                    foreach (CanOpenNode theNode in localCanOpen.DicoCanOpenNode.Values)
                     {
 
                         bool idDone = false;
@@ -362,9 +374,9 @@ namespace ZalmeMex.Can.Bootloader
                 return;
             }
 
-            if (_canOpen.DicoCanOpenNode.Contains(TheNodeId))
+            if (_canOpen.DicoCanOpenNode.ContainsKey(TheNodeId))
             {
-                if (!_canOpen.DicoCanOpenNode[TheNodeId].NodeIsNotLss || _canOpen.DicoCanOpenNode[TheNodeId].SwInfo.ValueString.StartsWith("SOFT 000141"))
+                if (!_canOpen.DicoCanOpenNode[TheNodeId].NodeIsNotLss || _canOpen.DicoCanOpenNode[TheNodeId].SwInfo.StartsWith("SOFT 000141"))
                 {
                     return;
                 }
@@ -625,7 +637,7 @@ namespace ZalmeMex.Can.Bootloader
                     SomeFunctions.TryParseAndWriteUInt8(values[0], ref nodeId, 0, 128);
 
 
-                    if (_canOpen.DicoCanOpenNode.Contains(nodeId) == false)
+                    if (_canOpen.DicoCanOpenNode.ContainsKey(nodeId) == false)
                     {
                         return SetValueCode.BadArgument;
                     }
@@ -907,7 +919,7 @@ namespace ZalmeMex.Can.Bootloader
 
         private TypeOfBootload SelectTheProgrammer(byte nodeId, string file)
         {
-            if (nodeId != 0 && !_canOpen.DicoCanOpenNode.Contains(nodeId))
+            if (nodeId != 0 && !_canOpen.DicoCanOpenNode.ContainsKey(nodeId))
             {
                 return TypeOfBootload.Unknown;
             }
@@ -1016,7 +1028,7 @@ namespace ZalmeMex.Can.Bootloader
                 while (IsActive || WaitBeforeBeingDetectedByLss || TheNodeId != 0 || WaitBeforeTryingToLaunchNextBootload)
                 {
                     Thread.Sleep(5000);
-                    if (State == 1 && _canOpen.DicoCanOpenNode.Contains(TheNodeId) && _canOpen.DicoCanOpenNode[TheNodeId].NodeIsNotLss
+                    if (State == 1 && _canOpen.DicoCanOpenNode.ContainsKey(TheNodeId) && _canOpen.DicoCanOpenNode[TheNodeId].NodeIsNotLss
                         && _typoOfCurrentBootload == TypeOfBootload.BePic)
                     {
                         this._compasMonitoringGlobals.Debug.DebugStringsCan.AddString("Reset Msg Lost in bootloading : Resetting Node " + TheNodeId + " For Bootloader");
@@ -1056,28 +1068,28 @@ namespace ZalmeMex.Can.Bootloader
             string nodeRemaining = string.Empty;
             try
             {
-                CANOpen theBus = _compasMonitoringGlobals.CANChannel.CanOpenBus0;
-                CanOpenNodeCollection listOfNodeToUpgrade = theBus.DicoCanOpenNode;
+                CANOpen theBus = _compasMonitoringGlobals.CANChannels[0].CANOpenChannels[0];
+                Dictionary<uint, CanOpenNode> listOfNodeToUpgrade = theBus.DicoCanOpenNode;
                 lock (listOfNodeToUpgrade)
                 {
-                    foreach (CanOpenNode aNodeToUpgrade in listOfNodeToUpgrade)
+                    foreach (CanOpenNode aNodeToUpgrade in listOfNodeToUpgrade.Values)
                     {
                         if (aNodeToUpgrade.IsCompatibleWithSoftware(file))
                         {
-                            string currentSw = aNodeToUpgrade.SwInfo.ValueString;
+                            string currentSw = aNodeToUpgrade.SwInfo;
                             BootloaderHelper.GetSWRevisionFromString(ref currentSw, ref nodeMajor, ref nodeMinor, ref nodeRemaining);
                             if (isUpgrade)
                             {
                                 if (BootloaderHelper.CompareRevisionGlobal(nodeMajor, nodeMinor, nodeRemaining, requestedMajor, requestedMinor, requestedRemaining) < 0)
                                 {
-                                    _bootloadTasksQueue.Enqueue(new BootloadTask(aNodeToUpgrade.MyNodeId, file));
+                                    _bootloadTasksQueue.Enqueue(new BootloadTask((byte)aNodeToUpgrade.MyNodeId, file));
                                 }
                             }
                             else
                             {
                                 if (BootloaderHelper.CompareRevisionGlobal(nodeMajor, nodeMinor, nodeRemaining, requestedMajor, requestedMinor, requestedRemaining) > 0)
                                 {
-                                    _bootloadTasksQueue.Enqueue(new BootloadTask(aNodeToUpgrade.MyNodeId, file));
+                                    _bootloadTasksQueue.Enqueue(new BootloadTask((byte)aNodeToUpgrade.MyNodeId, file));
                                 }
                             }
                         }

@@ -559,7 +559,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 			GlobalNextTick = System.Environment.TickCount + 1000;
 			
 			int aNextTick;
-			foreach ( ZalmeMex.CanOpen.Nodes.OdEnt anOdEnt in EntriesGlobalDico.Values) {
+			foreach ( ZalmeMex.CanOpen.OdEnt anOdEnt in EntriesGlobalDico.Values) {
 				aNextTick = anOdEnt.NextTick;
 					if(anOdEnt.RefreshTimeMs != 0 ) {
 					// if IodEnt should be refreshed
@@ -688,7 +688,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public float	GetotalUploadBySecond()
 		{
 			float toGet = 0f;
-			foreach ( ZalmeMex.CanOpen.Nodes.OdEnt anOdEnt in EntriesGlobalDico.Values) {
+			foreach ( ZalmeMex.CanOpen.OdEnt anOdEnt in EntriesGlobalDico.Values) {
 				if(anOdEnt.RefreshTimeMs != 0 ) {
 					toGet = toGet + 1000f/(float)anOdEnt.RefreshTimeMs;
 				}
@@ -763,6 +763,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			
 			if(EntriesGlobalDico.ContainsKey(anIndexSubIndex)) {
 				EntriesGlobalDico[anIndexSubIndex].SdoAbortErrorCode = errorCode;
+				if(errorCode == 0x06070010) EntriesGlobalDico[anIndexSubIndex].WriteError = true;
 				EntriesGlobalDico[anIndexSubIndex].Valid = false;
 				WaitingResponse = false;
 			}
@@ -908,7 +909,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		public void AppendAllInfo(System.Text.StringBuilder strBuilder)
 		{
 			string valueString;
-			foreach ( ZalmeMex.CanOpen.Nodes.OdEnt anOdEnt in EntriesGlobalDico.Values) {
+			foreach ( ZalmeMex.CanOpen.OdEnt anOdEnt in EntriesGlobalDico.Values) {
                 valueString = "NA";
                 if (anOdEnt.GetType() == typeof(OdEntBool)) { bool aBoolean = ((OdEntBool)anOdEnt).Value; valueString = aBoolean.ToString(Monitoring.CompasStaticVars.TheCultureInfo); }
                 else if (anOdEnt.GetType() == typeof(OdEntFloat)) { float aFloat = ((OdEntFloat)anOdEnt).Value; valueString = aFloat.ToString(Monitoring.CompasStaticVars.TheCultureInfo); }

@@ -380,13 +380,13 @@ namespace ZalmeMex.CanOpen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetProductNameString()
         {
-            return ProductName.ValueString;
+            return ProductName;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetSoftwareVersionString()
         {
-            return SwInfo.ValueString;
+            return SwInfo;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

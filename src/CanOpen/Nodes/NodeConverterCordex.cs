@@ -400,13 +400,13 @@ namespace ZalmeMex.CanOpen.Nodes
 					len = 0;
 					return;
 				}
-				this.AlarmByte1.NewRefresh((int)thedata[1]);
-				this.AlarmByte2.NewRefresh((int)thedata[2]);
-				this.AlarmByte3.NewRefresh((int)thedata[3]);
-				this.AlarmByte4.NewRefresh((int)thedata[4]);
-				this.AlarmByte5.NewRefresh((int)thedata[5]);
-				this.AlarmByte6.NewRefresh((int)thedata[6]);
-				this.AlarmByte7.NewRefresh((int)thedata[7]);
+				this.AlarmByte1.NewRefresh((uint)thedata[1]);
+				this.AlarmByte2.NewRefresh((uint)thedata[2]);
+				this.AlarmByte3.NewRefresh((uint)thedata[3]);
+				this.AlarmByte4.NewRefresh((uint)thedata[4]);
+				this.AlarmByte5.NewRefresh((uint)thedata[5]);
+				this.AlarmByte6.NewRefresh((uint)thedata[6]);
+				this.AlarmByte7.NewRefresh((uint)thedata[7]);
 			};
 		}
 		public bool ToBool(uint a)
@@ -424,7 +424,7 @@ namespace ZalmeMex.CanOpen.Nodes
 				}
 				catch
 				{
-					result = CanOpenNode.HwInfoDefault;
+					result = this.HwInfoDefault;
 				}
 				return result;
 			}
@@ -440,7 +440,7 @@ namespace ZalmeMex.CanOpen.Nodes
 				}
 				catch
 				{
-					result = CanOpenNode.SwInfoDefault;
+					result = this.SwInfoDefault;
 				}
 				return result;
 			}
@@ -456,7 +456,7 @@ namespace ZalmeMex.CanOpen.Nodes
 				}
 				catch
 				{
-					result = CanOpenNode.ProductNameDefault;
+					result = this.ProductNameDefault;
 				}
 				return result;
 			}

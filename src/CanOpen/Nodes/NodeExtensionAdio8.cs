@@ -112,7 +112,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
         public override void AutoCreateEquipmentTables(Equipment equipment)
         {
-            AddDaltaliaStandardDescriptionTable(equipment);
+            AddMitraStandardDescriptionTable(equipment);
 
             #region Add To Table Data
 

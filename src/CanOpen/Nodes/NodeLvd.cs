@@ -10,7 +10,7 @@ namespace ZalmeMex.CanOpen.Nodes
         public static bool NodeIsOfMyType(CanOpenNode anode)
         {
             bool res;
-            res = anode.SwInfo.ValueString.StartsWith("SOFT 000093") && anode.MyNodeId>120 && anode.MyNodeId <=124;
+            res = anode.SwInfo.StartsWith("SOFT 000093") && anode.MyNodeId>120 && anode.MyNodeId <=124;
             return (res);
         }
         public OdEntFloat CoVbus;

@@ -231,7 +231,7 @@ namespace ZalmeMex.CanOpen.Nodes
             DeviceInfoCanOpenNode deviceInfo)
             : base(compasMonitoringGlobals, localCANOpen, deviceInfo)
         {
-            // InitOd reads SwInfo.ValueString to choose its entries, so it runs after the base
+            // InitOd reads SwInfo to choose its entries, so it runs after the base
             // constructor has taken the device info.
             OneMessageAtTheTime = true;
             MyCanOpenNodeType = CanOpenNodeType.MCU;
@@ -366,7 +366,7 @@ namespace ZalmeMex.CanOpen.Nodes
             CoRectIout8 = new OdEntFloat(this, "IR8", 0x2004, 8, 2, 0, SomeDelegates.FloatDivideBy10FromUint16);
             // On MCU300Vdc software the 0x2002 entries are added and polling of all eight
             // rectifier output currents is set to 0. CalnoraOd stays null for every other software.
-            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo.ValueString))
+            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo))
             {
                 CalnoraOd = new CalnoraOD(this);
                 // SetNumberOfAnalogRectifierCurrent writes to CoRectIout1 to CoRectIout8, so it
@@ -402,7 +402,7 @@ namespace ZalmeMex.CanOpen.Nodes
             #region 0x200E
             // MCU300Vdc software only. CoTimerMinute sits at 0x200f, not 0x200e, and all three
             // entries stay null for other software.
-            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo.ValueString))
+            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo))
             {
                 CoBootupRcon = new OdEntUInt(this, "bootupRCON", 0x200e, 13, 1, 120000, SomeDelegates.OdUIntDelegateNothing);
                 CoBootupStkptr = new OdEntUInt(this, "bootupSTKPTR", 0x200e, 14, 1, 120000, SomeDelegates.OdUIntDelegateNothing);
@@ -444,13 +444,13 @@ namespace ZalmeMex.CanOpen.Nodes
             CoConfVbusExtraHigh = new OdEntFloat(this, "CfVbusExHigh", 0x2021, 0x08, 2, 20000, SomeDelegates.FloatDivideBy100FromUint16);
             CoConfVbusExtraHighHyst = new OdEntFloat(this, "CfVbusExHighHyst", 0x2021, 0x09, 2, 20000, SomeDelegates.FloatDivideBy100FromUint16);
             CoConfVbusLvdDisconnectVoltage = new OdEntFloat(this, "CfVLvdDisc", 0x2021, 0x0a, 2, 20000, SomeDelegates.FloatDivideBy100FromUint16);
-            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo.ValueString))
+            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo))
             {
                 byte mcuVersion = 0;
                 // The last two characters of the software string are parsed as the version,
                 // bounded 0 to 0x63 (99). For example, a string ending in "07" gives 7 and adds
                 // the LVD delay entry, while one ending in "04" does not.
-                SomeFunctions.TryParseAndWriteUInt8(SwInfo.ValueString.Substring(SwInfo.ValueString.Length - 2, 2), ref mcuVersion, 0, 0x63);
+                SomeFunctions.TryParseAndWriteUInt8(SwInfo.Substring(SwInfo.Length - 2, 2), ref mcuVersion, 0, 0x63);
                 if (mcuVersion > 4)
                 {
                     // CoConfVbusLvdDisconnectDelay exists only for MCU300Vdc software with version
@@ -480,7 +480,7 @@ namespace ZalmeMex.CanOpen.Nodes
             CoConfConfShuntOffset = new OdEntFloat(this, "CfgShuntMOffset", 0x2023, 10, 2, 20000, SomeDelegates.FloatFromSint16DivBy10);
 
             // The number of battery strings exists only on MCU300Vdc software.
-            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo.ValueString))
+            if (PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo))
             {
                 CoConfNumberOfString = new OdEntUInt(this, "CfgNumberOfString", 0x2023, 11, 1, 20000, SomeDelegates.OdUIntDelegateNothing);
             }
@@ -519,8 +519,8 @@ namespace ZalmeMex.CanOpen.Nodes
             #region NiMhConfig
             // The NiMH battery charge settings exist only on MCU0348M4NG and MCU0948M4NG software.
             // NiMhOD stays null otherwise.
-            if (((PellaNors.MCU0348M4NG.SoftwareIsMatching(SwInfo.ValueString)) ||
-                (PellaNors.MCU0948M4NG.SoftwareIsMatching(SwInfo.ValueString))
+            if (((PellaNors.MCU0348M4NG.SoftwareIsMatching(SwInfo)) ||
+                (PellaNors.MCU0948M4NG.SoftwareIsMatching(SwInfo))
                ))
             {
                 NiMhOD = new NiMhOd(this);
@@ -590,7 +590,7 @@ namespace ZalmeMex.CanOpen.Nodes
             CoCompasVoltageSetpointOffset = new OdEntFloat(this, "CfgVoltageRqstOffset", 0x2041, 6, 2, 0, SomeDelegates.FloatDivideBy100FromUint16);
 
 			// Reset counter entries exist only on MCU300Vdc software.
-			if( PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo.ValueString))
+			if( PellaNors.MCU300Vdc.SoftwareIsMatching(SwInfo))
 			{
                 CoCompasResetCounter = new OdEntUInt(this, "CompResetCnt", 0x2041, 0x07, 2, 60000, SomeDelegates.OdUIntDelegateNothing);
                 CoCompasLastResetTime = new OdEntUInt(this, "CompLastResetTime", 0x2041, 0x08, 4, 60000, SomeDelegates.OdUIntDelegateNothing);
@@ -605,7 +605,7 @@ namespace ZalmeMex.CanOpen.Nodes
 			// Adio12Mcu software only: four battery capacities at 0x2000 subindexes 0x13 to 0x16
 			// and four battery currents at 0x6401 subindexes 0x0f to 0x12. For other software, the
 			// arrays, the relay outputs and the string management entry stay null.
-			if (PellaNors.Adio12Mcu.SoftwareIsMatching(SwInfo.ValueString))
+			if (PellaNors.Adio12Mcu.SoftwareIsMatching(SwInfo))
 			{
 				CoOpNetBattCap = new OdEntUInt[4];
 				CoOpNetBattCurr = new OdEntFloat[4];
@@ -844,7 +844,7 @@ namespace ZalmeMex.CanOpen.Nodes
             }
             // Only the unit at node id 101 is exported; that is the lowest id NodeIsOfMyType
             // accepts. If that entry is not a NodeMcu, nothing is appended.
-            if (compasGlobals.Devices.DicoCanOpenNode.Contains(101u))
+            if (compasGlobals.Devices.DicoCanOpenNode.ContainsKey(101u))
             {
                 NodeMcu mcu = compasGlobals.Devices.DicoCanOpenNode[101u] as NodeMcu;
                 mcu?.AppendPar002(str);
@@ -857,7 +857,7 @@ namespace ZalmeMex.CanOpen.Nodes
             // One script line per entry. For example, index 0x2021, subindex 1, length 2 and a raw
             // value of 0x157C give "SDODownload 65.2021.01 2 157C -t 1000 //" followed by
             // key=value. The target node in the script is always 65, whatever this node's id is.
-            str.Append("SDODownload 65." + (odEnt.Index).ToString("X4") + "." + (odEnt.SubIndex).ToString("X2") + " " + odEnt.Length + " " + odEnt.CoEntValue.ToString("X") + " -t 1000 //" + odEnt.Key.Str + "=" + odEnt.ValueString + "\r\n");
+            str.Append("SDODownload 65." + (odEnt.Index).ToString("X4") + "." + (odEnt.SubIndex).ToString("X2") + " " + odEnt.Length + " " + odEnt.CoEntValue.ToString("X") + " -t 1000 //" + odEnt.Key + "=" + odEnt.ValueString + "\r\n");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -103,7 +103,7 @@ namespace ZalmeMex.CanOpen.Nodes
             {
                 // The first product in the list that matches wins, so the order of the list
                 // matters if software strings overlap.
-                if (pellaNor.SoftwareIsMatching(SwInfo.ValueString))
+                if (pellaNor.SoftwareIsMatching(SwInfo))
                 {
 					MyProductRect = pellaNor;
                     return;
