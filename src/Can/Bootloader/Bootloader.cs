@@ -986,9 +986,9 @@ namespace ZalmeMex.Can.Bootloader
                     byte[] theLine = new byte[7];
                     LineToSend = 0;
                     _theListStrucDataHex = new List<StructDataHex>();
-                    if (nodeToUpgrade.FileAsArray != null)
+                    if (nodeToUpgrade.fileAsArray != null)
                     {
-                        for (int i = 0; i < nodeToUpgrade.FileAsArray.Length; i++)
+                        for (int i = 0; i < nodeToUpgrade.fileAsArray.Length; i++)
                         {
                             if (!IsActive)
                             {
@@ -1000,11 +1000,11 @@ namespace ZalmeMex.Can.Bootloader
                                 StructDataHex theStructDataHex = new StructDataHex();
                                 theStructDataHex.Data = theLine;
                                 _theListStrucDataHex.Add(theStructDataHex);
-                                theLine[0] = nodeToUpgrade.FileAsArray[i];
+                                theLine[0] = nodeToUpgrade.fileAsArray[i];
                             }
                             else
                             {
-                                theLine[i % 7] = nodeToUpgrade.FileAsArray[i];
+                                theLine[i % 7] = nodeToUpgrade.fileAsArray[i];
                             }
                         }
 

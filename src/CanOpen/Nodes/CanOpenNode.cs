@@ -303,6 +303,24 @@ namespace ZalmeMex.CanOpen.Nodes {
 		private ZalmeMex.Inventory.DeviceInfoCanOpenNode ahm;
 		
 		
+		/// <summary>
+		/// The node stops being polled while its firmware is downloaded. Nodes other than the CAN
+		/// ACAN ones are first given factory access (4660 in 0x2008 sub 1).
+		/// </summary>
+		public void SetInBootLoadMode(bool isCaAcan)
+		{
+			BootloaderMode = true;
+			if (!isCaAcan)
+			{
+				if (_coSetFactoryAccess == null)
+				{
+					_coSetFactoryAccess = new OdEntUInt(this, "SetFactAcc", 8200, 1, 2, 0, SomeDelegates.OdUIntDelegateNothing);
+				}
+				_coSetFactoryAccess.Write(4660);
+			}
+		}
+		private OdEntUInt _coSetFactoryAccess;
+		
 		//Jump Method
 		public	bool JumpToBootloader()
 		{
