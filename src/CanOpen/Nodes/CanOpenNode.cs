@@ -12,7 +12,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public OdEntSegmented			OdNewFirmwareObject;
 		public bool				BootloaderMode;
 		public int				HeartBeatTime100Ms;
-		public ZalmeMex.Features.Time.WaitForTicks	WaitHeartBeatTimeOut;
+		public ZalmeMex.TimeLib.WaitForTicks	WaitHeartBeatTimeOut;
 		public int				MsBetweenHeartBeat;
 		public int				TickLastCANMsgReceived;
 		public int				TickLastRequest;	
@@ -161,7 +161,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 				// The timeout is rebuilt on every heartbeat; the time since the previous wait
 				// started gives the measured interval between heartbeats, e.g. HeartBeatTime100Ms
 				// 100 gives a 10 000 ms wait.
-				WaitHeartBeatTimeOut = new ZalmeMex.Features.Time.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
+				WaitHeartBeatTimeOut = new ZalmeMex.TimeLib.WaitForTicks(new TimeSpan(0,0,0,0,HeartBeatTime100Ms*100));
 			}
 			
 			public	static Dictionary<String,Type>	GetListOfTYpes()
@@ -302,6 +302,24 @@ namespace ZalmeMex.CanOpen.Nodes {
 		
 		private ZalmeMex.Inventory.DeviceInfoCanOpenNode ahm;
 		
+		
+		/// <summary>
+		/// The node stops being polled while its firmware is downloaded. Nodes other than the CAN
+		/// ACAN ones are first given factory access (4660 in 0x2008 sub 1).
+		/// </summary>
+		public void SetInBootLoadMode(bool isCaAcan)
+		{
+			BootloaderMode = true;
+			if (!isCaAcan)
+			{
+				if (_coSetFactoryAccess == null)
+				{
+					_coSetFactoryAccess = new OdEntUInt(this, "SetFactAcc", 8200, 1, 2, 0, SomeDelegates.OdUIntDelegateNothing);
+				}
+				_coSetFactoryAccess.Write(4660);
+			}
+		}
+		private OdEntUInt _coSetFactoryAccess;
 		
 		//Jump Method
 		public	bool JumpToBootloader()
@@ -559,7 +577,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 			GlobalNextTick = System.Environment.TickCount + 1000;
 			
 			int aNextTick;
-			foreach ( ZalmeMex.CanOpen.Nodes.OdEnt anOdEnt in EntriesGlobalDico.Values) {
+			foreach ( ZalmeMex.CanOpen.OdEnt anOdEnt in EntriesGlobalDico.Values) {
 				aNextTick = anOdEnt.NextTick;
 					if(anOdEnt.RefreshTimeMs != 0 ) {
 					// if IodEnt should be refreshed
@@ -688,7 +706,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public float	GetotalUploadBySecond()
 		{
 			float toGet = 0f;
-			foreach ( ZalmeMex.CanOpen.Nodes.OdEnt anOdEnt in EntriesGlobalDico.Values) {
+			foreach ( ZalmeMex.CanOpen.OdEnt anOdEnt in EntriesGlobalDico.Values) {
 				if(anOdEnt.RefreshTimeMs != 0 ) {
 					toGet = toGet + 1000f/(float)anOdEnt.RefreshTimeMs;
 				}
@@ -763,6 +781,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			
 			if(EntriesGlobalDico.ContainsKey(anIndexSubIndex)) {
 				EntriesGlobalDico[anIndexSubIndex].SdoAbortErrorCode = errorCode;
+				if(errorCode == 0x06070010) EntriesGlobalDico[anIndexSubIndex].WriteError = true;
 				EntriesGlobalDico[anIndexSubIndex].Valid = false;
 				WaitingResponse = false;
 			}
@@ -908,7 +927,7 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 		public void AppendAllInfo(System.Text.StringBuilder strBuilder)
 		{
 			string valueString;
-			foreach ( ZalmeMex.CanOpen.Nodes.OdEnt anOdEnt in EntriesGlobalDico.Values) {
+			foreach ( ZalmeMex.CanOpen.OdEnt anOdEnt in EntriesGlobalDico.Values) {
                 valueString = "NA";
                 if (anOdEnt.GetType() == typeof(OdEntBool)) { bool aBoolean = ((OdEntBool)anOdEnt).Value; valueString = aBoolean.ToString(Monitoring.CompasStaticVars.TheCultureInfo); }
                 else if (anOdEnt.GetType() == typeof(OdEntFloat)) { float aFloat = ((OdEntFloat)anOdEnt).Value; valueString = aFloat.ToString(Monitoring.CompasStaticVars.TheCultureInfo); }
