@@ -11,10 +11,16 @@ namespace ZalmeMex.Equipments
     /// </summary>
     public partial class BatteryString : Equipment
     {
+        public BatteryString(uint anID, DcSystem dcSystem, uint equUid)
+            : base(dcSystem, EquStdInfo.InfoBattery, anID, equUid)
+        {
+            MyDcSystem = dcSystem;
+        }
+
         /// <summary>
         /// The battery string BELONG to a DCSystem
         /// </summary>
-        public DCSystem MyDcSystem = null;
+        public DcSystem MyDcSystem = null;
 
         public ZalmeMex.EquipmentProxy.ProxyBatteryString ProxyBs;
 
@@ -27,7 +33,7 @@ namespace ZalmeMex.Equipments
             BatteryString result = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoBattery, anID, equUid) as BatteryString;
             if (result == null)
             {
-                DCSystem dcsysParent = parent as DCSystem;
+                DcSystem dcsysParent = parent as DcSystem;
                 result = new BatteryString(anID, dcsysParent, equUid);
             }
             return result;

@@ -8,6 +8,12 @@ namespace ZalmeMex.Equipments
 {
     public partial class Converter : Equipment
     {
+        public Converter(uint anID, DCSystemConverter dcSystemConverter, uint equUid)
+            : base(dcSystemConverter, EquStdInfo.InfoConverter, anID, equUid)
+        {
+            MyDCSystemConverter = dcSystemConverter;
+        }
+
         private ProxyConverterCordex _proxyConverterCordex;
         public DCSystemConverter MyDCSystemConverter;
 

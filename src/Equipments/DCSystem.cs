@@ -14,8 +14,16 @@ namespace ZalmeMex.Equipments
     /// This class represents the Power System.
     /// It is made of a MCU and rectifier modules.
     /// </summary>
-    public partial class DCSystem : Equipment
+    public partial class DcSystem : Equipment
     {
+        public DcSystem(Equipment parent, uint anID, uint equUid)
+            : base(parent, EquStdInfo.InfoDCSystem, anID, equUid)
+        {
+            DicoOfRectifiers = new Dictionary<uint, Rectifier>();
+            DicoOfBattery = new Dictionary<uint, BatteryString>();
+            DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
+        }
+
         public Dictionary<uint, Rectifier> DicoOfRectifiers;
         public Dictionary<uint, BatteryString> DicoOfBattery;
         public List<VodEntry> ListVodDCSystem;
@@ -75,11 +83,11 @@ namespace ZalmeMex.Equipments
 
         #endregion
 
-        public static DCSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        public static DcSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
         {
-            var dcs = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoDCSystem, anID, equUid) as DCSystem;
+            var dcs = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoDCSystem, anID, equUid) as DcSystem;
             if (dcs == null)
-                dcs = new DCSystem(parent, anID, equUid);
+                dcs = new DcSystem(parent, anID, equUid);
 
             return dcs;
         }
@@ -88,9 +96,9 @@ namespace ZalmeMex.Equipments
         /// Unlike CreateOrGetFromDeviceInventory, this returns null when no matching DCSystem is
         /// found.
         /// </summary>
-        public static DCSystem Get(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        public static DcSystem Get(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
         {
-            var dcs = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoDCSystem, anID, equUid) as DCSystem;
+            var dcs = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoDCSystem, anID, equUid) as DcSystem;
             return dcs;
         }
 

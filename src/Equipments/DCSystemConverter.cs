@@ -6,6 +6,12 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments {
     public partial class DCSystemConverter : Equipment {
+        public DCSystemConverter(Equipment parent, uint anID, uint equUid)
+            : base(parent, EquStdInfo.InfoDCSystemConverter, anID, equUid)
+        {
+            DicoOfConverters = new Dictionary<uint, Converter>();
+        }
+
         /// <summary>
         /// Keyed by uint. It is rebuilt by ExecuteOnSubEquipmentListChanged whenever the
         /// sub-equipment list changes.

@@ -93,7 +93,7 @@ namespace ZalmeMex.Equipments
         public static EquStdInfo InfoEnergySystem =
             new EquStdInfo(ListOfEquStdInfo, "Energy System", "energy_system", "es", 20, "es", EnergySystem.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoDCSystem =
-            new EquStdInfo(ListOfEquStdInfo, "DC System", "dc_system", "dc", 20, "dc", DCSystem.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "DC System", "dc_system", "dc", 20, "dc", DcSystem.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoDCSystemConverter =
             new EquStdInfo(ListOfEquStdInfo, "DC System Converter", "dc_system_conv", "dcdc", 23, "dcdc", DCSystemConverter.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoSensorsAndActuators =

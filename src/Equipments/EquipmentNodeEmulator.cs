@@ -24,6 +24,11 @@ namespace ZalmeMex.Equipments
 {
     public partial class EquipmentNodeEmulator : Equipment
     {
+        public EquipmentNodeEmulator(Site site, uint anID, uint equUid)
+            : base(site, EquStdInfo.InfoNodeEmulator, anID, equUid)
+        {
+        }
+
 
 
 

@@ -9,7 +9,13 @@ namespace ZalmeMex.Equipments
 {
     public partial class Rectifier : Equipment
     {
-        public DCSystem MyDCSystem;
+        public Rectifier(uint anID, DcSystem dcSystem, uint equUid)
+            : base(dcSystem, EquStdInfo.InfoRectifier, anID, equUid)
+        {
+            MyDCSystem = dcSystem;
+        }
+
+        public DcSystem MyDCSystem;
         ProxyRectifierCAR _proxyRectifierCar = null;
         ProxyRectifierCordex _proxyRectifierCordex = null;
         public ProxyRectifierCAR ProxyRectifierCar { get { return _proxyRectifierCar; } }
@@ -26,7 +32,7 @@ namespace ZalmeMex.Equipments
             if (anRectifier == null) 
             {
                 // a Rectifier instance must exist only with a DCSystem instance as its parent
-                DCSystem dcSystem = parent as DCSystem;
+                DcSystem dcSystem = parent as DcSystem;
                 if (dcSystem != null)
                 {
                     anRectifier = new Rectifier(anID, dcSystem, equUid);

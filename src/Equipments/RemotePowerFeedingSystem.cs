@@ -9,6 +9,14 @@ namespace ZalmeMex.Equipments
 {
     public partial class RemotePowerFeedingSystem : Equipment
     {
+        public RemotePowerFeedingSystem(EnergySystem energySystem, uint anID, uint equUid)
+            : base(energySystem, EquStdInfo.InfoRemotePowerFeedingSystem, anID, equUid)
+        {
+            _myParentEnergySystem = energySystem;
+            DicoRemoteSite = new Dictionary<uint, RemoteSite>();
+            DicoUpConverterSystem = new Dictionary<uint, UpConverterSystem>();
+        }
+
         public ProxyRemotePowerFeedingSystem ProxyRfs;
 
         private readonly EnergySystem _myParentEnergySystem;

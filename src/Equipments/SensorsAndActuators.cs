@@ -11,6 +11,11 @@ namespace ZalmeMex.Equipments
 {
     public partial class SensorsAndActuators : Equipment
     {
+        public SensorsAndActuators(uint anID, Equipment parent, uint equUid)
+            : base(parent, EquStdInfo.InfoSensorsAndActuators, anID, equUid)
+        {
+        }
+
         /// <summary>
         /// Accès typé au proxy, peut etre nécessaire de définir un proxy spécifique
         /// </summary>

@@ -12,6 +12,11 @@ namespace ZalmeMex.Equipments
     /// </summary>
     public partial class UpConverterSystem : Equipment
     {
+        public UpConverterSystem(RemotePowerFeedingSystem remotePowerFeedingSystem, uint anID, uint equUid)
+            : base(remotePowerFeedingSystem, EquStdInfo.InfoUpConverterSystem, anID, equUid)
+        {
+        }
+
         /// <summary>
         /// Attention les rectifieurs peuvent être dans des systèmes groupés
         /// Ici on ne mémorise que le système dans lequel sont branchés les rectifieurs groupés en direct

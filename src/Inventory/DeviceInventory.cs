@@ -645,7 +645,7 @@ namespace ZalmeMex.Inventory
 										//qui ne sont pas deja reconnus
 										if ((site.EnergySystem1 != null) && (site.EnergySystem1.DicoDCSystems.Count == 0))
 										{
-											DCSystem dcSyst = DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, site.EnergySystem1, 1, 0);
+											DcSystem dcSyst = DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, site.EnergySystem1, 1, 0);
 
 											if (dcSyst.Proxy == null)
 											{
@@ -698,7 +698,7 @@ namespace ZalmeMex.Inventory
 		/// </summary>
 		public void ManageNode(NodeRectifierCAR node)
 		{
-				foreach (DCSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
+				foreach (DcSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
 				{
 					if ((dcSys.ProxyDCSystemCar != null) && (dcSys.ProxyDCSystemCar.AddNodeRectifierIfMatch(node)))
 						return;
@@ -709,10 +709,10 @@ namespace ZalmeMex.Inventory
 			// Création du DCSystem si besoin
 				if (CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Count == 0)
 				{
-					DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, 1, 0);
+					DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, 1, 0);
 				}
 
-				foreach (DCSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
+				foreach (DcSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
 				{
 					// Si aucun variflex n'est lié à ce DCSystem, on teste les connectivités Canopen
 					if (dcSys.ProxyDCSystemCor == null && dcSys.ProxyDCSystemCar == null)
@@ -775,7 +775,7 @@ namespace ZalmeMex.Inventory
 
 			if (nodeMCU.CanBeAssignedAsMaster())
 			{
-				DCSystem defaultDCSys = DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, defaultIdSys, 0);
+				DcSystem defaultDCSys = DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, defaultIdSys, 0);
 				defaultDCSys.NotifyNewIDevice(nodeMCU);
 			}
 			else if (nodeMCU.CanBeAssignedAsSlave())
@@ -784,7 +784,7 @@ namespace ZalmeMex.Inventory
 				{
 					if (mcu.MyNodeId == nodeMCU.MyNodeId - 1)
 					{
-						DCSystem dcSys = mcu.EquipmentSimpleLink as DCSystem;
+						DcSystem dcSys = mcu.EquipmentSimpleLink as DcSystem;
 						if (dcSys != null)
 						{
 							if (dcSys.NotifyNewIDevice(nodeMCU))

@@ -162,7 +162,7 @@ namespace ZalmeMex.Inventory
             DCSystemCordexCANConfig dcsconfig = GetDCConfigWithSaNodeId(nodeid,  ref numEx);
             if (dcsconfig!=null)
             {
-                DCSystem dcsys = DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals,CompasMonitoringGlobals.Site.EnergySystem1, dcsconfig.DCSystemID, 0);
+                DcSystem dcsys = DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals,CompasMonitoringGlobals.Site.EnergySystem1, dcsconfig.DCSystemID, 0);
                 return dcsys;
             }
 
@@ -219,7 +219,7 @@ namespace ZalmeMex.Inventory
                                 // it; this call is relied on to create it.
                                 if (!CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.ContainsKey(DCid))
                                 {
-                                    Equipments.DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, DCid, 0);
+                                    Equipments.DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, DCid, 0);
                                 }
                                 if (
                                     !CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems[DCid].DicoOfSensorsAndActuators.ContainsKey(SaId))

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.Equipments
+{
+    /// <summary>
+    /// Root of the equipment tree ("/site/1"). Its energy system, node emulator, sensors and
+    /// actuators and the sites it monitors hang below it.
+    /// </summary>
+    public partial class Site : Equipment
+    {
+        /// <summary>
+        /// The energy system of id 1 below this site; set again each time the sub-equipments change.
+        /// </summary>
+        public EnergySystem EnergySystem1;
+
+        public EquipmentNodeEmulator EquNodeEmulator;
+
+        /// <summary>
+        /// The other sites below this one, monitored through it (e.g. by SNMP), by id.
+        /// </summary>
+        public Dictionary<uint, Site> DicoMonitoredSites;
+
+        public Site(CompasGlobals compasGlobals, Equipment parent, uint anID, uint equUid)
+            : base(compasGlobals, parent, EquStdInfo.InfoSite, anID, equUid)
+        {
+            DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
+            DicoMonitoredSites = new Dictionary<uint, Site>();
+        }
+
+        /// <summary>
+        /// Returns the site already held in the device inventory for this parent and id, or builds
+        /// a new one (parent null for the root site).
+        /// </summary>
+        public static Site CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        {
+            Site site = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoSite, anID, equUid) as Site;
+            if (site == null)
+                site = new Site(compasGlobal, parent, anID, equUid);
+            return site;
+        }
+
+        public override void ExecuteOnSubEquipmentListChanged()
+        {
+            UpdateDicoOfType(ref DicoOfSensorsAndActuators);
+            UpdateDicoOfType(ref DicoMonitoredSites);
+
+            Dictionary<uint, EnergySystem> energySystems = new Dictionary<uint, EnergySystem>();
+            UpdateDicoOfType(ref energySystems);
+            EnergySystem energySystem1;
+            if (energySystems.TryGetValue(1, out energySystem1))
+                EnergySystem1 = energySystem1;
+        }
+    }
+}
