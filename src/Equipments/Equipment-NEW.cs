@@ -10,14 +10,11 @@ using System.Web.Services.Protocols;
 using nsoftware.IPWorksSSNMP;
 using System.Net.NetworkInformation;
 
-using ZalmeMex.Archive;
 using ZalmeMex.Inventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Messages;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 using ZalmeMex.WebSrv.Content;
-using ZalmeMex.WebSrv.Graphics;
 
 namespace ZalmeMex.Equipments
 {

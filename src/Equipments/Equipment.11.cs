@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using ZalmeMex.Elements.Collections;
 using ZalmeMex.Elements;
-using ZalmeMex.Data;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
 using ZalmeMex.Helpers;
 using ZalmeMex.Xml;
-using ZalmeMex.Rest;
-using ZalmeMex.Xml.Generator;
 using System.Xml.XPath;
 
 using SeverityType = ZalmeMex.Elements.SomeEnum.SeverityType;

@@ -11,7 +11,6 @@ using ZalmeMex.Monitoring;
 
 //Namespace of my Assembly
 using ZalmeMex.Entry;
-using ZalmeMex.Exceptions;
 using ZalmeMex.WebSrv;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Can;
@@ -20,15 +19,11 @@ using ZalmeMex.Helpers;
 using ZalmeMex.Elements;
 using ZalmeMex.Strings;
 using ZalmeMex.Inventory;
-using ZalmeMex.ConfigMemory;
-using ZalmeMex.Products;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Models;
-using ZalmeMex.Security;
 using ZalmeMex.Authentication;
 using ZalmeMex.WebSrv.Content;
 
-using ZalmeMex.MonitoringDebug;
 
 namespace ZalmeMex.Equipments
 {

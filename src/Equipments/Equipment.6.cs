@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using ZalmeMex.Elements;
-using ZalmeMex.Equipments.Performance;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpLib;
-using ZalmeMex.Stations;
 using ZalmeMex.Inventory;
-using ZalmeMex.Users;
 using static ZalmeMex.Elements.SomeEnum;
 
 

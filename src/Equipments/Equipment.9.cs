@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZalmeMex.Compas;
 using ZalmeMex.Devices;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
@@ -9,7 +8,6 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Systems;
 
 namespace ZalmeMex.Equipments {
     public abstract partial class Equipment: IDevice {

@@ -9,8 +9,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.WebSrv.Content;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Helpers;
-using ZalmeMex.Trap;
-using ZalmeMex.Equipments.Redundancy;
 using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Equipments

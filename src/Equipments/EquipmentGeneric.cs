@@ -2,13 +2,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using ZalmeMex.Behaviours.Database;
-using ZalmeMex.Features.Database;
-using ZalmeMex.ChargeAtHomeStore;
 using System.Data.SQLite;
-using ZalmeMex.Features.Database.LocalFile;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Entry.Extensions;
 
 namespace ZalmeMex.Equipments
 {

@@ -1,21 +1,7 @@
 using ZalmeMex.Monitoring;
-using ZalmeMex.Resources;
-using ZalmeMex.StringStuff;
-using ZalmeMex.SystemUtilities;
-using ZalmeMex.TcpIpModbusServer;
-using ZalmeMex.SnmpAgent;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Elements;
-using ZalmeMex.Protocol.Protocol.Message.Policy;
-using ZalmeMex.Protocol.Protocol.Message;
-using ZalmeMex.Monitoring.Alarms;
-using ZalmeMex.StorageEFServices;
-using ZalmeMex.ModbusTCP.ModbusServer;
-using ZalmeMex.ProtocolRPCCompasServiceLib;
-using ZalmeMex.CAN.NetAPI;
-using ZalmeMex.CAN.NetComInterface;
 using ZalmeMex.Emulation;
-using ZalmeMex.InventoryManager;
 using ZalmeMex.Inventory;
 using ZalmeMex.Emulation.Nodes;
 

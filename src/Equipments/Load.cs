@@ -3,11 +3,7 @@ using ZalmeMex.EquipmentBase;
 
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using ZalmeMex.Behaviours.Database;
-using ZalmeMex.Features.Database;
-using ZalmeMex.ChargeAtHomeStore;
 using System.Data.SQLite;
-using ZalmeMex.Features.Database.LocalFile;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments

@@ -1,10 +1,8 @@
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.CanOpen;
-using ZalmeMex.CanOpen.CanOpenFrame;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.PowerMng;
 using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Equipments

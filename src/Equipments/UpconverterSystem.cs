@@ -1,6 +1,5 @@
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.CanOpen;
-using ZalmeMex.CanOpen.CanOpenFrame;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
 

@@ -2,7 +2,6 @@ using System;
 
 using System.Xml;
 
-using ZalmeMex.Interface;
 
 using ZalmeMex.Equipments;
 

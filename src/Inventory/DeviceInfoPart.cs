@@ -1,6 +1,4 @@
 using System;
-using ZalmeMex.PerformanceCounter.Data;
-using ZalmeMex.Infrastructure.IO.Serialization;
 using ZalmeMex.Elements;
 using System.Xml;
 

@@ -8,10 +8,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Inventory.Physical;
-using ZalmeMex.LogEmulationRecord;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.CanOpen.Profiles;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
 

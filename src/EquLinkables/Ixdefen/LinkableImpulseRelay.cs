@@ -1,14 +1,10 @@
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.EquConfig;
 using ZalmeMex.EquLinkables;
-using ZalmeMex.EquLinkables.PowerSupplies;
 using ZalmeMex.Equipments;
 using ZalmeMex.ExpressionEvaluation;
-using ZalmeMex.Objects.GlobalData.Interfaces;
 using ZalmeMex.Strings;
-using Alpha.CompasEmulator.Common;
 // ReSharper disable LocalizableElement
 
 // ReSharper disable once CheckNamespace

@@ -1,18 +1,14 @@
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CanOpen.Entries.Standardised;
-using ZalmeMex.CanOpen.Entries.Standardised.Ixdefen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.Version;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
  
 using ZalmeMex.Elements;
-using ZalmeMex.Paq.ClientSystem;
 using SomeEnum=ZalmeMex.Elements.SomeEnum;
 using SomeFunctions = ZalmeMex.Elements.SomeFunctions;
 

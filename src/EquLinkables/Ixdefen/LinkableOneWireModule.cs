@@ -2,9 +2,7 @@ using ZalmeMex.Strings;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.OneWire;
-using ZalmeMex.Datalog;
 using ZalmeMex.Entry;
-using ZalmeMex.Scheduler;
 using ZalmeMex.Monitoring;
 using System.Runtime.CompilerServices;
 

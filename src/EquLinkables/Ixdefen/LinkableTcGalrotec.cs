@@ -9,7 +9,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {

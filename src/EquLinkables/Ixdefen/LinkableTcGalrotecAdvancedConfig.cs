@@ -1,10 +1,8 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.EquConfig;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.Strings;
-using Alpha.CompasEmulator.Common;
 
 // ReSharper disable once CheckNamespace
 namespace ZalmeMex.EquLinkables.Ixdefen

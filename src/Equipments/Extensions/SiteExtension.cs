@@ -1,5 +1,5 @@
 using ZalmeMex.EquipmentBase;
-using ZalmeMex.EquipmentBase.EquApi;
+using static ZalmeMex.EquipmentBase.EquApi;
 using ZalmeMex.Features.WebSrv;
 
 namespace ZalmeMex.Equipments.Extensions

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
 
 

@@ -1,6 +1,6 @@
 using ZalmeMex.Inventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 

@@ -1,6 +1,6 @@
 #region
 
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation.STInterpreter;
 using ZalmeMex.Monitoring;
@@ -43,7 +43,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
       public SetValueCode Set(string value)
       {
         // The date is held as a plain uint and accepts any value from 0 to uint.MaxValue.
-        if (SomeFunctions.TryParseAndWriteUInt(value, out Value, MinValue, MaxValue))
+        if (SomeFunctions.TryParseAndWriteUInt(value, ref Value, MinValue, MaxValue))
           return SetValueCode.Ok;
         return SetValueCode.BadArgument;
       }

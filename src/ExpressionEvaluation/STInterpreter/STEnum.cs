@@ -7,7 +7,9 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
 			None,
 			Input,
 			Output,
-			Undefined
+			Undefined,
+			// Internal variables are kept under Undefined (see STFunctionBlock.AddVariable).
+			Internal = Undefined
 		}
 
 		public enum VariableAccessLevel

@@ -1,6 +1,6 @@
 #region
 
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation.STInterpreter;
 using ZalmeMex.Monitoring;

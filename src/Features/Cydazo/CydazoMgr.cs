@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Abstractions;
-using ZalmeMex.Control;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Feature;
-using ZalmeMex.Log;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Cydazo

@@ -1,9 +1,6 @@
 namespace ZalmeMex.Features.Inventory
 {
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.Connections;
-    using ZalmeMex.Elements.Data;
-    using ZalmeMex.Elements.Physical;
     using System;
     using System.Xml;
     using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZalmeMex.Collections;
-using ZalmeMex.Constants.Xdm;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Feature;

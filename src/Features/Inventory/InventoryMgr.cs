@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.Can.CanOpen;
 using ZalmeMex.Devices.Can.Dpc;
 using ZalmeMex.Devices.Usb;
 using ZalmeMex.Elements;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.Features.IoMgr

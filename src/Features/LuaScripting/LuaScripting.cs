@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using ZalmeMex.CStr;
 using ZalmeMex.CustLibs.SystemIOAbstractions;
-using ZalmeMex.CustLibs.Lua;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;

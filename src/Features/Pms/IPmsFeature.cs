@@ -3,8 +3,6 @@ using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.CustLibs.Interface;
-using ZalmeMex.Products;
 
 namespace ZalmeMex.Features.Pms
 {

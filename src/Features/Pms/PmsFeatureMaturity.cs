@@ -1,4 +1,3 @@
-using ZalmeMex.Products;
 
 namespace ZalmeMex.Features.Pms
 {

@@ -1,7 +1,5 @@
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Tools;
-using ZalmeMex.Features.Alarm;
 
 namespace ZalmeMex.Features.SiteMgr
 {

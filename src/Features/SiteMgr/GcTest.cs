@@ -1,6 +1,4 @@
-using ZalmeMex.Macros;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Features.AlarmMgr;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.SiteMgr

@@ -1,7 +1,5 @@
 using System;
 using ZalmeMex.Elements;
-using ZalmeMex.Log;
-using ZalmeMex.Features.Script;
 
 namespace ZalmeMex.Features.SiteMgr  
 {

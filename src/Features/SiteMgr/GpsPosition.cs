@@ -1,8 +1,6 @@
 using System;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Tools;
-using ZalmeMex.Features.Alarm;
 
 namespace ZalmeMex.Features.SiteMgr
 {

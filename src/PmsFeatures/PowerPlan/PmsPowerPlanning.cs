@@ -6,7 +6,7 @@ using System.Xml;
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Pms;
@@ -18,7 +18,6 @@ using ZalmeMex.Features.Xml;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
-using ZalmeMex.Products;
 using ZalmeMex.Features.Json;
 
 namespace ZalmeMex.PmsFeatures.PowerPlan

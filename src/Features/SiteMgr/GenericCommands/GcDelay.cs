@@ -1,7 +1,5 @@
 using ZalmeMex.Elements;
 using System.Threading;
-using ZalmeMex.Log;
-using ZalmeMex.Features.Script;
 
 namespace ZalmeMex.Features.SiteMgr.GenericCommands
 {

@@ -1,6 +1,4 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Log;
-using ZalmeMex.Features.Script;
 
 namespace ZalmeMex.Features.SiteMgr.GenericCommands  
 {

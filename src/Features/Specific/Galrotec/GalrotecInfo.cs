@@ -1,4 +1,3 @@
-using ZalmeMex.Devices.CanOpen.Landatra.Adio;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Monitoring;

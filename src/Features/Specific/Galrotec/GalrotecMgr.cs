@@ -2,12 +2,8 @@ using System.Windows.Forms;
 using ZalmeMex.Devices;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
-using ZalmeMex.Features.Html.Home;
 using ZalmeMex.Features.License;
-using ZalmeMex.Features.User;
-using ZalmeMex.Logging;
 using ZalmeMex.Monitoring;
-using ZalmeMex.TableData;
 
 namespace ZalmeMex.Features.Specific.Galrotec
 {

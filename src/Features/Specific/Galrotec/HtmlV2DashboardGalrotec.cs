@@ -5,8 +5,7 @@ using System.Globalization;
 using System.Net;
 using System.Text;
 
-using ZalmeMex.Devices.CanOpen.Landatra.Adio;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Html;
 using ZalmeMex.Features.SiteMgr;
