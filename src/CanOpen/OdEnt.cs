@@ -3,7 +3,7 @@ namespace ZalmeMex.CanOpen
     using System;
     using ZalmeMex.CanOpen.Nodes;
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.SomeEnum;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Entry;
     using ZalmeMex.Monitoring;
 
@@ -232,5 +232,7 @@ namespace ZalmeMex.CanOpen
         public string ValueString { get { return GetString; } }
 
         public object Obj { get { return GetObject; } }
+
+        public EEntState EntState { get { return Valid ? EEntState.Valid : EEntState.Invalid; } }
     }
 }

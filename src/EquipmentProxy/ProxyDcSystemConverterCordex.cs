@@ -8,11 +8,11 @@ using ZalmeMex.Entry;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
-using ZalmeMex.Use;
 using ZalmeMex.ExpressionEvaluation;
-using ZalmeMex.Debug;
 
 using System.Runtime.CompilerServices;
+using ZalmeMex.EquipmentBase;
+using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.EquipmentProxy
     {

@@ -11,7 +11,8 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Tools;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {

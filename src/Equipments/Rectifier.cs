@@ -16,9 +16,9 @@ namespace ZalmeMex.Equipments
         }
 
         public DcSystem MyDCSystem;
-        ProxyRectifierCAR _proxyRectifierCar = null;
+        ProxyRectifierCar _proxyRectifierCar = null;
         ProxyRectifierCordex _proxyRectifierCordex = null;
-        public ProxyRectifierCAR ProxyRectifierCar { get { return _proxyRectifierCar; } }
+        public ProxyRectifierCar ProxyRectifierCar { get { return _proxyRectifierCar; } }
         public ProxyRectifierCordex ProxyRectifierCordex { get { return _proxyRectifierCordex; } }
         
         /// <summary>
@@ -122,7 +122,7 @@ namespace ZalmeMex.Equipments
         {
             if (ProxyRectifierCar == null)
             {
-                _proxyRectifierCar = new ProxyRectifierCAR(this);
+                _proxyRectifierCar = new ProxyRectifierCar(this);
             }
         }
     }

@@ -1,7 +1,9 @@
+using Compas = ZalmeMex;
 namespace ZalmeMex.CanOpen.Nodes
 {
     using ZalmeMex.Elements;
-    using ZalmeMex.Elements.SomeEnum;
+    using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+    using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Equipments;
     using ZalmeMex.Models;
     using Compas.Inventory;
@@ -31,7 +33,7 @@ namespace ZalmeMex.CanOpen.Nodes
         public OdEntUInt OdClearshorterror;
         public OdEntUInt OdRemoteOffByCAN;
         public OdEntFloat OdOutputvoltageCAN;
-        public CARStatus MyState = new CARStatus();
+        public CarStatus MyState = new CarStatus();
         public ElementData EdInputVoltage;
         public ElementData EdTemperature;
         public ElementData EdTemperatureMaxReached;
