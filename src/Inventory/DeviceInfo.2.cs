@@ -4,6 +4,7 @@ using System.Xml;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Features.CanOpen.Lss;
 using ZalmeMex.Elements;
 using ZalmeMex.SnmpDevices;
 using System.Xml.Schema;

@@ -26,8 +26,8 @@ namespace ZalmeMex.Inventory
 		public Dictionary<uint, CanOpenNode> DicoCanOpenNode = new Dictionary<uint, CanOpenNode>();
 		public Dictionary<uint, Equipment> DicoEquipments = new Dictionary<uint, Equipment>();
 		public ZalmeMex.Inventory.Physical.ChassisCollection m_ChassisCollection = new ChassisCollection();
-		public Dictionary<uint, NodeMCU> DicoNodeMCU = new Dictionary<uint, NodeMCU>();
-		public Dictionary<uint, NodeLVD> DicoNodeLVDs = new Dictionary<uint, NodeLVD>();
+		public Dictionary<uint, NodeMcu> DicoNodeMCU = new Dictionary<uint, NodeMcu>();
+		public Dictionary<uint, NodeLvd> DicoNodeLVDs = new Dictionary<uint, NodeLvd>();
 		public Dictionary<uint, SnmpDevice> DicoSnmpDevice = new Dictionary<uint, SnmpDevice>();
 		public Dictionary<uint, Rs485ModbusDevice> DicoRs485ModbusDevice = new Dictionary<uint, Rs485ModbusDevice>();
 		public Dictionary<uint, NodeCentral> DicoNodeCentral = new Dictionary<uint, NodeCentral>();
@@ -247,7 +247,7 @@ namespace ZalmeMex.Inventory
 
 
 					// Dernier passage, on lit DeviceInfoPart
-					var partFactory = new PartFactory(CompasMonitoringGlobals);
+					var partFactory = new PartFactory(CompasMonitoringGlobals, CompasMonitoringGlobals.Parts);
 			    tableReader = XmlReader.Create(file, xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoPart.Prefix))
           {
@@ -524,9 +524,9 @@ namespace ZalmeMex.Inventory
 							{
 								ManageNode(node as NodeConverterCordex);
 							}
-							else if(node.GetType() == typeof(NodeMCU))
+							else if(node.GetType() == typeof(NodeMcu))
 							{
-								ManageNode(node as NodeMCU);
+								ManageNode(node as NodeMcu);
 							}
 							else if(node.GetType() == typeof(NodeCentral))
 							{
@@ -766,7 +766,7 @@ namespace ZalmeMex.Inventory
 		/// The DC system number is the MCU node id minus 100. Example: node 101 becomes master of
 		/// DC system 1. A slave joins the DC system of the MCU whose node id is one lower.
 		/// </summary>
-		public void ManageNode(NodeMCU nodeMCU)
+		public void ManageNode(NodeMcu nodeMCU)
 		{
 			// Gestion des systemes DC
 			uint defaultIdSys = nodeMCU.MyNodeId - 100;
@@ -778,7 +778,7 @@ namespace ZalmeMex.Inventory
 			}
 			else if (nodeMCU.CanBeAssignedAsSlave())
 			{
-				foreach (NodeMCU mcu in DicoNodeMCU.Values)
+				foreach (NodeMcu mcu in DicoNodeMCU.Values)
 				{
 					if (mcu.MyNodeId == nodeMCU.MyNodeId - 1)
 					{

@@ -21,12 +21,12 @@ namespace ZalmeMex.Inventory
         /// LoadFromString replaces both lists with new instances, so a reference kept from before a
         /// reload points at the old configuration.
         /// </summary>
-        public List<DCSystemCordexCANConfig> DCSystCordex;
+        public List<DCSystemCANManualConfig> DCSystCordex;
         public List<SaConfig> SaConfigs;
 
         public SystemDefinition(CompasGlobals compasMonitoringGlobals)
         {
-            DCSystCordex = new List<DCSystemCordexCANConfig>();
+            DCSystCordex = new List<DCSystemCANManualConfig>();
             SaConfigs = new List<SaConfig>();
             CompasMonitoringGlobals = compasMonitoringGlobals;
         }
@@ -35,9 +35,9 @@ namespace ZalmeMex.Inventory
         /// Returns the first DC config whose SaIds contains nodeid and sets numEx to its position
         /// in SaIds. When nothing matches it returns null and leaves numEx unchanged.
         /// </summary>
-        public DCSystemCordexCANConfig GetDCConfigWithSaNodeId(uint nodeid, ref uint numEx)
+        public DCSystemCANManualConfig GetDCConfigWithSaNodeId(uint nodeid, ref uint numEx)
         {
-            foreach (DCSystemCordexCANConfig mydcSystconfig in DCSystCordex)
+            foreach (DCSystemCANManualConfig mydcSystconfig in DCSystCordex)
             {
                 for (int i = 0; i < mydcSystconfig.SaIds.Count; i++)
                 {
@@ -103,13 +103,13 @@ namespace ZalmeMex.Inventory
         {
             try
             {
-                List<DCSystemCordexCANConfig> dcSystCordex = new List<DCSystemCordexCANConfig>();
+                List<DCSystemCANManualConfig> dcSystCordex = new List<DCSystemCANManualConfig>();
                 List<SaConfig> saConfigs = new List<SaConfig>();
 
                 string[] strings = thestring.Split(';');
                 for (int i=0;i<strings.Length;i++)
                 {
-                    DCSystemCordexCANConfig dcsc = DCSystemCordexCANConfig.GetDCSystemAlphaCANConfigFromInput(strings[i]);
+                    DCSystemCANManualConfig dcsc = DCSystemCANManualConfig.GetDcSystemAlphaCANConfigFromInput(strings[i]);
                     if (dcsc!=null)
                     {
                         dcSystCordex.Add(dcsc);
@@ -159,7 +159,7 @@ namespace ZalmeMex.Inventory
         public Equipment GetEquipmentToLinkWith(uint nodeid)
         {
             uint numEx=0;
-            DCSystemCordexCANConfig dcsconfig = GetDCConfigWithSaNodeId(nodeid,  ref numEx);
+            DCSystemCANManualConfig dcsconfig = GetDCConfigWithSaNodeId(nodeid,  ref numEx);
             if (dcsconfig!=null)
             {
                 DcSystem dcsys = DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals,CompasMonitoringGlobals.Site.EnergySystem1, dcsconfig.DCSystemID, 0);

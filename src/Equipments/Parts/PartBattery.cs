@@ -5,6 +5,15 @@ namespace ZalmeMex.Equipments.Parts
 {
 	public class PartBattery : Part
 	{
+		public PartBattery(Monitoring.CompasGlobals globals, uint uniquePartId) : base(globals, PartInformation.InfoBattery, uniquePartId)
+		{
+		}
+
+		public PartBattery(Monitoring.CompasGlobals globals, Inventory.DeviceInfoPart deviceInfo) : base(globals, PartInformation.InfoBattery, deviceInfo.Index)
+		{
+		    Info = deviceInfo;
+		}
+
 		public enum ConfigElement
 		{
 			CurrentExpression,

@@ -8,6 +8,15 @@ namespace ZalmeMex.Equipments.Parts
 {
     public class PartBus : Part
     {
+        public PartBus(Monitoring.CompasGlobals globals, uint uniquePartId) : base(globals, PartInformation.InfoBus, uniquePartId)
+        {
+        }
+
+        public PartBus(Monitoring.CompasGlobals globals, Inventory.DeviceInfoPart deviceInfo) : base(globals, PartInformation.InfoBus, deviceInfo.Index)
+        {
+            Info = deviceInfo;
+        }
+
         public const uint MaxElementCount = 10;
 
         /// <summary>

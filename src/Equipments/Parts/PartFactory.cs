@@ -11,10 +11,10 @@ namespace ZalmeMex.Equipments.Parts {
         /// from the equipment.
         /// </summary>
         private CompasGlobals m_Globals;
-        private PartInventory it;
-        public PartInventory PartInventory { get { return it; } private set { it = value; } }
+        private PartsCollectionGlobal it;
+        public PartsCollectionGlobal PartInventory { get { return it; } private set { it = value; } }
 
-        public PartFactory(CompasGlobals globals, PartInventory partInventory) {
+        public PartFactory(CompasGlobals globals, PartsCollectionGlobal partInventory) {
             
             this.PartInventory = partInventory;
             m_Globals = globals;

@@ -5,6 +5,15 @@ namespace ZalmeMex.Equipments.Parts
 {
     public class PartTemperatureSensor : Part
     {
+        public PartTemperatureSensor(Monitoring.CompasGlobals globals, uint uniquePartId) : base(globals, PartInformation.InfoTemperatureSensor, uniquePartId)
+        {
+        }
+
+        public PartTemperatureSensor(Monitoring.CompasGlobals globals, Inventory.DeviceInfoPart deviceInfo) : base(globals, PartInformation.InfoTemperatureSensor, deviceInfo.Index)
+        {
+            Info = deviceInfo;
+        }
+
         public const uint MaxElementCount = 10;
 
         public enum ConfigElement { CurrentExpression, MeasurementSourceData, MaxCurrentReading, GeneralMaxMilliVReading, General };

@@ -53,6 +53,19 @@ namespace ZalmeMex.Inventory.Physical
         /// <summary>
         /// Index is one-based and not range-checked.
         /// </summary>
+        public int Count
+        {
+            get { return m_Slots.Count; }
+        }
+
+        /// <summary>
+        /// The slot at a place counted from 1, as MapISlottableObjectToIndex counts them.
+        /// </summary>
+        public Slot this[int index]
+        {
+            get { return m_Slots[index - 1]; }
+        }
+
         public void ClearSlotAtIndex(uint index)
         {
             m_Slots[(int)index - 1].SetEmpty();

@@ -57,9 +57,9 @@ namespace ZalmeMex.Inventory.Physical
 
 		public ChassisInformation LoadSpecificInfoFromXMLNode(XmlReader xmlReader)
 		{
-			string wType = xmlReader.GetAttribute("TypedId");
+			string wType = xmlReader.GetAttribute("Index");
 			string wTag = xmlReader.GetAttribute("Tag");
-			string wParentId = xmlReader.GetAttribute("ParentTypedId");
+			string wParentId = xmlReader.GetAttribute("ParentIndex");
 			string wId = xmlReader.GetAttribute("Id");
 			if (wType == null || wTag == null || wId == null)
 			{

@@ -1,0 +1,22 @@
+namespace ZalmeMex.Inventory.Physical
+{
+    /// <summary>
+    /// A rack or a shelf; its slots, when it has any, hold the items placed in it.
+    /// </summary>
+    public class Chassis
+    {
+        public readonly ChassisInformation Info;
+        public SlotCollection Slots;
+
+        public Chassis(ChassisInformation info)
+        {
+            Info = info;
+        }
+
+        public Chassis(ChassisInformation info, int slotCount)
+            : this(info)
+        {
+            Slots = new SlotCollection(slotCount);
+        }
+    }
+}
