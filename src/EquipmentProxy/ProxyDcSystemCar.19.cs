@@ -45,66 +45,66 @@ namespace ZalmeMex.EquipmentProxy
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         #region =========================== GetDataCharto ============================
-        string GetDataCharto181()
+        string GetDataCharto181(NodeMcu theSlave)
         {
             // Chart entries come in pairs: the method ending in 1 gives text with one decimal in
             // the fixed number format, the one ending in 2 gives the raw value.
             return theSlave.CoVbus.Value.ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto182()
+        object GetDataCharto182(NodeMcu theSlave)
         {
             return theSlave.CoVbus.Value;
         }
-        string GetDataCharto191()
+        string GetDataCharto191(NodeMcu theSlave)
         {
             return theSlave.CoVBat1.Value.ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto192()
+        object GetDataCharto192(NodeMcu theSlave)
         {
             return theSlave.CoVBat1.Value;
         }
-        string GetDataCharto201()
+        string GetDataCharto201(NodeMcu theSlave)
         {
             return theSlave.CoVBat2.Value.ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto202()
+        object GetDataCharto202(NodeMcu theSlave)
         {
             return theSlave.CoVBat2.Value;
         }
 
-        string GetDataCharto203()
+        string GetDataCharto203(NodeMcu theSlave)
         {
             return theSlave.CoVBat3.Value.ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto204()
+        object GetDataCharto204(NodeMcu theSlave)
         {
             return theSlave.CoVBat3.Value;
         }
         
-        string GetDataCharto211()
+        string GetDataCharto211(NodeMcu theSlave)
         {
             return theSlave.CoTempBat.Value.ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto212()
+        object GetDataCharto212(NodeMcu theSlave)
         {
             return theSlave.CoTempBat.Value;
         }
-        string GetDataCharto221()
+        string GetDataCharto221(NodeMcu theSlave)
         {
             return theSlave.CoTempAmb.Value.ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto222()
+        object GetDataCharto222(NodeMcu theSlave)
         {
             return theSlave.CoTempAmb.Value;
         }
-        string GetDataCharto231()
+        string GetDataCharto231(NodeMcu theSlave)
         {
             // A zero shunt maximum would be the divisor, so "0" is returned instead. Example: IBat
             // 50 with maximum 2 gives 50 / 2 * 0.060 = 1.5.
             if (theSlave.CoConfConfShuntCurrentMax1.Value == 0) return "0";
             return (theSlave.CoIBat.Value / theSlave.CoConfConfShuntCurrentMax1.Value* 0.060).ToString("F1", CompasStaticVars.TheNumberFormat);
         }
-        object GetDataCharto232()
+        object GetDataCharto232(NodeMcu theSlave)
         {
             return (theSlave.CoConfConfShuntCurrentMax1.Value == 0) ? (object)0 : (theSlave.CoIBat.Value / theSlave.CoConfConfShuntCurrentMax1.Value* 0.060);
         }

@@ -289,7 +289,7 @@ namespace ZalmeMex.EquipmentProxy
                     // The previous test state is saved per battery string according to the last
                     // requested test option. The second string is only tracked when the MCU
                     // manages two strings with one shunt.
-                    if ((lastBatTestOptions == BatTestOptions.None) || (lastBatTestOptions == BatTestOptions.Bat1))
+                    if ((lastBatTestOptions == BatTestOptions.BatAll) || (lastBatTestOptions == BatTestOptions.Bat1))
                     {
                         _myPreviousBatteryTestState = _myBatteryTestState;
                     	}

@@ -76,7 +76,7 @@ namespace ZalmeMex.EquipmentProxy {
                     if ((MyNodeMcuMaster != null) && MyNodeMcuMaster.CoBatteryTestState.Valid) {
 
                         BatteryTestState batTestState1or1and2or3or4 = SomeEnum.BatteryTestState.NeverTested;
-                        if (lastBatTestOptions == BatTestOptions.None || lastBatTestOptions == BatTestOptions.Bat1) {
+                        if (lastBatTestOptions == BatTestOptions.BatAll || lastBatTestOptions == BatTestOptions.Bat1) {
                             // The low nibble carries string 1's result and the next nibble string
                             // 2's; e.g. 0x21 gives state 1 for string 1 and state 2 for string 2.
                             batTestState1or1and2or3or4 = GetBatTestResultWithFailedFiltered((BatteryTestState)(this.MyNodeMcuMaster.CoBatteryTestState.Value & 0xf));
@@ -97,7 +97,7 @@ namespace ZalmeMex.EquipmentProxy {
 
                 } else {
                     if (_myDcMode == DCMode.BatteryTest) {
-                        if (lastBatTestOptions == BatTestOptions.None || lastBatTestOptions == BatTestOptions.Bat1) {
+                        if (lastBatTestOptions == BatTestOptions.BatAll || lastBatTestOptions == BatTestOptions.Bat1) {
                             _myBatteryTestState = SomeEnum.BatteryTestState.OnGoing;
                         } else if (ProxyOptions.McuManage2BatteryStringWith2LvdsAndOneShunt && lastBatTestOptions == BatTestOptions.Bat2) {
                             _myBatteryTestState2 = SomeEnum.BatteryTestState.OnGoing;
