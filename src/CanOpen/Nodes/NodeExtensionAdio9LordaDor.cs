@@ -1,11 +1,11 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Event;
 using ZalmeMex.Entry;
 using ZalmeMex.Inventory;
 using ZalmeMex.Equipments;

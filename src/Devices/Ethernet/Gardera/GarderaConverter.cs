@@ -10,11 +10,9 @@ using ZalmeMex.CStr;
 using System.Reflection;
 using System.Windows.Forms;
 using HydraObject;
-using ZalmeMex.Features.Trace;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CustLibs.TrueProducts;
 using System.Text;
-using ZalmeMex.CustLibs.CborLight;
+using PeterO.Cbor;
 
 namespace ZalmeMex.Devices.Ethernet.Gardera
 {
