@@ -13,10 +13,10 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Entry;
 using ZalmeMex.Strings;
+using ZalmeMex.TimeLib;
 using ZalmeMex.Registration;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
-using ZalmeMex.Features.Time;
 #endregion
 
 namespace ZalmeMex.EquipmentProxy

@@ -9,7 +9,7 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
-using ZalmeMex.Features.Time;
+using ZalmeMex.TimeLib;
 
 namespace ZalmeMex.EquipmentProxy
 {

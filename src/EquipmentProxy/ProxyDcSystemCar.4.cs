@@ -5,6 +5,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.Elements ;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Strings;
+using ZalmeMex.TimeLib;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.CanOpen.Nodes;
@@ -12,7 +13,6 @@ using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Entry;
 using ZalmeMex.Models ;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy {
     public partial class ProxyDcSystemCar : ProxyDcSystem {

@@ -11,10 +11,10 @@ using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.TimeLib;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy {
 	public partial class ProxyDcSystemCar : ProxyDcSystem {

@@ -11,10 +11,10 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
+using ZalmeMex.TimeLib;
 
 using ZalmeMex.Strings;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Time;
 
 #endregion
 

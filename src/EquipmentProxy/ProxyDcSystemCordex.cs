@@ -12,12 +12,12 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
+using ZalmeMex.TimeLib;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Inventory;
 using ZalmeMex.EquipmentBase;
-using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,6 +1,7 @@
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
+using ZalmeMex.TimeLib;
 namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.CStr;
 	using ZalmeMex.EquipmentBase;

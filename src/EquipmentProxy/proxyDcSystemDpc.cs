@@ -11,9 +11,9 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.TimeLib;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy
 {
