@@ -24,7 +24,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.DCMode, CStr.Gen.General
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetDCMode, GetDCModeObject
+        , GetDcModeString, GetDcModeValue
         , RecordMode.DisabledByDefault
         , "The DC system can have 4 values: 'FLOAT', 'BOOST', 'BATTERY_TEST' or 'AC_FAILURE'")
         ;
@@ -36,7 +36,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.PreviousDCMode, CStr.Gen.General
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetPreviousDCMode, GetPreviousDCModeObject
+        , GetPreviousDcModeString, GetPreviousDcModeValue
         , RecordMode.DisabledByDefault
         , "The previous value of the DC Mode")
         ;
@@ -51,7 +51,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BusVoltage, CStr.Gen.General
         , null
         , SomeEnum.Unit.Volt
-        , GetBusVoltage, GetBusVoltageObject
+        , GetOutputVoltageString, GetOutputVoltageValue
         , RecordMode.MandatoryForBatTest
         , "The DC bus voltage in volt.")
         { DataType = CStr.DataTypes.Voltage60 }
@@ -66,7 +66,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RatioDeliveredOnAvailablePower, CStr.Gen.General
         , null
         , SomeEnum.Unit.Percent
-        , GetRatioDeliveredOnAvailablePower, GetRatioDeliveredOnAvailablePowerObject
+        , GetDcSystemLoadString, GetDcSystemLoadValue
         , RecordMode.DisabledByDefault
         , "This is the ratio of the delivered power divided by the installed power, in %.")
         ;
@@ -78,7 +78,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.MinutesSinceLastACFailureBegin, CStr.Gen.General
         , null
         , SomeEnum.Unit.minute
-        , GetMinutesSinceLastACFailureBegin, GetMinutesSinceLastACFailureBeginObject
+        , GetMinutesSinceLastAcFailBeginString, GetMinutesSinceLastAcFailBeginValue
         , RecordMode.DisabledByDefault
         , "The number of minute since the last AC Failure begin")
         ;
@@ -88,7 +88,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.MinutesSinceLastACFailureEnd, CStr.Gen.General
         , null
         , SomeEnum.Unit.minute
-        , GetMinutesSinceLastACFailureEnd, GetMinutesSinceLastACFailureEndObject
+        , GetMinutesSinceLastAcFailEndString, GetMinutesSinceLastAcFailEndValue
         , RecordMode.DisabledByDefault
         , "The number of minute since the last AC Failure end")
         ;
@@ -98,7 +98,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RectifiersOutputPower, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.Watt
-        , GetRectifiersOutputPower, GetRectifiersOutputPowerObject
+        , GetOutputPowerString, GetOutputPowerValue
         , RecordMode.EnabledByDefault
         , "The sum of the delivered rectifier power")
         ;
@@ -108,7 +108,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RectifiersOutputCurrent, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.Ampere
-        , GetRectifiersOutputCurrent, GetRectifiersOutputCurrentObject
+        , GetOutputCurrentString, GetOutputCurrentValue
         , RecordMode.EnabledByDefault
         , "The sum of the delivered rectifier current")
         ;
@@ -120,7 +120,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RectifiersOutputPowerMaxNominal, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.Watt
-        , GetRectifiersOutputPowerMaxNominal, GetRectifiersOutputPowerMaxNominalObject
+        , GetPowerMaxNominalString, GetPowerMaxNominalValue
         , RecordMode.DisabledByDefault
         , "The sum of the deliverable rectifier nominal power.")
         ;
@@ -130,7 +130,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RectifiersOutputCurrentMaxNominal, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.Ampere
-        , GetRectifiersOutputCurrentMaxNominal, GetRectifiersOutputCurrentMaxNominalObject
+        , GetCurrentMaxNominalString, GetCurrentMaxNominalValue
         , RecordMode.DisabledByDefault
         , "The sum of the deliverable nominal rectifier current.")
         ;
@@ -140,7 +140,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RectifiersOutputPowerMaxLive, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.Watt
-        , GetRectifiersOutputPowerMaxLive, GetRectifiersOutputPowerMaxLiveObject
+        , GetPowerMaxString, GetPowerMaxValue
         , RecordMode.DisabledByDefault
         , "The sum of the deliverable rectifier power, taking into account any rectifier power limitation due to temperature, manual defined limitation, etc.")
         ;
@@ -152,7 +152,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.RectifiersOutputCurrentMaxLive, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.Ampere
-        , GetRectifiersOutputCurrentMaxLive, GetRectifiersOutputCurrentMaxLiveObject
+        , GetCurrentMaxString, GetCurrentMaxValue
         , RecordMode.DisabledByDefault
         , "The sum of the deliverable rectifier current. If the system is in battery test, in battery current limitation or in temeperature derating, that value will be lower that the nominal.")
         ;
@@ -164,7 +164,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.AverageOutputVoltage, CStr.DcSyst.RectifierOutput
         , null
         , SomeEnum.Unit.Volt
-        , GetAverageOutputVoltage, GetAverageOutputVoltageObject
+        , GetAverageOutputVoltageString, GetAverageOutputVoltageValue
         , RecordMode.DisabledByDefault
         , CStr.DcSyst.AverageOutputVoltageHelp.Str)
         { DataType = CStr.DataTypes.Voltage60 }
@@ -175,7 +175,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfPresentRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetNumberOfPresentRectifier, GetNumberOfPresentRectifierObject
+        , GetNumberRectPresentString, GetNumberRectPresentValue
         , RecordMode.DisabledByDefault
         , "The actual number of present rectifier in this dc system")
         ;
@@ -187,7 +187,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfActiveRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetNumberOfActiveRectifier, GetNumberOfActiveRectifierObject
+        , GetNumberRectActiveString, GetNumberRectActiveValue
         , RecordMode.DisabledByDefault
         , "The actual number of active rectifier in this dc system. An active rectifier is a rectifier which is present, DC OK, AC OK and not in remote off.")
         ;
@@ -197,7 +197,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfACFailRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetNumberOfACFailRectifier, GetNumberOfACFailRectifierObject
+        , GetNumberRectACFailString, GetNumberRectACFailValue
         , RecordMode.DisabledByDefault
         , "The actual number or rectifier in AC Failure.")
         ;
@@ -207,7 +207,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfDCFailRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetNumberOfDCFailRectifier, GetNumberOfDCFailRectifierObject
+        , GetNumberRectDCFailString, GetNumberRectDCFailValue
         , RecordMode.DisabledByDefault
         , "The actual number or rectifier with DC Failure.")
         ;
@@ -217,7 +217,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfRemoteOffRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetNumberOfRemoteOffRectifier, GetNumberOfRemoteOffRectifierObject
+        , GetNumberRectRemoteOffString, GetNumberRectRemoteOffValue
         , RecordMode.DisabledByDefault
         , "The actual number or rectifier in remote off.")
         ;
@@ -227,7 +227,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfOverTemperatureRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.None
-        , GetNumberOfOverTemperatureRectifier, GetNumberOfOverTemperatureRectifierObject
+        , GetNumberRectOvtString, GetNumberRectOvtValue
         , RecordMode.DisabledByDefault
         , "The actual number or rectifier in OVer Temperature.")
         ;
@@ -237,7 +237,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NumberOfCommFailRectifier, CStr.DcSyst.Rectifiers
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetNumberOfCommFailRectifier, GetNumberOfCommFailRectifierObject
+        , GetNumberRectComFailString, GetNumberRectComFailValue
         , RecordMode.DisabledByDefault
         , CStr.DcSyst.NumberOfCommFailRectifierHelp.Str)
         ;
@@ -249,7 +249,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , StrPtrWithParams.New(CStr.DcSyst.MainsPhaseXVoltage, 1), CStr.DcSyst.Mains
         , null
         , SomeEnum.Unit.Volt
-        , GetMainsPhase1Voltage, GetMainsPhase1VoltageObject
+        , GetPhase1VoltageString, GetPhase1VoltageValue
         , RecordMode.DisabledByDefault
         , "The voltage on AC phase 1")
         ;
@@ -259,7 +259,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , StrPtrWithParams.New(CStr.DcSyst.MainsPhaseXVoltage, 2), CStr.DcSyst.Mains
         , null
         , SomeEnum.Unit.Volt
-        , GetMainsPhase2Voltage, GetMainsPhase2VoltageObject
+        , GetPhase2VoltageString, GetPhase2VoltageValue
         , RecordMode.DisabledByDefault
         , "The voltage on AC phase 2")
         ;
@@ -269,7 +269,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , StrPtrWithParams.New(CStr.DcSyst.MainsPhaseXVoltage, 3), CStr.DcSyst.Mains
         , null
         , SomeEnum.Unit.Volt
-        , GetMainsPhase3Voltage, GetMainsPhase3VoltageObject
+        , GetPhase3VoltageString, GetPhase3VoltageValue
         , RecordMode.DisabledByDefault
         , "The voltage on AC phase 3")
         ;
@@ -279,7 +279,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.AverageInputVoltage, CStr.DcSyst.Mains
         , null
         , SomeEnum.Unit.Volt
-        , GetAverageInputVoltage, GetAverageInputVoltageObject
+        , GetAverageACMainsVoltageString, GetAverageACMainsVoltageValue
         , RecordMode.DisabledByDefault
         , CStr.DcSyst.AverageInputVoltageHelp.Str)
         ;
@@ -291,7 +291,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.LoadPower, CStr.DcSyst.Load
         , null
         , SomeEnum.Unit.Watt
-        , GetLoadPower, GetLoadPowerObject
+        , GetPowerLoadString, GetPowerLoadValue
         , RecordMode.EnabledByDefault
         , "Estimation of the load power consumption")
         ;
@@ -301,7 +301,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.LoadCurrent, CStr.DcSyst.Load
         , null
         , SomeEnum.Unit.Ampere
-        , GetLoadCurrent, GetLoadCurrentObject
+        , GetCurrentLoadString, GetCurrentLoadValue
         , RecordMode.EnabledByDefault
         , "Estimation of the load current consumption")
         ;
@@ -314,7 +314,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryInputCurrent, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.Ampere
-        , GetBatteryInputCurrent, GetBatteryInputCurrentObject
+        , GetBatteryCurrentString, GetBatteryCurrentValue
         , RecordMode.MandatoryForBatTest
         , "Measurement of the battery input current. A negative value means that the battery is discharging")
         ;
@@ -324,7 +324,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryInputPower, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.Watt
-        , GetBatteryInputPower, GetBatteryInputPowerObject
+        , GetBatteryPowerString, GetBatteryPowerValue
         , RecordMode.EnabledByDefault
         , "Measurement of the battery input power. A negative value means that the battery is discharging")
         ;
@@ -337,7 +337,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryTemperature, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.DegreeCelcius
-        , GetBatteryTemperature, GetBatteryTemperatureObject
+        , GetBatteryTemperatureString, GetBatteryTemperatureValue
         , RecordMode.MandatoryForBatTest
         , "The battery temperature")
         { DataType = CStr.DataTypes.Temperature }
@@ -350,7 +350,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryTestState, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetBatteryTestState, GetBatteryTestStateObject
+        , GetBatteryTestStateString, GetBatteryTestStateValue
         , RecordMode.DisabledByDefault
         , "This is about the result of the last battery test. 9 values are possible : " +
           "NEVER_TESTED, SUCCESS, ON_GOING, FAILED_TIMEOUT, FAILED_VBUS_TOO_LOW, FAILED_LOAD_TOO_LOW, FAILED_AC_FAILURE, FAILED_CANCELED, FAILED_LVD_OPENED")
@@ -363,7 +363,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryTestDischargedCapacityRatio, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.Percent
-        , GetBatteryTestDischargedCapacityRatio, GetBatteryTestDischargedCapacityRatioObject
+        , GetLastBatTestDischargedCapacityString, GetLastBatTestDischargedCapacityValue
         , RecordMode.DisabledByDefault
         , "This is the battery capacity, in percent, discharged during the last battery test. This value is updated at the end of the battery test.")
         ;
@@ -373,7 +373,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryTestDischargedCapacity, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.AmpereHour
-        , GetBatteryTestDischargedCapacity, GetBatteryTestDischargedCapacityObject
+        , GetLastBatTestDischargedCapacityAhString, GetLastBatTestDischargedCapacityAhValue
         , RecordMode.DisabledByDefault
         , "This is the battery capacity, in ampere hour, discharged during the last battery test. This value is updated at the end of the battery test.")
         ;
@@ -383,7 +383,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryTestFinalVoltage, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.Volt
-        , GetBatteryTestFinalVoltage, GetBatteryTestFinalVoltageObject
+        , GetLastBatTestFinalVoltageString, GetLastBatTestFinalVoltageValue
         , RecordMode.DisabledByDefault
         , "This is the bus voltage at the end of the last battery test. This value is updated at the end of the battery test.")
         ;
@@ -393,7 +393,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.PreviousBatteryTestState, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetPreviousBatteryTestState, GetPreviousBatteryTestStateObject
+        , GetPreviousBatteryTestStateString, GetPreviousBatteryTestStateValue
         , RecordMode.DisabledByDefault
         , "The result of the previous battery test")
         ;
@@ -404,7 +404,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.DaysSinceLastTestBattery, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.day
-        , GetDaysSinceLastTestBattery, GetDaysSinceLastTestBatteryObject
+        , GetDaysSinceLastBatteryTestEndString, GetDaysSinceLastBatteryTestEndValue
         , RecordMode.DisabledByDefault
         , "The number of hour since the last battery test ended. 0 means never or running.")
         ;
@@ -415,7 +415,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.NextScheduledBatteryTest, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.DateTimeUnixGrid
-        , GetNextScheduledBatteryTest, GetNextScheduledBatteryTestObject
+        , GetNextScheduledBatteryTestString, GetNextScheduledBatteryTestValue
         , RecordMode.DisabledByDefault
         , "The date and time of the next time the scheduled battery test will run")
         ;
@@ -428,7 +428,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryChargeCapacity, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.Percent
-        , GetBatteryChargeCapacity, GetBatteryChargeCapacityObject
+        , GetBatteryRemainingCapacityString, GetBatteryRemainingCapacityValue
         , RecordMode.DisabledByDefault
         , "The battery charge capacity, calculated by integration of the current.")
         ;
@@ -442,7 +442,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.CalculatedAutonomy, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.minute
-        , GetCalculatedAutonomy, GetCalculatedAutonomyObject
+        , GetCalculatedMinutesAutonomyString, GetCalculatedMinutesAutonomyValue
         , RecordMode.DisabledByDefault
         , "Calculation of the remaining autonomy")
         ;
@@ -453,7 +453,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.BatteryCurrentIntegration, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.AmpereHour
-        , GetBatteryCurrentIntegrationAh, GetBatteryCurrentIntegrationAhObject
+        , GetActualBatteryCurrentIntegrationAhString, GetActualBatteryCurrentIntegrationAhValue
         , RecordMode.DisabledByDefault
         , "Actual value of the integration of the current, in Ampere * hour")
         ;
@@ -464,7 +464,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.EqualizeLiveStatus, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetEqualizeLiveStatus, GetEqualizeLiveStatusObject
+        , GetEqualizeStateString, GetEqualizeStateValue
         , RecordMode.DisabledByDefault
         , "General status of the Equalize Feature")
         ;
@@ -474,7 +474,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.EqualizeRemainingTime, CStr.DcSyst.Battery
         , null
         , SomeEnum.Unit.minute
-        , GetEqualizeRemainingTime, GetEqualizeRemainingTimeObject
+        , GetEqualizeRemainingTimeString, GetEqualizeRemainingTimeValue
         , RecordMode.DisabledByDefault
         , "Remaining time in equalize mode")
         ;
@@ -489,7 +489,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , CStr.DcSyst.EfficiencyOptimizedNumberOfRectifier, CStr.DcSyst.AssetData
         , null
         , SomeEnum.Unit.NoneNumber
-        , GetEfficiencyOptimizedNumberOfRectifier, GetEfficiencyOptimizedNumberOfRectifierObject
+        , GetNumberRectEfficiencyOptimisedString, GetNumberRectEfficiencyOptimisedValue
         , RecordMode.DisabledByDefault
         , "The optimal number of ON rectifier for Efficiency Optimization "
         , LicInfo.Asset)
