@@ -24,16 +24,16 @@ namespace ZalmeMex.EquipmentProxy
 				// and defaults to 1. The default here is the 25 degree float voltage that
 				// temperature compensation offsets.
 				_ecDCBusVotageAt25 = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusFloatVoltageat25DegC,
-					CStr.DcSyst.DCBusFloatVoltageat25DegC, CStr.DcSyst.BusVoltage, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVotageAt25),
-					new ElementConfig.MySetDelegate(setDcBusVotageAt25),
+					CStr.DcSyst.DCBusFloatVoltageat25DegC, CStr.DcSyst.BusVoltage, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusFloat25String),
+					new ElementConfig.MySetDelegate(SetVbusFloat25),
 					"The floating dc bus voltage of the system at 25 Celsius degree", SomeFunctions.Range(SysModel.MyConfigVbusMin.Float25,
 					  SysModel.MyConfigVbusMax.Float25, SysModel.MyConfigVbus.Float25));
 
 				// Bus Voltage Low Limit
 				_ecDCBusVoltageExtraLow = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageExtraLow,
 					CStr.DcSyst.DCBusVoltageExtraLow, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageExtraLow),
-					new ElementConfig.MySetDelegate(setDcBusVoltageExtraLow),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusExtraLowString),
+					new ElementConfig.MySetDelegate(SetVbusExtraLow),
 					"The bus voltage under which the alarm 'DC Bus Voltage Extra Low' is set.", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.ExtraLow, SysModel.MyConfigVbusMax.ExtraLow, SysModel.MyConfigVbus.ExtraLow));
 
@@ -42,50 +42,50 @@ namespace ZalmeMex.EquipmentProxy
 				// 48 V and a hysteresis of 1 V, the alarm clears about 1 V away from 48 V.
 				_ecDCBusVoltageExtraLowHyst = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageExtraLowHysteresis,
 					CStr.DcSyst.DCBusVoltageExtraLowHysteresis, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageExtraLowHyst),
-					new ElementConfig.MySetDelegate(setDcBusVoltageExtraLowHyst),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusExtraLowHystString),
+					new ElementConfig.MySetDelegate(SetVbusExtraLowHyst),
 					"The voltage hysteresis on the alarm 'DC Bus Voltage Extra Low'.", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.ExtraLowHyst, SysModel.MyConfigVbusMax.ExtraLowHyst, SysModel.MyConfigVbus.ExtraLowHyst));
 
 				_ecDCBusVoltageLow = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageLow,
 					CStr.DcSyst.DCBusVoltageLow, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageLow),
-					new ElementConfig.MySetDelegate(setDcBusVoltageLow),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusLowString),
+					new ElementConfig.MySetDelegate(SetVbusLow),
 					"The bus voltage under which the alarm 'DC Bus Voltage Low' is set.", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.Low, SysModel.MyConfigVbusMax.Low, SysModel.MyConfigVbus.Low));
 
 				_ecDCBusVoltageLowHyst = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageLowHysteresis,
 					CStr.DcSyst.DCBusVoltageLowHysteresis, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageLowHyst),
-					new ElementConfig.MySetDelegate(setDcBusVoltageLowHyst),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusLowHystString),
+					new ElementConfig.MySetDelegate(SetVbusLowHyst),
 					"The voltage hysteresis on the alarm 'DC Bus Voltage Low", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.LowHyst, SysModel.MyConfigVbusMax.LowHyst, SysModel.MyConfigVbus.LowHyst));
 
 				_ecDCBusVoltageHigh = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageHigh,
 					CStr.DcSyst.DCBusVoltageHigh, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageHigh),
-					new ElementConfig.MySetDelegate(setDcBusVoltageHigh),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusHighString),
+					new ElementConfig.MySetDelegate(SetVbusHigh),
 					"The bus voltage over which the alarm 'DC Bus Voltage High' is set.", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.High, SysModel.MyConfigVbusMax.High, SysModel.MyConfigVbus.High));
 
 				_ecDCBusVoltageHighHyst = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageHighHysteresis,
 					CStr.DcSyst.DCBusVoltageHighHysteresis, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageHighHyst),
-					new ElementConfig.MySetDelegate(setDcBusVoltageHighHyst),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusHighHystString),
+					new ElementConfig.MySetDelegate(SetVbusHighHyst),
 					"The voltage hysteresis on the alarm 'DC Bus Voltage High", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.HighHyst, SysModel.MyConfigVbusMax.HighHyst, SysModel.MyConfigVbus.HighHyst));
 
 				_ecDCBusVoltageExtraHigh = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageExtraHigh,
 					CStr.DcSyst.DCBusVoltageExtraHigh, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageExtraHigh),
-					new ElementConfig.MySetDelegate(setDcBusVoltageExtraHigh),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusExtraHighString),
+					new ElementConfig.MySetDelegate(SetVbusExtraHigh),
 					"The bus voltage over which the alarm 'DC Bus Voltage Extra High' is set.", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.ExtraHigh, SysModel.MyConfigVbusMax.ExtraHigh, SysModel.MyConfigVbus.ExtraHigh));
 
 				_ecDCBusVoltageExtraHighHyst = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.DCBusVoltageExtraHighHysteresis,
 					CStr.DcSyst.DCBusVoltageExtraHighHysteresis, CStr.DcSyst.BusVoltage, CStr.Sensact.AlarmParameters,
-					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getDcBusVoltageExtraHighHyst),
-					new ElementConfig.MySetDelegate(setDcBusVoltageExtraHighHyst),
+					SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetVbusExtraHighHystString),
+					new ElementConfig.MySetDelegate(SetVbusExtraHighHyst),
 					"The voltage hysteresis on the alarm 'DC Bus Voltage Extra High", SomeFunctions.Range(
 					SysModel.MyConfigVbusMin.ExtraHighHyst, SysModel.MyConfigVbusMax.ExtraHighHyst, SysModel.MyConfigVbus.ExtraHighHyst));
 
@@ -95,8 +95,8 @@ namespace ZalmeMex.EquipmentProxy
 				// apply.
 				_ecTemperatureCompensationSlope = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.TemperatureCompensationSlope,
 					CStr.DcSyst.TemperatureCompensationSlope, CStr.DcSyst.TemperatureCompensation, null,
-					SomeEnum.Unit.mVbyDegreeC, new ElementConfig.MyGetDelegate(getTemperatureCompensationSlope),
-					new ElementConfig.MySetDelegate(setTemperatureCompensationSlope), "The slope of the battery temperature compensation in " +
+					SomeEnum.Unit.mVbyDegreeC, new ElementConfig.MyGetDelegate(GetTempCompensationSlopeString),
+					new ElementConfig.MySetDelegate(SetTempCompensationSlope), "The slope of the battery temperature compensation in " +
 						"mv/degree. For a 48V system, -72mV/degree is often used.",
 					SomeFunctions.Range(SysModel.MyConfigTempCompensationMin.Slope, SysModel.MyConfigTempCompensationMax.Slope,
 					SysModel.MyConfigTempCompensation.Slope));
@@ -106,16 +106,16 @@ namespace ZalmeMex.EquipmentProxy
 				// min, max and default models.
 				_ecMaximumPositiveTemperatureCompensation = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.MaximumPositiveTemperatureCompensation, CStr.DcSyst.MaximumPositiveTemperatureCompensation,
-					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getMaximumPositiveTemperatureCompensation),
-					new ElementConfig.MySetDelegate(setMaximumPositiveTemperatureCompensation),
+					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetMaxPositiveTempCompensationString),
+					new ElementConfig.MySetDelegate(SetMaxPositiveTempCompensation),
 					"The maximal allowed positive compensation.", SomeFunctions.Range(
 					SysModel.MyConfigTempCompensationMin.MaxPositiveTempCompensation,
 					SysModel.MyConfigTempCompensationMax.MaxPositiveTempCompensation, SysModel.MyConfigTempCompensation.MaxPositiveTempCompensation));
 
 				_ecMaximumNegativeTemperatureCompensation = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.MaximumNegativeTemperatureCompensation, CStr.DcSyst.MaximumNegativeTemperatureCompensation,
-					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getMaximumNegativeTemperatureCompensation),
-					new ElementConfig.MySetDelegate(setMaximumNegativeTemperatureCompensation),
+					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetMaxNegativeTempCompensationString),
+					new ElementConfig.MySetDelegate(SetMaxNegativeTempCompensation),
 					"The maximal allowed negative compensation.", SomeFunctions.Range(
 					SysModel.MyConfigTempCompensationMin.MaxNegativeTempCompensation,
 					SysModel.MyConfigTempCompensationMax.MaxNegativeTempCompensation, SysModel.MyConfigTempCompensation.MaxNegativeTempCompensation));
@@ -125,7 +125,7 @@ namespace ZalmeMex.EquipmentProxy
 				// is gated by LicInfo.Battery.
 				ElementConfig tmpEc1 = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.EnableTemperatureCompensationInFloatMode, CStr.DcSyst.EnableTemperatureCompensationInFloatMode,
-					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(getEnableTemperatureCompensationInFloatMode), new ElementConfig.MySetDelegate(setEnableTemperatureCompensationInFloatMode), "", 
+					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(GetTempCompensationInFloatModeString), new ElementConfig.MySetDelegate(SetTempCompensationInFloatMode), "", 
 					SomeFunctions.Range(true, false, true), LicInfo.Battery);
 				// A boolean entry needs this choice list so it is offered as a true/false pick
 				// instead of free input.
@@ -135,7 +135,7 @@ namespace ZalmeMex.EquipmentProxy
 				// during equalize starts off.
 				ElementConfig tmpEc2 = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.EnableTemperatureCompensationInEqualizeMode, CStr.DcSyst.EnableTemperatureCompensationInEqualizeMode,
-					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(getEnableTemperatureCompensationInEqualizeMode), new ElementConfig.MySetDelegate(setEnableTemperatureCompensationInEqualizeMode), "", 
+					CStr.DcSyst.TemperatureCompensation, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(GetTempCompensationInEqualizeModeString), new ElementConfig.MySetDelegate(SetTempCompensationInEqualizeMode), "", 
 					SomeFunctions.Range(true, false, false), LicInfo.Battery);
 				tmpEc2.GetArrayOfChoices = ArraysOfChoices.Boolean;
 
@@ -144,7 +144,7 @@ namespace ZalmeMex.EquipmentProxy
 				// disabled.
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.NumberOfBatteryString,
 					CStr.DcSyst.NumberOfBatteryString, CStr.DcSyst.Battery, null, SomeEnum.Unit.None,
-					new ElementConfig.MyGetDelegate(getNumberOfBatteryString), new ElementConfig.MySetDelegate(setNumberOfBatteryString),
+					new ElementConfig.MyGetDelegate(GetBatteryStringCountString), new ElementConfig.MySetDelegate(SetBatteryStringCount),
 					"This is the number of battery string you want to monitor. If you have a battery, it must be set to at least 1. " +
 						"If not, the battery features like the battery temperature compensation won't be enabled. You are able to specify " + 
 						"current limitation globally at the dc system level, and string by string at the battery level.",
@@ -156,8 +156,8 @@ namespace ZalmeMex.EquipmentProxy
 				// the battery equipment.
 				_ecBatteryChargeCurrentLimit = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryChargeCurrentLimit, CStr.DcSyst.BatteryChargeCurrentLimit,
-					CStr.DcSyst.Battery, null, SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(getBatteryChargeCurrentLimit),
-					new ElementConfig.MySetDelegate(setBatteryChargeCurrentLimit), "The maximal battery current when the battery is " +
+					CStr.DcSyst.Battery, null, SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(GetBatteryChargeLimitString),
+					new ElementConfig.MySetDelegate(SetBatteryChargeLimit), "The maximal battery current when the battery is " +
 						"charging. The monitoring regulates the bus voltage in order to satisfy this condition. This parameter is " +
 						"often equal to the nominal battery capacity divided by 10. This limitation applies to the sum of the battery " +
 						"current strings. It is also possible to specify a limitation by string in the Battery Equipment",
@@ -166,37 +166,37 @@ namespace ZalmeMex.EquipmentProxy
 
 				_ecBatteryStringCapacity = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryStringCapacity, CStr.DcSyst.BatteryStringCapacity,
-					CStr.DcSyst.Battery, null, SomeEnum.Unit.AmpereHour, new ElementConfig.MyGetDelegate(getBatteryStringCapacity),
-					new ElementConfig.MySetDelegate(setBatteryStringCapacity), "The battery capacity in Ah.",
+					CStr.DcSyst.Battery, null, SomeEnum.Unit.AmpereHour, new ElementConfig.MyGetDelegate(GetTotalBatteryCapacityString),
+					new ElementConfig.MySetDelegate(SetTotalBatteryCapacity), "The battery capacity in Ah.",
 					SomeFunctions.Range(SysModel.MyConfigBatteryMin.Capacity, SysModel.MyConfigBatteryMax.Capacity,
 					SysModel.MyConfigBattery.Capacity));
 
 				_ecBatteryTemperatureLow = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryTemperatureLow, CStr.DcSyst.BatteryTemperatureLow, CStr.DcSyst.Battery, null,
-					SomeEnum.Unit.DegreeCelcius, new ElementConfig.MyGetDelegate(getBatteryTemperatureLow),
-					new ElementConfig.MySetDelegate(setBatteryTemperatureLow), "The temperature under which the alarm " +
+					SomeEnum.Unit.DegreeCelcius, new ElementConfig.MyGetDelegate(GetBatteryTempLowString),
+					new ElementConfig.MySetDelegate(SetBatteryTempLow), "The temperature under which the alarm " +
 					"'Battery Temperature Too Low' must be set.", SomeFunctions.Range(
 					SysModel.MyConfigBatteryMin.TempLow, SysModel.MyConfigBatteryMax.TempLow, SysModel.MyConfigBattery.TempLow));
 
 				_ecBatteryTemperatureHigh = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryTemperatureHigh, CStr.DcSyst.BatteryTemperatureHigh, CStr.DcSyst.Battery, null,
-					SomeEnum.Unit.DegreeCelcius, new ElementConfig.MyGetDelegate(getBatteryTemperatureHigh),
-					new ElementConfig.MySetDelegate(setBatteryTemperatureHigh), "The temperature over which the alarm " +
+					SomeEnum.Unit.DegreeCelcius, new ElementConfig.MyGetDelegate(GetBatteryTempHighString),
+					new ElementConfig.MySetDelegate(SetBatteryTempHigh), "The temperature over which the alarm " +
 					"'Battery Temperature Too High' must be set.", SomeFunctions.Range(
 					SysModel.MyConfigBatteryMin.TempHigh, SysModel.MyConfigBatteryMax.TempHigh, SysModel.MyConfigBattery.TempHigh));
 
 				_ecBatteryTemperatureHysteresis = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTemperatureHysteresis,
 					CStr.DcSyst.BatteryTemperatureHysteresis, CStr.DcSyst.Battery, null, SomeEnum.Unit.DegreeCelcius,
-					new ElementConfig.MyGetDelegate(getBatteryTemperatureHyst),
-					new ElementConfig.MySetDelegate(setBatteryTemperatureHyst),
+					new ElementConfig.MyGetDelegate(GetBatteryTempHysteresisString),
+					new ElementConfig.MySetDelegate(SetBatteryTempHysteresis),
 					"The hysteresis on the 'Battery Temperature Too High' and 'Battery Temperature Too Low' alarms.",
 					SomeFunctions.Range(SysModel.MyConfigBatteryMin.TempHysteresis,
 					SysModel.MyConfigBatteryMax.TempHysteresis, SysModel.MyConfigBattery.TempHysteresis));
 
 				_ecMinimalCurrentForDischargingAlarm = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.MinimalCurrentForDischargingAlarm,
 					CStr.DcSyst.MinimalCurrentForDischargingAlarm, CStr.DcSyst.Battery, null,
-					SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(getMinimalCurrentForDischarging),
-					new ElementConfig.MySetDelegate(setMinimalCurrentForDischarging),
+					SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(GetIsDischargingCurrent),
+					new ElementConfig.MySetDelegate(SetIsDischargingCurrent),
 					"The minimal discharging current to set the 'Battery On Discharge' alarm.",
 					SomeFunctions.Range(SysModel.MyConfigBatteryMin.IsDischargingCurrent,
 					SysModel.MyConfigBatteryMax.IsDischargingCurrent, SysModel.MyConfigBattery.IsDischargingCurrent));
@@ -204,8 +204,8 @@ namespace ZalmeMex.EquipmentProxy
 				_ecCurrentHysteresisForDischargingAlarm = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.CurrentHysteresisForDischargingAlarm,
 					CStr.DcSyst.CurrentHysteresisForDischargingAlarm, CStr.DcSyst.Battery, null,
-					SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(getCurrentHysteresisForDischarging),
-					new ElementConfig.MySetDelegate(setCurrentHysteresisForDischarging),
+					SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(GetIsDischargingCurrentHyst),
+					new ElementConfig.MySetDelegate(SetIsDischargingCurrentHyst),
 					"The hysteresis on the 'Battery On Discharge' alarm.", SomeFunctions.Range(
 					SysModel.MyConfigBatteryMin.IsDischargingCurrentHyst,
 					SysModel.MyConfigBatteryMax.IsDischargingCurrentHyst, SysModel.MyConfigBattery.IsDischargingCurrentHyst));
@@ -214,8 +214,8 @@ namespace ZalmeMex.EquipmentProxy
   				// (log 10 - log 1) / (log 50 - log 6) = 1 / 0.921, about 1.09. The range is fixed
   				// at 1..2, with the default taken from SysModel.
   				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.PeukertNumber,
-					CStr.DcSyst.PeukertNumber, CStr.DcSyst.Battery, null, SomeEnum.Unit.None, new ElementConfig.MyGetDelegate(getPeukertNumber),
-					new ElementConfig.MySetDelegate(setPeukertNumber), "The Peukert number relates to the internal resistance " +
+					CStr.DcSyst.PeukertNumber, CStr.DcSyst.Battery, null, SomeEnum.Unit.None, new ElementConfig.MyGetDelegate(GetPeukertNumber),
+					new ElementConfig.MySetDelegate(SetPeukertNumber), "The Peukert number relates to the internal resistance " +
 						"of a battery and provides an indication of the excpected capacity. The ideal number is 1. This value can be " +
 						"calculated with the formula: (log(t2)-log(t1))/(log(i1)-log(i2)) where tx is the autonomy in hours at a " +
 						"constant discharge current of ix Amps. Often, we use t1 = 1h and t2 = 10h",
@@ -225,14 +225,14 @@ namespace ZalmeMex.EquipmentProxy
 				// license. The exceptions are the periodic-equalize pair, which carry
 				// LicInfo.UnderDev.
 				_ecEqualizeTerminationVoltage = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeTerminationVoltage,
-					CStr.DcSyst.EqualizeVoltage, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getEqualizeTerminationVoltage),
-					new ElementConfig.MySetDelegate(setEqualizeTerminationVoltage),
+					CStr.DcSyst.EqualizeVoltage, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetEqualizeVoltage),
+					new ElementConfig.MySetDelegate(SetEqualizeVoltage),
 					"The Equalize voltage", SomeFunctions.Range(SysModel.MyConfigBoostMin.EqualizeVoltage, 
 					SysModel.MyConfigBoostMax.EqualizeVoltage, SysModel.MyConfigBoost.EqualizeVoltage), LicInfo.Battery);
 
 				_ecEqualizeTerminationTime = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeTerminationTime,
-					CStr.DcSyst.EqualizeDuration, CStr.DcSyst.Equalize, null, SomeEnum.Unit.minute, new ElementConfig.MyGetDelegate(getEqualizeTerminationTime),
-					new ElementConfig.MySetDelegate(setEqualizeTerminationTime), "The timeout in minute after which a " +
+					CStr.DcSyst.EqualizeDuration, CStr.DcSyst.Equalize, null, SomeEnum.Unit.minute, new ElementConfig.MyGetDelegate(GetEqualizeTerminationTime),
+					new ElementConfig.MySetDelegate(SetEqualizeTerminationTime), "The timeout in minute after which a " +
 					"system in equalize mode must go back in floating mode.", SomeFunctions.Range(
 					SysModel.MyConfigBoostMin.TerminationTime, SysModel.MyConfigBoostMax.TerminationTime, SysModel.MyConfigBoost.TerminationTime), LicInfo.Battery);
 
@@ -240,23 +240,23 @@ namespace ZalmeMex.EquipmentProxy
 				// temperature compensation switches. The default is still the third argument,
 				// false.
 				ElementConfig tmpEc9 = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EnablePeriodicEqualize,
-					CStr.DcSyst.EnablePeriodicEqualize, CStr.DcSyst.Equalize, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(getEnablePeriodicEqualize),
-					new ElementConfig.MySetDelegate(setEnablePeriodicEqualize), "The equalize mode must be started " +
+					CStr.DcSyst.EnablePeriodicEqualize, CStr.DcSyst.Equalize, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(GetEnablePeriodicEqualize),
+					new ElementConfig.MySetDelegate(SetEnablePeriodicEqualize), "The equalize mode must be started " +
 					"periodically", SomeFunctions.Range(false, true, false), LicInfo.UnderDev);
 				tmpEc9.GetArrayOfChoices = ArraysOfChoices.Boolean;
 
 				// The interval is in days, from 1 to 1000. There is no 0 here, so turning periodic
 				// equalize off is done with the switch above.
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.PeriodicEqualizeInterval,
-					CStr.DcSyst.PeriodicEqualizeInterval, CStr.DcSyst.Equalize, null, SomeEnum.Unit.day, new ElementConfig.MyGetDelegate(getPeriodicEqualizeIntervalInDays),
-					new ElementConfig.MySetDelegate(setPeriodicEqualizeIntervalInDays), "The number of days between " +
+					CStr.DcSyst.PeriodicEqualizeInterval, CStr.DcSyst.Equalize, null, SomeEnum.Unit.day, new ElementConfig.MyGetDelegate(GetPeriodicEqualizeIntervalInDays),
+					new ElementConfig.MySetDelegate(SetPeriodicEqualizeIntervalInDays), "The number of days between " +
 					"two periodic started equalize mode.", SomeFunctions.Range(1, 1000, SysModel.MyConfigBoost.PeriodicEqualizeIntervalInDays), LicInfo.UnderDev);
 
 				// The object initializer sets the boolean choice list the same way the separate
 				// assignments do for the other switches.
 				_ecEqualizeAutomatic = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeAutomatic,
 					CStr.DcSyst.EnableAutoEqualize, CStr.DcSyst.Equalize, null, SomeEnum.Unit.NoneBool,
-					new ElementConfig.MyGetDelegate(getEqualizeAutomatic), new ElementConfig.MySetDelegate(setEqualizeAutomatic),
+					new ElementConfig.MyGetDelegate(GetEnableAutoEqualize), new ElementConfig.MySetDelegate(SetEnableAutoEqualize),
 					"The equalize mode must be automatically after the fact that during a " +
 						"mains failure, the bus voltage went under the configured 'Arming Low Voltage'. This " +
 						"allows charging the battery faster.", SomeFunctions.Range(SysModel.MyConfigBoostMin.EnableAutoEqualize, 
@@ -267,14 +267,14 @@ namespace ZalmeMex.EquipmentProxy
 				// the arming voltage during a mains failure arms equalize, and reaching the
 				// activation voltage then starts it.
 				_ecEqualizeActivationLowVoltage = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeActivationLowVoltage,
-					CStr.DcSyst.EqualizeArmingVoltageThreshold, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getEqualizeArmingLowVoltage),
-					new ElementConfig.MySetDelegate(setEqualizeArmingLowVoltage), "The voltage under which the equalize mode must be armed.",
+					CStr.DcSyst.EqualizeArmingVoltageThreshold, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetArmingLowVoltage),
+					new ElementConfig.MySetDelegate(SetArmingLowVoltage), "The voltage under which the equalize mode must be armed.",
 					SomeFunctions.Range(SysModel.MyConfigBoostMin.ArmingLowVoltage, SysModel.MyConfigBoostMax.ArmingLowVoltage,
 					SysModel.MyConfigBoost.ArmingLowVoltage), LicInfo.Battery);
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeActivationVoltage,
-					CStr.DcSyst.EqualizeActivationThreshold, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(getEqualizeActivationThresholdVoltage),
-					new ElementConfig.MySetDelegate(setEqualizeActivationThresholdVoltage), "The voltage at which the " +
+					CStr.DcSyst.EqualizeActivationThreshold, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Volt, new ElementConfig.MyGetDelegate(GetActivationThresholdVoltage),
+					new ElementConfig.MySetDelegate(SetActivationThresholdVoltage), "The voltage at which the " +
 					"equalize mode must be started (when armed)",
 					SomeFunctions.Range(SysModel.MyConfigBoostMin.ActivationThresholdVoltage, SysModel.MyConfigBoostMax.ActivationThresholdVoltage,
 					SysModel.MyConfigBoost.ActivationThresholdVoltage), LicInfo.Battery);
@@ -282,14 +282,14 @@ namespace ZalmeMex.EquipmentProxy
 				// When this switch is on, equalize may also end on battery current, using the
 				// threshold and duration that follow, in addition to the fixed termination time.
 				ElementConfig tmpEc12 = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeCurrentTerminated,
-					CStr.DcSyst.EnableEqualizeBatteryCurrentTerminated, CStr.DcSyst.Equalize, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(getEnableEqualizeBatCurrentTerminated),
-					new ElementConfig.MySetDelegate(setEnableEqualizeBatCurrentTerminated), "The equalize mode must be stopped " +
+					CStr.DcSyst.EnableEqualizeBatteryCurrentTerminated, CStr.DcSyst.Equalize, null, SomeEnum.Unit.NoneBool, new ElementConfig.MyGetDelegate(GetEnableBatteryCurrentTerminatedEqualize),
+					new ElementConfig.MySetDelegate(SetEnableBatteryCurrentTerminatedEqualize), "The equalize mode must be stopped " +
 					"based on battery current conditions", SomeFunctions.Range(false, true, false), LicInfo.Battery);
 				tmpEc12.GetArrayOfChoices = ArraysOfChoices.Boolean;
 
 				_ecEqualizeTerminationCurrent = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeTerminationCurrentThreshold,
-					CStr.DcSyst.EqualizeTerminationCurrentThreshold, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(getEqualizeTerminationCurrentThreshold),
-					new ElementConfig.MySetDelegate(setEqualizeTerminationCurrentThreshold),
+					CStr.DcSyst.EqualizeTerminationCurrentThreshold, CStr.DcSyst.Equalize, null, SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(GetTerminationCurrentThreshold),
+					new ElementConfig.MySetDelegate(SetTerminationCurrentThreshold),
 					"The battery charging current under " +
 					"which the system must go back to floating mode when in equalize. (after some duration)",
 					SomeFunctions.Range(SysModel.MyConfigBoostMin.TerminationCurrentThreshold, SysModel.MyConfigBoostMax.TerminationCurrentThreshold,
@@ -298,14 +298,14 @@ namespace ZalmeMex.EquipmentProxy
 				// The duration is in minutes, from 5 to 1000. The countdown starts once the
 				// current has fallen under the termination threshold.
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.EqualizeCurrentTerminatedDuration,
-					CStr.DcSyst.EqualizeTerminationCurrentDuration, CStr.DcSyst.Equalize, null, SomeEnum.Unit.minute, new ElementConfig.MyGetDelegate(getEqualizeTerminationCurrentDuration),
-					new ElementConfig.MySetDelegate(setEqualizeTerminationCurrentDuration), "The timeout in minute after " +
+					CStr.DcSyst.EqualizeTerminationCurrentDuration, CStr.DcSyst.Equalize, null, SomeEnum.Unit.minute, new ElementConfig.MyGetDelegate(GetTimeAfterTerminationCurrentThreshold),
+					new ElementConfig.MySetDelegate(SetTimeAfterTerminationCurrentThreshold), "The timeout in minute after " +
 					"which a system in equalize mode must go back in floating mode after the Battery Curent Terminated is achieved",
 					SomeFunctions.Range(5, 1000, SysModel.MyConfigBoostMin.TimeAfterTerminationCurrentThreshold), LicInfo.Battery);
 
 				_ecBatteryTestEndVoltage = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTestEndVoltage,
 					CStr.DcSyst.BatteryTestEndVoltage, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Volt,
-					new ElementConfig.MyGetDelegate(getBatteryTestEndVoltage), new ElementConfig.MySetDelegate(setBatteryTestEndVoltage),
+					new ElementConfig.MyGetDelegate(GetTestEndVoltage), new ElementConfig.MySetDelegate(SetTestEndVoltage),
 					"The voltage at which any battery test must be stopped.", SomeFunctions.Range(
 					SysModel.MyConfigTestBatMin.EndVoltage, SysModel.MyConfigTestBatMax.EndVoltage, SysModel.MyConfigTestBat.EndVoltage), LicInfo.Battery);
 
@@ -313,7 +313,7 @@ namespace ZalmeMex.EquipmentProxy
 				// removes 60 Ah.
 				_ecBatteryTestDischargeRatio = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTestDischargeRatio,
 					CStr.DcSyst.BatteryTestDischargeRatio, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Percent,
-					new ElementConfig.MyGetDelegate(getBatteryTestDischargeRatio), new ElementConfig.MySetDelegate(setBatteryTestDischargeRatio),
+					new ElementConfig.MyGetDelegate(GetTestDischargeRatioCapacity), new ElementConfig.MySetDelegate(SetTestDischargeRatioCapacity),
 					"The ratio of the battery capacity to discharge. If 30 is set, 30% of the battery will be discharged during the test",
 					SomeFunctions.Range(SysModel.MyConfigTestBatMin.DischargeRatioCapacity, SysModel.MyConfigTestBatMax.DischargeRatioCapacity,
 					SysModel.MyConfigTestBat.DischargeRatioCapacity), LicInfo.Battery);
@@ -322,7 +322,7 @@ namespace ZalmeMex.EquipmentProxy
 				// forced by the user.
 				_ecBatteryTestInterval = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTestInterval,
 					CStr.DcSyst.BatteryTestInterval, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.day,
-					new ElementConfig.MyGetDelegate(getBatteryTestInterval), new ElementConfig.MySetDelegate(setBatteryTestInterval),
+					new ElementConfig.MyGetDelegate(GetTestDaysPeriod), new ElementConfig.MySetDelegate(SetTestDaysPeriod),
 					"The number of days between two automatically started battery test. If this parameter is set to 0, the battery " +
 					"test is not started automatically. The user can remotely or locally start or force this test.", SomeFunctions.Range(
 					SysModel.MyConfigTestBatMin.DaysPeriod, SysModel.MyConfigTestBatMax.DaysPeriod, SysModel.MyConfigTestBat.DaysPeriod), LicInfo.Battery);
@@ -332,8 +332,8 @@ namespace ZalmeMex.EquipmentProxy
 				_ecBatteryTestRegulatedDischargeCurrent = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryTestRegulatedDischargeCurrentSetpoint,
 					CStr.DcSyst.BatteryTestDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Ampere,
-					new ElementConfig.MyGetDelegate(getBatteryTestRegulatedDischargeCurrent),
-					new ElementConfig.MySetDelegate(setBatteryTestRegulatedDischargeCurrent), "The current at which the battery " +
+					new ElementConfig.MyGetDelegate(GetTestDischargeCurrent),
+					new ElementConfig.MySetDelegate(SetTestDischargeCurrent), "The current at which the battery " +
 					"must be discharged during a battery test. The monitoring regulates the bus voltage in order to satisfy this condition. " +
 					"The load current must be of course higher than this parameter. If the parameter is set to 0, no regulation will be " +
 					"done", SomeFunctions.Range(SysModel.MyConfigTestBatMin.DischargeCurrent,
@@ -341,14 +341,14 @@ namespace ZalmeMex.EquipmentProxy
 
 				_ecBatteryTestMinimalDischargeCurrent = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryTestMinimalDischargeCurrent, CStr.DcSyst.BatteryTestMinimalDischargeCurrent,
-					CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(getBatteryTestMinimalDischargeCurrent),
-					new ElementConfig.MySetDelegate(setBatteryTestMinimalDischargeCurrent), "The battery current under " +
+					CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Ampere, new ElementConfig.MyGetDelegate(GetTestDischargeCurrentMin),
+					new ElementConfig.MySetDelegate(SetTestDischargeCurrentMin), "The battery current under " +
 					"which the battery test must be stopped because the load is too low.", SomeFunctions.Range(SysModel.MyConfigTestBatMin.DischargeCurrentMin,
 					SysModel.MyConfigTestBatMax.DischargeCurrentMin, SysModel.MyConfigTestBat.DischargeCurrentMin), LicInfo.Battery);
 
 				_ecBatteryTestTimeOut = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTestTimeOut,
 					CStr.DcSyst.BatteryTestTimeOut, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.minute,
-					new ElementConfig.MyGetDelegate(getBatteryTestTimeOut), new ElementConfig.MySetDelegate(setBatteryTestTimeOut),
+					new ElementConfig.MyGetDelegate(GetTestTimeOutInMinutes), new ElementConfig.MySetDelegate(SetTestTimeOutInMinutes),
 					"The timeout in minute after which the battery test must be stopped.", SomeFunctions.Range(
 					SysModel.MyConfigTestBatMin.TimeOutInMinutes, SysModel.MyConfigTestBatMax.TimeOutInMinutes, SysModel.MyConfigTestBat.TimeOutInMinutes),
 					 LicInfo.Battery);
@@ -358,7 +358,7 @@ namespace ZalmeMex.EquipmentProxy
 				_ecBatteryTestRequiredMinutesWithoutMainsFailure = new ElementConfig(BindedEqu,
 					(uint)DcSystTableColumns.BatteryTestRequiredMinutesWithoutMainsFailure, CStr.DcSyst.BatteryTestRequestedMinutesWithoutMainsFailure,
 					CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.minute, new ElementConfig.MyGetDelegate(
-					getBatteryTestRequiredMinutesWithoutMainsFailure), new ElementConfig.MySetDelegate(setBatteryTestRequiredMinutesWithoutMainsFailure),
+					GetTestOnlyAfterNoAcFailMinutes), new ElementConfig.MySetDelegate(SetTestOnlyAfterNoAcFailMinutes),
 					"The minimal time in minute without mains failure in order to allow a battery start. This parameter is not " +
 					"taken into account when the battery test is forced.", SomeFunctions.Range(SysModel.MyConfigTestBatMin.OnlyAfterNoACfailMinutes,
 					SysModel.MyConfigTestBatMax.OnlyAfterNoACfailMinutes, SysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes), LicInfo.Battery);
@@ -368,7 +368,7 @@ namespace ZalmeMex.EquipmentProxy
 				// checked against bounds.
 				_ecBatteryTestScheduler = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTestScheduler,
 					CStr.DcSyst.BatteryTestSchedulerCronRule, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.None,
-					new ElementConfig.MyGetDelegate(getBatteryTestScheduler), new ElementConfig.MySetDelegate(setBatteryTestScheduler), "", "");
+					new ElementConfig.MyGetDelegate(GetTestCronRule), new ElementConfig.MySetDelegate(SetTestCronRule), "", "");
 
 				// This line reads _ecBatteryTestScheduler.Id, so it must stay after the scheduler
 				// entry is assigned. The wizard argument points at this element's own path under
@@ -388,12 +388,12 @@ namespace ZalmeMex.EquipmentProxy
 				// below), not built with SomeFunctions.Range. These entries carry LicInfo.Asset.
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ExtraRedundantRectifiers,
 					CStr.DcSyst.NumberOfRedundantRectifiers, CStr.DcSyst.Rectifiers, CStr.DcSyst.PowerSave, SomeEnum.Unit.None,
-					new ElementConfig.MyGetDelegate(getNumberOfRedundantRectifierConfig), new ElementConfig.MySetDelegate(setNumberOfRedundantRectifierConfig),
+					new ElementConfig.MyGetDelegate(GetRedundantRectifiers), new ElementConfig.MySetDelegate(SetRedundantRectifiers),
 					"Specify the number of extra rectifiers to turn on when power save is enabled", "0-100", LicInfo.Asset);
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.MaximumPowerUsage,
 					CStr.DcSyst.MaximumPowerUsage, CStr.DcSyst.Rectifiers, CStr.DcSyst.PowerSave, SomeEnum.Unit.None,
-					new ElementConfig.MyGetDelegate(getMaximumPowerUsagePercentByRectifierConfig), new ElementConfig.MySetDelegate(setMaximumPowerUsagePercentByRectifierConfig),
+					new ElementConfig.MyGetDelegate(GetMaxPowerUsage), new ElementConfig.MySetDelegate(SetMaxPowerUsage),
 					"Specify the percentage (of maximum power usage) per rectifier module used in the computation of the Power Save feature.",
 					"30-100", LicInfo.Asset);
 
@@ -401,7 +401,7 @@ namespace ZalmeMex.EquipmentProxy
 				// default 0 means the check never fires.
 				_ecMinimalNumberOfPresentRectifiers = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.MinimalNumberOfPresentRectifiers,
 					CStr.DcSyst.MinimalNumberOfPresentRectifiers, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.None,
-					new ElementConfig.MyGetDelegate(getMinimalNumberOfPresentRectifiers), new ElementConfig.MySetDelegate(setMinimalNumberOfPresentRectifiers),
+					new ElementConfig.MyGetDelegate(GetMinimalNumberOfRectifiers), new ElementConfig.MySetDelegate(SetMinimalNumberOfRectifiers),
 					"The minimal number of rectifier which must be present. If there is less present rectifiers, the " +
 					"alarm 'Missing Rectifiers' is set.", SomeFunctions.Range(0, 100, 0));
 
@@ -410,7 +410,7 @@ namespace ZalmeMex.EquipmentProxy
 				// string form.
 				_ecForcedRemoteOffRectifiers = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ForcedRemoteOffRectifiers,
 					CStr.DcSyst.ForcedRemoteOffRectifers, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.None,
-					new ElementConfig.MyGetDelegate(ListForcedRectifierIdToString), new ElementConfig.MySetDelegate(setForcedRemoteOffRectifiers), "A list of" +
+					new ElementConfig.MyGetDelegate(ListForcedRectifierIdToString), new ElementConfig.MySetDelegate(SetForcedRectifierIds), "A list of" +
 					" rectifier which are forced in remote off. The id of the rectifiers must be coma separated. Ex: 1,3 will " +
 					"maintain rectifier 1 and 3 off.", "");
 
@@ -422,14 +422,14 @@ namespace ZalmeMex.EquipmentProxy
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ModuleStartDelay,
 					CStr.DcSyst.ModuleStartDelay, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.second,
-					new ElementConfig.MyGetDelegate(getCordexModuleStartDelay), new ElementConfig.MySetDelegate(setCordexModuleStartDelay),
+					new ElementConfig.MyGetDelegate(GetModuleStartDelay), new ElementConfig.MySetDelegate(SetModuleStartDelay),
 					"", SomeFunctions.Range(0, 300, SysModel.CordexSystemStartDelay));
 
 				// The safe voltage bounds and default come from the Vbus models, the same source
 				// as the bus alarm thresholds.
 				_ecSafeVoltage = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.SafeVoltage,
 					CStr.DcSyst.SafeVoltage, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Volt,
-					new ElementConfig.MyGetDelegate(getCordexSafeVoltage), new ElementConfig.MySetDelegate(setCordexSafeVoltage),
+					new ElementConfig.MyGetDelegate(GetSafeVoltage), new ElementConfig.MySetDelegate(SetSafeVoltage),
 					"", SomeFunctions.Range(SysModel.MyConfigVbusMin.CordexSafeVoltage, SysModel.MyConfigVbusMax.CordexSafeVoltage, 
 					SysModel.MyConfigVbus.CordexSafeVoltage));
 
@@ -438,17 +438,17 @@ namespace ZalmeMex.EquipmentProxy
 				// for them in this table.
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ACVoltageLow,
 					CStr.DcSyst.ACVoltageLow, CStr.DcSyst.Mains, null, SomeEnum.Unit.Volt,
-					new ElementConfig.MyGetDelegate(getACVoltageLow), new ElementConfig.MySetDelegate(setACVoltageLow),
+					new ElementConfig.MyGetDelegate(GetPhase123LowLimit), new ElementConfig.MySetDelegate(SetPhase123LowLimit),
 					"The AC voltage under which the alarm AC Low is set.", "");
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ACVoltageHigh,
 					CStr.DcSyst.ACVoltageHigh, CStr.DcSyst.Mains, null, SomeEnum.Unit.Volt,
-					new ElementConfig.MyGetDelegate(getACVoltageHigh), new ElementConfig.MySetDelegate(setACVoltageHigh),
+					new ElementConfig.MyGetDelegate(GetPhase123HighLimit), new ElementConfig.MySetDelegate(SetPhase123HighLimit),
 					"The AC voltage over which the alarm AC High is set.", "");
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ACVoltageHysteresis,
 					CStr.DcSyst.ACVoltageHysteris, CStr.DcSyst.Mains, null, SomeEnum.Unit.Volt,
-					new ElementConfig.MyGetDelegate(getACVoltageHysteresis), new ElementConfig.MySetDelegate(setACVoltageHysteresis),
+					new ElementConfig.MyGetDelegate(GetPhase123Hysteresis), new ElementConfig.MySetDelegate(SetPhase123Hysteresis),
 					"The AC voltage hysteresis on alarms AC High and AC Low.", "");
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BusVoltageVariablePointer,
@@ -468,7 +468,7 @@ namespace ZalmeMex.EquipmentProxy
 				// default comes from the DC system's current TableEventMaxLengthByRectifier, not
 				// from SysModel. If the range is changed, change the text too.
 				new ElementConfig(BindedEqu, (uint)ProxyEquTableColumns.TableEventMaxLengthByRectifier, CStr.Gen.EventTableLengthByRectifier, CStr.Gen.Generic,
-					CStr.Gen.Events, SomeEnum.Unit.None, new ElementConfig.MyGetDelegate(getTableEventLengthConfig), new ElementConfig.MySetDelegate(setTableEventLengthConfig),
+					CStr.Gen.Events, SomeEnum.Unit.None, new ElementConfig.MyGetDelegate(GetTableEventMaxLengthByRectifier), new ElementConfig.MySetDelegate(SetTableEventMaxLengthByRectifier),
 					"The maximum length of the table. The value must be comprised between 10 and 4000", SomeFunctions.Range(10,
 					4000, MyDcSystem.TableEventMaxLengthByRectifier));
 			}
