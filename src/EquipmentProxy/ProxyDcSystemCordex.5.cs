@@ -64,11 +64,11 @@ namespace ZalmeMex.EquipmentProxy
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void InitTableControl()
 		{
-			EcoBackToFloat = new ElementControl(BindedEqu, 1, CStr.DcSyst.BackToFloat, CStr.DcSyst.DCMode, null, AFunction_BackToFloat, "The dc system must go back in floating mode.", false, null) { AccessibleFromModbus = true };
-			EcoStartBattTest = new ElementControl(BindedEqu, 2, CStr.DcSyst.StartBatteryTest, CStr.DcSyst.DCMode, null, AFunction_StartBattTest, "The dc system must start a battery test. Il will be canceled if the system is not in float mode or if the number of minutes Since Last Ac Fail End is less than the configured minimum time without mains failure", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
-			EcoForceBattTest = new ElementControl(BindedEqu, 3, CStr.DcSyst.ForceBatteryTest, CStr.DcSyst.DCMode, null, AFunction_ForceBattTest, "The dc system must force a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
-			EcoStartBoostMode = new ElementControl(BindedEqu, 4, CStr.DcSyst.StartEqualizeMode, CStr.DcSyst.DCMode, null, AFunction_StartBoostMode, "The dc system must go in equalize mode.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
-			new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, AFunction_LocateClear, "", false, null) { AccessibleFromModbus = true };
+			EcoBackToFloat = new ElementControl(BindedEqu, 1, CStr.DcSyst.BackToFloat, CStr.DcSyst.DCMode, null, CommandFloat, "The dc system must go back in floating mode.", false, null) { AccessibleFromModbus = true };
+			EcoStartBattTest = new ElementControl(BindedEqu, 2, CStr.DcSyst.StartBatteryTest, CStr.DcSyst.DCMode, null, CommandStartBatteryTest, "The dc system must start a battery test. Il will be canceled if the system is not in float mode or if the number of minutes Since Last Ac Fail End is less than the configured minimum time without mains failure", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
+			EcoForceBattTest = new ElementControl(BindedEqu, 3, CStr.DcSyst.ForceBatteryTest, CStr.DcSyst.DCMode, null, CommandForceBatteryTest, "The dc system must force a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
+			EcoStartBoostMode = new ElementControl(BindedEqu, 4, CStr.DcSyst.StartEqualizeMode, CStr.DcSyst.DCMode, null, CommandEqualize, "The dc system must go in equalize mode.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
+			new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, CommandClearLocate, "", false, null) { AccessibleFromModbus = true };
 			EcoLocatePhase = new ElementControl(BindedEqu, 22, CStr.Rect.LocateRectifierOnPhase, CStr.Gen.Locate, null, (dp0, dp1, dp2) =>
 				 {
 					 // The lambda arguments are not used; the control is reposted with the fixed

@@ -500,15 +500,15 @@ namespace ZalmeMex.EquipmentProxy
             // Uses the longer overload with a trailing value of 4, unlike the plain bus voltage
             // alarms above.
             Ea05BusVoltageSenseFailure = new ElementAlarm(BindedEqu, 5, CStr.DcSyst.DCBusVoltageSenseFailure, CStr.DcSyst.DCBus, null, SeverityType.Major, 1,
-                IsBusVoltageSenseFailed, "The DC bus voltage sense is defect or unconnected", 4);
+                IsBusVoltageNotValid, "The DC bus voltage sense is defect or unconnected", 4);
 
             Ea06MainsFailure = new ElementAlarm(BindedEqu, 6, CStr.DcSyst.MainsFailure, CStr.DcSyst.ACBus, SeverityType.Minor, 4,
-                IsMainsFailed, "All the phases are down");
+                IsMainsFailure, "All the phases are down");
 
             // Partial mains failure, mains low and mains high share the trailing value 10 and
             // warning or minor severity, so they rank below the major bus alarms.
             Ea07PartialMainsFailure = new ElementAlarm(BindedEqu, 7, CStr.DcSyst.MainsPartialFailure, CStr.DcSyst.ACBus, null, SeverityType.Minor, 4
-                , IsMainsPartiallyFailed, "Some rectifiers are in AC Failure", 10);
+                , IsPartialMainsFailure, "Some rectifiers are in AC Failure", 10);
 
             Ea08MainsLow = new ElementAlarm(BindedEqu, 8, CStr.DcSyst.MainsLow, CStr.DcSyst.ACBus, null, SeverityType.Warning, 4,
                 IsMainsLow, "The main voltage is low on one or more phases", 10);
@@ -517,18 +517,18 @@ namespace ZalmeMex.EquipmentProxy
                 IsMainsHigh, "The main voltage is high on one or more phases", 10);
 
             Ea10OneRectifierFailure = new ElementAlarm(BindedEqu, 10, CStr.DcSyst.OneRectifierFailure, CStr.DcSyst.Rectifiers, null, SeverityType.Minor, 2,
-                IsOneRectifierFailed, "One rectifier must be replaced", 5);
+                IsRectifierFailure, "One rectifier must be replaced", 5);
 
             Ea11MoreThanOneRectifierFailure = new ElementAlarm(BindedEqu, 11, CStr.DcSyst.MoreThanOneRectifierFailure, CStr.DcSyst.Rectifiers, SeverityType.Major, 1,
-                IsMoreThanOneRectifierFailed, "More than one rectifier must be replaced");
+                IsMoreThanOneRectifierFailure, "More than one rectifier must be replaced");
 
             // Raised both when too few rectifiers are present for the configured minimum and when
             // communication with some of them is lost.
             Ea12MissingRectifiers = new ElementAlarm(BindedEqu, 12, CStr.DcSyst.MissingRectifiersCommLost, CStr.DcSyst.Rectifiers, SeverityType.Major, 1,
-                 AreRectifiersMissing, "There is not enough rectifier according to the minimal number of rectifier configuration element. It can also a problem of communication with some rectifiers");
+                 IsRectifierCanFail, "There is not enough rectifier according to the minimal number of rectifier configuration element. It can also a problem of communication with some rectifiers");
 
             Ea13BatteryLastTestFailed = new ElementAlarm(BindedEqu, 13, CStr.DcSyst.BatteryLastTestFailed, CStr.DcSyst.Battery, SeverityType.Minor, 3,
-                  HasLastBatteryTestFailed, "The last battery test did not succeed. Maybe the battery should be replaced.");
+                  IsBatteryTestFailed, "The last battery test did not succeed. Maybe the battery should be replaced.");
 
             // By its text this alarm stays inactive during AC failure and during a battery test,
             // since the battery is then expected to discharge.
