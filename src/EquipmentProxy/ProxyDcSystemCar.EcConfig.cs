@@ -6,6 +6,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 
 namespace ZalmeMex.EquipmentProxy
 {
