@@ -270,9 +270,9 @@ namespace ZalmeMex.EquipmentProxy
 			}
 
 			//Load Share
-			if (_loadShareState == LoadShareState.Idle)
+			if (_loadShareState == LoadShareState.Done)
 			{
-				// In Idle, each timeout starts a new round. All captured ratios are invalidated
+				// In Done, the idle state, each timeout starts a new round. All captured ratios are invalidated
 				// and a refresh is requested, so only fresh answers count as valid.
 				if (_waitTickLoadShare.TimeIsUp)
 				{
