@@ -322,7 +322,7 @@ namespace ZalmeMex.EquipmentProxy
         uint GetEcDiAl()
         {
             // Builds the alarm bit field from the active alarms, skipping any whose severity is
-            // Unknown. Each alarm Id is a 1-based position, so Id 1 sets bit 0 and Id 24 sets bit
+            // Disabled. Each alarm Id is a 1-based position, so Id 1 sets bit 0 and Id 24 sets bit
             // 23.
             int al = 0;
 
@@ -333,7 +333,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 for (int i = 0; i < TableAlarm.Count; i++)
                 {
-                    if (TableAlarm[i].IsOn && TableAlarm[i].SeverityType != EnumAlarmSeverity.Unknown)
+                    if (TableAlarm[i].IsOn && TableAlarm[i].SeverityType != Elements.SomeEnum.SeverityType.Disabled)
                     {
                         if (TableAlarm[i].Id < 25)
                         {
