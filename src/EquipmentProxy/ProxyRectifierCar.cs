@@ -102,23 +102,23 @@ namespace ZalmeMex.EquipmentProxy {
 			// The alarms are created only once, so later relinks to or from a CAN node keep the
 			// same alarm objects that RefreshSlow renames.
 			if (EaAcFail == null) {
-				this.EaAcFail = new Elements.ElementAlarm(BindedEqu, 1, CStr.Rect.ACFailure, SomeEnum.SeverityType.CRITICAL, 0, 0, delegate () {
+				this.EaAcFail = new Elements.ElementAlarm(BindedEqu, 1, CStr.Rect.ACFailure, SomeEnum.SeverityType.Critical, 0, 0, delegate () {
 					return AcFail;
 				}, "The rectifier is in AC Failure.") { Fixing = "Check rectifier or AC IN" };
 
-				this.EaDcFail = new Elements.ElementAlarm(BindedEqu, 2, CStr.Rect.DCFailure, SomeEnum.SeverityType.CRITICAL, 0, 0, delegate () {
+				this.EaDcFail = new Elements.ElementAlarm(BindedEqu, 2, CStr.Rect.DCFailure, SomeEnum.SeverityType.Critical, 0, 0, delegate () {
 					return DcFail;
 				}, "The rectifier must be replaced because of a DC Failure.") { Fixing = "Check rectifier" };
 
-				this.EaTempError = new Elements.ElementAlarm(BindedEqu, 3, CStr.Rect.OverTemperature, SomeEnum.SeverityType.CRITICAL, 0, 0, delegate () {
+				this.EaTempError = new Elements.ElementAlarm(BindedEqu, 3, CStr.Rect.OverTemperature, SomeEnum.SeverityType.Critical, 0, 0, delegate () {
 					return Ovt;
 				}, "The rectifier is too warm.") { Fixing = "Check rectifier temperature" };
 
-				this.EaRemoteOff = new Elements.ElementAlarm(BindedEqu, 4, CStr.Rect.RemoteOff, SomeEnum.SeverityType.MAJOR, 0, 0, delegate () {
+				this.EaRemoteOff = new Elements.ElementAlarm(BindedEqu, 4, CStr.Rect.RemoteOff, SomeEnum.SeverityType.Major, 0, 0, delegate () {
 					return RemoteOff;
 				}, "The rectifier is in remote off.") { Fixing = "Check rectifier" };
 
-				this.EaCommError = new Compas.Elements.ElementAlarm(BindedEqu, 7, CStr.Gen.CommunicationError, SomeEnum.SeverityType.MAJOR, 0, 0, delegate () {
+				this.EaCommError = new Elements.ElementAlarm(BindedEqu, 7, CStr.Gen.CommunicationError, SomeEnum.SeverityType.Major, 0, 0, delegate () {
 					return RectCommsLost;
 				}, "The Communication With the rectifier has been lost.") { Fixing = "Check rectifier communication, or replace it" };
 			}
@@ -183,49 +183,49 @@ namespace ZalmeMex.EquipmentProxy {
 		public override void InitTableData() {
 			TableData.Clear();
 			new Elements.ElementData(BindedEqu, 1, CStr.Rect.OutputCurrent, CStr.Rect.Output, null, Elements.SomeEnum.Unit.Ampere,
-				OutputCurrent, Compas.Elements.RecordMode.DisabledByDefault, "The current delivered by the rectifier");
+				OutputCurrent, Elements.RecordMode.DisabledByDefault, "The current delivered by the rectifier");
 
 			new Elements.ElementData(BindedEqu, 2, CStr.Rect.OutputPower, CStr.Rect.Output, null, Elements.SomeEnum.Unit.Watt,
-				OutputPower, Compas.Elements.RecordMode.DisabledByDefault, "The power delivered by the rectifier");
+				OutputPower, Elements.RecordMode.DisabledByDefault, "The power delivered by the rectifier");
 
 			new Elements.ElementData(BindedEqu, 3, CStr.Rect.OutputVoltage, CStr.Rect.Output, null, Elements.SomeEnum.Unit.Volt,
-				OutputVoltage, Compas.Elements.RecordMode.DisabledByDefault, "The output voltage of the rectifier");
+				OutputVoltage, Elements.RecordMode.DisabledByDefault, "The output voltage of the rectifier");
 
 			new Elements.ElementData(BindedEqu, 4, CStr.Rect.OutputCurrentMax, CStr.Rect.Output, null, Elements.SomeEnum.Unit.Ampere,
-				OutputCurrentMax, Compas.Elements.RecordMode.DisabledByDefault, "The maximal current deliverable by the rectifier. This takes into account the derating for CAN capable rectifiers.");
+				OutputCurrentMax, Elements.RecordMode.DisabledByDefault, "The maximal current deliverable by the rectifier. This takes into account the derating for CAN capable rectifiers.");
 
 			new Elements.ElementData(BindedEqu, 5, CStr.Rect.OutputPowerMax, CStr.Rect.Output, null, Elements.SomeEnum.Unit.Watt,
-				OutputPowerMax, Compas.Elements.RecordMode.DisabledByDefault, "The maximal power deliverable by the rectifier. This takes into account the derating for CAN capable rectifiers.");
+				OutputPowerMax, Elements.RecordMode.DisabledByDefault, "The maximal power deliverable by the rectifier. This takes into account the derating for CAN capable rectifiers.");
 
 			// CAN data ids start at 11 and are numbered in order of creation, so an optional
 			// object that is absent shifts the ids of every entry after it.
 			if (MyCANRectifier != null) {
 				uint id = 10;
 				if (MyCANRectifier.OdVin != null) {
-					EdInputVoltage = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Rect.InputVoltage, CStr.Rect.Input, null, Compas.Elements.SomeEnum.Unit.Volt,
-											AcInputVoltage, Compas.Elements.RecordMode.DisabledByDefault, "The rectifier AC Input voltage (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+					EdInputVoltage = new Elements.ElementData(BindedEqu, ++id, CStr.Rect.InputVoltage, CStr.Rect.Input, null, Elements.SomeEnum.Unit.Volt,
+											AcInputVoltage, Elements.RecordMode.DisabledByDefault, "The rectifier AC Input voltage (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 				}
-				EdTemperature = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Sensact.Temperature, CStr.Gen.General, null, Compas.Elements.SomeEnum.Unit.DegreeCelcius,
-										MyCANRectifier.OdTamb, Compas.Elements.RecordMode.DisabledByDefault, "The rectifier temperature (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+				EdTemperature = new Elements.ElementData(BindedEqu, ++id, CStr.Sensact.Temperature, CStr.Gen.General, null, Elements.SomeEnum.Unit.DegreeCelcius,
+										MyCANRectifier.OdTamb, Elements.RecordMode.DisabledByDefault, "The rectifier temperature (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 
 				if (MyCANRectifier.OdFanspeed != null) {
-					EdFanSpeed = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Rect.FanSpeed, CStr.Gen.General, null, Compas.Elements.SomeEnum.Unit.RPM,
-											MyCANRectifier.OdFanspeed, Compas.Elements.RecordMode.DisabledByDefault, "The rectifier FAN Speed in RPM. (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+					EdFanSpeed = new Elements.ElementData(BindedEqu, ++id, CStr.Rect.FanSpeed, CStr.Gen.General, null, Elements.SomeEnum.Unit.RPM,
+											MyCANRectifier.OdFanspeed, Elements.RecordMode.DisabledByDefault, "The rectifier FAN Speed in RPM. (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 				}
 
 				if (MyCANRectifier.OdPrating != null) {
-					EdPowerRating = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Rect.PowerRating, CStr.Gen.General, null, Compas.Elements.SomeEnum.Unit.Percent,
-											MyCANRectifier.OdPrating, Compas.Elements.RecordMode.DisabledByDefault, "The rectifier power rating (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+					EdPowerRating = new Elements.ElementData(BindedEqu, ++id, CStr.Rect.PowerRating, CStr.Gen.General, null, Elements.SomeEnum.Unit.Percent,
+											MyCANRectifier.OdPrating, Elements.RecordMode.DisabledByDefault, "The rectifier power rating (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 				}
 
-				EdServiceTime = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Rect.ServiceTime, CStr.Gen.General, null, Compas.Elements.SomeEnum.Unit.second,
-										MyCANRectifier.OdServiceTime, Compas.Elements.RecordMode.DisabledByDefault, "The rectifier total service time, in second (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+				EdServiceTime = new Elements.ElementData(BindedEqu, ++id, CStr.Rect.ServiceTime, CStr.Gen.General, null, Elements.SomeEnum.Unit.second,
+										MyCANRectifier.OdServiceTime, Elements.RecordMode.DisabledByDefault, "The rectifier total service time, in second (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 
-				EdThermalAging = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Rect.ThermalAgingTime, CStr.Gen.General, null, Compas.Elements.SomeEnum.Unit.second,
-										MyCANRectifier.OdThermalAging, Compas.Elements.RecordMode.DisabledByDefault, "The rectifier thermal aging time, in second (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+				EdThermalAging = new Elements.ElementData(BindedEqu, ++id, CStr.Rect.ThermalAgingTime, CStr.Gen.General, null, Elements.SomeEnum.Unit.second,
+										MyCANRectifier.OdThermalAging, Elements.RecordMode.DisabledByDefault, "The rectifier thermal aging time, in second (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 				if (MyCANRectifier.OdEnergy != null) {
-					EdConvertedEnergy = new Compas.Elements.ElementData(BindedEqu, ++id, CStr.Rect.ConvertedEnergy, CStr.Gen.General, null, Compas.Elements.SomeEnum.Unit.kJ,
-											MyCANRectifier.OdEnergy, Compas.Elements.RecordMode.DisabledByDefault, "The total energy converted by the rectifier since the production. (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
+					EdConvertedEnergy = new Elements.ElementData(BindedEqu, ++id, CStr.Rect.ConvertedEnergy, CStr.Gen.General, null, Elements.SomeEnum.Unit.kJ,
+											MyCANRectifier.OdEnergy, Elements.RecordMode.DisabledByDefault, "The total energy converted by the rectifier since the production. (For CAN capable rectifiers)") { RequLic = LicInfo.Asset };
 				}
 			}
 
