@@ -16,6 +16,11 @@ namespace ZalmeMex.EquipmentProxy
 
         public Equipments.DcSystem MyDcSystem;
 
+        /// <summary>
+        /// The configuration model of the DC system; the controller-specific subclasses set it.
+        /// </summary>
+        public Models.DcSystemModel DcSysModel;
+
 
         /// <summary>
         /// Rectifier node ids span 1 to 100 inclusive by default, set in the constructor.
