@@ -43,7 +43,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 if (this.BindedEqu != null)
                 {
-                    return this.MyDcSystem.ListVodDcSystem;
+                    return this.MyDcSystem.ListVodDCSystem;
                 }
 
                 return null;
