@@ -15,6 +15,8 @@ using ValStrType = ZalmeMex.IntValStrings.StringType;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,6 +8,8 @@ using ZalmeMex.CanOpen;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
 

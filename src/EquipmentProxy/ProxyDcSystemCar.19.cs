@@ -8,6 +8,8 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         /// <summary>
@@ -40,6 +42,8 @@ namespace ZalmeMex.EquipmentProxy
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     #region Alarms Entries ======================================================================
     #region Car2018
     public partial class ProxyDcSystemCar : ProxyDcSystem

@@ -13,6 +13,8 @@ using ZalmeMex.TimeLib;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         /// <summary>

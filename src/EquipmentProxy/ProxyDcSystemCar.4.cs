@@ -15,6 +15,8 @@ using ZalmeMex.Models ;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem {
 
         #region Functions for slow access to data.

@@ -10,6 +10,8 @@ using ZalmeMex.EquipmentBase;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         #region Méthodes publiques.

@@ -10,6 +10,8 @@ using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         #region InitTable

@@ -17,6 +17,8 @@ using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanOpen.OdEntries;
 
 namespace ZalmeMex.EquipmentProxy {
+	using CStr = ZalmeMex.Strings.CStr;
+
 	public partial class ProxyDcSystemCar : ProxyDcSystem {
 
 		private static Entry.EntryDelegates.MyGetObjectDelegate PowShareLoadTransoAssistEvaluationDelegate;

@@ -16,6 +16,8 @@ using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.EquipmentProxy
     {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public class ProxyDcSystemConverterCordex : ProxyEquipment
         {
         /// <summary>

@@ -7,6 +7,8 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
+using CStr = ZalmeMex.Strings.CStr;
+
 public partial class ProxyDcSystemCordex : ProxyDcSystem
 {
   /// <summary>

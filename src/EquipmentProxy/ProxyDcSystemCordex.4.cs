@@ -7,6 +7,8 @@ using ZalmeMex.WebSrv.Content.HtmlV2;
 
 namespace ZalmeMex.EquipmentProxy
 {
+	using CStr = ZalmeMex.Strings.CStr;
+
 	public partial class ProxyDcSystemCordex : ProxyDcSystem
 	{
 		/// <summary>

@@ -20,6 +20,8 @@ using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.EquipmentProxy
 {
+	using CStr = ZalmeMex.Strings.CStr;
+
 	/// <summary>
 	/// Cordex DcSystem
 	/// </summary>

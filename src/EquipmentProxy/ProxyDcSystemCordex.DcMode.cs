@@ -6,6 +6,8 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// The DC mode state machine and the regulation debug trace of the Cordex DC system, the same
     /// as those of ProxyDcSystemDpc, which runs the same modes on the same fields.

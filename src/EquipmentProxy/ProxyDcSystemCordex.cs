@@ -21,6 +21,8 @@ using ZalmeMex.EquipmentBase;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCordex : ProxyDcSystem
     {
 

@@ -6,6 +6,8 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
+  using CStr = ZalmeMex.Strings.CStr;
+
   /// <summary>
   /// Binds a DcSystem to a CXC SNMP device. InitWithCxc must run before RefreshSlow has any effect.
   /// It must also run before InitTableData or InitTableAlarm, which dereference the device field

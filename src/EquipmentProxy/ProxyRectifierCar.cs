@@ -6,6 +6,8 @@ using ZalmeMex.Registration;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy {
+	using CStr = ZalmeMex.Strings.CStr;
+
 	public class ProxyRectifierCar : ProxyEquipment {
 		private const string FORCED_NON_DCDC_VERSION_STRING = "SOFT 000133 XX";
 		private const int DCDC_LAST_DEPOINTAGE = 4;

@@ -8,6 +8,8 @@ using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public class ProxyRectifierDpc : ProxyEquipment
     {
                 /// <summary>

@@ -8,6 +8,8 @@ using ZalmeMex.Entry;
 
 namespace ZalmeMex.EquipmentProxy
 {
+  using CStr = ZalmeMex.Strings.CStr;
+
   public class ProxyRemotePowerFeedingSystemLps : ProxyEquipment
   {
     public Dictionary<uint, int> ListOfMonitoredSites;

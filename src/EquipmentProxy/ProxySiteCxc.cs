@@ -9,6 +9,8 @@ using ZalmeMex.Strings;
 using ZalmeMex.Features.SiteMgr;
 
 namespace ZalmeMex.EquipmentProxy {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// Proxy exposing a site monitored through a CXC controller.
     /// </summary>

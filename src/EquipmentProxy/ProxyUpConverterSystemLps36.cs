@@ -12,6 +12,8 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// Proxy for one rack of up to nine LPS36 slots, fed by one MCU node. Slot numbers on the bus
     /// are 1 to 9; every array here is indexed by slot minus one.

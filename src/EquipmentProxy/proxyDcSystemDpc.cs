@@ -17,6 +17,8 @@ using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public class ProxyDcSystemDpc : ProxyDcSystem
     {
         DpcSystem _dpcForDcSystem;
