@@ -16,6 +16,7 @@ namespace ZalmeMex.EquipmentProxy {
 
 	using ZalmeMex.Elements;
 	using static ZalmeMex.Elements.SomeEnum;
+	using Unit = ZalmeMex.Elements.Unit;
 	using ZalmeMex.Entry; 
 	using ZalmeMex.Equipments;
 	using ZalmeMex.Features.Strings;
