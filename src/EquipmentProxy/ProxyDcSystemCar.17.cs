@@ -457,7 +457,7 @@ namespace ZalmeMex.EquipmentProxy
                 {
                     // The Id limit keeps the shift inside the 32 bits of the result. An alarm with
                     // a higher Id has no bit here and never shows on the bus.
-                    if ((TableAlarm[i].IsOn) && (TableAlarm[i].SeverityType != ZalmeMex.Elements.SeverityType.Unknown) && TableAlarm[i].Id <= 32)
+                    if ((TableAlarm[i].IsOn) && (TableAlarm[i].SeverityType != ZalmeMex.Elements.SomeEnum.SeverityType.Disabled) && TableAlarm[i].Id <= 32)
                     {
                         // For Id 32 the shift gives int.MinValue. The uint cast on return turns it
                         // back into bit 31, so the vector reads 0x80000000 for that alarm alone.
