@@ -226,9 +226,9 @@ namespace ZalmeMex.EquipmentProxy
             {
                 var ret = MyNodeT2S.SaveConfigToGARDERASystem();
 
-                // Idle means the save is still running. Any other result ends it, and anything but
+                // Ongoing means the save is still running. Any other result ends it, and anything but
                 // ConfigSaved is reported as rejected.
-                if (ret != NodeT2S.SaveToT2SState.Idle)
+                if (ret != NodeT2S.SaveToT2SState.Ongoing)
                 {
                     _stateConfig = StateOfConfig.NothingToDo;
                     if (ret == NodeT2S.SaveToT2SState.ConfigSaved)
