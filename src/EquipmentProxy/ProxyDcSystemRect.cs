@@ -1026,7 +1026,7 @@ namespace ZalmeMex.EquipmentProxy {
       SetValueCode SetConfig(string value) {
         // Parses and writes in one step, accepting 0 to 100. TrySet turns the boolean result into
         // the returned code.
-        return this.ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
+        return ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
       }
     }
     #endregion
@@ -1083,7 +1083,7 @@ namespace ZalmeMex.EquipmentProxy {
       SetValueCode SetConfig(string value) {
         float capacity = 0;
         if (SomeFunctions.TryParseAndWriteFloat(value, ref capacity, this.DcSysConfiguration.BatteryCfg.Capacity.Min, this.DcSysConfiguration.BatteryCfg.Capacity.Max)) {
-          return this.ProxyEquipment.TrySet(this.MyDcSystem.SetTotalBatteryCapacityIfOnlyOne(capacity));
+          return ProxyEquipment.TrySet(this.MyDcSystem.SetTotalBatteryCapacityIfOnlyOne(capacity));
         }
         return SetValueCode.BadArgument;
       }
@@ -1224,7 +1224,7 @@ namespace ZalmeMex.EquipmentProxy {
       // Same 0–100 rule, and it writes the same field as Ec25. Both elements show and edit one
       // shared value.
       SetValueCode SetConfig(string value) {
-        return this.ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
+        return ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
       }
     }
     #endregion

@@ -48,7 +48,7 @@ namespace ZalmeMex.EquipmentProxy
     {
       // Keys left at zero by an earlier reset are dropped before counting; existing counts are
       // kept, so later counts add on top of them.
-      ProxyUpConverterSystem.CleanDicoIfZero(ref ListOfAllSites);
+      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfAllSites);
       
       foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
       {
@@ -84,7 +84,7 @@ namespace ZalmeMex.EquipmentProxy
 
       // Sites are flagged absent but never removed here; a site that comes back is not set present
       // again in this method.
-      ProxyUpConverterSystem.CleanDicoIfZero(ref ListOfAllSites);
+      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfAllSites);
       foreach (uint sitID in _remotePowerFeeding.DicoRemoteSite.Keys)
       {
         if (!ListOfAllSites.ContainsKey(sitID))
@@ -201,10 +201,10 @@ namespace ZalmeMex.EquipmentProxy
       uint numberOfSlotWithFailure = 0;
       // Counts are reset but keys are kept, and keys still at zero are dropped after the loop, so
       // a site no shelf reports any more leaves the dictionary.
-      ProxyUpConverterSystem.ResetDicoValues(ref ListOfPoweredSiteId);
-      ProxyUpConverterSystem.ResetDicoValues(ref ListOfMonitoredSites);
+      ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfPoweredSiteId);
+      ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfMonitoredSites);
 
-      ProxyUpConverterSystem.ResetDicoValues(ref ListOfPoweredSiteIdWithPossibleFeedProblem);
+      ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfPoweredSiteIdWithPossibleFeedProblem);
       foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
       {
         // Unlike the other loops, this one does not skip a shelf whose ProxyLps36 is null.
@@ -247,9 +247,9 @@ namespace ZalmeMex.EquipmentProxy
         numberOfUpConverterFailure += converterSystem.ProxyLps36.NumberOfUpConverterFailure;
         numberOfSlotWithFailure += converterSystem.ProxyLps36.NumberOfSlotWithFailure;
       } // end foreach Up_converter
-      ProxyUpConverterSystem.CleanDicoIfZero(ref ListOfPoweredSiteId);
-      ProxyUpConverterSystem.CleanDicoIfZero(ref ListOfMonitoredSites);
-      ProxyUpConverterSystem.CleanDicoIfZero(ref ListOfPoweredSiteIdWithPossibleFeedProblem);
+      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfPoweredSiteId);
+      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfMonitoredSites);
+      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfPoweredSiteIdWithPossibleFeedProblem);
       NumberOfUpConverterFailure = numberOfUpConverterFailure;
       NumberOfSlotWithFailure = numberOfSlotWithFailure;
 

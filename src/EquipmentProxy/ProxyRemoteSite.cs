@@ -23,6 +23,11 @@ namespace ZalmeMex.EquipmentProxy
 
         public uint NumberOfConfiguredPowerLine;
 
+        /// <summary>
+        /// The power the feeding system sends to this site over its lines, summed by the LPS proxy.
+        /// </summary>
+        public float InputPower;
+
         private ElementData _ed12InputVoltage, _ed13InputCommonModeVoltage;
 
         /// <summary>
