@@ -183,7 +183,7 @@ namespace ZalmeMex.EquipmentProxy
         /// <summary>
         /// Only true is accepted; false is reported as a bad argument and nothing is changed.
         /// </summary>
-        public SomeEnum.SetValueCode TrySet(bool value)
+        public static SomeEnum.SetValueCode TrySet(bool value)
         {
             if (!value)
             {
