@@ -11,12 +11,14 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.TimeLib;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public class ProxyDcSystemDpc : ProxyDcSystem
     {
         DpcSystem _dpcForDcSystem;
