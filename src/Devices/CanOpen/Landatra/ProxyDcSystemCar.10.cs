@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using System.Windows.Threading;
 
 using AlphaModels = ZalmeMex.Models;
 using PellaNors = ZalmeMex.Models.PellaNors;

@@ -2,7 +2,6 @@ using System;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.Modbus;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.CStr;
 using ZalmeMex.EquipmentProxy;

@@ -9,7 +9,6 @@ using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Models;
 using Action = System.Action;
-using ValueType=ZalmeMex.Equipments.ValueType;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {

@@ -108,7 +108,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 		/// <summary>
 		/// manage Nimh Battery mode: idle, charge or discharge
 		/// </summary>
-		private Compas.Elements.SomeEnum.NiMhBatMode _myNimhBatMode;
+		private Elements.SomeEnum.NiMhBatMode _myNimhBatMode;
 
 		/// <summary>
 		/// true when the Battery interactions with rectifiers have to been cut (module absent etc), informed to MCU
@@ -612,7 +612,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 		{
 			// num is a 1-based bit index; values outside 1 to 32 return false. For example, num 3
 			// tests mask 0b100, and num 32 tests the sign bit of the cast value.
-			return ((num <= 32) && (num > 0)) && Compas.Elements.SomeFunctions.ByteToBool((int)value & (1 << (num - 1)));
+			return ((num <= 32) && (num > 0)) && Elements.SomeFunctions.ByteToBool((int)value & (1 << (num - 1)));
 		}
 
 		/// <summary>
@@ -700,7 +700,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 				uint newId = 0;
 				// Empty segments are skipped, as are entries that TryParseAndWriteUInt rejects
 				// with bounds 1 and 100. Duplicates are kept, so "3,,1,3" yields 1, 3, 3.
-				if ((temps[num] != "") && (Compas.Elements.SomeFunctions.TryParseAndWriteUInt(temps[num], ref newId, 1, 100)))
+				if ((temps[num] != "") && (Elements.SomeFunctions.TryParseAndWriteUInt(temps[num], ref newId, 1, 100)))
 				{
 					ListForcedRectifierOffId.Add(newId);
 				}
@@ -748,7 +748,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 			for (int num = 0; num < temps.Length; num++)
 			{
 				uint newId = 0;
-				if ((temps[num] != "") && (Compas.Elements.SomeFunctions.TryParseAndWriteUInt(temps[num], ref newId, 1, 100)))
+				if ((temps[num] != "") && (Elements.SomeFunctions.TryParseAndWriteUInt(temps[num], ref newId, 1, 100)))
 				{
 					temp.Add(newId);
 				}
@@ -1025,7 +1025,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 			// Tables are built only after InitVodDc and InitConfig have run, and the cold start
 			// event is raised last.
 			DCsyst.InitTableAll();
-			DCsyst.AddEvent(ElementEvent.NewColdStart(CStrDcSys.DCSystemStarted, CStrGeneric.Controller, null, Compas.Elements.SomeEnum.SeverityType.Major));
+			DCsyst.AddEvent(ElementEvent.NewColdStart(CStrDcSys.DCSystemStarted, CStrGeneric.Controller, null, Elements.SomeEnum.SeverityType.Major));
 		}
 
 		#endregion
@@ -1170,12 +1170,12 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 						break;
 				}
 
-				MyDcSystem.AddEvent(ElementEvent.NewInformation(CStrDcSys.BatteryTestRequested, CStrGeneric.Battery, CStrGeneric.Test, Compas.Elements.SomeEnum.SeverityType.None));
+				MyDcSystem.AddEvent(ElementEvent.NewInformation(CStrDcSys.BatteryTestRequested, CStrGeneric.Battery, CStrGeneric.Test, Elements.SomeEnum.SeverityType.None));
 				return true;
 			}
 			else
 			{
-				MyDcSystem.AddEvent(ElementEvent.NewInformation(CStrDcSys.BatteryTestCancelNotEnoughTimeSinceLastAC, CStrGeneric.Battery, CStrGeneric.Test, Compas.Elements.SomeEnum.SeverityType.None));
+				MyDcSystem.AddEvent(ElementEvent.NewInformation(CStrDcSys.BatteryTestCancelNotEnoughTimeSinceLastAC, CStrGeneric.Battery, CStrGeneric.Test, Elements.SomeEnum.SeverityType.None));
 				return false;
 			}
 		}
