@@ -1,6 +1,5 @@
 using System;
 using ZalmeMex.Collections;
-using ZalmeMex.Devices.CanOpen.Landatra.Adio;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
