@@ -3,8 +3,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.CanOpen;
-using ZalmeMex.Elements.AlarmLogic;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.CanOpen.OdEntries;
 namespace ZalmeMex.EquipmentProxy
 {
     public partial class ProxyDcSystemCordex : ProxyDcSystem

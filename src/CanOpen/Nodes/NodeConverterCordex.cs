@@ -1,7 +1,8 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Can;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
