@@ -2,7 +2,7 @@
 
 using ZalmeMex.Abstractions;
 using ZalmeMex.Collections;
-using ZalmeMex.CustLibs.Modbus.Device;
+using ZalmeMex.Modbus.Device;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevModbus;
