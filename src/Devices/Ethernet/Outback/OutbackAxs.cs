@@ -12,7 +12,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.CStr;
 
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.ModbusMaster.Sunspec;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
 

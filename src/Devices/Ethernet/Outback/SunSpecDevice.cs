@@ -4,7 +4,8 @@ using System.Text;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.ModbusMaster.Sunspec;
+using ZalmeMex.Devices.Ethernet.Outback.Blocks;
+using ZalmeMex.Devices.Ethernet.Outback.DataTypes;
 
 namespace ZalmeMex.Devices.Ethernet.Outback
 {

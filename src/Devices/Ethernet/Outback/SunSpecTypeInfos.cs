@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
-using ZalmeMex.Features.ModbusMaster.Sunspec;
+using ZalmeMex.Devices.Ethernet.Sunspec;
 
 namespace ZalmeMex.Devices.Ethernet.Outback
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
-using ZalmeMex.Features.ModbusMaster.Sunspec;
 
 namespace ZalmeMex.Devices.Ethernet.Sunspec
 {

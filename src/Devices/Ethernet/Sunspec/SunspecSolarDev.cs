@@ -4,7 +4,7 @@ using ZalmeMex.CStr;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.ModbusMaster.Sunspec;
+using ZalmeMex.Devices.Ethernet.Outback;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Elements;
 using ZalmeMex.Abstractions;

@@ -9,6 +9,7 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Strings;
 using System.Runtime.CompilerServices;
 using System.Text;
+using ZalmeMex.Devices.Ethernet.Sunspec;
 
 namespace ZalmeMex.Devices.Ethernet.Outback.Blocks
 {
