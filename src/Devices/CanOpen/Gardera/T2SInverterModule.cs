@@ -7,6 +7,7 @@ using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.Features.License;
 using ZalmeMex.CStr;
 using ZalmeMex.CanOpen.Nodes;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;

@@ -7,6 +7,7 @@ using ZalmeMex.Devices.CanOpen.Gardera;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Ethernet;

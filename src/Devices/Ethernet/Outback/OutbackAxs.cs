@@ -7,6 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.CStr;

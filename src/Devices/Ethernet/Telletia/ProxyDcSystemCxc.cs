@@ -2,6 +2,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;

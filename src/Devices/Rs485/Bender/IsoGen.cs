@@ -3,6 +3,7 @@ using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;

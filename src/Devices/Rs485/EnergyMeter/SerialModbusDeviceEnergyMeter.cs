@@ -11,6 +11,7 @@ using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 
 namespace ZalmeMex.Devices.Rs485.EnergyMeter
 {

@@ -3,6 +3,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;

@@ -3,6 +3,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Devices.CanOpen.Landatra;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Inventory;

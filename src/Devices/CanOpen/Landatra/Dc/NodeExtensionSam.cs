@@ -16,6 +16,7 @@ using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.CStr;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc

@@ -5,6 +5,7 @@ using ZalmeMex.Devices.CanOpen.Telletia;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 
