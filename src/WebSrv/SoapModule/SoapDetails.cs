@@ -194,10 +194,9 @@ namespace ZalmeMex.WebSrv.SoapModule
 		public RequestedParam GetParametersFromStream(HttpProcessorWebRequest HttpReq)
 		{
 			string requestedUrl = HttpReq.MyRequest.UrlAbsoluteUri;
-			// With no "?", IndexOf gives -1, so startTrans is 0 and the whole URL is treated as
-			// the parameter string.
+			// With no "?", IndexOf gives -1, so startTrans is 0 and there is no parameter.
 			int startTrans = requestedUrl.IndexOf("?") + 1;
-			String parameters = requestedUrl.Substring(startTrans);
+			String parameters = startTrans == 0 ? "" : requestedUrl.Substring(startTrans);
 
 			RequestedParam returnedParam;
 			returnedParam = new RequestedParam();
