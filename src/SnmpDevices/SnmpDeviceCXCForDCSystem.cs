@@ -10,10 +10,10 @@ namespace ZalmeMex.SnmpDevices
   /// </summary>
   public class SnmpDeviceCXCForDCSystem : SnmpDevice
   {
-    public EntryFloatSNMP EntVBat;
-    public EntryFloatSNMP EntVLoad;
-    public EntryFloatSNMP EntIbat;
-    public EntryFloatSNMP EntILoad;
+    public EntryFloatSnmp EntVBat;
+    public EntryFloatSnmp EntVLoad;
+    public EntryFloatSnmp EntIbat;
+    public EntryFloatSnmp EntILoad;
     public EntryIntSNMP EntSysMajorAlarm;
     public EntryIntSNMP EntSysMinorAlarm;
     public System.Collections.Generic.List<EntryStringSNMP> EntRectifierAlarmName;
@@ -28,9 +28,9 @@ namespace ZalmeMex.SnmpDevices
     public System.Collections.Generic.List<EntryIntSNMP> EntBattAlarmActive;
     public System.Collections.Generic.List<EntryStringSNMP> SysCntrlName;
     public System.Collections.Generic.List<EntryIntSNMP> SysCntrlValue;
-    public EntryFloatSNMP RectTotalRectifierCurrent;
-    public EntryFloatSNMP RectAvgDCVoltage;
-    public EntryFloatSNMP RectAvgACVoltage;
+    public EntryFloatSnmp RectTotalRectifierCurrent;
+    public EntryFloatSnmp RectAvgDCVoltage;
+    public EntryFloatSnmp RectAvgACVoltage;
     public EntryIntSNMP RectNbrAcquiredRectifiers;
     public EntryIntSNMP RectNbrSourcingRectifiers;
     public EntryIntSNMP RectNbrFailedRectifiers;
@@ -44,9 +44,9 @@ namespace ZalmeMex.SnmpDevices
     public EntryIntSNMP RectNbrPowerLimitRectifiers;
     public EntryIntSNMP RectNbrFanFailedRectifiers;
     public EntryIntSNMP RectNbrPowerSavingRectifiers;
-    public EntryFloatSNMP RectAvgACPhaseR;
-    public EntryFloatSNMP RectAvgACPhaseS;
-    public EntryFloatSNMP RectAvgACPhaseT;
+    public EntryFloatSnmp RectAvgACPhaseR;
+    public EntryFloatSnmp RectAvgACPhaseS;
+    public EntryFloatSnmp RectAvgACPhaseT;
     /// <summary>
     /// One ElementAlarm per alarm table row across all nine tables, 80 in all.
     /// AddToAlarmTableDcSystemRelated links every one of them to equipment.
@@ -86,10 +86,10 @@ namespace ZalmeMex.SnmpDevices
       _tableAlarmDevice = new Elements.CollectionOfElements<ElementAlarm>();
 
       // Values are read through FloatToIntDivideBy100, so a raw reading of 5412 becomes 54.12.
-      EntVBat = new EntryFloatSNMP(this, "VBAT", "1.3.6.1.4.1.7309.4.1.1.1.0", EntryFloatSNMP.FloatToIntDivideBy100);
-      EntVLoad = new EntryFloatSNMP(this, "VLOAD", "1.3.6.1.4.1.7309.4.1.1.2.0", EntryFloatSNMP.FloatToIntDivideBy100);
-      EntIbat = new EntryFloatSNMP(this, "IBAT", "1.3.6.1.4.1.7309.4.1.1.3.0", EntryFloatSNMP.FloatToIntDivideBy100);
-      EntILoad = new EntryFloatSNMP(this, "ILOAD", "1.3.6.1.4.1.7309.4.1.1.4.0", EntryFloatSNMP.FloatToIntDivideBy100);
+      EntVBat = new EntryFloatSnmp(this, "VBAT", "1.3.6.1.4.1.7309.4.1.1.1.0", EntryFloatSnmp.FloatToIntDivideBy100);
+      EntVLoad = new EntryFloatSnmp(this, "VLOAD", "1.3.6.1.4.1.7309.4.1.1.2.0", EntryFloatSnmp.FloatToIntDivideBy100);
+      EntIbat = new EntryFloatSnmp(this, "IBAT", "1.3.6.1.4.1.7309.4.1.1.3.0", EntryFloatSnmp.FloatToIntDivideBy100);
+      EntILoad = new EntryFloatSnmp(this, "ILOAD", "1.3.6.1.4.1.7309.4.1.1.4.0", EntryFloatSnmp.FloatToIntDivideBy100);
       EntSysMajorAlarm = new EntryIntSNMP(this, "MajorAlarm", "1.3.6.1.4.1.7309.4.1.1.5.0", EntryIntSNMP.IntToIntNoConversion);
       EntSysMinorAlarm = new EntryIntSNMP(this, "MinorAlarm", "1.3.6.1.4.1.7309.4.1.1.6.0", EntryIntSNMP.IntToIntNoConversion);
       
@@ -252,9 +252,9 @@ namespace ZalmeMex.SnmpDevices
         alname.OnRefreshedUintDelegate = () => ea.Name = alname.ValueString;
       }
       //##################################################################################
-      RectTotalRectifierCurrent = new EntryFloatSNMP(this, "TotRectCurr", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.1", EntryFloatSNMP.FloatToIntDivideBy100);
-      RectAvgDCVoltage = new EntryFloatSNMP(this, "AvgDCVoltage", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.2", EntryFloatSNMP.FloatToIntDivideBy100);
-      RectAvgACVoltage = new EntryFloatSNMP(this, "AvgAcVoltage", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.3", EntryFloatSNMP.FloatToIntDivideBy100);
+      RectTotalRectifierCurrent = new EntryFloatSnmp(this, "TotRectCurr", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.1", EntryFloatSnmp.FloatToIntDivideBy100);
+      RectAvgDCVoltage = new EntryFloatSnmp(this, "AvgDCVoltage", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.2", EntryFloatSnmp.FloatToIntDivideBy100);
+      RectAvgACVoltage = new EntryFloatSnmp(this, "AvgAcVoltage", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.3", EntryFloatSnmp.FloatToIntDivideBy100);
       // These count entries are built without a conversion argument, unlike EntSysMajorAlarm,
       // which passes IntToIntNoConversion.
       RectNbrAcquiredRectifiers = new EntryIntSNMP(this, "NbrAcquRect", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.4");
@@ -272,9 +272,9 @@ namespace ZalmeMex.SnmpDevices
       RectNbrPowerSavingRectifiers = new EntryIntSNMP(this, "NbrPowerSavingRect", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.16");
       // The phase averages use FloatToIntNoConversion, so they are not divided by 100 like the
       // other averages.
-      RectAvgACPhaseR = new EntryFloatSNMP(this, "AvgACPhaseR", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.17", EntryFloatSNMP.FloatToIntNoConversion);
-      RectAvgACPhaseS = new EntryFloatSNMP(this, "AvgACPhaseS", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.18", EntryFloatSNMP.FloatToIntNoConversion);
-      RectAvgACPhaseT = new EntryFloatSNMP(this, "AvgACPhaseT", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.19", EntryFloatSNMP.FloatToIntNoConversion);
+      RectAvgACPhaseR = new EntryFloatSnmp(this, "AvgACPhaseR", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.17", EntryFloatSnmp.FloatToIntNoConversion);
+      RectAvgACPhaseS = new EntryFloatSnmp(this, "AvgACPhaseS", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.18", EntryFloatSnmp.FloatToIntNoConversion);
+      RectAvgACPhaseT = new EntryFloatSnmp(this, "AvgACPhaseT", "1.3.6.1.4.1.7309.4.1.6.3.2.1.3.19", EntryFloatSnmp.FloatToIntNoConversion);
     }
 
     /// <summary>
