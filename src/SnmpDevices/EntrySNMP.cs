@@ -85,6 +85,14 @@ namespace ZalmeMex.SnmpDevices
             get { return ObjSNMP.Value; }
         }
 
+        /// <summary>
+        /// Valid once a response or trap brought a value.
+        /// </summary>
+        public EEntState EntState
+        {
+            get { return Valid ? EEntState.Valid : EEntState.Unknown; }
+        }
+
         #endregion
     }
 }

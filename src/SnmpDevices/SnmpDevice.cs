@@ -5,6 +5,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
+using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 

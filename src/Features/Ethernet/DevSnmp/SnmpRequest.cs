@@ -46,7 +46,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         /// Returns the objects as filled in by the response, or an empty list if sending fails.
         /// Each OID is requested as an octet string.
         /// </summary>
-        public List<SNMPObject> MakeSnmpRequest(List<string> oids,  CircularLog log)
+        public List<SNMPObject> MakeSnmpRequest(List<string> oids,  CircularLog log = null)
         {
              _resultAvailable = false;
 
