@@ -1,4 +1,3 @@
-using ZalmeMex.EquipmentProxy.Cordex;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -1,6 +1,5 @@
 using System;
 
-using Alpha.Cngs.Abstraction;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Helpers;
@@ -8,6 +7,7 @@ using ZalmeMex.SnmpDevices;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
+using ZalmeMex.Features.SiteMgr;
 
 
 namespace ZalmeMex.EquipmentProxy

@@ -1,13 +1,13 @@
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.CanOpen.Nodes.Ats;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;

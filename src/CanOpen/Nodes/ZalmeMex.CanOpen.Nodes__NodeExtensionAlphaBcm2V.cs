@@ -1,10 +1,12 @@
+using BcmType = ZalmeMex.Devices.CanOpen.Telletia.BcmType;
 using System;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
-using ZalmeMex.Models.LssDevs;
+using static ZalmeMex.Models.LssDevs;
 using System.Xml.Serialization;
 
 namespace ZalmeMex.CanOpen.Nodes {
