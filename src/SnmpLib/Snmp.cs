@@ -16,7 +16,8 @@ namespace ZalmeMex.SnmpLib
     /// The SNMP agent of the controller: answers get, get-next, get-bulk and set requests (SNMP v1
     /// and v2c over UDP) on the equipment tree under RootOid, and sends the cold-start,
     /// authentication-failure and alarm traps to the site's trap targets. The community is
-    /// "user:password" of one of the controller's users; the user's rights then apply.
+    /// "user:password" of one of the controller's users (Authenticator.AuthenticateSNMPLogPass);
+    /// the user's rights then apply.
     /// </summary>
     public class Snmp
     {
@@ -133,22 +134,13 @@ namespace ZalmeMex.SnmpLib
         }
 
         /// <summary>
-        /// Takes the communities ("user:password") from the users' table again.
+        /// Forgets the communities already checked, after the users' table changed.
         /// </summary>
         public void RefreshUsers()
         {
-            var communities = new Dictionary<string, int>();
-            for (int i = 0; i < Authenticator.CompasUsers.Count; i++)
-            {
-                var user = Authenticator.CompasUsers[i];
-                if (!string.IsNullOrEmpty(user.Username) && !string.IsNullOrEmpty(user.Password))
-                {
-                    communities[user.Username + ":" + user.Password] = i;
-                }
-            }
             lock (_usersLock)
             {
-                _communities = communities;
+                _communities = new Dictionary<string, int>();
             }
         }
 
@@ -178,7 +170,8 @@ namespace ZalmeMex.SnmpLib
             {
                 if (!_communities.TryGetValue(request.Community, out authId))
                 {
-                    authId = -1;
+                    authId = Authenticator.AuthenticateSNMPLogPass(request.Community);
+                    _communities[request.Community] = authId;
                 }
             }
             if (authId < 0)
