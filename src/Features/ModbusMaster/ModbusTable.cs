@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Time;
+using ZalmeMex.Helpers;
 using System.Text;
 
 namespace ZalmeMex.Features.ModbusMaster
