@@ -8,6 +8,7 @@ using ZalmeMex.CustLibs.Mqtt;
 using ZalmeMex.CustLibs.Mqtt.Messages;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
+using ZalmeMex.Authentication;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;

@@ -4,6 +4,7 @@ using System.Text;
 using nsoftware.IPWorksSSNMP;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
+using ZalmeMex.Authentication;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;

@@ -1,4 +1,5 @@
 using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.Authentication;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Monitoring;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZalmeMex.Authentication;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
