@@ -2,6 +2,7 @@ using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
 using ZalmeMex.TimeLib;
+using ZalmeMex.Abstractions;
 namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.CStr;
 	using ZalmeMex.EquipmentBase;
@@ -9,6 +10,7 @@ namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.Features.CanOpen.OdEntries;
 	using ZalmeMex.Features.ModbusAgent;
 	using ZalmeMex.Models;
+	using ZalmeMex.Registration;
 
 	using System;
 	using System.Collections.Generic;
