@@ -64,6 +64,16 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
+        /// The reference text of the equipment, read by the site API and the JSON export; an empty
+        /// or null result means none. By default the customer reference of the bound equipment;
+        /// proxies that keep the reference in an entry of their own override it.
+        /// </summary>
+        public virtual string DescriptionReference()
+        {
+            return (this.BindedEqu == null) ? null : this.BindedEqu.CustomerReference;
+        }
+
+        /// <summary>
         /// This function returns the short description of the equipment
         /// </summary>
         public virtual string MyShortDescription()
