@@ -47,6 +47,5 @@ namespace ZalmeMex.CustLibs.Ryu
             }
             return text.Length;
         }
-
     }
 }

@@ -205,5 +205,9 @@ namespace ZalmeMex.CStr
         public readonly static StrPtr TemperatureCompensation = StrPtr.New("Temperature Compensation");
         public readonly static StrPtr VoltageAt25DegC = StrPtr.New("Voltage At 25 Deg C");
         public readonly static StrPtr VoltageOffsetForShuntRegulation = StrPtr.New("Voltage Offset For Shunt Regulation");
+            public readonly static StrPtr DCMode = StrPtr.New("DC Mode");
+        public readonly static StrPtr DaysSinceLastTestBattery = StrPtr.New("Days Since Last Test Battery");
+        public readonly static StrPtr EnableTemperatureCompensationInEqualizeMode = StrPtr.New("Enable Temperature Compensation In Equalize Mode");
+        public readonly static StrPtr StartEqualizeMode = StrPtr.New("Start Equalize Mode");
     }
 }

@@ -1647,6 +1647,7 @@ namespace ZalmeMex.CStr
         public readonly static StrPtr DCInputGroup = StrPtr.New("DC Input Group");
         public readonly static StrPtr OutputCurrent = StrPtr.New("Output Current");
         public readonly static StrPtr OutputPower = StrPtr.New("Output Power");
+        public readonly static StrPtr Firmware = StrPtr.New("Firmware");
         #endregion
     }
 }

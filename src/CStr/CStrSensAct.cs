@@ -216,6 +216,9 @@ namespace ZalmeMex.CStr
         public readonly static StrPtr Relay3State = StrPtr.New("Relay 3 State");
         public readonly static StrPtr Relay4State = StrPtr.New("Relay 4 State");
         public readonly static StrPtr Shunt1 = StrPtr.New("Shunt 1");
+        public readonly static StrPtr Energized = StrPtr.New("Energized");
+        public readonly static StrPtr Relays = StrPtr.New("Relays");
+        public readonly static StrPtr Temperature = StrPtr.New("Temperature");
         #endregion
     }
 }

@@ -40,6 +40,16 @@ namespace ZalmeMex.Elements
 		/// </summary>
 		public ElementAlarm TheAlarm;
 
+		/// <summary>
+		/// A new event is still to be sent to the primary and the secondary server and by MQTT; each
+		/// flag is cleared once the event has gone that way.
+		/// </summary>
+		public bool MustBePostedToPrimary = true;
+		public bool MustBePostedToSecondary = true;
+		public bool MustBeSentByMqtt = true;
+		public bool MustBeSentByMqtt1 = true;
+		public bool MustBeSentByMqtt2 = true;
+
 		public string ElementName
 		{
 			get { return "event"; }
@@ -120,6 +130,14 @@ namespace ZalmeMex.Elements
 		public ElementEvent(uint anid, IStrPtr aName, IStrPtr agroup)
 			: this(anid, aName, agroup, null, SomeEnum.SeverityType.None, SomeEnum.EventType.Information)
 		{
+		}
+
+		/// <summary>
+		/// An information event; its id is 0 until the equipment it is added to gives it one.
+		/// </summary>
+		public static ElementEvent NewInformation(IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup = null, SomeEnum.SeverityType aSeverityType = SomeEnum.SeverityType.None)
+		{
+			return new ElementEvent(0, aName, agroup, asubgroup, aSeverityType, SomeEnum.EventType.Information);
 		}
 
 		/// <summary>

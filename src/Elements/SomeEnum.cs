@@ -104,6 +104,22 @@ namespace ZalmeMex.Elements {
             kVA,
             hertz,
             MB,
+            /// <summary>
+            /// Values shown without a unit: a number, a text, a boolean, a count of items.
+            /// </summary>
+            NoneNumber,
+            NoneString,
+            NoneBool,
+            NbOfItem,
+            /// <summary>
+            /// Other names of units listed above, read by older code.
+            /// </summary>
+            V = Volt,
+            Voltage = Volt,
+            A = Ampere,
+            DcAmps = Ampere,
+            Ah = AmpereHour,
+            Hertz = hertz,
         }
         /// <summary>
         /// Specifies the status of the DCM.<para/>
@@ -172,6 +188,10 @@ namespace ZalmeMex.Elements {
             /// The battery test has failed because the DCM lvd opened
             /// </summary>
             FailedLVDOpened,
+            /// <summary>
+            /// Older name of FailedCanceled: the user canceled the test.
+            /// </summary>
+            FailedCanceledUser = FailedCanceled,
         }
         /// <summary>
         /// Set Value code.

@@ -7,7 +7,7 @@ namespace ZalmeMex.Entry
 	/// <summary>
 	/// Unsigned setting that only takes values within [Min, Max].
 	/// </summary>
-	public class EntUintCf : EntUInt, IEntryW, IMinMax
+	public class EntUintCf : EntUInt, IEntryW, IEntryK, IMinMax
 	{
 		public uint Min;
 		public uint Max;
@@ -17,6 +17,23 @@ namespace ZalmeMex.Entry
 		{
 			Min = min;
 			Max = max;
+		}
+
+		public IStrPtr Key { get; set; }
+
+		/// <summary>
+		/// A setting of a device: keyed by its uid, it takes the place of an entry of the same key
+		/// in the entries of the device.
+		/// </summary>
+		public EntUintCf (IDevice dev, string uid, uint value, uint min, uint max)
+			: this(value, min, max)
+		{
+			Key = InternalStr.New (uid);
+			if (dev != null) {
+				if (dev.Entries.Contains (Key))
+					dev.Entries.Remove (Key);
+				dev.Entries.Add (this);
+			}
 		}
 
 		public object MinObj {
