@@ -19,6 +19,11 @@ namespace ZalmeMex.Elements
         public GetArgument MyGetArgument       = null;
         public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments = null;
         public bool Arguments;
+
+        /// <summary>
+        /// Offered to the Modbus slave of the equipment.
+        /// </summary>
+        public bool AccessibleFromModbus;
         public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
         public SomeEnum.ECType MyECType           = SomeEnum.ECType.Standard;
         protected string _help                   = "";
@@ -182,6 +187,14 @@ namespace ZalmeMex.Elements
             }
             else
                 return _myFunction(astring);
+        }
+
+        /// <summary>
+        /// Runs the control for a write received by Modbus, under the licence of the equipment.
+        /// </summary>
+        public SomeEnum.SetValueCode SetModbus(string value, Equipment equ)
+        {
+            return ExecuteIfLicenceIsOk(value, equ.CompasMonitoringGlobals.MyLicense);
         }
 
         public SomeEnum.SetValueCode RestGet(string subElement,

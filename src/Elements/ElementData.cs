@@ -44,6 +44,26 @@ namespace ZalmeMex.Elements
         }
 
         public SomeEnum.Unit Unit;
+
+        /// <summary>
+        /// The kind of measure, for the charts (one of <see cref="InternalDataTypes"/>); null for none.
+        /// </summary>
+        public IStrPtr DataType;
+
+        /// <summary>
+        /// How the value is given as a Modbus register.
+        /// </summary>
+        public ModbusConversion TheModbusConversion = ModbusConversion.NotSupported;
+
+        /// <summary>
+        /// Shown in the dashboard of its equipment.
+        /// </summary>
+        public bool InDashboardDefault { get; set; }
+
+        public bool InDashboard
+        {
+            get { return InDashboardDefault; }
+        }
         public SomeEnum.LicOptions RequLic;
         private bool _recordActiveDef;
 

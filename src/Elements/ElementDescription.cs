@@ -26,6 +26,16 @@ namespace ZalmeMex.Elements
         public ElementDescription.MySetDelegate Set;
 
         public SomeEnum.LicOptions RequLic;
+
+        /// <summary>
+        /// Shown in the dashboard of its equipment.
+        /// </summary>
+        public bool InDashboardDefault { get; set; }
+
+        public bool InDashboard
+        {
+            get { return InDashboardDefault; }
+        }
         protected string _help;
         
         private string _NameDef;
