@@ -6,9 +6,12 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 
 namespace ZalmeMex.EquipmentProxy
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public partial class ProxyDcSystemCar : ProxyDcSystem
     {
         #region InitTable

@@ -11,12 +11,14 @@ using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.TimeLib;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using ZalmeMex.Features.Time;
 
 namespace ZalmeMex.EquipmentProxy {
+	using CStr = ZalmeMex.Strings.CStr;
+
 	public partial class ProxyDcSystemCar : ProxyDcSystem {
 
 		private static Entry.EntryDelegates.MyGetObjectDelegate PowShareLoadTransoAssistEvaluationDelegate;
