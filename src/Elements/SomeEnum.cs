@@ -194,6 +194,14 @@ namespace ZalmeMex.Elements {
             FailedCanceledUser = FailedCanceled,
         }
         /// <summary>
+        /// How a battery test ends: when the battery gave the wanted share of its capacity, or
+        /// after the test time.
+        /// </summary>
+        public enum BatteryTestType {
+            Capacity,
+            Time
+        }
+        /// <summary>
         /// Set Value code.
         /// </summary>
         public enum SetValueCode {

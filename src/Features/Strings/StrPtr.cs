@@ -298,6 +298,12 @@ namespace ZalmeMex.Features.Strings
             }
         }
 
+        /// <summary>This text with its "{0}" slot filled with the given number.</summary>
+        public StrPtrWithParams WithParams(int param)
+        {
+            return StrPtrWithParams.New(this, param);
+        }
+
         /// <summary>If the string looks like a parametric StrPtr that already exists, the parametric version is returned.
         /// E.g. "Forcing location signal {0}" exists and str = "Forcing location signal 26MPDALINA02S80R"
         /// the parametric StrPtr is returned.
