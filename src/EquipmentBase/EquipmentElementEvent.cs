@@ -1,7 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 
-namespace ZalmeMex.EquipmentBase
+namespace ZalmeMex.Equipments
 {
 /// <summary>
 /// Pairs an event with the equipment it belongs to.
