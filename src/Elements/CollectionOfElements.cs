@@ -64,6 +64,45 @@ namespace ZalmeMex.Elements
 			get { return (List<T>)Items; }
 		}
 
+		/// <summary>
+		/// The groups of the elements, each once, in the order they first appear.
+		/// </summary>
+		public List<string> Groups {
+			get {
+				var groups = new List<string> ();
+				foreach (T t in Items) {
+					var withGroup = t as IElementNameGroupSubGroup;
+					if (withGroup != null && !groups.Contains (withGroup.Group))
+						groups.Add (withGroup.Group);
+				}
+				return groups;
+			}
+		}
+
+		/// <summary>
+		/// The elements that can be renamed and reset to their default names.
+		/// </summary>
+		public CollectionOfElements<IElementNameGroupSubGroupWithDefault> BaseNameGroupSubgroup {
+			get {
+				var elements = new CollectionOfElements<IElementNameGroupSubGroupWithDefault> ();
+				foreach (T t in Items) {
+					var withDefault = t as IElementNameGroupSubGroupWithDefault;
+					if (withDefault != null)
+						elements.Add (withDefault);
+				}
+				return elements;
+			}
+		}
+
+		/// <summary>
+		/// Removes the n elements added first (all of them when there are fewer).
+		/// </summary>
+		public void RemoveNFirst (int n)
+		{
+			for (int i = 0; i < n && Count > 0; i++)
+				RemoveAt (0);
+		}
+
 		public List<uint> ListOfKeys {
 			get {
 				var keys = new List<uint> (Count);

@@ -45,6 +45,15 @@ namespace ZalmeMex.Elements
         }
 
         private string _name;
+        /// <summary>
+        /// The name the user gives the alarm (its Name).
+        /// </summary>
+        public string CustomName
+        {
+            get { return Name; }
+            set { Name = value; }
+        }
+
         public string Name
         {
             get { return _name; }

@@ -139,6 +139,15 @@ namespace ZalmeMex.Elements
 		
 		public SomeEnum.LicOptions RequLic;
 
+		/// <summary>
+		/// The value as text; writing sets it from its text.
+		/// </summary>
+		public object ValueReadWrite
+		{
+			get { return Get(); }
+			set { Set(Convert.ToString(value, CompasStaticVars.TheCultureInfo)); }
+		}
+
 		public string Get()
 		{
 			// An attached entry takes priority over the get delegate. With neither, the value is

@@ -24,6 +24,10 @@ namespace ZalmeMex.Elements
         public string Subgroup { get { return _subgroup; } set { _subgroup = value; } }
         public UInt32 Id { get { return _id; } set { _id = value; } }
         public String Name { get { return _name; } set { _name = value; } }
+        /// <summary>
+        /// The name the user gives the element (its Name).
+        /// </summary>
+        public String CustomName { get { return Name; } set { Name = value; } }
         public String StringValue { get { return _value; } set { _value = value; } }
         /// <summary>
         /// A null Group yields a leading space, as in " name".

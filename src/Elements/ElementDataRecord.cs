@@ -105,6 +105,36 @@ namespace ZalmeMex.Elements
 
         // Reinitialize capacity of queues of the history
         // example Seconds queue capacity
+        /// <summary>
+        /// Drops the oldest samples of each queue beyond its size.
+        /// </summary>
+        public void CheckQueueSizes()
+        {
+            ReduceTo(LastSeconds, _sizeLastSeconds);
+            ReduceTo(LastMinutes, _sizeLastMinutes);
+            ReduceTo(LastHours, _sizeLastHours);
+            ReduceTo(LastDays, _sizeLastDays);
+        }
+
+        static void ReduceTo<T>(QueueSafe<T> queue, int size)
+        {
+            while (queue.Count > size)
+            {
+                queue.Dequeue();
+            }
+        }
+
+        /// <summary>
+        /// Empties the second, minute, hour and day history.
+        /// </summary>
+        public void ClearAllQueues()
+        {
+            LastSeconds.Clear();
+            LastMinutes.Clear();
+            LastHours.Clear();
+            LastDays.Clear();
+        }
+
         public void ReInitLength(int sizeSecond, int sizeMinutes, int sizeHours, int sizeDay)
         {
             // Only the stored limits change here; the queues are not rebuilt. Existing entries are

@@ -1,4 +1,6 @@
 using System;
+using System.Xml;
+using ZalmeMex.Monitoring;
 using System.Threading;
 using ZalmeMex.Features.Strings;
 
@@ -155,6 +157,26 @@ namespace ZalmeMex.Elements
 		public string NameTranslation(string lang)
 		{
 			return StrPtr.Translate(Name, lang);
+		}
+
+		/// <summary>
+		/// Writes the event as an "event" element: its id, time, severity, type and the id of its
+		/// alarm as attributes, its name as text (the form the equipment reads back).
+		/// </summary>
+		public void AddXMLText(XmlWriter xmlWriter)
+		{
+			xmlWriter.WriteStartElement("event");
+			xmlWriter.WriteAttributeString("id", Id.ToString(CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteAttributeString("datetime", Time.ToString("s", CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteAttributeString("severity_type", SomeEnum.SeverityTypeToString(TheEventSeverityType));
+			xmlWriter.WriteAttributeString("severity_level", TheEventSeverityLevel.ToString(CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteAttributeString("type", SomeEnum.EventTypeToString(EventType));
+			if (TheAlarm != null)
+			{
+				xmlWriter.WriteAttributeString("alarm_id", TheAlarm.Id.ToString(CompasStaticVars.TheCultureInfo));
+			}
+			xmlWriter.WriteString(Name);
+			xmlWriter.WriteEndElement();
 		}
 
 		public override string ToString()

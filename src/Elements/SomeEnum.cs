@@ -29,7 +29,11 @@ namespace ZalmeMex.Elements {
             Normal = 0,
             Alarms = 1,
             Absent = 2,
-            Unknown = 3
+            Unknown = 3,
+            /// <summary>
+            /// Older name of Normal.
+            /// </summary>
+            Ok = Normal
         }
 
         /// <summary>
@@ -64,7 +68,11 @@ namespace ZalmeMex.Elements {
             Warning = 1,
             Minor = 2,
             Major = 3,
-            Critical = 4
+            Critical = 4,
+            /// <summary>
+            /// Older name of None: no alarm.
+            /// </summary>
+            Normal = None
         }
 
         /// <summary>
@@ -111,6 +119,7 @@ namespace ZalmeMex.Elements {
             NoneString,
             NoneBool,
             NbOfItem,
+            plc,
             /// <summary>
             /// Other names of units listed above, read by older code.
             /// </summary>
@@ -194,6 +203,15 @@ namespace ZalmeMex.Elements {
             FailedCanceledUser = FailedCanceled,
         }
         /// <summary>
+        /// What the front panel leds show: an error, the alarms of the site only, or of every
+        /// equipment.
+        /// </summary>
+        public enum LedBehaviour {
+            Error,
+            SiteOnly,
+            Global
+        }
+        /// <summary>
         /// How a battery test ends: when the battery gave the wanted share of its capacity, or
         /// after the test time.
         /// </summary>
@@ -252,7 +270,11 @@ namespace ZalmeMex.Elements {
             /// <summary>
             /// Any other
             /// </summary>
-            Custom
+            Custom,
+            /// <summary>
+            /// Older name of Ok.
+            /// </summary>
+            NoError = Ok
         }
 
         /// <summary>
