@@ -8,7 +8,7 @@ namespace ZalmeMex.Elements
 	/// The cached copies are rebuilt after each change, so readers can walk them while the table
 	/// changes.
 	/// </summary>
-	public class CollectionOfElements<T> : KeyedCollection<uint, T> where T : IElementId
+	public partial class CollectionOfElements<T> : KeyedCollection<uint, T> where T : IElementId
 	{
 		private readonly object _lock = new object ();
 		private T[] _itemsCopy;
@@ -76,21 +76,6 @@ namespace ZalmeMex.Elements
 						groups.Add (withGroup.Group);
 				}
 				return groups;
-			}
-		}
-
-		/// <summary>
-		/// The elements that can be renamed and reset to their default names.
-		/// </summary>
-		public CollectionOfElements<IElementNameGroupSubGroupWithDefault> BaseNameGroupSubgroup {
-			get {
-				var elements = new CollectionOfElements<IElementNameGroupSubGroupWithDefault> ();
-				foreach (T t in Items) {
-					var withDefault = t as IElementNameGroupSubGroupWithDefault;
-					if (withDefault != null)
-						elements.Add (withDefault);
-				}
-				return elements;
 			}
 		}
 
