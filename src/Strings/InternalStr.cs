@@ -156,13 +156,3 @@ namespace ZalmeMex.Features.Strings
         }
 }
 
-namespace ZalmeMex.Strings
-{
-    public class StrPrtCollection : System.Collections.ObjectModel.KeyedCollection<String, StrPtr>
-    {
-        protected override string GetKeyForItem(StrPtr item)
-        {
-            return item.Str;
-        }
-    }
-}
