@@ -6,7 +6,6 @@ using ZalmeMex.Monitoring;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Log;
-using Element = ZalmeMex.Elements.Element;
 
 namespace ZalmeMex.Elements
 {
