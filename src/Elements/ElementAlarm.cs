@@ -153,10 +153,16 @@ namespace ZalmeMex.Elements
         ///   - put a reference of the configuration config of the alarm inside elementconfig
         /// </summary>
         /// <param name="equ"></param>
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ != null)
             {
+                Equip = equ;
                 // LoadFromEquConfig runs after the add, so values stored in the equipment
                 // configuration override those given to the constructor.
                 equ.TableAlarm.AddOrReplace(this);

@@ -241,10 +241,17 @@ namespace ZalmeMex.Elements
 		
 		#region Link
 
+		/// <summary>
+		/// The equipment the element was last linked with; null before.
+		/// </summary>
+		public Equipment Equip { get; private set; }
+
 		public void LinkWithEquipment(Equipment equ)
 		{
 			if(equ==null)
 				return;
+
+			Equip = equ;
 
 			//this is used to recover settings from previous execs
 			LoadFromEquConfig(equ);

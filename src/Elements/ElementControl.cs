@@ -91,9 +91,15 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ == null) return;
+            Equip = equ;
             // Registration replaces any existing entry, then the saved name and grouping, if any,
             // overwrite the defaults.
             equ.TableControl.AddOrReplace(this);

@@ -291,9 +291,15 @@ namespace ZalmeMex.Elements
         {
         }
 
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ == null) return;
+            Equip = equ;
             equ.TableData.AddOrReplace(this);
             LoadFromEquConfig(equ);
         }

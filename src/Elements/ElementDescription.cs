@@ -233,10 +233,16 @@ namespace ZalmeMex.Elements
         {
         }
 
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ != null)
             {
+                Equip = equ;
                 LoadFromEquConfig(equ);
                 equ.TableDescription.AddOrReplace(this);
             }
