@@ -620,6 +620,24 @@ namespace ZalmeMex.Elements {
             }
         }
         /// <summary>
+        /// Sets a battery test state from its text (as given by BatteryTestStateToString) or its
+        /// number; anything else is refused and leaves the state unchanged.
+        /// </summary>
+        public static SetValueCode TryToSetBattTestStateFromString(ref BatteryTestState state, string text) {
+            foreach (BatteryTestState value in Enum.GetValues(typeof(BatteryTestState))) {
+                if (BatteryTestStateToString(value) == text) {
+                    state = value;
+                    return SetValueCode.Ok;
+                }
+            }
+            int number;
+            if (int.TryParse(text, out number) && Enum.IsDefined(typeof(BatteryTestState), number)) {
+                state = (BatteryTestState)number;
+                return SetValueCode.Ok;
+            }
+            return SetValueCode.BadArgument;
+        }
+        /// <summary>
         /// <see cref="SomeEnum.SetValueCode"/> to string.
         /// </summary>
         public static string SetValueCodeToString(SetValueCode value) {
