@@ -8,7 +8,7 @@ namespace ZalmeMex.Elements
 	/// The cached copies are rebuilt after each change, so readers can walk them while the table
 	/// changes.
 	/// </summary>
-	public class CollectionOfElements<T> : KeyedCollection<uint, T> where T : IElementId
+	public partial class CollectionOfElements<T> : KeyedCollection<uint, T> where T : IElementId
 	{
 		private readonly object _lock = new object ();
 		private T[] _itemsCopy;
@@ -62,6 +62,30 @@ namespace ZalmeMex.Elements
 		/// </summary>
 		public List<T> List {
 			get { return (List<T>)Items; }
+		}
+
+		/// <summary>
+		/// The groups of the elements, each once, in the order they first appear.
+		/// </summary>
+		public List<string> Groups {
+			get {
+				var groups = new List<string> ();
+				foreach (T t in Items) {
+					var withGroup = t as IElementNameGroupSubGroup;
+					if (withGroup != null && !groups.Contains (withGroup.Group))
+						groups.Add (withGroup.Group);
+				}
+				return groups;
+			}
+		}
+
+		/// <summary>
+		/// Removes the n elements added first (all of them when there are fewer).
+		/// </summary>
+		public void RemoveNFirst (int n)
+		{
+			for (int i = 0; i < n && Count > 0; i++)
+				RemoveAt (0);
 		}
 
 		public List<uint> ListOfKeys {

@@ -13,6 +13,15 @@ namespace ZalmeMex.Elements
     /// </summary>
     public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, IElementNameGroupSubGroup, IElementId
     {
+        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+        /// <summary>
+        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// </summary>
+        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
         /// <summary>
         /// This class only stores the rule; it never invokes it.
         /// </summary>
@@ -144,10 +153,16 @@ namespace ZalmeMex.Elements
         ///   - put a reference of the configuration config of the alarm inside elementconfig
         /// </summary>
         /// <param name="equ"></param>
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ != null)
             {
+                Equip = equ;
                 // LoadFromEquConfig runs after the add, so values stored in the equipment
                 // configuration override those given to the constructor.
                 equ.TableAlarm.AddOrReplace(this);

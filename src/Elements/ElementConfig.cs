@@ -13,6 +13,15 @@ namespace ZalmeMex.Elements
 	/// </summary>
 	public class ElementConfigBase : IElementNameGroupSubGroup, IElementId
 	{
+		private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+		/// <summary>
+		/// The name, group and subgroup as translatable texts; setting one sets the text.
+		/// </summary>
+		public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+		public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+		public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
 		public uint Id { get; set; }
 		
 		public string ElementName { get { return "config"; } }
@@ -130,6 +139,15 @@ namespace ZalmeMex.Elements
 		
 		public SomeEnum.LicOptions RequLic;
 
+		/// <summary>
+		/// The value as text; writing sets it from its text.
+		/// </summary>
+		public object ValueReadWrite
+		{
+			get { return Get(); }
+			set { Set(Convert.ToString(value, CompasStaticVars.TheCultureInfo)); }
+		}
+
 		public string Get()
 		{
 			// An attached entry takes priority over the get delegate. With neither, the value is
@@ -223,10 +241,17 @@ namespace ZalmeMex.Elements
 		
 		#region Link
 
+		/// <summary>
+		/// The equipment the element was last linked with; null before.
+		/// </summary>
+		public Equipment Equip { get; private set; }
+
 		public void LinkWithEquipment(Equipment equ)
 		{
 			if(equ==null)
 				return;
+
+			Equip = equ;
 
 			//this is used to recover settings from previous execs
 			LoadFromEquConfig(equ);

@@ -19,6 +19,15 @@ namespace ZalmeMex.Elements
     /// </summary>
     public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, IEntry, IElementId, IElementNameGroupSubGroup
     {
+        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+        /// <summary>
+        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// </summary>
+        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
         public delegate string MyGetDelegate();
         public delegate SomeEnum.SetValueCode MySetDelegate(string astring);
         
@@ -26,6 +35,16 @@ namespace ZalmeMex.Elements
         public ElementDescription.MySetDelegate Set;
 
         public SomeEnum.LicOptions RequLic;
+
+        /// <summary>
+        /// Shown in the dashboard of its equipment.
+        /// </summary>
+        public bool InDashboardDefault { get; set; }
+
+        public bool InDashboard
+        {
+            get { return InDashboardDefault; }
+        }
         protected string _help;
         
         private string _NameDef;
@@ -214,10 +233,16 @@ namespace ZalmeMex.Elements
         {
         }
 
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ != null)
             {
+                Equip = equ;
                 LoadFromEquConfig(equ);
                 equ.TableDescription.AddOrReplace(this);
             }
