@@ -90,9 +90,9 @@ namespace ZalmeMex.OsPlatform.Windows.PeakCan
 
             var pcanmsg = new TPCANMsg();
             pcanmsg.ID = canmsg.Id;
-            if (canmsg.MsgType == (byte)CANMsgType.Extended)
+            if (canmsg.MsgType == CanMsg.MsgtypeExtended)
                 pcanmsg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_EXTENDED;
-            else if (canmsg.MsgType == (byte)CANMsgType.Rtr)
+            else if (canmsg.MsgType == CanMsg.MsgtypeRtr)
                 pcanmsg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_RTR;
             else
                 pcanmsg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_STANDARD;
