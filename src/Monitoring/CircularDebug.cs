@@ -26,6 +26,17 @@ namespace ZalmeMex.Monitoring
             Name = name;
         }
 
+        /// <summary>
+        /// A log kept in a store that already exists (CompasDebug's own logs): entries added here
+        /// and there end in the same array, under the same lock.
+        /// </summary>
+        public CircularDebug(string name, CircularArray<string> store)
+        {
+            Enabled = true;
+            Name = name;
+            _debugStrings = store;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ChangeSize(int newSize)
         {

@@ -27,6 +27,16 @@ namespace ZalmeMex.Monitoring
         readonly CircularArray<string> _debugXmlPost;
         readonly CompasGlobals _compasMonitoringGlobals;
 
+        /// <summary>
+        /// The same logs as the AddToList methods write, under the names the equipment proxies
+        /// and devices write them by.
+        /// </summary>
+        public readonly CircularDebug DebugStrings;
+        public readonly CircularDebug DebugStringsCan;
+        public readonly CircularDebug DebugStringsRegulation;
+        public readonly CircularDebug DebugStringsBattery;
+        public readonly CircularDebug DebugStringsExceptions;
+
         public CompasDebug(CompasGlobals compasMonitoringGlobals)
         {
             _debugStrings = new CircularArray<string>(Maxlength);
@@ -38,6 +48,11 @@ namespace ZalmeMex.Monitoring
             _debugStringsWebLogHistory = new CircularArray<string>(Maxlength);
             _debugXmlPost = new CircularArray<string>(500);
             _compasMonitoringGlobals = compasMonitoringGlobals;
+            DebugStrings = new CircularDebug("Debug", _debugStrings);
+            DebugStringsCan = new CircularDebug("CAN", _debugStringsCan);
+            DebugStringsRegulation = new CircularDebug("Regulation", _debugStringsRegulation);
+            DebugStringsBattery = new CircularDebug("Battery", _debugStringsBattery);
+            DebugStringsExceptions = new CircularDebug("Exceptions", _debugStringsExceptions);
         }
 
         #region fonctions ajouts de debugs

@@ -62,7 +62,7 @@ namespace ZalmeMex.OperatingSystem
       }
     }
 
-    public UInt32 MyIPUint()
+    public UInt32 MyIpUint()
     {
       try
       {
