@@ -116,6 +116,11 @@ namespace ZalmeMex.Monitoring
         public bool ConfigurationMustBeSaved;
 
         /// <summary>
+        /// TCP port of the Modbus slave (502 is the standard Modbus TCP port).
+        /// </summary>
+        public int ModbusPort = 502;
+
+        /// <summary>
         /// TickCount when launching the application (used to calculate threads refreshing).
         /// </summary>
         public Int32 TickLoopThreadRedreshStart = System.Environment.TickCount;               
@@ -323,6 +328,15 @@ namespace ZalmeMex.Monitoring
             }
         }
 
+
+        /// <summary>
+        /// Full path of a file or folder of the user flash folder; subPath starts with a
+        /// separator (ex: "\\firmware\\" gives FlashPath + "\\user\\firmware\\").
+        /// </summary>
+        public String GetFullPathUser(String subPath)
+        {
+            return CompasStaticVars.FlashPath + "\\user" + subPath;
+        }
 
         /// <summary>
         /// returns the configuration file path. Settles for the first configuration file in FLASH\\Factory if not present in FLASH\\user

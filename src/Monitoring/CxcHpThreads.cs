@@ -181,9 +181,9 @@ namespace ZalmeMex.Monitoring
 		{
 			try
 			{
-				// Port 502 is the standard Modbus TCP port; binding on IPAddress.Any accepts
-				// connections on every interface.
-				_tcpListenerModbusSlave = new TcpListener(IPAddress.Any, 502); // Modbus TCP/IP Port
+				// The port is CompasGlobals.ModbusPort, 502 by default (the standard Modbus TCP port);
+				// binding on IPAddress.Any accepts connections on every interface.
+				_tcpListenerModbusSlave = new TcpListener(IPAddress.Any, _compasMonitoringGlobals.ModbusPort); // Modbus TCP/IP Port
                 _compasMonitoringGlobals.TheModbusSlave = new ModbusTcpSlave(_compasMonitoringGlobals, 1, _tcpListenerModbusSlave);
                 _compasMonitoringGlobals.TheModbusSlave.Listen();
 			}
