@@ -2,7 +2,6 @@ using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
-using ZalmeMex.Features.License;
 using System.Xml;
 
 namespace ZalmeMex.Elements
@@ -21,7 +20,7 @@ namespace ZalmeMex.Elements
         public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments = null;
         public bool Arguments;
         public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
-        public SomeEnum.ECType MyECType           = SomeEnum.ECType.Undefined;
+        public SomeEnum.ECType MyECType           = SomeEnum.ECType.Standard;
         protected string _help                   = "";
 
         public string NameDef { get; set; }
@@ -295,7 +294,7 @@ namespace ZalmeMex.Elements
                 // The license attribute is written whenever asked for, including when no option is
                 // required.
                 xmlWriter.WriteStartAttribute("license");
-                xmlWriter.WriteString(CompasStaticVars.LicOptionsToString(RequLic));
+                xmlWriter.WriteString(SomeEnum.LicOptionsToString(RequLic));
                 xmlWriter.WriteEndAttribute();
             }
             xmlWriter.WriteEndElement();

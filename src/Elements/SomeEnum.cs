@@ -277,7 +277,12 @@ namespace ZalmeMex.Elements {
             Plc,
             Debug,
             Modbus,
-            UnderDev
+            UnderDev,
+            /// <summary>
+            /// Older names of Basic, read by the elements: no licence option is needed.
+            /// </summary>
+            None = Basic,
+            No = Basic
         }
         /// <summary>
         /// Type of status for an NCAC or an NCAC's child.
@@ -289,6 +294,35 @@ namespace ZalmeMex.Elements {
             Ok = 0,
             Absent,
             Removed
+        }
+
+        /// <summary>
+        /// How an energy meter is wired: single phase or three phases, with or without neutral
+        /// (N) and between lines (LL); TriphaseLLL2i measures two currents only.
+        /// </summary>
+        public enum MeterMode {
+            NoCurrentMode,
+            MonophaseLN,
+            MonophaseLL,
+            MonophaseLLN,
+            MonophaseLLLN,
+            TriphaseLLL,
+            TriphaseLLL2i,
+            TriphaseLLLN
+        }
+        /// <summary>
+        /// How a text is coded in device registers; the "r" forms are read as raw bytes, without
+        /// swapping the two bytes of each register.
+        /// </summary>
+        public enum Encoding {
+            ASCII,
+            ASCIIr,
+            UTF8,
+            UTF8r,
+            Serial_XdYdZZZ,
+            Version_XXYYT,
+            SchneiderVersionAsUShortXYTTT,
+            GalrotecTecTag
         }
 
         /// <summary>

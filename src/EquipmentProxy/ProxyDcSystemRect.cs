@@ -1,6 +1,8 @@
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
+using ZalmeMex.TimeLib;
+using ZalmeMex.Abstractions;
 namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.CStr;
 	using ZalmeMex.EquipmentBase;
@@ -8,6 +10,7 @@ namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.Features.CanOpen.OdEntries;
 	using ZalmeMex.Features.ModbusAgent;
 	using ZalmeMex.Models;
+	using ZalmeMex.Registration;
 
 	using System;
 	using System.Collections.Generic;
@@ -15,6 +18,7 @@ namespace ZalmeMex.EquipmentProxy {
 
 	using ZalmeMex.Elements;
 	using static ZalmeMex.Elements.SomeEnum;
+	using Unit = ZalmeMex.Elements.Unit;
 	using ZalmeMex.Entry; 
 	using ZalmeMex.Equipments;
 	using ZalmeMex.Features.Strings;
@@ -1024,7 +1028,7 @@ namespace ZalmeMex.EquipmentProxy {
       SetValueCode SetConfig(string value) {
         // Parses and writes in one step, accepting 0 to 100. TrySet turns the boolean result into
         // the returned code.
-        return this.ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
+        return ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
       }
     }
     #endregion
@@ -1081,7 +1085,7 @@ namespace ZalmeMex.EquipmentProxy {
       SetValueCode SetConfig(string value) {
         float capacity = 0;
         if (SomeFunctions.TryParseAndWriteFloat(value, ref capacity, this.DcSysConfiguration.BatteryCfg.Capacity.Min, this.DcSysConfiguration.BatteryCfg.Capacity.Max)) {
-          return this.ProxyEquipment.TrySet(this.MyDcSystem.SetTotalBatteryCapacityIfOnlyOne(capacity));
+          return ProxyEquipment.TrySet(this.MyDcSystem.SetTotalBatteryCapacityIfOnlyOne(capacity));
         }
         return SetValueCode.BadArgument;
       }
@@ -1222,7 +1226,7 @@ namespace ZalmeMex.EquipmentProxy {
       // Same 0–100 rule, and it writes the same field as Ec25. Both elements show and edit one
       // shared value.
       SetValueCode SetConfig(string value) {
-        return this.ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
+        return ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this.ConfMinimalNumberOfRectifiers, 0, 100));
       }
     }
     #endregion

@@ -1,16 +1,19 @@
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.CanOpen;
-using ZalmeMex.CanOpen.CanOpenFrame;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.PowerMng;
 using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Equipments
 {
     public partial class SensorsAndActuators : Equipment
     {
+        public SensorsAndActuators(uint anID, Equipment parent, uint equUid)
+            : base(parent, EquStdInfo.InfoSensorsAndActuators, anID, equUid)
+        {
+        }
+
         /// <summary>
         /// Accès typé au proxy, peut etre nécessaire de définir un proxy spécifique
         /// </summary>
