@@ -15,9 +15,17 @@ public class CompasMonitoring
     public CompasGlobals CompasMonitoringGlobals;
 
 
-    public CompasMonitoring(IOsPlatform osPlatform)
+    public CompasMonitoring(List<ZalmeMex.Features.CanBus.ICanDriverPhy> possibleCanDrivers)
     {
-        CompasMonitoringGlobals = new CompasGlobals(osPlatform.CanDriversPhy);
+        CompasMonitoringGlobals = new CompasGlobals(possibleCanDrivers);
+    }
+
+    /// <summary>
+    /// The platform gives the CAN drivers it holds.
+    /// </summary>
+    public CompasMonitoring(IOsPlatform osPlatform)
+        : this(osPlatform.CanDriversPhy)
+    {
     }
 
     /// <summary>
