@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Files
 {
@@ -12,8 +12,8 @@ namespace ZalmeMex.Features.Files
 
         public override string ToString()
         {
-            return FileMajorPart.ToString(StringMgr.TheCultureInfo) + "." + FileMinorPart.ToString(StringMgr.TheCultureInfo) + "." +
-                    FileBuildPart.ToString(StringMgr.TheCultureInfo) + "." + FilePrivatePart.ToString(StringMgr.TheCultureInfo);
+            return FileMajorPart.ToString(CompasStaticVars.TheCultureInfo) + "." + FileMinorPart.ToString(CompasStaticVars.TheCultureInfo) + "." +
+                    FileBuildPart.ToString(CompasStaticVars.TheCultureInfo) + "." + FilePrivatePart.ToString(CompasStaticVars.TheCultureInfo);
         }
     }
 }
