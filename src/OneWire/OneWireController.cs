@@ -13,6 +13,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.OneWire.DalSemi;
 using ZalmeMex.OneWire.DalSemi.Adapter;
 using ZalmeMex.OneWire.DalSemi.Utils;
