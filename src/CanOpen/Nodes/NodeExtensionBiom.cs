@@ -6,6 +6,7 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using System;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.SomeEnum.Unit;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

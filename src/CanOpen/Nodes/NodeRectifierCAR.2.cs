@@ -4,6 +4,7 @@ namespace ZalmeMex.CanOpen.Nodes
     using ZalmeMex.Elements;
     using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
     using static ZalmeMex.Elements.SomeEnum;
+    using Unit = ZalmeMex.Elements.SomeEnum.Unit;
     using ZalmeMex.Equipments;
     using ZalmeMex.Models;
     using Compas.Inventory;

@@ -8,7 +8,9 @@ using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
+using ZalmeMex.Devices.CanOpen.Gardera;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.SomeEnum.Unit;
 using System.Globalization;
 #pragma warning disable 1591
 namespace ZalmeMex.CanOpen.Nodes
@@ -382,7 +384,7 @@ namespace ZalmeMex.CanOpen.Nodes
                     if (T2SAlarmDescriptions.DicoAlarms.ContainsKey(alarmId))
                     {
                         if (toto.Length > 0) toto += ", ";
-                        toto += (T2SAlarmDescriptions.DicoAlarms[alarmId]).StringID;
+                        toto += (T2SAlarmDescriptions.DicoAlarms[alarmId]).StringId;
                     }
                 }
                 return toto;
@@ -415,7 +417,7 @@ namespace ZalmeMex.CanOpen.Nodes
         {
             // The delegate reads the SystemAlarmIdActive field each time it is evaluated, so it
             // follows the list that RefreshAlarmsLists swaps in.
-            new ElementAlarm(equ, alid, t2sAlarm.StringID, group, t2sAlarm.SeverityType,  t2sAlarm.SeverityLevel, () => SystemAlarmIdActive.Contains(t2sAlarm.AlarmIndex), t2sAlarm.Help);
+            new ElementAlarm(equ, alid, t2sAlarm.StringId, group, t2sAlarm.SeverityType,  t2sAlarm.SeverityLevel, () => SystemAlarmIdActive.Contains(t2sAlarm.AlarmIndex), t2sAlarm.Help);
 
             // Registering the id keeps the same alarm from also raising SpecificAlarm. The same id
             // can be registered by several calls without creating duplicates.

@@ -2,6 +2,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
+using ZalmeMex.Devices.CanOpen.Gardera;
 using System.Collections.Generic;
 #if CECOMPLET
 #endif
@@ -274,7 +275,7 @@ namespace ZalmeMex.CanOpen.Nodes
 							if (T2SAlarmDescriptions.DicoAlarms.ContainsKey(id))
 							{
 								if (s.Length > 0) s += ", ";
-								s += T2SAlarmDescriptions.DicoAlarms[id].StringID;
+								s += T2SAlarmDescriptions.DicoAlarms[id].StringId;
 							}
 						}
 					return s;
@@ -316,7 +317,7 @@ namespace ZalmeMex.CanOpen.Nodes
 		/// </summary>
 		public void AddT2SAlarm(uint alid, Equipment equ, T2SAlarm t2SAlarm, string group)
 		{
-			new ElementAlarm(equ, alid, t2SAlarm.StringID, group, t2SAlarm.SeverityType, t2SAlarm.SeverityLevel,
+			new ElementAlarm(equ, alid, t2SAlarm.StringId, group, t2SAlarm.SeverityType, t2SAlarm.SeverityLevel,
 				delegate()
 				{
 					return this.ActiveAlarmIds.Contains(t2SAlarm.AlarmIndex);
