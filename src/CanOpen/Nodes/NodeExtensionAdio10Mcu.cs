@@ -186,7 +186,7 @@ namespace ZalmeMex.CanOpen.Nodes
             a.LinkWithEquipment(equipment);
         }
 
-        public LinkableElements GetLinkableElementsForDcSystem(DCSystem dcSystem, uint moduleId, string group, uint startAlarmId, uint startDataId, uint startConfigId, uint startControlId)
+        public LinkableElements GetLinkableElementsForDcSystem(DcSystem dcSystem, uint moduleId, string group, uint startAlarmId, uint startDataId, uint startConfigId, uint startControlId)
         {
             var linkableElements = new LinkableElements();
 

@@ -16,7 +16,7 @@ namespace ZalmeMex.Emulation.Nodes
     public class Emulated2600W: EmulatedNode
     {
 
-        public NodeRectifierCAR MyNode;
+        public NodeRectifierCar MyNode;
 
         public int Dcload;
         public int OutputVoltage;
@@ -34,7 +34,7 @@ namespace ZalmeMex.Emulation.Nodes
             OutputVoltage = 54;
 
 
-            MyNode = new NodeRectifierCAR(CompasMonitoringGlobals, localCANOpen, DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(id));
+            MyNode = new NodeRectifierCar(CompasMonitoringGlobals, localCANOpen, DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(id));
             MyCanOpenNode = MyNode;
             MyNode.TheObjDictStdIxdefenEntry.EmulateInfo(PellaNors.RectCAR2648TN);
             
