@@ -184,7 +184,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 			   aListOfTypes.Add(   "12"            ,typeof(NodeT2S					 ) );
 			   
 			   
-			   aListOfTypes.Add(   "RectMitra"		, typeof(NodeRectifierCAR)	);
+			   aListOfTypes.Add(   "RectMitra"		, typeof(NodeRectifierCar)	);
 			   aListOfTypes.Add(   "8r8d"			, typeof(NodeExtension8R8D)	);
 			   aListOfTypes.Add(   "ShuntMux"		, typeof(NodeExtensionShuntMux)	);
 						   
