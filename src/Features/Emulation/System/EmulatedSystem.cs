@@ -1,4 +1,3 @@
-using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Emulation.System
