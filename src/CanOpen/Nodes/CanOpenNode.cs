@@ -300,6 +300,13 @@ namespace ZalmeMex.CanOpen.Nodes {
 			get { return InfoCO.NodeId; }
 		}
 		
+		/// <summary>
+		/// Bus and node id in one key: bus 2, node 5 gives 2005 (node ids stay below 1000).
+		/// </summary>
+		public uint MyNodeIdMulti {
+			get { return InfoCO.DriverId * 1000 + InfoCO.NodeId; }
+		}
+		
 		private ZalmeMex.Inventory.DeviceInfoCanOpenNode ahm;
 		
 		
