@@ -7,12 +7,12 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Entry;
 using ZalmeMex.CStr;
 
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.ModbusMaster.Sunspec;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
 
