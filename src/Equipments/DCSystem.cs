@@ -7,6 +7,7 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpDevices;
+using ZalmeMex.Features.CanOpen.OdEntries;
 
 namespace ZalmeMex.Equipments
 {
@@ -108,15 +109,15 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public override bool NotifyNewIDevice(IDevice devNew)
         {
-            if (devNew is NodeMCU)
+            if (devNew is NodeMcu)
             {
-                NodeMCU newmcu = (NodeMCU)devNew;
+                NodeMcu newmcu = (NodeMcu)devNew;
 
                 // The CAR proxy is created even when this MCU is then refused.
                 CheckProxyCar();
 
                 // An MCU that is neither in codec mode nor assigned as a slave becomes the master.
-                if ((newmcu.CodcMode.Value != (uint)NodeMCU.CodcModeSystem.SYSTEM_WITH_CODEC && !newmcu.IsAssignedAsSlave)) // will be true if NOT codc and if not new slave device
+                if ((newmcu.CodcMode.Value != (uint)NodeMcu.CodcModeSystem.SYSTEM_WITH_CODEC && !newmcu.IsAssignedAsSlave)) // will be true if NOT codc and if not new slave device
                 {
                     _proxyDCSystemCar.InitWithNodeMcu(newmcu);
                     
@@ -142,7 +143,7 @@ namespace ZalmeMex.Equipments
                 uint saId = 0;
                 // The Cordex node is stored under the id found in the system definition, not under
                 // its own node id.
-                CompasMonitoringGlobals.Devices.MySystemDefinition.GetDCConfigWithSaNodeId(ucc.MyNodeId, out saId);
+                CompasMonitoringGlobals.Devices.MySystemDefinition.GetDCConfigWithSaNodeId(ucc.MyNodeId, ref saId);
 
                 _proxyDCSystemCor.AddOrUpdateNodeUcc(saId, ucc);
 

@@ -18,6 +18,7 @@ using ZalmeMex.WebSrv.Content;
 
 namespace ZalmeMex.Equipments
 {
+    using CStr = ZalmeMex.Strings.CStr;
     public abstract partial class Equipment : IDevice
     {
         /// <summary>

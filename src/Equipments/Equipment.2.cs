@@ -1,5 +1,6 @@
 namespace ZalmeMex.Equipments
 {
+    using CStr = ZalmeMex.Strings.CStr;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -6,6 +6,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Elements.SomeEnum;
+using Unit = ZalmeMex.Elements.SomeEnum.Unit;
 namespace ZalmeMex.Equipments
 {
 	//===================================//

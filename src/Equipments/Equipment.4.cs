@@ -12,6 +12,7 @@ using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Equipments
 {
+    using CStr = ZalmeMex.Strings.CStr;
 	/// <summary>
 	/// This Class is used for every recursive level on the polling structure of any given Compas system(from the core equipment downwards).
 	/// 

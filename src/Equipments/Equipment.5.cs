@@ -23,10 +23,13 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Models;
 using ZalmeMex.Authentication;
 using ZalmeMex.WebSrv.Content;
+using Bootloader = ZalmeMex.Can.Bootloader.Bootloader;
+using AssemblyFunctions = ZalmeMex.Features.Files.AssemblyFunctions;
 
 
 namespace ZalmeMex.Equipments
 {
+    using CStr = ZalmeMex.Strings.CStr;
 	public abstract partial class Equipment : IDevice
 	{
 		public StringBuilder GetDojoTableLastEvents(int size, string lang)

@@ -7,6 +7,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpLib;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Elements.SomeEnum;
+using SnmpagentObjTypes2 = ZalmeMex.Features.Snmp.SnmpagentObjTypes2;
 
 
 namespace ZalmeMex.Equipments

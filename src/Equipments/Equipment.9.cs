@@ -40,6 +40,13 @@ namespace ZalmeMex.Equipments {
                 return _equipmentConfig;
             }
         }
+        private CollectionOfElements<ElementDescription> iu;
+        private CollectionOfElements<ElementAlarm> iv;
+        private CollectionOfElements<ElementData> iw;
+        private CollectionOfElements<ElementConfig> ix;
+        private CollectionOfElements<ElementControl> iy;
+        private string iz;
+        private string ja;
         public CollectionOfElements<ElementDescription> TableDescription 
         { 
             get { return iu;  }

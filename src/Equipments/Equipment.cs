@@ -13,6 +13,7 @@ using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Equipments
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Abstract base class of all Compas Equipment
     /// </summary>

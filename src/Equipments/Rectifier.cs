@@ -28,7 +28,7 @@ namespace ZalmeMex.Equipments
         public static Rectifier CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
         {
             // does the Rectifier already exist in the inventory
-            Rectifier anRectifier =FindEquipmentInDeviceInventory(compasGlobal, parent, Equipment.EquStdInfo.InfoRectifier, anID, equUid) as Rectifier;
+            Rectifier anRectifier =FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoRectifier, anID, equUid) as Rectifier;
             if (anRectifier == null) 
             {
                 // a Rectifier instance must exist only with a DCSystem instance as its parent
@@ -73,7 +73,7 @@ namespace ZalmeMex.Equipments
                 return true;
             }
 
-            NodeRectifierCAR nodc = devNew as NodeRectifierCAR;
+            NodeRectifierCar nodc = devNew as NodeRectifierCar;
             if (nodc != null)
             {
                 CheckProxyCar();
@@ -98,7 +98,7 @@ namespace ZalmeMex.Equipments
                 this._proxyRectifierCordex = null;
                 return true;
             }
-            NodeRectifierCAR nodc = devNew as NodeRectifierCAR;
+            NodeRectifierCar nodc = devNew as NodeRectifierCar;
             if (nodc != null)
             {
                 // Removal of a CAR node is acknowledged but leaves Present and the CAR proxy

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments
@@ -15,6 +16,11 @@ namespace ZalmeMex.Equipments
         public EnergySystem EnergySystem1;
 
         public EquipmentNodeEmulator EquNodeEmulator;
+
+        /// <summary>
+        /// Set by the ProxySiteCxc constructor, for a site monitored through a CXC.
+        /// </summary>
+        public ProxySiteCxc ProxyCXC;
 
         /// <summary>
         /// The other sites below this one, monitored through it (e.g. by SNMP), by id.

@@ -12,6 +12,8 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
+using ZalmeMex.Features.CanOpen;
+using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.Inventory
 {
@@ -512,9 +514,9 @@ namespace ZalmeMex.Inventory
 							{
 								ManageNodeExtension( node );
 							}
-							else if (node.GetType() == typeof(NodeRectifierCAR))
+							else if (node.GetType() == typeof(NodeRectifierCar))
 							{
-								ManageNode( node as NodeRectifierCAR );
+								ManageNode( node as NodeRectifierCar );
 							}
 							else if(node.GetType() == typeof(NodeRectifierCordex))
 							{
@@ -694,7 +696,7 @@ namespace ZalmeMex.Inventory
 		/// Links the rectifier to the first DC system whose CAR proxy accepts it; if none does, the
 		/// node stays unlinked.
 		/// </summary>
-		public void ManageNode(NodeRectifierCAR node)
+		public void ManageNode(NodeRectifierCar node)
 		{
 				foreach (DcSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
 				{

@@ -108,6 +108,17 @@ namespace ZalmeMex.Equipments.Parts
             }
         }
 
+        public int Count
+        {
+            get
+            {
+                lock (m_Parts)
+                {
+                    return m_Parts.Count;
+                }
+            }
+        }
+
         public List<Part> GetAll()
         {
             return PartsListCopy;

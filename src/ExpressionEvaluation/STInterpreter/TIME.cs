@@ -108,27 +108,27 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                         target = 0;
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                     case 'd':
-                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false);
+                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         // myInt is int, so a large day count overflows before the cast; e.g. 25
                         // days exceeds int range.
                         target += (uint)(myInt * 24 * 60 * 60 * 1000);
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                     case 'h':
-                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false);
+                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         target += (uint)(myInt * 60 * 60 * 1000);
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                     case 'm':
-                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false);
+                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         target += (uint)(myInt * 60 * 1000);
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                     // The '.' takes the whole seconds; the digits after it are added later as raw
                     // milliseconds at 's', so "1.5s" gives 1005, not 1500.
                     case '.':
-                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false);
+                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         target += (uint)(myInt * 1000);
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                     case 's':
-                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false);
+                        SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         target += (uint)myInt;
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                 }

@@ -45,7 +45,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
     {
       // The parsed value must fall within the full ushort range; anything else is rejected as
       // BadArgument.
-      if (SomeFunctions.TryParseAndWriteUShort(value, out Value, MinValue, MaxValue))
+      if (SomeFunctions.TryParseAndWriteUShort(value, ref Value, MinValue, MaxValue))
         return SetValueCode.Ok;
       return SetValueCode.BadArgument;
     }

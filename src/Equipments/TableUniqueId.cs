@@ -1,0 +1,21 @@
+namespace ZalmeMex.Equipments
+{
+    /// <summary>
+    /// The first arc, under an equipment's SNMP oid, of each of its values and tables. The order is
+    /// the one SNMPGetNextOid walks them in, from "1.0" (the status) on; the equipments below start
+    /// at 20 (EquStdInfo.SNMPRelOid).
+    /// </summary>
+    public enum TableUniqueId
+    {
+        EquipementStatus = 1,
+        EquipementAlarmSeverityType = 2,
+        EquipementAlarmSeverityLevel = 3,
+        EquipementTotalAlarmSeverityType = 4,
+        EquipementDescriptionTable = 5,
+        EquipementAlarmTable = 6,
+        EquipementEventTable = 7,
+        EquipementDataTable = 8,
+        EquipementConfigTable = 9,
+        EquipementControlTable = 10
+    }
+}
