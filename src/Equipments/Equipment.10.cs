@@ -546,7 +546,7 @@ namespace ZalmeMex.Equipments
 			}
 			else
 			{
-				if (MyAlarmSeverityType != SomeEnum.SeverityType.Normal)
+				if (MyAlarmSeverityType != SomeEnum.SeverityType.None)
 				{
 					Status = SomeEnum.Status.Alarms;
 				}

@@ -70,7 +70,7 @@ namespace ZalmeMex.Equipments
 
 				// Severity attributes are written only for a status other than Ok, so a reader
 				// must treat them as optional.
-				if (Status != SomeEnum.Status.Ok)
+				if (Status != SomeEnum.Status.Normal)
 				{
 					xmlWriter.WriteStartAttribute("severity_type");
 					xmlWriter.WriteString(SomeEnum.SeverityTypeToString(MyAlarmSeverityType));

@@ -85,7 +85,7 @@ namespace ZalmeMex.Equipments
 									// Any result other than the three handled falls out of the
 									// switch and ends as 2, not 12.
 									SomeEnum.SetValueCode ret=TableDescription.List[(int)(IntOidArray[4]-1)].SetIfLicenceIsOk(value,CompasMonitoringGlobals.MyLicense);
-									if(ret==SomeEnum.SetValueCode.NoError)
+									if(ret==SomeEnum.SetValueCode.Ok)
 										{
 										return 0;
 										}
@@ -107,7 +107,7 @@ namespace ZalmeMex.Equipments
 							if (TableDescription.Contains(IntOidArray[2]))
 								{
 								SomeEnum.SetValueCode ret=TableDescription[IntOidArray[2]].SetIfLicenceIsOk(value,CompasMonitoringGlobals.MyLicense);
-								if(ret==SomeEnum.SetValueCode.NoError)
+								if(ret==SomeEnum.SetValueCode.Ok)
 									{
 									return 0;
 									}
@@ -249,7 +249,7 @@ namespace ZalmeMex.Equipments
 									// equipment as owner; every failure except a missing licence
 									// is reported as 12.
 									SomeEnum.SetValueCode ret=TableConfig.List[(int)(IntOidArray[4]-1)].SetIfLicenceIsOkAndLog(value,this,CompasMonitoringGlobals.MyLicense);
-									if(ret==SomeEnum.SetValueCode.NoError)
+									if(ret==SomeEnum.SetValueCode.Ok)
 										{
 										return 0;
 										}
@@ -266,7 +266,7 @@ namespace ZalmeMex.Equipments
 							if (TableConfig.Contains(IntOidArray[2]))
 								{
 								SomeEnum.SetValueCode ret=TableConfig[IntOidArray[2]].SetIfLicenceIsOkAndLog(value,this,CompasMonitoringGlobals.MyLicense);
-								if(ret==SomeEnum.SetValueCode.NoError)
+								if(ret==SomeEnum.SetValueCode.Ok)
 									{
 									return 0;
 									}
