@@ -146,7 +146,7 @@ namespace ZalmeMex.Inventory
             AddAttribute(xmlwriter, "SubType", this.SubType);
 
             // Status is written from the live device but never read back on load.
-            AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus).Str);
+            AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus));
 
             xmlwriter.WriteEndElement();
 
@@ -284,7 +284,7 @@ namespace ZalmeMex.Inventory
             AddAttribute(xmlwriter, "Type", this.Type);
             AddAttribute(xmlwriter, "SubType", this.SubType);
 
-            AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus).Str);
+            AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus));
             
             xmlwriter.WriteEndElement();
 

@@ -12,7 +12,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
-using ZalmeMex.Features.CanOpen;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.Inventory

@@ -22,12 +22,12 @@ namespace ZalmeMex.Inventory {
             foreach (var idev in devices.Devices) {
 
 
-                foreach (var entry in idev.Entries.Values) {
+                foreach (var entry in idev.Entries) {
                     // The columns are fixed width at 10, 40 and 40 characters. PadRight never
                     // truncates, so longer values push the following columns right.
                     s.Append(idev.Info.Key.PadRight(10));
                     s.Append(entry.Key.PadRight(40));
-                    s.Append(entry.ValueString.PadRight(40));
+                    s.Append(entry.Value.ValueString.PadRight(40));
                     s.Append("\r\n");
                 }
             }
