@@ -7,7 +7,7 @@ namespace ZalmeMex.Features.SiteMgr.GenericCommands
   {
     public GcDelay() : base("DELAY", "Allow to generate a delay in sequence of set") { }
 
-    public override SomeEnum.SetValueCode Run(string args, Compas.Monitoring.CompasGlobals cg)
+    public override SomeEnum.SetValueCode Run(string args, Monitoring.CompasGlobals cg)
     {
       float parsedDelay = 0;
       // The delay is in seconds, 0 to 60; anything else is rejected. For example 1.5 sleeps 1500

@@ -6,7 +6,7 @@ namespace ZalmeMex.Features.SiteMgr.GenericCommands
   {
     public GcTest() : base("TEST", "Specific Test Command") { }
 
-    public override SomeEnum.SetValueCode Run(string args, Compas.Monitoring.CompasGlobals cg)
+    public override SomeEnum.SetValueCode Run(string args, Monitoring.CompasGlobals cg)
     {
       // Only logs the name and arguments, and always reports success.
       cg.SiteMgr.Logger.Notice("Specific Command: " + this.Name + " args: " + args);
