@@ -67,6 +67,21 @@ namespace ZalmeMex.Inventory
 			this.TypePrefix = Prefix;
 		}
 
+		/// <summary>
+		/// The information of an emulated node: a static CANopen node (no LSS) on the emulated
+		/// node's CAN driver and node id.
+		/// </summary>
+		public static DeviceInfoCanOpenNode IxdefenDefaultEmulated(ZalmeMex.Emulation.Nodes.EmulatedNode en)
+		{
+			return new DeviceInfoCanOpenNode()
+			{
+				NodeId = en.NodeID,
+				DriverId = en.CANDriverID,
+				IsLss = false,
+				Emulated = true,
+			};
+		}
+
 		public CanOpenNode GetNodeFromDeviceInfo(CompasGlobals compasGlobals)
 		{
 			// The plain node is only a step; the caller gets the full extended object built from

@@ -8,6 +8,20 @@ namespace ZalmeMex.Inventory.Physical
         public readonly ChassisInformation Info;
         public SlotCollection Slots;
 
+        /// <summary>
+        /// The chassis' number, written as "Id" in devices.xml (ChassisInformation.Index).
+        /// </summary>
+        public uint Id
+        {
+            get { return Info.Index; }
+        }
+
+        public uint ParentId
+        {
+            get { return Info.ParentId; }
+            set { Info.ParentId = value; }
+        }
+
         public Chassis(ChassisInformation info)
         {
             Info = info;
