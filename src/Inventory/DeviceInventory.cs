@@ -36,6 +36,14 @@ namespace ZalmeMex.Inventory
 		public Dictionary<uint, NodeT2S> DicoNodeT2S = new Dictionary<uint, NodeT2S>();
 		public Dictionary<uint, NodeExtension8R8D> DicoNodeAdioExtension = new Dictionary<uint, NodeExtension8R8D>();
 		public SystemDefinition MySystemDefinition;
+		/// <summary>
+		/// The DPC rectifiers seen on the CAN bus (CanExtendedMgr hands it their messages).
+		/// </summary>
+		public ZalmeMex.Dpc.DpcSystem dpcSystem;
+		/// <summary>
+		/// Set when a 1-Wire controller is found.
+		/// </summary>
+		public ZalmeMex.OneWire.OneWireController OneWireController;
 
 		public string Rs485ExtensionsConfig = "";
 		Dictionary<byte, Rs485DevConf> _listRs485Devs = new Dictionary<byte, Rs485DevConf>();
@@ -44,6 +52,7 @@ namespace ZalmeMex.Inventory
 		{
 			CompasMonitoringGlobals = compasMonitoringGlobals;
 			MySystemDefinition = new SystemDefinition(CompasMonitoringGlobals);
+			dpcSystem = new ZalmeMex.Dpc.DpcSystem(CompasMonitoringGlobals);
 		}
 		/// <summary>
 		/// Replaces an equipment with the same tag, id and parent index by equNew, and otherwise
