@@ -2,6 +2,7 @@ using System.Xml;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
+using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Features.Inventory
 {
@@ -180,7 +181,7 @@ namespace ZalmeMex.Features.Inventory
 
             if (idev != null)
             {
-                AddAttribute(xmlwriter, "status", SomeEnum.DevStatusToString(idev.DevStatus).Str);
+                AddAttribute(xmlwriter, "status", SomeEnum.DevStatusToString(idev.DevStatus));
             }
         
             if (!string.IsNullOrEmpty(Serial))

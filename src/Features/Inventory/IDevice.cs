@@ -4,8 +4,6 @@ using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Feature;
-using ConvEntString;
-using global::Compas.PublicLibs.Main;
 
 namespace ZalmeMex.Features.Inventory
 {
