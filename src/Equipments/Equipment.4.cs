@@ -12,6 +12,7 @@ using static ZalmeMex.Elements.SomeEnum;
 
 namespace ZalmeMex.Equipments
 {
+    using CStr = ZalmeMex.Strings.CStr;
 	/// <summary>
 	/// This Class is used for every recursive level on the polling structure of any given Compas system(from the core equipment downwards).
 	/// 
@@ -69,7 +70,7 @@ namespace ZalmeMex.Equipments
 
 				// Severity attributes are written only for a status other than Ok, so a reader
 				// must treat them as optional.
-				if (Status != SomeEnum.Status.Ok)
+				if (Status != SomeEnum.Status.Normal)
 				{
 					xmlWriter.WriteStartAttribute("severity_type");
 					xmlWriter.WriteString(SomeEnum.SeverityTypeToString(MyAlarmSeverityType));
