@@ -11,7 +11,6 @@ using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -5,7 +5,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

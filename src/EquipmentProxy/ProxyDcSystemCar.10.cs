@@ -1,6 +1,5 @@
 using ZalmeMex.Models;
 using ZalmeMex.Elements;
-using ZalmeMex.Strings;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Registration;

@@ -8,7 +8,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Entry;
 using ElmtStrType = ZalmeMex.Elements.ElementValueStringDescription.StringType;
 using ValStrType = ZalmeMex.IntValStrings.StringType;

@@ -4,7 +4,7 @@ using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

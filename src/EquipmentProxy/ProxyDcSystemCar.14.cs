@@ -7,7 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Helpers;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -582,7 +582,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetDcModeString()
         {
-            return SomeEnum.DCModeToString(_myDcMode).Str;
+            return SomeEnum.DCModeToString(_myDcMode);
         }
 
         // Emidc1SystemState
@@ -596,7 +596,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetPreviousDcModeString()
         {
-            return SomeEnum.DCModeToString(_myPreviousDcMode).Str;
+            return SomeEnum.DCModeToString(_myPreviousDcMode);
         }
 
         // Emidc1SystemState

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Security.AccessControl;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.CanOpen;
 
 namespace ZalmeMex.EquipmentProxy
@@ -55,7 +55,7 @@ namespace ZalmeMex.EquipmentProxy
 
        private string BatteryTestState()
         {
-            return SomeEnum.BatteryTestStateToString(_myBatteryTestState).Str;
+            return SomeEnum.BatteryTestStateToString(_myBatteryTestState);
         }
         private object BatteryTestState_Obj()
         {
@@ -117,7 +117,7 @@ namespace ZalmeMex.EquipmentProxy
 
         private string BatteryPreviousTestState()
         {
-            return SomeEnum.BatteryTestStateToString(_myPreviousBatteryTestState).Str;
+            return SomeEnum.BatteryTestStateToString(_myPreviousBatteryTestState);
         }
         private object BatteryPreviousTestState_Obj()
         {
@@ -174,7 +174,7 @@ namespace ZalmeMex.EquipmentProxy
 
         private string BatteryTestState2()
         {
-            return SomeEnum.BatteryTestStateToString(_myBatteryTestState2).Str;
+            return SomeEnum.BatteryTestStateToString(_myBatteryTestState2);
         }
         private object BatteryTestState2_Obj()
         {
@@ -189,7 +189,7 @@ namespace ZalmeMex.EquipmentProxy
 
         private string BatteryPreviousTestState2()
         {
-            return SomeEnum.BatteryTestStateToString(_myPreviousBatteryTestState2).Str;
+            return SomeEnum.BatteryTestStateToString(_myPreviousBatteryTestState2);
         }
         private object BatteryPreviousTestState2_Obj()
         {

@@ -1,4 +1,4 @@
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 using ZalmeMex.CanOpen.Nodes;
 

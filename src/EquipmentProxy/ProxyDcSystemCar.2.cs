@@ -12,7 +12,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Entry;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.TimeLib;
 using ZalmeMex.Registration;
 using static ZalmeMex.Elements.SomeEnum;

@@ -8,7 +8,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.TimeLib;
 
 namespace ZalmeMex.EquipmentProxy

@@ -4,7 +4,6 @@ using System.Text;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Elements ;
 using static ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Strings;
 using ZalmeMex.TimeLib;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;

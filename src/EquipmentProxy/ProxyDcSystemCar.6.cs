@@ -5,7 +5,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.EquipmentBase;
 
 namespace ZalmeMex.EquipmentProxy

@@ -4,7 +4,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using CS = ZalmeMex.Strings.CStr;
 using EC = ZalmeMex.Elements.ElementControl;
 using ES = ZalmeMex.Elements.SomeEnum;

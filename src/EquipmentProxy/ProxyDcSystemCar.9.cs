@@ -2,7 +2,6 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Entry;
-using ZalmeMex.Strings;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Features.Strings;
 

@@ -5,8 +5,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
-using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
+using ZalmeMex.Features.Strings;
+using static ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 
 namespace ZalmeMex.EquipmentProxy
 {

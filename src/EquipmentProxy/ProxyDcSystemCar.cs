@@ -10,7 +10,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.TimeLib;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;

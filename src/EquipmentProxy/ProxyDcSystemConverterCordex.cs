@@ -7,7 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.ExpressionEvaluation;
 
 using System.Runtime.CompilerServices;

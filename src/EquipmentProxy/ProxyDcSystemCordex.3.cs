@@ -3,7 +3,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

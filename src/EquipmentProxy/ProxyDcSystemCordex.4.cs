@@ -2,7 +2,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.WebSrv.Content.HtmlV2;
 
 namespace ZalmeMex.EquipmentProxy

@@ -13,7 +13,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.TimeLib;
 
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.CanBus;
 
 #endregion

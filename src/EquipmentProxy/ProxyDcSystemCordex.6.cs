@@ -310,7 +310,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetDcModeString()
         {
-            return SomeEnum.DCModeToString(MyDCMode).Str;
+            return SomeEnum.DCModeToString(MyDCMode);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private object GetDcModeValue()
@@ -320,7 +320,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetPreviousDcModeString()
         {
-            return SomeEnum.DCModeToString(MyPreviousDCMode).Str;
+            return SomeEnum.DCModeToString(MyPreviousDCMode);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private object GetPreviousDcModeValue()

@@ -98,7 +98,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         object GetBatteryTemperatureValue() => TheBattery.Temperature; // PR
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        string GetBatteryTestStateString() => SomeEnum.BatteryTestStateToString(_myBatteryTestState).Str;  // PP
+        string GetBatteryTestStateString() => SomeEnum.BatteryTestStateToString(_myBatteryTestState);  // PP
         /// <summary>
         /// The enum is cast to float so the numeric form has the same type as the other measured
         /// values. The text form comes from the enum's string mapping instead.
@@ -118,7 +118,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         object GetLastBatTestFinalVoltageValue() => _lastBatTestFinalVoltage; // PR
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        string GetPreviousBatteryTestStateString() => SomeEnum.BatteryTestStateToString(_myPreviousBatteryTestState).Str; // PP
+        string GetPreviousBatteryTestStateString() => SomeEnum.BatteryTestStateToString(_myPreviousBatteryTestState); // PP
         /// <summary>
         /// This is cast to float in the same way as the current test state, so both states compare
         /// numerically.

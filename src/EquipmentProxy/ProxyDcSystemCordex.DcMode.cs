@@ -2,7 +2,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

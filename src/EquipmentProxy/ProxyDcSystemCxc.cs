@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.SnmpDevices;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -3,7 +3,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.SnmpDevices;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 #endregion
 

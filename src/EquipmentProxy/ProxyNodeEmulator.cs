@@ -4,7 +4,6 @@ using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
-using ZalmeMex.Features.Emulation.Nodes;
 
 
 namespace ZalmeMex.EquipmentProxy

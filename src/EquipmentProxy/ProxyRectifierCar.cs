@@ -3,7 +3,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy {
 	using CStr = ZalmeMex.Strings.CStr;

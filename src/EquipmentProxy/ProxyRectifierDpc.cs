@@ -1,5 +1,4 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Strings;
 using ZalmeMex.Dpc;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;

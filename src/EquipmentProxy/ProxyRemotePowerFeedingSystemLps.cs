@@ -3,7 +3,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.EquipmentProxy

@@ -2,7 +2,6 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
-using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -5,7 +5,7 @@ using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.SnmpDevices;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.SiteMgr;
 
 namespace ZalmeMex.EquipmentProxy {

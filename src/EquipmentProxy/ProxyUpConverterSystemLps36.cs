@@ -8,7 +8,7 @@ using ZalmeMex.EquLinkables;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {

@@ -10,7 +10,7 @@ using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.TimeLib;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Platform;
@@ -2012,7 +2012,7 @@ namespace ZalmeMex.EquipmentProxy
 
         string GetDcModeStr()
         {
-            return SomeEnum.DCModeToString(MyDCMode).Str;
+            return SomeEnum.DCModeToString(MyDCMode);
         }
 
         object GetDcModeObj()
@@ -2022,7 +2022,7 @@ namespace ZalmeMex.EquipmentProxy
 
         string GetPreviousDcModeStr()
         {
-            return SomeEnum.DCModeToString(MyPreviousDCMode).Str;
+            return SomeEnum.DCModeToString(MyPreviousDCMode);
         }
 
         object GetPreviousDcModeObj()
