@@ -15,7 +15,6 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.TimeLib;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Equipments;
-using ZalmeMex.EquLinkables;
 using ZalmeMex.Inventory;
 using ZalmeMex.EquipmentBase;
 
@@ -381,7 +380,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 LinkableElements Lelements = this.GetDcLinkableElements(number);
                 if (Lelements != null)
-                    Lelements.UnlinkWithEquipment(false);
+                    Lelements.UnlinkWithEquipment(this.BindedEqu);
                 MyUccNodesMcus.Remove(number);
             }
 

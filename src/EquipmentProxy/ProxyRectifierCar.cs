@@ -88,7 +88,7 @@ namespace ZalmeMex.EquipmentProxy {
 				}, null, "The CAN Bus Node ID", LicInfo.Basic);
 			}
 
-			BindedEqu.DescriptionIdsToDisplayInSummary = new Compas.Equipments.ListOfIds
+			BindedEqu.DescriptionIdsToDisplayInSummary = new Equipments.ListOfIds
 				{
 					1,
 					4,
@@ -231,7 +231,7 @@ namespace ZalmeMex.EquipmentProxy {
 				}
 			}
 
-			BindedEqu.DataIdsToDisplayInSummary = new Compas.Equipments.ListOfIds
+			BindedEqu.DataIdsToDisplayInSummary = new Equipments.ListOfIds
 				{
 					1,
 					2
