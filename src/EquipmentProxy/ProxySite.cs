@@ -1,0 +1,368 @@
+using System;
+using System.Collections.Generic;
+using ZalmeMex.Can;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Equipments;
+using ZalmeMex.Elements;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Monitoring;
+
+namespace ZalmeMex.EquipmentProxy
+{
+    using CStr = ZalmeMex.Strings.CStr;
+
+    /// <summary>
+    /// The proxy of the controller's own site (Site.ProxyS): the user description of the site
+    /// (name, address, GPS position), the controller's CPU and memory use, the reboot request, the
+    /// CAN bus addressing alarm, the CAN node definition and the major/minor status LEDs.
+    /// The remote sites copy their address from it (ProxyRemoteSite.CopyPartOfAddressFromSite).
+    /// </summary>
+    public class ProxySite : ProxyEquipment
+    {
+        public Site MySite;
+        public Helpers.DescriptionUser TheDescriptionUser;
+
+        /// <summary>
+        /// Set when a configuration change only takes effect after a restart of the monitoring;
+        /// raises the alarm "Monitoring Reboot Required".
+        /// </summary>
+        public bool MustReboot;
+
+        /// <summary>
+        /// The CPU load in percent, pushed by the physical CAN channel from its driver statistics.
+        /// </summary>
+        public float CpuUsage;
+
+        public ElementAlarm EaCANBusAddressingError;
+        public ElementConfig EcNodeDefinition;
+
+        /// <summary>
+        /// Toggled on every SetLedAndStatus call: the low bit of the status blinks on top of the
+        /// severity bits.
+        /// </summary>
+        private bool _lastValueStatus = true;
+
+        private const int MemoryAverageWindowMs = 60000;
+        private readonly Queue<KeyValuePair<int, float>> _memorySamples = new Queue<KeyValuePair<int, float>>();
+
+        /// <summary>
+        /// Links both ways, so the site reaches its proxy through ProxyS.
+        /// </summary>
+        public ProxySite(Site site) : base(site)
+        {
+            TheDescriptionUser = new Helpers.DescriptionUser();
+            MySite = site;
+            MySite.ProxyS = this;
+        }
+
+        public override string MyShortDescription()
+        {
+            // The default name "Comp@s Site" is shown as an empty short description.
+            if (TheDescriptionUser.Name != "Comp@s Site") return TheDescriptionUser.Name;
+            return "";
+        }
+
+        /// <summary>
+        /// Takes one sample of the memory used by the monitoring (in units of 1000 bytes) and drops
+        /// the samples older than one minute.
+        /// </summary>
+        public override void RefreshSlow()
+        {
+            int now = Environment.TickCount;
+            lock (_memorySamples)
+            {
+                _memorySamples.Enqueue(new KeyValuePair<int, float>(now, GC.GetTotalMemory(false) / 1000f));
+                while (_memorySamples.Count > 0 && now - _memorySamples.Peek().Key > MemoryAverageWindowMs)
+                {
+                    _memorySamples.Dequeue();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The average of the memory samples of the last minute, in units of 1000 bytes; -1 while
+        /// no sample was taken.
+        /// </summary>
+        public float GetLastMinuteMemoryUsageAverage()
+        {
+            lock (_memorySamples)
+            {
+                if (_memorySamples.Count == 0)
+                {
+                    return -1f;
+                }
+
+                float sum = 0f;
+                foreach (KeyValuePair<int, float> sample in _memorySamples)
+                {
+                    sum += sample.Value;
+                }
+
+                return sum / _memorySamples.Count;
+            }
+        }
+
+        /// <summary>
+        /// Sends the alarm state of the site to the major/minor status output of the CAN channel:
+        /// bit 1 for a major or critical alarm, bit 2 for a minor one, bit 0 set on every other
+        /// call (blinking). Nothing is sent outside the controller itself (Normal mode).
+        /// </summary>
+        public void SetLedAndStatus()
+        {
+            SomeEnum.SeverityType severity = MySite.MyAlarmSeverityType;
+
+            byte val = 0;
+            if (severity == SomeEnum.SeverityType.Major || severity == SomeEnum.SeverityType.Critical)
+            {
+                val += 2;
+            }
+            else if (severity == SomeEnum.SeverityType.Minor)
+            {
+                val += 4;
+            }
+
+            if (CompasStaticVars.CompasMode == CompasMode.Normal && BindedEqu.CompasMonitoringGlobals.PhysicalCANChannels.Count > 0)
+            {
+                PhysicalCANChannel channel = BindedEqu.CompasMonitoringGlobals.PhysicalCANChannels[0];
+                if (_lastValueStatus)
+                {
+                    channel.SetMajorMinorStatus((byte)(val + 1));
+                    _lastValueStatus = false;
+                }
+                else
+                {
+                    channel.SetMajorMinorStatus(val);
+                    _lastValueStatus = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True while a node of a CAN bus answers under a node id that another node also uses.
+        /// </summary>
+        public bool DuplicateNodeAlarm()
+        {
+            foreach (LogicalCANChannel channel in BindedEqu.CompasMonitoringGlobals.CANChannels)
+            {
+                lock (channel.DicoCanOpenNode)
+                {
+                    foreach (CanOpenNode node in channel.DicoCanOpenNode.Values)
+                    {
+                        if (node.DuplicationError)
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        public override void InitTableDescription()
+        {
+            TableDescription.Clear();
+
+            new ElementDescription(BindedEqu, 2, CStr._site.SiteName, CStr._site.Site, "",
+                delegate
+                {
+                    return TheDescriptionUser.Name;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Name = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "The name of the site");
+
+            new ElementDescription(BindedEqu, 3, CStr._site.ShortDescription, CStr._site.Site, "",
+                delegate
+                {
+                    return TheDescriptionUser.ShortDescription;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.ShortDescription = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "A short description of the site");
+
+            new ElementDescription(BindedEqu, 4, CStr._site.Info, CStr._site.Site, "",
+                delegate
+                {
+                    return TheDescriptionUser.Info;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Info = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "Some more information about the site");
+
+            #region TheAddress
+
+            new ElementDescription(BindedEqu, 11, CStr._site.Street, CStr._site.Address, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheAddress.Street;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.TheAddress.Street = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "Street part of the site address");
+
+            new ElementDescription(BindedEqu, 12, CStr._site.City, CStr._site.Address, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheAddress.City;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.TheAddress.City = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "City part of the site address");
+
+            new ElementDescription(BindedEqu, 13, CStr._site.Province, CStr._site.Address, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheAddress.Province;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.TheAddress.Province = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "Province part of the site address");
+
+            new ElementDescription(BindedEqu, 14, CStr._site.PostalCode, CStr._site.Address, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheAddress.PostalCode;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.TheAddress.PostalCode = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "Postal code part of the site address");
+
+            new ElementDescription(BindedEqu, 15, CStr._site.Region, CStr._site.Address, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheAddress.Region;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.TheAddress.Region = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "Region part of the site address");
+
+            new ElementDescription(BindedEqu, 16, CStr._site.Country, CStr._site.Address, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheAddress.Country;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.TheAddress.Country = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "Country part of the site address");
+
+            #endregion
+            #region TheGpsPosition
+
+            new ElementDescription(BindedEqu, 31, CStr._site.Latitude, CStr._site.GPSPosition, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheGpsPosition.Latitude.ToString(CompasStaticVars.TheNumberFormat);
+                },
+                delegate(string value)
+                {
+                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Latitude, -90, 90));
+                },
+                "The latitude of the site", SomeEnum.LicOptions.Asset);
+
+            new ElementDescription(BindedEqu, 32, CStr._site.Longitude, CStr._site.GPSPosition, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheGpsPosition.Longitude.ToString(CompasStaticVars.TheNumberFormat);
+                },
+                delegate(string value)
+                {
+                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Longitude, -180, 180));
+                },
+                "The longitude of the site", SomeEnum.LicOptions.Asset);
+
+            new ElementDescription(BindedEqu, 33, CStr._site.Altitude, CStr._site.GPSPosition, "",
+                delegate
+                {
+                    return TheDescriptionUser.TheGpsPosition.Altitude.ToString(CompasStaticVars.TheNumberFormat);
+                },
+                delegate(string value)
+                {
+                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Altitude, -6000, 10000));
+                },
+                "The altitude of the site", SomeEnum.LicOptions.Asset);
+
+            #endregion
+        }
+
+        public override void InitTableAlarm()
+        {
+            new ElementAlarm(BindedEqu, 1, CStr._site.MonitoringRebootRequired, "Monitoring", SomeEnum.SeverityType.Minor, 0,
+                delegate
+                {
+                    return MustReboot;
+                }, "A configuration change takes effect only after a reboot of the monitoring.");
+
+            EaCANBusAddressingError = new ElementAlarm(BindedEqu, 2, CStr._site.CANBusAddressingError, CStr._site.CANBus, SomeEnum.SeverityType.Major, 0,
+                DuplicateNodeAlarm, "Two nodes of a CAN bus use the same node id.");
+        }
+
+        public override void InitTableData()
+        {
+            new ElementData(BindedEqu, 1, CStr._site.MonitoringMemoryUsed, "Monitoring", "", SomeEnum.Unit.kiloOctet,
+                delegate
+                {
+                    return (GC.GetTotalMemory(false) / 1000f).ToString("F0", CompasStaticVars.TheNumberFormat);
+                },
+                delegate
+                {
+                    return GC.GetTotalMemory(false) / 1000f;
+                }, RecordMode.DisabledByDefault, "The memory used by the monitoring, in units of 1000 bytes.");
+
+            new ElementData(BindedEqu, 2, CStr._site.CpuPercentageUsage, "Monitoring", "", SomeEnum.Unit.Percent,
+                delegate
+                {
+                    return CpuUsage.ToString("F1", CompasStaticVars.TheNumberFormat);
+                },
+                delegate
+                {
+                    return CpuUsage;
+                }, RecordMode.DisabledByDefault, "The CPU load of the controller, in percent.");
+        }
+
+        public override void InitTableConfig()
+        {
+            // The definition is kept by the device inventory (SystemDefinition), which binds the
+            // nodes it names to their equipment when they are found.
+            EcNodeDefinition = new ElementConfig(BindedEqu, 93, "CAN Open System Definition", "Inventory", CStr._site.CANBus, SomeEnum.Unit.None,
+                delegate
+                {
+                    return BindedEqu.CompasMonitoringGlobals.Devices.MySystemDefinition.GetConfig();
+                },
+                delegate(string value)
+                {
+                    return BindedEqu.CompasMonitoringGlobals.Devices.MySystemDefinition.LoadFromString(value)
+                        ? SomeEnum.SetValueCode.Ok
+                        : SomeEnum.SetValueCode.BadArgument;
+                },
+                "Used to define new systems with or without ADIO. Example: dc3(30-100) or es1_dc1(es1_inv1,111). A reboot is required after change of value.", "");
+        }
+    }
+}
