@@ -376,7 +376,7 @@ namespace ZalmeMex.EquipmentProxy {
 		}
 		public ProxyDcSystemCar ProxyDcCar {
 			get {
-				return this.Rect.MyDcSystem.ProxyDCSystemCar;
+				return this.Rect.MyDCSystem.ProxyDCSystemCar;
 			}
 		}
 
