@@ -356,7 +356,7 @@ namespace ZalmeMex.EquipmentProxy
                 // The new mode is stored only after the exit handling above, because that handling
                 // tests the old mode.
                 _myDcMode = newMcuMode;
-                MyDcSystem.AddEvent(new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, _myDcMode.DCModeToString()), CStr.Gen.System, null, SeverityType.None, EventType.Information));
+                MyDcSystem.AddEvent(new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, SomeEnum.DCModeToString(_myDcMode)), CStr.Gen.System, null, SeverityType.None, EventType.Information));
             }
 
             if (ProxyOptions.McuSupportNiMh && (MyNodeMcuMaster != null) && (MyNodeMcuMaster.NiMhOD != null)) // A lil' bit tricky with the AlphaBcol_MinidriverIsUsed compiler switch
