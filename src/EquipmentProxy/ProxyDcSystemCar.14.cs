@@ -564,7 +564,7 @@ namespace ZalmeMex.EquipmentProxy
                     CmdSaveConfig();
                     // Flags the controller for reboot so the new software ID takes effect after
                     // restart.
-                    CompasMonitoringGlobals.ControllerHelper.MustReboot = true;
+                    CompasMonitoringGlobals.Site.ProxyS.MustReboot = true;
                     return SomeEnum.SetValueCode.CommandExecuted;
                 }
                 return SomeEnum.SetValueCode.BadArgument;
