@@ -179,7 +179,7 @@ namespace ZalmeMex.EquipmentProxy {
                                 BitConverter.GetBytes(MyDcSystem.FirstRectNodeId)[0],
                                 BitConverter.GetBytes(MyDcSystem.LastRectNodeId)[0]
                                 };
-                CompasMonitoringGlobals.CANChannel.CanOpenBus0.AddToPrioritySendMessageQueue(1152u, (short)(vecBytes.Length), vecBytes);
+                CompasMonitoringGlobals.CANChannels[0].CANOpenChannels[0].AddToPrioritySendMessageQueue(1152u, (byte)(vecBytes.Length), vecBytes);
             }
 
         }

@@ -619,7 +619,7 @@ namespace ZalmeMex.EquipmentProxy
             byte[] pdoData = new byte[8]; // last PDO of Cordex.
             pdoData[0] = 0x3F; // ClearLocateCMD
             pdoData[1] = 1;
-            CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, pdoData, CANChannelMask.CANChannel0);
+            CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(pdoData, CANChannelMask.CANChannel0);
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -810,7 +810,7 @@ namespace ZalmeMex.EquipmentProxy
             // The float is cast straight to a byte, so any fractional part is dropped. For
             // example, 37.9 is sent as 37.
             pdo[1] =  (byte)(value); // from 0 to 100%
-            CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, pdo, CANChannelMask.CANChannel0);
+            CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(pdo, CANChannelMask.CANChannel0);
             // The broadcast byte is logged as signed, so byte values from 128 to 255 appear
             // negative in the debug string.
             string X = "VOLTAGE_REF - Target: "+value.ToString("F2")+" - Error:"+value.ToString("F2")+" - Broadcast "+((sbyte)pdo[1]).ToString(CompasStaticVars.TheCultureInfo);
@@ -822,7 +822,7 @@ namespace ZalmeMex.EquipmentProxy
 		{
             byte[] pdoData = new byte[8]; // last PDO of Cordex.
             pdoData[0] = 0x49; // captcurrrentCMD
-            CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, pdoData, CANChannelMask.CANChannel0);
+            CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(pdoData, CANChannelMask.CANChannel0);
             foreach (Converter conv in DicoOfConverters.Values)
                 {
                 // Valid is cleared before AskRefresh so a stale value cannot be counted while the
@@ -887,7 +887,7 @@ namespace ZalmeMex.EquipmentProxy
             // The cast goes through uint before byte, which truncates the fraction and then keeps
             // the low 8 bits. For example, 37.8 is sent as 37.
             pdoData[1] = (byte)(uint)(newCurrent); // from 0 to 100%
-            CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, pdoData, CANChannelMask.CANChannel0);
+            CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(pdoData, CANChannelMask.CANChannel0);
             string X;
             X = "REQUESTING CURRENT UPDATE FINISHED - SENT NEW RATIO : " + pdoData[1].ToString(CompasStaticVars.TheCultureInfo) + " - SUM IS " + newCurrent.ToString("F2");
             CompasMonitoringGlobals.Debug.DebugStringsRegulation.AddString(X);

@@ -45,7 +45,7 @@ namespace ZalmeMex.EquipmentProxy
 			d[0] = 0x3F;
 			d[1] = 1;
 
-            CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, d, GetCanBusId);
+            CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(d, GetCanBusId);
 		}
 
 		/// <summary>
@@ -257,7 +257,7 @@ namespace ZalmeMex.EquipmentProxy
 				// broadcasts. This halves the voltage command rate.
 				if (counterRegulVbus % 2 == 0)
 				{
-                    CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, d, GetCanBusId);
+                    CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(d, GetCanBusId);
 					msg = "VOLTAGE_REF - Target: " + target.ToString("F2") + " - Error:" + diff.ToString("F2") + " - Broadcast " + ((sbyte)d[1]).ToString(CompasStaticVars.TheCultureInfo);
 					DebugMsg(msg);
 				}
@@ -280,7 +280,7 @@ namespace ZalmeMex.EquipmentProxy
 				{
 					d = new byte[8];
 					d[0] = 0x40;
-                    CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, d, GetCanBusId);
+                    CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(d, GetCanBusId);
 					foreach (var rectifier in DicoOfRectifiers.Values)
 					{
 						rectifier.ProxyRectifierCordex.MyCANRectifier.OdCapturedCurrentOutputRatio.Valid = false;
@@ -352,7 +352,7 @@ namespace ZalmeMex.EquipmentProxy
 							d[0] = 3;
 							// The cast truncates, so an average of 46.7 is sent as 46.
 							d[1] = (byte)avg;
-                            CompasMonitoringGlobals.CANChannel.RpdoSendBroacast(3, d, GetCanBusId);
+                            CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(d, GetCanBusId);
 							msg = "REQUESTING CURRENT UPDATE FINISHED - SENT NEW RATIO : " + d[1].ToString(CompasStaticVars.TheCultureInfo) + " - SUM IS " + sum.ToString("F2");
 							DebugMsg(msg);
 						}
