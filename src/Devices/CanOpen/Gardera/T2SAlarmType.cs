@@ -12,8 +12,6 @@ using ZalmeMex.Features.IoMgr;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Products;
-using ConvEntCfk;
 using Object = System.Object;
 
 namespace ZalmeMex.Devices.CanOpen.Gardera

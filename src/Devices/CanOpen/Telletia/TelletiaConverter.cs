@@ -9,8 +9,6 @@ using ZalmeMex.Features.IoMgr;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Products;
-using ConvEntCfk;
 
 namespace ZalmeMex.Devices.CanOpen.Telletia
 {
