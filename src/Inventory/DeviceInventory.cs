@@ -8,10 +8,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Inventory.Physical;
-using ZalmeMex.LogEmulationRecord;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.CanOpen.Profiles;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
 
@@ -28,8 +26,8 @@ namespace ZalmeMex.Inventory
 		public Dictionary<uint, CanOpenNode> DicoCanOpenNode = new Dictionary<uint, CanOpenNode>();
 		public Dictionary<uint, Equipment> DicoEquipments = new Dictionary<uint, Equipment>();
 		public ZalmeMex.Inventory.Physical.ChassisCollection m_ChassisCollection = new ChassisCollection();
-		public Dictionary<uint, NodeMCU> DicoNodeMCU = new Dictionary<uint, NodeMCU>();
-		public Dictionary<uint, NodeLVD> DicoNodeLVDs = new Dictionary<uint, NodeLVD>();
+		public Dictionary<uint, NodeMcu> DicoNodeMCU = new Dictionary<uint, NodeMcu>();
+		public Dictionary<uint, NodeLvd> DicoNodeLVDs = new Dictionary<uint, NodeLvd>();
 		public Dictionary<uint, SnmpDevice> DicoSnmpDevice = new Dictionary<uint, SnmpDevice>();
 		public Dictionary<uint, Rs485ModbusDevice> DicoRs485ModbusDevice = new Dictionary<uint, Rs485ModbusDevice>();
 		public Dictionary<uint, NodeCentral> DicoNodeCentral = new Dictionary<uint, NodeCentral>();
@@ -249,7 +247,7 @@ namespace ZalmeMex.Inventory
 
 
 					// Dernier passage, on lit DeviceInfoPart
-					var partFactory = new PartFactory(CompasMonitoringGlobals);
+					var partFactory = new PartFactory(CompasMonitoringGlobals, CompasMonitoringGlobals.Parts);
 			    tableReader = XmlReader.Create(file, xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoPart.Prefix))
           {
@@ -526,9 +524,9 @@ namespace ZalmeMex.Inventory
 							{
 								ManageNode(node as NodeConverterCordex);
 							}
-							else if(node.GetType() == typeof(NodeMCU))
+							else if(node.GetType() == typeof(NodeMcu))
 							{
-								ManageNode(node as NodeMCU);
+								ManageNode(node as NodeMcu);
 							}
 							else if(node.GetType() == typeof(NodeCentral))
 							{
@@ -645,7 +643,7 @@ namespace ZalmeMex.Inventory
 										//qui ne sont pas deja reconnus
 										if ((site.EnergySystem1 != null) && (site.EnergySystem1.DicoDCSystems.Count == 0))
 										{
-											DCSystem dcSyst = DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, site.EnergySystem1, 1, 0);
+											DcSystem dcSyst = DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, site.EnergySystem1, 1, 0);
 
 											if (dcSyst.Proxy == null)
 											{
@@ -698,7 +696,7 @@ namespace ZalmeMex.Inventory
 		/// </summary>
 		public void ManageNode(NodeRectifierCAR node)
 		{
-				foreach (DCSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
+				foreach (DcSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
 				{
 					if ((dcSys.ProxyDCSystemCar != null) && (dcSys.ProxyDCSystemCar.AddNodeRectifierIfMatch(node)))
 						return;
@@ -709,10 +707,10 @@ namespace ZalmeMex.Inventory
 			// Création du DCSystem si besoin
 				if (CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Count == 0)
 				{
-					DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, 1, 0);
+					DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, 1, 0);
 				}
 
-				foreach (DCSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
+				foreach (DcSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
 				{
 					// Si aucun variflex n'est lié à ce DCSystem, on teste les connectivités Canopen
 					if (dcSys.ProxyDCSystemCor == null && dcSys.ProxyDCSystemCar == null)
@@ -768,23 +766,23 @@ namespace ZalmeMex.Inventory
 		/// The DC system number is the MCU node id minus 100. Example: node 101 becomes master of
 		/// DC system 1. A slave joins the DC system of the MCU whose node id is one lower.
 		/// </summary>
-		public void ManageNode(NodeMCU nodeMCU)
+		public void ManageNode(NodeMcu nodeMCU)
 		{
 			// Gestion des systemes DC
 			uint defaultIdSys = nodeMCU.MyNodeId - 100;
 
 			if (nodeMCU.CanBeAssignedAsMaster())
 			{
-				DCSystem defaultDCSys = DCSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, defaultIdSys, 0);
+				DcSystem defaultDCSys = DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, defaultIdSys, 0);
 				defaultDCSys.NotifyNewIDevice(nodeMCU);
 			}
 			else if (nodeMCU.CanBeAssignedAsSlave())
 			{
-				foreach (NodeMCU mcu in DicoNodeMCU.Values)
+				foreach (NodeMcu mcu in DicoNodeMCU.Values)
 				{
 					if (mcu.MyNodeId == nodeMCU.MyNodeId - 1)
 					{
-						DCSystem dcSys = mcu.EquipmentSimpleLink as DCSystem;
+						DcSystem dcSys = mcu.EquipmentSimpleLink as DcSystem;
 						if (dcSys != null)
 						{
 							if (dcSys.NotifyNewIDevice(nodeMCU))

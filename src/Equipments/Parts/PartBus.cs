@@ -1,6 +1,6 @@
 using ZalmeMex.Inventory;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 
@@ -8,6 +8,15 @@ namespace ZalmeMex.Equipments.Parts
 {
     public class PartBus : Part
     {
+        public PartBus(Monitoring.CompasGlobals globals, uint uniquePartId) : base(globals, PartInformation.InfoBus, uniquePartId)
+        {
+        }
+
+        public PartBus(Monitoring.CompasGlobals globals, Inventory.DeviceInfoPart deviceInfo) : base(globals, PartInformation.InfoBus, deviceInfo.Index)
+        {
+            Info = deviceInfo;
+        }
+
         public const uint MaxElementCount = 10;
 
         /// <summary>
