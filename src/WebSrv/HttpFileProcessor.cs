@@ -12,6 +12,8 @@ using ZalmeMex.Equipments;
 
 namespace ZalmeMex.WebSrv
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// Process the HTTP requests and respond to HTTP requests
     /// </summary>

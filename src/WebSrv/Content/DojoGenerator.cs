@@ -10,6 +10,8 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.WebSrv.Content
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// Generates the HTML of the Dojo pages of the equipments (Equipment.AppendHtmlDojo and the
     /// AppendHtmlMy...Dojo views): the element tables, the file boxes and the buttons they hold.

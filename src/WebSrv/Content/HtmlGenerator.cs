@@ -15,6 +15,8 @@ using ZalmeMex.Features.Files;
 
 
 namespace ZalmeMex.WebSrv.Content {
+		using CStr = ZalmeMex.Strings.CStr;
+
 		//a helperclass which is used to generate all the HTML for displaying and managing the monitoring state
 		public partial class HtmlGenerator {
 			readonly CompasGlobals _compasMonitoringGlobals;

@@ -6,6 +6,8 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.WebSrv.Content
 {
+	using CStr = ZalmeMex.Strings.CStr;
+
 	public partial class HtmlGenerator
 	{
 		

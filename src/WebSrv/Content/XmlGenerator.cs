@@ -16,6 +16,8 @@ using System.Threading;
 
 namespace ZalmeMex.WebSrv.Content
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// Builds the XML documents served by the web server and handles saving configuration, events
     /// and records to flash.
