@@ -1,6 +1,5 @@
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.CanOpen;
-using ZalmeMex.CanOpen.CanOpenFrame;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
 
@@ -12,6 +11,11 @@ namespace ZalmeMex.Equipments
     /// </summary>
     public partial class UpConverterSystem : Equipment
     {
+        public UpConverterSystem(RemotePowerFeedingSystem remotePowerFeedingSystem, uint anID, uint equUid)
+            : base(remotePowerFeedingSystem, EquStdInfo.InfoUpConverterSystem, anID, equUid)
+        {
+        }
+
         /// <summary>
         /// Attention les rectifieurs peuvent être dans des systèmes groupés
         /// Ici on ne mémorise que le système dans lequel sont branchés les rectifieurs groupés en direct
