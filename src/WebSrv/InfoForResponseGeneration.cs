@@ -22,6 +22,22 @@ namespace ZalmeMex.WebSrv
             }
         }
 
+        /// <summary>
+        /// The page mode asked by ?mode= (config, rename ...), or "" (as RequestInfo.Mode of the Features version).
+        /// </summary>
+        public string Mode
+        {
+            get { return Hash.Contains("mode") ? Hash["mode"].ToString() : ""; }
+        }
+
+        /// <summary>
+        /// True when ?help=true is asked (as RequestInfo.Help of the Features version).
+        /// </summary>
+        public bool Help
+        {
+            get { return Hash.Contains("help") && Hash["help"].ToString() == "true"; }
+        }
+
         public string AskedFile;
         public string AskedFileWithPath;
         int _authID;

@@ -3,34 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ZalmeMex.Strings;
-using ZalmeMex.WebSrv.Request;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.WebSrv.Content.HtmlV2;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Elements.Names;
 using ZalmeMex.Equipments;
-using ZalmeMex.Equipments.Features;
-using ZalmeMex.Equipments.Names;
-using ZalmeMex.Links;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.Abstract;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Elements.ElementTypes;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Reporting.Reporting;
-using ZalmeMex.WebSrv.Content.HtmlV2.EquCompIndex;
-using ZalmeMex.ClassesToSort.Helpers;
-using ZalmeMex.Apps.MiscApps;
-using ZalmeMex.Reporting.ReportingLink;
-using ZalmeMex.Reporting.Reporting.Config;
 using ZalmeMex.Helpers;
-using ZalmeMex.Conversions;
-using ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
-using ZalmeMex.Permissions;
-using ZalmeMex.Sessions;
-using ZalmeMex.ClassesToSort.Session;
-using ZalmeMex.I18N.Impact;
-using ZalmeMex.ClassesToSort.Tools.Kml;
-using ZalmeMex.Equipments.Features.AppFeature.Exlmple;
+using static ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2
 {
@@ -252,8 +233,8 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 + style
                 + " href=\"index.html?page=site&amp;equPath="
                 + System.Net.WebUtility.HtmlEncode(path) + "&lang=" + System.Net.WebUtility.HtmlEncode(lang) + "\">"
-                + System.Net.WebUtility.HtmlEncode(equ.StdInfo.DisplayName.Translate(lang))
-                + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + ZalmeMex.Monitoring.Helpers.EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
+                + System.Net.WebUtility.HtmlEncode(ZalmeMex.Strings.StrPtr.Translate(equ.StdInfo.DisplayName, lang))
+                + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
             return ret;
         }
 
@@ -277,7 +258,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetBtnForEvent(EquipmentElementEvent ee, string lang)
+        public static string GetBtnForEvent(ZalmeMex.EquipmentBase.EquipmentElementEvent ee, string lang)
         {
             string style = "";
             var equ = ee.Equipment;
@@ -309,7 +290,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     return "btn-warning";
                 case ZalmeMex.Elements.SomeEnum.SeverityType.Warning:
                     return "btn-info";
-                case ZalmeMex.Elements.SomeEnum.SeverityType.Normal:
+                case ZalmeMex.Elements.SomeEnum.SeverityType.None:
                 default:
                     return "btn-primary";
             }
