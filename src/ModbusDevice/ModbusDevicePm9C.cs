@@ -1,5 +1,6 @@
 using System;
 using ZalmeMex.Elements;
+using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.ModbusDevice
@@ -72,6 +73,11 @@ namespace ZalmeMex.ModbusDevice
 		private ElementData _edActiveEnergyPartialCounter;
 
 		private ushort _resetCmdToSend;
+
+		public ModbusDevicePm9C(DeviceInfoRs485 deviceInfo, CompasGlobals compasMonitoringGlobals)
+			: base(deviceInfo, compasMonitoringGlobals)
+		{
+		}
 
 		public override void CreateTables(uint idOffset)
 		{

@@ -1,5 +1,6 @@
 using System;
 using ZalmeMex.Elements;
+using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.ModbusDevice
@@ -56,6 +57,11 @@ namespace ZalmeMex.ModbusDevice
 		private ElementData _edEAP1I;
 		private ElementData _edEAP2I;
 		private ElementData _edEAP3I;
+
+		public ModbusDeviceIem3150(DeviceInfoRs485 deviceInfo, CompasGlobals compasMonitoringGlobals)
+			: base(deviceInfo, compasMonitoringGlobals)
+		{
+		}
 
 
 		// ---------- CreateTables -----------------------------------------

@@ -56,7 +56,7 @@ namespace ZalmeMex.SnmpDevices
                 {
                     int i = 0;
                     // A value that does not parse as an integer also reads as 0.
-                    if (ZalmeMex.Elements.SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref i))
+                    if (ZalmeMex.Elements.SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref i, true, int.MinValue, int.MaxValue))
                     {
                         float ret = 0;
 

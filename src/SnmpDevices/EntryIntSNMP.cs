@@ -47,7 +47,7 @@ namespace ZalmeMex.SnmpDevices
             get
             {
                 int value = 0;
-                if (!string.IsNullOrEmpty(ObjSNMP.Value) && SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref value) && GetSetIntDelegate.GetDelegate != null)
+                if (!string.IsNullOrEmpty(ObjSNMP.Value) && SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref value, true, int.MinValue, int.MaxValue) && GetSetIntDelegate.GetDelegate != null)
                 {
                     return GetSetIntDelegate.GetDelegate(value);
                 }

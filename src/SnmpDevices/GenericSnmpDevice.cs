@@ -11,7 +11,7 @@ namespace ZalmeMex.SnmpDevices
     /// </summary>
     public class GenericSnmpDevice : SnmpDevice
     {
-        public GenericSnmpDevice(CompasGlobals compasMonitoringGlobals, DeviceInfoSnmp devInfoSnmp)
+        public GenericSnmpDevice(CompasGlobals compasMonitoringGlobals, DeviceInfoSNMP devInfoSnmp)
             : base(compasMonitoringGlobals, devInfoSnmp)
         {
 

@@ -19,7 +19,7 @@ namespace ZalmeMex.Telnet
                 // following columns right on that line.
                 theCon.Writer.WriteLine(
                     desc.Id.ToString(CompasStaticVars.TheCultureInfo).PadRight(4) + 
-                    desc.NamePtr.Str.PadRight(35) + 
+                    desc.Name.PadRight(35) + 
                     desc.GetIfLicenceIsOk(equ.CompasMonitoringGlobals.MyLicense).PadRight(35)
                     );
             }
@@ -43,7 +43,7 @@ namespace ZalmeMex.Telnet
                 // characters.
                 theCon.Writer.WriteLine(
                     alarm.Id.ToString(CompasStaticVars.TheCultureInfo).PadRight(4) + 
-                    alarm.NamePtr.Str.PadRight(35) + 
+                    alarm.Name.PadRight(35) + 
                     alarm.SeverityType.ToString().PadRight(7) + 
                     alarm.IsOn.ToString(CompasStaticVars.TheCultureInfo).PadRight(5)
                     );
@@ -57,7 +57,7 @@ namespace ZalmeMex.Telnet
             foreach (var data in equ.TableData) {
                 theCon.Writer.WriteLine(
                     data.Id.ToString(CompasStaticVars.TheCultureInfo).PadRight(4) + 
-                    data.NamePtr.Str.PadRight(40) +
+                    data.Name.PadRight(40) +
                     data.GetIfLicenceIsOk(equ.CompasMonitoringGlobals.MyLicense).PadRight(10)
                     );
             }
@@ -71,7 +71,7 @@ namespace ZalmeMex.Telnet
                 // Configuration and control rows share the same 4/40/35 layout.
                 theCon.Writer.WriteLine(
                     config.Id.ToString(CompasStaticVars.TheCultureInfo).PadRight(4) + 
-                    config.NamePtr.Str.PadRight(40) +
+                    config.Name.PadRight(40) +
                     config.Get().PadRight(35)
                     );
             }
@@ -84,7 +84,7 @@ namespace ZalmeMex.Telnet
             foreach (var control in equ.TableControl) {
                 theCon.Writer.WriteLine(
                     control.Id.ToString(CompasStaticVars.TheCultureInfo).PadRight(4) + 
-                    control.NamePtr.Str.PadRight(40) +
+                    control.Name.PadRight(40) +
                     control.Get().PadRight(35)
                     );
             }
@@ -99,8 +99,8 @@ namespace ZalmeMex.Telnet
             foreach (var ev in equ.TableEvent) {
                 theCon.Writer.WriteLine(
                     ev.Time.ToString("s", CompasStaticVars.TheCultureInfo).PadRight(15) + 
-                    SomeEnum.SeverityTypeToString(ev.TheEventSeverityType).Str.PadRight(10) +
-                    ev.NamePtr.Str.PadRight(45)
+                    SomeEnum.SeverityTypeToString(ev.TheEventSeverityType).PadRight(10) +
+                    ev.Name.PadRight(45)
                     );
             }
         }
