@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 using nsoftware.IPWorksSSNMP;
 
 namespace ZalmeMex.Features.Ethernet.DevSnmp
@@ -65,7 +66,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
 
             try
             {
-                tickStartRequest = TimeMgr.CachedTickCount;
+                tickStartRequest = CompasStaticVars.CachedTickCount;
 
                 _snmpmgr1.SendGetRequest();
 
@@ -85,7 +86,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             {
                 if (log != null)
                     log.Exception(e);
-                if (PlatformMgr.CompasMode == CompasMode.Pc)
+                if (CompasStaticVars.CompasMode == CompasMode.Pc)
                     Console.WriteLine(e);
             }
             return result;
@@ -97,12 +98,12 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             // instead.
             if (_snmpmgr1.Objects.Count > 0)
             {
-                if (PlatformMgr.CompasMode == CompasMode.Pc)
-                    Console.WriteLine(@"updated " + _snmpmgr1.Objects.Count + @"objects in {0} ms", TimeMgr.TimeMsSinceTick(tickStartRequest));
+                if (CompasStaticVars.CompasMode == CompasMode.Pc)
+                    Console.WriteLine(@"updated " + _snmpmgr1.Objects.Count + @"objects in {0} ms", CompasStaticVars.CachedTickCount - tickStartRequest);
             }
             else
             {
-                if (PlatformMgr.CompasMode == CompasMode.Pc)
+                if (CompasStaticVars.CompasMode == CompasMode.Pc)
                     Console.WriteLine(e.ErrorDescription);
             }
             // Set after the response is handled so the waiting request can go on to read the
