@@ -3,6 +3,7 @@ using System.IO.Ports;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
+using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 using CompasGlobals = ZalmeMex.Monitoring.CompasGlobals;
 
@@ -55,7 +56,7 @@ namespace ZalmeMex.Serial
         private void InitPort()
         {
             // Gate entry mode uses COM2; every other mode uses COM6.
-            _comName = CompasStaticVars.CompasMode == CompasStaticVars.CompasModeEnum.GateEntry
+            _comName = CompasStaticVars.CompasMode == CompasMode.GateEntry
                            ? "COM2"
                            : "COM6";
 
