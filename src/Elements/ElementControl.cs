@@ -8,6 +8,15 @@ namespace ZalmeMex.Elements
 {
     public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault
     {
+        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+        /// <summary>
+        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// </summary>
+        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
         public delegate SomeEnum.SetValueCode AFunction( string value );
 
         public delegate string GetArgument();
@@ -19,6 +28,11 @@ namespace ZalmeMex.Elements
         public GetArgument MyGetArgument       = null;
         public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments = null;
         public bool Arguments;
+
+        /// <summary>
+        /// Offered to the Modbus slave of the equipment.
+        /// </summary>
+        public bool AccessibleFromModbus;
         public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
         public SomeEnum.ECType MyECType           = SomeEnum.ECType.Standard;
         protected string _help                   = "";
@@ -77,9 +91,15 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ == null) return;
+            Equip = equ;
             // Registration replaces any existing entry, then the saved name and grouping, if any,
             // overwrite the defaults.
             equ.TableControl.AddOrReplace(this);
@@ -182,6 +202,14 @@ namespace ZalmeMex.Elements
             }
             else
                 return _myFunction(astring);
+        }
+
+        /// <summary>
+        /// Runs the control for a write received by Modbus, under the licence of the equipment.
+        /// </summary>
+        public SomeEnum.SetValueCode SetModbus(string value, Equipment equ)
+        {
+            return ExecuteIfLicenceIsOk(value, equ.CompasMonitoringGlobals.MyLicense);
         }
 
         public SomeEnum.SetValueCode RestGet(string subElement,

@@ -10,6 +10,15 @@ namespace ZalmeMex.Elements
 {
     public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, IEntry
     {
+        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+        /// <summary>
+        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// </summary>
+        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
         public string NameDef { get; set; }
         public string GroupDef { get; set; }
         public string SubGroupDef { get; set; }
@@ -44,6 +53,26 @@ namespace ZalmeMex.Elements
         }
 
         public SomeEnum.Unit Unit;
+
+        /// <summary>
+        /// The kind of measure, for the charts (one of <see cref="InternalDataTypes"/>); null for none.
+        /// </summary>
+        public IStrPtr DataType;
+
+        /// <summary>
+        /// How the value is given as a Modbus register.
+        /// </summary>
+        public ModbusConversion TheModbusConversion = ModbusConversion.NotSupported;
+
+        /// <summary>
+        /// Shown in the dashboard of its equipment.
+        /// </summary>
+        public bool InDashboardDefault { get; set; }
+
+        public bool InDashboard
+        {
+            get { return InDashboardDefault; }
+        }
         public SomeEnum.LicOptions RequLic;
         private bool _recordActiveDef;
 
@@ -262,9 +291,15 @@ namespace ZalmeMex.Elements
         {
         }
 
+        /// <summary>
+        /// The equipment the element was last linked with; null before.
+        /// </summary>
+        public Equipment Equip { get; private set; }
+
         public void LinkWithEquipment(Equipment equ)
         {
             if (equ == null) return;
+            Equip = equ;
             equ.TableData.AddOrReplace(this);
             LoadFromEquConfig(equ);
         }

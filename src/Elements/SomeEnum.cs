@@ -29,7 +29,11 @@ namespace ZalmeMex.Elements {
             Normal = 0,
             Alarms = 1,
             Absent = 2,
-            Unknown = 3
+            Unknown = 3,
+            /// <summary>
+            /// Older name of Normal.
+            /// </summary>
+            Ok = Normal
         }
 
         /// <summary>
@@ -64,7 +68,11 @@ namespace ZalmeMex.Elements {
             Warning = 1,
             Minor = 2,
             Major = 3,
-            Critical = 4
+            Critical = 4,
+            /// <summary>
+            /// Older name of None: no alarm.
+            /// </summary>
+            Normal = None
         }
 
         /// <summary>
@@ -104,6 +112,23 @@ namespace ZalmeMex.Elements {
             kVA,
             hertz,
             MB,
+            /// <summary>
+            /// Values shown without a unit: a number, a text, a boolean, a count of items.
+            /// </summary>
+            NoneNumber,
+            NoneString,
+            NoneBool,
+            NbOfItem,
+            plc,
+            /// <summary>
+            /// Other names of units listed above, read by older code.
+            /// </summary>
+            V = Volt,
+            Voltage = Volt,
+            A = Ampere,
+            DcAmps = Ampere,
+            Ah = AmpereHour,
+            Hertz = hertz,
         }
         /// <summary>
         /// Specifies the status of the DCM.<para/>
@@ -172,6 +197,27 @@ namespace ZalmeMex.Elements {
             /// The battery test has failed because the DCM lvd opened
             /// </summary>
             FailedLVDOpened,
+            /// <summary>
+            /// Older name of FailedCanceled: the user canceled the test.
+            /// </summary>
+            FailedCanceledUser = FailedCanceled,
+        }
+        /// <summary>
+        /// What the front panel leds show: an error, the alarms of the site only, or of every
+        /// equipment.
+        /// </summary>
+        public enum LedBehaviour {
+            Error,
+            SiteOnly,
+            Global
+        }
+        /// <summary>
+        /// How a battery test ends: when the battery gave the wanted share of its capacity, or
+        /// after the test time.
+        /// </summary>
+        public enum BatteryTestType {
+            Capacity,
+            Time
         }
         /// <summary>
         /// Set Value code.
@@ -224,7 +270,11 @@ namespace ZalmeMex.Elements {
             /// <summary>
             /// Any other
             /// </summary>
-            Custom
+            Custom,
+            /// <summary>
+            /// Older name of Ok.
+            /// </summary>
+            NoError = Ok
         }
 
         /// <summary>
@@ -568,6 +618,24 @@ namespace ZalmeMex.Elements {
                 default:
                     return "Never Tested";
             }
+        }
+        /// <summary>
+        /// Sets a battery test state from its text (as given by BatteryTestStateToString) or its
+        /// number; anything else is refused and leaves the state unchanged.
+        /// </summary>
+        public static SetValueCode TryToSetBattTestStateFromString(ref BatteryTestState state, string text) {
+            foreach (BatteryTestState value in Enum.GetValues(typeof(BatteryTestState))) {
+                if (BatteryTestStateToString(value) == text) {
+                    state = value;
+                    return SetValueCode.Ok;
+                }
+            }
+            int number;
+            if (int.TryParse(text, out number) && Enum.IsDefined(typeof(BatteryTestState), number)) {
+                state = (BatteryTestState)number;
+                return SetValueCode.Ok;
+            }
+            return SetValueCode.BadArgument;
         }
         /// <summary>
         /// <see cref="SomeEnum.SetValueCode"/> to string.

@@ -12,6 +12,8 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
+using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.Inventory
 {
@@ -34,6 +36,14 @@ namespace ZalmeMex.Inventory
 		public Dictionary<uint, NodeT2S> DicoNodeT2S = new Dictionary<uint, NodeT2S>();
 		public Dictionary<uint, NodeExtension8R8D> DicoNodeAdioExtension = new Dictionary<uint, NodeExtension8R8D>();
 		public SystemDefinition MySystemDefinition;
+		/// <summary>
+		/// The DPC rectifiers seen on the CAN bus (CanExtendedMgr hands it their messages).
+		/// </summary>
+		public ZalmeMex.Dpc.DpcSystem dpcSystem;
+		/// <summary>
+		/// Set when a 1-Wire controller is found.
+		/// </summary>
+		public ZalmeMex.OneWire.OneWireController OneWireController;
 
 		public string Rs485ExtensionsConfig = "";
 		Dictionary<byte, Rs485DevConf> _listRs485Devs = new Dictionary<byte, Rs485DevConf>();
@@ -42,6 +52,7 @@ namespace ZalmeMex.Inventory
 		{
 			CompasMonitoringGlobals = compasMonitoringGlobals;
 			MySystemDefinition = new SystemDefinition(CompasMonitoringGlobals);
+			dpcSystem = new ZalmeMex.Dpc.DpcSystem(CompasMonitoringGlobals);
 		}
 		/// <summary>
 		/// Replaces an equipment with the same tag, id and parent index by equNew, and otherwise
@@ -512,9 +523,9 @@ namespace ZalmeMex.Inventory
 							{
 								ManageNodeExtension( node );
 							}
-							else if (node.GetType() == typeof(NodeRectifierCAR))
+							else if (node.GetType() == typeof(NodeRectifierCar))
 							{
-								ManageNode( node as NodeRectifierCAR );
+								ManageNode( node as NodeRectifierCar );
 							}
 							else if(node.GetType() == typeof(NodeRectifierCordex))
 							{
@@ -694,7 +705,7 @@ namespace ZalmeMex.Inventory
 		/// Links the rectifier to the first DC system whose CAR proxy accepts it; if none does, the
 		/// node stays unlinked.
 		/// </summary>
-		public void ManageNode(NodeRectifierCAR node)
+		public void ManageNode(NodeRectifierCar node)
 		{
 				foreach (DcSystem dcSys in CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.Values)
 				{

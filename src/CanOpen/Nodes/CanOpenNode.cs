@@ -184,7 +184,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 			   aListOfTypes.Add(   "12"            ,typeof(NodeT2S					 ) );
 			   
 			   
-			   aListOfTypes.Add(   "RectMitra"		, typeof(NodeRectifierCAR)	);
+			   aListOfTypes.Add(   "RectMitra"		, typeof(NodeRectifierCar)	);
 			   aListOfTypes.Add(   "8r8d"			, typeof(NodeExtension8R8D)	);
 			   aListOfTypes.Add(   "ShuntMux"		, typeof(NodeExtensionShuntMux)	);
 						   
@@ -298,6 +298,13 @@ namespace ZalmeMex.CanOpen.Nodes {
 		
 		public uint MyNodeId {
 			get { return InfoCO.NodeId; }
+		}
+		
+		/// <summary>
+		/// Bus and node id in one key: bus 2, node 5 gives 2005 (node ids stay below 1000).
+		/// </summary>
+		public uint MyNodeIdMulti {
+			get { return InfoCO.DriverId * 1000 + InfoCO.NodeId; }
 		}
 		
 		private ZalmeMex.Inventory.DeviceInfoCanOpenNode ahm;
