@@ -1,5 +1,9 @@
 namespace ZalmeMex.ElementFact
 {
+    using ZalmeMex.CanOpen;
+    using ZalmeMex.Elements;
+    using ZalmeMex.Monitoring;
+    using ZalmeMex.Strings;
 
     internal static class EfControl
     {

@@ -1,5 +1,8 @@
 namespace ZalmeMex.ElementFact
 {
+    using ZalmeMex.Elements;
+    using ZalmeMex.Entry;
+    using ZalmeMex.Strings;
 
     internal static class EfData
     {
