@@ -689,6 +689,16 @@ namespace ZalmeMex.Elements {
             return SetValueCode.Custom;
         }
         /// <summary>
+        /// Adds a text to a refusal: the code becomes <see cref="SetValueCode.Custom"/> with the text
+        /// in <see cref="CustomValue"/>. A code that means success is returned as it is.
+        /// </summary>
+        public static SetValueCode WithInfo(this SetValueCode value, string info) {
+            if (SetValueSuccess(value))
+                return value;
+            CustomValue = SetValueCodeToString(value) + ": " + info;
+            return SetValueCode.Custom;
+        }
+        /// <summary>
         /// Static and shared by all callers; it starts empty, so Custom shows nothing until set.
         /// </summary>
         public static string CustomValue = "";

@@ -7,7 +7,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using ZalmeMex.CStr;
 using ZalmeMex.Entry;
-using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Strings
@@ -490,19 +489,18 @@ namespace ZalmeMex.Features.Strings
         /// After the delete, every translation is cleared and all remaining files are reloaded, so
         /// the remaining languages get fresh consecutive ids.
         /// </summary>
-        public static bool DeleteLangIdAndReload(string lang, CompasGlobals cg)
+        public static bool DeleteLangIdAndReload(string lang)
         {
             if (!IsPlainFileNamePart(lang))
                 return false;
 
-            string path = cg.FileMgr.GetTranslationFilePath("translation_" + lang + ".csv");
+            string path = CompasStaticVars.FlashPath + "\\user\\translation\\translation_" + lang + ".csv";
             if (!File.Exists(path)) 
                 return false;
             
             File.Delete(path);
-            PlatformMgr.OsPlatformInterface.CommitFileSystem(false);
             CleanAllTranslations();
-            LoadDico(cg);
+            LoadDico();
 
             return true;
         }
@@ -618,7 +616,7 @@ namespace ZalmeMex.Features.Strings
 
         /// <summary>Save the translation file</summary>
         /// <returns>true if save successfully, false if langage cannot be found </returns>
-        public static bool SaveLanguageFile(string lang, CompasGlobals cg)
+        public static bool SaveLanguageFile(string lang)
         {
             int langId = GetLangId(lang);
             if (langId == -1 || !IsPlainFileNamePart(lang))
@@ -631,7 +629,7 @@ namespace ZalmeMex.Features.Strings
 
             // StreamWriter without an encoding writes UTF-8, which matches the UTF8 reader in
             // LoadDico.
-            using (var sw = new StreamWriter(cg.FileMgr.GetTranslationFilePath("translation_" + lang + ".csv")))
+            using (var sw = new StreamWriter(CompasStaticVars.FlashPath + "\\user\\translation\\translation_" + lang + ".csv"))
             {
                sw.Write(strB.ToString());
             }
@@ -639,7 +637,7 @@ namespace ZalmeMex.Features.Strings
             return true;
         }
 
-        public static bool LoadAndSaveNewLanguageFile(string content, CompasGlobals cg)
+        public static bool LoadAndSaveNewLanguageFile(string content)
         {
             // to handle the \r and \n
             try
@@ -657,7 +655,7 @@ namespace ZalmeMex.Features.Strings
                 bool b = LoadCsvLines(lines, out langName);
                 if (!b)
                     return false;
-                return SaveLanguageFile(langName, cg);
+                return SaveLanguageFile(langName);
             }
             catch (Exception)
             {
@@ -669,9 +667,9 @@ namespace ZalmeMex.Features.Strings
         /// <summary>
         /// Load all CSV file found in /translation
         /// </summary>
-        public static void LoadDico(CompasGlobals cg)
+        public static void LoadDico()
         {
-            string fullPath = cg.FileMgr.GetFullPath(@"\user\translation");
+            string fullPath = CompasStaticVars.FlashPath + @"\user\translation";
             if (!Directory.Exists(fullPath)) return;
             
             string[] translationPathList = Directory.GetFiles(fullPath);
