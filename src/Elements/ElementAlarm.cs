@@ -377,31 +377,15 @@ namespace ZalmeMex.Elements
             InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
             linkable.Add(this);
         }
-        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(equ, anID, ElementData.Text(aName), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
-        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(linkable, anID, ElementData.Text(aName), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
-        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(equ, anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
-        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, IStrPtr group, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(linkable, anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
         /// <summary>
         /// Alarm of an equipment with a subgroup: the subgroup is set before the stored
         /// configuration of the alarm is loaded.
         /// </summary>
-        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+        public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
         {
             StartTime = new DateTime(0);
             StopTime = new DateTime(0);
@@ -412,7 +396,7 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
-        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+        public ElementAlarm(LinkableElements linkable, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
         {
             StartTime = new DateTime(0);
             StopTime = new DateTime(0);

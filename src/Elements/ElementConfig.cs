@@ -308,35 +308,23 @@ namespace ZalmeMex.Elements
 			linkableElements.Add(this);
 		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  IEntryW iconfig, string ahelp)
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  IEntryW iconfig, string ahelp)
 			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
 		{
 		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp)
-			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, iconfig, ahelp)
-		{
-		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
 			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
 			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
-			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
-		{
-		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
-			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
-		{
-		}
 
 		#region complete
 

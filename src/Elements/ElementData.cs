@@ -213,6 +213,11 @@ namespace ZalmeMex.Elements
             return str == null ? null : str.Str;
         }
 
+        internal static string Text(string str)
+        {
+            return str;
+        }
+
         /// <summary>
         /// The unit of the elements for a unit given as a <see cref="Elements.Unit"/>; a unit the
         /// elements do not know shows as no unit.
@@ -251,45 +256,29 @@ namespace ZalmeMex.Elements
             return SomeEnum.Unit.None;
         }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
+        public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
             : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
+        public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
             : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
-            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
-            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
-            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
-            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
         /// <summary>
         /// The equipment the element was last linked with; null before.

@@ -213,22 +213,22 @@ namespace ZalmeMex.Elements
             linkableElements.Add(this);
         }
 
-        public ElementDescription(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, IEntry entry, string ahelp = "")
+        public ElementDescription(Equipment equ, uint anid, string aName, string agroup, string asubgroup, IEntry entry, string ahelp = "")
             : this(equ, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), () => entry.ValueString, null, ahelp)
         {
         }
 
-        public ElementDescription(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, IEntry entry, string ahelp = "")
+        public ElementDescription(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, IEntry entry, string ahelp = "")
             : this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), () => entry.ValueString, null, ahelp)
         {
         }
 
-        public ElementDescription(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, ElementDescription.MyGetDelegate gd, string ahelp = "")
+        public ElementDescription(Equipment equ, uint anid, string aName, string agroup, string asubgroup, ElementDescription.MyGetDelegate gd, string ahelp = "")
             : this(equ, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), gd, null, ahelp)
         {
         }
 
-        public ElementDescription(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, ElementDescription.MyGetDelegate gd, string ahelp = "")
+        public ElementDescription(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, ElementDescription.MyGetDelegate gd, string ahelp = "")
             : this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), gd, null, ahelp)
         {
         }

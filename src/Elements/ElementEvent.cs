@@ -133,20 +133,12 @@ namespace ZalmeMex.Elements
 			Time = aTime;
 		}
 
-		public ElementEvent(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.SeverityType aSeverityType, SomeEnum.EventType anEventType)
-			: this(anid, aName == null ? null : aName.Str, agroup == null ? null : agroup.Str, asubgroup == null ? null : asubgroup.Str, aSeverityType, anEventType)
-		{
-		}
 
-		public ElementEvent(uint anid, IStrPtr aName, IStrPtr agroup)
-			: this(anid, aName, agroup, null, SomeEnum.SeverityType.None, SomeEnum.EventType.Information)
-		{
-		}
 
 		/// <summary>
 		/// An information event; its id is 0 until the equipment it is added to gives it one.
 		/// </summary>
-		public static ElementEvent NewInformation(IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup = null, SomeEnum.SeverityType aSeverityType = SomeEnum.SeverityType.None)
+		public static ElementEvent NewInformation(string aName, string agroup, string asubgroup = null, SomeEnum.SeverityType aSeverityType = SomeEnum.SeverityType.None)
 		{
 			return new ElementEvent(0, aName, agroup, asubgroup, aSeverityType, SomeEnum.EventType.Information);
 		}

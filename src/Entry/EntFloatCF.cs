@@ -1,7 +1,7 @@
 using System;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Entry

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Entry
 {

@@ -1,4 +1,4 @@
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Entry

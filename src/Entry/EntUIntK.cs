@@ -1,5 +1,5 @@
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Entry
 {

@@ -1,5 +1,5 @@
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Entry
 {

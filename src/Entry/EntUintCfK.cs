@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Entry
 {

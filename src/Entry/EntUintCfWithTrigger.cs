@@ -1,6 +1,6 @@
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
 using System;
 using System.Runtime.CompilerServices;

@@ -45,6 +45,14 @@ namespace ZalmeMex.Features.Strings
             }
         }
 
+        /// <summary>
+        /// The text itself, where a plain string is asked for.
+        /// </summary>
+        public static implicit operator string(InternalStr strPtr)
+        {
+            return strPtr == null ? null : strPtr.Str;
+        }
+
         public string Str { get {return _str;}  }
         public string Translate(string lang) { return _str; }
         public UInt32 UsageCounter { get; private set; }

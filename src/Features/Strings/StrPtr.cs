@@ -350,6 +350,14 @@ namespace ZalmeMex.Features.Strings
             return null;
         }
 	    
+        /// <summary>
+        /// The text itself, where a plain string is asked for.
+        /// </summary>
+        public static implicit operator string(StrPtr strPtr)
+        {
+            return strPtr == null ? null : strPtr.Str;
+        }
+
         public string Str
         {
             get

@@ -78,6 +78,14 @@ namespace ZalmeMex.Features.Strings
             return ToString();
         }
 
+        /// <summary>
+        /// The text itself, where a plain string is asked for.
+        /// </summary>
+        public static implicit operator string(StrPtrEventName strPtr)
+        {
+            return strPtr == null ? null : strPtr.Str;
+        }
+
         public string Str
         {
             get

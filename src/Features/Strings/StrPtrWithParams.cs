@@ -115,6 +115,14 @@ namespace ZalmeMex.Features.Strings
         }
 
 
+        /// <summary>
+        /// The text itself, where a plain string is asked for.
+        /// </summary>
+        public static implicit operator string(StrPtrWithParams strPtr)
+        {
+            return strPtr == null ? null : strPtr.Str;
+        }
+
         public string Str { get { return _strCache; } }
         /// <summary>
         /// Format and provider are ignored; the cached text is always returned.
