@@ -132,6 +132,28 @@ namespace ZalmeMex.Elements
             linkableElements.Add(this);
         }
 
+        /// <summary>
+        /// A control that takes no argument.
+        /// </summary>
+        public ElementControl(Equipment equ, uint anid, string aName,
+            string agroup, string asubgroup,
+            AFunction afunction,
+            string ahelp)
+            : this(equ, anid, aName, agroup, asubgroup, afunction, ahelp, false, null)
+        {
+        }
+
+        /// <summary>
+        /// A control that takes no argument, only added to the given collection.
+        /// </summary>
+        public ElementControl(LinkableElements linkableElements, uint anid, string aName,
+            string agroup, string asubgroup,
+            AFunction afunction,
+            string ahelp)
+            : this(linkableElements, anid, aName, agroup, asubgroup, afunction, ahelp, false, null)
+        {
+        }
+
         public void LoadFromEquConfig(Equipment equ)
         {
             // With no saved entry for this Id the construction values stay in place.

@@ -59,6 +59,14 @@ namespace ZalmeMex.Models
         }
 
         /// <summary>
+        /// True when this product is one of the given ones.
+        /// </summary>
+        public bool IsIn(params PellaNor[] products)
+        {
+            return Array.IndexOf(products, this) != -1;
+        }
+
+        /// <summary>
         /// check if deviceSoftware  correspond to this definition, rev is not checked
         /// </summary>
         /// <param name="deviceSoftware"></param>

@@ -146,6 +146,10 @@ namespace ZalmeMex.Models
         public static readonly PellaNorMCU MCU1848M6 = new PellaNorMCU(ListProduct, "MCU1848M6", "9413 061 85001", "SOFT 000033 XX", "Controller without LCD display", "Monitoring and control unit with USB and Ethernet port - ACE186 line");
 		static PellaNorMCU Tmp28 = new Func<PellaNorMCU>(delegate { MCU1848M6.CompatibleRectifiers = new List<PellaNorRectifier>() { RectCAR1548, RectCAR1848TN1A, RectCAR1848TN2A, RectCAR2648TN };  return MCU1848M6; })();
         public static readonly PellaNorMCU MCU_1X6 = new PellaNorMCU(ListProduct, "MCU1X6", "9413 060 10121", "SOFT 000069 XX", "Controller without LCD display", "Monitoring and control unit with USB and Ethernet port - ACE186 and ACE106 (+24V) lines");
+        /// <summary>
+        /// The same product under the name its callers use.
+        /// </summary>
+        public static readonly PellaNorMCU MCU1X6 = MCU_1X6;
 		static PellaNorMCU Tmp29 = new Func<PellaNorMCU>(delegate { MCU_1X6.CompatibleRectifiers = new List<PellaNorRectifier>() { RectCAR1548, RectCAR1848TN1A, RectCAR1848TN2A, RectCAR2648TN }; return MCU_1X6; })();
         public static readonly PellaNorMCU MCU30110M6 = new PellaNorMCU(ListProduct, "MCU30110M6", "9413 063 07011", "SOFT 000040 XX", "Controller without LCD display (6x3kW - 110V)", "Monitoring and control unit with USB and Ethernet port - ACE306 (+110V & +125V) line");
 		static PellaNorMCU Tmp30 = new Func<PellaNorMCU>(delegate { MCU30110M6.CompatibleRectifiers = new List<PellaNorRectifier>() { RectCAR30110TP, RectCAR30125TP }; return MCU30110M6; })();
@@ -155,6 +159,10 @@ namespace ZalmeMex.Models
         /// </summary>
         public static readonly PellaNorMCU MCU0948Dw = new PellaNorMCU(ListProduct, "MCU0948DW", "9413 000 XXXXX", "SOFT 000076 XX", "MCU for rack 2x850W -54V", "");
 		public static readonly PellaNorMCU MCU_1X6M3 = new PellaNorMCU(ListProduct, "MCU1X6M3", "9413 061 85051", "SOFT 000082 XX", "MCU for rack 3x1800W", "");
+		/// <summary>
+		/// The same product under the name its callers use.
+		/// </summary>
+		public static readonly PellaNorMCU MCU1X6M3 = MCU_1X6M3;
 		static PellaNorMCU Tmp31 = new Func<PellaNorMCU>(delegate { MCU_1X6M3.CompatibleRectifiers = new List<PellaNorRectifier>() { RectCAR1548, RectCAR1848TN1A, RectCAR1848TN2A, RectCAR2648TN }; return MCU_1X6M3; })();
         public static readonly PellaNorMCU MCU3048M6 = new PellaNorMCU(ListProduct, "MCU3048M6", "9413 063 05001", "SOFT 000070 XX", "MCU3048M6", "");
         public static readonly PellaNorMCU MCU3096 = new PellaNorMCU(ListProduct, "MCU3096M6", "9413 063 07041", "SOFT 000091 XX", "MCU for rack 6x3000W +96V", "");

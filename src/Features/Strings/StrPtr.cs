@@ -151,6 +151,14 @@ namespace ZalmeMex.Features.Strings
         }
 
         /// <summary>Create a new string (that is loaded for test at start-up)</summary>
+        /// <summary>
+        /// This text with its "{0}", "{1}"... slots filled with the given values.
+        /// </summary>
+        public StrPtrWithParams Resolve(params object[] parameters)
+        {
+            return StrPtrWithParams.New(this, parameters);
+        }
+
         public static StrPtr New(string str)
         {
             return New(null, str, EStrCategory.Std);
