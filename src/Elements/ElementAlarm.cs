@@ -205,6 +205,14 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+        /// <summary>
+        /// Init an internal alarm without help.
+        /// </summary>
+        public ElementAlarm(Equipment equ, uint anID, string aName, SomeEnum.SeverityType aSeverityType, int aSeverityLevel, int relayNumber, ActivationRules tempMyActivationRules)
+            : this(equ, anID, aName, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, "")
+        {
+        }
+
 
         /// <summary>
         /// Init an internal alarm : to be used only in an equipment

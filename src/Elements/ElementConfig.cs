@@ -290,6 +290,22 @@ namespace ZalmeMex.Elements
 
 			LinkWithEquipment(equipment);
 		}
+
+		/// <summary>
+		/// Without help or without the help on the range.
+		/// </summary>
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                     string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                     string ahelp)
+			: this(equipment, anid, aName, agroup, asubgroup, aunit, gd, sd, ahelp, "")
+		{
+		}
+
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                     string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd)
+			: this(equipment, anid, aName, agroup, asubgroup, aunit, gd, sd, "", "")
+		{
+		}
 		
 		
 		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, 

@@ -152,6 +152,19 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+        /// <summary>
+        /// Without help; without the record flag the data is not recorded.
+        /// </summary>
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, bool recordActive)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, recordActive, "")
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, false, "")
+        {
+        }
+
         public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, bool recordActive, string ahelp)
             : base(anid, aName)
         {
