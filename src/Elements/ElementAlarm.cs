@@ -53,6 +53,38 @@ namespace ZalmeMex.Elements
         /// Is the alarm ON
         /// </summary>
         public bool IsOn;
+
+        /// <summary>
+        /// The alarm keeps its state from its last refresh (IsOn) in any case; set by the callers
+        /// that ask for it.
+        /// </summary>
+        public bool CachedMode { get; set; }
+
+        /// <summary>
+        /// The live state of the alarm, as the callers of the newer form read it.
+        /// </summary>
+        public AlarmLiveState MyAlarmLiveState
+        {
+            get { return new AlarmLiveState(this); }
+        }
+
+        public struct AlarmLiveState
+        {
+            private readonly ElementAlarm _alarm;
+
+            public AlarmLiveState(ElementAlarm alarm)
+            {
+                _alarm = alarm;
+            }
+
+            /// <summary>
+            /// Is the alarm ON.
+            /// </summary>
+            public bool AlarmValue()
+            {
+                return _alarm.IsOn;
+            }
+        }
         public int DelaySetCounter;
         public int DelayClearCounter;
 

@@ -105,6 +105,25 @@ namespace ZalmeMex.Elements
 		public delegate SomeEnum.SetValueCode MySetDelegate(string astring);
 
 		public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments;
+
+		/// <summary>
+		/// The values offered for this setting (the same list as MyGetArrayOfAvailableArguments).
+		/// </summary>
+		public GetArrayOfAvailableArguments GetArrayOfChoices
+		{
+			get { return MyGetArrayOfAvailableArguments; }
+			set { MyGetArrayOfAvailableArguments = value; }
+		}
+
+		/// <summary>
+		/// Changing this setting changes other elements, so the page showing it is reloaded.
+		/// </summary>
+		public bool ImpactOtherElements;
+
+		/// <summary>
+		/// The page that helps to set this value, offered beside it on the web page.
+		/// </summary>
+		public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
 		
 
 		//can not be changed by the user

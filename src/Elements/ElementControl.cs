@@ -33,6 +33,11 @@ namespace ZalmeMex.Elements
         /// Offered to the Modbus slave of the equipment.
         /// </summary>
         public bool AccessibleFromModbus;
+
+        /// <summary>
+        /// The page that helps to give the argument, offered beside the control on the web page.
+        /// </summary>
+        public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
         public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
         public SomeEnum.ECType MyECType           = SomeEnum.ECType.Standard;
         protected string _help                   = "";

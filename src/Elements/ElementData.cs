@@ -60,6 +60,17 @@ namespace ZalmeMex.Elements
         public IStrPtr DataType;
 
         /// <summary>
+        /// The page that helps to read this value, offered beside it on the web page.
+        /// </summary>
+        public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
+
+        /// <summary>
+        /// Given by the owner that keeps the value itself, to set it again from its saved text.
+        /// Nothing of this version saves the state of a data, so it is never called.
+        /// </summary>
+        public Action<string> FctInitState;
+
+        /// <summary>
         /// How the value is given as a Modbus register.
         /// </summary>
         public ModbusConversion TheModbusConversion = ModbusConversion.NotSupported;
