@@ -7,7 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Helpers;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
 {
@@ -564,7 +564,7 @@ namespace ZalmeMex.EquipmentProxy
                     CmdSaveConfig();
                     // Flags the controller for reboot so the new software ID takes effect after
                     // restart.
-                    CompasMonitoringGlobals.ControllerHelper.MustReboot = true;
+                    CompasMonitoringGlobals.Site.ProxyS.MustReboot = true;
                     return SomeEnum.SetValueCode.CommandExecuted;
                 }
                 return SomeEnum.SetValueCode.BadArgument;

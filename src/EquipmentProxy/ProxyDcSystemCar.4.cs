@@ -4,7 +4,6 @@ using System.Text;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Elements ;
 using static ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Strings;
 using ZalmeMex.TimeLib;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
@@ -180,7 +179,7 @@ namespace ZalmeMex.EquipmentProxy {
                                 BitConverter.GetBytes(MyDcSystem.FirstRectNodeId)[0],
                                 BitConverter.GetBytes(MyDcSystem.LastRectNodeId)[0]
                                 };
-                CompasMonitoringGlobals.CANChannel.CanOpenBus0.AddToPrioritySendMessageQueue(1152u, (short)(vecBytes.Length), vecBytes);
+                CompasMonitoringGlobals.CANChannels[0].CANOpenChannels[0].AddToPrioritySendMessageQueue(1152u, (byte)(vecBytes.Length), vecBytes);
             }
 
         }

@@ -3,7 +3,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy {
 	using CStr = ZalmeMex.Strings.CStr;
@@ -88,7 +88,7 @@ namespace ZalmeMex.EquipmentProxy {
 				}, null, "The CAN Bus Node ID", LicInfo.Basic);
 			}
 
-			BindedEqu.DescriptionIdsToDisplayInSummary = new Compas.Equipments.ListOfIds
+			BindedEqu.DescriptionIdsToDisplayInSummary = new Equipments.ListOfIds
 				{
 					1,
 					4,
@@ -231,7 +231,7 @@ namespace ZalmeMex.EquipmentProxy {
 				}
 			}
 
-			BindedEqu.DataIdsToDisplayInSummary = new Compas.Equipments.ListOfIds
+			BindedEqu.DataIdsToDisplayInSummary = new Equipments.ListOfIds
 				{
 					1,
 					2
@@ -376,7 +376,7 @@ namespace ZalmeMex.EquipmentProxy {
 		}
 		public ProxyDcSystemCar ProxyDcCar {
 			get {
-				return this.Rect.MyDcSystem.ProxyDCSystemCar;
+				return this.Rect.MyDCSystem.ProxyDCSystemCar;
 			}
 		}
 
