@@ -20,7 +20,7 @@ namespace ZalmeMex.EquipmentProxy
             BindedEqu.InitTableAll();
             MyExtNode = node;
             MyExtNode.EquipmentSimpleLink = BindedEqu;
-            MyExtNode.AutoCreateEquipmentTables(BindedEqu);
+            node.AutoCreateEquipmentTables(BindedEqu);
             BindedEqu.Present = true;
             BindedEqu.AddEvent(new ElementEvent(BindedEqu.GetUniqueEventId(), "Sensors And Actuators started", SomeEnum.SeverityType.Major, SomeEnum.EventType.ColdStart));
 
