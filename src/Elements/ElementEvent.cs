@@ -1,4 +1,6 @@
 using System;
+using System.Xml;
+using ZalmeMex.Monitoring;
 using System.Threading;
 using ZalmeMex.Features.Strings;
 
@@ -10,6 +12,15 @@ namespace ZalmeMex.Elements
 	/// </summary>
 	public class ElementEvent : IElementNameGroupSubGroup, IElementId
 	{
+		private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+		/// <summary>
+		/// The name, group and subgroup as translatable texts; setting one sets the text.
+		/// </summary>
+		public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+		public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+		public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
 		private static int _lastUniqueId;
 
 		/// <summary>
@@ -39,6 +50,16 @@ namespace ZalmeMex.Elements
 		/// The alarm that set or cleared, for the events of an alarm; null for the others.
 		/// </summary>
 		public ElementAlarm TheAlarm;
+
+		/// <summary>
+		/// A new event is still to be sent to the primary and the secondary server and by MQTT; each
+		/// flag is cleared once the event has gone that way.
+		/// </summary>
+		public bool MustBePostedToPrimary = true;
+		public bool MustBePostedToSecondary = true;
+		public bool MustBeSentByMqtt = true;
+		public bool MustBeSentByMqtt1 = true;
+		public bool MustBeSentByMqtt2 = true;
 
 		public string ElementName
 		{
@@ -123,11 +144,39 @@ namespace ZalmeMex.Elements
 		}
 
 		/// <summary>
+		/// An information event; its id is 0 until the equipment it is added to gives it one.
+		/// </summary>
+		public static ElementEvent NewInformation(IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup = null, SomeEnum.SeverityType aSeverityType = SomeEnum.SeverityType.None)
+		{
+			return new ElementEvent(0, aName, agroup, asubgroup, aSeverityType, SomeEnum.EventType.Information);
+		}
+
+		/// <summary>
 		/// The name in the given language, where the translations know it.
 		/// </summary>
 		public string NameTranslation(string lang)
 		{
 			return StrPtr.Translate(Name, lang);
+		}
+
+		/// <summary>
+		/// Writes the event as an "event" element: its id, time, severity, type and the id of its
+		/// alarm as attributes, its name as text (the form the equipment reads back).
+		/// </summary>
+		public void AddXMLText(XmlWriter xmlWriter)
+		{
+			xmlWriter.WriteStartElement("event");
+			xmlWriter.WriteAttributeString("id", Id.ToString(CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteAttributeString("datetime", Time.ToString("s", CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteAttributeString("severity_type", SomeEnum.SeverityTypeToString(TheEventSeverityType));
+			xmlWriter.WriteAttributeString("severity_level", TheEventSeverityLevel.ToString(CompasStaticVars.TheCultureInfo));
+			xmlWriter.WriteAttributeString("type", SomeEnum.EventTypeToString(EventType));
+			if (TheAlarm != null)
+			{
+				xmlWriter.WriteAttributeString("alarm_id", TheAlarm.Id.ToString(CompasStaticVars.TheCultureInfo));
+			}
+			xmlWriter.WriteString(Name);
+			xmlWriter.WriteEndElement();
 		}
 
 		public override string ToString()
