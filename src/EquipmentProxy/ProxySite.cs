@@ -9,8 +9,6 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {
-    using CStr = ZalmeMex.Strings.CStr;
-
     /// <summary>
     /// The proxy of the controller's own site (Site.ProxyS): the user description of the site
     /// (name, address, GPS position), the controller's CPU and memory use, the reboot request, the
@@ -163,7 +161,7 @@ namespace ZalmeMex.EquipmentProxy
         {
             TableDescription.Clear();
 
-            new ElementDescription(BindedEqu, 2, CStr._site.SiteName, CStr._site.Site, "",
+            new ElementDescription(BindedEqu, 2, "Site Name", "Site", "",
                 delegate
                 {
                     return TheDescriptionUser.Name;
@@ -175,7 +173,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "The name of the site");
 
-            new ElementDescription(BindedEqu, 3, CStr._site.ShortDescription, CStr._site.Site, "",
+            new ElementDescription(BindedEqu, 3, "Short Description", "Site", "",
                 delegate
                 {
                     return TheDescriptionUser.ShortDescription;
@@ -187,7 +185,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "A short description of the site");
 
-            new ElementDescription(BindedEqu, 4, CStr._site.Info, CStr._site.Site, "",
+            new ElementDescription(BindedEqu, 4, "Info", "Site", "",
                 delegate
                 {
                     return TheDescriptionUser.Info;
@@ -201,7 +199,7 @@ namespace ZalmeMex.EquipmentProxy
 
             #region TheAddress
 
-            new ElementDescription(BindedEqu, 11, CStr._site.Street, CStr._site.Address, "",
+            new ElementDescription(BindedEqu, 11, "Street", "Address", "",
                 delegate
                 {
                     return TheDescriptionUser.TheAddress.Street;
@@ -213,7 +211,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "Street part of the site address");
 
-            new ElementDescription(BindedEqu, 12, CStr._site.City, CStr._site.Address, "",
+            new ElementDescription(BindedEqu, 12, "City", "Address", "",
                 delegate
                 {
                     return TheDescriptionUser.TheAddress.City;
@@ -225,7 +223,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "City part of the site address");
 
-            new ElementDescription(BindedEqu, 13, CStr._site.Province, CStr._site.Address, "",
+            new ElementDescription(BindedEqu, 13, "Province", "Address", "",
                 delegate
                 {
                     return TheDescriptionUser.TheAddress.Province;
@@ -237,7 +235,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "Province part of the site address");
 
-            new ElementDescription(BindedEqu, 14, CStr._site.PostalCode, CStr._site.Address, "",
+            new ElementDescription(BindedEqu, 14, "Postal Code", "Address", "",
                 delegate
                 {
                     return TheDescriptionUser.TheAddress.PostalCode;
@@ -249,7 +247,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "Postal code part of the site address");
 
-            new ElementDescription(BindedEqu, 15, CStr._site.Region, CStr._site.Address, "",
+            new ElementDescription(BindedEqu, 15, "Region", "Address", "",
                 delegate
                 {
                     return TheDescriptionUser.TheAddress.Region;
@@ -261,7 +259,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "Region part of the site address");
 
-            new ElementDescription(BindedEqu, 16, CStr._site.Country, CStr._site.Address, "",
+            new ElementDescription(BindedEqu, 16, "Country", "Address", "",
                 delegate
                 {
                     return TheDescriptionUser.TheAddress.Country;
@@ -276,7 +274,7 @@ namespace ZalmeMex.EquipmentProxy
             #endregion
             #region TheGpsPosition
 
-            new ElementDescription(BindedEqu, 31, CStr._site.Latitude, CStr._site.GPSPosition, "",
+            new ElementDescription(BindedEqu, 31, "Latitude", "GPS Position", "",
                 delegate
                 {
                     return TheDescriptionUser.TheGpsPosition.Latitude.ToString(CompasStaticVars.TheNumberFormat);
@@ -287,7 +285,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "The latitude of the site", SomeEnum.LicOptions.Asset);
 
-            new ElementDescription(BindedEqu, 32, CStr._site.Longitude, CStr._site.GPSPosition, "",
+            new ElementDescription(BindedEqu, 32, "Longitude", "GPS Position", "",
                 delegate
                 {
                     return TheDescriptionUser.TheGpsPosition.Longitude.ToString(CompasStaticVars.TheNumberFormat);
@@ -298,7 +296,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "The longitude of the site", SomeEnum.LicOptions.Asset);
 
-            new ElementDescription(BindedEqu, 33, CStr._site.Altitude, CStr._site.GPSPosition, "",
+            new ElementDescription(BindedEqu, 33, "Altitude", "GPS Position", "",
                 delegate
                 {
                     return TheDescriptionUser.TheGpsPosition.Altitude.ToString(CompasStaticVars.TheNumberFormat);
@@ -314,19 +312,19 @@ namespace ZalmeMex.EquipmentProxy
 
         public override void InitTableAlarm()
         {
-            new ElementAlarm(BindedEqu, 1, CStr._site.MonitoringRebootRequired, "Monitoring", SomeEnum.SeverityType.Minor, 0,
+            new ElementAlarm(BindedEqu, 1, "Monitoring Reboot Required", "Monitoring", SomeEnum.SeverityType.Minor, 0,
                 delegate
                 {
                     return MustReboot;
                 }, "A configuration change takes effect only after a reboot of the monitoring.");
 
-            EaCANBusAddressingError = new ElementAlarm(BindedEqu, 2, CStr._site.CANBusAddressingError, CStr._site.CANBus, SomeEnum.SeverityType.Major, 0,
+            EaCANBusAddressingError = new ElementAlarm(BindedEqu, 2, "CAN Bus Addressing Error", "CAN Bus", SomeEnum.SeverityType.Major, 0,
                 DuplicateNodeAlarm, "Two nodes of a CAN bus use the same node id.");
         }
 
         public override void InitTableData()
         {
-            new ElementData(BindedEqu, 1, CStr._site.MonitoringMemoryUsed, "Monitoring", "", SomeEnum.Unit.kiloOctet,
+            new ElementData(BindedEqu, 1, "Monitoring Memory Used", "Monitoring", "", SomeEnum.Unit.kiloOctet,
                 delegate
                 {
                     return (GC.GetTotalMemory(false) / 1000f).ToString("F0", CompasStaticVars.TheNumberFormat);
@@ -336,7 +334,7 @@ namespace ZalmeMex.EquipmentProxy
                     return GC.GetTotalMemory(false) / 1000f;
                 }, RecordMode.DisabledByDefault, "The memory used by the monitoring, in units of 1000 bytes.");
 
-            new ElementData(BindedEqu, 2, CStr._site.CpuPercentageUsage, "Monitoring", "", SomeEnum.Unit.Percent,
+            new ElementData(BindedEqu, 2, "CPU Percentage Usage", "Monitoring", "", SomeEnum.Unit.Percent,
                 delegate
                 {
                     return CpuUsage.ToString("F1", CompasStaticVars.TheNumberFormat);
@@ -351,7 +349,7 @@ namespace ZalmeMex.EquipmentProxy
         {
             // The definition is kept by the device inventory (SystemDefinition), which binds the
             // nodes it names to their equipment when they are found.
-            EcNodeDefinition = new ElementConfig(BindedEqu, 93, "CAN Open System Definition", "Inventory", CStr._site.CANBus, SomeEnum.Unit.None,
+            EcNodeDefinition = new ElementConfig(BindedEqu, 93, "CAN Open System Definition", "Inventory", "CAN Bus", SomeEnum.Unit.None,
                 delegate
                 {
                     return BindedEqu.CompasMonitoringGlobals.Devices.MySystemDefinition.GetConfig();
