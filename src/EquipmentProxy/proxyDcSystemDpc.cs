@@ -4,7 +4,6 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Dpc;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
@@ -147,7 +146,7 @@ namespace ZalmeMex.EquipmentProxy
                 LinkableElements prevLe = GetDcLinkableElements(number);
                 if (prevLe != null)
                 {
-                    prevLe.UnlinkWithEquipment(false);
+                    prevLe.UnlinkWithEquipment(BindedEqu);
                 }
                 MyUccNodesMcus.Remove(number);
             }
