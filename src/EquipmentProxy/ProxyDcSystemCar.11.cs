@@ -10,8 +10,6 @@ using ZalmeMex.Models;
 using ZalmeMex.Registration;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Entry;
-using ElmtStrType = ZalmeMex.Elements.ElementValueStringDescription.StringType;
-using ValStrType = ZalmeMex.IntValStrings.StringType;
 
 namespace ZalmeMex.EquipmentProxy
 {

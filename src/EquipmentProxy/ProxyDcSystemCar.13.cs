@@ -243,7 +243,7 @@ namespace ZalmeMex.EquipmentProxy
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         string GetDeclaredRectifiers()
         {
-            return this.UintListToString(ListRectifierDeclared);
+            return UintListToString(ListRectifierDeclared);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         SomeEnum.SetValueCode SetDeclaredRectifiers(string value)
@@ -279,7 +279,7 @@ namespace ZalmeMex.EquipmentProxy
         {
             // Capacity follows the same predefined-mode guard as charge limit 1. Capacity2 and
             // Capacity3 have no such guard.
-            return this.TheBatteryPredefinedConfigurations.IsInPredefinedMode ? SomeEnum.SetValueCode.CommandCanceled : TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref this._sysModel.MyConfigBattery.Capacity, this._sysModel.MyConfigBatteryMin.Capacity, this._sysModel.MyConfigBatteryMax.Capacity));
+            return this.TheBatteryPredefinedConfigurations.IsInPredefinedMode ? SomeEnum.SetValueCode.CommandCanceled : TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this._sysModel.MyConfigBattery.Capacity, this._sysModel.MyConfigBatteryMin.Capacity, this._sysModel.MyConfigBatteryMax.Capacity));
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -417,7 +417,7 @@ namespace ZalmeMex.EquipmentProxy
         SomeEnum.SetValueCode SetBatteryCapacity2(string value)
         {
             // Capacity2 is checked against the bounds of the first capacity.
-            return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref this._sysModel.MyConfigBattery.Capacity2, this._sysModel.MyConfigBatteryMin.Capacity, this._sysModel.MyConfigBatteryMax.Capacity));
+            return TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this._sysModel.MyConfigBattery.Capacity2, this._sysModel.MyConfigBatteryMin.Capacity, this._sysModel.MyConfigBatteryMax.Capacity));
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -453,7 +453,7 @@ namespace ZalmeMex.EquipmentProxy
         SomeEnum.SetValueCode SetBatteryCapacity3(string value)
         {
             // Capacity3 is checked against the bounds of the first capacity.
-            return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref this._sysModel.MyConfigBattery.Capacity3, this._sysModel.MyConfigBatteryMin.Capacity, this._sysModel.MyConfigBatteryMax.Capacity));
+            return TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref this._sysModel.MyConfigBattery.Capacity3, this._sysModel.MyConfigBatteryMin.Capacity, this._sysModel.MyConfigBatteryMax.Capacity));
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -97,7 +97,7 @@ namespace ZalmeMex.EquipmentProxy
                         // that is unknown, unavailable or of another type forces the alarm on.
                         if (linkableNiMh.AdioId != 0)
                         {
-                            if (CompasMonitoringGlobals.Devices.DicoCanOpenNode.Contains(linkableNiMh.AdioId))
+                            if (CompasMonitoringGlobals.Devices.DicoCanOpenNode.ContainsKey(linkableNiMh.AdioId))
                             {
                                 if ((CompasMonitoringGlobals.Devices.DicoCanOpenNode[linkableNiMh.AdioId].IsAvailable) && (CompasMonitoringGlobals.Devices.DicoCanOpenNode[linkableNiMh.AdioId] is NodeExtensionAdioDin17))
                                 {
