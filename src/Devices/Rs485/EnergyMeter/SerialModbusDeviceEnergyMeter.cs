@@ -61,18 +61,18 @@ namespace ZalmeMex.Devices.Rs485.EnergyMeter
 
 			// Device Info
 			new ElementDescription(LinkableElements, 21,
-					cStrParameter: CStrSite.Rs485Bus,
-					cStrGroup: CStrGeneric.Rs485Configuration,
-					cStrValue: null,
-					myGetValue: () => InfoRs485.BusInfo,
-					myDescription: CStrHelp.Rs485NodeIdHelp.ToString()
+					aName: CStrSite.Rs485Bus,
+					agroup: CStrGeneric.Rs485Configuration,
+					asubgroup: null,
+					gd: () => InfoRs485.BusInfo,
+					ahelp: CStrHelp.Rs485NodeIdHelp.ToString()
 				);
 			ElementDescription edModbusAddress = new ElementDescription(LinkableElements, 22,
-					cStrParameter: CStrGeneric.Rs485ModbusNodeId,
-					cStrGroup: CStrGeneric.Rs485Configuration,
-					cStrValue: null,
-					myGetValue: () => DeviceAddress.ToString(CultureInfo.InvariantCulture),
-					myDescription: CStrHelp.Rs485NodeIdHelp.ToString()
+					aName: CStrGeneric.Rs485ModbusNodeId,
+					agroup: CStrGeneric.Rs485Configuration,
+					asubgroup: null,
+					gd: () => DeviceAddress.ToString(CultureInfo.InvariantCulture),
+					ahelp: CStrHelp.Rs485NodeIdHelp.ToString()
 				);
 			edModbusAddress.InDashboardDefault = true;
 
