@@ -16,18 +16,8 @@ using static ZalmeMex.Features.Platform.PlatformSpecific;
 
 namespace ZalmeMex.Features.WebSrv
 {
-	public class HttpsServer : CompasFeature, IGenerateContent
+	public partial class HttpsServer : CompasFeature, IGenerateContent
 	{
-		public enum TlsVersion
-		{
-			TLS_UNKNOWN = -1,
-			SSLv2 = 0,
-			SSLv3 = 1,
-			TLS_1_0 = 2,
-			TLS_1_1 = 3,
-			TLS_1_2 = 4,
-		}
-
 		public EntUintCfWithOnChange WebHttpsPort;
 
 		readonly CompasGlobals _compasGlobals;
