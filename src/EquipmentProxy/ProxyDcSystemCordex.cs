@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Models;
 using System.Web;
 using System.Xml.Serialization;
@@ -15,7 +15,6 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.TimeLib;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Equipments;
-using ZalmeMex.EquLinkables;
 using ZalmeMex.Inventory;
 using ZalmeMex.EquipmentBase;
 
@@ -381,7 +380,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 LinkableElements Lelements = this.GetDcLinkableElements(number);
                 if (Lelements != null)
-                    Lelements.UnlinkWithEquipment(false);
+                    Lelements.UnlinkWithEquipment(this.BindedEqu);
                 MyUccNodesMcus.Remove(number);
             }
 
