@@ -413,6 +413,7 @@ namespace ZalmeMex.CanOpen
             sdoMsg.Data[3] = subindex;
 
             physicalCANChannel.AddToSendMessageQueueIfNotExist(sdoMsg, false);
+            DicoCanOpenNode[id].NewSdoRequest();
         }
 
         /// <summary>
@@ -446,6 +447,7 @@ namespace ZalmeMex.CanOpen
                 if (size > 3)
                     msg.Data[7] = (byte)((data & 0xFF000000) >> 24);
                 physicalCANChannel.AddToSendMessageQueueIfNotExist(msg, true);
+                DicoCanOpenNode[nodeID].NewSdoRequest();
                 return true;
             }
             return false;

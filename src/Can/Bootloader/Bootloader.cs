@@ -68,6 +68,22 @@ namespace ZalmeMex.Can.Bootloader
 
         private Thread _threadAutomaticLaunchBootload;
 
+        /// <summary>
+        /// Lines of the firmware file being sent (the status pages show their count)
+        /// </summary>
+        public System.Collections.ICollection TheListStrucDataHex
+        {
+            get { return _theListStrucDataHex; }
+        }
+
+        /// <summary>
+        /// Firmware file of the bootload in progress
+        /// </summary>
+        public string Filename
+        {
+            get { return _filename; }
+        }
+
         #endregion Fields
 
         #region Constructors (1)

@@ -262,12 +262,15 @@ namespace ZalmeMex.CanOpen.Nodes {
 			}
 			return hasChanged;
 		}
-		public static void CheckAndUpdateIfNecessary(int source, OdEntInt target)
+		public static bool CheckAndUpdateIfNecessary(int source, OdEntInt target)
 		{
+			bool hasChanged = false;
             if (target.Value != source && target.Valid)
 			{
 				target.Value = source;
+				hasChanged = true;
 			}
+			return hasChanged;
 		}
 				public static bool CheckAndUpdateIfNecessary(UInt32 source, OdEntUInt target)
 		{
@@ -279,12 +282,15 @@ namespace ZalmeMex.CanOpen.Nodes {
 			}
 			return hasChanged;
 		}
-				public static void CheckAndUpdateIfNecessary(bool source, OdEntBool target)
+				public static bool CheckAndUpdateIfNecessary(bool source, OdEntBool target)
 		{
+			bool hasChanged = false;
             if (target.Value != source && target.Valid)
 			{
 				target.Value = source;
+				hasChanged = true;
 			}
+			return hasChanged;
 		}
 
 		                public ZalmeMex.Inventory.DeviceInfoCanOpenNode InfoCO {
@@ -710,6 +716,59 @@ namespace ZalmeMex.CanOpen.Nodes {
 			}
 		}
 		
+		// SDO requests sent to this node id and responses received from it (CANOpen counts the
+		// requests). A second device answering on the same node id shows up as more responses
+		// than requests (as the Features CanOpenNode detects it).
+		private readonly object _lockCounter = new object();
+		private int _requestCounter;
+		private int _responseCounter;
+		private bool _duplicationError;
+
+		/// <summary>
+		/// True once a second device answering under this node id has been detected
+		/// </summary>
+		public bool DuplicationError
+		{
+			get { return _duplicationError; }
+		}
+
+		public void NewSdoRequest()
+		{
+			lock (_lockCounter)
+			{
+				_requestCounter = _requestCounter + 1;
+			}
+		}
+
+		private void NewSdoResponse()
+		{
+			lock (_lockCounter)
+			{
+				_responseCounter = _responseCounter + 1;
+				// The counters restart after 200 responses, so the ratio reflects recent traffic.
+				if (_responseCounter > 200)
+				{
+					_responseCounter = 0;
+					_requestCounter = 0;
+				}
+			}
+			if (!_duplicationError && AlarmDuplicate())
+			{
+				_duplicationError = true;
+				CompasMonitoringGlobals.Debug.AddToListDebug("Can Node duplication detected (" + MyNodeId + "): " + _responseCounter + "/" + _requestCounter);
+			}
+		}
+
+		private bool AlarmDuplicate()
+		{
+			lock (_lockCounter)
+			{
+				// At least 30 requests, more than 16 surplus responses and a ratio above 150 %.
+				int nDiff = _responseCounter - _requestCounter;
+				return (nDiff > 16 && _requestCounter >= 30 && (_responseCounter * 100 / _requestCounter) > 150);
+			}
+		}
+
 		public float	GetotalUploadBySecond()
 		{
 			float toGet = 0f;
@@ -724,6 +783,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public void OnSdoDownloadResponse(int anIndexSubIndex)
 		{
 			ResetTickLastCANMsgReceived();
+			NewSdoResponse();
 			
 			if(EntriesGlobalDico.ContainsKey(anIndexSubIndex)) {
                 WaitingResponse = false;
@@ -769,6 +829,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 		public void OnSdoUploadResponse(int anIndexSubIndex, uint value)
 		{
 			ResetTickLastCANMsgReceived();
+			NewSdoResponse();
 			if(EntriesGlobalDico.ContainsKey(anIndexSubIndex)) {
 				EntriesGlobalDico[anIndexSubIndex].NewRefresh(value);
 if(OneMessageAtTheTime)  SendNextMessages(1);

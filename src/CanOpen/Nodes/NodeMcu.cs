@@ -29,6 +29,15 @@ namespace ZalmeMex.CanOpen.Nodes
             }
         }
 
+        /// <summary>
+        /// Values of CodcMode: 4 is a slave MCU of a system with CODC (the mode CanBeAssignedAsSlave
+        /// asks for and CanBeAssignedAsMaster refuses).
+        /// </summary>
+        public enum CodcModeSystem : uint
+        {
+            SYSTEM_WITH_CODEC = 4
+        }
+
         public OdEntUInt CodcMode;
         public OdEntUInt CoPreviousDcMode;
         public OdEntUInt CoNumberRectMax;

@@ -19,6 +19,17 @@ namespace ZalmeMex.Emulation.Site
     /// </summary>
     public class SiteEmulation
     {
+        /// <summary>
+        /// Id of this emulator among several emulators run side by side (its flash folder and MAC);
+        /// 0 for a single emulator
+        /// </summary>
+        public uint UniqueIdForEmulation;
+
+        /// <summary>
+        /// True when the emulated site comes from mass emulation (the MAC prefix tells it)
+        /// </summary>
+        public bool FromArmada;
+
         #region Definition des lieux de tests
 
         /// <summary>
@@ -187,7 +198,7 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 61, "CXC Monitoring with SNMP", "",
                       delegate()
                       {
-                          string ip = "10.1.8.20";
+                          string ip = global::System.Configuration.ConfigurationManager.AppSettings["SiteEmulation61Host"] ?? "10.1.8.20";
                           DeviceInfoSNMP info = new DeviceInfoSNMP(1, ip, 161, "CXC_SITE","","");
                           SnmpDevice corr = info.GetCorrespondingDevice( CompasMonitoringGlobals );
                           CompasMonitoringGlobals.Devices.Manage( corr);
