@@ -8,6 +8,7 @@ using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Dpc
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Class handling the DPC id 
     /// </summary>

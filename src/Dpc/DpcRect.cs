@@ -602,8 +602,8 @@ namespace ZalmeMex.Dpc
             set { this.info = value; }
         }
 
-        private CollectionIEntry<IEntry> cie;
-        public CollectionIEntry<IEntry> Entries
+        private Dictionary<string, IEntry> cie;
+        public Dictionary<string, IEntry> Entries
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return cie; }
@@ -611,8 +611,8 @@ namespace ZalmeMex.Dpc
             set { this.cie = value; }
         }
 
-        private List<LinkableElements> linkableElements;
-        public List<LinkableElements> CollectionOfLinkable
+        private List<Elements.LinkableElements> linkableElements;
+        public List<Elements.LinkableElements> CollectionOfLinkable
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return linkableElements; }

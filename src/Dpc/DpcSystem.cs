@@ -111,8 +111,8 @@ namespace ZalmeMex.Dpc
         #region  interface
 
         public DeviceInfo Info { get; set; }
-        public CollectionIEntry<IEntry> Entries { get; set; }
-        public List<LinkableElements> CollectionOfLinkable { get; set; }
+        public Dictionary<string, IEntry> Entries { get; set; }
+        public List<Elements.LinkableElements> CollectionOfLinkable { get; set; }
 
         /// <summary>
         /// Until a unit has answered, a discovery request is sent on every call; after that at most
@@ -275,7 +275,7 @@ namespace ZalmeMex.Dpc
             msg.Data[6] = vbytess[1];
             msg.Data[7] = vbytess[0];
             _compasMonitoringGlobals.Debug.DebugStringsCan.AddString(msg, "WRITE-EXTENDED");
-            _compasMonitoringGlobals.PhysicalCANChannel0.AddToSendMessageQueueIfNotExist(msg, true);
+            _compasMonitoringGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(msg, true);
         }
 
         public void SetVoltage(float volt)
@@ -293,7 +293,7 @@ namespace ZalmeMex.Dpc
             msg.Data[6] = vbytess[1];
             msg.Data[7] = vbytess[0];
             _compasMonitoringGlobals.Debug.DebugStringsCan.AddString(msg, "WRITE-EXTENDED");
-            _compasMonitoringGlobals.PhysicalCANChannel0.AddToSendMessageQueueIfNotExist(msg, true);
+            _compasMonitoringGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(msg, true);
         }
         public void ClearLocate()
         {
@@ -305,7 +305,7 @@ namespace ZalmeMex.Dpc
                 Data = new byte[] { 0xf0, 0x04, 0, 0, 0x40, 0, 0, 0 }
             };
             _compasMonitoringGlobals.Debug.DebugStringsCan.AddString(cm1, "WRITE-EXTENDED");
-            _compasMonitoringGlobals.PhysicalCANChannel0.AddToSendMessageQueueIfNotExist(cm1, true);
+            _compasMonitoringGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(cm1, true);
         }
         public void Locate(uint id)
         {
@@ -320,7 +320,7 @@ namespace ZalmeMex.Dpc
                 Data = new byte[] { 0xf0, 0x04, 0x40, 0x40, 0x40, 00, 00, 00 }
             };
             _compasMonitoringGlobals.Debug.DebugStringsCan.AddString(cm1, "WRITE-EXTENDED");
-            _compasMonitoringGlobals.PhysicalCANChannel0.AddToSendMessageQueueIfNotExist(cm1, true);
+            _compasMonitoringGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(cm1, true);
         }
         public void SetOnOff(uint id, bool setOff)
         {
@@ -338,7 +338,7 @@ namespace ZalmeMex.Dpc
             cm1.Data[2] = data; //Holding time
             cm1.Data[3] = data; //Override requested state
             _compasMonitoringGlobals.Debug.DebugStringsCan.AddString(cm1, "WRITE-EXTENDED");
-            _compasMonitoringGlobals.PhysicalCANChannel0.AddToSendMessageQueueIfNotExist(cm1, true);
+            _compasMonitoringGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(cm1, true);
         }
 
         public Equipment EquipmentSimpleLink { get; set; }
@@ -396,7 +396,7 @@ namespace ZalmeMex.Dpc
             msg.Data[1] = RoundRobinByte;
 
             _compasMonitoringGlobals.Debug.DebugStringsCan.AddString(msg, "WRITE-EXTENDED");
-            _compasMonitoringGlobals.PhysicalCANChannel0.AddToSendMessageQueueIfNotExist(msg, true);
+            _compasMonitoringGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(msg, true);
         }
 
         public void AppendOdInfo(uint id, StringBuilder str)

@@ -14,6 +14,7 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     public class NodeAdioCordex : CanOpenNode
     {
         // Contain for each dig input the entries.

@@ -14,6 +14,7 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// CAN extension module with eight relay outputs, eight shunt currents, four voltages, two
     /// temperatures and eight digital pulse counters.

@@ -11,6 +11,7 @@ using ZalmeMex.Entry;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Sensor board with two shunts, one voltage, a wind sensor, output power and MPPT values, all
     /// polled from objects 0x6401 and 0x6402, plus per-shunt maximum current in 0x2020.

@@ -16,6 +16,7 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
 	/// <summary>
 	/// Extension module with six track-circuit channels, each pairing one digital input bit with
 	/// one voltage.

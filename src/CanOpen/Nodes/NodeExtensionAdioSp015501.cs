@@ -13,6 +13,7 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     public class NodeExtensionAdioSp015501 : CanOpenNode
     {
         public OdEntUInt OdGpi;

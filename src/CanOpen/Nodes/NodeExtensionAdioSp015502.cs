@@ -12,6 +12,7 @@ using ZalmeMex.Entry;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Extension board with 64 digital inputs, read as two 32-bit words from object 0x6000 and
     /// split into one boolean entry per bit.

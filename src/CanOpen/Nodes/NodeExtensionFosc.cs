@@ -9,6 +9,7 @@ using ZalmeMex.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// A structure that defines the OD entries of user command for the FOSC
     /// </summary>

@@ -11,6 +11,7 @@ using SeverityType = ZalmeMex.Elements.SomeEnum.SeverityType;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Car rectifier node.
     /// </summary>
