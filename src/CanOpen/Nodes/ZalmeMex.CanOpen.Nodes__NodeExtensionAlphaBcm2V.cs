@@ -276,7 +276,7 @@ namespace ZalmeMex.CanOpen.Nodes {
         if (MyBcmType == BcmType.Bcm2V) {
             new ElementData(bindedEqu, 11, "String Bus Voltage", "String", "", SomeEnum.Unit.Volt, () => { return CoStr1Vbus.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Vbus.Value; }, true , "String Bus Voltage");
             new ElementData(bindedEqu, 12, "String Current", "String", "", SomeEnum.Unit.Ampere, () => { return CoStr1Ibat.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Ibat.Value; }, true , "String Current");
-            new ElementData(bindedEqu, 13, "String Temperature", "String", "", SomeEnum.Unit.Celcium, () => { return CoStr1Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Temperature.Value; }, true , "String Temperature");
+            new ElementData(bindedEqu, 13, "String Temperature", "String", "", SomeEnum.Unit.DegreeCelcius, () => { return CoStr1Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Temperature.Value; }, true , "String Temperature");
 
 
 
@@ -315,7 +315,7 @@ namespace ZalmeMex.CanOpen.Nodes {
         if (MyBcmType == BcmType.Bcm12V) {
             new ElementData(bindedEqu, 11, "String 1 Bus Voltage", "String 1", "", SomeEnum.Unit.Volt, () => { return CoStr1Vbus.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Vbus.Value; }, true , "String 1 Bus Voltage");
             new ElementData(bindedEqu, 12, "String 1 Current", "String 1", "", SomeEnum.Unit.Ampere, () => { return CoStr1Ibat.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Ibat.Value; }, true , "String 1 Current");
-            new ElementData(bindedEqu, 13, "String 1 Temperature", "String 1", "", SomeEnum.Unit.Celcium, () => { return CoStr1Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Temperature.Value; }, true , "String 1 Temperature");
+            new ElementData(bindedEqu, 13, "String 1 Temperature", "String 1", "", SomeEnum.Unit.DegreeCelcius, () => { return CoStr1Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1Temperature.Value; }, true , "String 1 Temperature");
 
             // Cells here are shown with one decimal, while the Bcm2V branch uses two.
             new ElementData(bindedEqu, 14, "String 1 Cell 1", "String 1", "", SomeEnum.Unit.Volt, () => { return CoStr1VoltageCell01.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr1VoltageCell01.Value; }, true , "String 1 Cell 1 voltage");
@@ -325,7 +325,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 
             new ElementData(bindedEqu, 21, "String 2 Bus Voltage", "String 2", "", SomeEnum.Unit.Volt, () => { return CoStr2Vbus.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr2Vbus.Value; }, true, "String 2 Bus Voltage");
             new ElementData(bindedEqu, 22, "String 2 Current", "String 2", "", SomeEnum.Unit.Ampere, () => { return CoStr2Ibat.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr2Ibat.Value; }, true, "String 2 Current");
-            new ElementData(bindedEqu, 23, "String 2 Temperature", "String 2", "", SomeEnum.Unit.Celcium, () => { return CoStr2Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr2Temperature.Value; }, true, "String 2 Temperature");
+            new ElementData(bindedEqu, 23, "String 2 Temperature", "String 2", "", SomeEnum.Unit.DegreeCelcius, () => { return CoStr2Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr2Temperature.Value; }, true, "String 2 Temperature");
 
             new ElementData(bindedEqu, 24, "String 2 Cell 1", "String 2", "", SomeEnum.Unit.Volt, () => { return CoStr2VoltageCell01.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr2VoltageCell01.Value; }, true, "String 2 Cell 1 voltage");
             new ElementData(bindedEqu, 25, "String 2 Cell 2", "String 2", "", SomeEnum.Unit.Volt, () => { return CoStr2VoltageCell02.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr2VoltageCell02.Value; }, true, "String 2 Cell 2 voltage");
@@ -335,7 +335,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 
             new ElementData(bindedEqu, 31, "String 3 Bus Voltage", "String 3", "", SomeEnum.Unit.Volt, () => { return CoStr3Vbus.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr3Vbus.Value; }, true, "String 3 Bus Voltage");
             new ElementData(bindedEqu, 32, "String 3 Current", "String 3", "", SomeEnum.Unit.Ampere, () => { return CoStr3Ibat.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr3Ibat.Value; }, true, "String 3 Current");
-            new ElementData(bindedEqu, 33, "String 3 Temperature", "String 3", "", SomeEnum.Unit.Celcium, () => { return CoStr3Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr3Temperature.Value; }, true, "String 3 Temperature");
+            new ElementData(bindedEqu, 33, "String 3 Temperature", "String 3", "", SomeEnum.Unit.DegreeCelcius, () => { return CoStr3Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr3Temperature.Value; }, true, "String 3 Temperature");
 
             new ElementData(bindedEqu, 34, "String 3 Cell 1", "String 3", "", SomeEnum.Unit.Volt, () => { return CoStr3VoltageCell01.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr3VoltageCell01.Value; }, true, "String 3 Cell 1 voltage");
             new ElementData(bindedEqu, 35, "String 3 Cell 2", "String 3", "", SomeEnum.Unit.Volt, () => { return CoStr3VoltageCell02.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr3VoltageCell02.Value; }, true, "String 3 Cell 2 voltage");
@@ -345,7 +345,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 
             new ElementData(bindedEqu, 41, "String 4 Bus Voltage", "String 4", "", SomeEnum.Unit.Volt, () => { return CoStr4Vbus.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr4Vbus.Value; }, true, "String 4 Bus Voltage");
             new ElementData(bindedEqu, 42, "String 4 Current", "String 4", "", SomeEnum.Unit.Ampere, () => { return CoStr4Ibat.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr4Ibat.Value; }, true, "String 4 Current");
-            new ElementData(bindedEqu, 43, "String 4 Temperature", "String 4", "", SomeEnum.Unit.Celcium, () => { return CoStr4Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr4Temperature.Value; }, true, "String 4 Temperature");
+            new ElementData(bindedEqu, 43, "String 4 Temperature", "String 4", "", SomeEnum.Unit.DegreeCelcius, () => { return CoStr4Temperature.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr4Temperature.Value; }, true, "String 4 Temperature");
 
             new ElementData(bindedEqu, 44, "String 4 Cell 1", "String 4", "", SomeEnum.Unit.Volt, () => { return CoStr4VoltageCell01.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr4VoltageCell01.Value; }, true, "String 4 Cell 1 voltage");
             new ElementData(bindedEqu, 45, "String 4 Cell 2", "String 4", "", SomeEnum.Unit.Volt, () => { return CoStr4VoltageCell02.Value.ToString("F1", CompasStaticVars.TheNumberFormat); }, () => { return CoStr4VoltageCell02.Value; }, true, "String 4 Cell 2 voltage");
