@@ -16,6 +16,7 @@ namespace ZalmeMex.Can.Bootloader
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
     using ZalmeMex.Monitoring;
     using ZalmeMex.Strings;
+    using ZalmeMex.Features.Strings;
     using ZalmeMex.WebSrv.Content.HtmlV2;
 
     /// <summary>

@@ -308,7 +308,7 @@ namespace ZalmeMex.CanOpen.Nodes
 		
 				new ElementControl(
 					equ, jj++, 
-					BoolDelegateEntries[i].Key, "Change Relay State", "", 
+					BoolDelegateEntries[i].Key.Str, "Change Relay State", "", 
 						ints => 
 							{
 							    uint ia = 0;
