@@ -385,19 +385,19 @@ namespace ZalmeMex.CanOpen.Nodes
 				{
 					this.ActionLocate();
 					return SomeEnum.SetValueCode.CommandExecuting;
-				}, "Locate the inverter module.", false);
+				}, "Locate the inverter module.", false, null);
 			new ElementControl(equ, 0x0B, "Turn On Module", "TSI Inverter", "",
 				delegate(string a)
 				{
 					this.ActionSetOn();
 					return SomeEnum.SetValueCode.CommandExecuting;
-				}, "Turn on the inverter module.", false);
+				}, "Turn on the inverter module.", false, null);
 			new ElementControl(equ, 0x0C, "Turn Off Module", "TSI Inverter", "",
 				delegate(string a)
 				{
 					this.ActionSetOff();
 					return SomeEnum.SetValueCode.CommandExecuting;
-				}, "Turn off the inverter module.", false);
+				}, "Turn off the inverter module.", false, null);
 
 			new ElementControl(equ, 0x15, "Modify AC Input Group", "TSI Inverter", "",
 				delegate(string value)
