@@ -1,4 +1,5 @@
 using ZalmeMex.Features.Strings;
+using StringMgr = ZalmeMex.Monitoring.CompasStaticVars; // the running version keeps the culture there
 
 namespace ZalmeMex.Features.CanOpen.Lss
 {
