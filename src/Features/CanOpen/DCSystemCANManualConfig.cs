@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Features.Strings;
+using StringMgr = ZalmeMex.Monitoring.CompasStaticVars; // the running version keeps the culture there
 
 namespace ZalmeMex.Features.CanOpen
 {

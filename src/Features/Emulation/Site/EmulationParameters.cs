@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using ZalmeMex.FunctionalLib;
 
 namespace ZalmeMex.Features.Emulation.Site
 {
