@@ -53,6 +53,38 @@ namespace ZalmeMex.Elements
         /// Is the alarm ON
         /// </summary>
         public bool IsOn;
+
+        /// <summary>
+        /// The alarm keeps its state from its last refresh (IsOn) in any case; set by the callers
+        /// that ask for it.
+        /// </summary>
+        public bool CachedMode { get; set; }
+
+        /// <summary>
+        /// The live state of the alarm, as the callers of the newer form read it.
+        /// </summary>
+        public AlarmLiveState MyAlarmLiveState
+        {
+            get { return new AlarmLiveState(this); }
+        }
+
+        public struct AlarmLiveState
+        {
+            private readonly ElementAlarm _alarm;
+
+            public AlarmLiveState(ElementAlarm alarm)
+            {
+                _alarm = alarm;
+            }
+
+            /// <summary>
+            /// Is the alarm ON.
+            /// </summary>
+            public bool AlarmValue()
+            {
+                return _alarm.IsOn;
+            }
+        }
         public int DelaySetCounter;
         public int DelayClearCounter;
 
@@ -203,6 +235,14 @@ namespace ZalmeMex.Elements
 
             InitAlarm(anID, aName, "", aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
             LinkWithEquipment(equ);
+        }
+
+        /// <summary>
+        /// Init an internal alarm without help.
+        /// </summary>
+        public ElementAlarm(Equipment equ, uint anID, string aName, SomeEnum.SeverityType aSeverityType, int aSeverityLevel, int relayNumber, ActivationRules tempMyActivationRules)
+            : this(equ, anID, aName, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, "")
+        {
         }
 
 
@@ -377,31 +417,15 @@ namespace ZalmeMex.Elements
             InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
             linkable.Add(this);
         }
-        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(equ, anID, ElementData.Text(aName), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
-        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(linkable, anID, ElementData.Text(aName), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
-        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(equ, anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
-        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, IStrPtr group, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-            : this(linkable, anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, relayNumber, tempMyActivationRules, ahelp)
-        {
-        }
 
         /// <summary>
         /// Alarm of an equipment with a subgroup: the subgroup is set before the stored
         /// configuration of the alarm is loaded.
         /// </summary>
-        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+        public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
         {
             StartTime = new DateTime(0);
             StopTime = new DateTime(0);
@@ -412,7 +436,7 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
-        public ElementAlarm(LinkableElements linkable, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+        public ElementAlarm(LinkableElements linkable, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
         {
             StartTime = new DateTime(0);
             StopTime = new DateTime(0);

@@ -105,6 +105,25 @@ namespace ZalmeMex.Elements
 		public delegate SomeEnum.SetValueCode MySetDelegate(string astring);
 
 		public GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments;
+
+		/// <summary>
+		/// The values offered for this setting (the same list as MyGetArrayOfAvailableArguments).
+		/// </summary>
+		public GetArrayOfAvailableArguments GetArrayOfChoices
+		{
+			get { return MyGetArrayOfAvailableArguments; }
+			set { MyGetArrayOfAvailableArguments = value; }
+		}
+
+		/// <summary>
+		/// Changing this setting changes other elements, so the page showing it is reloaded.
+		/// </summary>
+		public bool ImpactOtherElements;
+
+		/// <summary>
+		/// The page that helps to set this value, offered beside it on the web page.
+		/// </summary>
+		public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
 		
 
 		//can not be changed by the user
@@ -290,6 +309,22 @@ namespace ZalmeMex.Elements
 
 			LinkWithEquipment(equipment);
 		}
+
+		/// <summary>
+		/// Without help or without the help on the range.
+		/// </summary>
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                     string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                     string ahelp)
+			: this(equipment, anid, aName, agroup, asubgroup, aunit, gd, sd, ahelp, "")
+		{
+		}
+
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                     string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd)
+			: this(equipment, anid, aName, agroup, asubgroup, aunit, gd, sd, "", "")
+		{
+		}
 		
 		
 		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, 
@@ -308,35 +343,23 @@ namespace ZalmeMex.Elements
 			linkableElements.Add(this);
 		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  IEntryW iconfig, string ahelp)
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  IEntryW iconfig, string ahelp)
 			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
 		{
 		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp)
-			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, iconfig, ahelp)
-		{
-		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
 			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
 			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}
 
-		public ElementConfig (Equipment equipment,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
-			: this(equipment, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
-		{
-		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
-			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
-		{
-		}
 
 		#region complete
 

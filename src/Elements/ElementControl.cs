@@ -33,6 +33,11 @@ namespace ZalmeMex.Elements
         /// Offered to the Modbus slave of the equipment.
         /// </summary>
         public bool AccessibleFromModbus;
+
+        /// <summary>
+        /// The page that helps to give the argument, offered beside the control on the web page.
+        /// </summary>
+        public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
         public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
         public SomeEnum.ECType MyECType           = SomeEnum.ECType.Standard;
         protected string _help                   = "";
@@ -130,6 +135,28 @@ namespace ZalmeMex.Elements
             _myFunction = afunction;
             MyGetArgument = myGetArg;
             linkableElements.Add(this);
+        }
+
+        /// <summary>
+        /// A control that takes no argument.
+        /// </summary>
+        public ElementControl(Equipment equ, uint anid, string aName,
+            string agroup, string asubgroup,
+            AFunction afunction,
+            string ahelp)
+            : this(equ, anid, aName, agroup, asubgroup, afunction, ahelp, false, null)
+        {
+        }
+
+        /// <summary>
+        /// A control that takes no argument, only added to the given collection.
+        /// </summary>
+        public ElementControl(LinkableElements linkableElements, uint anid, string aName,
+            string agroup, string asubgroup,
+            AFunction afunction,
+            string ahelp)
+            : this(linkableElements, anid, aName, agroup, asubgroup, afunction, ahelp, false, null)
+        {
         }
 
         public void LoadFromEquConfig(Equipment equ)

@@ -60,6 +60,17 @@ namespace ZalmeMex.Elements
         public IStrPtr DataType;
 
         /// <summary>
+        /// The page that helps to read this value, offered beside it on the web page.
+        /// </summary>
+        public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
+
+        /// <summary>
+        /// Given by the owner that keeps the value itself, to set it again from its saved text.
+        /// Nothing of this version saves the state of a data, so it is never called.
+        /// </summary>
+        public Action<string> FctInitState;
+
+        /// <summary>
         /// How the value is given as a Modbus register.
         /// </summary>
         public ModbusConversion TheModbusConversion = ModbusConversion.NotSupported;
@@ -152,6 +163,19 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+        /// <summary>
+        /// Without help; without the record flag the data is not recorded.
+        /// </summary>
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, bool recordActive)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, recordActive, "")
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, false, "")
+        {
+        }
+
         public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, bool recordActive, string ahelp)
             : base(anid, aName)
         {
@@ -213,6 +237,11 @@ namespace ZalmeMex.Elements
             return str == null ? null : str.Str;
         }
 
+        internal static string Text(string str)
+        {
+            return str;
+        }
+
         /// <summary>
         /// The unit of the elements for a unit given as a <see cref="Elements.Unit"/>; a unit the
         /// elements do not know shows as no unit.
@@ -251,45 +280,29 @@ namespace ZalmeMex.Elements
             return SomeEnum.Unit.None;
         }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
+        public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
             : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
+        public ElementData(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
             : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
         {
         }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
-            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
-            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
-        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
-            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
-            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
-        {
-        }
 
         /// <summary>
         /// The equipment the element was last linked with; null before.
