@@ -16,6 +16,7 @@ namespace ZalmeMex.Can.Bootloader
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
     using ZalmeMex.Monitoring;
     using ZalmeMex.Strings;
+    using ZalmeMex.Features.Strings;
     using ZalmeMex.WebSrv.Content.HtmlV2;
 
     /// <summary>
@@ -67,6 +68,22 @@ namespace ZalmeMex.Can.Bootloader
         private List<StructDataHex> _theListStrucDataHex;
 
         private Thread _threadAutomaticLaunchBootload;
+
+        /// <summary>
+        /// Lines of the firmware file being sent (the status pages show their count)
+        /// </summary>
+        public System.Collections.ICollection TheListStrucDataHex
+        {
+            get { return _theListStrucDataHex; }
+        }
+
+        /// <summary>
+        /// Firmware file of the bootload in progress
+        /// </summary>
+        public string Filename
+        {
+            get { return _filename; }
+        }
 
         #endregion Fields
 
