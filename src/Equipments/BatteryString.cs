@@ -38,5 +38,19 @@ namespace ZalmeMex.Equipments
             }
             return result;
         }
+
+        /// <summary>
+        /// As above; with bindProxy the battery string gets its ProxyBatteryString (the battery
+        /// tables, capacity and current the DC system proxies read) when it has none yet.
+        /// </summary>
+        public static BatteryString CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid, bool bindProxy)
+        {
+            BatteryString result = CreateOrGetFromDeviceInventory(compasGlobal, parent, anID, equUid);
+            if (bindProxy && result.ProxyBs == null)
+            {
+                new ZalmeMex.EquipmentProxy.ProxyBatteryString(result);
+            }
+            return result;
+        }
     }
 }

@@ -35,7 +35,31 @@ namespace ZalmeMex.Equipments
 
         #region ProxyDCSystemCar Automatic handling
 
-        public uint _tableEventMaxLengthByRectifier;
+        public uint TableEventMaxLengthByRectifier;
+
+        /// <summary>
+        /// The CAN node ids given to the rectifiers of this system, both inclusive ("first-last",
+        /// 1..100); by default the LSS master's range 1-80.
+        /// </summary>
+        public uint FirstRectNodeId = 1;
+        public uint LastRectNodeId = 80;
+
+        /// <summary>
+        /// Drops the oldest events of each rectifier beyond TableEventMaxLengthByRectifier.
+        /// </summary>
+        public void CleanRectifierEvents()
+        {
+            foreach (Rectifier rect in DicoOfRectifiers.Values)
+            {
+                lock (rect.TableEvent)
+                {
+                    if (rect.TableEvent.Count > (int)TableEventMaxLengthByRectifier)
+                    {
+                        rect.TableEvent.RemoveNFirst(rect.TableEvent.Count - (int)TableEventMaxLengthByRectifier);
+                    }
+                }
+            }
+        }
 
         public ProxyDcSystemCar ProxyDCSystemCar
         {
@@ -53,6 +77,14 @@ namespace ZalmeMex.Equipments
         }
 
         #endregion
+
+        /// <summary>
+        /// The proxy of a DPC system (its constructor makes it this equipment's Proxy).
+        /// </summary>
+        public ProxyDcSystemDpc ProxyDcSystemDpc
+        {
+            get { return Proxy as ProxyDcSystemDpc; }
+        }
 
         #region ProxyDCSystemCor Automatic handling
 

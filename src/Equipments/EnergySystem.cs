@@ -10,6 +10,14 @@ namespace ZalmeMex.Equipments
     public partial class EnergySystem : Equipment
     {
         public Dictionary<uint, DcSystem> DicoDCSystems;
+
+        /// <summary>
+        /// DicoDCSystems under the name the CSV export and the controller helper read it by.
+        /// </summary>
+        public Dictionary<uint, DcSystem> DicoDcSystems
+        {
+            get { return DicoDCSystems; }
+        }
         public Dictionary<uint, DCSystemConverter> DicoConverterSystems;
         public Dictionary<uint, InverterSystem> DicoInverterSystems;
         public RemotePowerFeedingSystem MyRemotePowerFeedingSystem;

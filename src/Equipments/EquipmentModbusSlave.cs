@@ -155,7 +155,7 @@ namespace ZalmeMex.Equipments
                         continue;
                     }
                     ct2 = equ.TableControl[(uint)idc];
-                    ct2.ExecuteIfLicenceIsOk("1");
+                    ct2.ExecuteIfLicenceIsOk("1", equ.CompasMonitoringGlobals.MyLicense);
                     // Successful commands are logged only for Ids below 200.
                     if (idc < 200)
                     {

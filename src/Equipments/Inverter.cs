@@ -1,3 +1,4 @@
+using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments
@@ -9,6 +10,25 @@ namespace ZalmeMex.Equipments
     public partial class Inverter : Equipment
     {
         public InverterSystem MyInverterSystem;
+
+        ProxyInverterT2S _proxyInverterT2S;
+
+        /// <summary>
+        /// The proxy of a T2S inverter module; made by CheckProxyInverterT2S.
+        /// </summary>
+        public ProxyInverterT2S ProxyInverterT2s
+        {
+            get { return _proxyInverterT2S; }
+        }
+
+        /// <summary>
+        /// Creates the T2S proxy on first need; later calls keep the same instance (as
+        /// DcSystem.CheckProxyCar).
+        /// </summary>
+        public void CheckProxyInverterT2S()
+        {
+            if (_proxyInverterT2S == null) _proxyInverterT2S = new ProxyInverterT2S(this);
+        }
 
         public Inverter(Equipment parent, uint anID, uint equUid)
             : base(parent, EquStdInfo.InfoInverter, anID, equUid)

@@ -20,6 +20,11 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public ProxyInverterSystemT2S ProxyIsT2S;
 
+        /// <summary>
+        /// Set by the ProxyInverterSystemCxc constructor.
+        /// </summary>
+        public ProxyInverterSystemCxc ProxyIsCxc;
+
         public InverterSystem(Equipment parent, uint anID, uint equUid)
             : base(parent, EquStdInfo.InfoInverterSystem, anID, equUid)
         {

@@ -23,6 +23,11 @@ namespace ZalmeMex.Equipments
         public ProxySiteCxc ProxyCXC;
 
         /// <summary>
+        /// The proxy of the controller's own site (the root site); set by the ProxySite constructor.
+        /// </summary>
+        public ProxySite ProxyS;
+
+        /// <summary>
         /// The other sites below this one, monitored through it (e.g. by SNMP), by id.
         /// </summary>
         public Dictionary<uint, Site> DicoMonitoredSites;
@@ -32,6 +37,9 @@ namespace ZalmeMex.Equipments
         {
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
             DicoMonitoredSites = new Dictionary<uint, Site>();
+            // The root site is the controller's own; the sites below it are monitored ones.
+            if (parent == null)
+                new ProxySite(this);
         }
 
         /// <summary>
@@ -44,6 +52,15 @@ namespace ZalmeMex.Equipments
             if (site == null)
                 site = new Site(compasGlobal, parent, anID, equUid);
             return site;
+        }
+
+        /// <summary>
+        /// A site outside the device inventory, for the equipment tree of a product shown on its
+        /// own (Models/PellaNor.GetFakeEquipment).
+        /// </summary>
+        public static Site CreateOrGetFake(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
+        {
+            return new Site(compasGlobal, parent, anID, equUid);
         }
 
         public override void ExecuteOnSubEquipmentListChanged()

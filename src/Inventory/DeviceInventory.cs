@@ -41,9 +41,10 @@ namespace ZalmeMex.Inventory
 		/// </summary>
 		public ZalmeMex.Dpc.DpcSystem dpcSystem;
 		/// <summary>
-		/// Set when a 1-Wire controller is found.
+		/// The serial (RS485) port master, made on first need and shared by every user of the port
+		/// (LowLevelSerialDriver.CreateOrGetSerialMaster).
 		/// </summary>
-		public ZalmeMex.OneWire.OneWireController OneWireController;
+		public ZalmeMex.Serial.LowLevelSerialDriver SerialDriver;
 
 		public string Rs485ExtensionsConfig = "";
 		Dictionary<byte, Rs485DevConf> _listRs485Devs = new Dictionary<byte, Rs485DevConf>();

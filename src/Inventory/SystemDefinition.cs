@@ -22,6 +22,14 @@ namespace ZalmeMex.Inventory
         /// reload points at the old configuration.
         /// </summary>
         public List<DCSystemCANManualConfig> DCSystCordex;
+
+        /// <summary>
+        /// The manual DC system configurations under the name the Cordex proxy reads them by.
+        /// </summary>
+        public List<DCSystemCANManualConfig> DcSystManualConfigs
+        {
+            get { return DCSystCordex; }
+        }
         public List<SaConfig> SaConfigs;
 
         public SystemDefinition(CompasGlobals compasMonitoringGlobals)

@@ -1,0 +1,54 @@
+using ZalmeMex.Elements;
+using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
+
+namespace ZalmeMex.Equipments
+{
+    /// <summary>
+    /// The call forms of the newer equipment (EquipmentBase/Equipment.cs) that the proxies, devices
+    /// and pages of this version use, on this version's tables and paths.
+    /// </summary>
+    public abstract partial class Equipment
+    {
+        /// <summary>
+        /// The data and description ids shown in the summary of the equipment (web page, mail), and
+        /// the data records shown in the dashboard; set by the proxy that fills the tables.
+        /// </summary>
+        public ListOfIds DataIdsToDisplayInSummary = new ListOfIds();
+        public ListOfIds DescriptionIdsToDisplayInSummary = new ListOfIds();
+        public ListOfIds DataRecordIdsToDisplayInDashboard = new ListOfIds();
+
+        /// <summary>
+        /// The complete path to this equipment from the site down ("/site/1/energy_system/1").
+        /// </summary>
+        public string FullPath
+        {
+            get { return GetAbolutePath(); }
+        }
+
+        /// <summary>
+        /// The short names of the equipment and its parents, e.g. "s1_es1_dc1_".
+        /// </summary>
+        public string GetCompleteShortName()
+        {
+            if (ParentEquipment != null)
+            {
+                return ParentEquipment.GetCompleteShortName() + GetRelShortName();
+            }
+
+            return GetRelShortName();
+        }
+
+        /// <summary>
+        /// A control element of this equipment with names given as string pointers; a control
+        /// with a getter for its argument takes an argument.
+        /// </summary>
+        public ElementControl ElementControl(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup,
+                                             ElementControl.AFunction afunction, string ahelp, IEntry myGetArg = null)
+        {
+            return new ElementControl(this, anid, aName == null ? null : aName.Str, agroup == null ? null : agroup.Str,
+                                      asubgroup == null ? string.Empty : asubgroup.Str, afunction, ahelp, myGetArg != null,
+                                      myGetArg == null ? null : new ElementControl.GetArgument(() => myGetArg.ValueString));
+        }
+    }
+}
