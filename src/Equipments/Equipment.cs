@@ -75,7 +75,7 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public bool NeedRefreshSub = false;
 
-        public uint _tableEventMaxLength;
+        public uint _tableEventMaxLength = 100;
 
         public bool AutoRemoveIfAbsent = false;
         private readonly Dictionary<string, IEntry> _entries = new Dictionary<string, IEntry>();
