@@ -37,9 +37,13 @@ namespace ZalmeMex.Equipments
         {
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
             DicoMonitoredSites = new Dictionary<uint, Site>();
-            // The root site is the controller's own; the sites below it are monitored ones.
+            // The root site is the controller's own; the sites below it are monitored ones. Its
+            // proxy builds its tables at once, as ProxySiteCxc does for a monitored site.
             if (parent == null)
+            {
                 new ProxySite(this);
+                InitTableAll();
+            }
         }
 
         /// <summary>
