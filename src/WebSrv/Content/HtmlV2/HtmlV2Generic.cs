@@ -258,7 +258,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetBtnForEvent(ZalmeMex.EquipmentBase.EquipmentElementEvent ee, string lang)
+        public static string GetBtnForEvent(EquipmentElementEvent ee, string lang)
         {
             string style = "";
             var equ = ee.Equipment;
