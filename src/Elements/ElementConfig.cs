@@ -167,6 +167,15 @@ namespace ZalmeMex.Elements
 			set { Set(Convert.ToString(value, CompasStaticVars.TheCultureInfo)); }
 		}
 
+		/// <summary>
+		/// The value a PLC expression reads: the text of the setting (the expression reads numbers
+		/// and True/False from it).
+		/// </summary>
+		public object GetObjectForPlc()
+		{
+			return Get();
+		}
+
 		public string Get()
 		{
 			// An attached entry takes priority over the get delegate. With neither, the value is

@@ -449,6 +449,14 @@ namespace ZalmeMex.Elements
             else return "Not Available";
         }
 
+        /// <summary>
+        /// The value a PLC expression reads: the object of the data, or its text where it has none.
+        /// </summary>
+        public object GetObjectForPlcAsFloatOrString()
+        {
+            return GetObject() ?? GetString();
+        }
+
         public object GetObject()
         {
             if (TheIdata != null)

@@ -129,6 +129,14 @@ namespace ZalmeMex.Elements {
             DcAmps = Ampere,
             Ah = AmpereHour,
             Hertz = hertz,
+            Celcium = DegreeCelcius,
+            DegC = DegreeCelcius,
+            Temperature = DegreeCelcius,
+            percent = Percent,
+            /// <summary>
+            /// A state shown as its text (opened or closed), without a unit.
+            /// </summary>
+            OpenedOrClosed = NoneString,
         }
         /// <summary>
         /// Specifies the status of the DCM.<para/>

@@ -2,7 +2,9 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
+using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentBase;
 
@@ -12,8 +14,20 @@ namespace ZalmeMex.EquipmentBase;
 /// </summary>
 public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
 {
-    public readonly Equipment RelEquipment;
+    public readonly Equipments.Equipment RelEquipment;
     public IStrPtr Key { get; set; }
+
+    /// <summary>
+    /// An expression of the equipment, empty until set.
+    /// </summary>
+    public ExpressionEvalEqu(Equipments.Equipment equ) : this(equ, "")
+    {
+    }
+
+    public ExpressionEvalEqu(Equipments.Equipment equ, string expression) : base(expression, equ.CompasMonitoringGlobals)
+    {
+        RelEquipment = equ;
+    }
 
     /// <summary>
     /// Reading the entry back returns the expression text, never its evaluated value.
@@ -74,7 +88,7 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
         }
         catch(Exception ex)
         {
-            RelEquipment.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+            RelEquipment.CompasMonitoringGlobals.Debug.AddToListExceptions(ex);
 
             return SomeEnum.SetValueCode.BadArgument;
         }
@@ -159,14 +173,14 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
                     }
                     
                     //get equipment
-                    Equipment? relEquipment = null;
+                    Equipments.Equipment relEquipment = null;
                     var site = RelEquipment.CompasMonitoringGlobals.Site;
                     // An empty prefix, as in "da3", refers to this expression's own equipment.
                     if(string.IsNullOrEmpty(equipmentShort))
                     {
                         relEquipment = RelEquipment;
                     }
-                    else if(EquStdInfo.ShortPathIsUnderEnergySystem(equipmentShort))
+                    else if(Equipments.EquStdInfo.ShortPathIsUnderEnergySystem(equipmentShort))
                     {
                         // Short paths under the energy system are looked up with an "es1_" prefix
                         // added.
@@ -178,7 +192,7 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
                         // id; "s_x" on site 2 becomes "s2_x". "s_" must be tested before the plain
                         // "s" case.
                         relEquipment = site.GetSubEquipmentByShort("s" +
-                                                                   RelEquipment.CompasMonitoringGlobals.Site.Id.ToString(StringMgr
+                                                                   RelEquipment.CompasMonitoringGlobals.Site.Id.ToString(CompasStaticVars
                                                                        .TheCultureInfo) + "_" + equipmentShort);
                     }
                     else if(equipmentShort.StartsWith("s_"))
@@ -194,7 +208,7 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
                     else if(equipmentShort.StartsWith("es"))
                     {
                         relEquipment = RelEquipment.CompasMonitoringGlobals.Site.GetSubEquipmentByShort("s" +
-                            site.Id.ToString(StringMgr
+                            site.Id.ToString(CompasStaticVars
                                 .TheCultureInfo) + "_" + equipmentShort);
                     }
 
@@ -285,7 +299,7 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
                     else if(indexOfSeverityType != -1)
                     {
                         //check severity type
-                        Variables[varName] = SomeEnum.SeverityTypeToString(relEquipment.MyAlarmSeverityType).Str;
+                        Variables[varName] = SomeEnum.SeverityTypeToString(relEquipment.MyAlarmSeverityType);
                     }
                     else if(indexOfCanId != -1)
                     {
@@ -303,8 +317,8 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
         }
         catch(Exception ex)
         {
-            RelEquipment.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(
-                "Failed RefreshVarsExpressionEval " + Expression, ex);
+            RelEquipment.CompasMonitoringGlobals.Debug.AddToListExceptions(
+                "Failed RefreshVarsExpressionEval " + Expression + ": " + ex);
 
             return false;
         }
@@ -326,7 +340,7 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
         }
         catch(Exception ex)
         {
-            RelEquipment.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+            RelEquipment.CompasMonitoringGlobals.Debug.AddToListExceptions(ex);
 
             return false;
         }
@@ -374,8 +388,8 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
         }
         catch(Exception ex)
         {
-            RelEquipment.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(
-                "Failed to process expression " + Expression, ex);
+            RelEquipment.CompasMonitoringGlobals.Debug.AddToListExceptions(
+                "Failed to process expression " + Expression + ": " + ex);
 
             return float.NaN;
         }
@@ -398,12 +412,12 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
 
                 if(retO is double)
                 {
-                    return ((double)retO).ToString("F2", StringMgr.TheNumberFormat);
+                    return ((double)retO).ToString("F2", CompasStaticVars.TheNumberFormat);
                 }
 
                 if(retO is float)
                 {
-                    return ((float)retO).ToString("F2", StringMgr.TheNumberFormat);
+                    return ((float)retO).ToString("F2", CompasStaticVars.TheNumberFormat);
                 }
 
                 return retO.ToString();
@@ -413,7 +427,7 @@ public class ExpressionEvalEqu : ExpressionEval, IEntryW, IEntry
         }
         catch(Exception ex)
         {
-            RelEquipment.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+            RelEquipment.CompasMonitoringGlobals.Debug.AddToListExceptions(ex);
 
             return "Error";
         }
