@@ -40,6 +40,10 @@ namespace ZalmeMex.Elements
         public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
         public SomeEnum.LicOptions RequLic         = SomeEnum.LicOptions.No;
         public SomeEnum.ECType MyECType           = SomeEnum.ECType.Standard;
+        /// <summary>
+        /// MyECType, under the name the newer callers use.
+        /// </summary>
+        public SomeEnum.ECType MyEcType { get { return MyECType; } set { MyECType = value; } }
         protected string _help                   = "";
 
         public string NameDef { get; set; }
