@@ -436,6 +436,35 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+        /// <summary>
+        /// Alarm of an equipment with a subgroup and its set (and clear) delays: the delays are set
+        /// before the stored configuration of the alarm is loaded, so it can override them.
+        /// </summary>
+        public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp, int setDelay, int clearDelay)
+        {
+            StartTime = new DateTime(0);
+            StopTime = new DateTime(0);
+            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
+            InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
+            Subgroup = subgroup ?? "";
+            SubGroupDef = Subgroup;
+            this.DelaySet = setDelay;
+            this.DelayClear = clearDelay;
+            LinkWithEquipment(equ);
+        }
+
+        public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp, int setDelay)
+        {
+            StartTime = new DateTime(0);
+            StopTime = new DateTime(0);
+            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
+            InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
+            Subgroup = subgroup ?? "";
+            SubGroupDef = Subgroup;
+            this.DelaySet = setDelay;
+            LinkWithEquipment(equ);
+        }
+
         public ElementAlarm(LinkableElements linkable, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
         {
             StartTime = new DateTime(0);

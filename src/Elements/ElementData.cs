@@ -248,36 +248,7 @@ namespace ZalmeMex.Elements
         /// </summary>
         internal static SomeEnum.Unit ToSomeEnumUnit(Elements.Unit unit)
         {
-            if (unit == null) return SomeEnum.Unit.None;
-            if (unit == Elements.Unit.DegreeCelsius) return SomeEnum.Unit.DegreeCelcius;
-            if (unit == Elements.Unit.DegreeKelvin) return SomeEnum.Unit.DegreeKelvin;
-            if (unit == Elements.Unit.Degree) return SomeEnum.Unit.Degree;
-            if (unit == Elements.Unit.Volt) return SomeEnum.Unit.Volt;
-            if (unit == Elements.Unit.VotAmpere) return SomeEnum.Unit.VA;
-            if (unit == Elements.Unit.MilliVolt) return SomeEnum.Unit.mVolt;
-            if (unit == Elements.Unit.Ampere) return SomeEnum.Unit.Ampere;
-            if (unit == Elements.Unit.MilliAmpere) return SomeEnum.Unit.mAmpere;
-            if (unit == Elements.Unit.Watt) return SomeEnum.Unit.Watt;
-            if (unit == Elements.Unit.RotationPerMinute) return SomeEnum.Unit.RPM;
-            if (unit == Elements.Unit.Percent) return SomeEnum.Unit.Percent;
-            if (unit == Elements.Unit.Day) return SomeEnum.Unit.day;
-            if (unit == Elements.Unit.Hour) return SomeEnum.Unit.hour;
-            if (unit == Elements.Unit.Minute) return SomeEnum.Unit.minute;
-            if (unit == Elements.Unit.Second) return SomeEnum.Unit.second;
-            if (unit == Elements.Unit.Millisecond) return SomeEnum.Unit.millisecond;
-            if (unit == Elements.Unit.KiloJoule) return SomeEnum.Unit.kJ;
-            if (unit == Elements.Unit.AmpereSecond) return SomeEnum.Unit.AmpereSecond;
-            if (unit == Elements.Unit.AmpereHour) return SomeEnum.Unit.AmpereHour;
-            if (unit == Elements.Unit.KiloByte) return SomeEnum.Unit.kiloOctet;
-            if (unit == Elements.Unit.MilliVoltPerDegreeCelsius) return SomeEnum.Unit.mVbyDegreeC;
-            if (unit == Elements.Unit.KiloWattHour) return SomeEnum.Unit.kWh;
-            if (unit == Elements.Unit.KiloWatt) return SomeEnum.Unit.kW;
-            if (unit == Elements.Unit.KiloVoltAmpereReactive) return SomeEnum.Unit.kvar;
-            if (unit == Elements.Unit.KiloVoltAmpereHourReactive) return SomeEnum.Unit.kvarh;
-            if (unit == Elements.Unit.KiloVoltAmpere) return SomeEnum.Unit.kVA;
-            if (unit == Elements.Unit.Hertz) return SomeEnum.Unit.hertz;
-            if (unit == Elements.Unit.MegaByte) return SomeEnum.Unit.MB;
-            return SomeEnum.Unit.None;
+            return unit;
         }
 
         public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")

@@ -12,6 +12,48 @@ namespace ZalmeMex.Elements
     /// </summary>
     public class Unit
     {
+        /// <summary>
+        /// The unit of the elements for this unit: the SomeEnum.Unit of the same quantity; a unit
+        /// the elements do not know shows as no unit.
+        /// </summary>
+        public static implicit operator SomeEnum.Unit(Unit unit)
+        {
+            if (unit == null) return SomeEnum.Unit.None;
+            if (unit == DegreeCelsius) return SomeEnum.Unit.DegreeCelcius;
+            if (unit == DegreeKelvin) return SomeEnum.Unit.DegreeKelvin;
+            if (unit == Degree) return SomeEnum.Unit.Degree;
+            if (unit == Volt) return SomeEnum.Unit.Volt;
+            if (unit == VotAmpere) return SomeEnum.Unit.VA;
+            if (unit == MilliVolt) return SomeEnum.Unit.mVolt;
+            if (unit == Ampere) return SomeEnum.Unit.Ampere;
+            if (unit == MilliAmpere) return SomeEnum.Unit.mAmpere;
+            if (unit == Watt) return SomeEnum.Unit.Watt;
+            if (unit == RotationPerMinute) return SomeEnum.Unit.RPM;
+            if (unit == Percent) return SomeEnum.Unit.Percent;
+            if (unit == Day) return SomeEnum.Unit.day;
+            if (unit == Hour) return SomeEnum.Unit.hour;
+            if (unit == Minute) return SomeEnum.Unit.minute;
+            if (unit == Second) return SomeEnum.Unit.second;
+            if (unit == Millisecond) return SomeEnum.Unit.millisecond;
+            if (unit == KiloJoule) return SomeEnum.Unit.kJ;
+            if (unit == AmpereSecond) return SomeEnum.Unit.AmpereSecond;
+            if (unit == AmpereHour) return SomeEnum.Unit.AmpereHour;
+            if (unit == KiloByte) return SomeEnum.Unit.kiloOctet;
+            if (unit == MilliVoltPerDegreeCelsius) return SomeEnum.Unit.mVbyDegreeC;
+            if (unit == KiloWattHour) return SomeEnum.Unit.kWh;
+            if (unit == KiloWatt) return SomeEnum.Unit.kW;
+            if (unit == KiloVoltAmpereReactive) return SomeEnum.Unit.kvar;
+            if (unit == KiloVoltAmpereHourReactive) return SomeEnum.Unit.kvarh;
+            if (unit == KiloVoltAmpere) return SomeEnum.Unit.kVA;
+            if (unit == Hertz) return SomeEnum.Unit.hertz;
+            if (unit == MegaByte) return SomeEnum.Unit.MB;
+            if (unit == NoneString || unit == NoneStringEnum) return SomeEnum.Unit.NoneString;
+            if (unit == NoneNumber) return SomeEnum.Unit.NoneNumber;
+            if (unit == NoneBool) return SomeEnum.Unit.NoneBool;
+            if (unit == plc) return SomeEnum.Unit.plc;
+            return SomeEnum.Unit.None;
+        }
+
         public StrPtr Name;
         public string Abreviation;
         public string LegacyBuilderName;
