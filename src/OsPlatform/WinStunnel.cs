@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.Threads;
 using static ZalmeMex.Features.WebSrv.HttpsServer;
 using ZalmeMex.Monitoring;
 
@@ -49,7 +48,7 @@ namespace ZalmeMex.OsPlatform
             {
                 if (ThreadHttps == null)
                 {
-                    ThreadHttps = CompasThreads.CreateThread(Https, ThreadPriority.BelowNormal, "Https");
+                    ThreadHttps = new Thread(Https) { Priority = ThreadPriority.BelowNormal, Name = "Https" };
                     ThreadHttps.Start();
                 }
                 else
@@ -62,7 +61,7 @@ namespace ZalmeMex.OsPlatform
                     }
                     catch (Exception ex)
                     {
-                        _compasGlobals.LogMgr.Logger.Exception(ex);
+                        _compasGlobals.Debug.AddToListExceptions(ex);
                     }
                 }
             }
@@ -77,7 +76,7 @@ namespace ZalmeMex.OsPlatform
                 }
                 catch (Exception ex)
                 {
-                    _compasGlobals.LogMgr.Logger.Exception(ex);
+                    _compasGlobals.Debug.AddToListExceptions(ex);
                 }
             }
         }
@@ -90,21 +89,21 @@ namespace ZalmeMex.OsPlatform
                 // existing install keeps its files.
                 if (!File.Exists(_runningFolder + @"\compas_https.exe"))
                 {
-                    if (PlatformMgr.CompasMode == CompasMode.PcEmulator)
-                        _runningFolder = _compasGlobals.FileMgr.GetFullPath("");
+                    if (CompasStaticVars.CompasMode == CompasMode.PcEmulator)
+                        _runningFolder = CompasStaticVars.FlashPath;
                     if (!Directory.Exists(_runningFolder))
                         Directory.CreateDirectory(_runningFolder);
-                    if (PlatformMgr.CompasMode == CompasMode.Pc)
+                    if (CompasStaticVars.CompasMode == CompasMode.Pc)
                         CompressionHelper.ExtractFilesToFolder("ZalmeMex.EmbeddedResources.BinariesZipped.zip", new List<string> {"libeay32.dll", "ssleay32.dll", "compas_https.exe", "compas.pem"}, _runningFolder, true);
                     WriteConfigFileAndCertif();
                 }
             }
             catch (Exception ex)
             {
-                _compasGlobals.LogMgr.Logger.Exception(ex);
+                _compasGlobals.Debug.AddToListExceptions(ex);
             }
             // In Pc mode the files are prepared but no process is started or supervised here.
-            if(PlatformMgr.CompasMode == CompasMode.Pc)
+            if(CompasStaticVars.CompasMode == CompasMode.Pc)
                 return;
             var info = new ProcessStartInfo {Arguments = _runningFolder + @"\compas_https.conf", FileName = _runningFolder + @"\compas_https.exe"};
             // Restarts the process each time it exits, with a 500 ms pause, until the HTTPS port
@@ -113,28 +112,28 @@ namespace ZalmeMex.OsPlatform
             {
                 try
                 {
-                    _compasGlobals.LogMgr.Logger.Notice("Starting Https Server");
+                    _compasGlobals.Debug.AddToListDebug("Starting Https Server");
                     if (!File.Exists(_runningFolder + @"\compas_https.exe"))
                         break;
                     _procHttps = Process.Start(info);
                     if (_procHttps != null)
                     {
-                        _compasGlobals.LogMgr.Logger.Notice("Started Https Server");
+                        _compasGlobals.Debug.AddToListDebug("Started Https Server");
                         _procHttps.WaitForExit();
                         var exitCode = _procHttps.ExitCode;
-                        _compasGlobals.LogMgr.Logger.Notice("Https Server exited with code " + exitCode);
+                        _compasGlobals.Debug.AddToListDebug("Https Server exited with code " + exitCode);
                         if (_httpsPort == 0)
                         {
-                            _compasGlobals.LogMgr.Logger.Notice("Https Server not restarting as port = 0");
+                            _compasGlobals.Debug.AddToListDebug("Https Server not restarting as port = 0");
                             break;
                         }
                         Thread.Sleep(500);
-                        _compasGlobals.LogMgr.Logger.Notice("Restarting Https Server (" + exitCode + ")");
+                        _compasGlobals.Debug.AddToListDebug("Restarting Https Server (" + exitCode + ")");
                     }
                 }
                 catch(Exception ex)
                 {
-                    _compasGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+                    _compasGlobals.Debug.AddToListExceptions(ex);
                     // Recursion restarts setup and the loop after a failure; each new failure adds
                     // a stack frame.
                     Https();
@@ -161,15 +160,15 @@ namespace ZalmeMex.OsPlatform
                     streamWriter.WriteLine("cert = " + _runningFolder + @"\compas.pem");
                     streamWriter.WriteLine("debug = 1");
                     streamWriter.WriteLine("output = https.log");
-                    // These two options depend on the HttpsServer setting, while the TLSv1 and
-                    // TLSv1.1 options below depend on the value passed to CheckState.
-                    if (_compasGlobals.HttpsServer.EntTlsMinVersion.Value > TlsVersion.Tlsv10)
+                    // Every protocol older than the minimum version passed to CheckState is
+                    // switched off.
+                    if (_minTlsVersion > TlsVersion.SSLv2)
                         streamWriter.WriteLine("options = NO_SSLv2");
-                    if (_compasGlobals.HttpsServer.EntTlsMinVersion.Value > TlsVersion.Tlsv11)
+                    if (_minTlsVersion > TlsVersion.SSLv3)
                         streamWriter.WriteLine("options = NO_SSLv3");
-                    if (_minTlsVersion > TlsVersion.Tlsv20)
+                    if (_minTlsVersion > TlsVersion.TLS_1_0)
                         streamWriter.WriteLine("options = NO_TLSv1");
-                    if (_minTlsVersion > TlsVersion.Tlsv21)
+                    if (_minTlsVersion > TlsVersion.TLS_1_1)
                         streamWriter.WriteLine("options = NO_TLSv1.1");
                     streamWriter.WriteLine("");
                     streamWriter.WriteLine("[https]");
@@ -183,7 +182,7 @@ namespace ZalmeMex.OsPlatform
             }
             catch (Exception ex)
             {
-                _compasGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+                _compasGlobals.Debug.AddToListExceptions(ex);
             }
         }
 

@@ -62,7 +62,7 @@ namespace ZalmeMex.Features.Files
                             if (String.IsNullOrEmpty(nameToConsider))
                                 nameToConsider = entry.FileName;
                             if (String.IsNullOrEmpty(folderToConsider))
-                                folderToConsider = FileMgr.GetApplicationFolder;
+                                folderToConsider = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
                             var newfileName = folderToConsider + "\\" + nameToConsider;
                             // The entry is always extracted under its own name first, then moved

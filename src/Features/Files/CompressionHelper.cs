@@ -68,7 +68,7 @@ namespace ZalmeMex.Features.Files
 
                     if (string.IsNullOrEmpty(destinationFolder))
                     {
-                        destinationFolder = FileMgr.GetApplicationFolder;
+                        destinationFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                     }
 
                     var destFile = destinationFolder + "\\" + destinationName;
