@@ -4,7 +4,6 @@ using System.Text;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Collections;
 using ZalmeMex.Entry;
-using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;

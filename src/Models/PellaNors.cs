@@ -336,5 +336,21 @@ namespace ZalmeMex.Models
 
             return sb;
         }
+
+        #region Products the nodes name
+        // Named by the nodes and emulated nodes; no file gives their references or descriptions, so
+        // they stay empty as the T2S entries (name = field name, type = what their callers imply).
+        public static readonly PellaNorMCU MCU300Vdc = new PellaNorMCU(ListProduct, "MCU300Vdc", "", "", "", "");
+        public static readonly PellaNorMCU MCU0348M4NG = new PellaNorMCU(ListProduct, "MCU0348M4NG", "", "", "", "");
+        public static readonly PellaNorMCU MCU0948M4NG = new PellaNorMCU(ListProduct, "MCU0948M4NG", "", "", "", "");
+        public static readonly PellaNorMCU Adio12Mcu = new PellaNorMCU(ListProduct, "Adio12Mcu", "", "", "", "");
+        public static readonly PellaNorMCURPFS MCUSP0173 = new PellaNorMCURPFS(ListProduct, "MCUSP0173", "", "", "", "");
+        public static readonly PellaNorRectifier RectCXRF48350W = new PellaNorRectifier(ListProduct, PellaNor.ProductType.Rectifier, "RectCXRF48350W", "", "", "", "");
+        public static readonly PellaNorRectifier RectCAR30300TP = new PellaNorRectifier(ListProduct, PellaNor.ProductType.Rectifier, "RectCAR30300TP", "", "", "", "");
+        public static readonly PellaNorRectifier RectECOR1048TN = new PellaNorRectifier(ListProduct, PellaNor.ProductType.Rectifier, "RectECOR1048TN", "", "", "", "");
+        public static readonly PellaNorRectifier RectPMM0824FP02 = new PellaNorRectifier(ListProduct, PellaNor.ProductType.Rectifier, "RectPMM0824FP02", "", "", "", "");
+        public static readonly PellaNor SysCdm = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "SysCdm", "", "", "", "");
+        public static readonly PellaNor AdioSp0151 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp0151", "", "", "", "");
+        #endregion
     }
 }

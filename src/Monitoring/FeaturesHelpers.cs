@@ -1,6 +1,5 @@
 using System;
 using ZalmeMex.Features;
-using ZalmeMex.Features.Mqtt;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.CanOpen;
 
