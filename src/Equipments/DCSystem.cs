@@ -78,14 +78,6 @@ namespace ZalmeMex.Equipments
 
         #endregion
 
-        /// <summary>
-        /// The proxy of a DPC system (its constructor makes it this equipment's Proxy).
-        /// </summary>
-        public ProxyDcSystemDpc ProxyDcSystemDpc
-        {
-            get { return Proxy as ProxyDcSystemDpc; }
-        }
-
         #region ProxyDCSystemCor Automatic handling
 
         public ProxyDcSystemCordex ProxyDCSystemCor

@@ -16,22 +16,6 @@ namespace ZalmeMex.Equipments
         }
 
         public DcSystem MyDCSystem;
-
-        /// <summary>
-        /// MyDCSystem under the name the DPC proxies read it by.
-        /// </summary>
-        public DcSystem MyDcSystem
-        {
-            get { return MyDCSystem; }
-        }
-
-        /// <summary>
-        /// The proxy of a DPC rectifier (its constructor makes it this equipment's Proxy).
-        /// </summary>
-        public ProxyRectifierDpc ProxyRectifierDpc
-        {
-            get { return Proxy as ProxyRectifierDpc; }
-        }
         ProxyRectifierCar _proxyRectifierCar = null;
         ProxyRectifierCordex _proxyRectifierCordex = null;
         public ProxyRectifierCar ProxyRectifierCar { get { return _proxyRectifierCar; } }

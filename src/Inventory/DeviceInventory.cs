@@ -37,10 +37,6 @@ namespace ZalmeMex.Inventory
 		public Dictionary<uint, NodeExtension8R8D> DicoNodeAdioExtension = new Dictionary<uint, NodeExtension8R8D>();
 		public SystemDefinition MySystemDefinition;
 		/// <summary>
-		/// The DPC rectifiers seen on the CAN bus (CanExtendedMgr hands it their messages).
-		/// </summary>
-		public ZalmeMex.Dpc.DpcSystem dpcSystem;
-		/// <summary>
 		/// The serial (RS485) port master, made on first need and shared by every user of the port
 		/// (LowLevelSerialDriver.CreateOrGetSerialMaster).
 		/// </summary>
@@ -53,7 +49,6 @@ namespace ZalmeMex.Inventory
 		{
 			CompasMonitoringGlobals = compasMonitoringGlobals;
 			MySystemDefinition = new SystemDefinition(CompasMonitoringGlobals);
-			dpcSystem = new ZalmeMex.Dpc.DpcSystem(CompasMonitoringGlobals);
 		}
 		/// <summary>
 		/// Replaces an equipment with the same tag, id and parent index by equNew, and otherwise
