@@ -1,4 +1,4 @@
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Elements;
 
 namespace ZalmeMex.Features.SiteMgr

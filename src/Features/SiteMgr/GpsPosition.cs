@@ -1,5 +1,5 @@
 using System;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Elements;
 
 namespace ZalmeMex.Features.SiteMgr
