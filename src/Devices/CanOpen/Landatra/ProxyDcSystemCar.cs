@@ -17,6 +17,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
     using ZalmeMex.Features.Time;
     using ZalmeMex.Models;
     using ZalmeMex.CanOpen.Nodes;
+    using ZalmeMex.TimeLib;
 
     public partial class ProxyDcSystemCar : ProxyDcSystem
 	{

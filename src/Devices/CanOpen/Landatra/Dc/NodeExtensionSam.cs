@@ -18,6 +18,7 @@ using ZalmeMex.Features.Time;
 using static ZalmeMex.Elements.SomeEnum;
 using Unit = ZalmeMex.Elements.Unit;
 using ZalmeMex.CStr;
+using ZalmeMex.TimeLib;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {

@@ -16,6 +16,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Products;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.TimeLib;
 
 namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 {
