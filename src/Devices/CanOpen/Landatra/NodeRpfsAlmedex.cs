@@ -371,7 +371,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+		public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
 		{
 			RemoteDcSystem remoteDcSystem = inventoryMgr.GetRemoteDcSystem(1u);
 			if (remoteDcSystem.Proxy == null)
@@ -383,7 +383,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool ManageRemoval()
+		public override bool ManageRemoval()
 		{
 			return true;
 		}
