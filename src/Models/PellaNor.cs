@@ -74,6 +74,9 @@ namespace ZalmeMex.Models
         public bool SoftwareIsMatching(string deviceSoftware)
         {
             if (deviceSoftware == null) { return false; };
+            // A product whose software reference is not known (empty) matches no device, else every
+            // device would start with it.
+            if (SoftwareReferenceNoRevision.Length == 0) { return false; }
             // Prefix match, so a device string with extra trailing characters still matches. A
             // null device string returns false rather than throwing.
             return deviceSoftware.StartsWith(SoftwareReferenceNoRevision);
@@ -89,6 +92,7 @@ namespace ZalmeMex.Models
         {
             // Either string matching is enough. A null string is skipped, and two nulls give
             // false.
+            if (SoftwareReferenceNoRevision.Length == 0) { return false; }
             if (deviceSoftware != null && deviceSoftware.StartsWith(SoftwareReferenceNoRevision)) { return true; };
             if (deviceSoftware2 != null && deviceSoftware2.StartsWith(SoftwareReferenceNoRevision)) { return true; };
             return false;
