@@ -2,7 +2,7 @@ using ZalmeMex.Models;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
@@ -457,7 +457,7 @@ namespace ZalmeMex.EquipmentProxy
         new ElementData(
           BindedEqu,      //Category
           72,              //ElementId
-          label,  //Label
+          label.Str,  //Label
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.BatteryTest,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //U
@@ -565,7 +565,7 @@ namespace ZalmeMex.EquipmentProxy
         // element after the object initializer runs.
         new ElementData(BindedEqu,  //Category
           81, //ElementId
-          label2,  //Label
+          label2.Str,  //Label
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.BatteryTest,    //SubGroup
           SomeEnum.Unit.NoneNumber,  //UnitType
@@ -1020,21 +1020,21 @@ namespace ZalmeMex.EquipmentProxy
           // Both arrays are indexed 0..3, so each must hold at least four entries. Each entry must
           // also be an IEntry, or the explicit cast throws InvalidCastException while the table is
           // being built.
-          new ElementData(BindedEqu, 221 + ii, CStr.Sensact.BatteryXCurrent.Resolve(1 + ii), CStr.DcSyst.Battery, battStrCurrDexcripion, SomeEnum.Unit.Ampere , (IEntry)MyNodeMcuMaster.CoOpNetBattCurr[ii], RecordMode.EnabledByDefault, "");
-          new ElementData(BindedEqu, 231 + ii, CStr.Sensact.BatteryXCapacity.Resolve(1 + ii), CStr.DcSyst.Battery, battStrCurrDexcripion, SomeEnum.Unit.AmpereHour, (IEntry)MyNodeMcuMaster.CoOpNetBattCap [ii], RecordMode.EnabledByDefault, "");
+          new ElementData(BindedEqu, 221 + (uint)ii, CStr.Sensact.BatteryXCurrent.Resolve(1 + ii), CStr.DcSyst.Battery, battStrCurrDexcripion.Str, SomeEnum.Unit.Ampere , (IEntry)MyNodeMcuMaster.CoOpNetBattCurr[ii], RecordMode.EnabledByDefault, "");
+          new ElementData(BindedEqu, 231 + (uint)ii, CStr.Sensact.BatteryXCapacity.Resolve(1 + ii), CStr.DcSyst.Battery, battStrCurrDexcripion.Str, SomeEnum.Unit.AmpereHour, (IEntry)MyNodeMcuMaster.CoOpNetBattCap [ii], RecordMode.EnabledByDefault, "");
         }
       }
 
       // This must stay after every block that creates these elements. Each field is assigned only
       // when its option block ran, for example McuManageBattery or ModeWithMcu with
-      // AllowSmartEnergy, so it can still be null here. That is why the IfNotNull variant is used
-      // and not a direct property set.
+      // AllowSmartEnergy, so it can still be null here. That is why each one is tested for null
+      // before it is disabled.
       if (this.McuModel == PellaNors.MCU3048M6)
       {
-        ElementNameGroupSubgroup.SetDisabledIfNotNull(_edBatteryChargeCapacity, true);
-        ElementNameGroupSubgroup.SetDisabledIfNotNull(_edCalculatedAutonomy, true);
-        ElementNameGroupSubgroup.SetDisabledIfNotNull(_edBatteryCurrentIntegrationAh, true);
-        ElementNameGroupSubgroup.SetDisabledIfNotNull(_edEfficiencyOptimizedNumberOfRectifier, true);
+        if (_edBatteryChargeCapacity != null) _edBatteryChargeCapacity.Disabled = true;
+        if (_edCalculatedAutonomy != null) _edCalculatedAutonomy.Disabled = true;
+        if (_edBatteryCurrentIntegrationAh != null) _edBatteryCurrentIntegrationAh.Disabled = true;
+        if (_edEfficiencyOptimizedNumberOfRectifier != null) _edEfficiencyOptimizedNumberOfRectifier.Disabled = true;
       }
 
       // Every id here must match an ElementId created above. The list does not change with the

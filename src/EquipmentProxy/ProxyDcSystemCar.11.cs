@@ -7,7 +7,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Entry;
 
@@ -107,13 +107,13 @@ namespace ZalmeMex.EquipmentProxy
 
             if (MyNodeMcuMaster != null)
             {
-                MyDcSystem.AddStandardEquipmentDescriptionReference(1u, 2u,   MyNodeMcuMaster.ProductName.ValueString);
+                MyDcSystem.AddStandardEquipmentDescriptionReference(1u, 2u,   MyNodeMcuMaster.ProductName);
 
-                new ElementDescription(BindedEqu, 11u, CStr.Gen.ProductName, CStr.Gen.Description, CStr.Gen.ProductInfo, (MyNodeMcuMaster.ProductName), "The product name of the DC system monitoring");
-                new ElementDescription(BindedEqu, 12u, CStr.Gen.HardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, (MyNodeMcuMaster.HwInfo), "The hardware reference of the DC system monitoring");
-                new ElementDescription(BindedEqu, 14u, CStr.Gen.SoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, (MyNodeMcuMaster.SwInfo), "The software reference of the DC system monitoring", LicInfo.Asset);
-                new ElementDescription(BindedEqu, 16u, CStr.Gen.SerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, (MyNodeMcuMaster.SerialNumber), "The serial number of the DC system monitoring", LicInfo.Asset);
-                new ElementDescription(BindedEqu, 18u, CStr.Gen.ManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo, (MyNodeMcuMaster.TheObjDictStdIxdefenEntry.MfgDates), "The production date of the DC system monitoring", LicInfo.Asset);
+                new ElementDescription(BindedEqu, 11u, CStr.Gen.ProductName, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.ProductName), "The product name of the DC system monitoring");
+                new ElementDescription(BindedEqu, 12u, CStr.Gen.HardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.HwInfo), "The hardware reference of the DC system monitoring");
+                new ElementDescription(BindedEqu, 14u, CStr.Gen.SoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.SwInfo), null, "The software reference of the DC system monitoring", LicInfo.Asset);
+                new ElementDescription(BindedEqu, 16u, CStr.Gen.SerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.SerialNumber), null, "The serial number of the DC system monitoring", LicInfo.Asset);
+                new ElementDescription(BindedEqu, 18u, CStr.Gen.ManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.TheObjDictStdIxdefenEntry.MfgDates), null, "The production date of the DC system monitoring", LicInfo.Asset);
             }
             else
             {

@@ -7,7 +7,7 @@ using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.TimeLib;
 
@@ -229,11 +229,11 @@ namespace ZalmeMex.EquipmentProxy
                     #region ElementDescription
                     // The elements are not stored in variables that are used later. They are kept
                     // only if the ElementDescription constructor registers them with BindedEqu.
-                    ElementDescription electronicLvdProductNameElement = new ElementDescription(BindedEqu, 31u, CStr.DcSyst.DistributionModuleProductName, CStr.Gen.Description, CStr.Gen.ProductInfo, MyNodeLvd.ProductName, "The product name of the Electronic Distribution/LVD Module");
-                    ElementDescription electronicLvdHardwareReferenceElement = new ElementDescription(BindedEqu, 32u, CStr.DcSyst.DistributionModuleHardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, MyNodeLvd.HwInfo, "The hardware reference of the Electronic Distribution/LVD Module");
-                    ElementDescription electronicLvdSoftwareReferenceElement = new ElementDescription(BindedEqu, 34u, CStr.DcSyst.DistributionModuleSoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, MyNodeLvd.SwInfo, "The software reference of the Electronic Distribution/LVD Module", LicInfo.Asset);
-                    ElementDescription electronicLvdSerialNumberElement = new ElementDescription(BindedEqu, 36u, CStr.DcSyst.DistributionModuleSerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, MyNodeLvd.SerialNumber, "The serial number of the Electronic Distribution/LVD Module", LicInfo.Asset);
-                    ElementDescription electronicLvdManufacturingDateElement = new ElementDescription(BindedEqu, 38u, CStr.DcSyst.DistributionModuleManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo,  MyNodeLvd.TheObjDictStdIxdefenEntry.MfgDates, "The manufacturing date of the Electronic Distribution/LVD Module", LicInfo.Asset);
+                    ElementDescription electronicLvdProductNameElement = new ElementDescription(BindedEqu, 31u, CStr.DcSyst.DistributionModuleProductName, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.ProductName, "The product name of the Electronic Distribution/LVD Module");
+                    ElementDescription electronicLvdHardwareReferenceElement = new ElementDescription(BindedEqu, 32u, CStr.DcSyst.DistributionModuleHardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.HwInfo, "The hardware reference of the Electronic Distribution/LVD Module");
+                    ElementDescription electronicLvdSoftwareReferenceElement = new ElementDescription(BindedEqu, 34u, CStr.DcSyst.DistributionModuleSoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.SwInfo, null, "The software reference of the Electronic Distribution/LVD Module", LicInfo.Asset);
+                    ElementDescription electronicLvdSerialNumberElement = new ElementDescription(BindedEqu, 36u, CStr.DcSyst.DistributionModuleSerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.SerialNumber, null, "The serial number of the Electronic Distribution/LVD Module", LicInfo.Asset);
+                    ElementDescription electronicLvdManufacturingDateElement = new ElementDescription(BindedEqu, 38u, CStr.DcSyst.DistributionModuleManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo,  () => MyNodeLvd.TheObjDictStdIxdefenEntry.MfgDates, null, "The manufacturing date of the Electronic Distribution/LVD Module", LicInfo.Asset);
                     #endregion
                 }
             }
@@ -356,7 +356,7 @@ namespace ZalmeMex.EquipmentProxy
                 // The new mode is stored only after the exit handling above, because that handling
                 // tests the old mode.
                 _myDcMode = newMcuMode;
-                MyDcSystem.AddEvent(new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, SomeEnum.DCModeToString(_myDcMode)), CStr.Gen.System, null, SeverityType.None, EventType.Information));
+                MyDcSystem.AddEvent(new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, StrPtr.New(SomeEnum.DCModeToString(_myDcMode))), CStr.Gen.System, null, SeverityType.None, EventType.Information));
             }
 
             if (ProxyOptions.McuSupportNiMh && (MyNodeMcuMaster != null) && (MyNodeMcuMaster.NiMhOD != null)) // A lil' bit tricky with the AlphaBcol_MinidriverIsUsed compiler switch

@@ -90,7 +90,7 @@ namespace ZalmeMex.EquipmentProxy {
                         // The event appears even when neither branch matched, in which case it
                         // reports NeverTested.
                         IStrPtr extra = StrPtr.NewCheckForParams(ExtraInfos(new List<uint>() {73,74,75,76}));
-                        MyDcSystem.AddEvent(new ElementEvent(0, new StrPtrEventName(CStr.Event.BatteryTestResult, SomeEnum.BatteryTestStateToString(batTestState1or1and2or3or4), extra), CStr.DcSyst.BatteryTest, null, SeverityType.None, EventType.Information));
+                        MyDcSystem.AddEvent(new ElementEvent(0, new StrPtrEventName(CStr.Event.BatteryTestResult, StrPtr.New(SomeEnum.BatteryTestStateToString(batTestState1or1and2or3or4)), extra), CStr.DcSyst.BatteryTest, null, SeverityType.None, EventType.Information));
                         _hasJustExitedBattTestMode = false;
                     } else if (MyNodeMcuMaster != null) {
                         MyNodeMcuMaster.CoBatteryTestState.AskRefresh();
@@ -149,7 +149,7 @@ namespace ZalmeMex.EquipmentProxy {
                 TryToUpdateRectifierModel();
             }
 
-            ElementNameGroupSubgroup.SetDisabledIfNotNull(_ecBatteryTestDischargeRatio, this._sysModel.MyConfigTestBat.TestType == BatteryTestType.Time);
+            if (_ecBatteryTestDischargeRatio != null) _ecBatteryTestDischargeRatio.Disabled = this._sysModel.MyConfigTestBat.TestType == BatteryTestType.Time;
 
             // Counts down once per slow cycle, only while a positive timeout is configured; it
             // stops at zero.

@@ -273,17 +273,16 @@ namespace ZalmeMex.EquipmentProxy
             uint eqN = (3 + numMcu) * 100;
             NodeMcu currentNode = MyNodesMcuSlave[(int)numMcu - 2];
             // Description Data
-            new ElementDescription(BindedEqu, eqN + 1, StrPtrWithParams.New(CStr.DcSyst.MCUXProductName, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.ProductName, "");
-            // Values here are passed as read at this call, not through a delegate as in the data
-            // table. Offset 5 is not registered.
-            new ElementDescription(BindedEqu, eqN + 2, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareReference, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.HwInfo, "");
-            new ElementDescription(BindedEqu, eqN + 3, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareRevision, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.HwRev, "");
-            new ElementDescription(BindedEqu, eqN + 4, StrPtrWithParams.New(CStr.DcSyst.MCUXSoftwareReference, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.SwInfo, "");
-            new ElementDescription(BindedEqu, eqN + 6, StrPtrWithParams.New(CStr.DcSyst.MCUXSerialNumber, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.SerialNumber, "");
+            new ElementDescription(BindedEqu, eqN + 1, StrPtrWithParams.New(CStr.DcSyst.MCUXProductName, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.ProductName, "");
+            // Offset 5 is not registered.
+            new ElementDescription(BindedEqu, eqN + 2, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareReference, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.HwInfo, "");
+            new ElementDescription(BindedEqu, eqN + 3, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareRevision, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.HwRev, "");
+            new ElementDescription(BindedEqu, eqN + 4, StrPtrWithParams.New(CStr.DcSyst.MCUXSoftwareReference, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.SwInfo, "");
+            new ElementDescription(BindedEqu, eqN + 6, StrPtrWithParams.New(CStr.DcSyst.MCUXSerialNumber, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.SerialNumber, "");
 
-            new ElementDescription(BindedEqu, eqN + 7, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingID, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.TheObjDictStdIxdefenEntry.MfgIds, "");
+            new ElementDescription(BindedEqu, eqN + 7, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingID, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.TheObjDictStdIxdefenEntry.MfgIds, "");
 
-            new ElementDescription(BindedEqu, eqN + 8, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingDate, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, currentNode.TheObjDictStdIxdefenEntry.MfgDates, "");
+            new ElementDescription(BindedEqu, eqN + 8, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingDate, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.TheObjDictStdIxdefenEntry.MfgDates, "");
         } 
 
         #endregion

@@ -3,7 +3,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 using CS = ZalmeMex.Strings.CStr;
 using EC = ZalmeMex.Elements.ElementControl;

@@ -126,7 +126,7 @@ namespace ZalmeMex.EquipmentProxy
 					if (McuModel==PellaNors.MCU300Vdc)
 						Ea25AlarmNamePtr = StrPtrWithParams.New(CStr.DcSyst.LVDXOpen, 1);
 					
-					Ea25DigitalInput1 = new ElementAlarm(BindedEqu, 25, Ea25AlarmNamePtr, CStr.Sensact.DigitalInputs, SomeEnum.SeverityType.Major, 1, IsEa26BatteryCurrentUnbalance,
+					Ea25DigitalInput1 = new ElementAlarm(BindedEqu, 25, Ea25AlarmNamePtr.Str, CStr.Sensact.DigitalInputs, SomeEnum.SeverityType.Major, 1, IsEa26BatteryCurrentUnbalance,
 					                                     "This alarm is related to digital input 1.  This alarm is activated if digital input value is different to configuration parameter 'Digital Input Alarm Value'"){Fixing = "!!This alarm is specific to the system configuration!! -> check the corresponding entry"} ;
 				}
 
@@ -143,7 +143,7 @@ namespace ZalmeMex.EquipmentProxy
 						if (McuModel==PellaNors.MCU300Vdc)
 							Ea26AlarmNamePtr = StrPtrWithParams.New(CStr.DcSyst.LVDXOpen, 2) ;
 						
-						Ea26DigitalInput2 = new ElementAlarm(BindedEqu, 26, Ea26AlarmNamePtr, Ea26AlarmGroupPtr, SomeEnum.SeverityType.Minor, 2, IsEa27TwoStringsOutOfService,
+						Ea26DigitalInput2 = new ElementAlarm(BindedEqu, 26, Ea26AlarmNamePtr.Str, Ea26AlarmGroupPtr.Str, SomeEnum.SeverityType.Minor, 2, IsEa27TwoStringsOutOfService,
 						                                     "This alarm is related to digital input 2.  This alarm is activated if digital input value is different to configuration parameter 'Digital Input Alarm Value'"){Fixing = "!!This alarm is specific to the system configuration!! -> check the corresponding entry"} ;
 					}
 					

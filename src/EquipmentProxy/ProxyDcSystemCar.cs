@@ -322,7 +322,7 @@ namespace ZalmeMex.EquipmentProxy {
 				MyDcSystem.FirstRectNodeId = 1;
 				MyDcSystem.LastRectNodeId = 6;
 				NumberRectMaxByRack = 6;
-				McuModel = PellaNors.GetMCUProductFromSoftwareCode(MyNodeMcuMaster.SwInfo.ValueString);
+				McuModel = PellaNors.GetMCUProductFromSoftwareCode(MyNodeMcuMaster.SwInfo);
 				// These two models use nodes up to 4. CoConfSoftSpecificId moves the first node up
 				// and shrinks the rack: 2 gives nodes 3..4 (2 rectifiers), 1 gives 2..4 (3
 				// rectifiers), any other value gives 1..4 (4 rectifiers).

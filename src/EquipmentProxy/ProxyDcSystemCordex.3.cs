@@ -2,7 +2,7 @@ using ZalmeMex;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy

@@ -1,7 +1,7 @@
 using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.WebSrv.Content.HtmlV2;
 

@@ -118,7 +118,7 @@ namespace ZalmeMex.EquipmentProxy
             }
 
             MyDcSystem.AddEvent(
-                new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, SomeEnum.DCModeToString(MyDCMode)),
+                new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, StrPtr.New(SomeEnum.DCModeToString(MyDCMode))),
                                 CStr.Gen.System,
                                 null,
                                 SomeEnum.SeverityType.None,

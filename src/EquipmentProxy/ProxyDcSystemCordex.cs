@@ -317,7 +317,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 if (MyDcSystem.DicoOfBattery.Count == 1)
                 {
-                    MyDcSystem.DicoOfBattery[1].ProxyBs.Capacity = capacity;
+                    MyDcSystem.DicoOfBattery[1].ProxyBs.Capacity = (uint)capacity;
                     return true;
                 }
                 else

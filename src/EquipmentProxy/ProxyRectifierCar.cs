@@ -2,7 +2,7 @@ using System;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy {
@@ -66,21 +66,21 @@ namespace ZalmeMex.EquipmentProxy {
 			// Without a CAN node no description entries exist, yet the summary still lists ids 1,
 			// 4, 6 and 21.
 			if (MyCANRectifier != null) {	//Legacy rectifiers do not have description.
-				new Elements.ElementDescription(BindedEqu, 1, CStr.Gen.ProductName, CStr.Gen.ProductInfo, null, MyCANRectifier.ProductName,
+				new Elements.ElementDescription(BindedEqu, 1, CStr.Gen.ProductName, CStr.Gen.ProductInfo, null, () => MyCANRectifier.ProductName, null,
 					"The rectifier product name (With CAN capable rectifiers)", LicInfo.Asset);
 
-				new Elements.ElementDescription(BindedEqu, 2, CStr.Gen.HardwareReference, CStr.Gen.ProductInfo, null, MyCANRectifier.HwInfo,
+				new Elements.ElementDescription(BindedEqu, 2, CStr.Gen.HardwareReference, CStr.Gen.ProductInfo, null, () => MyCANRectifier.HwInfo, null,
 					"The rectifier hardware reference. This corresponds to the Example Power Systems 12NC (With CAN capable rectifiers)", LicInfo.Asset);
-				new Elements.ElementDescription(BindedEqu, 3, CStr.Gen.HardwareRevision, CStr.Gen.ProductInfo, null, MyCANRectifier.HwRev,
+				new Elements.ElementDescription(BindedEqu, 3, CStr.Gen.HardwareRevision, CStr.Gen.ProductInfo, null, () => MyCANRectifier.HwRev, null,
 					"The rectifier hardware revision. (With CAN capable Rectifiers)", LicInfo.Asset);
-				new Elements.ElementDescription(BindedEqu, 4, CStr.Gen.SoftwareReference, CStr.Gen.ProductInfo, null, MyCANRectifier.SwInfo,
+				new Elements.ElementDescription(BindedEqu, 4, CStr.Gen.SoftwareReference, CStr.Gen.ProductInfo, null, () => MyCANRectifier.SwInfo, null,
 					"The rectifier software reference. This corresponds to the Example Power Systems 12NC (With CAN capable rectifiers)", LicInfo.Asset);
 
 
-				new Elements.ElementDescription(BindedEqu, 6, CStr.Gen.SerialNumber, CStr.Gen.ProductInfo, null, MyCANRectifier.SerialNumber,
+				new Elements.ElementDescription(BindedEqu, 6, CStr.Gen.SerialNumber, CStr.Gen.ProductInfo, null, () => MyCANRectifier.SerialNumber, null,
 					"The rectifier serial number - Wb (With CAN capable rectifiers)", LicInfo.Asset);
 
-				new Elements.ElementDescription(BindedEqu, 8, CStr.Gen.ManufacturingDate, CStr.Gen.ProductInfo, null, MyCANRectifier.TheObjDictStdIxdefenEntry.MfgDates,
+				new Elements.ElementDescription(BindedEqu, 8, CStr.Gen.ManufacturingDate, CStr.Gen.ProductInfo, null, () => MyCANRectifier.TheObjDictStdIxdefenEntry.MfgDates, null,
 					"The rectifier production date (With CAN capable rectifiers)", LicInfo.Asset);
 
 				new Elements.ElementDescription(BindedEqu, 21, CStr.Gen.CanNodeId, CStr.Gen.CanBus, null, delegate () {

@@ -7,7 +7,6 @@ using ZalmeMex.SnmpDevices;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
-using ZalmeMex.Features.SiteMgr;
 
 
 namespace ZalmeMex.EquipmentProxy

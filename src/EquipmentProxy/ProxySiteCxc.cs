@@ -3,7 +3,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.SnmpDevices;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.SiteMgr;

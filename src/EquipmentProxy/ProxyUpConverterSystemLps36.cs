@@ -7,7 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy

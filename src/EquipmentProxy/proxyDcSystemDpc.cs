@@ -8,7 +8,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.TimeLib;
 using ZalmeMex.EquipmentBase;

@@ -18,9 +18,9 @@ namespace ZalmeMex.Equipments
         public EquipmentNodeEmulator EquNodeEmulator;
 
         /// <summary>
-        /// Set by the ProxySiteCxc constructor, for a site monitored through a CXC.
+        /// Set by the ProxySiteCXC constructor, for a site monitored through a CXC.
         /// </summary>
-        public ProxySiteCxc ProxyCXC;
+        public ProxySiteCXC ProxyCXC;
 
         /// <summary>
         /// The proxy of the controller's own site (the root site); set by the ProxySite constructor.
