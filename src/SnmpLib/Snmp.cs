@@ -76,14 +76,24 @@ namespace ZalmeMex.SnmpLib
         #region Agent
 
         /// <summary>
-        /// Body of the "Snmp Agent" thread: listens on AgentPort and answers requests until Stop.
+        /// Body of the "Snmp Agent" thread: listens on AgentPort and answers requests until Stop; returns at once
+        /// (the exception in the debug list) when the port can't be bound.
         /// </summary>
         public void Init()
         {
             RefreshUsers();
             _keepRunning = true;
-            _udpAgent = new UdpClient(new IPEndPoint(IPAddress.Any, AgentPort));
-            var buffer = new byte[0];
+            try
+            {
+                _udpAgent = new UdpClient(new IPEndPoint(IPAddress.Any, AgentPort));
+            }
+            catch (SocketException ex)
+            {
+                // The port is taken or not allowed (below 1024 without rights): the agent stays off,
+                // the rest of the program runs on (the thread runs once, an exception would end the program).
+                _compasGlobals.Debug.AddToListExceptions(ex);
+                return;
+            }
             while (_keepRunning)
             {
                 IPEndPoint remote = null;
@@ -117,7 +127,6 @@ namespace ZalmeMex.SnmpLib
                     _compasGlobals.Debug.AddToListExceptions(ex);
                 }
             }
-            GC.KeepAlive(buffer);
         }
 
         /// <summary>
