@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -36,7 +37,7 @@ namespace ZalmeMex.Entry
 
         public string ValueString // IEntry
         {
-            get { return (Value == true).ToString (StringMgr.TheCultureInfo); }
+            get { return (Value == true).ToString (CompasStaticVars.TheCultureInfo); }
         }
 
         public object Obj // IEntry

@@ -4,6 +4,7 @@ using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
 using System;
 using System.Runtime.CompilerServices;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -40,7 +41,7 @@ namespace ZalmeMex.Entry
         {
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return Value.ToString(StringMgr.TheNumberFormat); }
+            get { return Value.ToString(CompasStaticVars.TheNumberFormat); }
         }
 
         public EEntState EntState

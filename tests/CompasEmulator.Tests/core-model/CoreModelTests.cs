@@ -33,6 +33,24 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void MeasurementIsValidOnlyWithinItsRefreshTime()
+        {
+            var measurement = new EntFloatR(null, "VBUS", "F1");
+            Assert.False(measurement.Valid);
+
+            measurement.Update(53.5f);
+            Assert.True(measurement.Valid);
+            Assert.Equal(53.5f, measurement.Value);
+
+            // The last update lies one period plus a second back: the reading is stale.
+            measurement.LastUpdateTime = CompasStaticVars.CachedTickCount - measurement.ValidityPeriodMs - 1000;
+            Assert.False(measurement.Valid);
+
+            measurement.UpdateFrom(null);
+            Assert.Equal(EEntState.Invalid, measurement.EntState);
+        }
+
+        [Fact]
         public void RecordSummarisesTheNewestSamples()
         {
             var minutes = new QueueOfDateAvMinMax(3);
