@@ -51,6 +51,7 @@ namespace ZalmeMex.Strings
 
         public partial class DcSyst
         {
+            public static readonly Features.Strings.StrPtr ShuntXRatingAt60mV = Features.Strings.StrPtr.New("Shunt {0} Rating At60m V");
             public static readonly Features.Strings.StrPtr ACPhaseXPLC = Features.Strings.StrPtr.New("AC Phase XPLC");
             public static readonly Features.Strings.StrPtr AdioX = Features.Strings.StrPtr.New("Adio {0}");
             public static readonly Features.Strings.StrPtr AlternateRegulationPointerSettings = Features.Strings.StrPtr.New("Alternate Regulation Pointer Settings");
@@ -149,6 +150,8 @@ namespace ZalmeMex.Strings
 
         public partial class Event
         {
+            public static readonly Features.Strings.StrPtr CompasIsRebootingCronRule = Features.Strings.StrPtr.New("Compas Is Rebooting Cron Rule");
+            public static readonly Features.Strings.StrPtr CompasIsRebootingMemory = Features.Strings.StrPtr.New("Compas Is Rebooting Memory");
             public static readonly Features.Strings.StrPtr BatteryTestCancelNotEnoughTimeSinceLastAC = Features.Strings.StrPtr.New("Battery Test Cancel Not Enough Time Since Last AC");
             public static readonly Features.Strings.StrPtr BatteryTestRequested = Features.Strings.StrPtr.New("Battery Test Requested");
             public static readonly Features.Strings.StrPtr BatteryTestResult = Features.Strings.StrPtr.New("Battery Test Result");
@@ -162,6 +165,15 @@ namespace ZalmeMex.Strings
 
         public partial class Gen
         {
+            public static readonly Features.Strings.StrPtr CanNodeIdHelp = Features.Strings.StrPtr.New("The identifier of the device on the CAN bus.");
+            public static readonly Features.Strings.StrPtr Charts = Features.Strings.StrPtr.New("Charts");
+            public static readonly Features.Strings.StrPtr DownloadAllDataRecordsInCsvFormat = Features.Strings.StrPtr.New("Download All Data Records In CSV Format");
+            public static readonly Features.Strings.StrPtr DownloadDeltaDataRecordsInCsvFormat = Features.Strings.StrPtr.New("Download Delta Records In CSV Format");
+            public static readonly Features.Strings.StrPtr NoActiveAlarm = Features.Strings.StrPtr.New("No Active Alarm");
+            public static readonly Features.Strings.StrPtr NoElements = Features.Strings.StrPtr.New("No Elements");
+            public static readonly Features.Strings.StrPtr RealTimeData = Features.Strings.StrPtr.New("Real Time Data");
+            public static readonly Features.Strings.StrPtr RecordParameters = Features.Strings.StrPtr.New("Record Parameters");
+            public static readonly Features.Strings.StrPtr SubGroup = Features.Strings.StrPtr.New("Subgroup");
             public static readonly Features.Strings.StrPtr ActiveAlarms = Features.Strings.StrPtr.New("Active Alarms");
             public static readonly Features.Strings.StrPtr AlarmsSlashEvents = Features.Strings.StrPtr.New("Alarms Slash Events");
             public static readonly Features.Strings.StrPtr All = Features.Strings.StrPtr.New("All");
@@ -271,6 +283,48 @@ namespace ZalmeMex.Strings
 
         public partial class Sensact
         {
+            public static readonly Features.Strings.StrPtr AccessControl = Features.Strings.StrPtr.New("Access Control");
+            public static readonly Features.Strings.StrPtr CurrentToGround = Features.Strings.StrPtr.New("Current to Ground");
+            public static readonly Features.Strings.StrPtr DefaultDigitalOutputBinaryVector = Features.Strings.StrPtr.New("Default Digital Output Binary Vector");
+            public static readonly Features.Strings.StrPtr DefaultOutputRelayBinaryVector = Features.Strings.StrPtr.New("Default Output Relay Binary Vector");
+            public static readonly Features.Strings.StrPtr DigitalInputXName = Features.Strings.StrPtr.New("Digital Input {0} Name");
+            public static readonly Features.Strings.StrPtr DigitalInputXNormalStateHelp = Features.Strings.StrPtr.New("Digital Input {0} Normal State Help");
+            public static readonly Features.Strings.StrPtr DigitalInputXNormallyClosed = Features.Strings.StrPtr.New("Digital Input {0} Normally Closed");
+            public static readonly Features.Strings.StrPtr DigitalInputXState = Features.Strings.StrPtr.New("Digital Input {0} State");
+            public static readonly Features.Strings.StrPtr GroundFaultAlarm = Features.Strings.StrPtr.New("Ground Fault Alarm");
+            public static readonly Features.Strings.StrPtr GroundFaultDetectionEnabled = Features.Strings.StrPtr.New("Ground Fault Detection Enabled");
+            public static readonly Features.Strings.StrPtr Hybrid = Features.Strings.StrPtr.New("Hybrid");
+            public static readonly Features.Strings.StrPtr HybridPower = Features.Strings.StrPtr.New("Hybrid Power");
+            public static readonly Features.Strings.StrPtr ImpulseRelayXAuxContactRevered = Features.Strings.StrPtr.New("Impulse Relay {0} Aux Contact Type");
+            public static readonly Features.Strings.StrPtr ImpulseRelayXDefaultDesiredState = Features.Strings.StrPtr.New("Impulse Relay {0} Default Desired State");
+            public static readonly Features.Strings.StrPtr ImpulseRelayXDesiredState = Features.Strings.StrPtr.New("Impulse Relay {0} Desired State");
+            public static readonly Features.Strings.StrPtr ImpulseRelayXEnabled = Features.Strings.StrPtr.New("Impulse Relay {0} Enabled");
+            public static readonly Features.Strings.StrPtr ImpulseRelayXState = Features.Strings.StrPtr.New("Impulse Relay {0} State");
+            public static readonly Features.Strings.StrPtr ImpulseRelayXStateMismatch = Features.Strings.StrPtr.New("Impulse Relay {0} Mismatch Desired State");
+            public static readonly Features.Strings.StrPtr InvertImpulseRelayXState = Features.Strings.StrPtr.New("Invert Impulse Relay {0} State");
+            public static readonly Features.Strings.StrPtr LinkedRemoteSiteId = Features.Strings.StrPtr.New("Digital Input {0} Linked Remote Site");
+            public static readonly Features.Strings.StrPtr LvdMapping = Features.Strings.StrPtr.New("Mapping for LVD Override");
+            public static readonly Features.Strings.StrPtr LvdOverrideAlarm = Features.Strings.StrPtr.New("LVD Override is active");
+            public static readonly Features.Strings.StrPtr MaximalGroundCurrentBeforeAlarm = Features.Strings.StrPtr.New("Maximum Ground Current Before Alarm");
+            public static readonly Features.Strings.StrPtr MinimalGroundResistanceBeforeAlarm = Features.Strings.StrPtr.New("Minimal Ground Resistance Before Alarm");
+            public static readonly Features.Strings.StrPtr MpptGlobalSetPoint = Features.Strings.StrPtr.New("MPPT GlobalSet Point");
+            public static readonly Features.Strings.StrPtr MttpValueX = Features.Strings.StrPtr.New("MPPT Value {0}");
+            public static readonly Features.Strings.StrPtr NameOfTheDigitalInputX = Features.Strings.StrPtr.New("Name Of The Digital Input {0}");
+            public static readonly Features.Strings.StrPtr NameOfTheDigitalInputXAlarm = Features.Strings.StrPtr.New("Name Of The Digital Input {0} Alarm");
+            public static readonly Features.Strings.StrPtr RelativeHumidityModuleX = Features.Strings.StrPtr.New("Relative Humidity Module {0}");
+            public static readonly Features.Strings.StrPtr RelayXBooleanCondition = Features.Strings.StrPtr.New("Relay {0} Boolean Condition");
+            public static readonly Features.Strings.StrPtr RelayXNormalState = Features.Strings.StrPtr.New("Relay {0} Normal State");
+            public static readonly Features.Strings.StrPtr RelayXState = Features.Strings.StrPtr.New("Relay {0} State");
+            public static readonly Features.Strings.StrPtr ResistanceToGround = Features.Strings.StrPtr.New("Resistance to Ground");
+            public static readonly Features.Strings.StrPtr ShuntX = Features.Strings.StrPtr.New("Shunt {0}");
+            public static readonly Features.Strings.StrPtr TemperatureModuleX = Features.Strings.StrPtr.New("Temperature Module {0}");
+            public static readonly Features.Strings.StrPtr TemperatureSensorFailX = Features.Strings.StrPtr.New("Temperature Sensor {0} Fail");
+            public static readonly Features.Strings.StrPtr Test = Features.Strings.StrPtr.New("Test");
+            public static readonly Features.Strings.StrPtr TestEmulateChanges = Features.Strings.StrPtr.New("Test Emulate Changes");
+            public static readonly Features.Strings.StrPtr WindDirection = Features.Strings.StrPtr.New("Wind Direction");
+            public static readonly Features.Strings.StrPtr WindSensor = Features.Strings.StrPtr.New("Wind Sensor");
+            public static readonly Features.Strings.StrPtr WindSensorStatus = Features.Strings.StrPtr.New("Wind Sensor Status");
+            public static readonly Features.Strings.StrPtr WindSpeed = Features.Strings.StrPtr.New("Wind Speed");
             public static readonly Features.Strings.StrPtr AmbiantTemperature = Features.Strings.StrPtr.New("Ambiant Temperature");
             public static readonly Features.Strings.StrPtr BatteryLvdxState = Features.Strings.StrPtr.New("Battery {0} LVD State");
             public static readonly Features.Strings.StrPtr BatteryStringXVoltage = Features.Strings.StrPtr.New("Battery String {0} Voltage");
@@ -361,6 +415,18 @@ namespace ZalmeMex.Strings
 
         public partial class _Remote
         {
+            public static readonly Features.Strings.StrPtr ModuleXAmbiantTemperature = Features.Strings.StrPtr.New("Module {0} Ambiant Temperature");
+            public static readonly Features.Strings.StrPtr ModuleXDeviceName = Features.Strings.StrPtr.New("Module {0} Device Name");
+            public static readonly Features.Strings.StrPtr ModuleXHeatSinkTemperature = Features.Strings.StrPtr.New("Module {0} Heat Sink Temperature");
+            public static readonly Features.Strings.StrPtr ModuleXInputVoltage = Features.Strings.StrPtr.New("Module {0} Input Voltage");
+            public static readonly Features.Strings.StrPtr ModuleXSerialNumber = Features.Strings.StrPtr.New("Module {0} Serial Number");
+            public static readonly Features.Strings.StrPtr ModuleXSlotYOutputCurrent = Features.Strings.StrPtr.New("Module {0} Slot {1} Output Current");
+            public static readonly Features.Strings.StrPtr ModuleXSlotYOutputVoltage = Features.Strings.StrPtr.New("Module {0} Slot {1} Output Voltage");
+            public static readonly Features.Strings.StrPtr ModuleXSlotYStatus = Features.Strings.StrPtr.New("Module {0} Slot {1} Status");
+            public static readonly Features.Strings.StrPtr ModuleXVersion = Features.Strings.StrPtr.New("Module {0} Version");
+            public static readonly Features.Strings.StrPtr SlotXMajorAlarm = Features.Strings.StrPtr.New("Slot {0} Major Alarm");
+            public static readonly Features.Strings.StrPtr SlotXMinorAlarm = Features.Strings.StrPtr.New("Slot {0} Minor Alarm");
+            public static readonly Features.Strings.StrPtr SlotXStatus = Features.Strings.StrPtr.New("Slot {0} Status");
             public static readonly Features.Strings.StrPtr FanTrayState = Features.Strings.StrPtr.New("Fan Tray State");
             public static readonly Features.Strings.StrPtr LowCurrentThreshold = Features.Strings.StrPtr.New("Low Current Threshold");
             public static readonly Features.Strings.StrPtr MinimalNumberOfLpsModule = Features.Strings.StrPtr.New("Minimal Number Of Lps Module");
@@ -375,6 +441,27 @@ namespace ZalmeMex.Strings
 
         public partial class _site
         {
+            public static readonly Features.Strings.StrPtr ApplyMQTTConfigurationChanges = Features.Strings.StrPtr.New("Apply MQTT Configuration Changes");
+            public static readonly Features.Strings.StrPtr BinaryFileCouldNotBeDeleted = Features.Strings.StrPtr.New("Binary File Could Not Be Deleted");
+            public static readonly Features.Strings.StrPtr BinaryFileDeleted = Features.Strings.StrPtr.New("Binary File Deleted");
+            public static readonly Features.Strings.StrPtr BinaryFlashError = Features.Strings.StrPtr.New("Binary Flash Error");
+            public static readonly Features.Strings.StrPtr BinaryFlashStarted = Features.Strings.StrPtr.New("Binary Flash Started");
+            public static readonly Features.Strings.StrPtr BinaryFlashSuccess = Features.Strings.StrPtr.New("Binary Flash Success");
+            public static readonly Features.Strings.StrPtr ControllerRebootRequired = Features.Strings.StrPtr.New("Controller Reboot Required");
+            public static readonly Features.Strings.StrPtr IotMqttCluster = Features.Strings.StrPtr.New("Iot Mqtt Cluster");
+            public static readonly Features.Strings.StrPtr IotMqttCredential = Features.Strings.StrPtr.New("Iot Mqtt Credential");
+            public static readonly Features.Strings.StrPtr IotMqttEnabled = Features.Strings.StrPtr.New("Iot Mqtt Enabled");
+            public static readonly Features.Strings.StrPtr IotMqttEncryptionEnabled = Features.Strings.StrPtr.New("Iot Mqtt Encryption Enabled");
+            public static readonly Features.Strings.StrPtr IotMqttLink = Features.Strings.StrPtr.New("Iot Mqtt Link");
+            public static readonly Features.Strings.StrPtr IotMqttLinkState = Features.Strings.StrPtr.New("Iot Mqtt Link State");
+            public static readonly Features.Strings.StrPtr IotMqttLiveSyncEnabled = Features.Strings.StrPtr.New("Iot Mqtt Live Sync Enabled");
+            public static readonly Features.Strings.StrPtr IotMqttPort = Features.Strings.StrPtr.New("Iot Mqtt Port");
+            public static readonly Features.Strings.StrPtr IotMqttServer = Features.Strings.StrPtr.New("Iot Mqtt Server");
+            public static readonly Features.Strings.StrPtr RadiusPort = Features.Strings.StrPtr.New("Radius Port");
+            public static readonly Features.Strings.StrPtr RadiusSecret = Features.Strings.StrPtr.New("Radius Secret");
+            public static readonly Features.Strings.StrPtr RadiusServer = Features.Strings.StrPtr.New("Radius Server");
+            public static readonly Features.Strings.StrPtr Reboot = Features.Strings.StrPtr.New("Reboot");
+            public static readonly Features.Strings.StrPtr RegistryCleared = Features.Strings.StrPtr.New("Registry Cleared");
             public static readonly Features.Strings.StrPtr Controller = Features.Strings.StrPtr.New("Controller");
             public static readonly Features.Strings.StrPtr Others = Features.Strings.StrPtr.New("Others");
             public static readonly Features.Strings.StrPtr RebootController = Features.Strings.StrPtr.New("Reboot Controller");
@@ -382,6 +469,23 @@ namespace ZalmeMex.Strings
             public static readonly Features.Strings.StrPtr SaveConfigurationAndRebootController = Features.Strings.StrPtr.New("Save Configuration And Reboot Controller");
             public static readonly Features.Strings.StrPtr Scripting = Features.Strings.StrPtr.New("Scripting");
             public static readonly Features.Strings.StrPtr UpdateXComponent = Features.Strings.StrPtr.New("Update {0} Component");
+        }
+
+        public class Custom
+        {
+            public static readonly Features.Strings.StrPtr DcOutputX = Features.Strings.StrPtr.New("DC Output {0}");
+            public static readonly Features.Strings.StrPtr DcOutputs = Features.Strings.StrPtr.New("DC Outputs");
+        }
+
+        public class Emeter
+        {
+            public static readonly Features.Strings.StrPtr GroupConfigReset = Features.Strings.StrPtr.New("Resetables parameters");
+            public static readonly Features.Strings.StrPtr Instantaneous = Features.Strings.StrPtr.New("Instantaneous");
+            public static readonly Features.Strings.StrPtr PiTot = Features.Strings.StrPtr.New("Pi Tot");
+            public static readonly Features.Strings.StrPtr Power = Features.Strings.StrPtr.New("Power");
+            public static readonly Features.Strings.StrPtr V12 = Features.Strings.StrPtr.New("V12");
+            public static readonly Features.Strings.StrPtr V23 = Features.Strings.StrPtr.New("V23");
+            public static readonly Features.Strings.StrPtr V31 = Features.Strings.StrPtr.New("V31");
         }
     }
 }
