@@ -37,6 +37,22 @@ namespace ZalmeMex.Elements
             return Enum.GetNames(typeof(SomeEnum.SeverityType));
         }
 
+        /// <summary>
+        /// The NiMH end-of-charge modes (LinkableNiMh) as its setting shows and takes them.
+        /// </summary>
+        public static string[] NiMhEndOfChargeModes()
+        {
+            return new string[] { Strings.CStr.Batt.AbsoluteRate, Strings.CStr.Batt.RelativeToAmbiant };
+        }
+
+        /// <summary>
+        /// The battery NTC types of the NiMH settings (LinkableNiMh) as SomeEnum.NtcTypeToString writes them.
+        /// </summary>
+        public static string[] NtcType()
+        {
+            return new string[] { "10k-B3977", "10k-B3435" };
+        }
+
         public static string[] EnergizedDeEnergiezed()
         {
             return new string[] { Strings.CStr.Sensact.Energized, Strings.CStr.Sensact.Deenergized };

@@ -368,6 +368,20 @@ namespace ZalmeMex.Elements
 		{
 		}
 
+		/// <summary>
+		/// Forms without group and subgroup (LinkableNiMh): the element goes into the collection, which links it.
+		/// </summary>
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp = "")
+			: this((Equipment)null, anid, aName, "", "", aunit, iconfig, ahelp)
+		{
+			linkableElements.Add(this);
+		}
+
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp = "")
+			: this(linkableElements, anid, aName, "", "", aunit, gd, sd, ahelp, "")
+		{
+		}
+
 
 
 		#region complete

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ZalmeMex.Elements
 {
-    public class LinkableElements
+    public partial class LinkableElements
     {
         public List<IElementNameGroupSubGroupWithDefault> ElementCollection;
 
@@ -15,6 +15,7 @@ namespace ZalmeMex.Elements
 
         public void LinkWithEquipment(Equipment equ)
         {
+            _linkedEquipment = equ;
             foreach (var item in ElementCollection)
             {
                 item.LinkWithEquipment(equ);
@@ -30,6 +31,11 @@ namespace ZalmeMex.Elements
         }
 
 
+
+        /// <summary>
+        /// The equipment the elements were last linked with (UnlinkWithEquipment(bool) takes them out of it).
+        /// </summary>
+        private Equipment _linkedEquipment;
 
         public LinkableElements ()
         {

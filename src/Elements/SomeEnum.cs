@@ -509,6 +509,20 @@ namespace ZalmeMex.Elements {
 
         }
         /// <summary>
+        /// The battery NTC type of the NiMH settings (LinkableNiMh.NTCType: 0 = 10k B3977 Vishay, 1 = 10k B3435 Semitec)
+        /// as they show and take it (LinkableNiMh.SetNtcType reads these texts back).
+        /// </summary>
+        public static string NtcTypeToString(Enum ntcType) {
+            switch (Convert.ToInt32(ntcType)) {
+                case 0:
+                    return "10k-B3977";
+                case 1:
+                    return "10k-B3435";
+                default:
+                    return ntcType.ToString();
+            }
+        }
+        /// <summary>
         /// <see cref="SomeEnum.Unit"/> to string convertor.
         /// </summary>
         public static string UnitToString(Unit value) {

@@ -1,17 +1,18 @@
 using System;
 using System.Runtime.CompilerServices;
 using ZalmeMex.EquipmentProxy;
-using ZalmeMex.Strings;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Elements;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// This class describes the NiMH battery charging equipment, including linkable entries, alarms..
     /// </summary>
-    public class LinkableNiMh : LinkableCollectionWithSameStartId
+    public class LinkableNiMh : Elements.LinkableElements
     {
         /// <summary>
         /// Describes the NiMH charging parameters, the NTC sensor set-up and the ADIO NTC alarm as
@@ -59,6 +60,16 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 
         public uint AdioId;
         public uint AdioNumberOfNtc;
+
+        /// <summary>
+        /// The NiMH settings of the DC system the proxy describes (ProxyDcSystemCar makes it when the battery type
+        /// becomes NiMH); the elements are made by InitAndGetCollection.
+        /// </summary>
+        public LinkableNiMh(uint id, ProxyDcSystemCar dcSysProxy)
+        {
+            this.id = id;
+            _dcSysProxy = dcSysProxy;
+        }
 
         /// <summary>
         /// Produces the same "id,count" form that SetAdioConfig parses, for example "119,4", so a
@@ -121,7 +132,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         public override void InitWithoutIdShifts()
         {
             // Parameters
-            new ElementConfig(this, 1, CStr.Batt.Dtdt, SomeEnum.Unit.degreePerMinute, DTdt);
+            new ElementConfig(this, 1, CStr.Batt.Dtdt, Unit.DegreePerMinute, DTdt);
             new ElementConfig(this, 2, CStr.Batt.PlusDI, SomeEnum.Unit.Percent, PlusDI);
             new ElementConfig(this, 3, CStr.Batt.OverChargeSecurity, SomeEnum.Unit.Percent, OverchargeCounter);
             new ElementConfig(this, 4, CStr.Batt.ToppingCurrent, SomeEnum.Unit.None, ToppingCurrent);

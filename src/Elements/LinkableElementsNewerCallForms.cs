@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+
+namespace ZalmeMex.Elements
+{
+    /// <summary>
+    /// The call forms of the newer linkable collections that a running caller uses on this one (LinkableNiMh, made by
+    /// ProxyDcSystemCar): elements built by the collection itself with shifted ids, unlinked with or without their
+    /// stored settings.
+    /// </summary>
+    public partial class LinkableElements
+    {
+        /// <summary>
+        /// Makes the elements of a collection that builds them itself (LinkableNiMh), their ids counted from 0;
+        /// InitAndGetCollection shifts them.
+        /// </summary>
+        public virtual void InitWithoutIdShifts()
+        {
+        }
+
+        /// <summary>
+        /// Makes the elements again (not appended to the earlier ones) and shifts their ids: alarms by startIdAlarm,
+        /// data by startData, configurations by startConfig; the collection is added to collOwner when one is given.
+        /// </summary>
+        public LinkableElements InitAndGetCollection(List<LinkableElements> collOwner, uint startData, uint startConfig, uint startIdAlarm)
+        {
+            ElementCollection.Clear();
+            InitWithoutIdShifts();
+            foreach (var item in ElementCollection)
+            {
+                if (item is ElementAlarm) { item.Id += startIdAlarm; }
+                else if (item is ElementData) { item.Id += startData; }
+                else if (item is ElementConfig) { item.Id += startConfig; }
+            }
+            if (collOwner != null)
+                collOwner.Add(this);
+            return this;
+        }
+
+        /// <summary>
+        /// Takes the elements out of the equipment they were linked with; their stored settings stay in its
+        /// configuration (for a later link) unless removeInEquConfig is set.
+        /// </summary>
+        public void UnlinkWithEquipment(bool removeInEquConfig)
+        {
+            if (removeInEquConfig)
+            {
+                UnlinkWithEquipment(_linkedEquipment);
+                return;
+            }
+            if (_linkedEquipment == null)
+                return;
+            foreach (var item in ElementCollection)
+            {
+                if (item is ElementAlarm) { _linkedEquipment.TableAlarm.RemoveIfExist((ElementAlarm)item); }
+                else if (item is ElementData) { _linkedEquipment.TableData.RemoveIfExist((ElementData)item); }
+                else if (item is ElementConfig) { _linkedEquipment.TableConfig.RemoveIfExist((ElementConfig)item); }
+                else if (item is ElementDescription) { _linkedEquipment.TableDescription.RemoveIfExist((ElementDescription)item); }
+                else if (item is ElementControl) { _linkedEquipment.TableControl.RemoveIfExist((ElementControl)item); }
+            }
+        }
+    }
+}
