@@ -276,125 +276,125 @@ namespace ZalmeMex.EquipmentProxy
             #region general information
             ElementData eda;
 
-            new ElementData(BindedEqu, 1, CStr.DcSyst.DCMode, CStr.Gen.General, null, SomeEnum.Unit.NoneNumber, new EntryDelegates.MyGetDelegate(GetDcModeStr),
-                new EntryDelegates.MyGetObjectDelegate(GetDcModeObj), RecordMode.DisabledByDefault, "The DC system can have 4 values: 'FLOAT', 'BOOST', 'BATTERY_TEST' or 'AC_FAILURE'");
+            new ElementData(BindedEqu, 1, CStr.DcSyst.DCMode, CStr.Gen.General, null, SomeEnum.Unit.NoneNumber, GetDcModeStr,
+                GetDcModeObj, RecordMode.DisabledByDefault, "The DC system can have 4 values: 'FLOAT', 'BOOST', 'BATTERY_TEST' or 'AC_FAILURE'");
 
-            new ElementData(BindedEqu, 2, CStr.DcSyst.PreviousDCMode, CStr.Gen.General, null, SomeEnum.Unit.NoneNumber, new EntryDelegates.MyGetDelegate(GetPreviousDcModeStr),
-                new EntryDelegates.MyGetObjectDelegate(GetPreviousDcModeObj), RecordMode.DisabledByDefault, "The previous value of the DC Mode");
+            new ElementData(BindedEqu, 2, CStr.DcSyst.PreviousDCMode, CStr.Gen.General, null, SomeEnum.Unit.NoneNumber, GetPreviousDcModeStr,
+                GetPreviousDcModeObj, RecordMode.DisabledByDefault, "The previous value of the DC Mode");
 
             _edBusVoltage = new ElementData(BindedEqu, 11, CStr.DcSyst.BusVoltage, CStr.Gen.General, null, SomeEnum.Unit.Volt,
-                new EntryDelegates.MyGetDelegate(GetBusVoltageStr), new EntryDelegates.MyGetObjectDelegate(GetBusVoltageObj), RecordMode.MandatoryForBatTest,
+                GetBusVoltageStr, GetBusVoltageObj, RecordMode.MandatoryForBatTest,
                 "The DC bus voltage in volt.") { DataType = CStr.DataTypes.Voltage60 };
 
             new ElementData(BindedEqu, 12, CStr.DcSyst.RatioDeliveredOnAvailablePower, CStr.Gen.General, null, SomeEnum.Unit.Percent,
-                new EntryDelegates.MyGetDelegate(GetDcSystemLoadStr), new EntryDelegates.MyGetObjectDelegate(GetDcSystemLoadObj), RecordMode.DisabledByDefault,
+                GetDcSystemLoadStr, GetDcSystemLoadObj, RecordMode.DisabledByDefault,
                 "This is the ratio of the delivered power divided by the installed power, in %.");
 
             new ElementData(BindedEqu, 13, CStr.DcSyst.MinutesSinceLastACFailureBegin, CStr.Gen.General, null, SomeEnum.Unit.minute,
-                new EntryDelegates.MyGetDelegate(GetMinutesSinceLastAcFailBeginStr), new EntryDelegates.MyGetObjectDelegate(GetMinutesSinceLastAcFailBeginObj), RecordMode.DisabledByDefault,
+                GetMinutesSinceLastAcFailBeginStr, GetMinutesSinceLastAcFailBeginObj, RecordMode.DisabledByDefault,
                 "The number of minute since the last AC Failure begin");
 
             new ElementData(BindedEqu, 14, CStr.DcSyst.MinutesSinceLastACFailureEnd, CStr.Gen.General, null, SomeEnum.Unit.minute,
-                new EntryDelegates.MyGetDelegate(GetMinutesSinceLastAcFailEndStr), new EntryDelegates.MyGetObjectDelegate(GetMinutesSinceLastAcFailEndObj), RecordMode.DisabledByDefault,
+                GetMinutesSinceLastAcFailEndStr, GetMinutesSinceLastAcFailEndObj, RecordMode.DisabledByDefault,
                 "The number of minute since the last AC Failure end");
             #endregion
 
             #region Rectifier information
             new ElementData(BindedEqu, 21, CStr.DcSyst.RectifiersOutputPower, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Watt,
-                new EntryDelegates.MyGetDelegate(GetOutputPowerStr), new EntryDelegates.MyGetObjectDelegate(GetOutputPowerObj), RecordMode.EnabledByDefault,
+                GetOutputPowerStr, GetOutputPowerObj, RecordMode.EnabledByDefault,
                 "The sum of the delivered rectifier power");
 
             new ElementData(BindedEqu, 22, CStr.DcSyst.RectifiersOutputCurrent, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Ampere,
-                new EntryDelegates.MyGetDelegate(GetOutputCurrentStr), new EntryDelegates.MyGetObjectDelegate(GetOutputCurrentObj), RecordMode.EnabledByDefault,
+                GetOutputCurrentStr, GetOutputCurrentObj, RecordMode.EnabledByDefault,
                 "The sum of the delivered rectifier current");
 
             new ElementData(BindedEqu, 23, CStr.DcSyst.RectifiersOutputPowerMaxNominal, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Watt,
-                new EntryDelegates.MyGetDelegate(GetOutputPowerMaxNominalStr), new EntryDelegates.MyGetObjectDelegate(GetOutputPowerMaxNominalObj), RecordMode.DisabledByDefault,
+                GetOutputPowerMaxNominalStr, GetOutputPowerMaxNominalObj, RecordMode.DisabledByDefault,
                 "The sum of the deliverable rectifier nominal power.");
 
             new ElementData(BindedEqu, 24, CStr.DcSyst.RectifiersOutputCurrentMaxNominal, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Ampere,
-                new EntryDelegates.MyGetDelegate(GetOutputCurrentMaxNominalStr), new EntryDelegates.MyGetObjectDelegate(GetOutputCurrentMaxNominalObj), RecordMode.DisabledByDefault,
+                GetOutputCurrentMaxNominalStr, GetOutputCurrentMaxNominalObj, RecordMode.DisabledByDefault,
                 "The sum of the deliverable nominal rectifier current.");
 
             new ElementData(BindedEqu, 25, CStr.DcSyst.RectifiersOutputPowerMaxLive, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Watt,
-                new EntryDelegates.MyGetDelegate(GetOutputPowerMaxStr), new EntryDelegates.MyGetObjectDelegate(GetOutputPowerMaxObj), RecordMode.DisabledByDefault,
+                GetOutputPowerMaxStr, GetOutputPowerMaxObj, RecordMode.DisabledByDefault,
                 "The sum of the deliverable rectifier power, taking into account any rectifier power limitation due to temperature, manual defined limitation, etc.");
 
             new ElementData(BindedEqu, 26, CStr.DcSyst.RectifiersOutputCurrentMaxLive, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Ampere,
-                new EntryDelegates.MyGetDelegate(GetOutputCurrentMaxStr), new EntryDelegates.MyGetObjectDelegate(GetOutputCurrentMaxObj), RecordMode.DisabledByDefault,
+                GetOutputCurrentMaxStr, GetOutputCurrentMaxObj, RecordMode.DisabledByDefault,
                 "The sum of the deliverable rectifier current. If the system is in battery test, in battery current limitation or in temeperature derating, that value will be lower that the nominal.");
 
             eda = new ElementData(BindedEqu, 27, CStr.DcSyst.AverageOutputVoltage, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.Volt,
-                new EntryDelegates.MyGetDelegate(GetAverageOutputVoltageStr), new EntryDelegates.MyGetObjectDelegate(GetAverageOutputVoltageObj), RecordMode.DisabledByDefault,
+                GetAverageOutputVoltageStr, GetAverageOutputVoltageObj, RecordMode.DisabledByDefault,
                 CStr.DcSyst.AverageOutputVoltageHelp.Str);
             eda.DataType = CStr.DataTypes.Voltage60;
 
             new ElementData(BindedEqu, 32, CStr.DcSyst.NumberOfPresentRectifier, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.NoneNumber,
-                new EntryDelegates.MyGetDelegate(GetNumberRectPresentStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectPresentObj), RecordMode.DisabledByDefault,
+                GetNumberRectPresentStr, GetNumberRectPresentObj, RecordMode.DisabledByDefault,
                 "The actual number of present rectifier in this dc system");
 
             new ElementData(BindedEqu, 34, CStr.DcSyst.NumberOfActiveRectifier, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.NoneNumber,
-                new EntryDelegates.MyGetDelegate(GetNumberRectActiveStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectActiveObj), RecordMode.DisabledByDefault,
+                GetNumberRectActiveStr, GetNumberRectActiveObj, RecordMode.DisabledByDefault,
                 "The actual number of active rectifier in this dc system. An active rectifier is a rectifier which is present, DC OK, AC OK and not in remote off.");
 
             new ElementData(BindedEqu, 35, CStr.DcSyst.NumberOfACFailRectifier, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.NoneNumber,
-                new EntryDelegates.MyGetDelegate(GetNumberRectACFailStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectACFailObj), RecordMode.DisabledByDefault,
+                GetNumberRectACFailStr, GetNumberRectACFailObj, RecordMode.DisabledByDefault,
                 "The actual number or rectifier in AC Failure.");
 
             new ElementData(BindedEqu, 36, CStr.DcSyst.NumberOfDCFailRectifier, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.NoneNumber,
-                new EntryDelegates.MyGetDelegate(GetNumberRectDCFailStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectDCFailObj), RecordMode.DisabledByDefault,
+                GetNumberRectDCFailStr, GetNumberRectDCFailObj, RecordMode.DisabledByDefault,
                 "The actual number or rectifier with DC Failure.");
 
             new ElementData(BindedEqu, 37, CStr.DcSyst.NumberOfRemoteOffRectifier, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.NoneNumber,
-                new EntryDelegates.MyGetDelegate(GetNumberRectRemoteOffStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectRemoteOffObj), RecordMode.DisabledByDefault,
+                GetNumberRectRemoteOffStr, GetNumberRectRemoteOffObj, RecordMode.DisabledByDefault,
                 "The actual number or rectifier in remote off.");
 
             new ElementData(BindedEqu, 38, CStr.DcSyst.NumberOfOverTemperatureRectifier, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.None,
-                new EntryDelegates.MyGetDelegate(GetNumberRectOvtStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectOvtObj), RecordMode.DisabledByDefault,
+                GetNumberRectOvtStr, GetNumberRectOvtObj, RecordMode.DisabledByDefault,
                 "The actual number or rectifier in OVer Temperature.");
 
             new ElementData(BindedEqu, 39, CStr.DcSyst.NumberOfCommFailRectifier, CStr.DcSyst.Rectifiers, null,
-                SomeEnum.Unit.NoneNumber, new EntryDelegates.MyGetDelegate(GetNumberRectComFailStr), new EntryDelegates.MyGetObjectDelegate(GetNumberRectComFailObj), RecordMode.DisabledByDefault,
+                SomeEnum.Unit.NoneNumber, GetNumberRectComFailStr, GetNumberRectComFailObj, RecordMode.DisabledByDefault,
                 CStr.DcSyst.NumberOfCommFailRectifierHelp.Str);
             # endregion
 
             eda = new ElementData(BindedEqu, 44, CStr.DcSyst.AverageInputVoltage, CStr.DcSyst.Mains, null, SomeEnum.Unit.Volt,
-                new EntryDelegates.MyGetDelegate(GetAverageACMainsVoltageStr), new EntryDelegates.MyGetObjectDelegate(GetAverageACMainsVoltageObj), RecordMode.DisabledByDefault,
+                GetAverageACMainsVoltageStr, GetAverageACMainsVoltageObj, RecordMode.DisabledByDefault,
                CStr.DcSyst.AverageInputVoltageHelp.Str);
 
             #region load
             new ElementData(BindedEqu, 51, CStr.DcSyst.LoadPower, CStr.DcSyst.Load, null, SomeEnum.Unit.Watt,
-                new EntryDelegates.MyGetDelegate(GetLoadPowerStr), new EntryDelegates.MyGetObjectDelegate(GetLoadPowerObj), RecordMode.EnabledByDefault,
+                GetLoadPowerStr, GetLoadPowerObj, RecordMode.EnabledByDefault,
                 "Estimation of the load power consumption");
 
             new ElementData(BindedEqu, 52, CStr.DcSyst.LoadCurrent, CStr.DcSyst.Load, null, SomeEnum.Unit.Ampere,
-                new EntryDelegates.MyGetDelegate(GetLoadCurrentStr), new EntryDelegates.MyGetObjectDelegate(GetLoadCurrentObj), RecordMode.EnabledByDefault,
+                GetLoadCurrentStr, GetLoadCurrentObj, RecordMode.EnabledByDefault,
                 "Estimation of the load current consumption");
             #endregion
             #region Battery
 
             _edBatteryCurrent = new ElementData(BindedEqu, 61, CStr.DcSyst.BatteryInputCurrent, CStr.DcSyst.Battery, null, SomeEnum.Unit.Ampere,
-                new EntryDelegates.MyGetDelegate(GetBatteryCurrentStr), new EntryDelegates.MyGetObjectDelegate(GetBatteryCurrentObj), RecordMode.MandatoryForBatTest,
+                GetBatteryCurrentStr, GetBatteryCurrentObj, RecordMode.MandatoryForBatTest,
                 "Measurement of the battery input current. A negative value means that the battery is discharging");
 
             new ElementData(BindedEqu, 62, CStr.DcSyst.BatteryInputPower, CStr.DcSyst.Battery, null, SomeEnum.Unit.Watt,
-                new EntryDelegates.MyGetDelegate(GetBatteryPowerStr), new EntryDelegates.MyGetObjectDelegate(GetBatteryPowerObj), RecordMode.EnabledByDefault,
+                GetBatteryPowerStr, GetBatteryPowerObj, RecordMode.EnabledByDefault,
                 "Measurement of the battery input power. A negative value means that the battery is discharging");
 
             _edTempBat = new ElementData(BindedEqu, 71, CStr.DcSyst.BatteryTemperature, CStr.DcSyst.Battery, null, SomeEnum.Unit.DegreeCelcius,
-                new EntryDelegates.MyGetDelegate(GetBatteryTemperatureStr), new EntryDelegates.MyGetObjectDelegate(GetBatteryTemperatureObj), RecordMode.MandatoryForBatTest,
+                GetBatteryTemperatureStr, GetBatteryTemperatureObj, RecordMode.MandatoryForBatTest,
                 "The battery temperature") { DataType = CStr.DataTypes.Temperature };
 
             EdBatteryChargeCapacity = new ElementData(BindedEqu, 91, CStr.DcSyst.BatteryChargeCapacity, CStr.DcSyst.Battery, null, SomeEnum.Unit.Percent,
-                new EntryDelegates.MyGetDelegate(GetBatteryRemainingCapacityStr), new EntryDelegates.MyGetObjectDelegate(GetBatteryRemainingCapacityObj), RecordMode.DisabledByDefault,
+                GetBatteryRemainingCapacityStr, GetBatteryRemainingCapacityObj, RecordMode.DisabledByDefault,
                 "The battery charge capacity, calculated by integration of the current.");
 
             EdCalculatedAutonomy = new ElementData(BindedEqu, 92, CStr.DcSyst.CalculatedAutonomy, CStr.DcSyst.Battery, null, SomeEnum.Unit.minute,
-                new EntryDelegates.MyGetDelegate(GetCalculatedAutonomyStr), new EntryDelegates.MyGetObjectDelegate(GetCalculatedAutonomyObj), RecordMode.DisabledByDefault,
+                GetCalculatedAutonomyStr, GetCalculatedAutonomyObj, RecordMode.DisabledByDefault,
                 "Calculation of the remaining autonomy");
 
             EdBatteryCurrentIntegrationAh = new ElementData(BindedEqu, 94, CStr.DcSyst.BatteryCurrentIntegration, CStr.DcSyst.Battery, null, SomeEnum.Unit.AmpereHour,
-                new EntryDelegates.MyGetDelegate(GetBatteryCurrentIntegrationAhStr), new EntryDelegates.MyGetObjectDelegate(GetBatteryCurrentIntegrationAhObj), RecordMode.DisabledByDefault,
+                GetBatteryCurrentIntegrationAhStr, GetBatteryCurrentIntegrationAhObj, RecordMode.DisabledByDefault,
                 "Actual value of the integration of the current, in Ampere * hour");
             #endregion
         }
@@ -404,56 +404,56 @@ namespace ZalmeMex.EquipmentProxy
         public override void InitTableAlarm()
         {
             Ea01DCBusExtraLow = new ElementAlarm(BindedEqu, 1, CStr.DcSyst.DCBusExtraLow, CStr.DcSyst.DCBus,
-                SomeEnum.SeverityType.Major, 1, new EntryDelegates.ActivationRules(DCBusExtraLowAlarm), "The bus voltage is extra low ");
+                SomeEnum.SeverityType.Major, 1, DCBusExtraLowAlarm, "The bus voltage is extra low ");
 
             Ea02DCBusLow = new ElementAlarm(BindedEqu, 2, CStr.DcSyst.DCBusLow, CStr.DcSyst.DCBus,
-                SomeEnum.SeverityType.Minor, 2, new EntryDelegates.ActivationRules(DCBusLowAlarm), "The bus voltage is low");
+                SomeEnum.SeverityType.Minor, 2, DCBusLowAlarm, "The bus voltage is low");
 
             Ea03DcBusHigh = new ElementAlarm(BindedEqu, 3, CStr.DcSyst.DCBusHigh, CStr.DcSyst.DCBus,
-                SomeEnum.SeverityType.Minor, 2, new EntryDelegates.ActivationRules(DCBusHighAlarm), "The bus voltage is high");
+                SomeEnum.SeverityType.Minor, 2, DCBusHighAlarm, "The bus voltage is high");
 
             Ea04DcBusExtraHigh = new ElementAlarm(BindedEqu, 4, CStr.DcSyst.DCBusExtraHigh, CStr.DcSyst.DCBus,
-                SomeEnum.SeverityType.Major, 1, new EntryDelegates.ActivationRules(DCBusExtraHighAlarm), "The bus voltage is extra high");
+                SomeEnum.SeverityType.Major, 1, DCBusExtraHighAlarm, "The bus voltage is extra high");
 
             Ea05BusVoltageSenseFailure = new ElementAlarm(BindedEqu, 5, CStr.DcSyst.DCBusVoltageSenseFailure, CStr.DcSyst.DCBus, null,
-                SomeEnum.SeverityType.Major, 1, new EntryDelegates.ActivationRules(BusVoltageSenseFailureAlarm), "The DC bus voltage sense is defect or unconnected", 4);
+                SomeEnum.SeverityType.Major, 1, BusVoltageSenseFailureAlarm, "The DC bus voltage sense is defect or unconnected", 4);
 
             Ea06MainsFailure = new ElementAlarm(BindedEqu, 6, CStr.DcSyst.MainsFailure, CStr.DcSyst.ACBus,
-                SomeEnum.SeverityType.Minor, 4, new EntryDelegates.ActivationRules(MainsFailureAlarm), "All the phases are down");
+                SomeEnum.SeverityType.Minor, 4, MainsFailureAlarm, "All the phases are down");
 
             Ea10OneRectifierFailure = new ElementAlarm(BindedEqu, 10, CStr.DcSyst.OneRectifierFailure, CStr.DcSyst.Rectifiers, null,
-                SomeEnum.SeverityType.Minor, 2, new EntryDelegates.ActivationRules(OneRectifierFailureAlarm), "One rectifier must be replaced", 5);
+                SomeEnum.SeverityType.Minor, 2, OneRectifierFailureAlarm, "One rectifier must be replaced", 5);
 
             Ea11MoreThanOneRectifierFailure = new ElementAlarm(BindedEqu, 11, CStr.DcSyst.MoreThanOneRectifierFailure, CStr.DcSyst.Rectifiers,
-                SomeEnum.SeverityType.Major, 1, new EntryDelegates.ActivationRules(MoreThanOneRectifierFailureAlarm), "More than one rectifier must be replaced");
+                SomeEnum.SeverityType.Major, 1, MoreThanOneRectifierFailureAlarm, "More than one rectifier must be replaced");
 
             Ea12MissingRectifiers = new ElementAlarm(BindedEqu, 12, CStr.DcSyst.MissingRectifiersCommLost, CStr.DcSyst.Rectifiers,
-                SomeEnum.SeverityType.Major, 1, new EntryDelegates.ActivationRules(MissingRectifiersAlarm), "There is not enough rectifier according to the minimal number of rectifier configuration element. It can also a problem of communication with some rectifiers");
+                SomeEnum.SeverityType.Major, 1, MissingRectifiersAlarm, "There is not enough rectifier according to the minimal number of rectifier configuration element. It can also a problem of communication with some rectifiers");
 
             Ea13BatteryLastTestFailed = new ElementAlarm(BindedEqu, 13, CStr.DcSyst.BatteryLastTestFailed, CStr.DcSyst.Battery,
-                SomeEnum.SeverityType.Minor, 3, new EntryDelegates.ActivationRules(BatteryLastTestFailedAlarm), "The last battery test did not succeed. Maybe the battery should be replaced.");
+                SomeEnum.SeverityType.Minor, 3, BatteryLastTestFailedAlarm, "The last battery test did not succeed. Maybe the battery should be replaced.");
 
             Ea14BatteryOnDischarge = new ElementAlarm(BindedEqu, 14, CStr.DcSyst.BatteryOnDischarge, CStr.DcSyst.Battery,
-            SomeEnum.SeverityType.Minor, 3, new EntryDelegates.ActivationRules(BatteryOnDischarge), "The battery is discharging. This means that the load is too high for the installed rectifiers. This alarm is inactive when the system in AC Failure or during a battery test.");
+            SomeEnum.SeverityType.Minor, 3, BatteryOnDischarge, "The battery is discharging. This means that the load is too high for the installed rectifiers. This alarm is inactive when the system in AC Failure or during a battery test.");
 
             Ea18BatteryTemperatureHigh = new ElementAlarm(BindedEqu, 18, CStr.DcSyst.BatteryTemperatureTooHigh,
                            CStr.DcSyst.Battery,
                            SomeEnum.SeverityType.Minor,
-                           3, new EntryDelegates.ActivationRules(BatteryTemperatureHighAlarm),
+                           3, BatteryTemperatureHighAlarm,
                            "The temperature of the battery is too high.  There is an hysteresis corresponding to battery parameter 'Temperature hysteresis'.");
             Ea18BatteryTemperatureHigh.Fixing = "Check battery temperature";
 
             Ea19BatteryTemperatureLow = new ElementAlarm(BindedEqu, 19, CStr.DcSyst.BatteryTemperatureTooLow,
                            CStr.DcSyst.Battery,
                            SomeEnum.SeverityType.Minor,
-                           3, new EntryDelegates.ActivationRules(BatteryTemperatureLowAlarm),
+                           3, BatteryTemperatureLowAlarm,
                            "The temperature of the battery is too low.  There is an hysteresis corresponding to battery parameter 'Temperature hysteresis'.");
             Ea19BatteryTemperatureLow.Fixing = "Check battery temperature";
 
             Ea20BatteryTemperatureSensorFailure = new ElementAlarm(BindedEqu, 20, CStr.DcSyst.BatteryTemperatureSensorFail,
                            CStr.DcSyst.Battery,
                            SomeEnum.SeverityType.Minor,
-                           3, new EntryDelegates.ActivationRules(BatteryTemperatureSenseError),
+                           3, BatteryTemperatureSenseError,
                            "The battery temperature sensor (NTC) is not working properly.");
             Ea20BatteryTemperatureSensorFailure.Fixing = "Check battery sensor";
         }
