@@ -743,7 +743,7 @@ namespace ZalmeMex.EquipmentProxy
           null,                         //SubGroup
           SomeEnum.Unit.NoneNumber,         //UnitType
           BatteryMinutesSinceLastAcFailEndVirt, BatteryMinutesSinceLastAcFailEndVirt_Obj, //GET
-          RecordMode.DisabledByDefault,
+          false,
           "The optimal number of ON rectifier for Efficiency Optimization ", LicInfo.Asset);
         _EdSystemLossWithoutOptimisation =
         new ElementData(BindedEqu,      //Category
@@ -753,7 +753,7 @@ namespace ZalmeMex.EquipmentProxy
           null,                         //SubGroup
           SomeEnum.Unit.Watt,           //UnitType
           NumberRectMaxEmittingPowerCurrentVirt, NumberRectMaxEmittingPowerCurrentVirt_Obj, //GET
-          RecordMode.DisabledByDefault,
+          false,
           "Estimation of the losses without optimisation", LicInfo.UnderDev);
         _EdSystemLossWithOptimisation =
         new ElementData(BindedEqu,      //Category
@@ -763,7 +763,7 @@ namespace ZalmeMex.EquipmentProxy
           null,                         //SubGroup
           SomeEnum.Unit.Watt,           //UnitType
           SystemLossWithOptimizationString, SystemLossWithOptimization_Obj, //GET
-          RecordMode.DisabledByDefault,
+          false,
           "Estimation of the losses with optimisation", LicInfo.UnderDev);
         new ElementData(BindedEqu,      //Category
           124,                          //ElementId
@@ -772,7 +772,7 @@ namespace ZalmeMex.EquipmentProxy
           null,                         //SubGroup
           SomeEnum.Unit.OpenedOrClosed,  //UnitType
           RectifierModel, unknown_Obj, //GET
-          RecordMode.DisabledByDefault,
+          false,
           "The rectifier model used", LicInfo.Asset);
         _EdSystemLossWithOptimisation =
         new ElementData(BindedEqu,      //Category
@@ -782,7 +782,7 @@ namespace ZalmeMex.EquipmentProxy
           null,                         //SubGroup
           SomeEnum.Unit.Watt,           //UnitType
           CalculatedDcSavings, CalculatedDcSavings_Obj, //GET
-          RecordMode.DisabledByDefault,
+          false,
           "Estimation of the losses with optimisation", LicInfo.Asset);
       }
 

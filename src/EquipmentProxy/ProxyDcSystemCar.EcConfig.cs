@@ -815,7 +815,7 @@ namespace ZalmeMex.EquipmentProxy
                     // after, and 111 to 114, 141 to 146, 151, 161 and 201.
                     new ElementConfig(BindedEqu, 83, CStr.DcSyst.SmartEnergyBooleanCondition, CStr.DcSyst.SmartEnergy, null, SomeEnum.Unit.NoneString,
                                                                 _smartRectOffCondition,
-                                                                 "This is the boolean condition which allows or not to automatically optimize the number of rectifier in remote off.", LicInfo.Asset);
+                                                                 "This is the boolean condition which allows or not to automatically optimize the number of rectifier in remote off.") { RequLic = LicInfo.Asset };
                 }
             }
 
@@ -1006,28 +1006,28 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 111, CStr.DcSyst.DryAlarm1AlternativeBooleanCondition, CStr.Sensact.Relays, CStr.Sensact.Relay1,
                                                                         SomeEnum.Unit.NoneString,
-                                                                        EvalDryAlarm1, "Another Boolean condition to activate the dry alarm relay 1. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
+                                                                        EvalDryAlarm1, "Another Boolean condition to activate the dry alarm relay 1. The way to define boolean condition is detailed in the PLC chapter.") { RequLic = LicInfo.Plc };
             }
 
             if (ProxyOptions.NumberOfRelays >= 2)
             {
                 new ElementConfig(BindedEqu, 112, CStr.DcSyst.DryAlarm2AlternativeBooleanCondition, CStr.Sensact.Relays, CStr.Sensact.Relay2,
                                                                         SomeEnum.Unit.NoneBool,
-                                                                        EvalDryAlarm2, "Another Boolean condition to activate the dry alarm relay 2. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
+                                                                        EvalDryAlarm2, "Another Boolean condition to activate the dry alarm relay 2. The way to define boolean condition is detailed in the PLC chapter.") { RequLic = LicInfo.Plc };
             }
 
             if (ProxyOptions.NumberOfRelays >= 3)
             {
                 new ElementConfig(BindedEqu, 113, CStr.DcSyst.DryAlarm3AlternativeBooleanCondition, CStr.Sensact.Relays, CStr.Sensact.Relay3,
                                                                         SomeEnum.Unit.NoneString,
-                                                                        EvalDryAlarm3, "Another Boolean condition to activate the dry alarm relay 3. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
+                                                                        EvalDryAlarm3, "Another Boolean condition to activate the dry alarm relay 3. The way to define boolean condition is detailed in the PLC chapter.") { RequLic = LicInfo.Plc };
             }
 
             if (ProxyOptions.NumberOfRelays >= 4)
             {
                 new ElementConfig(BindedEqu, 114, CStr.DcSyst.DryAlarm4AlternativeBooleanCondition, CStr.Sensact.Relays, CStr.Sensact.Relay4,
                                                                         SomeEnum.Unit.NoneString,
-                                                                        EvalDryAlarm4, "Another Boolean condition to activate the dry alarm relay 4. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
+                                                                        EvalDryAlarm4, "Another Boolean condition to activate the dry alarm relay 4. The way to define boolean condition is detailed in the PLC chapter.") { RequLic = LicInfo.Plc };
             }
 
             // Input 11 breaks the 89+2n pattern and uses ids 121 and 122, since 111 to 114 are

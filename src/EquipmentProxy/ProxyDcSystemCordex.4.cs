@@ -384,7 +384,7 @@ namespace ZalmeMex.EquipmentProxy
 				// evaluated by that object.
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.PowerSaveBooleanCondition,
 					CStr.DcSyst.SmartEnergyBooleanCondition, CStr.DcSyst.Rectifiers, CStr.DcSyst.PowerSave, SomeEnum.Unit.None, (IEntryW)_smartRectOffCondition,
-					"This is the boolean condition which allows or not to automatically enable the Power Save feature", LicInfo.Asset);
+					"This is the boolean condition which allows or not to automatically enable the Power Save feature") { RequLic = LicInfo.Asset };
 
 				// The power-save ranges are passed as plain strings ("0-100" here, "30-100"
 				// below), not built with SomeFunctions.Range. These entries carry LicInfo.Asset.
