@@ -117,8 +117,8 @@ namespace ZalmeMex.EquipmentProxy
         public override void InitTableDescription()
         {
             TableDescription.Clear();
-            new ElementDescription(BindedEqu, 1, (IStrPtr)CStr.Gen.ProductName, (IStrPtr)CStr.Gen.ProductInfo, null, GetProductName, null, "The rectifier product name (With CAN capable rectifiers)");
-            new ElementDescription(BindedEqu, 6, (IStrPtr)CStr.Gen.SerialNumber, (IStrPtr)CStr.Gen.ProductInfo, null, GetSerial, null, "The rectifier serial number");
+            new ElementDescription(BindedEqu, 1, CStr.Gen.ProductName, CStr.Gen.ProductInfo, null, GetProductName, null, "The rectifier product name (With CAN capable rectifiers)");
+            new ElementDescription(BindedEqu, 6, CStr.Gen.SerialNumber, CStr.Gen.ProductInfo, null, GetSerial, null, "The rectifier serial number");
 
             // MPPT-mode units are tagged through CustomerReference so they can be told apart from
             // ordinary rectifiers.
@@ -135,21 +135,21 @@ namespace ZalmeMex.EquipmentProxy
         {
             // Alarm ids 1 to 4 identify each alarm within this equipment; the table is not cleared
             // first, unlike the other tables.
-            EaAcFail = new ElementAlarm(BindedEqu, 1, (IStrPtr)CStr.Rect.ACFailure, SomeEnum.SeverityType.Major, 0, 0, IsAcFailure, "The rectifier is in AC Failure.")
+            EaAcFail = new ElementAlarm(BindedEqu, 1, CStr.Rect.ACFailure, SomeEnum.SeverityType.Major, 0, 0, IsAcFailure, "The rectifier is in AC Failure.")
             {
                 Fixing = "Check rectifier or AC IN"
             };
 
-            EaDcFail = new ElementAlarm(BindedEqu, 2, (IStrPtr)CStr.Rect.DCFailure, SomeEnum.SeverityType.Major, 0, 0, IsDcFailure, "The rectifier must be replaced because of a DC Failure.")
+            EaDcFail = new ElementAlarm(BindedEqu, 2, CStr.Rect.DCFailure, SomeEnum.SeverityType.Major, 0, 0, IsDcFailure, "The rectifier must be replaced because of a DC Failure.")
             {
                 Fixing = "Check rectifier"
             };
-            EaTempError = new ElementAlarm(BindedEqu, 3, (IStrPtr)CStr.Rect.OverTemperature, SomeEnum.SeverityType.Major, 0, 0, IsOverTemperature, "The rectifier is too warm.")
+            EaTempError = new ElementAlarm(BindedEqu, 3, CStr.Rect.OverTemperature, SomeEnum.SeverityType.Major, 0, 0, IsOverTemperature, "The rectifier is too warm.")
             {
                 Fixing = "Check rectifier temperature"
             };
 
-            EaRemoteOff = new ElementAlarm(BindedEqu, 4, (IStrPtr)CStr.Rect.RemoteOff, SomeEnum.SeverityType.Warning, 0, 0, IsRemoteOff, "The rectifier is in remote off.")
+            EaRemoteOff = new ElementAlarm(BindedEqu, 4, CStr.Rect.RemoteOff, SomeEnum.SeverityType.Warning, 0, 0, IsRemoteOff, "The rectifier is in remote off.")
             {
                 Fixing = "Check rectifier"
             };
@@ -159,28 +159,28 @@ namespace ZalmeMex.EquipmentProxy
         {
             TableData.Clear();
 
-            new ElementData(BindedEqu, 1, (IStrPtr)CStr.Rect.OutputCurrent, (IStrPtr)CStr.Rect.Output, null, SomeEnum.Unit.Ampere, MyDpcRectifier.OdOutputCurrent);
-            new ElementData(BindedEqu, 3, (IStrPtr)CStr.Rect.OutputVoltage, (IStrPtr)CStr.Rect.Output, null, SomeEnum.Unit.Volt, MyDpcRectifier.OdOutputVoltage);
+            new ElementData(BindedEqu, 1, CStr.Rect.OutputCurrent, CStr.Rect.Output, null, SomeEnum.Unit.Ampere, MyDpcRectifier.OdOutputCurrent, RecordMode.EnabledByDefault, "");
+            new ElementData(BindedEqu, 3, CStr.Rect.OutputVoltage, CStr.Rect.Output, null, SomeEnum.Unit.Volt, MyDpcRectifier.OdOutputVoltage, RecordMode.EnabledByDefault, "");
             // if the limit is not  null
 
 			if (MyDpcRectifier.OdOutputPowerLimit != null)
 			{
-				new ElementData(BindedEqu, 5, (IStrPtr)CStr.Rect.OutputPowerMax, (IStrPtr)CStr.Rect.Output, null, SomeEnum.Unit.Watt, MyDpcRectifier.OdOutputPowerLimit);
+				new ElementData(BindedEqu, 5, CStr.Rect.OutputPowerMax, CStr.Rect.Output, null, SomeEnum.Unit.Watt, MyDpcRectifier.OdOutputPowerLimit, RecordMode.EnabledByDefault, "");
             }
 
-            new ElementData(BindedEqu, 10, (IStrPtr)CStr.Rect.InputCurrent, (IStrPtr)CStr.Rect.Input, null, SomeEnum.Unit.Ampere, MyDpcRectifier.OdInputCurrent);
+            new ElementData(BindedEqu, 10, CStr.Rect.InputCurrent, CStr.Rect.Input, null, SomeEnum.Unit.Ampere, MyDpcRectifier.OdInputCurrent, RecordMode.EnabledByDefault, "");
           // Kept in a field so this row can be reached later; its recording is disabled by default
           // unlike the other rows.
-          EdInputVoltage=  new ElementData(BindedEqu, 11, (IStrPtr)CStr.Rect.InputVoltage, (IStrPtr)CStr.Rect.Input, null, SomeEnum.Unit.Volt, MyDpcRectifier.OdAcIntegratedVoltage,RecordMode.DisabledByDefault,"The rectifier AC Input voltage");
-            new ElementData(BindedEqu, 12, (IStrPtr)CStr.Sensact.Temperature, (IStrPtr)CStr.Gen.General, null, SomeEnum.Unit.DegreeCelcius, MyDpcRectifier.OdEnvironmentTemp);
-            new ElementData(BindedEqu, 13, (IStrPtr)CStr.Rect.FanSpeed, (IStrPtr)CStr.Gen.General, null, SomeEnum.Unit.RPM, MyDpcRectifier.OdFanSpeed);
+          EdInputVoltage=  new ElementData(BindedEqu, 11, CStr.Rect.InputVoltage, CStr.Rect.Input, null, SomeEnum.Unit.Volt, MyDpcRectifier.OdAcIntegratedVoltage,RecordMode.DisabledByDefault,"The rectifier AC Input voltage");
+            new ElementData(BindedEqu, 12, CStr.Sensact.Temperature, CStr.Gen.General, null, SomeEnum.Unit.DegreeCelcius, MyDpcRectifier.OdEnvironmentTemp, RecordMode.EnabledByDefault, "");
+            new ElementData(BindedEqu, 13, CStr.Rect.FanSpeed, CStr.Gen.General, null, SomeEnum.Unit.RPM, MyDpcRectifier.OdFanSpeed, RecordMode.EnabledByDefault, "");
           
             if (MyDpcRectifier.OdRunTime2 != null)
             {
-                new ElementData(BindedEqu, 15, (IStrPtr)CStr.Rect.ServiceTime, (IStrPtr)CStr.Gen.General, null, SomeEnum.Unit.hour, MyDpcRectifier.OdRunTime2);
+                new ElementData(BindedEqu, 15, CStr.Rect.ServiceTime, CStr.Gen.General, null, SomeEnum.Unit.hour, MyDpcRectifier.OdRunTime2, RecordMode.EnabledByDefault, "");
             }
 
-            new ElementData(BindedEqu, 18, (IStrPtr)CStr.Sensact.HotspotTemperature, (IStrPtr)CStr.Rect.Input, null, SomeEnum.Unit.DegreeCelcius, MyDpcRectifier.OdHotspotTemp);
+            new ElementData(BindedEqu, 18, CStr.Sensact.HotspotTemperature, CStr.Rect.Input, null, SomeEnum.Unit.DegreeCelcius, MyDpcRectifier.OdHotspotTemp, RecordMode.EnabledByDefault, "");
 
             // Summary lists ids 1 and 2, but only 1 is created here; output voltage uses id 3.
             BindedEqu.DataIdsToDisplayInSummary = new ListOfIds {1, 2 };
@@ -199,9 +199,9 @@ namespace ZalmeMex.EquipmentProxy
 
             // Locate and on/off go through the DC system proxy with this rectifier's Id rather
             // than addressing the node directly.
-            EcoLocateRect = new ElementControl(BindedEqu, 1, (IStrPtr)CStr.Rect.LocateRectifier, (IStrPtr)CStr.Gen.Locate, null, LocateRectifier);
-            new ElementControl(BindedEqu, 11, (IStrPtr)CStr.Rect.SetRectifierOn, (IStrPtr)CStr.Gen.General, null, OnSetRectifierOn);
-            new ElementControl(BindedEqu, 12, (IStrPtr)CStr.Rect.SetRectifierOff, (IStrPtr)CStr.Gen.General, null, OnSetRectifierOff);
+            EcoLocateRect = new ElementControl(BindedEqu, 1, CStr.Rect.LocateRectifier, CStr.Gen.Locate, null, LocateRectifier, "");
+            new ElementControl(BindedEqu, 11, CStr.Rect.SetRectifierOn, CStr.Gen.General, null, OnSetRectifierOn, "");
+            new ElementControl(BindedEqu, 12, CStr.Rect.SetRectifierOff, CStr.Gen.General, null, OnSetRectifierOff, "");
         }
         public ProxyDcSystemDpc ProxyDcDpc
         {

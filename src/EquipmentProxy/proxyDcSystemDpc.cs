@@ -258,11 +258,11 @@ namespace ZalmeMex.EquipmentProxy
             ECO_SaveConfigurationInMCU.AccessibleFromModbus = true;
 
             ElementControl eco;
-            eco = new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, new ElementControl.AFunction(ClearLocateCommand));
+            eco = new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, new ElementControl.AFunction(ClearLocateCommand), "");
             eco.AccessibleFromModbus = true;
 
 
-            eco = new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, new ElementControl.AFunction(ClearLocateCommandBis));
+            eco = new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, new ElementControl.AFunction(ClearLocateCommandBis), "");
             eco.AccessibleFromModbus = true;
             MyDcSystem.AddStandardEquipmentControl();
         }
@@ -761,7 +761,7 @@ namespace ZalmeMex.EquipmentProxy
             }
 
             MyDcSystem.AddEvent(
-                new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, SomeEnum.DCModeToString(MyDCMode)),
+                new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, StrPtr.New(SomeEnum.DCModeToString(MyDCMode))),
                                 CStr.Gen.System,
                                 null,
                                 SomeEnum.SeverityType.None,
@@ -919,7 +919,7 @@ namespace ZalmeMex.EquipmentProxy
                 // rejected.
                 if (MyDcSystem.DicoOfBattery.Count == 1)
                 {
-                    MyDcSystem.DicoOfBattery[1].ProxyBs.Capacity = capacity;
+                    MyDcSystem.DicoOfBattery[1].ProxyBs.Capacity = (uint)capacity;
 
                     return true;
                 }
