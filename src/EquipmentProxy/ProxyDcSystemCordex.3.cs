@@ -492,7 +492,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , null
         , SomeEnum.Unit.NoneNumber
         , GetNumberRectEfficiencyOptimisedString, GetNumberRectEfficiencyOptimisedValue
-        , RecordMode.DisabledByDefault
+        , false
         , "The optimal number of ON rectifier for Efficiency Optimization "
         , LicInfo.Asset)
         ;
