@@ -10,6 +10,7 @@ using System.Text;
 using System.Xml;
 using ZalmeMex.CStr;
 using ZalmeMex.Helpers;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Elements
 {
@@ -244,7 +245,7 @@ namespace ZalmeMex.Elements
         protected void AddXmlAttributeIdNameGroupSubgroup(XmlWriter writer)
         {
             writer.WriteStartAttribute("id");
-            writer.WriteString(Id.ToString(StringMgr.TheCultureInfo));
+            writer.WriteString(Id.ToString(CompasStaticVars.TheCultureInfo));
             writer.WriteEndAttribute();
             writer.WriteStartAttribute("name");
             writer.WriteString(NamePtr.Str);

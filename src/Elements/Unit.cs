@@ -3,6 +3,7 @@ using ZalmeMex.CStr;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.ModbusAgent;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Elements
 {
@@ -263,15 +264,15 @@ namespace ZalmeMex.Elements
             {
                 case TemperatureUnit.Fahrenheit:
                     return (valCelsius.EntState == EEntState.Valid
-                               ? (valCelsius.Value * 9f / 5f + 32f).ToString ("F1", StringMgr.TheCultureInfo)
+                               ? (valCelsius.Value * 9f / 5f + 32f).ToString ("F1", CompasStaticVars.TheCultureInfo)
                                : EntryHelper.NotAvailable) + " " + DegreeFahrenheit.Abreviation;
                 case TemperatureUnit.Kelvin:
                     return (valCelsius.EntState == EEntState.Valid
-                               ? (valCelsius.Value + 273.15).ToString ("F1", StringMgr.TheCultureInfo)
+                               ? (valCelsius.Value + 273.15).ToString ("F1", CompasStaticVars.TheCultureInfo)
                                : EntryHelper.NotAvailable) + " " + DegreeKelvin.Abreviation;
                 default:
                     return (valCelsius.EntState == EEntState.Valid
-                               ? valCelsius.Value.ToString ("F1", StringMgr.TheCultureInfo)
+                               ? valCelsius.Value.ToString ("F1", CompasStaticVars.TheCultureInfo)
                                : EntryHelper.NotAvailable) + " " + DegreeCelsius.Abreviation;
             }
         }

@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -59,7 +60,7 @@ namespace ZalmeMex.Entry
 		}
 
 		public string ValueString {
-			get { return Value.ToString (StringMgr.TheCultureInfo); }
+			get { return Value.ToString (CompasStaticVars.TheCultureInfo); }
 		}
 
 		public object Obj {

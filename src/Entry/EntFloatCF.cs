@@ -73,7 +73,7 @@ namespace ZalmeMex.Entry
             }
             else
             {
-                return SomeEnum.SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, StringMgr.TheNumberFormat), Max.ToString(Format, StringMgr.TheNumberFormat));
+                return SomeEnum.SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, CompasStaticVars.TheNumberFormat), Max.ToString(Format, CompasStaticVars.TheNumberFormat));
             }
         }
 

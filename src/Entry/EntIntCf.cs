@@ -1,6 +1,7 @@
 using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -48,8 +49,8 @@ namespace ZalmeMex.Entry
                 Value = converted;
                 return SomeEnum.SetValueCode.Ok;
             }
-            return SomeEnum.SetValueCode.InvalidData.NotInValidRange(Min.ToString(StringMgr.TheCultureInfo),
-                                                                     Max.ToString(StringMgr.TheCultureInfo));
+            return SomeEnum.SetValueCode.InvalidData.NotInValidRange(Min.ToString(CompasStaticVars.TheCultureInfo),
+                                                                     Max.ToString(CompasStaticVars.TheCultureInfo));
         }
 
         public bool IsValidValue(int val)

@@ -1,4 +1,4 @@
-using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -15,7 +15,7 @@ namespace ZalmeMex.Entry
 
         public void Reset()
         {
-            TickLastRest = TimeMgr.CachedTickCount;
+            TickLastRest = CompasStaticVars.CachedTickCount;
             _hasTimeout = false;
         }
 
@@ -46,7 +46,7 @@ namespace ZalmeMex.Entry
             }
             // Seconds are scaled to milliseconds; for example 20 seconds becomes a 20000 ms
             // window.
-            if (TimeMgr.CachedTimeIsUp(TickLastRest,
+            if (CompasStaticVars.CachedTimeIsUp(TickLastRest,
                                        Value * 1000))
             {
                 _hasTimeout = true;

@@ -1,4 +1,4 @@
-using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Entry
@@ -14,7 +14,7 @@ namespace ZalmeMex.Entry
 		public uint TimeMsSinceLastRequest { get; set; }
 		public uint TimeMsSinceLastUpdate {
 			// Measured from the tick saved by Update; before any Update it counts from tick 0.
-			get { return TimeMgr.TimeMsSinceTick (LastUpdateTime); }
+			get { return CompasStaticVars.TimeMsSinceTick (LastUpdateTime); }
 		}
 		public bool Valid { get; set; }
 		#endregion
@@ -30,7 +30,7 @@ namespace ZalmeMex.Entry
 		/// </summary>
 		public void Update (uint val)
 		{
-			LastUpdateTime = TimeMgr.CachedTickCount;
+			LastUpdateTime = CompasStaticVars.CachedTickCount;
 			Value = val;
 		}
 	}

@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -57,7 +58,7 @@ namespace ZalmeMex.Entry
 				Value = converted;
 				return SomeEnum.SetValueCode.Ok;
 			}
-			return SomeEnum.SetValueCode.InvalidData.NotInValidRange (Min.ToString (StringMgr.TheCultureInfo), Max.ToString (StringMgr.TheCultureInfo));
+			return SomeEnum.SetValueCode.InvalidData.NotInValidRange (Min.ToString (CompasStaticVars.TheCultureInfo), Max.ToString (CompasStaticVars.TheCultureInfo));
 		}
 
 		public static EntUintCfK[] GetArrayEntUintCf (IDevice dev, string uidPrefix, uint[] vArray, uint vMin, uint vMax)

@@ -3,6 +3,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
 {
@@ -42,7 +43,7 @@ namespace ZalmeMex.Entry
 
 		/// <summary>
 		/// Converting fails for text outside Min..Max, which yields the range error with both
-		/// limits formatted in StringMgr.TheCultureInfo.
+		/// limits formatted in CompasStaticVars.TheCultureInfo.
 		/// </summary>
 		SetValueCode SetFromStringOnChange (string value, bool withPrecheck)
 		{
@@ -64,7 +65,7 @@ namespace ZalmeMex.Entry
 				}
 				return SetValueCode.Ok;
 			}
-			return SetValueCode.InvalidData.NotInValidRange(Min.ToString(StringMgr.TheCultureInfo),Max.ToString(StringMgr.TheCultureInfo));
+			return SetValueCode.InvalidData.NotInValidRange(Min.ToString(CompasStaticVars.TheCultureInfo),Max.ToString(CompasStaticVars.TheCultureInfo));
 		}
 
 		#endregion

@@ -4,6 +4,7 @@ using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
 namespace ZalmeMex.Entry
 {
@@ -293,7 +294,7 @@ namespace ZalmeMex.Entry
                 {
                     return 0;
                 }
-                return TimeMgr.ConvertToUnixTimeUtc(Value);
+                return CompasStaticVars.ConvertToUnixTimeUtc(Value);
             }
         }
         public override string ToString()
@@ -499,7 +500,7 @@ namespace ZalmeMex.Entry
                 {
                     return EntryHelper.NotAvailable;
                 }
-                return Value.ToString(Format, StringMgr.TheNumberFormat);
+                return Value.ToString(Format, CompasStaticVars.TheNumberFormat);
             }
         }
         public object Obj
@@ -547,7 +548,7 @@ namespace ZalmeMex.Entry
                 Value = res;
                 return SetValueCode.Ok;
             }
-            return SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, StringMgr.TheNumberFormat), Max.ToString(Format, StringMgr.TheNumberFormat));
+            return SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, CompasStaticVars.TheNumberFormat), Max.ToString(Format, CompasStaticVars.TheNumberFormat));
         }
         public DelPreCheck<float> Precheck { get { return _preCheck; } private set { _preCheck = value; } }
     }
@@ -611,7 +612,7 @@ namespace ZalmeMex.Entry
                 }
                 return SetValueCode.Ok;
             }
-            return SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, StringMgr.TheNumberFormat), Max.ToString(Format, StringMgr.TheNumberFormat));
+            return SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, CompasStaticVars.TheNumberFormat), Max.ToString(Format, CompasStaticVars.TheNumberFormat));
         }
     }
     public class EntFloatDel : IEntryFloat, IEntry, IFormat
@@ -643,7 +644,7 @@ namespace ZalmeMex.Entry
                 {
                     return EntryHelper.NotAvailable;
                 }
-                return Value.ToString(Format, StringMgr.TheNumberFormat);
+                return Value.ToString(Format, CompasStaticVars.TheNumberFormat);
             }
         }
         public object Obj
@@ -703,9 +704,9 @@ namespace ZalmeMex.Entry
                 {
                     return EntryHelper.NotAvailable;
                 }
-                // Formats with StringMgr.TheCultureInfo, unlike the Format-based entries that use
-                // StringMgr.TheNumberFormat.
-                return Value.ToString("F1", StringMgr.TheCultureInfo);
+                // Formats with CompasStaticVars.TheCultureInfo, unlike the Format-based entries that use
+                // CompasStaticVars.TheNumberFormat.
+                return Value.ToString("F1", CompasStaticVars.TheCultureInfo);
             }
         }
         public object Obj
@@ -764,7 +765,7 @@ namespace ZalmeMex.Entry
                 {
                     return EntryHelper.NotAvailable;
                 }
-                return Value.ToString("F2", StringMgr.TheCultureInfo);
+                return Value.ToString("F2", CompasStaticVars.TheCultureInfo);
             }
         }
         public object Obj
@@ -849,7 +850,7 @@ namespace ZalmeMex.Entry
             get
             {
                 // The display ignores EntState and always shows the current value or default.
-                return Value.ToString("F2", StringMgr.TheCultureInfo);
+                return Value.ToString("F2", CompasStaticVars.TheCultureInfo);
             }
         }
         public object Obj
@@ -892,7 +893,7 @@ namespace ZalmeMex.Entry
                 {
                     return EntryHelper.NotAvailable;
                 }
-                return Value.ToString(Format, StringMgr.TheNumberFormat);
+                return Value.ToString(Format, CompasStaticVars.TheNumberFormat);
             }
         }
         public object Obj
@@ -933,7 +934,7 @@ namespace ZalmeMex.Entry
                 Value = res;
                 return SetValueCode.Ok;
             }
-            return SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, StringMgr.TheNumberFormat), Max.ToString(Format, StringMgr.TheNumberFormat));
+            return SetValueCode.InvalidData.NotInValidRange(Min.ToString(Format, CompasStaticVars.TheNumberFormat), Max.ToString(Format, CompasStaticVars.TheNumberFormat));
         }
         /// <summary>
         /// Builds one entry per array value with keys uidPrefix1, uidPrefix2, and so on, counting
@@ -965,12 +966,12 @@ namespace ZalmeMex.Entry
             ValidityPeriodMs = 10000;
             // The last update is set an hour in the past so a new entry reads as not Valid until
             // its first update.
-            _lastUpdateTime = TimeMgr.CachedTickCount - 3600000;
+            _lastUpdateTime = CompasStaticVars.CachedTickCount - 3600000;
         }
         public EntFloatR() : base(null, null, "F2")
         {
             ValidityPeriodMs = 10000;
-            _lastUpdateTime = TimeMgr.CachedTickCount - 3600000;
+            _lastUpdateTime = CompasStaticVars.CachedTickCount - 3600000;
         }
         public int LastUpdateTime
         {
@@ -987,7 +988,7 @@ namespace ZalmeMex.Entry
         {
             get
             {
-                return TimeMgr.TimeMsSinceTick(LastUpdateTime);
+                return CompasStaticVars.TimeMsSinceTick(LastUpdateTime);
             }
         }
         public bool Valid
@@ -1005,7 +1006,7 @@ namespace ZalmeMex.Entry
             EntState = EEntState.Valid;
             // The cached tick count is used as the update time, so age is only as precise as the
             // last cache refresh.
-            LastUpdateTime = TimeMgr.CachedTickCount;
+            LastUpdateTime = CompasStaticVars.CachedTickCount;
         }
         public void UpdateFrom(IEntryFloat f)
         {

@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Platform;
-using static ZalmeMex.Features.WebSrv.HttpsServer;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.OsPlatform

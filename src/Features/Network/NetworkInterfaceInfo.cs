@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
 
 namespace ZalmeMex.Features.Network{
+    using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
     public class NetworkInterfaceInfo
     {
         public class Ipv4Stats

@@ -14,7 +14,7 @@ using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
 using ZalmeMex.Features.OsAccount;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
-using static ZalmeMex.Features.WebSrv.HttpsServer;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 using Alpha.CompasPc.PeakCan;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
