@@ -435,6 +435,23 @@ namespace ZalmeMex.Elements
 
 			RequLic=alic;
 		}
+
+		/// <summary>
+		/// The same with the licence given as a Registration.LicInfo (SomeEnum.LicOptionsOf).
+		/// </summary>
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
+		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
+		                       string ahelp, string ahelpRange,  LicInfo lic): this (equipment, anid, aName, 
+		                      agroup, asubgroup, aunit,  gd, sd, 
+		                       ahelp, ahelpRange, SomeEnum.LicOptionsOf(lic))
+		{
+		}
+
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp, LicInfo lic)
+			: this(equipment, anid, aName, agroup, asubgroup, aunit, iconfig, ahelp)
+		{
+			RequLic=SomeEnum.LicOptionsOf(lic);
+		}
 		#endregion
 
 		

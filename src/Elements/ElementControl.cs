@@ -190,6 +190,19 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// The same with the licence given as a Registration.LicInfo (SomeEnum.LicOptionsOf).
+        /// </summary>
+        public ElementControl(Equipment equ, uint anid, string aName,
+                              string agroup, string asubgroup,
+                              AFunction afunction,
+                              string ahelp, bool arguments,
+                              GetArgument myGetArg,
+                              LicInfo lic)
+            : this(equ, anid, aName, agroup, asubgroup, afunction, ahelp, arguments, myGetArg, SomeEnum.LicOptionsOf(lic))
+        {
+        }
+
+        /// <summary>
         /// Restores all three values captured at construction, undoing any remote put or loaded
         /// config.
         /// </summary>

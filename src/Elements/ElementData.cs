@@ -341,6 +341,14 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// With a record mode and the licence given as a Registration.LicInfo (SomeEnum.LicOptionsOf).
+        /// </summary>
+        public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp, LicInfo lic)
+            : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp, SomeEnum.LicOptionsOf(lic))
+        {
+        }
+
+        /// <summary>
         /// An empty subElement is read the same way as "value". For an unknown key, NotFound is
         /// returned and value is left as it was.
         /// </summary>

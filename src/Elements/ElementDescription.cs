@@ -218,6 +218,15 @@ namespace ZalmeMex.Elements
         {
         }
 
+        /// <summary>
+        /// With the licence given as a Registration.LicInfo (SomeEnum.LicOptionsOf).
+        /// </summary>
+        public ElementDescription(Equipment equ, uint anid, string aName, string agroup, string asubgroup, IEntry entry, string ahelp, LicInfo lic)
+            : this(equ, anid, aName, agroup, asubgroup, entry, ahelp)
+        {
+            RequLic = SomeEnum.LicOptionsOf(lic);
+        }
+
         public ElementDescription(LinkableElements linkableElements, uint anid, string aName, string agroup, string asubgroup, IEntry entry, string ahelp = "")
             : this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), () => entry.ValueString, null, ahelp)
         {
@@ -273,6 +282,14 @@ namespace ZalmeMex.Elements
             // RequLic is assigned only after the chained constructor has loaded the saved value;
             // that load was checked with no licence required.
             RequLic = alic;
+        }
+
+        /// <summary>
+        /// The same with the licence given as a Registration.LicInfo (SomeEnum.LicOptionsOf).
+        /// </summary>
+        public ElementDescription(Equipment equ, uint anid, string aName, string agroup, string asubgroup, ElementDescription.MyGetDelegate gd, ElementDescription.MySetDelegate sd, string ahelp, LicInfo lic)
+            : this(equ, anid, aName, agroup, asubgroup, gd, sd, ahelp, SomeEnum.LicOptionsOf(lic))
+        {
         }
 
         public void ResetDefaultNameGroupSubGroup()

@@ -337,6 +337,11 @@ namespace ZalmeMex.Elements {
             Modbus,
             UnderDev,
             /// <summary>
+            /// The licences of the same names (Registration.LicInfo.Metering, Beldatia) that elements ask for.
+            /// </summary>
+            Metering,
+            Beldatia,
+            /// <summary>
             /// Older names of Basic, read by the elements: no licence option is needed.
             /// </summary>
             None = Basic,
@@ -400,9 +405,24 @@ namespace ZalmeMex.Elements {
                     return "plc";
                 case LicOptions.UnderDev:
                     return "underdev";
+                case LicOptions.Metering:
+                    return "metering";
+                case LicOptions.Beldatia:
+                    return "beldatia";
                 default:
                     return "basic";
             }
+        }
+        /// <summary>
+        /// The option of the licence of the same name (the inverse of LicOptionsToString). A licence
+        /// without an option of its name is refused, so no element loses the licence it asks for.
+        /// </summary>
+        public static LicOptions LicOptionsOf(Registration.LicInfo lic) {
+            foreach (LicOptions option in Enum.GetValues(typeof(LicOptions))) {
+                if (LicOptionsToString(option) == lic.Name)
+                    return option;
+            }
+            throw new ArgumentException("No licence option for the licence " + lic.Name);
         }
         /// <summary>
         /// <see cref="SomeEnum.Status"/> to string convertor.
