@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
 
 namespace ZalmeMex.Features.Network{
     public class NetworkInterfaceInfo
@@ -34,7 +33,7 @@ namespace ZalmeMex.Features.Network{
         public string Ipv6LinkLocalAddress;
         public byte[] MacBytes;
 
-        private NetworkConfig _networkConfig;
+        private ZalmeMex.OperatingSystem.NetworkConfig _networkConfig;
 
         public long Speed { get; set; }
         public string Description { get; set; }
@@ -48,7 +47,7 @@ namespace ZalmeMex.Features.Network{
 
         public string Name { get; private set; }
 
-        public NetworkInterfaceInfo(NetworkConfig networkConfig, string name)
+        public NetworkInterfaceInfo(ZalmeMex.OperatingSystem.NetworkConfig networkConfig, string name)
         {
             Chipset = "Unknown";
             Ipv4Address = "0.0.0.0";
