@@ -70,7 +70,13 @@ namespace ZalmeMex.Features.Feature
             _logger = new CircularLog(name, size);
         }
 
-        public abstract string FeatureDescription();
+        /// <summary>
+        /// What the feature does, for the feature list; a feature that gives none has an empty one.
+        /// </summary>
+        public virtual string FeatureDescription()
+        {
+            return "";
+        }
 
         protected virtual void InitFeature()
         {
