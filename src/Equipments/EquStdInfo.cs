@@ -125,5 +125,26 @@ namespace ZalmeMex.Equipments
 
         public static EquStdInfo InfoEmulator =
             new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null);
+
+        /// <summary>
+        /// The equipments an energy system holds (EnergySystem: DC systems, DC converter systems, inverter systems).
+        /// </summary>
+        public static List<EquStdInfo> GetListOfEquStdInfoUnderEnergySystem()
+        {
+            return new List<EquStdInfo>() { InfoDCSystem, InfoDCSystemConverter, InfoInverterSystem };
+        }
+
+        /// <summary>
+        /// A short path (PLC expressions: "dc1", "invs1") that starts with the short name of an equipment the
+        /// energy system holds.
+        /// </summary>
+        public static bool ShortPathIsUnderEnergySystem(string shortPath)
+        {
+            foreach (EquStdInfo esi in GetListOfEquStdInfoUnderEnergySystem())
+            {
+                if (shortPath.StartsWith(esi.Shortname)) return true;
+            }
+            return false;
+        }
     }
 }

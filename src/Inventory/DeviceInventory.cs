@@ -30,6 +30,10 @@ namespace ZalmeMex.Inventory
 		public ZalmeMex.Inventory.Physical.ChassisCollection m_ChassisCollection = new ChassisCollection();
 		public Dictionary<uint, NodeMcu> DicoNodeMCU = new Dictionary<uint, NodeMcu>();
 		public Dictionary<uint, NodeLvd> DicoNodeLVDs = new Dictionary<uint, NodeLvd>();
+		/// <summary>
+		/// The same LVD nodes by CAN node id (ProxyDcSystemCar), rebuilt with the dictionaries.
+		/// </summary>
+		public NodeLvdsByNodeId DicoNodeLvDs = new NodeLvdsByNodeId();
 		public Dictionary<uint, SnmpDevice> DicoSnmpDevice = new Dictionary<uint, SnmpDevice>();
 		public Dictionary<uint, Rs485ModbusDevice> DicoRs485ModbusDevice = new Dictionary<uint, Rs485ModbusDevice>();
 		public Dictionary<uint, NodeCentral> DicoNodeCentral = new Dictionary<uint, NodeCentral>();
@@ -444,6 +448,14 @@ namespace ZalmeMex.Inventory
 			UpdateDicoOfType(ref DicoSnmpDevice);
 			UpdateDicoOfType(ref DicoEquipments);
 			UpdateDicoOfType(ref DicoNodeAdioExtension);
+			UpdateDicoOfType(ref DicoNodeLVDs);
+			NodeLvdsByNodeId lvdsByNodeId = new NodeLvdsByNodeId();
+			foreach (NodeLvd lvd in DicoNodeLVDs.Values)
+			{
+				if (!lvdsByNodeId.Contains(lvd.MyNodeId))
+					lvdsByNodeId.Add(lvd);
+			}
+			DicoNodeLvDs = lvdsByNodeId;
 		}
 
 		/// <summary>
