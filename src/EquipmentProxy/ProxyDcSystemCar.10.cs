@@ -653,7 +653,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.BatteryCurrentIntegration,  //Name
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.Autonomy,    //SubGroup
-          SomeEnum.Unit.AmpereTime,  //UnitType
+          SomeEnum.Unit.AmpereHour,  //UnitType
           BatteryActualBatteryCurrentIntegrationAh, BatteryActualBatteryCurrentIntegrationAh_Obj, //GET
           RecordMode.DisabledByDefault,
           "Actual value of the integration of the current, in Ampere * hour");
@@ -874,7 +874,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.Sensact.RelativeHumidity,    //Name
           CStr.Sensact.Sensors,    //Group
           CStr.Sensact.HumiditySensor,    //SubGroup
-          SomeEnum.Unit.RelativeHumidity,   // U
+          SomeEnum.Unit.Percent,   // U
           AmbiantHumidity, AmbiantHumidity_Obj, //GET
           RecordMode.EnabledByDefault,
           "The relative humidity in the cabinet") { DataType = CStr.DataTypes.RelativeHumidity };

@@ -113,7 +113,7 @@ namespace ZalmeMex.EquipmentProxy
                 new ElementDescription(BindedEqu, 12u, CStr.Gen.HardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.HwInfo), "The hardware reference of the DC system monitoring");
                 new ElementDescription(BindedEqu, 14u, CStr.Gen.SoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.SwInfo), null, "The software reference of the DC system monitoring", LicInfo.Asset);
                 new ElementDescription(BindedEqu, 16u, CStr.Gen.SerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.SerialNumber), null, "The serial number of the DC system monitoring", LicInfo.Asset);
-                new ElementDescription(BindedEqu, 18u, CStr.Gen.ManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.TheObjDictStdIxdefenEntry.MfgDates), null, "The production date of the DC system monitoring", LicInfo.Asset);
+                new ElementDescription(BindedEqu, 18u, CStr.Gen.ManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo, () => (MyNodeMcuMaster.MfgDate), null, "The production date of the DC system monitoring", LicInfo.Asset);
             }
             else
             {

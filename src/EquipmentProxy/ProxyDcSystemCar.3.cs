@@ -233,7 +233,7 @@ namespace ZalmeMex.EquipmentProxy
                     ElementDescription electronicLvdHardwareReferenceElement = new ElementDescription(BindedEqu, 32u, CStr.DcSyst.DistributionModuleHardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.HwInfo, "The hardware reference of the Electronic Distribution/LVD Module");
                     ElementDescription electronicLvdSoftwareReferenceElement = new ElementDescription(BindedEqu, 34u, CStr.DcSyst.DistributionModuleSoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.SwInfo, null, "The software reference of the Electronic Distribution/LVD Module", LicInfo.Asset);
                     ElementDescription electronicLvdSerialNumberElement = new ElementDescription(BindedEqu, 36u, CStr.DcSyst.DistributionModuleSerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.SerialNumber, null, "The serial number of the Electronic Distribution/LVD Module", LicInfo.Asset);
-                    ElementDescription electronicLvdManufacturingDateElement = new ElementDescription(BindedEqu, 38u, CStr.DcSyst.DistributionModuleManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo,  () => MyNodeLvd.TheObjDictStdIxdefenEntry.MfgDates, null, "The manufacturing date of the Electronic Distribution/LVD Module", LicInfo.Asset);
+                    ElementDescription electronicLvdManufacturingDateElement = new ElementDescription(BindedEqu, 38u, CStr.DcSyst.DistributionModuleManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo,  () => MyNodeLvd.MfgDate, null, "The manufacturing date of the Electronic Distribution/LVD Module", LicInfo.Asset);
                     #endregion
                 }
             }
@@ -344,7 +344,7 @@ namespace ZalmeMex.EquipmentProxy
                         _lastBatTestFinalVoltage.Value = Math.Min(disChRecord.GetFinalVoltage(), busMinMax.Min);
                         _lastBatteryTestDuration.Value = Convert.ToSingle(((CompasStaticVars.CachedNow - BatteryTestStartTime).TotalMinutes));
 
-                        disChRecord.SaveAsCSV(MyDcSystem.Id, BindedEqu.CompasMonitoringGlobals);
+                        disChRecord.SaveAsCSV(MyDcSystem.Id);
                     }
                     catch (Exception ex)
                     {

@@ -240,25 +240,25 @@ namespace ZalmeMex.EquipmentProxy
             }
 
             new ElementData(BindedEqu, eqN + 21, StrPtrWithParams.New(CStr.DcSyst.MCUXVoltageSense, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.Volt, () => { return currentNode.BVoltageSenseMain; }, () => { return currentNode.BVoltageSenseMainTimestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.Volt, () => GetDataCharto181(currentNode), () => GetDataCharto182(currentNode), RecordMode.DisabledByDefault, "");
 
             new ElementData(BindedEqu, eqN + 22, StrPtrWithParams.New(CStr.DcSyst.MCUXVoltageSenseX, numMcu, 1), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.Volt, () => { return currentNode.BVoltageSenseAux1; }, () => { return currentNode.BVoltageSenseAux1Timestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.Volt, () => GetDataCharto191(currentNode), () => GetDataCharto192(currentNode), RecordMode.DisabledByDefault, "");
 
             new ElementData(BindedEqu, eqN + 23, StrPtrWithParams.New(CStr.DcSyst.MCUXVoltageSenseX, numMcu, 2), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.Volt, () => { return currentNode.BVoltageSenseAux2; }, () => { return currentNode.BVoltageSenseAux2Timestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.Volt, () => GetDataCharto201(currentNode), () => GetDataCharto202(currentNode), RecordMode.DisabledByDefault, "");
 
             new ElementData(BindedEqu, eqN + 24, StrPtrWithParams.New(CStr.DcSyst.MCUXVoltageSenseX, numMcu, 3), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.Volt, () => { return currentNode.BVoltageSenseAux3; }, () => { return currentNode.BVoltageSenseAux3Timestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.Volt, () => GetDataCharto203(currentNode), () => GetDataCharto204(currentNode), RecordMode.DisabledByDefault, "");
 
             new ElementData(BindedEqu, eqN + 31, StrPtrWithParams.New(CStr.DcSyst.MCUXTemperatureX, numMcu, 1), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.Degree, () => { return currentNode.BTemperature1; }, () => { return currentNode.BTemperature1Timestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.Degree, () => GetDataCharto211(currentNode), () => GetDataCharto212(currentNode), RecordMode.DisabledByDefault, "");
 
             new ElementData(BindedEqu, eqN + 32, StrPtrWithParams.New(CStr.DcSyst.MCUXTemperatureX, numMcu, 2), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.Degree, () => { return currentNode.BTemperature2; }, () => { return currentNode.BTemperature2Timestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.Degree, () => GetDataCharto221(currentNode), () => GetDataCharto222(currentNode), RecordMode.DisabledByDefault, "");
 
             new ElementData(BindedEqu, eqN + 41, StrPtrWithParams.New(CStr.DcSyst.MCUXShuntVoltage, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null,
-                SomeEnum.Unit.mVolt, () => { return currentNode.BShuntMain; }, () => { return currentNode.BShuntMainTimestamp; }, RecordMode.DisabledByDefault, "");
+                SomeEnum.Unit.mVolt, () => GetDataCharto231(currentNode), () => GetDataCharto232(currentNode), RecordMode.DisabledByDefault, "");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -276,13 +276,13 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, eqN + 1, StrPtrWithParams.New(CStr.DcSyst.MCUXProductName, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.ProductName, "");
             // Offset 5 is not registered.
             new ElementDescription(BindedEqu, eqN + 2, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareReference, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.HwInfo, "");
-            new ElementDescription(BindedEqu, eqN + 3, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareRevision, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.HwRev, "");
+            new ElementDescription(BindedEqu, eqN + 3, StrPtrWithParams.New(CStr.DcSyst.MCUXHardwareRevision, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.HWRev, "");
             new ElementDescription(BindedEqu, eqN + 4, StrPtrWithParams.New(CStr.DcSyst.MCUXSoftwareReference, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.SwInfo, "");
             new ElementDescription(BindedEqu, eqN + 6, StrPtrWithParams.New(CStr.DcSyst.MCUXSerialNumber, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.SerialNumber, "");
 
-            new ElementDescription(BindedEqu, eqN + 7, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingID, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.TheObjDictStdIxdefenEntry.MfgIds, "");
+            new ElementDescription(BindedEqu, eqN + 7, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingID, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.MfgID, "");
 
-            new ElementDescription(BindedEqu, eqN + 8, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingDate, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.TheObjDictStdIxdefenEntry.MfgDates, "");
+            new ElementDescription(BindedEqu, eqN + 8, StrPtrWithParams.New(CStr.DcSyst.MCUXManufacturingDate, numMcu), StrPtrWithParams.New(CStr.DcSyst.MCUX, numMcu), null, () => currentNode.MfgDate, "");
         } 
 
         #endregion

@@ -71,28 +71,14 @@ namespace ZalmeMex.EquipmentProxy
 			EcoForceBattTest = new ElementControl(BindedEqu, 3, CStr.DcSyst.ForceBatteryTest, CStr.DcSyst.DCMode, null, CommandForceBatteryTest, "The dc system must force a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
 			EcoStartBoostMode = new ElementControl(BindedEqu, 4, CStr.DcSyst.StartEqualizeMode, CStr.DcSyst.DCMode, null, CommandEqualize, "The dc system must go in equalize mode.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
 			new ElementControl(BindedEqu, 21, CStr.Rect.LocateRectifierClear, CStr.Gen.Locate, null, CommandClearLocate, "", false, null) { AccessibleFromModbus = true };
-			EcoLocatePhase = new ElementControl(BindedEqu, 22, CStr.Rect.LocateRectifierOnPhase, CStr.Gen.Locate, null, (dp0, dp1, dp2) =>
-				 {
-					 // The lambda arguments are not used; the control is reposted with the fixed
-					 // value 1.
-					 EcoLocatePhase.BroadcastNow(new FromModbusOrScriptControlAutoPoster(1, ""));
-				 },
-				"", true, (dp0) =>
-				{
-					return new ArgumentList(
-						new Argument(CStr.Phase, new List<Argument.Part>
-						{
-							new Argument.Part(0.0d,CStr.Phase1),
-							new Argument.Part(1.0d,CStr.Phase2),
-							new Argument.Part(2.0d,CStr.Phase3),
-						}), BindedEqu);
-				}) { MyEcType = SomeEnum.ECType.Custom };
+			EcoLocatePhase = new ElementControl(BindedEqu, 22, CStr.Rect.LocateRectifierOnPhase, CStr.Gen.Locate, null, CommandLocatePhase,
+				"", true, GetDefaultPhase) { MyEcType = SomeEnum.ECType.Custom };
 			EcoLocatePhase.MyGetArrayOfAvailableArguments =
-				 (FA_GetEqu, FA_TheLicenseMase, FA_Size) =>
+				 () =>
 				 {
-					 var list = new List<int>();
+					 var list = new List<uint>();
 					 // Only present rectifiers are listed. Phases outside 0 to 2 and duplicates
-					 // are dropped, so the list only holds values that match the argument parts 0,
+					 // are dropped, so the list only holds the phase values 0,
 					 // 1 and 2.
 					 foreach (var proxyRectifierCordex in DicoOfRectifiers.Values.Where(a => a.Present).Select(rect => rect.ProxyRectifierCordex))
 					 {
@@ -100,12 +86,12 @@ namespace ZalmeMex.EquipmentProxy
 						 if ((ph >= 0) && (ph < 3) && !list.Contains(ph))
 							 list.Add(ph);
 					 }
-					 return list.ToArray();
+					 return list.ConvertAll(p => p.ToString()).ToArray();
 				 };
 			// This is set after construction, so the Locate on phase control stays off Modbus
 			// whatever the initializer would give.
 			EcoLocatePhase.AccessibleFromModbus = false;
-			_ecoResetLastBatTestState = new ElementControl(BindedEqu, 41, CStr.DcSyst.ResetLastBatteryTestState, CStr.DcSyst.Battery, null, (dp0, dp1, dp2) => _ecoResetLastBatTestState.BroadcastNow(new FromModbusOrScriptControlAutoPoster(1, "AfterReset")),
+			_ecoResetLastBatTestState = new ElementControl(BindedEqu, 41, CStr.DcSyst.ResetLastBatteryTestState, CStr.DcSyst.Battery, null, CommandResetBatteryTestState,
 				"Reset the state of the last battery test. If an alarm 'Battery Last Test Failed' is set, the alarm will be cleared.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
 
 			MyDcSystem.AddStandardEquipmentControl();
@@ -779,7 +765,7 @@ namespace ZalmeMex.EquipmentProxy
 				_previousBatTestFinalVoltage = _lastBatTestFinalVoltage;
 				_lastBatTestFinalVoltage = TheOutput.Voltage;
 
-				ex.SaveAsCSV(MyDcSystem.Id, BindedEqu.CompasMonitoringGlobals);
+				ex.SaveAsCSV(MyDcSystem.Id);
 			}
 			catch (Exception ee)
 			{

@@ -289,10 +289,10 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool IsBatteryTestFailed()
         {
-            // The test counts as failed for any state other than Success, Undefined, OnGoing or
+            // The test counts as failed for any state other than Success, NeverTested, OnGoing or
             // FailedCanceled. A cancelled test therefore raises no alarm, and a state added to the
             // enum later is treated as a failure unless it is listed here.
-            return _myBatteryTestState != SomeEnum.BatteryTestState.Success && _myBatteryTestState != SomeEnum.BatteryTestState.Undefined && _myBatteryTestState != SomeEnum.BatteryTestState.OnGoing && _myBatteryTestState != SomeEnum.BatteryTestState.FailedCanceled;
+            return _myBatteryTestState != SomeEnum.BatteryTestState.Success && _myBatteryTestState != SomeEnum.BatteryTestState.NeverTested && _myBatteryTestState != SomeEnum.BatteryTestState.OnGoing && _myBatteryTestState != SomeEnum.BatteryTestState.FailedCanceled;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool IsBatteryOnDischarge()

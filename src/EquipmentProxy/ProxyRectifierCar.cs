@@ -71,7 +71,7 @@ namespace ZalmeMex.EquipmentProxy {
 
 				new Elements.ElementDescription(BindedEqu, 2, CStr.Gen.HardwareReference, CStr.Gen.ProductInfo, null, () => MyCANRectifier.HwInfo, null,
 					"The rectifier hardware reference. This corresponds to the Example Power Systems 12NC (With CAN capable rectifiers)", LicInfo.Asset);
-				new Elements.ElementDescription(BindedEqu, 3, CStr.Gen.HardwareRevision, CStr.Gen.ProductInfo, null, () => MyCANRectifier.HwRev, null,
+				new Elements.ElementDescription(BindedEqu, 3, CStr.Gen.HardwareRevision, CStr.Gen.ProductInfo, null, () => MyCANRectifier.HWRev, null,
 					"The rectifier hardware revision. (With CAN capable Rectifiers)", LicInfo.Asset);
 				new Elements.ElementDescription(BindedEqu, 4, CStr.Gen.SoftwareReference, CStr.Gen.ProductInfo, null, () => MyCANRectifier.SwInfo, null,
 					"The rectifier software reference. This corresponds to the Example Power Systems 12NC (With CAN capable rectifiers)", LicInfo.Asset);
@@ -80,7 +80,7 @@ namespace ZalmeMex.EquipmentProxy {
 				new Elements.ElementDescription(BindedEqu, 6, CStr.Gen.SerialNumber, CStr.Gen.ProductInfo, null, () => MyCANRectifier.SerialNumber, null,
 					"The rectifier serial number - Wb (With CAN capable rectifiers)", LicInfo.Asset);
 
-				new Elements.ElementDescription(BindedEqu, 8, CStr.Gen.ManufacturingDate, CStr.Gen.ProductInfo, null, () => MyCANRectifier.TheObjDictStdIxdefenEntry.MfgDates, null,
+				new Elements.ElementDescription(BindedEqu, 8, CStr.Gen.ManufacturingDate, CStr.Gen.ProductInfo, null, () => MyCANRectifier.MfgDate, null,
 					"The rectifier production date (With CAN capable rectifiers)", LicInfo.Asset);
 
 				new Elements.ElementDescription(BindedEqu, 21, CStr.Gen.CanNodeId, CStr.Gen.CanBus, null, delegate () {

@@ -627,7 +627,7 @@ namespace ZalmeMex.EquipmentProxy
                         return 0;
                     }, false);
 
-                new ElementData(BindedEqu, 15, "Temperature", "Remote DC System", "", SomeEnum.Unit.C, 
+                new ElementData(BindedEqu, 15, "Temperature", "Remote DC System", "", SomeEnum.Unit.DegC, 
                     delegate
                     {
                         return Temperature.ToString("F0");

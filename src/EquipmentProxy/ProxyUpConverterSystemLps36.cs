@@ -145,7 +145,7 @@ namespace ZalmeMex.EquipmentProxy
 
             new ElementDescription(BindedEqu, 14u, CStr.Gen.SoftwareReference, CStr.Gen.Description, CStr.Gen.McuProductInfo, () => MyNodeMcuRpfs.SwInfo, null, "The software reference of the MCU", LicInfo.Asset);
             new ElementDescription(BindedEqu, 16u, CStr.Gen.SerialNumber, CStr.Gen.Description, CStr.Gen.McuProductInfo, () => MyNodeMcuRpfs.SerialNumber, null, "The serial number of the MCU", LicInfo.Asset);
-            new ElementDescription(BindedEqu, 18u, CStr.Gen.ManufacturingDate, CStr.Gen.Description, CStr.Gen.McuProductInfo, () => MyNodeMcuRpfs.TheObjDictStdIxdefenEntry.MfgDates, null, "The production date of the MCU", LicInfo.Asset);
+            new ElementDescription(BindedEqu, 18u, CStr.Gen.ManufacturingDate, CStr.Gen.Description, CStr.Gen.McuProductInfo, () => MyNodeMcuRpfs.MfgDate, null, "The production date of the MCU", LicInfo.Asset);
 
             _edBusVoltage = new ElementData(BindedEqu, 11u, CStr.DcSyst.BusVoltage, CStr.Gen.General, null, SomeEnum.Unit.Volt, GetBusVoltageString, GetBusVoltageObject, RecordMode.EnabledByDefault, "The Input DC bus voltage in volt.") { DataType = CStr.DataTypes.Voltage60 };
 

@@ -2334,7 +2334,7 @@ namespace ZalmeMex.EquipmentProxy
                 _previousBatTestFinalVoltage = _lastBatTestFinalVoltage;
                 _lastBatTestFinalVoltage = TheOutput.Voltage;
 
-                eb.SaveAsCSV(MyDcSystem.Id, BindedEqu.CompasMonitoringGlobals);
+                eb.SaveAsCSV(MyDcSystem.Id);
 
             }
             catch (Exception ex)
