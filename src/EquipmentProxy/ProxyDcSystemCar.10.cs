@@ -631,7 +631,7 @@ namespace ZalmeMex.EquipmentProxy
           CStr.DcSyst.BatteryChargeCapacity,  //Name
           CStr.DcSyst.Battery,    //Group
           CStr.DcSyst.Autonomy,    //SubGroup
-          SomeEnum.Unit.PercentagePerDay,  //UnitType
+          SomeEnum.Unit.Percent,  //UnitType
           BatteryTestChargeCapacity, BatteryTestChargeCapacity_Obj, //GET
           RecordMode.DisabledByDefault,
           "The battery charge capacity, calculated by integration of the current.");
