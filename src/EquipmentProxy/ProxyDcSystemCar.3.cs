@@ -212,7 +212,7 @@ namespace ZalmeMex.EquipmentProxy
 
             // The electronic LVD node id is derived as 120 plus the DC system id, e.g. system 2
             // looks for node 122.
-            if ((_electronicNodeIdList.Count == 0) && (CompasMonitoringGlobals.Devices.DicoNodeLvDs.Contains(120u + MyDcSystem.Id)))
+            if ((_electronicNodeIdList.Count == 0) && (CompasMonitoringGlobals.Devices.DicoNodeLVDs.ContainsKey(120u + MyDcSystem.Id)))
             {
                 _electronicNodeIdList.Add(120u + MyDcSystem.Id);
             }
@@ -222,9 +222,9 @@ namespace ZalmeMex.EquipmentProxy
             {
                 // The node is bound only once. Later calls keep the first node even if the
                 // dictionary changes.
-                if ((MyNodeLvd == null)&&(CompasMonitoringGlobals.Devices.DicoNodeLvDs.Contains(_electronicNodeIdList[0])))
+                if ((MyNodeLvd == null)&&(CompasMonitoringGlobals.Devices.DicoNodeLVDs.ContainsKey(_electronicNodeIdList[0])))
                 {
-                    MyNodeLvd = CompasMonitoringGlobals.Devices.DicoNodeLvDs[_electronicNodeIdList[0]]; // After catching the node from the MCU
+                    MyNodeLvd = CompasMonitoringGlobals.Devices.DicoNodeLVDs[_electronicNodeIdList[0]]; // After catching the node from the MCU
 
                     #region ElementDescription
                     // The elements are not stored in variables that are used later. They are kept
@@ -233,7 +233,7 @@ namespace ZalmeMex.EquipmentProxy
                     ElementDescription electronicLvdHardwareReferenceElement = new ElementDescription(BindedEqu, 32u, CStr.DcSyst.DistributionModuleHardwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.HwInfo, "The hardware reference of the Electronic Distribution/LVD Module");
                     ElementDescription electronicLvdSoftwareReferenceElement = new ElementDescription(BindedEqu, 34u, CStr.DcSyst.DistributionModuleSoftwareReference, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.SwInfo, null, "The software reference of the Electronic Distribution/LVD Module", LicInfo.Asset);
                     ElementDescription electronicLvdSerialNumberElement = new ElementDescription(BindedEqu, 36u, CStr.DcSyst.DistributionModuleSerialNumber, CStr.Gen.Description, CStr.Gen.ProductInfo, () => MyNodeLvd.SerialNumber, null, "The serial number of the Electronic Distribution/LVD Module", LicInfo.Asset);
-                    ElementDescription electronicLvdManufacturingDateElement = new ElementDescription(BindedEqu, 38u, CStr.DcSyst.DistributionModuleManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo,  () => MyNodeLvd.TheObjDictStdIxdefenEntry.MfgDates, null, "The manufacturing date of the Electronic Distribution/LVD Module", LicInfo.Asset);
+                    ElementDescription electronicLvdManufacturingDateElement = new ElementDescription(BindedEqu, 38u, CStr.DcSyst.DistributionModuleManufacturingDate, CStr.Gen.Description, CStr.Gen.ProductInfo,  () => MyNodeLvd.MfgDate, null, "The manufacturing date of the Electronic Distribution/LVD Module", LicInfo.Asset);
                     #endregion
                 }
             }
@@ -344,7 +344,7 @@ namespace ZalmeMex.EquipmentProxy
                         _lastBatTestFinalVoltage.Value = Math.Min(disChRecord.GetFinalVoltage(), busMinMax.Min);
                         _lastBatteryTestDuration.Value = Convert.ToSingle(((CompasStaticVars.CachedNow - BatteryTestStartTime).TotalMinutes));
 
-                        disChRecord.SaveAsCSV(MyDcSystem.Id, BindedEqu.CompasMonitoringGlobals);
+                        disChRecord.SaveAsCSV(MyDcSystem.Id);
                     }
                     catch (Exception ex)
                     {
