@@ -1,3 +1,4 @@
+using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry

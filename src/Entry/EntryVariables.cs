@@ -4,8 +4,8 @@ using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
+using ZalmeMex.Monitoring;
 namespace ZalmeMex.Entry
 {
     /// <summary>
@@ -294,7 +294,7 @@ namespace ZalmeMex.Entry
                 {
                     return 0;
                 }
-                return CompasStaticVars.ConvertToUnixTimeUtc(Value);
+                return Value.ToTimeStamp1970();
             }
         }
         public override string ToString()
@@ -988,7 +988,7 @@ namespace ZalmeMex.Entry
         {
             get
             {
-                return CompasStaticVars.TimeMsSinceTick(LastUpdateTime);
+                return (UInt32)(CompasStaticVars.CachedTickCount - LastUpdateTime);
             }
         }
         public bool Valid

@@ -2,7 +2,7 @@ using ZalmeMex;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
-using ZalmeMex.Registration;
+using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy
@@ -492,7 +492,7 @@ public partial class ProxyDcSystemCordex : ProxyDcSystem
         , null
         , SomeEnum.Unit.NoneNumber
         , GetNumberRectEfficiencyOptimisedString, GetNumberRectEfficiencyOptimisedValue
-        , RecordMode.DisabledByDefault
+        , false
         , "The optimal number of ON rectifier for Efficiency Optimization "
         , LicInfo.Asset)
         ;
