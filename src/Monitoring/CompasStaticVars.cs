@@ -64,29 +64,6 @@ namespace ZalmeMex.Monitoring
         }
 
         /// <summary>
-        /// Unlike CachedTimeIsUp, a negative difference is not unwrapped: a start tick ahead of
-        /// the clock reads as UInt32.MaxValue ("very long ago").
-        /// </summary>
-        public static UInt32 TimeMsSinceTick(int startTick)
-        {
-            Int32 msSinceTick = CachedTickCount - startTick;
-            if (msSinceTick < 0)
-            {
-                return UInt32.MaxValue;
-            }
-            return (UInt32)(msSinceTick);
-        }
-
-        /// <summary>
-        /// Seconds since 1970-01-01 UTC; Local and Unspecified values go through ToUniversalTime.
-        /// The fraction of a second is truncated.
-        /// </summary>
-        public static long ConvertToUnixTimeUtc(DateTime dt)
-        {
-            return (long)((dt.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
-        }
-
-        /// <summary>
         /// Nothing is held between reads (see CachedTickCount), so there is nothing to refresh.
         /// </summary>
         public static void RefreshCachedEnvironment()
