@@ -15,7 +15,7 @@ namespace ZalmeMex.Can.Bootloader
     using static ZalmeMex.Elements.SomeEnum;
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
     using ZalmeMex.Monitoring;
-    using ZalmeMex.Strings;
+    using CStr = ZalmeMex.Strings.CStr;
     using ZalmeMex.Features.Strings;
     using ZalmeMex.WebSrv.Content.HtmlV2;
 

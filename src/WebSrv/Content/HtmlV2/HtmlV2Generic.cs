@@ -166,11 +166,11 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             {
                 if (value[i] == selected)
                 {
-                    s += "<option selected=\"selected\" value=\"" + System.Net.WebUtility.HtmlEncode(value[i]) + "\">" + System.Net.WebUtility.HtmlEncode(ZalmeMex.Strings.StrPtr.Translate(value[i], lang)) + "</option>";
+                    s += "<option selected=\"selected\" value=\"" + System.Net.WebUtility.HtmlEncode(value[i]) + "\">" + System.Net.WebUtility.HtmlEncode(ZalmeMex.Features.Strings.StrPtr.Translate(value[i], lang)) + "</option>";
                 }
                 else
                 {
-                    s += "<option value=\"" + System.Net.WebUtility.HtmlEncode(value[i]) + "\">" + System.Net.WebUtility.HtmlEncode(ZalmeMex.Strings.StrPtr.Translate(value[i], lang)) + "</option>";
+                    s += "<option value=\"" + System.Net.WebUtility.HtmlEncode(value[i]) + "\">" + System.Net.WebUtility.HtmlEncode(ZalmeMex.Features.Strings.StrPtr.Translate(value[i], lang)) + "</option>";
                 }
             }
 
@@ -233,7 +233,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 + style
                 + " href=\"index.html?page=site&amp;equPath="
                 + System.Net.WebUtility.HtmlEncode(path) + "&lang=" + System.Net.WebUtility.HtmlEncode(lang) + "\">"
-                + System.Net.WebUtility.HtmlEncode(ZalmeMex.Strings.StrPtr.Translate(equ.StdInfo.DisplayName, lang))
+                + System.Net.WebUtility.HtmlEncode(ZalmeMex.Features.Strings.StrPtr.Translate(equ.StdInfo.DisplayName, lang))
                 + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
             return ret;
         }
