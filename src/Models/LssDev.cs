@@ -4,6 +4,8 @@ using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Models
 {
+    using LssDeviceInfo = ZalmeMex.Features.CanOpen.Lss.LssDeviceInfo;
+
     /// <summary>
     /// Describes a device type that CAN nodes are matched against by vendor and product id, and
     /// optionally by revision.

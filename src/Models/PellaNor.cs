@@ -27,7 +27,7 @@ namespace ZalmeMex.Models
         public string ShortDescription = "";
         public string LongDescription = "";
         public ProductType MyProductType = ProductType.MCU;
-        public LssDevs.LssDev PointerToLssDeviceType;
+        public LssDev PointerToLssDeviceType;
 
         /// <summary>
         /// Only spaces are replaced; other whitespace is kept.
@@ -129,7 +129,7 @@ namespace ZalmeMex.Models
         /// <param name="softwareReference"></param>
         /// <param name="shortDescription"></param>
         /// <param name="longDescription"></param>
-        public PellaNor(List<PellaNor> alist, ProductType myProductType, string name, string hardwareReference, string softRef, string shortDescription, string longDescription, LssDevs.LssDev lssdev)
+        public PellaNor(List<PellaNor> alist, ProductType myProductType, string name, string hardwareReference, string softRef, string shortDescription, string longDescription, LssDev lssdev)
         {
             Init(alist, myProductType, name, hardwareReference, softRef, shortDescription, longDescription, lssdev);
         }
@@ -137,7 +137,7 @@ namespace ZalmeMex.Models
         /// Each call appends this instance to alist, so calling Init again on a registered product
         /// leaves it in the list twice. A null alist skips registration.
         /// </summary>
-        public void Init(List<PellaNor> alist, ProductType myProductType, string name, string hardwareReference, string softRef, string shortDescription, string longDescription, LssDevs.LssDev lssdev)
+        public void Init(List<PellaNor> alist, ProductType myProductType, string name, string hardwareReference, string softRef, string shortDescription, string longDescription, LssDev lssdev)
         {
             Name = name;
             HardwareReference = hardwareReference;
@@ -163,14 +163,14 @@ namespace ZalmeMex.Models
 
             if (MyProductType == ProductType.MCU)
             {
-                CanOpen.Nodes.NodeMCU fakeMcu = new CanOpen.Nodes.NodeMCU(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.DevDefault(101, false));
+                CanOpen.Nodes.NodeMcu fakeMcu = new CanOpen.Nodes.NodeMcu(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.DevDefault(101, false));
                 fakeMcu.TheObjDictStdIxdefenEntry.EmulateInfo(this.SoftwareReference, this.HardwareReference, this.Name);
 
                 //if this device type use bms, create bms
                 Equipments.EnergySystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite, 1, 0);
                 // The energy system created on the line above is reached through
                 // fakesite.EnergySystem1, so that call must stay first.
-                ZalmeMex.Equipments.DCSystem dconbms = Equipments.DCSystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite.EnergySystem1, 1, 0);
+                ZalmeMex.Equipments.DcSystem dconbms = Equipments.DcSystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite.EnergySystem1, 1, 0);
                 // The node is attached before the proxy configuration and the table definitions
                 // are initialised.
                 dconbms.NotifyNewIDevice(fakeMcu);
@@ -206,7 +206,7 @@ namespace ZalmeMex.Models
                 Equipments.EnergySystem energySystem = Equipments.EnergySystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite, 1, 0);
 
                 //if this device type use bms, create bms
-                ZalmeMex.Equipments.DCSystem dc = Equipments.DCSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
+                ZalmeMex.Equipments.DcSystem dc = Equipments.DcSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
                 dc.NotifyNewIDevice(sys as CanOpen.Nodes.CanOpenNode);
 
                 return dc;
@@ -217,12 +217,12 @@ namespace ZalmeMex.Models
             if ((MyProductType == ProductType.Rectifier) || (MyProductType == ProductType.RectifierNoCan))
             {
                 Rectifier fakeRectifier = null;
-                CanOpen.Nodes.NodeRectifierCAR fakeCarRectifier = null;
+                CanOpen.Nodes.NodeRectifierCar fakeCarRectifier = null;
 
                 //real dc system
                 Equipments.EnergySystem energySystem = Equipments.EnergySystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite, 1, 0);
-                ZalmeMex.Equipments.DCSystem dc = Equipments.DCSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
-                dc.NotifyNewIDevice(new CanOpen.Nodes.NodeMCU(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.DevDefault(999, false)));
+                ZalmeMex.Equipments.DcSystem dc = Equipments.DcSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
+                dc.NotifyNewIDevice(new CanOpen.Nodes.NodeMcu(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.DevDefault(999, false)));
 
                 fakeRectifier = Rectifier.CreateOrGetFromDeviceInventory(compasGlobals, dc, 1, 0);
                 // The proxy is checked before any node is attached to the rectifier.
@@ -230,7 +230,7 @@ namespace ZalmeMex.Models
 
                 if (MyProductType == ProductType.Rectifier)
                 {
-                    fakeCarRectifier = new CanOpen.Nodes.NodeRectifierCAR(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(1));
+                    fakeCarRectifier = new CanOpen.Nodes.NodeRectifierCar(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(1));
                     fakeCarRectifier.TheObjDictStdIxdefenEntry.EmulateInfo(this.SoftwareReference, this.HardwareReference, this.Name);
                     fakeRectifier.NotifyNewIDevice(fakeCarRectifier);
                 }
@@ -244,7 +244,7 @@ namespace ZalmeMex.Models
 
                 //real dc system
                 Equipments.EnergySystem energySystem = Equipments.EnergySystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite, 1, 0);
-                ZalmeMex.Equipments.DCSystem dc = Equipments.DCSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
+                ZalmeMex.Equipments.DcSystem dc = Equipments.DcSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
                 // The Cordex proxy goes on the DC system instead of attaching an MCU node.
                 dc.CheckProxyCordex();
 
@@ -252,7 +252,7 @@ namespace ZalmeMex.Models
 
                 // The device info is random, so the node differs on every call. EmulateInfo is
                 // never called here, so this product's references are not applied to it.
-                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssCordex.GetRandomDeviceInfo();
+                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssCordex.GetRandomDeviceInfo(0, 1, 0x24);
                 di.Emulated = true;
                 fakeRectifierCordex = new CanOpen.Nodes.NodeRectifierCordex(compasGlobals, null, di);
 
@@ -271,7 +271,7 @@ namespace ZalmeMex.Models
 
                 fakeConverter = Converter.CreateOrGetFromDeviceInventory(compasGlobals, dc, 1, 0);
 
-                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssCordex.GetRandomDeviceInfo();
+                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssCordex.GetRandomDeviceInfo(0, 1, 0x24);
                 di.Emulated = true;
                 fakeConverterCordex = new CanOpen.Nodes.NodeConverterCordex(compasGlobals, null, di);
                 
@@ -331,7 +331,7 @@ namespace ZalmeMex.Models
                 Equipments.EnergySystem energySystem = Equipments.EnergySystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite, 1, 0);
                 Equipments.InverterSystem ivsystem = Equipments.InverterSystem.CreateOrGetFromDeviceInventory(compasGlobals, energySystem, 1, 0);
 
-                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssT2S.GetRandomDeviceInfo();
+                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssT2S.GetRandomDeviceInfo(0, 1, 3);
                 di.Emulated = true;
                 CanOpen.Nodes.NodeT2S fakeNodeT2S = new CanOpen.Nodes.NodeT2S(compasGlobals, null, di);
 
@@ -347,7 +347,7 @@ namespace ZalmeMex.Models
 
                 // Unlike the inverter-system branch, this T2S node is never passed to ivsystem; it
                 // is used only to feed the inverter proxy.
-                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssT2S.GetRandomDeviceInfo();
+                Inventory.DeviceInfoCanOpenNode di = LssDevs.LssT2S.GetRandomDeviceInfo(0, 1, 3);
                 di.Emulated = true;
                 CanOpen.Nodes.NodeT2S fakeNodeT2S = new CanOpen.Nodes.NodeT2S(compasGlobals, null, di);
 
