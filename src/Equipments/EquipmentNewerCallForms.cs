@@ -50,5 +50,18 @@ namespace ZalmeMex.Equipments
                                       asubgroup == null ? string.Empty : asubgroup.Str, afunction, ahelp, myGetArg != null,
                                       myGetArg == null ? null : new ElementControl.GetArgument(() => myGetArg.ValueString));
         }
+
+        /// <summary>
+        /// The description and customer reference of the equipment, the reference starting as defReference (the
+        /// product name the proxy knows) while no value was written or loaded from the configuration.
+        /// </summary>
+        public void AddStandardEquipmentDescriptionReference(uint descriptionId, uint referenceId, string defReference)
+        {
+            AddStandardEquipmentDescriptionReference(descriptionId, referenceId);
+            if (referenceId != 0 && string.IsNullOrEmpty(CustomerReference) && defReference != "")
+            {
+                CustomerReference = defReference;
+            }
+        }
     }
 }
