@@ -212,7 +212,7 @@ namespace ZalmeMex.EquipmentProxy
 
             // The electronic LVD node id is derived as 120 plus the DC system id, e.g. system 2
             // looks for node 122.
-            if ((_electronicNodeIdList.Count == 0) && (CompasMonitoringGlobals.Devices.DicoNodeLVDs.ContainsKey(120u + MyDcSystem.Id)))
+            if ((_electronicNodeIdList.Count == 0) && (CompasMonitoringGlobals.Devices.DicoNodeLvDs.Contains(120u + MyDcSystem.Id)))
             {
                 _electronicNodeIdList.Add(120u + MyDcSystem.Id);
             }
@@ -222,9 +222,9 @@ namespace ZalmeMex.EquipmentProxy
             {
                 // The node is bound only once. Later calls keep the first node even if the
                 // dictionary changes.
-                if ((MyNodeLvd == null)&&(CompasMonitoringGlobals.Devices.DicoNodeLVDs.ContainsKey(_electronicNodeIdList[0])))
+                if ((MyNodeLvd == null)&&(CompasMonitoringGlobals.Devices.DicoNodeLvDs.Contains(_electronicNodeIdList[0])))
                 {
-                    MyNodeLvd = CompasMonitoringGlobals.Devices.DicoNodeLVDs[_electronicNodeIdList[0]]; // After catching the node from the MCU
+                    MyNodeLvd = CompasMonitoringGlobals.Devices.DicoNodeLvDs[_electronicNodeIdList[0]]; // After catching the node from the MCU
 
                     #region ElementDescription
                     // The elements are not stored in variables that are used later. They are kept
