@@ -1016,7 +1016,7 @@ namespace ZalmeMex.EquipmentProxy
           IStrPtr battStrCurrDexcripion = CStr.DcSyst.BatteryX.Resolve(ii + 1);
           // The lambda is evaluated each time the value is read, not here, so it must capture
           // batteryIndex and not ii.
-          new ElementData(BindedEqu, 211 + ii, CStr.Sensact.BatteryLvdxState.Resolve(1 + ii), CStr.DcSyst.Battery, battStrCurrDexcripion, SomeEnum.Unit.OpenedOrClosed, delegate { return IoLcm_Lvdx.ResultLvdState(batteryIndex); }, W_dummy, RecordMode.DisabledByDefault, "");
+          new ElementData(BindedEqu, 211 + (uint)ii, CStr.Sensact.BatteryLvdxState.Resolve(1 + ii), CStr.DcSyst.Battery, battStrCurrDexcripion.Str, SomeEnum.Unit.OpenedOrClosed, delegate { return GetDataRelayOutput(batteryIndex); }, null, RecordMode.DisabledByDefault, "");
           // Both arrays are indexed 0..3, so each must hold at least four entries. Each entry must
           // also be an IEntry, or the explicit cast throws InvalidCastException while the table is
           // being built.
