@@ -6,7 +6,6 @@ using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
 using ZalmeMex.Helpers;
-using ZalmeMex.Xml;
 using System.Xml.XPath;
 
 using SeverityType = ZalmeMex.Elements.SomeEnum.SeverityType;

@@ -2,7 +2,6 @@ using System;
 using System.ServiceProcess;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Log;
-using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.CanBus

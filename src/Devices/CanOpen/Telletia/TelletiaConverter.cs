@@ -5,7 +5,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.IoMgr;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
