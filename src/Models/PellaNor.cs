@@ -217,7 +217,7 @@ namespace ZalmeMex.Models
             if ((MyProductType == ProductType.Rectifier) || (MyProductType == ProductType.RectifierNoCan))
             {
                 Rectifier fakeRectifier = null;
-                CanOpen.Nodes.NodeRectifierCAR fakeCarRectifier = null;
+                CanOpen.Nodes.NodeRectifierCar fakeCarRectifier = null;
 
                 //real dc system
                 Equipments.EnergySystem energySystem = Equipments.EnergySystem.CreateOrGetFromDeviceInventory(compasGlobals, fakesite, 1, 0);
@@ -230,7 +230,7 @@ namespace ZalmeMex.Models
 
                 if (MyProductType == ProductType.Rectifier)
                 {
-                    fakeCarRectifier = new CanOpen.Nodes.NodeRectifierCAR(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(1));
+                    fakeCarRectifier = new CanOpen.Nodes.NodeRectifierCar(compasGlobals, null, Inventory.DeviceInfoCanOpenNode.IXDEFENDefaultEmulated(1));
                     fakeCarRectifier.TheObjDictStdIxdefenEntry.EmulateInfo(this.SoftwareReference, this.HardwareReference, this.Name);
                     fakeRectifier.NotifyNewIDevice(fakeCarRectifier);
                 }
