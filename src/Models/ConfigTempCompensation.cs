@@ -139,5 +139,29 @@ namespace ZalmeMex.Models
                 return new ConfigTempCompensation(0, 5.0f, 0.0f);
             }
         }
+
+        // 54V slope x 5.5, the factor of DcSystemModel.DcSystem6X3Kw300V (-72 x 5.5 = -396); limits as
+        // the other high voltage ones.
+        public static ConfigTempCompensation Std300V
+        {
+            get
+            {
+                return new ConfigTempCompensation(-396, 6.0f, -6.0f);
+            }
+        }
+        public static ConfigTempCompensation Std300VMin
+        {
+            get
+            {
+                return new ConfigTempCompensation(-2000, 0.0f, -20.0f);
+            }
+        }
+        public static ConfigTempCompensation Std300VMax
+        {
+            get
+            {
+                return new ConfigTempCompensation(0, 20.0f, 0.0f);
+            }
+        }
     }
 }

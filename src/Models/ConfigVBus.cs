@@ -202,6 +202,63 @@ namespace ZalmeMex.Models
       get { return new ConfigVBus(30, 30, 2, 30, 2, 30, 2, 30, 2, 25, 1000); }
     }
 
+    /// <summary>
+    /// Configuration for the 300V std values
+    /// </summary>
+    public static ConfigVBus Std300V
+    {
+      // 54V values x 5.5, the factor DcSystemModel.DcSystem6X3Kw300V gives (253 = 5.5 x 46, boost
+      // 310.2 = 5.5 x 56.4); hysteresis is doubled rather than scaled, as for 96V and 125V.
+      get { return new ConfigVBus(297F, 247.5F, 2F, 264F, 1F, 310.75F, 1F, 319F, 1F, 237.6F, 1); }
+    }
+
+    /// <summary>
+    /// Configuration for the 300V minimum values
+    /// </summary>
+    public static ConfigVBus Std300VMin
+    {
+      // Std54VMin x 5.5.
+      get { return new ConfigVBus(220, 220, 0, 220, 0, 220, 0, 220, 0, 0, 1); }
+    }
+
+    /// <summary>
+    /// Configuration for the 300V maximum values
+    /// </summary>
+    public static ConfigVBus Std300VMax
+    {
+      // Std54VMax x 5.5 (330 is the test battery maximum of DcSystem6X3Kw300V); hysteresis and
+      // delay limits as the other high voltage maxima.
+      get { return new ConfigVBus(330, 330, 10, 330, 10, 330, 10, 330, 10, 275, 4000); }
+    }
+
+    /// <summary>
+    /// Configuration for the custom 53V to 120V bus (DcSystemModel.DcSystem3X1500W53Vto120V)
+    /// </summary>
+    public static ConfigVBus Custom53VTo120V
+    {
+      // No figure of its own stands in the tree: the 110V values, the nearest standard inside
+      // the range (its system model also borrows the 110V temperature compensation).
+      get { return Std110V; }
+    }
+
+    /// <summary>
+    /// Configuration for the custom 53V to 120V minimum values
+    /// </summary>
+    public static ConfigVBus Custom53VTo120VMin
+    {
+      // Every level down to 53V, the bottom of the range; hysteresis and LVD as Std110VMin.
+      get { return new ConfigVBus(53, 53, 0, 53, 0, 53, 0, 53, 0, 0, 1); }
+    }
+
+    /// <summary>
+    /// Configuration for the custom 53V to 120V maximum values
+    /// </summary>
+    public static ConfigVBus Custom53VTo120VMax
+    {
+      // Std110VMax already tops every level at 120V, the top of the range.
+      get { return Std110VMax; }
+    }
+
     #endregion
 
     /// <summary>
