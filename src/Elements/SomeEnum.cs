@@ -72,7 +72,12 @@ namespace ZalmeMex.Elements {
             /// <summary>
             /// Older name of None: no alarm.
             /// </summary>
-            Normal = None
+            Normal = None,
+            /// <summary>
+            /// Older name of Warning: the running DC system's mains low/high alarms, which the other
+            /// DC system proxies (ProxyDcSystemCordex, ProxyDcSystemRect) raise as Warning.
+            /// </summary>
+            Auxiliary = Warning
         }
 
         /// <summary>
@@ -120,6 +125,12 @@ namespace ZalmeMex.Elements {
             NoneBool,
             NbOfItem,
             plc,
+            /// <summary>
+            /// A date and time shown as its text, without a unit: year, month, day, hour, minute,
+            /// second, or a Unix time stamp.
+            /// </summary>
+            dateYMDHMS,
+            DateTimeUnixGrid,
             /// <summary>
             /// Other names of units listed above, read by older code.
             /// </summary>
@@ -226,6 +237,30 @@ namespace ZalmeMex.Elements {
         public enum BatteryTestType {
             Capacity,
             Time
+        }
+        /// <summary>
+        /// Text of a battery test type, the one its setting takes back (ProxyDcSystemCar).
+        /// </summary>
+        public static Features.Strings.StrPtr BatteryTestTypeToStrPtr(BatteryTestType value) {
+            return value == BatteryTestType.Time ? ZalmeMex.Strings.CStr.DcSyst.BatteryTestTypeTime : ZalmeMex.Strings.CStr.DcSyst.BatteryTestTypeCapacity;
+        }
+        /// <summary>
+        /// Text of a battery type, the one its setting takes back (ProxyDcSystemCar).
+        /// </summary>
+        public static Features.Strings.StrPtr BatteryTypeToStrPtr(Models.DcSystemModel.BatteryType value) {
+            return value == Models.DcSystemModel.BatteryType.NiMh ? ZalmeMex.Strings.CStr.DcSyst.NiMH : ZalmeMex.Strings.CStr.DcSyst.LeadAcid;
+        }
+        /// <summary>
+        /// Battery mode the NiMH MCU reports (object 0x2000/0x13, NodeMcu.NiMhOD.OdBatMode). The
+        /// modes and their names stand nowhere in the tree: the value is kept as the MCU gives it.
+        /// </summary>
+        public enum NiMHBatMode {
+        }
+        /// <summary>
+        /// Text of a NiMH battery mode: its name where the enum has one, else the number the MCU gave.
+        /// </summary>
+        public static Features.Strings.StrPtr NiMHBatModeToString(NiMHBatMode value) {
+            return Features.Strings.StrPtr.New(value.ToString());
         }
         /// <summary>
         /// Set Value code.

@@ -184,7 +184,7 @@ namespace ZalmeMex.EquipmentProxy
 		        if (MyNodeLvd == null) return ES.SetValueCode.CommandCanceled;
 		        // Only an OK return from ApplyNewConfig leads to the node call; any other code is
 		        // reported as a bad argument, not a cancel.
-		        if (TheBatteryPredefinedConfigurations.ApplyNewConfig(value) == SomeFunction.ReturnCode.OK)
+		        if (TheBatteryPredefinedConfigurations.ApplyNewConfig(value) == BatteryPredefinedConfigurations.ReturnCode.OK)
 		        {
 
 		            // The code sent to the LVD node is read back after ApplyNewConfig has accepted

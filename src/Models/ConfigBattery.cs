@@ -17,6 +17,11 @@ namespace ZalmeMex.Models
                 public float  ShuntRatingAt60mV;
                 public float Shunt2RatingAt60mV;
                 public float Shunt3RatingAt60mV;
+                /// <summary>
+                /// Share of the capacity (%, 10..100) the autonomy estimation may use; by default 100 %
+                /// (the help text of this setting in ProxyDcSystemRect).
+                /// </summary>
+                public float MaxDepthOfDischarge = 100;
 
         public ConfigBattery( float iChLim, uint capacity,
            float tempLow, float tempHigh,float tempHysteresis,
