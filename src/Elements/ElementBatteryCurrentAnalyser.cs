@@ -16,13 +16,24 @@ namespace ZalmeMex.Elements
         public float[] LastMinutesVbus; // to be replaced by point on the curve
         public float[] LastMinutesTemp; // to be replaced by point on the curve
 
-        private readonly DateTime _startTime;
-        private readonly int _totalMinutes;
+        private DateTime _startTime;
+        private int _totalMinutes;
 
         // Options as object attributes, to support etial changes.
-        private readonly float _batCapacity = 0;
+        private float _batCapacity = 0;
         private readonly float _nInCn = 0;
-        private readonly float _peukert = 1.2f;
+        private float _peukert = 1.2f;
+
+        /// <summary>
+        /// Current record the analyser reads again at each Refresh (analyser made by a DC system
+        /// proxy that refreshes it); null for the one-shot analyser of the other constructor.
+        /// </summary>
+        private readonly ElementDataRecord _currentRecord;
+
+        /// <summary>
+        /// Share of the capacity (%) the autonomy may use: 100 unless Refresh gives another.
+        /// </summary>
+        private float _maxDepthOfDischarge = 100;
 
 
         public float MinCurrentForChargedBattery = -2;
@@ -111,6 +122,60 @@ namespace ZalmeMex.Elements
             }
         }
 
+        /// <summary>
+        /// Analyser that a DC system proxy keeps and refreshes: the battery current record and the
+        /// rated discharge time in hours (nInCn, e.g. 10 for C10).
+        /// </summary>
+        public ElementBatteryCurrentAnalyser(ElementDataRecord currentRecord, float nInCn)
+        {
+            _currentRecord = currentRecord;
+            _nInCn = nInCn;
+        }
+
+        /// <summary>
+        /// Computes again from the current record since startTime (on or before 1900: the whole
+        /// history) with the battery given now. lastSlotMinutes is the part of a minute (0..1) the
+        /// seconds recorded since the last minute slot stand for: that partly filled minute counts
+        /// at the current of the newest minute, weighted by it.
+        /// </summary>
+        public void Refresh(DateTime startTime, float batCapacity, float peukert, float maxDepthOfDischarge, float lastSlotMinutes)
+        {
+            _batCapacity = batCapacity;
+            _peukert = peukert;
+            _maxDepthOfDischarge = maxDepthOfDischarge;
+            _startTime = startTime;
+            if (_startTime <= new DateTime(1900, 1, 1))
+            {
+                _totalMinutes = _currentRecord.GetArrayDateTimeMinutesLength();
+            }
+            else
+            {
+                _totalMinutes = (int)(DateTime.Now - _startTime).TotalMinutes;
+            }
+            if (_totalMinutes > _currentRecord.GetArrayDateTimeMinutesLength())
+                return;
+
+            float[] loadAmpsDataPSTime = _currentRecord.GetArrayLastMinutes();
+            LastMinutesIbat = new float[_totalMinutes + 1];
+            for (int i = 0; i <= _totalMinutes && i < loadAmpsDataPSTime.Length; i++)
+            {
+                LastMinutesIbat[_totalMinutes - i] = loadAmpsDataPSTime[loadAmpsDataPSTime.Length - i - 1];
+            }
+            this.UpdateVars();
+
+            if (lastSlotMinutes > 0 && loadAmpsDataPSTime.Length > 0)
+            {
+                float newest = loadAmpsDataPSTime[loadAmpsDataPSTime.Length - 1];
+                DischargedAminutes += (newest < 0 ? newest : newest * 0.95f) * lastSlotMinutes;
+                if (DischargedAminutes >= 0)
+                    RemainingCapacity = 100;
+                else if (_batCapacity + (DischargedAminutes / 60) <= 0)
+                    RemainingCapacity = 0;
+                else
+                    RemainingCapacity = 100 * (_batCapacity + (DischargedAminutes / 60)) / _batCapacity;
+            }
+        }
+
         public string GetSummary()
         {
             string retval = string.Format("Battery: Remaining Capacity: {0}% - DischargedCap:  {1}Am", RemainingCapacity, DischargedAminutes);
@@ -191,7 +256,9 @@ namespace ZalmeMex.Elements
 
             // Scales the Peukert capacity by the remaining percentage and divides by the load to
             // get hours. A negative or zero load gives a negative or infinite result.
-            float retval = ((((capacity*RemainingCapacity)/100)/loadCurrent));
+            float usable = RemainingCapacity - (100 - _maxDepthOfDischarge);
+            if (usable < 0) usable = 0;
+            float retval = ((((capacity*usable)/100)/loadCurrent));
 
             return retval*60.0f;
         }

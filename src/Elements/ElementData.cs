@@ -65,10 +65,11 @@ namespace ZalmeMex.Elements
         public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;
 
         /// <summary>
-        /// Given by the owner that keeps the value itself, to set it again from its saved text.
+        /// Given by the owner that keeps the value itself, to set it again from its saved text (a
+        /// setting's setter form: it answers whether the text was taken).
         /// Nothing of this version saves the state of a data, so it is never called.
         /// </summary>
-        public Action<string> FctInitState;
+        public ElementConfig.MySetDelegate FctInitState;
 
         /// <summary>
         /// How the value is given as a Modbus register.

@@ -399,6 +399,7 @@ namespace ZalmeMex.Elements
                     // Enqueue and trim in one call, so the queue never holds more than
                     // _sizeLastSeconds values.
                     LastSeconds.EnqueueAndReduceTo(f, _sizeLastSeconds);
+                    _secondsSinceLastMinuteShift++;
                 }
             }
             catch
@@ -422,6 +423,21 @@ namespace ZalmeMex.Elements
             // most recent seconds.
             DateAvMinMax theDateAvMinMax = LastSeconds.GetDateMinMaxAv(lastMinuteDateTime, 60);           
             LastMinutes.EnqueueAndReduceTo(theDateAvMinMax, _sizeLastMinutes);
+            _secondsSinceLastMinuteShift = 0;
+        }
+
+        /// <summary>
+        /// Seconds recorded since the last minute was built (ShiftMinutes).
+        /// </summary>
+        private int _secondsSinceLastMinuteShift;
+
+        /// <summary>
+        /// The part of a minute the seconds recorded since the last minute slot stand for (0..1),
+        /// the length of the partly filled slot the battery analyser weights.
+        /// </summary>
+        public float GetMinuteEquivalentOfLastSecondsSincLastShift()
+        {
+            return Math.Min(_secondsSinceLastMinuteShift, 60) / 60f;
         }
 
         // simulation of an enery meter : day or evening records

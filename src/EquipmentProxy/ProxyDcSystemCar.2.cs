@@ -139,7 +139,7 @@ namespace ZalmeMex.EquipmentProxy
 
 
             // Default -1 lies at the low end of the -1..3600 range.
-            _applicationCounterTimeout = new EntIntCf(BindedEqu, "ApplicationTimeout", -1, -1, 3600);
+            _applicationCounterTimeout = new EntIntCfK(BindedEqu, "ApplicationTimeout", -1, -1, 3600);
         }
 
 		#endregion
