@@ -17,6 +17,7 @@ namespace ZalmeMex.Features.Platform
 		PcEmulator,
 		UnitTest,
 		Linux,
+		GateEntry,
 		/// <summary>
 		/// The name the older parts of the program give the controller itself: the same as Cf.
 		/// </summary>
