@@ -12,17 +12,17 @@ namespace ZalmeMex.Entry
 	{
 		public static bool Contains (this Dictionary<string, IEntry> entries, IStrPtr key)
 		{
-			return entries.ContainsKey (key.ToString ());
+			return entries.ContainsKey (key.Str);
 		}
 
 		public static bool Remove (this Dictionary<string, IEntry> entries, IStrPtr key)
 		{
-			return entries.Remove (key.ToString ());
+			return entries.Remove (key.Str);
 		}
 
 		public static void Add (this Dictionary<string, IEntry> entries, IEntryK entry)
 		{
-			entries.Add (entry.Key.ToString (), entry);
+			entries.Add (entry.Key.Str, entry);
 		}
 	}
 }

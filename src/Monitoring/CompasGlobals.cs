@@ -86,6 +86,7 @@ namespace ZalmeMex.Monitoring
         /// contains the messages needing a log
         /// </summary>
         public CompasDebug Debug;
+        public CompasStoredStates CompasStoredStates;
         public ZalmeMex.TimeLib.Time Time;
         public ZalmeMex.WebSrv.Content.DojoGenerator DojoGenerator;  
         public ZalmeMex.WebSrv.Content.HtmlGenerator HtmlGenerator;  
@@ -108,6 +109,7 @@ namespace ZalmeMex.Monitoring
         /// Initialised here, so it is never null before the constructor runs.
         /// </summary>
         public List<EventToAppend> ListEventsToAppend = new List<EventToAppend>();
+        public List<string> ListOfStatesToAppend = new List<string>();
         /// <summary>
         /// Stays "UNKNOWN" until assigned elsewhere.
         /// </summary>
@@ -212,6 +214,7 @@ namespace ZalmeMex.Monitoring
             Webserver = new ZalmeMex.WebSrv.WebServer(this);
             NetworkConfig = new ZalmeMex.OperatingSystem.NetworkConfig(this);
             WaitTicks = new WaitTicks();
+            CompasStoredStates = new CompasStoredStates(this);
             ElementDataRecords = new List<ElementDataRecord>();
 
           

@@ -5,8 +5,7 @@ using System.Text;
 using System.Xml;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
-using ZalmeMex.Strings;
-using ZalmeMex.Version;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.WebSrv.Content;
 
 namespace ZalmeMex.Monitoring

@@ -14,7 +14,7 @@ namespace ZalmeMex.CanOpen.Nodes
     /// CANopen node for the main controller unit. InitOd creates the object dictionary entries;
     /// some exist only for particular software or license options and are null otherwise.
     /// </summary>
-    public class NodeMcu : CanOpenNode
+    public partial class NodeMcu : CanOpenNode
     {
         /// <summary>
         /// Values the MCU gives in its DC mode entries (the numbering of SomeEnum.DCMode: Psu,

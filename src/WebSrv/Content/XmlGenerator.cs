@@ -176,7 +176,7 @@ namespace ZalmeMex.WebSrv.Content
             return ms;
         }
 
-        private string ReplaceWithXmlEscapeCharacters(string inputString)
+        internal static string ReplaceWithXmlEscapeCharacters(string inputString)
         {
             var outputString = inputString;
 
