@@ -1,0 +1,208 @@
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Text;
+using System.Xml;
+using Xunit;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// The jobs of the web server, each asked of the running program on 127.0.0.1 as a browser or
+    /// curl would (Basic login, realm "Compas").
+    /// </summary>
+    [Collection("Program")]
+    public class WebServerTests : IClassFixture<WebServerFixture>
+    {
+        private readonly WebServerFixture _web;
+
+        public WebServerTests(WebServerFixture web)
+        {
+            _web = web;
+        }
+
+        [Fact]
+        public void RootRedirectsToIndex()
+        {
+            var answer = _web.Get("/");
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.Contains("url=./index.html", answer.Text);
+        }
+
+        [Theory]
+        [InlineData("/index.html", "lefttree")]
+        [InlineData("/head.html", "header1")]
+        [InlineData("/content.html", "</html>")]
+        [InlineData("/config.html?path=/site/1", "</html>")]
+        [InlineData("/summary.html", "Site Summary")]
+        [InlineData("/advanced.html", "</html>")]
+        [InlineData("/rename.html", "header1")]
+        [InlineData("/manual.html", "header1")]
+        [InlineData("/logout.html", "Back to main page")]
+        public void HtmlPageAnswers(string page, string part)
+        {
+            var answer = _web.Get(page);
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.StartsWith("text/html", answer.ContentType);
+            Assert.Contains(part, answer.Text);
+        }
+
+        [Theory]
+        [InlineData("/site.xml")]
+        [InlineData("/site.xml?level=1&alarm=false&event=false")]
+        [InlineData("/dc_system.xml")]
+        [InlineData("/alarm.xml")]
+        [InlineData("/event.xml")]
+        [InlineData("/data.xml")]
+        [InlineData("/data_record.xml?hour=true")]
+        [InlineData("/config.xml")]
+        [InlineData("/control.xml")]
+        public void EtsiXmlFileIsXml(string file)
+        {
+            var answer = _web.Get(file);
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.StartsWith("text/xml", answer.ContentType);
+            new XmlDocument().Load(new MemoryStream(answer.Bytes));
+        }
+
+        [Fact]
+        public void EtsiXmlZipAndXlsForms()
+        {
+            var zip = _web.Get("/site.xml.zip");
+            Assert.Equal(HttpStatusCode.OK, zip.Status);
+            Assert.Equal("gzip", zip.ContentEncoding);
+            var xls = _web.Get("/site.xml.xls");
+            Assert.Equal(HttpStatusCode.OK, xls.Status);
+            Assert.StartsWith("application/vnd.ms-excel", xls.ContentType);
+        }
+
+        [Theory]
+        [InlineData("/threads.txt")]
+        [InlineData("/exceptions.txt")]
+        [InlineData("/debug_can.txt")]
+        [InlineData("/files.txt")]
+        [InlineData("/devices.txt")]
+        [InlineData("/entries.txt")]
+        public void DebugTextPageAnswers(string file)
+        {
+            var answer = _web.Get(file);
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.StartsWith("text/plain", answer.ContentType);
+        }
+
+        [Fact]
+        public void GetTxtReadsOneValueAndRefusesAWrongPath()
+        {
+            var status = _web.Get("/get.txt?path=site/status");
+            Assert.Equal(HttpStatusCode.OK, status.Status);
+            Assert.NotEqual("", status.Text);
+            Assert.Equal(HttpStatusCode.BadRequest, _web.Get("/get.txt?path=site/nothing_here").Status);
+        }
+
+        [Fact]
+        public void WrongPasswordGets401()
+        {
+            var answer = _web.Send(_web.Request("/index.html", password: "wrong"));
+            Assert.Equal(HttpStatusCode.Unauthorized, answer.Status);
+            var none = _web.Send(_web.Request("/index.html", user: null));
+            Assert.Equal(HttpStatusCode.Unauthorized, none.Status);
+        }
+
+        [Fact]
+        public void SoapHelloWorldAnswers()
+        {
+            var get = _web.Get("/MonitoringWs.asmx/HelloWorld?");
+            Assert.Contains("Hello World !", get.Text);
+
+            var request = _web.Request("/MonitoringWs.asmx", "POST");
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"http://tempuri.org/HelloWorld\"";
+            var post = _web.Send(request, Encoding.UTF8.GetBytes(
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+                "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<HelloWorld xmlns=\"http://tempuri.org/\" /></soap:Body></soap:Envelope>"));
+            Assert.Equal(HttpStatusCode.OK, post.Status);
+            Assert.Contains("<HelloWorldResult>Hello World !</HelloWorldResult>", post.Text);
+
+            var wsdl = _web.Get("/MonitoringWs.asmx?wsdl");
+            Assert.Contains("<wsdl:operation name=\"HelloWorld\">", wsdl.Text);
+        }
+
+        [Fact]
+        public void MibDownloads()
+        {
+            var answer = _web.Get("/Compas.mib");
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.Contains("DEFINITIONS", answer.Text);
+        }
+
+        [Fact]
+        public void TranslationCsvAnswers()
+        {
+            var answer = _web.Get("/translation.csv");
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.StartsWith("#LANGUAGE;", answer.Text);
+        }
+        [Fact]
+        public void SetValueCgiWritesAndRefusesAnUnknownPath()
+        {
+            Assert.Equal("NOT FOUND", _web.Post("/SetValue.cgi", "path=site/nothing_here&value=1").Text);
+            // The first configuration of the site, written back with its own value.
+            var config = new XmlDocument();
+            config.Load(new MemoryStream(_web.Get("/config.xml?level=1").Bytes));
+            var element = (XmlElement)config.SelectSingleNode("//config");
+            string path = "site/config_table/config/" + element.GetAttribute("id");
+            string value = _web.Get("/get.txt?path=" + path + "/value").Text;
+            // A setting written answers OK (a command, COMMAND_EXECUTED).
+            Assert.Equal("OK", _web.Post("/SetValue.cgi", "path=" + path + "/value\r\nvalue=" + value).Text);
+        }
+
+        [Fact]
+        public void SetValueAndRefreshCgiSendsBackToTheReferer()
+        {
+            var request = _web.Request("/SetValueAndRefresh.cgi", "POST");
+            request.Referer = "http://127.0.0.1:" + _web.Port + "/content.html";
+            var answer = _web.Send(request, Encoding.UTF8.GetBytes("path=site/nothing_here\r\nvalue=1"));
+            Assert.Contains("url=http://127.0.0.1:" + _web.Port + "/content.html", answer.Text);
+        }
+
+        [Fact]
+        public void ProcessXmlCgiLoadsAConfigurationAndRefusesBadXml()
+        {
+            Assert.Equal("invalid xml", _web.Post("/ProcessXML.cgi", "<not xml").Text);
+            string configuration = _web.Get("/configuration.xml").Text;
+            Assert.Equal("success", _web.Post("/ProcessXML.cgi", configuration, "text/xml").Text);
+        }
+
+        [Fact]
+        public void UploadedFileDownloadsFromFiles()
+        {
+            const string boundary = "----compasweb";
+            string name = "upload" + System.Guid.NewGuid().ToString("N") + ".txt";
+            string body = "--" + boundary + "\r\n" +
+                          "Content-Disposition: form-data; name=\"datafile\"; filename=\"" + name + "\"\r\n" +
+                          "Content-Type: text/plain\r\n\r\n" +
+                          "line one\r\nline two" +
+                          "\r\n--" + boundary + "--\r\n";
+            var answer = _web.Post("/upload.cgi", body, "multipart/form-data; boundary=" + boundary);
+            Assert.Equal("COMMAND_EXECUTED", answer.Text);
+            Assert.Equal("line one\r\nline two", _web.Get("/files/user/upload/" + name).Text);
+        }
+
+        [Fact]
+        public void UploadNeedsTheAdmin()
+        {
+            var request = _web.Request("/upload.cgi", "POST", "user1");
+            request.ContentType = "multipart/form-data; boundary=x";
+            Assert.Equal("ACCESS_DENIED", _web.Send(request, Encoding.UTF8.GetBytes("--x\r\n\r\n--x--\r\n")).Text);
+        }
+
+        [Fact]
+        public void CustomFolderAnswers()
+        {
+            var answer = _web.Get("/custom/upload.html");
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.Contains("multipart/form-data", answer.Text);
+        }
+    }
+}
