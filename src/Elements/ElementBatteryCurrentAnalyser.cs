@@ -16,13 +16,13 @@ namespace ZalmeMex.Elements
         public float[] LastMinutesVbus; // to be replaced by point on the curve
         public float[] LastMinutesTemp; // to be replaced by point on the curve
 
-        private readonly DateTime _startTime;
-        private readonly int _totalMinutes;
+        private DateTime _startTime;
+        private int _totalMinutes;
 
         // Options as object attributes, to support etial changes.
-        private readonly float _batCapacity = 0;
-        private readonly float _nInCn = 0;
-        private readonly float _peukert = 1.2f;
+        private float _batCapacity = 0;
+        private float _nInCn = 0;
+        private float _peukert = 1.2f;
 
 
         public float MinCurrentForChargedBattery = -2;
@@ -111,6 +111,49 @@ namespace ZalmeMex.Elements
             }
         }
 
+        // The record of the current that Refresh reads, and the share of the capacity that may be
+        // used (100 % until Refresh gives it; the autonomy ends at that depth).
+        private readonly ElementDataRecord _currentRecord;
+        private float _maxDepthOfDischarge = 100;
+
+        /// <summary>
+        /// An analyser of the current record alone, with the rated hours of the capacity (nInCn);
+        /// Refresh computes it again with the battery's settings of the time.
+        /// </summary>
+        public ElementBatteryCurrentAnalyser(ElementDataRecord currentRecord, float nInCn)
+        {
+            _currentRecord = currentRecord;
+            _nInCn = nInCn;
+        }
+
+        /// <summary>
+        /// Computes the discharged ampere-minutes and the remaining capacity again from the minutes
+        /// of the current record since startTime (all of them when it is on or before 1900), the
+        /// newest slot holding the ampere-minutes of the seconds not yet in a minute.
+        /// </summary>
+        public void Refresh(DateTime startTime, float batCapacity, float peukert, float maxDepthOfDischarge, float minuteEquivalentOfLastSeconds)
+        {
+            _startTime = startTime;
+            _batCapacity = batCapacity;
+            _peukert = peukert;
+            _maxDepthOfDischarge = maxDepthOfDischarge;
+
+            float[] loadAmpsDataPSTime = _currentRecord.GetArrayLastMinutes();
+            if (_startTime <= new DateTime(1900, 1, 1))
+                _totalMinutes = loadAmpsDataPSTime.Length;
+            else
+                _totalMinutes = Math.Min((int)(DateTime.Now - _startTime).TotalMinutes, loadAmpsDataPSTime.Length);
+            if (_totalMinutes < 0)
+                _totalMinutes = 0;
+
+            LastMinutesIbat = new float[_totalMinutes + 1];
+            for (int i = 1; i <= _totalMinutes; i++)
+                LastMinutesIbat[_totalMinutes - i] = loadAmpsDataPSTime[loadAmpsDataPSTime.Length - i];
+            LastMinutesIbat[_totalMinutes] = minuteEquivalentOfLastSeconds;
+
+            this.UpdateVars();
+        }
+
         public string GetSummary()
         {
             string retval = string.Format("Battery: Remaining Capacity: {0}% - DischargedCap:  {1}Am", RemainingCapacity, DischargedAminutes);
@@ -191,7 +234,7 @@ namespace ZalmeMex.Elements
 
             // Scales the Peukert capacity by the remaining percentage and divides by the load to
             // get hours. A negative or zero load gives a negative or infinite result.
-            float retval = ((((capacity*RemainingCapacity)/100)/loadCurrent));
+            float retval = ((((capacity*(RemainingCapacity - (100 - _maxDepthOfDischarge)))/100)/loadCurrent));
 
             return retval*60.0f;
         }

@@ -68,7 +68,7 @@ namespace ZalmeMex.Elements
         /// Given by the owner that keeps the value itself, to set it again from its saved text.
         /// Nothing of this version saves the state of a data, so it is never called.
         /// </summary>
-        public Action<string> FctInitState;
+        public ElementConfig.MySetDelegate FctInitState;
 
         /// <summary>
         /// How the value is given as a Modbus register.

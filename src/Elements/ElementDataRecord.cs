@@ -399,6 +399,7 @@ namespace ZalmeMex.Elements
                     // Enqueue and trim in one call, so the queue never holds more than
                     // _sizeLastSeconds values.
                     LastSeconds.EnqueueAndReduceTo(f, _sizeLastSeconds);
+                    _secondsSinceLastShift++;
                 }
             }
             catch
@@ -422,6 +423,23 @@ namespace ZalmeMex.Elements
             // most recent seconds.
             DateAvMinMax theDateAvMinMax = LastSeconds.GetDateMinMaxAv(lastMinuteDateTime, 60);           
             LastMinutes.EnqueueAndReduceTo(theDateAvMinMax, _sizeLastMinutes);
+            _secondsSinceLastShift = 0;
+        }
+
+        // Seconds stored since the last minute was recorded.
+        private int _secondsSinceLastShift;
+
+        /// <summary>
+        /// The seconds stored since the last minute was recorded, summed and divided by 60: their
+        /// share of a minute (for a current, the ampere-minutes not yet in LastMinutes).
+        /// </summary>
+        public float GetMinuteEquivalentOfLastSecondsSincLastShift()
+        {
+            float[] seconds = GetArrayLastSeconds();
+            float sum = 0;
+            for (int i = Math.Max(0, seconds.Length - _secondsSinceLastShift); i < seconds.Length; i++)
+                sum += seconds[i];
+            return sum / 60;
         }
 
         // simulation of an enery meter : day or evening records

@@ -13,7 +13,7 @@ namespace ZalmeMex.Elements {
     /// This class has several useful static methods like <see cref="SomeEnum.StatusToString(SomeEnum.Status)"/>.
     /// This is a base class.
     /// </remarks>
-    public static class SomeEnum {
+    public static partial class SomeEnum {
         /// <summary>
         /// Alarm status.
         /// </summary>
@@ -70,6 +70,11 @@ namespace ZalmeMex.Elements {
             Major = 3,
             Critical = 4,
             /// <summary>
+            /// An auxiliary alarm (Mains Low, Mains High of the DC system): shown with its own text
+            /// but below None in the ranking, so it never raises the highest severity.
+            /// </summary>
+            Auxiliary = -2,
+            /// <summary>
             /// Older name of None: no alarm.
             /// </summary>
             Normal = None
@@ -121,6 +126,12 @@ namespace ZalmeMex.Elements {
             NbOfItem,
             plc,
             /// <summary>
+            /// A date and time: as year, month, day, hour, minute, second (dateYMDHMS), or as a
+            /// Unix time (DateTimeUnixGrid).
+            /// </summary>
+            dateYMDHMS,
+            DateTimeUnixGrid,
+            /// <summary>
             /// Other names of units listed above, read by older code.
             /// </summary>
             V = Volt,
@@ -133,6 +144,7 @@ namespace ZalmeMex.Elements {
             DegC = DegreeCelcius,
             Temperature = DegreeCelcius,
             percent = Percent,
+            mVpDeg = mVbyDegreeC,
             /// <summary>
             /// A state shown as its text (opened or closed), without a unit.
             /// </summary>
@@ -226,6 +238,14 @@ namespace ZalmeMex.Elements {
         public enum BatteryTestType {
             Capacity,
             Time
+        }
+        /// <summary>
+        /// The NiMH battery mode the MCU reports (its object 0x2000/0x13): idle, charge or discharge.
+        /// </summary>
+        public enum NiMHBatMode {
+            Idle,
+            Charge,
+            Discharge
         }
         /// <summary>
         /// Set Value code.
@@ -476,6 +496,8 @@ namespace ZalmeMex.Elements {
                     return "warning";
                 case SeverityType.Disabled:
                     return "disabled";
+                case SeverityType.Auxiliary:
+                    return "auxiliary";
                 default:
                     return "none";
             }
@@ -503,6 +525,9 @@ namespace ZalmeMex.Elements {
             }
             if (value == "critical") {
                 return SeverityType.Critical;
+            }
+            if (value == "auxiliary") {
+                return SeverityType.Auxiliary;
             }
             // Unrecognised text maps to None instead of throwing; a null argument throws in
             // ToLower before reaching this point.

@@ -7,6 +7,16 @@ namespace ZalmeMex.Elements
 {
     static internal class SomeFunctions
     {
+        /// <summary>
+        /// The result of applying a setting (BatteryPredefinedConfigurations.ApplyNewConfig): OK, or
+        /// Error when it was not applied.
+        /// </summary>
+        public enum ReturnCode
+        {
+            OK,
+            Error
+        }
+
         static public string TrueFalseRange(Boolean def)
         {
             return "True/False (" + def.ToString(CompasStaticVars.TheCultureInfo) + ")";

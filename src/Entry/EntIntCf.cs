@@ -1,6 +1,7 @@
 using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry
@@ -10,6 +11,7 @@ namespace ZalmeMex.Entry
     /// </summary>
     public class EntIntCf : EntInt,
                             IEntryW,
+                            IEntryK,
                             IMinMax,
                             IEntryConvertible<Int32>,
                             IEntryEnum<Int32>
@@ -22,6 +24,24 @@ namespace ZalmeMex.Entry
             Value = value;
             Min = min;
             Max = max;
+        }
+
+        public IStrPtr Key { get; set; }
+
+        /// <summary>
+        /// A setting of a device: keyed by its uid, it takes the place of an entry of the same key
+        /// in the entries of the device.
+        /// </summary>
+        public EntIntCf(IDevice dev, string uid, int value, int min, int max)
+            : this(value, min, max)
+        {
+            Key = InternalStr.New(uid);
+            if (dev != null)
+            {
+                if (dev.Entries.Contains(Key))
+                    dev.Entries.Remove(Key);
+                dev.Entries.Add(this);
+            }
         }
 
         public object MinObj => Min;
