@@ -145,6 +145,7 @@ namespace ZalmeMex.Elements {
             Temperature = DegreeCelcius,
             percent = Percent,
             mVpDeg = mVbyDegreeC,
+            days = day,
             /// <summary>
             /// A state shown as its text (opened or closed), without a unit.
             /// </summary>
