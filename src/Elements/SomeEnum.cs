@@ -13,7 +13,7 @@ namespace ZalmeMex.Elements {
     /// This class has several useful static methods like <see cref="SomeEnum.StatusToString(SomeEnum.Status)"/>.
     /// This is a base class.
     /// </remarks>
-    public static partial class SomeEnum {
+    public static class SomeEnum {
         /// <summary>
         /// Alarm status.
         /// </summary>
@@ -70,14 +70,14 @@ namespace ZalmeMex.Elements {
             Major = 3,
             Critical = 4,
             /// <summary>
-            /// An auxiliary alarm (Mains Low, Mains High of the DC system): shown with its own text
-            /// but below None in the ranking, so it never raises the highest severity.
-            /// </summary>
-            Auxiliary = -2,
-            /// <summary>
             /// Older name of None: no alarm.
             /// </summary>
-            Normal = None
+            Normal = None,
+            /// <summary>
+            /// Older name of Warning: the running DC system's mains low/high alarms, which the other
+            /// DC system proxies (ProxyDcSystemCordex, ProxyDcSystemRect) raise as Warning.
+            /// </summary>
+            Auxiliary = Warning
         }
 
         /// <summary>
@@ -126,8 +126,8 @@ namespace ZalmeMex.Elements {
             NbOfItem,
             plc,
             /// <summary>
-            /// A date and time: as year, month, day, hour, minute, second (dateYMDHMS), or as a
-            /// Unix time (DateTimeUnixGrid).
+            /// A date and time shown as its text, without a unit: year, month, day, hour, minute,
+            /// second, or a Unix time stamp.
             /// </summary>
             dateYMDHMS,
             DateTimeUnixGrid,
@@ -241,12 +241,28 @@ namespace ZalmeMex.Elements {
             Time
         }
         /// <summary>
-        /// The NiMH battery mode the MCU reports (its object 0x2000/0x13): idle, charge or discharge.
+        /// Text of a battery test type, the one its setting takes back (ProxyDcSystemCar).
+        /// </summary>
+        public static Features.Strings.StrPtr BatteryTestTypeToStrPtr(BatteryTestType value) {
+            return value == BatteryTestType.Time ? ZalmeMex.Strings.CStr.DcSyst.BatteryTestTypeTime : ZalmeMex.Strings.CStr.DcSyst.BatteryTestTypeCapacity;
+        }
+        /// <summary>
+        /// Text of a battery type, the one its setting takes back (ProxyDcSystemCar).
+        /// </summary>
+        public static Features.Strings.StrPtr BatteryTypeToStrPtr(Models.DcSystemModel.BatteryType value) {
+            return value == Models.DcSystemModel.BatteryType.NiMh ? ZalmeMex.Strings.CStr.DcSyst.NiMH : ZalmeMex.Strings.CStr.DcSyst.LeadAcid;
+        }
+        /// <summary>
+        /// Battery mode the NiMH MCU reports (object 0x2000/0x13, NodeMcu.NiMhOD.OdBatMode). The
+        /// modes and their names stand nowhere in the tree: the value is kept as the MCU gives it.
         /// </summary>
         public enum NiMHBatMode {
-            Idle,
-            Charge,
-            Discharge
+        }
+        /// <summary>
+        /// Text of a NiMH battery mode: its name where the enum has one, else the number the MCU gave.
+        /// </summary>
+        public static Features.Strings.StrPtr NiMHBatModeToString(NiMHBatMode value) {
+            return Features.Strings.StrPtr.New(value.ToString());
         }
         /// <summary>
         /// Set Value code.
@@ -497,8 +513,6 @@ namespace ZalmeMex.Elements {
                     return "warning";
                 case SeverityType.Disabled:
                     return "disabled";
-                case SeverityType.Auxiliary:
-                    return "auxiliary";
                 default:
                     return "none";
             }
@@ -526,9 +540,6 @@ namespace ZalmeMex.Elements {
             }
             if (value == "critical") {
                 return SeverityType.Critical;
-            }
-            if (value == "auxiliary") {
-                return SeverityType.Auxiliary;
             }
             // Unrecognised text maps to None instead of throwing; a null argument throws in
             // ToLower before reaching this point.
