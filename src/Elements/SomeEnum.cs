@@ -144,6 +144,8 @@ namespace ZalmeMex.Elements {
             DegC = DegreeCelcius,
             Temperature = DegreeCelcius,
             percent = Percent,
+            mVpDeg = mVbyDegreeC,
+            days = day,
             /// <summary>
             /// A state shown as its text (opened or closed), without a unit.
             /// </summary>
