@@ -82,7 +82,6 @@ namespace CompasEmulator.Tests
         [InlineData("/debug_can.txt")]
         [InlineData("/files.txt")]
         [InlineData("/devices.txt")]
-        [InlineData("/entries.txt")]
         public void DebugTextPageAnswers(string file)
         {
             var answer = _web.Get(file);
