@@ -61,7 +61,7 @@ namespace CompasEmulator.Tests
                 if (!exited) p.Kill();
                 lock (output) output.AppendLine(exited ? "EXITED" : "KILLED");
             }
-            Directory.Delete(work, true);
+            try { Directory.Delete(work, true); } catch (IOException) { } // files the stopping program still writes
             return output.ToString();
         }
 
