@@ -21,6 +21,7 @@ namespace CompasEmulator.Tests
         public readonly string Password;
         public readonly string WorkingFolder;
         private readonly Process _process;
+        private volatile bool _started;
 
         public WebServerFixture()
         {
@@ -41,7 +42,8 @@ namespace CompasEmulator.Tests
                     RedirectStandardError = true,
                 }
             };
-            _process.OutputDataReceived += (s, e) => { };
+            // Started once it has printed its last line of start-up (StartApplication has returned).
+            _process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("Press Enter To Stop Application")) _started = true; };
             _process.ErrorDataReceived += (s, e) => { };
             _process.Start();
             _process.BeginOutputReadLine();
@@ -55,7 +57,9 @@ namespace CompasEmulator.Tests
                     using (var client = new TcpClient())
                     {
                         client.Connect(IPAddress.Loopback, Port);
-                        break;
+                        if (_started) break;
+                        if (DateTime.UtcNow > limit) throw new InvalidOperationException("The program did not finish its start");
+                        Thread.Sleep(200);
                     }
                 }
                 catch (SocketException)
