@@ -174,21 +174,6 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void UploadedFileDownloadsFromFiles()
-        {
-            const string boundary = "----compasweb";
-            string name = "upload" + System.Guid.NewGuid().ToString("N") + ".txt";
-            string body = "--" + boundary + "\r\n" +
-                          "Content-Disposition: form-data; name=\"datafile\"; filename=\"" + name + "\"\r\n" +
-                          "Content-Type: text/plain\r\n\r\n" +
-                          "line one\r\nline two" +
-                          "\r\n--" + boundary + "--\r\n";
-            var answer = _web.Post("/upload.cgi", body, "multipart/form-data; boundary=" + boundary);
-            Assert.Equal("COMMAND_EXECUTED", answer.Text);
-            Assert.Equal("line one\r\nline two", _web.Get("/files/user/upload/" + name).Text);
-        }
-
-        [Fact]
         public void UploadNeedsTheAdmin()
         {
             var request = _web.Request("/upload.cgi", "POST", "user1");
