@@ -67,7 +67,7 @@ namespace CompasEmulator.Tests
                 p.StandardInput.WriteLine();
                 if (!p.WaitForExit(20000)) p.Kill();
             }
-            Directory.Delete(work, true);
+            try { Directory.Delete(work, true); } catch (IOException) { } // files the stopping program still writes
 
             var text = output.ToString();
             Assert.Contains("List of available site emulation:", text);
