@@ -201,13 +201,14 @@ namespace ZalmeMex.Monitoring
 					_compasMonitoringGlobals.Debug.AddToListExceptions("Modbus Slave - Exception in stopping tcpListener");
 				}
 				// The loop restarts only while KeepRunningModbusSlave is still true, so shutdown
-				// ends it by clearing that flag. Each restart calls this method again on the same
-				// thread, building a fresh listener and slave, and each failure adds one level of
-				// nesting.
+				// ends it by clearing that flag. Each restart, 5 s after the failure, calls this
+				// method again on the same thread, building a fresh listener and slave, and each
+				// failure adds one level of nesting.
 				if (KeepRunningModbusSlave)
 				{
 					_compasMonitoringGlobals.Debug.AddToListExceptions("Modbus Slave - Restarting Thread/tcplister");
 					_compasMonitoringGlobals.Debug.AddToListExceptions(ex);
+					System.Threading.Thread.Sleep(5000);
 					ModbusLoopSlave();
 				}
 			}
