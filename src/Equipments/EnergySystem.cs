@@ -29,6 +29,7 @@ namespace ZalmeMex.Equipments
             DicoConverterSystems = new Dictionary<uint, DCSystemConverter>();
             DicoInverterSystems = new Dictionary<uint, InverterSystem>();
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
+            new ZalmeMex.EquipmentProxy.ProxyEquipment(this);
         }
 
         public static EnergySystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)

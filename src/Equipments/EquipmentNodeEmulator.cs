@@ -13,6 +13,7 @@ namespace ZalmeMex.Equipments
         public EquipmentNodeEmulator(Site site, uint anID, uint equUid)
             : base(site, EquStdInfo.InfoNodeEmulator, anID, equUid)
         {
+            new ZalmeMex.EquipmentProxy.ProxyNodeEmulator(this);
         }
 
 

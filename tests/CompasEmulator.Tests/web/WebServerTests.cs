@@ -39,6 +39,8 @@ namespace CompasEmulator.Tests
         [InlineData("/rename.html", "header1")]
         [InlineData("/manual.html", "header1")]
         [InlineData("/logout.html", "Back to main page")]
+        [InlineData("/treeview.html", "/site/1/emulator/1")]
+        [InlineData("/leftmenu.html", "/site/1/energy_system/1")]
         public void HtmlPageAnswers(string page, string part)
         {
             var answer = _web.Get(page);
