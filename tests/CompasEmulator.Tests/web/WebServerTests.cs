@@ -138,6 +138,23 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void DataRecordCsvAnswersAgain()
+        {
+            // Without a path it shows DC system 1, which the emulated CAN nodes bring in soon
+            // after the start.
+            for (int i = 0; i < 60 && !_web.Get("/site.xml?level=2&alarm=false&event=false").Text.Contains("<dc_system id=\"1\""); i++)
+            {
+                System.Threading.Thread.Sleep(500);
+            }
+            for (int i = 0; i < 2; i++)
+            {
+                var answer = _web.Get("/data_record.csv?period=minute");
+                Assert.Equal(HttpStatusCode.OK, answer.Status);
+                Assert.NotEqual("", answer.Text);
+            }
+        }
+
+        [Fact]
         public void TranslationCsvAnswers()
         {
             var answer = _web.Get("/translation.csv");
