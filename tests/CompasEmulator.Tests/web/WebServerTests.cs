@@ -39,6 +39,8 @@ namespace CompasEmulator.Tests
         [InlineData("/rename.html", "header1")]
         [InlineData("/manual.html", "header1")]
         [InlineData("/logout.html", "Back to main page")]
+        [InlineData("/treeview.html", "/site/1/emulator/1")]
+        [InlineData("/leftmenu.html", "/site/1/energy_system/1")]
         public void HtmlPageAnswers(string page, string part)
         {
             var answer = _web.Get(page);
@@ -133,6 +135,23 @@ namespace CompasEmulator.Tests
             var answer = _web.Get("/Compas.mib");
             Assert.Equal(HttpStatusCode.OK, answer.Status);
             Assert.Contains("DEFINITIONS", answer.Text);
+        }
+
+        [Fact]
+        public void DataRecordCsvAnswersAgain()
+        {
+            // Without a path it shows DC system 1, which the emulated CAN nodes bring in soon
+            // after the start.
+            for (int i = 0; i < 60 && !_web.Get("/site.xml?level=2&alarm=false&event=false").Text.Contains("<dc_system id=\"1\""); i++)
+            {
+                System.Threading.Thread.Sleep(500);
+            }
+            for (int i = 0; i < 2; i++)
+            {
+                var answer = _web.Get("/data_record.csv?period=minute");
+                Assert.Equal(HttpStatusCode.OK, answer.Status);
+                Assert.NotEqual("", answer.Text);
+            }
         }
 
         [Fact]
