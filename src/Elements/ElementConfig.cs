@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Xml;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
@@ -159,13 +159,11 @@ namespace ZalmeMex.Elements
 		public SomeEnum.LicOptions RequLic;
 
 		/// <summary>
-		/// The value as text; writing sets it from its text.
+		/// The value kept in the element itself, for the settings whose get/set delegates store their
+		/// value here (the PLC names and expressions of Equipment.3); not the delegates' value, which
+		/// they read and write through it.
 		/// </summary>
-		public object ValueReadWrite
-		{
-			get { return Get(); }
-			set { Set(Convert.ToString(value, CompasStaticVars.TheCultureInfo)); }
-		}
+		public object ValueReadWrite;
 
 		/// <summary>
 		/// The value a PLC expression reads: the text of the setting (the expression reads numbers

@@ -404,6 +404,7 @@ namespace ZalmeMex.Equipments
                 {
                     try
                     {
+                        RefreshVarsExpressionEval(ref evalD1);
                         return (string)evalD1.Evaluate().ToString();
                     }
                     catch (Exception eee)
@@ -419,6 +420,7 @@ namespace ZalmeMex.Equipments
                 {
                     try
                     {
+                        RefreshVarsExpressionEval(ref evalD1);
                         return evalD1.Evaluate();
                     }
                     catch (Exception eee)
@@ -523,6 +525,7 @@ namespace ZalmeMex.Equipments
         {
             // A non-bool result makes the cast throw, and the alarm then reads as off. The
             // expression is evaluated a second time only when the first result is false.
+            RefreshVarsExpressionEval(ref evalAl);
             if ((bool)evalAl.Evaluate() == true)
                 return true;
             else if ((bool)evalAl.Evaluate() == false)

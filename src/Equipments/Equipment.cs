@@ -50,8 +50,8 @@ namespace ZalmeMex.Equipments
         
         public int MyAlarmSeverityLevel;
         
-        protected bool[] AllowedReadUsers;
-        protected bool[] AllowedWriteUsers;
+        protected bool[] AllowedReadUsers = new bool[] { true, true, true, true, true }; // as the newer version starts them: every user reads,
+        protected bool[] AllowedWriteUsers = new bool[5]; // none writes until its number is set (521, 522)
         
         protected bool SeeParentForSecurity;
 

@@ -180,7 +180,7 @@ namespace ZalmeMex.Equipments
         {
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
                 return null;
-            XmlReader reader = XmlReader.Create(filePath, GetReaderSettings());
+            XmlReader reader = XmlReader.Create(File.OpenRead(filePath), GetReaderSettings());
             if (!reader.ReadToFollowing(EquStdInfo.InfoSite.TagName))
             {
                 reader.Close();
@@ -217,6 +217,7 @@ namespace ZalmeMex.Equipments
             settings.ConformanceLevel = ConformanceLevel.Fragment;
             settings.IgnoreWhitespace = true;
             settings.IgnoreComments = true;
+            settings.CloseInput = true; // the reader closes the file it was given
             return settings;
         }
 

@@ -201,7 +201,7 @@ namespace ZalmeMex.Inventory
 					xSettings.ConformanceLevel = ConformanceLevel.Fragment;
 					xSettings.IgnoreWhitespace = true;
 					xSettings.IgnoreComments = true;
-					XmlReader tableReader = XmlReader.Create(file, xSettings);
+					XmlReader tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
 
 					// Premier passage, on lit DeviceInfoEquipment
           while (tableReader.ReadToFollowing(DeviceInfoEquipment.Prefix))
@@ -224,7 +224,7 @@ namespace ZalmeMex.Inventory
 					}
 
 					//Deuxieme passage, on lit les DeviceInfoCanOpenNode
-					tableReader = XmlReader.Create(file, xSettings);
+					tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoCanOpenNode.Prefix))
 					{
             DeviceInfoCanOpenNode devCanOpenNode = new DeviceInfoCanOpenNode();
@@ -239,7 +239,7 @@ namespace ZalmeMex.Inventory
 					}
 
 					//Troisieme passage, on lit les DeviceInfoSNMP
-					tableReader = XmlReader.Create(file, xSettings);
+					tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoSNMP.Prefix))
 					{
             DeviceInfoSNMP devSnmp = new DeviceInfoSNMP();
@@ -259,7 +259,7 @@ namespace ZalmeMex.Inventory
 
 					// Dernier passage, on lit DeviceInfoPart
 					var partFactory = new PartFactory(CompasMonitoringGlobals, CompasMonitoringGlobals.Parts);
-			    tableReader = XmlReader.Create(file, xSettings);
+			    tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoPart.Prefix))
           {
             var devPart = new DeviceInfoPart();

@@ -260,7 +260,8 @@ namespace ZalmeMex.Monitoring
                     settings.ConformanceLevel = System.Xml.ConformanceLevel.Fragment;
                     settings.IgnoreWhitespace = true;
                     settings.IgnoreComments = true;
-                    xreader = XmlReader.Create(filepath, settings);
+                    settings.CloseInput = true; // the reader closes the file it was given
+                    xreader = XmlReader.Create(System.IO.File.OpenRead(filepath), settings);
 
                     // A leading slash is dropped, so "/evnt/alarms" and "evnt/alarms" both split
                     // into ["evnt", "alarms"].

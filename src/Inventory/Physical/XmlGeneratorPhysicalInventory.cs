@@ -42,7 +42,7 @@ namespace ZalmeMex.Inventory.Physical
 				wsTg.ConformanceLevel = ConformanceLevel.Fragment;
 				wsTg.IgnoreWhitespace = true;
 				wsTg.IgnoreComments = true;
-				XmlReader wfr = XmlReader.Create(wFilePath, wsTg);
+				XmlReader wfr = XmlReader.Create(System.IO.File.OpenRead(wFilePath), wsTg);
 				while (wfr.ReadToFollowing(ChassisInformation.Prefix))
 				{
 					ChassisInformation wsi = LoadSpecificInfoFromXMLNode(wfr);

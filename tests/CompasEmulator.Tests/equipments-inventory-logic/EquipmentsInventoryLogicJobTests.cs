@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Monitoring;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// The jobs of the equipment tree, the inventory and the site logic, through the program's own classes joined as
+    /// CompasMonitoring.StartApplication joins them (CompasGlobals, EquipmentConfig.LoadAllFilesAtStartup, then
+    /// DeviceInventory.LoadInventory), on a flash folder of the test's own.
+    /// </summary>
+    [Collection("CompasStaticVars")]
+    public class EquipmentsInventoryLogicJobTests : IDisposable
+    {
+        private readonly string _folder;
+        private readonly string _savedFlash;
+
+        public EquipmentsInventoryLogicJobTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "eil-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+            _savedFlash = CompasStaticVars.FlashPath;
+            // The program writes FlashPath + "\User\..." : under Linux, files of the test folder.
+            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
+        }
+
+        public void Dispose()
+        {
+            CompasStaticVars.FlashPath = _savedFlash;
+            try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>The start chain's steps for the files and the tree (CompasMonitoring.StartApplication).</summary>
+        private static CompasGlobals Start()
+        {
+            var globals = new CompasGlobals(new List<ICanDriverPhy>());
+            EquipmentConfig.LoadAllFilesAtStartup(globals);
+            globals.Devices.LoadInventory();
+            return globals;
+        }
+
+        // Job: the inventory loads and saves devices.xml; the default tree is made when there is none.
+        [Fact]
+        public void DefaultTreeIsMadeThenSavedInDevicesXmlAndReloadedWithItsDcSystem()
+        {
+            var first = Start();
+            Assert.NotNull(first.Site);
+            Assert.NotNull(first.Site.EnergySystem1);
+            Assert.Same(first.Site, first.Site.EnergySystem1.ParentEquipment);
+            var dc = DcSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0);
+            uint dcIndex = dc.Info.Index;
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var second = Start();
+            Assert.True(second.Site.EnergySystem1.DicoDCSystems.ContainsKey(1));
+            Assert.Equal(dcIndex, second.Site.EnergySystem1.DicoDCSystems[1].Info.Index);
+            Assert.False(second.Site.EnergySystem1.DicoDCSystems[1].Present); // absent until its device is seen again
+        }
+
+        // Job: configuration.xml and the events are saved and load at start.
+        [Fact]
+        public void ConfigurationAndEventsAreSavedAndLoadAtStart()
+        {
+            var first = Start();
+            Assert.Equal(SomeEnum.SetValueCode.Ok, first.Site.TableConfig[601].Set("250"));
+            first.Site.AddEvent(new ElementEvent(first.Site.GetUniqueEventId(), "Door opened", SomeEnum.SeverityType.Major));
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/21", "1", 0));
+            first.XMLGenerator.ForceEventsSaveAsync();
+            first.XMLGenerator.SaveFilesIfNecessary();
+
+            var second = Start();
+            Assert.Equal("250", second.Site.TableConfig[601].Get());
+            Assert.Contains(second.Site.TableEvent, e => e.Name == "Door opened" && e.TheEventSeverityType == SomeEnum.SeverityType.Major);
+        }
+
+        // Job: a user expression ("@(data351)*2", the PLC data of an equipment) computes a data.
+        [Fact]
+        public void PlcDataExpressionComputesFromAnotherDataAndFollowsIt()
+        {
+            var site = Start().Site;
+            site.AddStandardEquipmentPlcDataWithConfig(1);
+            site.AddStandardEquipmentPlcDataWithConfig(2);
+            Assert.Equal(SomeEnum.SetValueCode.Ok, site.TableConfig[1302].Set("21"));
+            Assert.Equal(SomeEnum.SetValueCode.Ok, site.TableConfig[1312].Set("@(data351)*2"));
+            Assert.Equal("@(data351)*2", site.TableConfig[1312].Get());
+            Assert.Equal(42.0, Convert.ToDouble(site.TableData[352].GetObject()), 6);
+
+            site.TableConfig[1302].Set("5");
+            Assert.Equal(10.0, Convert.ToDouble(site.TableData[352].GetObject()), 6);
+        }
+
+        // Job: threshold alarms turn into events (Equipment.11: set and clear, each an event).
+        [Fact]
+        public void ThresholdAlarmSetsAndClearsWithAnEventEach()
+        {
+            var site = Start().Site;
+            site.AddStandardEquipmentPlcDataWithConfig(1);
+            site.AddStandardEquipmentPlcAlarmWithConfig(1);
+            site.TableConfig[1302].Set("48");
+            site.TableConfig[1002].Set("@(data351) > 50");
+            site.TableAlarm[101].SeverityType = SomeEnum.SeverityType.Major;
+            int before = site.TableEvent.Count;
+
+            site.TableConfig[1302].Set("53");
+            // The set delay counts refresh passes (5 by default): set on the pass after it.
+            for (int pass = 0; pass <= site.TableAlarm[101].DelaySet; pass++)
+            {
+                Assert.False(site.TableAlarm[101].IsOn);
+                site.UpdateAlarmTableAndStatus();
+            }
+            Assert.True(site.TableAlarm[101].IsOn);
+            Assert.Equal(SomeEnum.SeverityType.Major, site.MyAlarmSeverityType);
+            Assert.Equal(before + 1, site.TableEvent.Count);
+
+            site.TableConfig[1302].Set("49");
+            for (int pass = 0; pass <= site.TableAlarm[101].DelayClear; pass++)
+            {
+                site.UpdateAlarmTableAndStatus();
+            }
+            Assert.False(site.TableAlarm[101].IsOn);
+            Assert.Equal(before + 2, site.TableEvent.Count);
+        }
+    }
+}
