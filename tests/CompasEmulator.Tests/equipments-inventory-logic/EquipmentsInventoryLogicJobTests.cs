@@ -126,5 +126,42 @@ namespace CompasEmulator.Tests
             Assert.False(site.TableAlarm[101].IsOn);
             Assert.Equal(before + 2, site.TableEvent.Count);
         }
+
+        // Job: records (a recorded data's minutes) export as CSV, are saved in data_records.xml and load at start.
+        [Fact]
+        public void RecordMinutesExportAsCsvAndReloadFromDataRecordsXml()
+        {
+            var first = Start();
+            float value = 0;
+            var busVoltage = BusVoltage(first.Site, () => value);
+            // Two minutes (CxcHpThreads.CheckProcessDataRecords shifts each second, then each minute).
+            for (int minute = 0; minute < 2; minute++)
+            {
+                for (int second = 0; second < 60; second++)
+                {
+                    value = 50 + second % 2 * 4; // 50, 54, 50 ... : average 52, min 50, max 54
+                    busVoltage.TheElementDataRecord.ShiftSeconds();
+                }
+                busVoltage.TheElementDataRecord.ShiftMinutes(DateTime.Now.AddMinutes(minute - 1));
+            }
+
+            string[] csv = first.Site.GetCSVFile("minute", "").ToString().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Contains("Test Bus Voltage", csv[0]);
+            Assert.EndsWith(";52.00", csv[csv.Length - 1]);
+            Assert.EndsWith(";54.00", first.Site.GetCSVFile("minute", "max").ToString().TrimEnd());
+            Assert.True(first.XMLGenerator.SaveRecords("", false));
+
+            var second2 = Start();
+            var reloaded = BusVoltage(second2.Site, () => 0f);
+            Assert.Equal(new[] { 52f, 52f }, reloaded.TheElementDataRecord.GetArrayLastMinutes());
+            Assert.Equal(new[] { 50f, 50f }, reloaded.TheElementDataRecord.GetArrayLastMinutesMin());
+        }
+
+        /// <summary>A recorded data, as the proxies make theirs (a float, recording on).</summary>
+        private static ElementData BusVoltage(Equipment equipment, Func<float> value)
+        {
+            return new ElementData(equipment, 40, "Test Bus Voltage", "DC", "", SomeEnum.Unit.None,
+                () => value().ToString(CompasStaticVars.TheCultureInfo), () => value(), true, "");
+        }
     }
 }

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.ExpressionEvaluation.STInterpreter;
+using ZalmeMex.Features.SiteMgr;
+using ZalmeMex.Features.SiteMgr.GenericCommands;
+using ZalmeMex.Lua;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// Jobs whose classes are in the build but that nothing of the running version starts (no caller, no screen,
+    /// no registry in the tree: see the README): each runs through its own classes.
+    /// </summary>
+    public class UnstartedJobTests
+    {
+        // Job: the Structured Text interpreter runs a program (its PRG block).
+        [Fact]
+        public void StructuredTextProgramIsParsedAndItsMainBlockRun()
+        {
+            const string program =
+                "FUNCTION_BLOCK PRG\n" +
+                "VAR_INPUT\n" +
+                "  x : UINT := 5;\n" +
+                "END_VAR\n" +
+                "VAR_OUTPUT\n" +
+                "  y : BOOL;\n" +
+                "END_VAR\n" +
+                "y := TRUE;\n" +
+                "END_FUNCTION_BLOCK\n";
+            var interpreter = new STInterpreter(null, program);
+            interpreter.Start();
+            Assert.True(interpreter.DicoParsedTextLines.ContainsKey(8));
+            Assert.Equal(4, interpreter.DicoParsedTextLines[8].Count); // y := TRUE ;
+        }
+
+        // Job: Lua scripts run (MoonSharp); a failing one counts an error.
+        [Fact]
+        public void LuaScriptRunsAndAFailingOneCountsAnError()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "eil-lua-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var fs = new System.IO.Abstractions.FileSystem();
+                // The script's name is folder + "\" + name (+ "_active" while enabled) + ".lua".
+                File.WriteAllText(dir + @"\good_active.lua", "n = (n or 0) + 1 print('run ' .. n)");
+                File.WriteAllText(dir + @"\bad_active.lua", "error('boom')");
+                var good = new CompasLuaScript(dir, "good", true, null, fs);
+                var bad = new CompasLuaScript(dir, "bad", true, null, fs);
+                good.Run();
+                bad.Run();
+                Assert.Contains("run 1", good.Output.ToString());
+                Assert.Equal(0, good.NumberOfErrors);
+                Assert.Equal(1, bad.NumberOfErrors);
+                Assert.True(bad.LastTimeFail());
+            }
+            finally
+            {
+                File.Delete(dir + @"\good_active.lua");
+                File.Delete(dir + @"\bad_active.lua");
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // Job: generic commands (Features/SiteMgr): a command line is split and the DELAY command runs.
+        [Fact]
+        public void GenericDelayCommandRunsWithinItsRangeAndRefusesOthers()
+        {
+            string command, arguments;
+            GenericCommand.SplitCommandAndArgs("DELAY 0.05", out command, out arguments);
+            var delay = new GcDelay();
+            Assert.True(delay.Match(command));
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, delay.Run(arguments, null));
+            Assert.Equal(SomeEnum.SetValueCode.BadArgument, delay.Run("61", null));
+            Assert.Equal(SomeEnum.SetValueCode.BadArgument, delay.Run("soon", null));
+        }
+    }
+}
