@@ -23,6 +23,8 @@ namespace ZalmeMex.Equipments
             DicoOfRectifiers = new Dictionary<uint, Rectifier>();
             DicoOfBattery = new Dictionary<uint, BatteryString>();
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
+            // The object dictionary entries its proxy publishes (they add themselves: ProxyDcSystemCar.InitVodDc).
+            ListVodDCSystem = new List<VodEntry>();
         }
 
         public Dictionary<uint, Rectifier> DicoOfRectifiers;

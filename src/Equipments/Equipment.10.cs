@@ -201,6 +201,9 @@ namespace ZalmeMex.Equipments
 
 		public void AddEvent(ElementEvent newevent)
 		{
+			// Id 0 means "unassigned" (37 callers pass 0, as the newer version takes it): the next free id.
+			if (newevent.Id == 0)
+				newevent.Id = GetUniqueEventId();
 			// A duplicate id is dropped before taking the lock, so an event already in the table
 			// is never queued or trapped twice.
 			if (TableEvent.Contains(newevent.Id))

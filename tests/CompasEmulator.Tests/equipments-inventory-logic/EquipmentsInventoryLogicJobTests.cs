@@ -6,6 +6,7 @@ using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
@@ -20,6 +21,7 @@ namespace CompasEmulator.Tests
     {
         private readonly string _folder;
         private readonly string _savedFlash;
+        private readonly CompasMode _savedMode;
 
         public EquipmentsInventoryLogicJobTests()
         {
@@ -28,11 +30,15 @@ namespace CompasEmulator.Tests
             _savedFlash = CompasStaticVars.FlashPath;
             // The program writes FlashPath + "\User\..." : under Linux, files of the test folder.
             CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
+            // As the emulator runs (the default tree then holds the node emulator too).
+            _savedMode = CompasStaticVars.CompasMode;
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
         }
 
         public void Dispose()
         {
             CompasStaticVars.FlashPath = _savedFlash;
+            CompasStaticVars.CompasMode = _savedMode;
             try { Directory.Delete(_folder, true); } catch (IOException) { }
         }
 
@@ -61,6 +67,7 @@ namespace CompasEmulator.Tests
             Assert.True(second.Site.EnergySystem1.DicoDCSystems.ContainsKey(1));
             Assert.Equal(dcIndex, second.Site.EnergySystem1.DicoDCSystems[1].Info.Index);
             Assert.False(second.Site.EnergySystem1.DicoDCSystems[1].Present); // absent until its device is seen again
+            Assert.NotEmpty(second.Site.EquNodeEmulator.TableControl); // the reloaded emulator, not a second one
         }
 
         // Job: configuration.xml and the events are saved and load at start.
