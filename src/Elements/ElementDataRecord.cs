@@ -956,9 +956,9 @@ namespace ZalmeMex.Elements
                 {
                     sb.Append(FastDateTimeToStringYYYYMMddTHHmm(ADateTimeArray[i]) + ";");
                 }
-                // With a single date the trailing ';' remains. On reload the empty token after it
-                // parses to 1900-01-01 00:00 and is added as an extra date.
-                if (ADateTimeArray.Length > 1) { sb.Remove(sb.Length - 1, 1); }
+                // The trailing ';' goes even after a single date: the loader reads every date
+                // token, and an empty one would come back as 1900-01-01 00:00.
+                if (ADateTimeArray.Length > 0) { sb.Remove(sb.Length - 1, 1); }
 
                 xmlwriter.WriteString(sb.ToString());
                 xmlwriter.WriteEndElement();
@@ -1009,7 +1009,7 @@ namespace ZalmeMex.Elements
                     
                     sb.Append(FastDateTimeToStringYYYYMMddTHH00(ADateTimeArray[i]) + ";");
                 }
-                if (ADateTimeArray.Length > 1) { sb.Remove(sb.Length - 1, 1); }
+                if (ADateTimeArray.Length > 0) { sb.Remove(sb.Length - 1, 1); }
                 xmlwriter.WriteString(sb.ToString());
                 xmlwriter.WriteEndElement();
                 
@@ -1060,7 +1060,7 @@ namespace ZalmeMex.Elements
                 {
                     sb.Append(FastDateTimeToStringYYYYMMdd(ADateTimeArray[i]) + ";");
                 }
-                if (ADateTimeArray.Length > 1) { sb.Remove(sb.Length - 1, 1); }
+                if (ADateTimeArray.Length > 0) { sb.Remove(sb.Length - 1, 1); }
                 xmlwriter.WriteString(sb.ToString());
                 // Flush only pushes buffered output to the underlying writer; the element is still
                 // open and is closed on the next line.

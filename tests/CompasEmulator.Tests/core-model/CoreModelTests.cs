@@ -95,5 +95,37 @@ namespace CompasEmulator.Tests
                 if (Directory.Exists(flash)) Directory.Delete(flash, true);
             }
         }
+
+        [Fact]
+        public void EachLanguageFileGivesItsOwnColumnAndAFileWithoutTheHeaderIsSkipped()
+        {
+            var flash = Path.Combine(Path.GetTempPath(), "core-model-" + Guid.NewGuid().ToString("N"));
+            var folder = flash + "\\user\\translation";
+            var savedFlash = CompasStaticVars.FlashPath;
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "fr.csv"),
+                    "#LANGUAGE;Francais\n#LANG;FR\nSensors And Actuators;Capteurs et actionneurs\n", Encoding.UTF8);
+                File.WriteAllText(Path.Combine(folder, "notes.csv"),
+                    "Sensors And Actuators;Sensoren\n#LANG;XX\n", Encoding.UTF8);
+                File.WriteAllText(Path.Combine(folder, "de.csv"),
+                    "#LANGUAGE;Deutsch\n#LANG;DE\nSensors And Actuators;Sensoren und Aktoren\n", Encoding.UTF8);
+                CompasStaticVars.FlashPath = flash;
+
+                CStr.CreateEmptyDico();
+                CStr.LoadDico();
+
+                Assert.Equal("Capteurs et actionneurs", CStr.Translate("Sensors And Actuators", "FR"));
+                Assert.Equal("Sensoren und Aktoren", CStr.Translate("Sensors And Actuators", "DE"));
+                Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "XX"));
+            }
+            finally
+            {
+                CompasStaticVars.FlashPath = savedFlash;
+                Directory.Delete(folder, true);
+                if (Directory.Exists(flash)) Directory.Delete(flash, true);
+            }
+        }
     }
 }

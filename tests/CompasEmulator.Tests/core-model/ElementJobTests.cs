@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
@@ -149,12 +151,27 @@ namespace CompasEmulator.Tests
             var record = data.TheElementDataRecord;
             Assert.Contains(record, _globals.ElementDataRecords);
 
-            // A day of samples as CxcHpThreads shifts them: every second, then at each minute,
-            // hour and day change. The bus reads 40 V + the hour.
+            RecordADay(record, v => busVoltage = v);
+
+            Assert.Equal(120, record.LastSeconds.Count);
+            Assert.Equal(120, record.LastMinutes.Count);
+            Assert.Equal(Enumerable.Range(40, 24).Select(h => (float)h), record.GetArrayLastHours());
+            Assert.Equal(new[] { 51.5f }, record.GetArrayLastDays());
+            Assert.Equal(new[] { 40f }, record.GetArrayLastDaysMin());
+            Assert.Equal(new[] { 63f }, record.GetArrayLastDaysMax());
+            Assert.Equal(new DateTime(2026, 1, 2), record.GetArrayDateTimeDays()[0]);
+        }
+
+        /// <summary>
+        /// A day of samples as CxcHpThreads shifts them: every second, then at each minute, hour and
+        /// day change, from 2026-01-01 00:00. The value is 40 + the hour.
+        /// </summary>
+        private static void RecordADay(ElementDataRecord record, Action<float> setValue)
+        {
             var time = new DateTime(2026, 1, 1);
             for (var hour = 0; hour < 24; hour++)
             {
-                busVoltage = 40 + hour;
+                setValue(40 + hour);
                 for (var minute = 0; minute < 60; minute++)
                 {
                     for (var second = 0; second < 60; second++) record.ShiftSeconds();
@@ -164,14 +181,29 @@ namespace CompasEmulator.Tests
                 record.ShiftHours(time);
             }
             record.ShiftDays(time);
+        }
 
-            Assert.Equal(120, record.LastSeconds.Count);
-            Assert.Equal(120, record.LastMinutes.Count);
-            Assert.Equal(Enumerable.Range(40, 24).Select(h => (float)h), record.GetArrayLastHours());
-            Assert.Equal(new[] { 51.5f }, record.GetArrayLastDays());
-            Assert.Equal(new[] { 40f }, record.GetArrayLastDaysMin());
-            Assert.Equal(new[] { 63f }, record.GetArrayLastDaysMax());
-            Assert.Equal(new DateTime(2026, 1, 2), record.GetArrayDateTimeDays()[0]);
+        [Fact]
+        public void RecordSavedAsXmlLoadsBackWithItsMinutesHoursAndItsOneDay()
+        {
+            float busVoltage = 0;
+            var saved = new ElementData(_energySystem, 12, "Bus Voltage", "Bus Voltage", "", SomeEnum.Unit.Volt,
+                () => busVoltage.ToString(), () => busVoltage, RecordMode.EnabledByDefault, "help").TheElementDataRecord;
+            RecordADay(saved, v => busVoltage = v);
+            var xml = new StringWriter();
+            using (var writer = new XmlTextWriter(xml))
+            {
+                saved.AddXmlText(writer, new ElementDataRecord.RecordResolutionsToGet());
+            }
+
+            var loaded = new ElementData(_energySystem, 13, "Bus Voltage 2", "Bus Voltage", "", SomeEnum.Unit.Volt,
+                () => "0", () => 0f, RecordMode.EnabledByDefault, "help").TheElementDataRecord;
+            loaded.LoadFromXml(XmlReader.Create(new StringReader(xml.ToString())));
+
+            Assert.Equal(saved.GetArrayDateTimeMinutes(), loaded.GetArrayDateTimeMinutes());
+            Assert.Equal(saved.GetArrayLastHours(), loaded.GetArrayLastHours());
+            Assert.Equal(saved.GetArrayDateTimeDays(), loaded.GetArrayDateTimeDays());
+            Assert.Equal(saved.GetArrayLastDays(), loaded.GetArrayLastDays());
         }
     }
 }
