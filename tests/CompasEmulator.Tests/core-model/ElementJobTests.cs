@@ -184,21 +184,19 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void RecordSavedAsXmlLoadsBackWithItsMinutesHoursAndItsOneDay()
+        public void RecordReadByItsPathLoadsBackWithItsMinutesHoursAndItsOneDay()
         {
             float busVoltage = 0;
             var saved = new ElementData(_energySystem, 12, "Bus Voltage", "Bus Voltage", "", SomeEnum.Unit.Volt,
                 () => busVoltage.ToString(), () => busVoltage, RecordMode.EnabledByDefault, "help").TheElementDataRecord;
             RecordADay(saved, v => busVoltage = v);
-            var xml = new StringWriter();
-            using (var writer = new XmlTextWriter(xml))
-            {
-                saved.AddXmlText(writer, new ElementDataRecord.RecordResolutionsToGet());
-            }
+            string xml = null;
+            Assert.Equal(SomeEnum.SetValueCode.Ok,
+                _globals.Site.GetValue("site/1/energy_system/1/data_record_table/12/value", ref xml, 0));
 
             var loaded = new ElementData(_energySystem, 13, "Bus Voltage 2", "Bus Voltage", "", SomeEnum.Unit.Volt,
                 () => "0", () => 0f, RecordMode.EnabledByDefault, "help").TheElementDataRecord;
-            loaded.LoadFromXml(XmlReader.Create(new StringReader(xml.ToString())));
+            loaded.LoadFromXml(XmlReader.Create(new StringReader(xml)));
 
             Assert.Equal(saved.GetArrayDateTimeMinutes(), loaded.GetArrayDateTimeMinutes());
             Assert.Equal(saved.GetArrayLastHours(), loaded.GetArrayLastHours());
