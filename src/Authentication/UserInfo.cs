@@ -42,5 +42,36 @@ namespace ZalmeMex.Authentication
             Password = "";
             EncPassword = "";
         }
+
+        /// <summary>
+        /// The login as the configuration keeps it: "name:password", or "name:hash" when only the
+        /// hash is kept.
+        /// </summary>
+        public string GetStringLogPassword()
+        {
+            if (Password == "")
+            {
+                return Username + ":" + Authenticator.BytesToHex(Hash);
+            }
+            return Username + ":" + EncPassword;
+        }
+
+        /// <summary>
+        /// Takes a login "name:password" from the configuration; a text without ':' is refused.
+        /// </summary>
+        public ZalmeMex.Elements.SomeEnum.SetValueCode UpdateFromConfig(string nameAndPassword)
+        {
+            int iDotPoint = nameAndPassword.IndexOf(':');
+            if (iDotPoint < 0)
+            {
+                return ZalmeMex.Elements.SomeEnum.SetValueCode.InvalidData;
+            }
+            var updated = new UserInfo(Id, nameAndPassword.Substring(0, iDotPoint), nameAndPassword.Substring(iDotPoint + 1));
+            Username = updated.Username;
+            Password = updated.Password;
+            EncPassword = updated.EncPassword;
+            Hash = updated.Hash;
+            return ZalmeMex.Elements.SomeEnum.SetValueCode.Ok;
+        }
     }
 }

@@ -50,6 +50,12 @@ namespace ZalmeMex.Elements
         /// </summary>
         public DateTime StopTime;
         /// <summary>
+        /// The time at which the alarm was acknowledged; DateTime0 while it is not (nothing of this
+        /// version acknowledges an alarm, so it stays DateTime0).
+        /// </summary>
+        public DateTime AcknowledgementTime = DateTime0;
+        public static readonly DateTime DateTime0 = new DateTime(0);
+        /// <summary>
         /// Is the alarm ON
         /// </summary>
         public bool IsOn;

@@ -52,12 +52,13 @@ namespace ZalmeMex.Elements
 		public ElementAlarm TheAlarm;
 
 		/// <summary>
-		/// A new event is still to be sent to the primary and the secondary server and by MQTT; each
-		/// flag is cleared once the event has gone that way.
+		/// A new event is still to be sent to the primary and the secondary server, by MQTT and by
+		/// mail; each flag is cleared once the event has gone that way.
 		/// </summary>
 		public bool MustBePostedToPrimary = true;
 		public bool MustBePostedToSecondary = true;
 		public bool MustBeSentByMqtt = true;
+		public bool MustBeSentByMail = true;
 		public bool MustBeSentByMqtt1 = true;
 		public bool MustBeSentByMqtt2 = true;
 

@@ -231,6 +231,12 @@ namespace ZalmeMex.Equipments
 					// one being cleared does not hide events from the other.
 					NewEventsToPostToPrimary = true;
 					NewEventsToPostToSecondary = true;
+
+					// The summary mail is only asked for here; the mailer clears the flag once sent.
+					if (newevent.TheEventSeverityType >= CompasMonitoringGlobals.MailerInfo.MinimalSeverityForMail)
+					{
+						CompasMonitoringGlobals.MailerInfo.NeedToSendMail = true;
+					}
 				}
 			}
 		}

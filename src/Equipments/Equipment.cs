@@ -64,11 +64,13 @@ namespace ZalmeMex.Equipments
         public bool EquipmentSendTraps;
         
         // Post XML
-        public bool EquipmentPostXML;
+        public bool EquipmentPostXML = true;
         
         public bool NewEventsToPostToPrimary;
 
         public bool NewEventsToPostToSecondary;
+
+        public bool NewEventsToSendByMail;
 
         /// <summary>
         /// Set to false here; this file never reads it.

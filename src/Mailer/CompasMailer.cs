@@ -8,9 +8,7 @@ using System.Text;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.InfoClasses;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Translator;
 using ZalmeMex.WebSrv.Content;
 using System.Net.Mail;
 using ZalmeMex.Helpers;
@@ -21,6 +19,8 @@ using ZalmeMex.Collections;
 
 namespace ZalmeMex.Mailer
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     public class CompasMailer
     {
         /// <summary>
@@ -125,7 +125,7 @@ namespace ZalmeMex.Mailer
                             ElementData ed = site.TableData[dataId];
                             html.Append("<tr>");
                             html.Append("<td>" + ed.NamePtr.Str + "</td>");
-                            html.Append("<td><b>" + ed.GetIfLicenceIsOkWithUnit() + "</b></td>");
+                            html.Append("<td><b>" + ed.GetIfLicenceIsOk(compasGlobals.MyLicense) + " " + UnitToString(ed.Unit) + "</b></td>");
                             html.Append("</tr>");
                         }
                     }
@@ -231,7 +231,7 @@ namespace ZalmeMex.Mailer
         {
             // Example output: display name, then the id in parentheses, then the short description
             // if there is one, as in "Pump (12)" followed by that description.
-            var strInfo = equ.StdInfo.DisplayName.Translate(lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ);
+            var strInfo = CStr.Translate(equ.StdInfo.DisplayName, lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ);
             return strInfo;
         }
 
@@ -254,7 +254,7 @@ namespace ZalmeMex.Mailer
                 // The "u" format gives a sortable text such as 2020-01-31 14:05:00Z. It does not
                 // convert the value to UTC, so the Z is only formatting.
                 strb.Append("<td>" + stdevent.ElementEvent.Time.ToString("u") + "</td>");
-                strb.Append("<td " + Bgcolor(stdevent.ElementEvent.TheEventSeverityType) + ">" + SeverityTypeToString(stdevent.ElementEvent.TheEventSeverityType).Translate(lang) + "</td>");
+                strb.Append("<td " + Bgcolor(stdevent.ElementEvent.TheEventSeverityType) + ">" + CStr.Translate(SeverityTypeToString(stdevent.ElementEvent.TheEventSeverityType), lang) + "</td>");
                 strb.Append("<td>" + stdevent.ElementEvent.GroupPtr.Translate(lang) + "</td>");
                 strb.Append("<td>" + stdevent.ElementEvent.SubgroupPtr.Translate(lang) + "</td>");
                 strb.Append("</tr>");
@@ -294,7 +294,7 @@ namespace ZalmeMex.Mailer
 
                         strb.Append("</td>");
 
-                        strb.Append("<td " + Bgcolor(al.SeverityType) + ">" + SeverityTypeToString(al.SeverityType).Translate(lang) + "</td>");
+                        strb.Append("<td " + Bgcolor(al.SeverityType) + ">" + CStr.Translate(SeverityTypeToString(al.SeverityType), lang) + "</td>");
                         strb.Append("<td>" + al.GroupPtr.Translate(lang) + "</td>");
                         strb.Append("<td>" + al.SubgroupPtr.Translate(lang) + "</td>" + "</tr>");
                     }
@@ -357,7 +357,7 @@ namespace ZalmeMex.Mailer
             {
                 strb.Append("<tr>");
                 strb.Append("<td>" + GetEquInfo(equ, lang) + "</td>");
-                strb.Append("<td " + Bgcolor(equ.MyAlarmSeverityType) + ">" + SeverityTypeToString(equ.MyAlarmSeverityType).Translate(lang) + "</td>");
+                strb.Append("<td " + Bgcolor(equ.MyAlarmSeverityType) + ">" + CStr.Translate(SeverityTypeToString(equ.MyAlarmSeverityType), lang) + "</td>");
                 strb.Append("</tr>");
             }
 

@@ -36,6 +36,7 @@ namespace ZalmeMex.Monitoring
         public readonly CircularDebug DebugStringsRegulation;
         public readonly CircularDebug DebugStringsBattery;
         public readonly CircularDebug DebugStringsExceptions;
+        public readonly CircularDebug DebugStringsEmail;
 
         public CompasDebug(CompasGlobals compasMonitoringGlobals)
         {
@@ -53,6 +54,7 @@ namespace ZalmeMex.Monitoring
             DebugStringsRegulation = new CircularDebug("Regulation", _debugStringsRegulation);
             DebugStringsBattery = new CircularDebug("Battery", _debugStringsBattery);
             DebugStringsExceptions = new CircularDebug("Exceptions", _debugStringsExceptions);
+            DebugStringsEmail = new CircularDebug("Email", 200);
         }
 
         #region fonctions ajouts de debugs

@@ -100,6 +100,7 @@ namespace ZalmeMex.Monitoring
         public List<PhysicalCANChannel> PhysicalCANChannels;
         public Authenticator Authenticator;
         public XmlEventPoster XmlEventPoster;
+        public ZalmeMex.Mailer.MailerInfo MailerInfo;
         public Manual Manual;
         public MyLicence MyLicense;
         public WebServer Webserver;
@@ -210,6 +211,7 @@ namespace ZalmeMex.Monitoring
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
             Authenticator = new Authenticator(this);
             XmlEventPoster = new XmlEventPoster(this);
+            MailerInfo = new ZalmeMex.Mailer.MailerInfo(this);
             MyLicense = new ZalmeMex.Registration.MyLicence(this);
             Webserver = new ZalmeMex.WebSrv.WebServer(this);
             NetworkConfig = new ZalmeMex.OperatingSystem.NetworkConfig(this);

@@ -363,6 +363,9 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Xml Posting'");
             CompasMonitoringGlobals.Threads.ThreadXmlPosting.Start();
 
+            CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Email Sending'");
+            CompasMonitoringGlobals.Threads.ThreadSendEmails.Start();
+
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Automatic Save Events'");
             CompasMonitoringGlobals.Threads.ThreadAutomaticSaveFiles.Start();
 

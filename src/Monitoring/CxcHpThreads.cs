@@ -25,6 +25,7 @@ namespace ZalmeMex.Monitoring
 		private CxcHpThread _threadModbusMaster;
 		private CxcHpThread _threadAutomaticSaveFiles;
 		private CxcHpThread _threadXmlPosting;
+		private CxcHpThread _threadSendEmails;
         public bool KeepRunningModbusLoopMaster = true;
 
 		// This is the socket that is waiting for connections
@@ -159,6 +160,18 @@ namespace ZalmeMex.Monitoring
 					_threadXmlPosting = new CxcHpThread(ListOfThreads, "XML Posting", _compasMonitoringGlobals.XmlEventPoster.PostIfNecessay, 1000, ThreadPriority.BelowNormal);
 				}
 				return _threadXmlPosting;
+			}
+		}
+
+		public CxcHpThread ThreadSendEmails
+		{
+			get
+			{
+				if (_threadSendEmails == null)
+				{
+					_threadSendEmails = new CxcHpThread(ListOfThreads, "Email Sending", _compasMonitoringGlobals.MailerInfo.SendMailIfNecessary, 5000, ThreadPriority.Lowest);
+				}
+				return _threadSendEmails;
 			}
 		}
 
