@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -9,10 +8,7 @@ using System.Threading;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
-using ZalmeMex.OsPlatform.Windows;
 
 namespace CompasEmulator.Tests
 {
@@ -25,36 +21,17 @@ namespace CompasEmulator.Tests
     [Collection("Program")]
     public class EventNotificationJobTests
     {
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         static string RunStarted(Action<CompasGlobals> prepare, Func<bool> done)
         {
-            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
-            try
+            string alarmName = null;
+            StartedProgram.Run(globals =>
             {
-                var globals = monitoring.CompasMonitoringGlobals;
                 prepare(globals);
                 var alarm = SetAnAlarm(globals.Site);
                 Assert.True(alarm.IsOn);
-                var sw = Stopwatch.StartNew();
-                while (!done() && sw.Elapsed < TimeSpan.FromSeconds(40))
-                    Thread.Sleep(200);
-                return alarm.Name;
-            }
-            finally
-            {
-                monitoring.StopApplication();
-            }
+                alarmName = alarm.Name;
+            }, done);
+            return alarmName;
         }
 
         /// <summary>
@@ -82,7 +59,7 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ANewAlarmIsPostedAsXmlToTheConfiguredUrl()
         {
-            var port = FreePort();
+            var port = StartedProgram.FreePort();
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add("http://127.0.0.1:" + port + "/events/");

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Monitoring;
+using ZalmeMex.OsPlatform.Windows;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// Starts the program in this process as Program.cs does (emulator mode, two emulated CAN drivers, site 1, free
+    /// web and SNMP ports), lets the test act on it, waits (at most 40 s) until the test's condition holds, and stops it.
+    /// For the tests of the collection "Program".
+    /// </summary>
+    static class StartedProgram
+    {
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public static void Run(Action<CompasGlobals> act, Func<bool> done)
+        {
+            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
+            var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
+            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
+            try
+            {
+                act(monitoring.CompasMonitoringGlobals);
+                var sw = Stopwatch.StartNew();
+                while (!done() && sw.Elapsed < TimeSpan.FromSeconds(40))
+                    Thread.Sleep(200);
+            }
+            finally
+            {
+                monitoring.StopApplication();
+            }
+        }
+    }
+}
