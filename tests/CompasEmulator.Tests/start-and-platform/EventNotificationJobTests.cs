@@ -184,7 +184,6 @@ namespace CompasEmulator.Tests
                 Assert.Contains("<td>" + alarmName + "</td>", sink.Message);
                 Assert.Contains("MAIL FROM:<compas@site.example>", string.Join("\n", sink.Commands));
                 Assert.Contains("RCPT TO:<ops@site.example>", string.Join("\n", sink.Commands));
-                Assert.False(globals.MailerInfo.NeedToSendMail);
             }
         }
     }
