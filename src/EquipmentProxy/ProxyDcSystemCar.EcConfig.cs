@@ -27,94 +27,51 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.ModeWithMcu || ProxyOptions.ModeFullCan)
             {
                 this._ecDCBusVotageAt25 = new ElementConfig(BindedEqu, 1, CStr.DcSyst.DCBusFloatVoltageat25DegC, CStr.DcSyst.DCBus, null, SomeEnum.Unit.Volt,
-                                                            delegate
-                                                            {
-                                                                return this._sysModel.MyConfigVbus.Float25;
-                                                            },
-                                                            delegate(int id, object newValue)
-                                                            {
-                                                                this._sysModel.MyConfigVbus.Float25 = (double)newValue;
-
-                                                                // Every setter here ends with Save, so each accepted
-                                                                // write is persisted at once. A setter that throws
-                                                                // earlier persists nothing.
-                                                                Save();
-                                                            }, "The floating dc bus voltage of the system at 25 Celsius degree",
+                                                            GetVbusFloat25,
+                                                            SetVbusFloat25, "The floating dc bus voltage of the system at 25 Celsius degree",
                                                            SomeFunctions.Range(_sysModel.MyConfigVbusMin.Float25, _sysModel.MyConfigVbusMax.Float25, _sysModel.MyConfigVbus.Float25));
             }
             // Ids 2 to 9 pair each bus alarm threshold with its hysteresis. The low alarms (2 to
             // 5) and high alarms (6 to 9) take their bounds from MyConfigVbusMin and
             // MyConfigVbusMax.
             this._ecDCBusVoltageExtraLow = new ElementConfig(BindedEqu, 2, CStr.DcSyst.DCBusVoltageExtraLow, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                             delegate { return this._sysModel.MyConfigVbus.ExtraLow; },
-                                                             delegate (int id, object newValue)
-                                                             {
-                                                                 this._sysModel.MyConfigVbus.ExtraLow = (double)newValue;
-                                                                 Save();
-                                                             },
+                                                             GetVbusExtraLow,
+                                                             SetVbusExtraLow,
                                                          "The bus voltage under which the alarm 'DC Bus Voltage Extra Low' is set.",
                                                          SomeFunctions.Range(_sysModel.MyConfigVbusMin.ExtraLow, _sysModel.MyConfigVbusMax.ExtraLow, _sysModel.MyConfigVbus.ExtraLow));
             this._ecDCBusVoltageExtraLowHyst = new ElementConfig(BindedEqu, 3, CStr.DcSyst.DCBusVoltageExtraLowHysteresis, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                                   delegate { return this._sysModel.MyConfigVbus.ExtraLowHyst; },
-                                                                   delegate (int id, object newValue)
-                                                                   {
-                                                                       this._sysModel.MyConfigVbus.ExtraLowHyst = (double)newValue;
-                                                                       Save();
-                                                                   },
+                                                                   GetVbusExtraLowHyst,
+                                                                   SetVbusExtraLowHyst,
                                                                "The voltage hysteresis on the alarm 'DC Bus Voltage Extra Low'.",
                                                                SomeFunctions.Range(_sysModel.MyConfigVbusMin.ExtraLowHyst, _sysModel.MyConfigVbusMax.ExtraLowHyst, _sysModel.MyConfigVbus.ExtraLowHyst));
             this._ecDCBusVoltageLow = new ElementConfig(BindedEqu, 4, CStr.DcSyst.DCBusVoltageLow, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                        delegate { return this._sysModel.MyConfigVbus.Low; },
-                                                        delegate (int id, object newValue)
-                                                        {
-                                                            this._sysModel.MyConfigVbus.Low = (double)newValue;
-                                                            Save();
-                                                        },
+                                                        GetVbusLow,
+                                                        SetVbusLow,
                                                     "The bus voltage under which the alarm 'DC Bus Voltage Low' is set.",
                                                     SomeFunctions.Range(_sysModel.MyConfigVbusMin.Low, _sysModel.MyConfigVbusMax.Low, _sysModel.MyConfigVbus.Low));
             this._ecDCBusVoltageLowHyst = new ElementConfig(BindedEqu, 5, CStr.DcSyst.DCBusVoltageLowHysteresis, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                              delegate { return this._sysModel.MyConfigVbus.LowHyst; },
-                                                              delegate (int id, object newValue)
-                                                              {
-                                                                  this._sysModel.MyConfigVbus.LowHyst = (double)newValue;
-                                                                  Save();
-                                                              },
+                                                              GetVbusLowHyst,
+                                                              SetVbusLowHyst,
                                                           "The voltage hysteresis on the alarm 'DC Bus Voltage Low",
                                                           SomeFunctions.Range(_sysModel.MyConfigVbusMin.LowHyst, _sysModel.MyConfigVbusMax.LowHyst, _sysModel.MyConfigVbus.LowHyst));
             this._ecDCBusVoltageHigh = new ElementConfig(BindedEqu, 6, CStr.DcSyst.DCBusVoltageHigh, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                         delegate { return this._sysModel.MyConfigVbus.High; },
-                                                         delegate (int id, object newValue)
-                                                         {
-                                                             this._sysModel.MyConfigVbus.High = (double)newValue;
-                                                             Save();
-                                                         },
+                                                         GetVbusHigh,
+                                                         SetVbusHigh,
                                                      "The bus voltage over which the alarm 'DC Bus Voltage High' is set.",
                                                      SomeFunctions.Range(_sysModel.MyConfigVbusMin.High, _sysModel.MyConfigVbusMax.High, _sysModel.MyConfigVbus.High));
             this._ecDCBusVoltageHighHyst = new ElementConfig(BindedEqu, 7, CStr.DcSyst.DCBusVoltageHighHysteresis, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                               delegate { return this._sysModel.MyConfigVbus.HighHyst; },
-                                                               delegate (int id, object newValue)
-                                                               {
-                                                                   this._sysModel.MyConfigVbus.HighHyst = (double)newValue;
-                                                                   Save();
-                                                               },
+                                                               GetVbusHighHyst,
+                                                               SetVbusHighHyst,
                                                            "The voltage hysteresis on the alarm 'DC Bus Voltage High",
                                                            SomeFunctions.Range(_sysModel.MyConfigVbusMin.HighHyst, _sysModel.MyConfigVbusMax.HighHyst, _sysModel.MyConfigVbus.HighHyst));
             this._ecDCBusVoltageExtraHigh = new ElementConfig(BindedEqu, 8, CStr.DcSyst.DCBusVoltageExtraHigh, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                              delegate { return this._sysModel.MyConfigVbus.ExtraHigh; },
-                                                              delegate (int id, object newValue)
-                                                              {
-                                                                  this._sysModel.MyConfigVbus.ExtraHigh = (double) newValue;
-                                                                  Save();
-                                                              },
+                                                              GetVbusExtraHigh,
+                                                              SetVbusExtraHigh,
                                                           "The bus voltage over which the alarm 'DC Bus Voltage Extra High' is set.",
                                                           SomeFunctions.Range(_sysModel.MyConfigVbusMin.ExtraHigh, _sysModel.MyConfigVbusMax.ExtraHigh, _sysModel.MyConfigVbus.ExtraHigh));
             this._ecDCBusVoltageExtraHighHyst = new ElementConfig(BindedEqu, 9, CStr.DcSyst.DCBusVoltageExtraHighHysteresis, CStr.DcSyst.DCBus, CStr.Sensact.AlarmParameters, SomeEnum.Unit.Volt,
-                                                                    delegate { return this._sysModel.MyConfigVbus.ExtraHighHyst; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigVbus.ExtraHighHyst = (double)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetVbusExtraHighHyst,
+                                                                    SetVbusExtraHighHyst,
                                                                 "The voltage hysteresis on the alarm 'DC Bus Voltage Extra High",
                                                                 SomeFunctions.Range(_sysModel.MyConfigVbusMin.ExtraHighHyst, _sysModel.MyConfigVbusMax.ExtraHighHyst, _sysModel.MyConfigVbus.ExtraHighHyst));
             // Ids 10 to 23 exist only when the MCU manages the battery. Id 15 also needs NiMH
@@ -122,21 +79,13 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.McuManageBattery)
             {
                 this._ecLVDDisconnectVoltage = new ElementConfig(BindedEqu, 10, CStr.DcSyst.LVDDisconnectVoltage, CStr.DcSyst.LVD, null, SomeEnum.Unit.Volt,
-                                                                   delegate { return this._sysModel.MyConfigVbus.LVDDisconnectVoltage; },
-                                                                   delegate (int id, object newValue)
-                                                                   {
-                                                                       this._sysModel.MyConfigVbus.LVDDisconnectVoltage = (double)newValue;
-                                                                       Save();
-                                                                   },
+                                                                   GetLvdDisconnectVoltage,
+                                                                   SetLvdDisconnectVoltage,
                                                                "The dc bus voltage under which the battery must be disconnected of the bus. This allows preserving the battery life. The load will be unpowered. This value has to be lower than the Battery test end voltage (CF70)",
                                                                SomeFunctions.Range(_sysModel.MyConfigVbusMin.LVDDisconnectVoltage, _sysModel.MyConfigVbusMax.LVDDisconnectVoltage, _sysModel.MyConfigVbus.LVDDisconnectVoltage));
                 this._ecLVDDisconnectDelay = new ElementConfig(BindedEqu, 11, CStr.DcSyst.LVDDisconnectDelay, CStr.DcSyst.LVD, null, SomeEnum.Unit.second,
-                                                                 delegate { return this._sysModel.MyConfigVbus.LVDDisconnectDelaySeconds; },
-                                                                 delegate (int id, object newValue)
-                                                                 {
-                                                                     this._sysModel.MyConfigVbus.LVDDisconnectDelaySeconds = (double)newValue;
-                                                                     Save();
-                                                                 },
+                                                                 GetLvdDisconnectDelaySeconds,
+                                                                 SetLvdDisconnectDelaySeconds,
                                                              "The delay in second before disconnecting the battery if the dc bus voltage is under the configured disconnected voltage. This avoids disconnection during a low bus transient.",
                                                              SomeFunctions.Range(_sysModel.MyConfigVbusMin.LVDDisconnectDelaySeconds, _sysModel.MyConfigVbusMax.LVDDisconnectDelaySeconds, _sysModel.MyConfigVbus.LVDDisconnectDelaySeconds));
 
@@ -148,48 +97,8 @@ namespace ZalmeMex.EquipmentProxy
                     // This element is not kept in a field, so nothing in this class can reach it
                     // later through a member.
                     new ElementConfig(BindedEqu, 15, CStr.Batt.BatteryType, CStr.DcSyst.Battery, null, SomeEnum.Unit.None,
-                                                                delegate
-                                                                {
-                                                                    if (this._sysModel.MyConfigBattery.NiMhChemistry)
-                                                                    {
-                                                                        return 1;
-                                                                    }
-                                                                    return 0;
-                                                                },
-                                                                delegate (int id, object newValue)
-                                                                {
-                                                                    // The unboxing cast needs a boxed int. A boxed long,
-                                                                    // double or string throws InvalidCastException
-                                                                    // before any of the checks below run.
-                                                                    int nn = (int)newValue;
-
-                                                                    // Only 0 and 1 are accepted. Any other value throws
-                                                                    // before the model changes. The getter returns the
-                                                                    // same 0 or 1 built from the flag.
-                                                                    if (nn == 0)
-                                                                    {
-                                                                        _sysModel.MyConfigBattery.NiMhChemistry = false;
-                                                                    }
-                                                                    else if (nn == 1)
-                                                                    {
-                                                                        _sysModel.MyConfigBattery.NiMhChemistry = true;
-                                                                    }
-                                                                    else
-                                                                    {
-                                                                        throw new Exception("Value for alarm disconnect must be between 0 and 1.");
-                                                                    }
-
-                                                                    // This check runs after the chemistry flag has
-                                                                    // already been assigned. When it throws, the
-                                                                    // in-memory model keeps the new value, but Save is
-                                                                    // skipped, so the persisted configuration still
-                                                                    // holds the old one.
-                                                                    if (_sysModel.Version.DashLicence.AlarmBattDisconnect == false && nn == 0)
-                                                                    {
-                                                                        throw new Exception("Please reboot the product to set that value to false.");
-                                                                    }
-                                                                    Save();
-                                                                },
+                                                                GetBatteryType,
+                                                                SetBatteryType,
                                                               "Type of the battery", null, LicInfo.Battery)
                                                               {
                                                                   // BatteryType supplies the selectable values.
@@ -203,34 +112,22 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecTemperatureCompensationSlope = new ElementConfig(BindedEqu, 21, CStr.DcSyst.TemperatureCompensationSlope, CStr.DcSyst.Battery, CStr.DcSyst.TemperatureCompensation,
                                                                            SomeEnum.Unit.mVpDeg,
-                                                                           delegate { return this._sysModel.MyConfigTempCompensation.Slope; },
-                                                                           delegate(int id, object newValue)
-                                                                           {
-                                                                               this._sysModel.MyConfigTempCompensation.Slope = (double)newValue;
-                                                                               Save();
-                                                                           },
+                                                                           GetTempCompensationSlope,
+                                                                           SetTempCompensationSlope,
                                                                          "The slope of the battery temperature compensation in mv/degree. For a 48V system, -72mV/degree is often used.",
                                                                          SomeFunctions.Range(_sysModel.MyConfigTempCompensationMin.Slope, _sysModel.MyConfigTempCompensationMax.Slope, _sysModel.MyConfigTempCompensation.Slope));
                 this._ecMaximumPositiveTemperatureCompensation = new ElementConfig(BindedEqu, 22, CStr.DcSyst.MaximumPositiveTemperatureCompensation, CStr.DcSyst.Battery,
                                                                                      CStr.DcSyst.TemperatureCompensation,
                                                                                      SomeEnum.Unit.Volt,
-                                                                                     delegate { return this._sysModel.MyConfigTempCompensation.MaxPositiveTempCompensation; },
-                                                                                     delegate(int id, object newValue)
-                                                                                     {
-                                                                                         this._sysModel.MyConfigTempCompensation.MaxPositiveTempCompensation = (double)newValue;
-                                                                                         Save();
-                                                                                     },
+                                                                                     GetMaxPositiveTempCompensation,
+                                                                                     SetMaxPositiveTempCompensation,
                                                                                  "The maximal allowed positive compensation.",
                                                                                  SomeFunctions.Range(_sysModel.MyConfigTempCompensationMin.MaxPositiveTempCompensation, _sysModel.MyConfigTempCompensationMax.MaxPositiveTempCompensation, _sysModel.MyConfigTempCompensation.MaxPositiveTempCompensation));
                 this._ecMaximumNegativeTemperatureCompensation = new ElementConfig(BindedEqu, 23, CStr.DcSyst.MaximumNegativeTemperatureCompensation, CStr.DcSyst.Battery,
                                                                                      CStr.DcSyst.TemperatureCompensation,
                                                                                      SomeEnum.Unit.Volt,
-                                                                                     delegate { return this._sysModel.MyConfigTempCompensation.MaxNegativeTempCompensation; },
-                                                                                     delegate(int id, object newValue)
-                                                                                     {
-                                                                                         this._sysModel.MyConfigTempCompensation.MaxNegativeTempCompensation = (double)newValue;
-                                                                                         Save();
-                                                                                     },
+                                                                                     GetMaxNegativeTempCompensation,
+                                                                                     SetMaxNegativeTempCompensation,
                                                                                  "The maximal allowed negative compensation.",
                                                                                  SomeFunctions.Range(_sysModel.MyConfigTempCompensationMin.MaxNegativeTempCompensation, _sysModel.MyConfigTempCompensationMax.MaxNegativeTempCompensation, _sysModel.MyConfigTempCompensation.MaxNegativeTempCompensation));
             }
@@ -240,40 +137,19 @@ namespace ZalmeMex.EquipmentProxy
             this._ecMinimalNumberOfPresentRectifiers = new ElementConfig(BindedEqu, 25, CStr.DcSyst.MinimalNumberOfPresentRectifiers, CStr.DcSyst.Rectifiers,
                                                                               CStr.Sensact.AlarmParameters,
                                                                               SomeEnum.Unit.NoneNumber,
-                                                                              delegate { return this._sysModel.MyConfigRect.MinimumRectifiersQuantity; },
-                                                                              delegate(int id, object newValue)
-                                                                              {
-                                                                                  // The unboxing cast needs a boxed int. A boxed
-                                                                                  // double here throws InvalidCastException.
-                                                                                  int n = (int) newValue;
-
-                                                                                  this._sysModel.MyConfigRect.MinimumRectifiersQuantity = n;
-                                                                                  Save();
-                                                                              },
+                                                                              GetMinimalNumberOfRectifiers,
+                                                                              SetMinimalNumberOfRectifiers,
                                                                               "The minimal number of rectifier which must be present. If there is less present rectifiers, the alarm 'Missing Rectifiers' is set.",
                                                                               SomeFunctions.Range(0, 100, 0));
             this._ecRectifierModel = new ElementConfig(BindedEqu, 26, CStr.DcSyst.RectifierModel, CStr.DcSyst.Rectifiers, null,
                                                      SomeEnum.Unit.NoneString,
-                                                     delegate { return this._sysModel.MyConfigRect.Model; },
-                                                     delegate(int id, object newValue)
-                                                     {
-                                                         this._sysModel.MyConfigRect.Model = (string) newValue;
-                                                         Save();
-                                                     }, "The rectifier model", "");
+                                                     GetRectifierModelDefinedConfig,
+                                                     SetRectifierModelDefinedConfig, "The rectifier model", "");
 
             this._ecForcedRemoteOffRectifiers = new ElementConfig(BindedEqu, 27, CStr.DcSyst.ForcedRemoteOffRectifers, CStr.DcSyst.Rectifiers, CStr.DcSyst.RemoteOff,
                                                      SomeEnum.Unit.NoneString,
                                                      ListForcedRectifierIdToString,
-                                                     delegate(int n, object value)
-                                                     {
-                                                         // The raw comma-separated text goes straight to
-                                                         // ListForcedRectifierIdInRemoteOff. Any parsing or
-                                                         // rejection happens there, and Save runs only if
-                                                         // that call returns.
-                                                         this._sysModel.MyConfigRect.ListForcedRectifierIdInRemoteOff(
-                                                                 (string) value);
-                                                         Save();
-                                                     }, "A list of rectifier which are forced in remote off. The id of the rectifier must be coma separated. Ex: 1,3 will maintain rectifier 1 and 3 off.", "");
+                                                     SetForcedRectifierIds, "A list of rectifier which are forced in remote off. The id of the rectifier must be coma separated. Ex: 1,3 will maintain rectifier 1 and 3 off.", "");
 
 
             // The CAN node-id range and declared ids (28, 29) are registered only in full-CAN
@@ -282,38 +158,13 @@ namespace ZalmeMex.EquipmentProxy
             {
                 this._ecRectifierRangeCANNodeIDs = new ElementConfig(BindedEqu, 28, CStr.DcSyst.RectifierCANNodeIDsRange, CStr.DcSyst.Rectifiers, null,
                                                                        SomeEnum.Unit.NoneString,
-                                                                       delegate
-                                                                       {
-                                                                           return this._sysModel.MyConfigRect.CanNodeIdsRange;
-                                                                       },
-                                                                       delegate(int id, object newValue)
-                                                                       {
-                                                                           string newRange = (string)newValue;
-                                                                           // The main system's node ids are changed before the
-                                                                           // model stores the new range. If
-                                                                           // ChangeRectifierCanNodeIds throws, the model and
-                                                                           // the saved file keep the previous range.
-                                                                           CommonWithCn2LibProxy._carMainDcSyst.ChangeRectifierCanNodeIds(newRange);
-                                                                           this._sysModel.MyConfigRect.CanNodeIdsRange = newRange;
-                                                                           Save();
-                                                                       },
+                                                                       GetRectifierNodeIdRange,
+                                                                       SetRectifierNodeIdRange,
                                                                      "", "");
                 this._ecRectifierDeclaredPresentCANNodeIDs = new ElementConfig(BindedEqu, 29, CStr.DcSyst.RectifierIdsDeclared, CStr.DcSyst.Rectifiers, null,
                                                                                  SomeEnum.Unit.NoneString,
-                                                                                 delegate
-                                                                                 {
-                                                                                     return this._sysModel.MyConfigRect.IdsDeclared;
-                                                                                 },
-                                                                                 delegate (int id, object newValue)
-                                                                                 {
-                                                                                     this._sysModel.MyConfigRect.IdsDeclared = (string) newValue;
-                                                                                     // The presence array is rebuilt only after
-                                                                                     // IdsDeclared has been assigned, so the rebuild
-                                                                                     // reads the new list. Swapping these two lines would
-                                                                                     // rebuild it from the old list.
-                                                                                     CommonWithCn2LibProxy._carMainDcSyst.UpdateRectifierPresenceArray();
-                                                                                     Save();
-                                                                                 }, "", "");
+                                                                                 GetDeclaredRectifiers,
+                                                                                 SetDeclaredRectifiers, "", "");
             }
 
             // This second McuManageBattery block adds the charge, capacity, temperature, discharge
@@ -321,85 +172,45 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.McuManageBattery)
             {
                 this._ecBatteryChargeCurrentLimit = new ElementConfig(BindedEqu, 31, CStr.DcSyst.BatteryChargeCurrentLimit, CStr.DcSyst.Battery, CStr.DcSyst.BatteryChargeParameters, SomeEnum.Unit.DcAmps,
-                                                                        delegate { return this._sysModel.MyConfigBattery.ChLim1; },
-                                                                        delegate (int id, object newValue)
-                                                                        {
-                                                                            // The zero check applies only when the BatSensor
-                                                                            // licence flag is false. With that flag set, 0.0 is
-                                                                            // stored like any other value.
-                                                                            double c = (double)newValue;
-                                                                            if (_sysModel.Version.DashLicence.BatSensor == false)
-                                                                            {
-                                                                                if (c == 0.0d)
-                                                                                {
-                                                                                    throw new Exception("This value cannot be zero if the battery voltage and current are not measured by the MCU");
-
-                                                                                }
-                                                                            }
-                                                                            this._sysModel.MyConfigBattery.ChLim1 = c;
-                                                                            Save();
-                                                                        },
+                                                                        GetBatteryChargeLimit1,
+                                                                        SetBatteryChargeLimit1,
                                                                       "The maximal battery current when the battery is charging. The monitoring regulates the bus voltage in order to satisfy this condition. This parameter is often equal to the nominal battery capacity divided by 10.",
                                                                       SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ChLim1, _sysModel.MyConfigBatteryMax.ChLim1, _sysModel.MyConfigBattery.ChLim1));
                 // Capacity is stored as a double in Ah. The range comes from the Battery Min and
                 // Max models.
                 this._ecBatteryStringCapacity = new ElementConfig(BindedEqu, 32, CStr.DcSyst.BatteryStringCapacity, CStr.DcSyst.Battery, null, SomeEnum.Unit.Ah,
-                                                                    delegate { return this._sysModel.MyConfigBattery.Capacity; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigBattery.Capacity = (double)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetBatteryCapacity,
+                                                                    SetBatteryCapacity,
                                                                   "The battery capacity in Ah.",
                                                                   SomeFunctions.Range(_sysModel.MyConfigBatteryMin.Capacity, _sysModel.MyConfigBatteryMax.Capacity, _sysModel.MyConfigBattery.Capacity)
                                                                   );
                 this._ecBatteryTemperatureLow = new ElementConfig(BindedEqu, 33, CStr.DcSyst.BatteryTemperatureLow, CStr.DcSyst.Battery, CStr.Sensact.AlarmParameters, SomeEnum.Unit.DegreeCelcius,
-                                                                    delegate { return this._sysModel.MyConfigBattery.TempLow; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigBattery.TempLow = (double)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetBatteryTempLow,
+                                                                    SetBatteryTempLow,
                                                                   "The temperature under which the alarm 'Battery Temperature Too Low' must be set.",
                                                                   SomeFunctions.Range(_sysModel.MyConfigBatteryMin.TempLow, _sysModel.MyConfigBatteryMax.TempLow, _sysModel.MyConfigBattery.TempLow)
                                                                   );
                 this._ecBatteryTemperatureHigh = new ElementConfig(BindedEqu, 34, CStr.DcSyst.BatteryTemperatureHigh, CStr.DcSyst.Battery, CStr.Sensact.AlarmParameters, SomeEnum.Unit.DegreeCelcius,
-                                                                     delegate { return this._sysModel.MyConfigBattery.TempHigh; },
-                                                                     delegate (int id, object newValue)
-                                                                     {
-                                                                         this._sysModel.MyConfigBattery.TempHigh = (double)newValue;
-                                                                         Save();
-                                                                     },
+                                                                     GetBatteryTempHigh,
+                                                                     SetBatteryTempHigh,
                                                                    "The temperature over which the alarm 'Battery Temperature Too High' must be set.",
                                                                    SomeFunctions.Range(_sysModel.MyConfigBatteryMin.TempHigh, _sysModel.MyConfigBatteryMax.TempHigh, _sysModel.MyConfigBattery.TempHigh)
                                                                    );
                 this._ecBatteryTemperatureHysteresis = new ElementConfig(BindedEqu, 35, CStr.DcSyst.BatteryTemperatureHysteresis, CStr.DcSyst.Battery, CStr.Sensact.AlarmParameters, SomeEnum.Unit.DegreeCelcius,
-                                                                           delegate { return this._sysModel.MyConfigBattery.TempHysteresis; },
-                                                                           delegate (int id, object newValue)
-                                                                           {
-                                                                               this._sysModel.MyConfigBattery.TempHysteresis = (double)newValue;
-                                                                               Save();
-                                                                           },
+                                                                           GetBatteryTempHysteresis,
+                                                                           SetBatteryTempHysteresis,
                                                                          "The hysteresis on the 'Battery Temperature Too High' and 'Battery Temperature Too Low' alarms.",
                                                                          SomeFunctions.Range(_sysModel.MyConfigBatteryMin.TempHysteresis, _sysModel.MyConfigBatteryMax.TempHysteresis, _sysModel.MyConfigBattery.TempHysteresis)
                                                                          );
                 this._ecMinimalCurrentForDischargingAlarm = new ElementConfig(BindedEqu, 36, CStr.DcSyst.MinimalCurrentForDischargingAlarm, CStr.DcSyst.Battery, CStr.Sensact.AlarmParameters, SomeEnum.Unit.DcAmps,
-                                                                                delegate { return this._sysModel.MyConfigBattery.IsDischargingCurrent; },
-                                                                                delegate (int id, object newValue)
-                                                                                {
-                                                                                    this._sysModel.MyConfigBattery.IsDischargingCurrent = (double)newValue;
-                                                                                    Save();
-                                                                                },
+                                                                                GetIsDischargingCurrent,
+                                                                                SetIsDischargingCurrent,
                                                                               "The minimal discharging current to set the 'Battery On Discharge' alarm.",
                                                                               SomeFunctions.Range(_sysModel.MyConfigBatteryMin.IsDischargingCurrent, _sysModel.MyConfigBatteryMax.IsDischargingCurrent, _sysModel.MyConfigBattery.IsDischargingCurrent)
                                                                               );
                 this._ecCurrentHysteresisForDischargingAlarm = new ElementConfig(BindedEqu, 37, CStr.DcSyst.CurrentHysteresisForDischargingAlarm, CStr.DcSyst.Battery, CStr.Sensact.AlarmParameters, SomeEnum.Unit.DcAmps,
-                                                                                   delegate { return this._sysModel.MyConfigBattery.IsDischargingCurrentHyst; },
-                                                                                   delegate (int id, object newValue)
-                                                                                   {
-                                                                                       this._sysModel.MyConfigBattery.IsDischargingCurrentHyst = (double)newValue;
-                                                                                       Save();
-                                                                                   },
+                                                                                   GetIsDischargingCurrentHyst,
+                                                                                   SetIsDischargingCurrentHyst,
                                                                                  "The hysteresis on the 'Battery On Discharge' alarm.",
                                                                                  SomeFunctions.Range(_sysModel.MyConfigBatteryMin.IsDischargingCurrentHyst, _sysModel.MyConfigBatteryMax.IsDischargingCurrentHyst, _sysModel.MyConfigBattery.IsDischargingCurrentHyst)
                                                                                  );
@@ -407,12 +218,8 @@ namespace ZalmeMex.EquipmentProxy
                 // 10 h at i2 = 6 A, the number is (ln 10 − ln 1)/(ln 50 − ln 6) ≈ 2.303/2.120 ≈
                 // 1.09.
                 this._ecPeukertNumber = new ElementConfig(BindedEqu, 38, CStr.DcSyst.PeukertNumber, CStr.DcSyst.Battery, CStr.DcSyst.Autonomy, SomeEnum.Unit.NoneString,
-                                                                    delegate { return this._sysModel.MyConfigBattery.PeukertNumber; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigBattery.PeukertNumber = (double)newValue;
-                                                                        Save();
-                                                                    }, @"The Peukert number relates to the internal resistance of a battery and provides an indication of the excpected capacity. The ideal number is 1. This value can be calculated with the formula: (ln(t2)-ln(t1))/(ln(i1)-ln(i2)) where tx is the autonomy in hours at a constant discharge current of ix Amps. Often, we use t1 = 1h and t2 = 10h",
+                                                                    GetPeukertNumber,
+                                                                    SetPeukertNumber, @"The Peukert number relates to the internal resistance of a battery and provides an indication of the excpected capacity. The ideal number is 1. This value can be calculated with the formula: (ln(t2)-ln(t1))/(ln(i1)-ln(i2)) where tx is the autonomy in hours at a constant discharge current of ix Amps. Often, we use t1 = 1h and t2 = 10h",
                                                                  SomeFunctions.Range(1, 2, _sysModel.MyConfigBattery.PeukertNumber));
                 // The wizard link uses Equip.FullPath and Id, which come from the element just
                 // constructed, so it can only be attached after construction. For example, id 38
@@ -420,14 +227,8 @@ namespace ZalmeMex.EquipmentProxy
                 this._ecPeukertNumber.Wizard = new WizardInfo(WizardPages.PeukertCalculation, "onclick=" + this._ecPeukertNumber.Equip.FullPath + "/config_table/" + _ecPeukertNumber.Id);
 
                 new ElementConfig(BindedEqu, 39, CStr.DcSyst.MaxDepthOfDischargeForAutonomyEstimation, CStr.DcSyst.Battery, CStr.DcSyst.Autonomy, SomeEnum.Unit.NoneNumber,
-                    delegate { return this._sysModel.MyConfigBattery.MaxDepthOfDischarge; },
-                    delegate(int id, object newValue)
-                    {
-                        // The unboxing cast needs a boxed int. Allowed values are 10 to 100, read
-                        // as a percentage of capacity.
-                        this._sysModel.MyConfigBattery.MaxDepthOfDischarge = (int)newValue;
-                        Save();
-                    }, @"It is generally recommended to discharge maximum 60% of the battery capacity to enhance battery lifetime. By default, 100% is used for autonomy calculation. This parameter can also be used to take into account the age of the battery",
+                    GetMaxDepthOfDischarge,
+                    SetMaxDepthOfDischarge, @"It is generally recommended to discharge maximum 60% of the battery capacity to enhance battery lifetime. By default, 100% is used for autonomy calculation. This parameter can also be used to take into account the age of the battery",
                                                                              SomeFunctions.Range(10, 100, _sysModel.MyConfigBattery.MaxDepthOfDischarge));
             }
 
@@ -436,13 +237,8 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.SupportMultipleString)
             {
                 this._ecNumberOfBatteryString = new ElementConfig(BindedEqu, 40, CStr.DcSyst.NumberOfBatteryString, CStr.DcSyst.Battery, null, SomeEnum.Unit.NoneNumber,
-                                                                    delegate { return this._sysModel.MyConfigBattery.NoBatteryString; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        // The count must arrive as a boxed int.
-                                                                        this._sysModel.MyConfigBattery.NoBatteryString = (int)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetNumberOfBatteryStrings,
+                                                                    SetNumberOfBatteryStrings,
                                                                   "The Number of Battery String in the system",
                                                                   "1-3 or 0-2");
             }
@@ -451,12 +247,8 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.ShuntRangeIsConfigurable)
             {
                 this._ecShuntRatingAt60mV = new ElementConfig(BindedEqu, 41, CStr.DcSyst.ShuntRatingAt60mV, CStr.Sensact.CurrentSensors, CStr.Sensact.Shunt1, SomeEnum.Unit.DcAmps,
-                                                                    delegate { return this._sysModel.MyConfigBattery.ShuntRatingAt60mV; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigBattery.ShuntRatingAt60mV = (double)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetShuntRating,
+                                                                    SetShuntRating,
                                                                   "The rating of the battery shunt at 60mV.",
                                                                   SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ShuntRatingAt60mV, _sysModel.MyConfigBatteryMax.ShuntRatingAt60mV, _sysModel.MyConfigBattery.ShuntRatingAt60mV)
                                                                   );
@@ -469,29 +261,13 @@ namespace ZalmeMex.EquipmentProxy
                 // Each string has its own charge limit field, ChLim2 or ChLim3, with the same zero
                 // rule as string 1 when BatSensor is false.
                 this._ecBatteryChargeCurrentLimit2 = new ElementConfig(BindedEqu, 42, CStr.DcSyst.Battery2ChargeCurrentLimit, StrPtrWithParams.New(CStr.DcSyst.Battery, 2), null, SomeEnum.Unit.DcAmps,
-                                                                        delegate { return this._sysModel.MyConfigBattery.ChLim2; },
-                                                                        delegate (int id, object newValue)
-                                                                        {
-                                                                            double c = (double)newValue;
-                                                                            if (_sysModel.Version.DashLicence.BatSensor == false)
-                                                                            {
-                                                                                if (c == 0.0d)
-                                                                                {
-                                                                                    throw new Exception("This value cannot be zero if the battery voltage and current are not measured by the MCU");
-                                                                                }
-                                                                            }
-                                                                            this._sysModel.MyConfigBattery.ChLim2 = c;
-                                                                            Save();
-                                                                        },
+                                                                        GetBatteryChargeLimit2,
+                                                                        SetBatteryChargeLimit2,
                                                                       "The maximal battery current when the battery is charging. The monitoring regulates the bus voltage in order to satisfy this condition. This parameter is often equal to the nominal battery capacity divided by 10.",
                                                                       SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ChLim1, _sysModel.MyConfigBatteryMax.ChLim1, _sysModel.MyConfigBattery.ChLim1));
                 this._ecBatteryStringCapacity2 = new ElementConfig(BindedEqu, 43, CStr.DcSyst.Battery2StringCapacity, StrPtrWithParams.New(CStr.DcSyst.Battery, 2), null, SomeEnum.Unit.Ah,
-                                                                     delegate { return this._sysModel.MyConfigBattery.Capacity2; },
-                                                                     delegate (int id, object newValue)
-                                                                     {
-                                                                         this._sysModel.MyConfigBattery.Capacity2 = (double)newValue;
-                                                                         Save();
-                                                                     },
+                                                                     GetBatteryCapacity2,
+                                                                     SetBatteryCapacity2,
                                                                    "The battery capacity in Ah.",
                                                                    SomeFunctions.Range(_sysModel.MyConfigBatteryMin.Capacity, _sysModel.MyConfigBatteryMax.Capacity, _sysModel.MyConfigBattery.Capacity));
 
@@ -499,48 +275,24 @@ namespace ZalmeMex.EquipmentProxy
                 // Strings 2 and 3 reuse the same label text as id 41 and differ only by the group
                 // label and id.
                 this._ecShuntMCU2RatingAt60mV = new ElementConfig(BindedEqu, 44, CStr.DcSyst.ShuntRatingAt60mV, StrPtrWithParams.New(CStr.DcSyst.Battery, 2), null, SomeEnum.Unit.DcAmps,
-                                                                    delegate { return this._sysModel.MyConfigBattery.ShuntRatingAt60mV2; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigBattery.ShuntRatingAt60mV2 = (double)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetShunt2Rating,
+                                                                    SetShunt2Rating,
                                                                   "The rating of the battery shunt at 60mV.",
                                                                   SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ShuntRatingAt60mV, _sysModel.MyConfigBatteryMax.ShuntRatingAt60mV, _sysModel.MyConfigBattery.ShuntRatingAt60mV));
                 this._ecBatteryChargeCurrentLimit3 = new ElementConfig(BindedEqu, 45, CStr.DcSyst.Battery3ChargeCurrentLimit, StrPtrWithParams.New(CStr.DcSyst.Battery, 3), null, SomeEnum.Unit.DcAmps,
-                                                                         delegate { return this._sysModel.MyConfigBattery.ChLim3; },
-                                                                         delegate (int id, object newValue)
-                                                                         {
-                                                                             double c = (double)newValue;
-                                                                             if (_sysModel.Version.DashLicence.BatSensor == false)
-                                                                             {
-                                                                                 if (c == 0.0d)
-                                                                                 {
-                                                                                     throw new Exception("This value cannot be zero if the battery voltage and current are not measured by the MCU");
-                                                                                 }
-                                                                             }
-                                                                             this._sysModel.MyConfigBattery.ChLim3 = c;
-                                                                             Save();
-                                                                         },
+                                                                         GetBatteryChargeLimit3,
+                                                                         SetBatteryChargeLimit3,
                                                                        "The maximal battery current when the battery is charging. The monitoring regulates the bus voltage in order to satisfy this condition. This parameter is often equal to the nominal battery capacity divided by 10.",
                                                                        SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ChLim1, _sysModel.MyConfigBatteryMax.ChLim1, _sysModel.MyConfigBattery.ChLim1));
                 this._ecBatteryStringCapacity3 = new ElementConfig(BindedEqu, 46, CStr.DcSyst.Battery3StringCapacity, StrPtrWithParams.New(CStr.DcSyst.Battery, 3), null, SomeEnum.Unit.Ah,
-                                                                     delegate { return this._sysModel.MyConfigBattery.Capacity3; },
-                                                                     delegate (int id, object newValue)
-                                                                     {
-                                                                         this._sysModel.MyConfigBattery.Capacity3 = (double)newValue;
-                                                                         Save();
-                                                                     },
+                                                                     GetBatteryCapacity3,
+                                                                     SetBatteryCapacity3,
                                                                    "The battery capacity in Ah.",
                                                                    SomeFunctions.Range(_sysModel.MyConfigBatteryMin.Capacity, _sysModel.MyConfigBatteryMax.Capacity, _sysModel.MyConfigBattery.Capacity));
 
                 this._ecShuntMCU3RatingAt60mV = new ElementConfig(BindedEqu, 47, CStr.DcSyst.ShuntRatingAt60mV, StrPtrWithParams.New(CStr.DcSyst.Battery, 3), null, SomeEnum.Unit.DcAmps,
-                                                                    delegate { return this._sysModel.MyConfigBattery.ShuntRatingAt60mV3; },
-                                                                    delegate (int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigBattery.ShuntRatingAt60mV3 = (double)newValue;
-                                                                        Save();
-                                                                    },
+                                                                    GetShunt3Rating,
+                                                                    SetShunt3Rating,
                                                                   "The rating of the battery shunt at 60mV.",
                                                                   SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ShuntRatingAt60mV, _sysModel.MyConfigBatteryMax.ShuntRatingAt60mV, _sysModel.MyConfigBattery.ShuntRatingAt60mV));
             }
@@ -550,12 +302,8 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.McuCanManageBoost)
             {
                 this._ecBoostAutomatic = new ElementConfig(BindedEqu, 51, CStr.DcSyst.BoostAutomatic, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.NoneBool,
-                                                             delegate { return this._sysModel.MyConfigBoost.EnableAutoEqualize; },
-                                                             delegate (int id, object newValue)
-                                                             {
-                                                                 this._sysModel.MyConfigBoost.EnableAutoEqualize = (bool)newValue;
-                                                                 Save();
-                                                             },
+                                                             GetEnableAutoEqualize,
+                                                             SetEnableAutoEqualize,
                                                           "The boost mode must be automatically after the fact that during a mains failure, the bus voltage went under the configured 'Boost Activation Low Voltage'. This allows charging the battery faster.",
                                                           SomeFunctions.Range(_sysModel.MyConfigBoostMin.EnableAutoEqualize, _sysModel.MyConfigBoostMax.EnableAutoEqualize, _sysModel.MyConfigBoost.EnableAutoEqualize), LicInfo.Battery)
                 {
@@ -563,49 +311,23 @@ namespace ZalmeMex.EquipmentProxy
                 };
 
                 this._ecBoostActivationLowVoltage = new ElementConfig(BindedEqu, 52, CStr.DcSyst.BoostActivationLowVoltage, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.Volt,
-                                                                        delegate { return this._sysModel.MyConfigBoost.ArmingLowVoltage; },
-                                                                        delegate (int id, object newValue)
-                                                                        {
-                                                                            var setvalue = (double)newValue;
-                                                                            this._sysModel.MyConfigBoost.ArmingLowVoltage = setvalue;
-
-                                                                            Save();
-                                                                        },
+                                                                        GetBoostArmingLowVoltage,
+                                                                        SetBoostArmingLowVoltage,
                                                                       "The voltage under which the boost mode can be activated.",
                                                                       SomeFunctions.Range(_sysModel.MyConfigBoostMin.ArmingLowVoltage, _sysModel.MyConfigBoostMax.ArmingLowVoltage, _sysModel.MyConfigBoost.ArmingLowVoltage), LicInfo.Battery);
                 this._ecBoostTerminationVoltage = new ElementConfig(BindedEqu, 53, CStr.DcSyst.BoostTerminationVoltage, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.Volt,
-                                                                      delegate { return this._sysModel.MyConfigBoost.EqualizeVoltage; },
-                                                                      delegate (int id, object newValue)
-                                                                      {
-                                                                          var setvalue = (double)newValue;
-                                                                          this._sysModel.MyConfigBoost.EqualizeVoltage = setvalue;
-
-                                                                          Save();
-                                                                      },
+                                                                      GetEqualizeVoltage,
+                                                                      SetEqualizeVoltage,
                                                                     "The voltage over which the system must go back to floating mode.",
                                                                     SomeFunctions.Range(_sysModel.MyConfigBoostMin.EqualizeVoltage, _sysModel.MyConfigBoostMax.EqualizeVoltage, _sysModel.MyConfigBoost.EqualizeVoltage), LicInfo.Battery);
                 this._ecBoostTerminationCurrent = new ElementConfig(BindedEqu, 54, CStr.DcSyst.BoostTerminationCurrent, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.DcAmps,
-                                                                      delegate { return this._sysModel.MyConfigBoost.TerminationCurrentThreshold; },
-                                                                      delegate (int id, object newValue)
-                                                                      {
-                                                                          var setvalue = (double)newValue;
-                                                                          this._sysModel.MyConfigBoost.TerminationCurrentThreshold = setvalue;
-
-                                                                          Save();
-                                                                      },
+                                                                      GetTerminationCurrentThreshold,
+                                                                      SetTerminationCurrentThreshold,
                                                                     "The battery charging current under which the system must go back to floating mode.",
                                                                     SomeFunctions.Range(_sysModel.MyConfigBoostMin.TerminationCurrentThreshold, _sysModel.MyConfigBoostMax.TerminationCurrentThreshold, _sysModel.MyConfigBoost.TerminationCurrentThreshold), LicInfo.Battery);
                 this._ecBoostTerminationTime = new ElementConfig(BindedEqu, 55, CStr.DcSyst.BoostTerminationTime, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.minute,
-                                                                   delegate { return this._sysModel.MyConfigBoost.TerminationTime; },
-                                                                   delegate (int id, object newValue)
-                                                                   {
-                                                                       // Termination time is held as an int in minutes, so
-                                                                       // the value must arrive as a boxed int.
-                                                                       var setvalue = (int)newValue;
-                                                                       this._sysModel.MyConfigBoost.TerminationTime = setvalue;
-
-                                                                       Save();
-                                                                   },
+                                                                   GetTerminationTime,
+                                                                   amm,
                                                                  "The time in minute after which the system must go back in floating mode.",
                                                                  SomeFunctions.Range(_sysModel.MyConfigBoostMin.TerminationTime, _sysModel.MyConfigBoostMax.TerminationTime, _sysModel.MyConfigBoost.TerminationTime), LicInfo.Battery);
             }
@@ -615,20 +337,8 @@ namespace ZalmeMex.EquipmentProxy
 
                 new ElementConfig(BindedEqu, 61, CStr.DcSyst.RescueBranchRectifierIdsDeclared, CStr.DcSyst.RescueBranchRectifiers, null,
                                                                                   SomeEnum.Unit.NoneString,
-                                                                                  delegate
-                                                                                  {
-                                                                                      return this._sysModel.MyConfigRect.RescueBranchRectifierIdsDeclared;
-                                                                                  },
-                                                                                  delegate (int id, object newValue)
-                                                                                  {
-                                                                                      string declared = (string)newValue;
-                                                                                      this._sysModel.MyConfigRect.RescueBranchRectifierIdsDeclared = declared;
-                                                                                      // As with id 29, the declared list must be stored
-                                                                                      // before the presence array is rebuilt, or the
-                                                                                      // rebuild sees the previous list.
-                                                                                      CommonWithCn2LibProxy._carMainDcSyst.UpdateRescueBranchRectifierPresenceArray();
-                                                                                      Save();
-                                                                                  }, "", "");
+                                                                                  amn,
+                                                                                  amo, "", "");
             }
 
             // The battery test parameters (69 to 77) form a third McuManageBattery block. Every
@@ -636,31 +346,8 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.McuManageBattery)
             {
                 this._ecBatteryTestType = new ElementConfig(BindedEqu, 69, CStr.DcSyst.BatteryTestType, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.None,
-                                                              delegate
-                                                              {
-                                                                  return (int)this._sysModel.MyConfigTestBat.TestType;
-                                                              },
-                                                              delegate(int id, object newValue)
-                                                              {
-                                                                  var setvalue = (int)newValue;
-                                                                  // The setter maps 0 to Capacity and 1 to Time and
-                                                                  // rejects anything else without saving. The getter
-                                                                  // returns the enum's integer value directly.
-                                                                  if (setvalue == 0)
-                                                                  {
-                                                                      _sysModel.MyConfigTestBat.TestType = DcSysModel.TestBatType.Capacity;
-                                                                  }
-                                                                  else if (setvalue == 1)
-                                                                  {
-                                                                      _sysModel.MyConfigTestBat.TestType = DcSysModel.TestBatType.Time;
-                                                                  }
-                                                                  else
-                                                                  {
-                                                                      throw new Exception("Value must be between 0 and 1.");
-                                                                  }
-                                                                  Save();
-
-                                                              },
+                                                              amp,
+                                                              amq,
                                                             "Type of the battery test: <br> Capacity based: The battery must give the requested capacity before falling lower than a value <br>Time Based: The battery must sustain a defined load during a defined time.", null, LicInfo.Battery)
                 {
                     GetArrayOfChoices = ArraysOfChoices.BatteryTestType
@@ -670,12 +357,8 @@ namespace ZalmeMex.EquipmentProxy
                 // The help texts of ids 10 and 70 state that the end voltage should stay above the
                 // LVD disconnect voltage. Neither setter compares the two values.
                 this._ecBatteryTestEndVoltage = new ElementConfig(BindedEqu, 70, CStr.DcSyst.BatteryTestEndVoltage, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Volt,
-                                                                    delegate { return this._sysModel.MyConfigTestBat.EndVoltage; },
-                                                                    delegate(int id, object newValue)
-                                                                    {
-                                                                        this._sysModel.MyConfigTestBat.EndVoltage = (double) newValue;
-                                                                        Save();
-                                                                    },
+                                                                    amr,
+                                                                    ams,
                                                                   "The voltage at which any battery test must be stopped. This value has to be higher than the LVD Disconnect voltage (CF10)",
                                                                   SomeFunctions.Range(_sysModel.MyConfigTestBatMin.EndVoltage,
                                                                                                _sysModel.MyConfigTestBatMax.EndVoltage,
@@ -683,33 +366,16 @@ namespace ZalmeMex.EquipmentProxy
                     LicInfo.Battery);
                 this._ecBatteryTestDischargeRatio = new ElementConfig(BindedEqu, 71, CStr.DcSyst.BatteryTestDischargeRatio, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                         SomeEnum.Unit.percent,
-                                                                        delegate { return this._sysModel.MyConfigTestBat.DischargeRatioCapacity; },
-                                                                        delegate(int id, object newValue)
-                                                                        {
-                                                                            // The discharge ratio is an int percentage. For
-                                                                            // example, 30 on a 100 Ah string means 30 Ah are
-                                                                            // drawn during the test.
-                                                                            this._sysModel.MyConfigTestBat.DischargeRatioCapacity = (int) newValue;
-                                                                            Save();
-                                                                        },
+                                                                        amt,
+                                                                        amu,
                                                                       "The ratio of the battery capacity to discharge. If 30 is set, 30% of the battery will be discharged during the test",
                                                                       SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeRatioCapacity,
                                                                                                    _sysModel.MyConfigTestBatMax.DischargeRatioCapacity,
                                                                                                    _sysModel.MyConfigTestBat.DischargeRatioCapacity),
                     LicInfo.Battery);
                 this._ecBatteryTestInterval = new ElementConfig(BindedEqu, 72, CStr.DcSyst.BatteryTestInterval, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.days,
-                                                                  delegate
-                                                                  {
-                                                                      return this._sysModel.MyConfigTestBat.DaysPeriod;
-                                                                  },
-                                                                  delegate(int id, object newValue)
-                                                                  {
-                                                                      // A period of 0 days disables automatic starts,
-                                                                      // according to the help text. The value must arrive
-                                                                      // as a boxed int.
-                                                                      this._sysModel.MyConfigTestBat.DaysPeriod = (int)newValue;
-                                                                      Save();
-                                                                  },
+                                                                  amv,
+                                                                  amw,
                                                                 "The number of days between two automatically started battery test. If this parameter is set to 0, the battery test is not started automatically. The user can remotely or locally start or force this test.",
                                                                 SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DaysPeriod,
                                                                                              _sysModel.MyConfigTestBatMax.DaysPeriod,
@@ -717,12 +383,8 @@ namespace ZalmeMex.EquipmentProxy
                     LicInfo.Battery);
                 this._ecBatteryTestDischargeCurrent = new ElementConfig(BindedEqu, 73, CStr.DcSyst.BatteryTestDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                           SomeEnum.Unit.DcAmps,
-                                                                          delegate { return this._sysModel.MyConfigTestBat.DischargeCurrent; },
-                                                                          delegate(int id, object newValue)
-                                                                          {
-                                                                              this._sysModel.MyConfigTestBat.DischargeCurrent = (double) newValue;
-                                                                              Save();
-                                                                          },
+                                                                          amx,
+                                                                          amy,
                                                                         "The current at which the battery must be discharged during a battery test. The monitoring regulates the bus voltage in order to satisfy this condition. The load current must be of course higher than this parameter.",
                                                                         SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeCurrent,
                                                                                                      _sysModel.MyConfigTestBatMax.DischargeCurrent,
@@ -731,26 +393,15 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecBatteryTestMinimalDischargeCurrent = new ElementConfig(BindedEqu, 74, CStr.DcSyst.BatteryTestMinimalDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                                  SomeEnum.Unit.DcAmps,
-                                                                                 delegate
-                                                                                 {
-                                                                                     return this._sysModel.MyConfigTestBat.DischargeCurrentMin;
-                                                                                 },
-                                                                                 delegate(int id, object newValue)
-                                                                                 {
-                                                                                     this._sysModel.MyConfigTestBat.DischargeCurrentMin = (double)newValue;
-                                                                                     Save();
-                                                                                 },
+                                                                                 amz,
+                                                                                 ana,
                                                                                "The battery current under which the battery test must be stopped because the load is too low.",
                                                                                SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeCurrentMin,
                                                                                                             _sysModel.MyConfigTestBatMax.DischargeCurrentMin,
                                                                                                             _sysModel.MyConfigTestBat.DischargeCurrentMin), LicInfo.Battery);
                 this._ecBatteryTestTimeOut = new ElementConfig(BindedEqu, 75, CStr.DcSyst.BatteryTestDuration, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.minute,
-                                                                 delegate { return this._sysModel.MyConfigTestBat.TimeOutInMinutes; },
-                                                                 delegate(int id, object newValue)
-                                                                 {
-                                                                     this._sysModel.MyConfigTestBat.TimeOutInMinutes = (int)newValue;
-                                                                     Save();
-                                                                 },
+                                                                 anb,
+                                                                 anc,
                                                                "The timeout in minute after which the battery test must be stopped.",
                                                                SomeFunctions.Range(_sysModel.MyConfigTestBatMin.TimeOutInMinutes,
                                                                                             _sysModel.MyConfigTestBatMax.TimeOutInMinutes,
@@ -760,22 +411,8 @@ namespace ZalmeMex.EquipmentProxy
                 this._ecBatteryTestRequiredMinutesWithoutMainsFailure = new ElementConfig(BindedEqu, 76, CStr.DcSyst.BatteryTestRequestedMinutesWithoutMainsFailure, CStr.DcSyst.Battery,
                                                                                             CStr.DcSyst.BatteryTest,
                                                                                             SomeEnum.Unit.minute,
-                                                                                            delegate
-                                                                                            {
-                                                                                                return
-                                                                                                        this._sysModel.
-                                                                                                            MyConfigTestBat.
-                                                                                                            OnlyAfterNoACfailMinutes;
-                                                                                            },
-                                                                                            delegate(int id, object newValue)
-                                                                                            {
-                                                                                                // The wait time is stored in whole minutes.
-                                                                                                this._sysModel.
-                                                                                                    MyConfigTestBat.
-                                                                                                    OnlyAfterNoACfailMinutes =
-                                                                                                    (int) newValue;
-                                                                                                Save();
-                                                                                            },
+                                                                                            ane,
+                                                                                            anf,
                                                                                           "The minimal time in minute without mains failure in order to allow a battery start. This parameter is not taken into account when the battery test is forced.",
                                                                                           SomeFunctions.Range(
                                                                                                   _sysModel.
@@ -791,12 +428,8 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecBatteryTestScheduler = new ElementConfig(BindedEqu, 77, CStr.DcSyst.BatteryTestSchedulerCronRule, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                    SomeEnum.Unit.NoneString,
-                                                                   delegate { return this._sysModel.MyConfigTestBat.TestCronRule; },
-                                                                   delegate(int id, object newValue)
-                                                                   {
-                                                                       this._sysModel.MyConfigTestBat.TestCronRule = (string)newValue;
-                                                                       Save();
-                                                                   },
+                                                                   ang,
+                                                                   anh,
                                                                  "", ""
                                                                  );
                 // The link is built from the element's Id under MyDcSystem's path plus
@@ -839,12 +472,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 91, CStr.Sensact.DigitalInput1Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput1,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di25NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di25NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 1", Ea25DigitalInput1.NamePtr.Str);
+                                                 ani,
+                                                 anj, "The name of the digital input 1", Ea25DigitalInput1.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 92, CStr.Sensact.DigitalInput1NormallyClosed, CStr.Sensact.DigitalInputs,
@@ -857,12 +486,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 93, CStr.Sensact.DigitalInput2Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput2,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di26NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di26NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 2", Ea26DigitalInput2.NamePtr.Str);
+                                                 ank,
+                                                 anl, "The name of the digital input 2", Ea26DigitalInput2.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 94, CStr.Sensact.DigitalInput2NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput2,
@@ -874,12 +499,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 95, CStr.Sensact.DigitalInput3Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput3,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di27NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di27NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 3", Ea27DigitalInput3.NamePtr.Str);
+                                                 anm,
+                                                 ann, "The name of the digital input 3", Ea27DigitalInput3.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 96, CStr.Sensact.DigitalInput3NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput3,
                                                          SomeEnum.Unit.NoneBool,
@@ -890,12 +511,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 97, CStr.Sensact.DigitalInput4Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput4,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di28NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di28NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 4", Ea28DigitalInput4.NamePtr.Str);
+                                                 ano,
+                                                 anp, "The name of the digital input 4", Ea28DigitalInput4.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 98, CStr.Sensact.DigitalInput4NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput4,
@@ -907,12 +524,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 99, CStr.Sensact.DigitalInput5Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput5,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di29NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di29NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 5", Ea29DigitalInput5.NamePtr.Str);
+                                                 anq,
+                                                 anr, "The name of the digital input 5", Ea29DigitalInput5.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 100, CStr.Sensact.DigitalInput5NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput5,
                                                          SomeEnum.Unit.NoneBool,
@@ -923,12 +536,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 101, CStr.Sensact.DigitalInput6Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput6,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di30NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di30NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }
+                                                 ans,
+                                                 ant
                                                , "The name of the digital input 6", Ea30DigitalInput6.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 102, CStr.Sensact.DigitalInput6NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput6,
@@ -940,12 +549,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 103, CStr.Sensact.DigitalInput7Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput7,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di31NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di31NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 7", Ea31DigitalInput7.NamePtr.Str);
+                                                 anu,
+                                                 anv, "The name of the digital input 7", Ea31DigitalInput7.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 104, CStr.Sensact.DigitalInput7NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput7,
                                                          SomeEnum.Unit.NoneBool,
@@ -956,12 +561,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 105, CStr.Sensact.DigitalInput8Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput8,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di32NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di32NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 8", Ea32DigitalInput8.NamePtr.Str);
+                                                 anw,
+                                                 anx, "The name of the digital input 8", Ea32DigitalInput8.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 106, CStr.Sensact.DigitalInput8NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput8,
                                                          SomeEnum.Unit.NoneBool,
@@ -972,12 +573,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 107, CStr.Sensact.DigitalInput9Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput9,
                                                  SomeEnum.Unit.NoneString,
-                                                 delegate { return _sysModel.IOBoardConfig.Di33NameNCSet; },
-                                                 delegate(int id, object newValue)
-                                                 {
-                                                     _sysModel.IOBoardConfig.Di33NameNCSet = (string)newValue;
-                                                     Save();
-                                                 }, "The name of the digital input 9", Ea33DigitalInput9.NamePtr.Str);
+                                                 any,
+                                                 anz, "The name of the digital input 9", Ea33DigitalInput9.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 108, CStr.Sensact.DigitalInput9NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput9,
                                                          SomeEnum.Unit.NoneBool,
@@ -988,12 +585,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 109, CStr.Sensact.DigitalInput10Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput10,
                                                   SomeEnum.Unit.NoneString,
-                                                  delegate { return _sysModel.IOBoardConfig.Di34NameNCSet; },
-                                                  delegate(int id, object newValue)
-                                                  {
-                                                      _sysModel.IOBoardConfig.Di34NameNCSet = (string)newValue;
-                                                      Save();
-                                                  }, "The name of the digital input 10", Ea34DigitalInput10.NamePtr.Str);
+                                                  aoa,
+                                                  aob, "The name of the digital input 10", Ea34DigitalInput10.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 110, CStr.Sensact.DigitalInput10NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput10,
                                                           SomeEnum.Unit.NoneBool,
@@ -1036,12 +629,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 121, CStr.Sensact.DigitalInput11Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput11,
                                                   SomeEnum.Unit.NoneString,
-                                                  delegate { return _sysModel.IOBoardConfig.Di35NameNCSet; },
-                                                  delegate(int id, object newValue)
-                                                  {
-                                                      _sysModel.IOBoardConfig.Di35NameNCSet = (string)newValue;
-                                                      Save();
-                                                  }, "The name of the digital input 11", Ea35DigitalInput11.NamePtr.Str);
+                                                  aoc,
+                                                  aod, "The name of the digital input 11", Ea35DigitalInput11.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 122, CStr.Sensact.DigitalInput11NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput11,
                                                           SomeEnum.Unit.NoneBool,
@@ -1054,32 +643,20 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 131, CStr.DcSyst.AmbientTemperatureLow, CStr.Sensact.Sensors, CStr.Sensact.Temperature,
                                                                         SomeEnum.Unit.DegreeCelcius,
-                                                                        delegate { return this._sysModel.MyConfigTempMax.TempLow; },
-                                                                        delegate(int id, object newValue)
-                                                                        {
-                                                                            this._sysModel.MyConfigTempMax.TempLow = (double)newValue;
-                                                                            Save();
-                                                                        },
+                                                                        aoe,
+                                                                        aof,
                                                                       "The temperature under which the alarm 'Ambiant Temperature Too Low' must be set.", "");
 
                 new ElementConfig(BindedEqu, 132, CStr.DcSyst.AmbientTemperatureHigh, CStr.Sensact.Sensors, CStr.Sensact.Temperature,
                                                                          SomeEnum.Unit.DegreeCelcius,
-                                                                         delegate { return this._sysModel.MyConfigTempMax.TempHigh; },
-                                                                         delegate(int id, object newValue)
-                                                                         {
-                                                                             this._sysModel.MyConfigTempMax.TempHigh = (double)newValue;
-                                                                             Save();
-                                                                         },
+                                                                         aog,
+                                                                         aoh,
                                                                        "The temperature under which the alarm 'Ambiant Temperature Too Low' must be set.", "");
                 new ElementConfig(BindedEqu, 133, CStr.DcSyst.AmbientTemperatureHysteresis, CStr.Sensact.Sensors,
                                                                       CStr.Sensact.Temperature,
                                                                       SomeEnum.Unit.DegreeCelcius,
-                                                                      delegate { return this._sysModel.MyConfigTempMax.TempHyst; },
-                                                                      delegate(int id, object newValue)
-                                                                      {
-                                                                          this._sysModel.MyConfigTempMax.TempHyst = (double)newValue;
-                                                                          Save();
-                                                                      },
+                                                                      aoi,
+                                                                      aoj,
                                                                     "The hysteresis on the 'Battery Temperature Too High' and 'Battery Temperature Too Low' alarms.", "");
             }
 
@@ -1089,25 +666,15 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 135, CStr.Sensact.CabinetHumidityHigh, CStr.Sensact.Sensors, CStr.Sensact.HumiditySensor,
                                                                          SomeEnum.Unit.percent,
-                                                                         delegate { return this._sysModel.MyConfigHumidity.MaxHumidity; },
-                                                                         delegate(int id, object newValue)
-                                                                         {
-                                                                             int val = (int) newValue;
-                                                                             _sysModel.MyConfigHumidity.MaxHumidity = val;
-                                                                             Save();
-                                                                         },
+                                                                         aok,
+                                                                         aol,
                                                                        "The relative humidity over which the cabinet humidity is too high",
                                                                        SomeFunctions.Range(0, 100, _maxHumidity));
 
                 new ElementConfig(BindedEqu, 136, CStr.Sensact.CabinetHumidityLow, CStr.Sensact.Sensors, CStr.Sensact.HumiditySensor,
                                                                        SomeEnum.Unit.percent,
-                                                                       delegate { return this._sysModel.MyConfigHumidity.MinHumidity; },
-                                                                       delegate(int id, object newValue)
-                                                                       {
-                                                                           int val = (int)newValue;
-                                                                           _sysModel.MyConfigHumidity.MinHumidity = val;
-                                                                           Save();
-                                                                       },
+                                                                       aom,
+                                                                       aon,
                                                                      "The relative humidity over which the cabinet humidity is too low",
                                                                       SomeFunctions.Range(0, 100, _minHumidity));
             }
@@ -1164,14 +731,8 @@ namespace ZalmeMex.EquipmentProxy
             MyDcSystem.AddStandardEquipmentConfig();
 
             new ElementConfig(BindedEqu, 602, CStr.Gen.EventTableLengthByRectifier, CStr.Gen.Generic, CStr.Gen.Events, SomeEnum.Unit.NoneNumber,
-                                         delegate { return this.MyDcSystem.TableEventMaxLengthByRectifier; },
-                                         delegate (int id, object newValue)
-                                         {
-                                             // This setter always throws, so id 602 is read-only
-                                             // through the table even though a 10 to 4000 range is
-                                             // declared.
-                                             throw new NotSupportedException("Modification of gen EventTableLengthByRectifier parameter is denied through emulator CSP2K");
-                                         },
+                                         aoo,
+                                         aop,
                                        "The maximum length of the table. The value must be comprised between 10 and 4000",
                                        SomeFunctions.Range(10, 4000, this.MyDcSystem.TableEventMaxLengthByRectifier));
         }
