@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using ZalmeMex.Inventory;
+using ZalmeMex.ModbusDevice;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments
@@ -38,6 +40,22 @@ namespace ZalmeMex.Equipments
             if (es == null)
                 es = new EnergySystem(parent, anID, equUid);
             return es;
+        }
+
+        /// <summary>
+        /// An RS485 Modbus meter that no equipment took (DeviceInventory.ManageUnlinkNodes hands it
+        /// here): its elements are made and linked into this energy system. No file gives their ids
+        /// here: each meter takes a block of 100 from 1000 by its RS485 address, above the energy
+        /// meters' 101 to 203.
+        /// </summary>
+        public override bool NotifyNewIDevice(IDevice devNew)
+        {
+            Rs485ModbusDevice meter = devNew as Rs485ModbusDevice;
+            if (meter == null)
+                return false;
+            meter.CreateTables(1000u + 100u * meter.Rs485Address);
+            meter.LinkWithEquipment(this);
+            return true;
         }
 
         public override void ExecuteOnSubEquipmentListChanged()

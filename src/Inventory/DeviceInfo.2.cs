@@ -419,6 +419,8 @@ namespace ZalmeMex.Inventory
 				return new SnmpDeviceCXCForSite(compasMonitoringGlobals, this);
 			if (Type == "CXC_INVERTER")
 				return new SnmpDeviceCXCForInverterSystem(compasMonitoringGlobals, this);
+			if (Type == "GENERIC")
+				return new GenericSnmpDevice(compasMonitoringGlobals, this);
 
 			return null;
 		}
