@@ -56,12 +56,12 @@ namespace ZalmeMex.Equipments
         protected bool SeeParentForSecurity;
 
         // List of Ip address to send trap (more than one can be specify)
-        public string TrapTargetIPs;
+        public string TrapTargetIPs = "inherit";
         
         // Severity minimum that will provoke a new trap (if XML alarm definition include "sendtrap")
         public SomeEnum.SeverityType MinimalSeverityForTraps;
         
-        public bool EquipmentSendTraps;
+        public bool EquipmentSendTraps = true;
         
         // Post XML
         public bool EquipmentPostXML = true;

@@ -27,9 +27,7 @@ namespace ZalmeMex.Equipments
         {
             EquipmentNodeEmulator forReturn;
 
-            // The lookup passes EquStdInfo.InfoBattery, so an inventory entry is only reused if it
-            // is an EquipmentNodeEmulator; any other type yields null through the "as" cast.
-            forReturn = Equipment.FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoBattery, anID, equUid) as EquipmentNodeEmulator;
+            forReturn = Equipment.FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoNodeEmulator, anID, equUid) as EquipmentNodeEmulator;
             if (forReturn == null)
             {
                 // When parent is not a Site this is null and the new node is built with a null
