@@ -166,6 +166,9 @@ namespace ZalmeMex.Emulation
                 {
                     // CANDriverID must be a valid index into CANOpenChannels of the given logical
                     // channel.
+                    // The LSS master keeps what its discovery found (LssMaster.DicoLssDevices, which StartInventory keeps
+                    // in PcEmulator mode): the emulated discovery hands it the device too.
+                    logicalCAN.CANOpenChannels[(int) emNode.CANDriverID].LSSMaster.DicoLssDevices[(byte) emNode.nodeID] = emNode.MyCanOpenNode.InfoCO.GetCopy();
                     logicalCAN.CANOpenChannels[(int) emNode.CANDriverID].AddNodeLss(emNode.MyCanOpenNode.InfoCO);
                 }
             }

@@ -27,7 +27,7 @@ namespace ZalmeMex.Equipments
 
         public Dictionary<uint, Rectifier> DicoOfRectifiers;
         public Dictionary<uint, BatteryString> DicoOfBattery;
-        public List<VodEntry> ListVodDCSystem;
+        public List<VodEntry> ListVodDCSystem = new List<VodEntry>();
 
         private ProxyDcSystemCar _proxyDCSystemCar;
         private ProxyDcSystemCordex _proxyDCSystemCor;

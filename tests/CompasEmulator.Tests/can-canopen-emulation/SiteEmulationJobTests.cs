@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using Xunit;
 using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
@@ -17,14 +18,27 @@ using ZalmeMex.OsPlatform.Windows;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The site emulation jobs from the program's start: LIST prints the catalogue and takes a choice; site 1's emulated
-    /// MCU is discovered and keeps sending heartbeats on the emulated CAN bus.
-    /// Same collection as every test that starts the program (ports, static state).
+    /// The program started in this process as Program.cs starts it (CompasMonitoring on OsPlatformComputer with the two
+    /// emulated CAN drivers, StartApplication WEBPORT SNMPPORT SITE), once for the tests of one class, stopped at the end.
     /// </summary>
-    [Collection("Program")]
-    public class SiteEmulationJobTests
+    public abstract class EmulatedSiteFixture : IDisposable
     {
-        static int FreePort()
+        public readonly CompasMonitoring Monitoring;
+
+        protected EmulatedSiteFixture(string site)
+        {
+            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
+            Monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
+            Monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), site });
+        }
+
+        public CompasGlobals Globals
+        {
+            get { return Monitoring.CompasMonitoringGlobals; }
+        }
+
+        public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -33,13 +47,62 @@ namespace CompasEmulator.Tests
             return port;
         }
 
+        /// <summary>The CANopen nodes the device inventory holds now.</summary>
+        public List<CanOpenNode> Nodes()
+        {
+            lock (Globals.Devices.DicoCanOpenNode)
+                return Globals.Devices.DicoCanOpenNode.Values.ToList();
+        }
+
+        /// <summary>Waits (at most 90 s) until the condition holds; returns it.</summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition() && sw.Elapsed < TimeSpan.FromSeconds(90))
+                Thread.Sleep(500);
+            return condition();
+        }
+
+        public string Describe()
+        {
+            return string.Join(", ", Nodes().Select(x => x.GetType().Name + "@" + x.MyNodeId + "->" + (x.EquipmentSimpleLink == null ? "none" : x.EquipmentSimpleLink.GetType().Name)));
+        }
+
+        public void Dispose()
+        {
+            Monitoring.StopApplication();
+        }
+    }
+
+    public sealed class Site1Fixture : EmulatedSiteFixture
+    {
+        public Site1Fixture() : base("1") { }
+    }
+
+    public sealed class Site52Fixture : EmulatedSiteFixture
+    {
+        public Site52Fixture() : base("52") { }
+    }
+
+    public sealed class Site31Fixture : EmulatedSiteFixture
+    {
+        public Site31Fixture() : base("31") { }
+    }
+
+    /// <summary>
+    /// LIST, through the program itself (mono CompasEmulator.exe PORT PORT LIST): the catalogue and the choice.
+    /// Same collection as every test that starts the program (ports, static state).
+    /// </summary>
+    [Collection("Program")]
+    public class SiteEmulationJobTests
+    {
         [Fact]
         public void ListPrintsTheCatalogueAndTakesTheChoice()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompasEmulator.exe");
             var work = Path.Combine(Path.GetTempPath(), "compas-list-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
-            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + FreePort() + " " + FreePort() + " LIST")
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + EmulatedSiteFixture.FreePort() + " " + EmulatedSiteFixture.FreePort() + " LIST")
             {
                 WorkingDirectory = work,
                 UseShellExecute = false,
@@ -76,36 +139,121 @@ namespace CompasEmulator.Tests
             Assert.DoesNotContain("Invalid System Number", text);
             Assert.Contains("Press Enter To Stop Application", text);
         }
+    }
 
-        [Fact]
-        public void Site1NodesStayAvailableOnTheirHeartbeats()
+    /// <summary>
+    /// Site 1 (MCU0948 + 4 CAR0948 + SAM0948 on the emulated CAN bus): SDO answers and heartbeats, discovery and linking.
+    /// </summary>
+    [Collection("Program")]
+    public class Site1EmulationJobTests : IClassFixture<Site1Fixture>
+    {
+        private readonly Site1Fixture _site;
+
+        public Site1EmulationJobTests(Site1Fixture site)
         {
-            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
-            try
-            {
-                var devices = monitoring.CompasMonitoringGlobals.Devices;
-                Func<NodeMcu> mcu = () => { lock (devices.DicoCanOpenNode) return devices.DicoCanOpenNode.Values.OfType<NodeMcu>().FirstOrDefault(); };
-                var sw = Stopwatch.StartNew();
-                while (mcu() == null && sw.Elapsed < TimeSpan.FromSeconds(90))
-                    Thread.Sleep(500);
-                Assert.NotNull(mcu());
-                // Each heartbeat (0x700 + id, CANOpen.DecodeCANOpenMsg) restarts the node's heartbeat wait and measures the
-                // interval since the last one; without heartbeats the wait runs out.
-                sw.Restart();
-                while (mcu().MsBetweenHeartBeat == 0 && sw.Elapsed < TimeSpan.FromSeconds(30))
-                    Thread.Sleep(500);
-                Assert.True(mcu().MsBetweenHeartBeat > 0);
-                Assert.False(mcu().HeartBeatTimeOut);
-                Assert.True(mcu().IsAvailable);
-            }
-            finally
-            {
-                monitoring.StopApplication();
-            }
+            _site = site;
         }
 
+        [Fact]
+        public void EmulatedNodesAnswerSdoRequestsAndSendHeartbeats()
+        {
+            Func<NodeMcu> mcu = () => _site.Nodes().OfType<NodeMcu>().FirstOrDefault();
+            Assert.True(EmulatedSiteFixture.WaitFor(() => mcu() != null && mcu().MsBetweenHeartBeat > 0), _site.Describe());
+            // The node's type and software string came from the SDO answers of the emulated MCU (MCU0948M4's software).
+            Assert.StartsWith("SOFT 000030", mcu().SwInfo);
+            // Each heartbeat (0x700 + id, CANOpen.DecodeCANOpenMsg) restarts the node's heartbeat wait and measures the
+            // interval since the last one; without heartbeats the wait runs out.
+            Assert.False(mcu().HeartBeatTimeOut);
+            Assert.True(mcu().IsAvailable);
+        }
+
+        [Fact]
+        public void McuRectifiersAndSamAreDiscoveredAndLinked()
+        {
+            Func<bool> done = () =>
+            {
+                var n = _site.Nodes();
+                return n.Count(x => x is NodeMcu && x.EquipmentSimpleLink is DcSystem) == 1
+                    && n.Count(x => x is NodeRectifierCar && x.EquipmentSimpleLink is Rectifier) == 4
+                    && n.Count(x => x is NodeExtensionSam && x.EquipmentSimpleLink is SensorsAndActuators) == 1;
+            };
+            Assert.True(EmulatedSiteFixture.WaitFor(done), _site.Describe());
+
+            var nodes = _site.Nodes();
+            var dcSystem = (DcSystem)nodes.OfType<NodeMcu>().Single().EquipmentSimpleLink;
+            // The rectifiers stand in the MCU's DC system, the SAM under the site (node 111: SensorsAndActuators 1).
+            Assert.All(nodes.OfType<NodeRectifierCar>(), r => Assert.Same(dcSystem, r.EquipmentSimpleLink.ParentEquipment));
+            var sam = nodes.OfType<NodeExtensionSam>().Single().EquipmentSimpleLink;
+            Assert.Same(_site.Globals.Site, sam.ParentEquipment);
+            Assert.Equal(1u, sam.Id);
+            // The DC system's proxy ended its init on the MCU (its tables are built last).
+            Assert.NotNull(dcSystem.ProxyDCSystemCar);
+            Assert.NotEmpty(dcSystem.TableData);
+            // Discovery raised its event for the nodes.
+            Assert.Contains(_site.Globals.Site.GetLastEvents(1000), e => e.Name.StartsWith("CAN Bus Node Detected : CAN0:101"));
+        }
+    }
+
+    /// <summary>
+    /// Site 52 (an 8R8D extension, node 50, and a shunt mux, node 51, both LSS devices): extensions and the LSS inventory.
+    /// </summary>
+    [Collection("Program")]
+    public class Site52EmulationJobTests : IClassFixture<Site52Fixture>
+    {
+        private readonly Site52Fixture _site;
+
+        public Site52EmulationJobTests(Site52Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void ExtensionsAreLinkedToSensorsAndActuators()
+        {
+            Func<bool> done = () =>
+            {
+                var n = _site.Nodes();
+                return n.Any(x => x is NodeExtension8R8D && x.EquipmentSimpleLink is SensorsAndActuators)
+                    && n.Any(x => x is NodeExtensionShuntMux && x.EquipmentSimpleLink is SensorsAndActuators);
+            };
+            Assert.True(EmulatedSiteFixture.WaitFor(done), _site.Describe());
+            var relays = _site.Nodes().OfType<NodeExtension8R8D>().Single().EquipmentSimpleLink;
+            Assert.Same(_site.Globals.Site, relays.ParentEquipment);
+            Assert.Equal(50u, relays.Id);
+        }
+
+        [Fact]
+        public void LssMasterInventoriesTheLssNodes()
+        {
+            var lss = _site.Globals.CANChannels[0].CANOpenChannels[0].LSSMaster;
+            // driver * 1000 + node id, vendor, product, revision, serial, phase of each configured LSS device.
+            Assert.True(EmulatedSiteFixture.WaitFor(() => lss.GetStringOfActualLssDevices().Split(';').Length == 2), "LSS: '" + lss.GetStringOfActualLssDevices() + "'");
+            var devices = lss.GetStringOfActualLssDevices().Split(';');
+            Assert.StartsWith("(50,", devices.Single(d => d.StartsWith("(50,")));
+            Assert.StartsWith("(51,", devices.Single(d => d.StartsWith("(51,")));
+            // Saving the actual configuration makes it the saved one (what the program keeps for the next start).
+            lss.SaveLssActualConfig();
+            Assert.Equal(lss.GetStringOfActualLssDevices(), lss.GetStringOfSavedLssDevices());
+        }
+    }
+
+    /// <summary>
+    /// Site 31 (one T2S inverter module, an LSS node): linked to an inverter system.
+    /// </summary>
+    [Collection("Program")]
+    public class Site31EmulationJobTests : IClassFixture<Site31Fixture>
+    {
+        private readonly Site31Fixture _site;
+
+        public Site31EmulationJobTests(Site31Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void T2SIsLinkedToAnInverterSystem()
+        {
+            Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeT2S && x.EquipmentSimpleLink is InverterSystem)), _site.Describe());
+        }
     }
 }
