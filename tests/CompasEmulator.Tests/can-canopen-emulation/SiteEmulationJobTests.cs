@@ -9,6 +9,8 @@ using System.Text;
 using System.Threading;
 using Xunit;
 using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Emulation;
+using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Platform;
@@ -87,6 +89,11 @@ namespace CompasEmulator.Tests
     public sealed class Site31Fixture : EmulatedSiteFixture
     {
         public Site31Fixture() : base("31") { }
+    }
+
+    public sealed class Site11Fixture : EmulatedSiteFixture
+    {
+        public Site11Fixture() : base("11") { }
     }
 
     /// <summary>
@@ -254,6 +261,37 @@ namespace CompasEmulator.Tests
         public void T2SIsLinkedToAnInverterSystem()
         {
             Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeT2S && x.EquipmentSimpleLink is InverterSystem)), _site.Describe());
+        }
+    }
+
+    /// <summary>
+    /// Site 11 (three MCU 6x2600W: 101 master, 102 and 103 slaves in DC mode 4, and CAR2648 rectifiers): the slave
+    /// boards' digital inputs in the DC system.
+    /// </summary>
+    [Collection("Program")]
+    public class Site11EmulationJobTests : IClassFixture<Site11Fixture>
+    {
+        private readonly Site11Fixture _site;
+
+        public Site11EmulationJobTests(Site11Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void SlaveMcuDigitalInputsShowInTheDcSystem()
+        {
+            // Slave 102 joins the DC system of MCU 101 as its board 2: its inputs 1 to 8 are the DC system's data 501 to 508.
+            Func<DcSystem> dc = () => _site.Nodes().OfType<NodeMcu>().Where(x => x.MyNodeId == 102 && x.IsAssignedAsSlave)
+                .Select(x => x.EquipmentSimpleLink as DcSystem).FirstOrDefault();
+            Assert.True(EmulatedSiteFixture.WaitFor(() => dc() != null && dc().TableData.Contains(501)), _site.Describe());
+            Assert.Equal("0", dc().TableData[501].ValueString);
+
+            // The emulated slave closes its input 1; the monitor reads the board's digital inputs by SDO.
+            var slave = (EmulatedMcu3048)_site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 102)];
+            slave.MyNode.CoDigitalInputs.EmulValue(0x1000);
+            Assert.True(EmulatedSiteFixture.WaitFor(() => dc().TableData[501].ValueString == "1"), dc().TableData[501].ValueString);
+            Assert.Equal("0", dc().TableData[502].ValueString);
         }
     }
 }
