@@ -362,5 +362,20 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "Used to define new systems with or without ADIO. Example: dc3(30-100) or es1_dc1(es1_inv1,111). A reboot is required after change of value.", "");
         }
+
+        public override void InitTableControl()
+        {
+            // The firmware upgrade the bootloader's pages start and cancel (site controls 91 and 92).
+            new ElementControl(BindedEqu, 91, "Upgrade Node Firmware", "Inventory", "CAN Bus",
+                value => BindedEqu.CompasMonitoringGlobals.CANChannels[0].StartBootloadFromString(value),
+                "This control element is used to start the firmware upgrade of a CAN bus Node. You need to upload first the firmware trough ftp in the /user/firmware path. Then you need to write the id number of the CAN Node, followed by a coma, followed by the file name. Example : '101,SOFT_0000030_01.txt'.",
+                true, () => "0,filename");
+            new ElementControl(BindedEqu, 92, "Cancel Firmware Upgrade", "Inventory", "CAN Bus",
+                delegate
+                {
+                    BindedEqu.CompasMonitoringGlobals.CANChannels[0].CancelBootloading();
+                    return SomeEnum.SetValueCode.CommandExecuted;
+                }, "This control element is used to cancel the running firmware upgrade of a CAN bus Node.");
+        }
     }
 }

@@ -96,6 +96,11 @@ namespace CompasEmulator.Tests
         public Site11Fixture() : base("11") { }
     }
 
+    public sealed class Site5Fixture : EmulatedSiteFixture
+    {
+        public Site5Fixture() : base("5") { }
+    }
+
     /// <summary>
     /// LIST, through the program itself (mono CompasEmulator.exe PORT PORT LIST): the catalogue and the choice.
     /// Same collection as every test that starts the program (ports, static state).
@@ -292,6 +297,53 @@ namespace CompasEmulator.Tests
             slave.MyNode.CoDigitalInputs.EmulValue(0x1000);
             Assert.True(EmulatedSiteFixture.WaitFor(() => dc().TableData[501].ValueString == "1"), dc().TableData[501].ValueString);
             Assert.Equal("0", dc().TableData[502].ValueString);
+        }
+    }
+
+    /// <summary>
+    /// Site 5 (MCU0948 + 2 CAR0948 + SAM0948), a site of its own because a started upgrade resets the MCU: the bootload
+    /// status that advanced.html shows (CANChannels[0].GetHTMLBootloaderInfo), through the site's controls 91 and 92.
+    /// </summary>
+    [Collection("Program")]
+    public class Site5BootloadJobTests : IClassFixture<Site5Fixture>
+    {
+        private readonly Site5Fixture _site;
+
+        public Site5BootloadJobTests(Site5Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void BootloadStatusFollowsAStartedAndCancelledUpgrade()
+        {
+            var site = _site.Globals.Site;
+            Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeMcu && x.MyNodeId == 101)), _site.Describe());
+            Func<string> status = () => _site.Globals.CANChannels[0].GetHTMLBootloaderInfo(false).ToString();
+            Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
+
+            // A firmware file for the MCU in the user's firmware folder (Intel HEX: upper address 0, one 8-byte line).
+            const string file = "SOFT_000030_99.txt";
+            File.WriteAllText(_site.Globals.GetFullPathUser("\\firmware\\" + file), ":020000040000FA\r\n:080000000102030405060708D4\r\n");
+            try
+            {
+                Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuting,
+                    site.SetValue(site.GetAbolutePath() + "/control_table/control/91", "101," + file, 0));
+                var active = status();
+                Assert.Contains("<td>Bootloader Actif</td><td>True", active);
+                Assert.Contains("<td>Node</td><td>101</td>", active);
+                Assert.Contains("<td>Line Sent /Total Line </td><td>0/1</td>", active);
+                Assert.Contains("<td>File Name</td><td>" + file + "</td>", active);
+
+                Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuted,
+                    site.SetValue(site.GetAbolutePath() + "/control_table/control/92", "1", 0));
+                Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
+                Assert.Contains("<td>State</td><td>99</td>", status());
+            }
+            finally
+            {
+                File.Delete(_site.Globals.GetFullPathUser("\\firmware\\" + file));
+            }
         }
     }
 }
