@@ -23,13 +23,12 @@ namespace ZalmeMex.Equipments
             DicoOfRectifiers = new Dictionary<uint, Rectifier>();
             DicoOfBattery = new Dictionary<uint, BatteryString>();
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
-            // The object dictionary entries its proxy publishes (they add themselves: ProxyDcSystemCar.InitVodDc).
             ListVodDCSystem = new List<VodEntry>();
         }
 
         public Dictionary<uint, Rectifier> DicoOfRectifiers;
         public Dictionary<uint, BatteryString> DicoOfBattery;
-        public List<VodEntry> ListVodDCSystem;
+        public List<VodEntry> ListVodDCSystem = new List<VodEntry>();
 
         private ProxyDcSystemCar _proxyDCSystemCar;
         private ProxyDcSystemCordex _proxyDCSystemCor;

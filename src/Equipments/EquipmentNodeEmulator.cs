@@ -27,8 +27,6 @@ namespace ZalmeMex.Equipments
         {
             EquipmentNodeEmulator forReturn;
 
-            // The lookup is by the emulator's own tag, so the emulator reloaded from devices.xml is
-            // reused rather than doubled by one with no tables.
             forReturn = Equipment.FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoNodeEmulator, anID, equUid) as EquipmentNodeEmulator;
             if (forReturn == null)
             {
