@@ -100,6 +100,12 @@ namespace CompasEmulator.Tests
 
             site.TableConfig[1302].Set("5");
             Assert.Equal(10.0, Convert.ToDouble(site.TableData[352].GetObject()), 6);
+
+            // The setting form of a user expression (ExpressionEvalEqu, the DC system's dry alarm conditions).
+            var condition = new ZalmeMex.EquipmentBase.ExpressionEvalEqu(site, "False");
+            Assert.Equal(SomeEnum.SetValueCode.Ok, condition.SetFromString("@(data352)*2"));
+            Assert.Equal(20f, condition.GetFloatFromEval());
+            Assert.Equal(SomeEnum.SetValueCode.BadArgument, condition.SetFromString("@(data999)*2"));
         }
 
         // Job: threshold alarms turn into events (Equipment.11: set and clear, each an event).
