@@ -28,7 +28,7 @@ namespace ZalmeMex.Equipments
 
         public Dictionary<uint, Rectifier> DicoOfRectifiers;
         public Dictionary<uint, BatteryString> DicoOfBattery;
-        public List<VodEntry> ListVodDCSystem = new List<VodEntry>();
+        public List<VodEntry> ListVodDCSystem;
 
         private ProxyDcSystemCar _proxyDCSystemCar;
         private ProxyDcSystemCordex _proxyDCSystemCor;

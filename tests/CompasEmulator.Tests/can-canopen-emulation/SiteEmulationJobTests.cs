@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -12,16 +10,13 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
-using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
-using ZalmeMex.OsPlatform.Windows;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The program started in this process as Program.cs starts it (CompasMonitoring on OsPlatformComputer with the two
-    /// emulated CAN drivers, StartApplication WEBPORT SNMPPORT SITE), once for the tests of one class, stopped at the end.
+    /// The program started in this process (StartedProgram.Start: as Program.cs starts it, with the site emulation given),
+    /// once for the tests of one class, stopped at the end.
     /// </summary>
     public abstract class EmulatedSiteFixture : IDisposable
     {
@@ -29,24 +24,12 @@ namespace CompasEmulator.Tests
 
         protected EmulatedSiteFixture(string site)
         {
-            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            Monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            Monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), site });
+            Monitoring = StartedProgram.Start(site);
         }
 
         public CompasGlobals Globals
         {
             get { return Monitoring.CompasMonitoringGlobals; }
-        }
-
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         /// <summary>The CANopen nodes the device inventory holds now.</summary>
@@ -114,7 +97,7 @@ namespace CompasEmulator.Tests
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompasEmulator.exe");
             var work = Path.Combine(Path.GetTempPath(), "compas-list-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
-            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + EmulatedSiteFixture.FreePort() + " " + EmulatedSiteFixture.FreePort() + " LIST")
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST")
             {
                 WorkingDirectory = work,
                 UseShellExecute = false,

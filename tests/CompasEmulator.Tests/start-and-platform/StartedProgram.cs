@@ -27,12 +27,19 @@ namespace CompasEmulator.Tests
             return port;
         }
 
-        public static void Run(Action<CompasGlobals> act, Func<bool> done)
+        /// <summary>Starts the program with the site emulation given (stop it with StopApplication).</summary>
+        public static CompasMonitoring Start(string site)
         {
             var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
             CompasStaticVars.CompasMode = CompasMode.PcEmulator;
             var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
+            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), site });
+            return monitoring;
+        }
+
+        public static void Run(Action<CompasGlobals> act, Func<bool> done)
+        {
+            var monitoring = Start("1");
             try
             {
                 act(monitoring.CompasMonitoringGlobals);
