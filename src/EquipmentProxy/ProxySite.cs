@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZalmeMex.Authentication;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Equipments;
@@ -361,6 +362,25 @@ namespace ZalmeMex.EquipmentProxy
                         : SomeEnum.SetValueCode.BadArgument;
                 },
                 "Used to define new systems with or without ADIO. Example: dc3(30-100) or es1_dc1(es1_inv1,111). A reboot is required after change of value.", "");
+
+            // The login the web server asks for (Authenticator.TheAuthenticationMode), offered as the
+            // two choices the configuration page lists for ECType.WebAuthentification.
+            new ElementConfig(BindedEqu, 24, "Web Authentication Method", "Web Server", "", SomeEnum.Unit.None,
+                delegate
+                {
+                    return Authenticator.TheAuthenticationMode == Authenticator.AuthenticationMode.DigestAccess ? "Digest access" : "Basic access";
+                },
+                delegate(string value)
+                {
+                    if (value != "Basic access" && value != "Digest access")
+                    {
+                        return SomeEnum.SetValueCode.BadArgument;
+                    }
+                    return Authenticator.SetAuthenticationMode(value == "Digest access" ? Authenticator.AuthenticationMode.DigestAccess : Authenticator.AuthenticationMode.BasicAccess)
+                        ? SomeEnum.SetValueCode.Ok
+                        : SomeEnum.SetValueCode.BadArgument;
+                },
+                SomeEnum.ECType.WebAuthentification, "The web access security can be managed with 2 authentication methods: Basic Access or Digest Access. Digest Access needs every user's password kept in clear (not as an MD5 hash).", "(Basic access)");
         }
     }
 }

@@ -83,8 +83,8 @@ namespace ZalmeMex.Equipments
         public int MyLevel;
         private uint _id;
         private bool _mustBeRemoved;
-        public string CustomerDescription;
-        public string CustomerReference;
+        public string CustomerDescription = "undefined";
+        public string CustomerReference = "undefined";
         public uint PlcDataNum = 0;
         public uint PlcAlarmNum = 0;
         private List<Equipment> _listOfSubEquipment = new List<Equipment>();

@@ -58,7 +58,7 @@ namespace ZalmeMex.Equipments
         public void AddStandardEquipmentDescriptionReference(uint descriptionId, uint referenceId, string defReference)
         {
             AddStandardEquipmentDescriptionReference(descriptionId, referenceId);
-            if (referenceId != 0 && string.IsNullOrEmpty(CustomerReference) && defReference != "")
+            if (referenceId != 0 && CustomerReference == "undefined" && defReference != "")
             {
                 CustomerReference = defReference;
             }

@@ -124,7 +124,10 @@ namespace CompasEmulator.Tests
             using (var ms = new MemoryStream())
             {
                 response.GetResponseStream().CopyTo(ms);
-                return new Answer(response.StatusCode, response.ContentType, response.Headers["Content-Encoding"], ms.ToArray());
+                return new Answer(response.StatusCode, response.ContentType, response.Headers["Content-Encoding"], ms.ToArray())
+                {
+                    Authenticate = response.Headers["WWW-Authenticate"]
+                };
             }
         }
 
@@ -177,6 +180,7 @@ namespace CompasEmulator.Tests
             public readonly string ContentType;
             public readonly string ContentEncoding;
             public readonly byte[] Bytes;
+            public string Authenticate;
 
             public Answer(HttpStatusCode status, string contentType, string contentEncoding, byte[] bytes)
             {

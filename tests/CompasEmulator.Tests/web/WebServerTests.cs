@@ -84,6 +84,7 @@ namespace CompasEmulator.Tests
         [InlineData("/debug_can.txt")]
         [InlineData("/files.txt")]
         [InlineData("/devices.txt")]
+        [InlineData("/entries.txt")]
         public void DebugTextPageAnswers(string file)
         {
             var answer = _web.Get(file);
@@ -107,6 +108,53 @@ namespace CompasEmulator.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, answer.Status);
             var none = _web.Send(_web.Request("/index.html", user: null));
             Assert.Equal(HttpStatusCode.Unauthorized, none.Status);
+        }
+
+        [Fact]
+        public void DigestLoginOnceChosenInTheSiteConfiguration()
+        {
+            const string mode = "path=site/config_table/config/24/value\r\nvalue=";
+            Assert.Equal("OK", _web.Post("/SetValue.cgi", mode + "Digest access").Text);
+            try
+            {
+                // Basic is refused now; an answer to the Digest challenge (realm "Compas") gets in.
+                Assert.Equal(HttpStatusCode.Unauthorized, _web.Get("/index.html").Status);
+                var answer = _web.Send(DigestRequest("/index.html", "GET", _web.Password));
+                Assert.Equal(HttpStatusCode.OK, answer.Status);
+                Assert.Contains("lefttree", answer.Text);
+                Assert.Equal(HttpStatusCode.Unauthorized, _web.Send(DigestRequest("/index.html", "GET", "wrong")).Status);
+            }
+            finally
+            {
+                _web.Send(DigestRequest("/SetValue.cgi", "POST", _web.Password), Encoding.UTF8.GetBytes(mode + "Basic access"));
+            }
+            Assert.Equal(HttpStatusCode.OK, _web.Get("/index.html").Status);
+        }
+
+        /// <summary>
+        /// A request with the Authorization header a browser or curl --digest computes (RFC 2617,
+        /// qop auth) from the nonce of the program's challenge.
+        /// </summary>
+        private HttpWebRequest DigestRequest(string uri, string method, string password)
+        {
+            var challenge = _web.Send(_web.Request(uri, user: null));
+            string nonce = System.Text.RegularExpressions.Regex.Match(challenge.Authenticate, "nonce=\"([^\"]*)\"").Groups[1].Value;
+            const string cnonce = "0a4f113b", nc = "00000001";
+            string ha1 = Md5Hex(WebServerFixture.User + ":Compas:" + password);
+            string ha2 = Md5Hex(method + ":" + uri);
+            string response = Md5Hex(ha1 + ":" + nonce + ":" + nc + ":" + cnonce + ":auth:" + ha2);
+            var request = _web.Request(uri, method, user: null);
+            request.Headers["Authorization"] = "Digest username=\"" + WebServerFixture.User + "\", realm=\"Compas\", nonce=\"" + nonce +
+                                               "\", uri=\"" + uri + "\", cnonce=\"" + cnonce + "\", nc=" + nc + ", qop=auth, response=\"" + response + "\"";
+            return request;
+        }
+
+        private static string Md5Hex(string text)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return System.BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+            }
         }
 
         [Fact]
@@ -190,6 +238,21 @@ namespace CompasEmulator.Tests
             Assert.Equal("invalid xml", _web.Post("/ProcessXML.cgi", "<not xml").Text);
             string configuration = _web.Get("/configuration.xml").Text;
             Assert.Equal("success", _web.Post("/ProcessXML.cgi", configuration, "text/xml").Text);
+        }
+
+        [Fact]
+        public void UploadedFileDownloadsFromFiles()
+        {
+            const string boundary = "----compasweb";
+            string name = "upload" + System.Guid.NewGuid().ToString("N") + ".txt";
+            string body = "--" + boundary + "\r\n" +
+                          "Content-Disposition: form-data; name=\"datafile\"; filename=\"" + name + "\"\r\n" +
+                          "Content-Type: text/plain\r\n\r\n" +
+                          "line one\r\nline two" +
+                          "\r\n--" + boundary + "--\r\n";
+            var answer = _web.Post("/upload.cgi", body, "multipart/form-data; boundary=" + boundary);
+            Assert.Equal("COMMAND_EXECUTED", answer.Text);
+            Assert.Equal("line one\r\nline two", _web.Get("/files/user/upload/" + name).Text);
         }
 
         [Fact]
