@@ -50,8 +50,8 @@ namespace ZalmeMex.Equipments
         
         public int MyAlarmSeverityLevel;
         
-        protected bool[] AllowedReadUsers;
-        protected bool[] AllowedWriteUsers;
+        protected bool[] AllowedReadUsers = new bool[] { true, true, true, true, true };
+        protected bool[] AllowedWriteUsers = new bool[5];
         
         protected bool SeeParentForSecurity;
 

@@ -158,6 +158,17 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void AnotherUserReadsTheSiteButMayNotWrite()
+        {
+            // Users 1 to 5 read every equipment and write none until the equipment's access lists say so.
+            var site = _web.Send(_web.Request("/site.xml", user: "user1"));
+            Assert.Equal(HttpStatusCode.OK, site.Status);
+            new XmlDocument().Load(new MemoryStream(site.Bytes));
+            var set = _web.Request("/SetValue.cgi", "POST", "user1");
+            Assert.Equal("ACCESS_DENIED", _web.Send(set, Encoding.UTF8.GetBytes("path=site/config_table/config/24/value\r\nvalue=Basic access")).Text);
+        }
+
+        [Fact]
         public void SoapHelloWorldAnswers()
         {
             var get = _web.Get("/MonitoringWs.asmx/HelloWorld?");
