@@ -381,6 +381,24 @@ namespace ZalmeMex.EquipmentProxy
                         : SomeEnum.SetValueCode.BadArgument;
                 },
                 SomeEnum.ECType.WebAuthentification, "The web access security can be managed with 2 authentication methods: Basic Access or Digest Access. Digest Access needs every user's password kept in clear (not as an MD5 hash).", "(Basic access)");
+
+            // The site's own settings of Equipment.10 (event table length, SNMP traps, XML event posting, PLC).
+            BindedEqu.AddStandardEquipmentConfig();
+        }
+
+        /// <summary>
+        /// The site's saves, as the web menu writes them ('/site/control_table/control/21'): the configuration
+        /// (configuration.xml) and the inventory (devices.xml), both read at start.
+        /// </summary>
+        public override void InitTableControl()
+        {
+            BindedEqu.AddStandardEquipmentControl();
+            new ElementControl(BindedEqu, 21, "Save XML User Configuration", "Controller", "Save",
+                a => BindedEqu.CompasMonitoringGlobals.XMLGenerator.SaveConfiguration() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError,
+                "Writing a '1' to this control element will save all the configuration of all the connected (or previously connected) equipment in a XML format. This file is read when the monitoring is starting in order to configure the monitoring.", false, null);
+            new ElementControl(BindedEqu, 60, "Save", "Inventory", "General",
+                a => BindedEqu.CompasMonitoringGlobals.Devices.SaveInventory() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError,
+                "Writing a '1' to this control element will save the inventory in a XML format. This file is read when the monitoring is starting in order to configure the monitoring.", false, null);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace ZalmeMex.Equipments
         protected bool SeeParentForSecurity;
 
         // List of Ip address to send trap (more than one can be specify)
-        public string TrapTargetIPs;
+        public string TrapTargetIPs = "inherit";
         
         // Severity minimum that will provoke a new trap (if XML alarm definition include "sendtrap")
         public SomeEnum.SeverityType MinimalSeverityForTraps;
@@ -64,11 +64,13 @@ namespace ZalmeMex.Equipments
         public bool EquipmentSendTraps;
         
         // Post XML
-        public bool EquipmentPostXML;
+        public bool EquipmentPostXML = true;
         
         public bool NewEventsToPostToPrimary;
 
         public bool NewEventsToPostToSecondary;
+
+        public bool NewEventsToSendByMail;
 
         /// <summary>
         /// Set to false here; this file never reads it.

@@ -100,6 +100,7 @@ namespace ZalmeMex.Monitoring
         public List<PhysicalCANChannel> PhysicalCANChannels;
         public Authenticator Authenticator;
         public XmlEventPoster XmlEventPoster;
+        public ZalmeMex.Mailer.MailerInfo MailerInfo;
         public Manual Manual;
         public MyLicence MyLicense;
         public WebServer Webserver;
@@ -210,6 +211,7 @@ namespace ZalmeMex.Monitoring
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
             Authenticator = new Authenticator(this);
             XmlEventPoster = new XmlEventPoster(this);
+            MailerInfo = new ZalmeMex.Mailer.MailerInfo(this);
             MyLicense = new ZalmeMex.Registration.MyLicence(this);
             Webserver = new ZalmeMex.WebSrv.WebServer(this);
             NetworkConfig = new ZalmeMex.OperatingSystem.NetworkConfig(this);
@@ -260,7 +262,8 @@ namespace ZalmeMex.Monitoring
                     settings.ConformanceLevel = System.Xml.ConformanceLevel.Fragment;
                     settings.IgnoreWhitespace = true;
                     settings.IgnoreComments = true;
-                    xreader = XmlReader.Create(filepath, settings);
+                    settings.CloseInput = true; // the reader closes the file it was given
+                    xreader = XmlReader.Create(System.IO.File.OpenRead(filepath), settings);
 
                     // A leading slash is dropped, so "/evnt/alarms" and "evnt/alarms" both split
                     // into ["evnt", "alarms"].
