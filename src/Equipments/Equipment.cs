@@ -61,7 +61,7 @@ namespace ZalmeMex.Equipments
         // Severity minimum that will provoke a new trap (if XML alarm definition include "sendtrap")
         public SomeEnum.SeverityType MinimalSeverityForTraps;
         
-        public bool EquipmentSendTraps;
+        public bool EquipmentSendTraps = true;
         
         // Post XML
         public bool EquipmentPostXML = true;
