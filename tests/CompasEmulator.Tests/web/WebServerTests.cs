@@ -99,6 +99,19 @@ namespace CompasEmulator.Tests
             Assert.Equal(HttpStatusCode.OK, status.Status);
             Assert.NotEqual("", status.Text);
             Assert.Equal(HttpStatusCode.BadRequest, _web.Get("/get.txt?path=site/nothing_here").Status);
+
+            // A user out of the site's read list gets 401.
+            const string readers = "path=site/config_table/config/521/value\r\nvalue=";
+            Assert.Equal("OK", _web.Post("/SetValue.cgi", readers + "2").Text);
+            try
+            {
+                Assert.Equal(HttpStatusCode.Unauthorized, _web.Send(_web.Request("/get.txt?path=site/status", user: "user1")).Status);
+                Assert.Equal(HttpStatusCode.OK, _web.Send(_web.Request("/get.txt?path=site/status", user: "user2")).Status);
+            }
+            finally
+            {
+                _web.Post("/SetValue.cgi", readers + "1,2,3,4,5");
+            }
         }
 
         [Fact]
