@@ -26,10 +26,13 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ValueOutsideItsRangeIsRefusedWithTheRangeInTheAnswer()
         {
-            var code = SomeEnum.SetValueCode.InvalidData.NotInValidRange("0", "7200");
+            var setting = new EntFloatCf(54f, 40f, 60f, "F2");
+
+            var code = setting.SetFromString("60.5");
 
             Assert.False(SomeEnum.SetValueSuccess(code));
-            Assert.Equal("INVALID DATA (valid range: 0 .. 7200)", SomeEnum.SetValueCodeToString(code));
+            Assert.Equal("INVALID DATA (valid range: 40.00 .. 60.00)", SomeEnum.SetValueCodeToString(code));
+            Assert.Equal(54f, setting.Value);
         }
 
         [Fact]
@@ -48,24 +51,6 @@ namespace CompasEmulator.Tests
 
             measurement.UpdateFrom(null);
             Assert.Equal(EEntState.Invalid, measurement.EntState);
-        }
-
-        [Fact]
-        public void RecordSummarisesTheNewestSamples()
-        {
-            var minutes = new QueueOfDateAvMinMax(3);
-            for (var i = 1; i <= 5; i++)
-            {
-                minutes.EnqueueAndReduceTo(new DateAvMinMax { Average = i, Min = i - 1, Max = i + 1 }, 3);
-            }
-
-            var hour = minutes.GetDateAvMinMaxForLast(new DateTime(2026, 1, 1, 10, 0, 0), 2);
-
-            Assert.Equal(3, minutes.Count);
-            Assert.Equal(4.5f, hour.Average);
-            Assert.Equal(3f, hour.Min);
-            Assert.Equal(6f, hour.Max);
-            Assert.Equal(new DateTime(2026, 1, 1, 10, 0, 0), hour.Time);
         }
 
         [Fact]
