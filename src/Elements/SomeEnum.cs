@@ -348,10 +348,6 @@ namespace ZalmeMex.Elements {
         /// Type of event.
         /// </summary>
         public enum EventType {
-            /// <summary>
-            /// StringToEventType reads back only some of these names, so values outside that set do
-            /// not survive a text round trip.
-            /// </summary>
             Information = 0,
             AlarmSet,
             AlarmClear,
@@ -805,8 +801,7 @@ namespace ZalmeMex.Elements {
         /// String to <see cref="SomeEnum.EventType"/> conveter.
         /// </summary>
         public static EventType StringToEventType(string astring) {
-            // Comparison is exact and case-sensitive, unlike ParseSeverityType; "configuration
-            // change" and "cold start" are not matched.
+            // Comparison is exact and case-sensitive, unlike ParseSeverityType.
             if (astring == "alarm set") {
                 return EventType.AlarmSet;
             }
@@ -815,6 +810,12 @@ namespace ZalmeMex.Elements {
             }
             if (astring == "information") {
                 return EventType.Information;
+            }
+            if (astring == "configuration change") {
+                return EventType.ConfigurationModified;
+            }
+            if (astring == "cold start") {
+                return EventType.ColdStart;
             }
             // Anything unmatched, including null, falls back to Information.
             return EventType.Information;
