@@ -9,6 +9,7 @@ using ZalmeMex.Strings;
 
 namespace CompasEmulator.Tests
 {
+    [Collection("CompasStaticVars")]
     public class CoreModelTests
     {
         [Fact]
