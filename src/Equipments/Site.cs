@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using ZalmeMex.EquipmentProxy;
+using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
+using ZalmeMex.SnmpDevices;
 
 namespace ZalmeMex.Equipments
 {
@@ -65,6 +67,18 @@ namespace ZalmeMex.Equipments
         public static Site CreateOrGetFake(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)
         {
             return new Site(compasGlobal, parent, anID, equUid);
+        }
+
+        /// <summary>
+        /// A CXC site read over SNMP (DeviceInventory.ManageUnlinkNodes hands it to a new monitored
+        /// site): the site gets its CXC proxy, which builds its tables and polls the device.
+        /// </summary>
+        public override bool NotifyNewIDevice(IDevice devNew)
+        {
+            SnmpDeviceCXCForSite cxc = devNew as SnmpDeviceCXCForSite;
+            if (cxc == null || ParentEquipment == null)
+                return false;
+            return new ProxySiteCXC(this).InitWithCXC(cxc);
         }
 
         public override void ExecuteOnSubEquipmentListChanged()

@@ -29,6 +29,7 @@ namespace CompasEmulator.Tests
     {
         private const string OidVBat = "1.3.6.1.4.1.7309.4.1.1.1.0";
         private const string OidIBat = "1.3.6.1.4.1.7309.4.1.1.3.0";
+        private const string OidSiteName = "1.3.6.1.4.1.7309.4.1.2.1.0";
 
         private readonly UdpClient _agent;
         private readonly Thread _agentThread;
@@ -161,6 +162,59 @@ namespace CompasEmulator.Tests
             {
                 monitoring.StopApplication();
                 // The trap receiver the SNMP device started (SnmpTrapMgr, UDP 162) is not stopped by the program.
+                if (monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1 != null)
+                    monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1.Active = false;
+            }
+        }
+
+        [Fact]
+        public void UnlinkedCxcSiteAndDcSystemGetAMonitoredSiteAndItsDcSystem()
+        {
+            int agentPort = ((IPEndPoint)_agent.Client.LocalEndPoint).Port;
+            // Two SNMP devices of one CXC controller, linked to nothing: the inventory's default rules give the site a
+            // monitored site (ProxySiteCXC), then the DC system a DC system of that site's energy system.
+            File.WriteAllText(DevicesXml,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Devices>\n<SnmpTable>" +
+                "<Snmp Index=\"1\" IpAddress=\"127.0.0.1\" Port=\"" + agentPort + "\" ReadCommunity=\"public\" Type=\"CXC_SITE\" SubType=\"\" />" +
+                "<Snmp Index=\"2\" IpAddress=\"127.0.0.1\" Port=\"" + agentPort + "\" ReadCommunity=\"public\" Type=\"CXC_DC\" SubType=\"\" />" +
+                "</SnmpTable>\n</Devices>\n");
+            _mib[OidSiteName] = SnmpVarBind.FromText(OidSiteName, SnmpVarBind.TagOctetString, "North Hill");
+            _mib[OidVBat] = SnmpVarBind.FromText(OidVBat, SnmpVarBind.TagInteger, "5388");
+            _agentThread.Start();
+
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
+            var monitoring = new CompasMonitoring(new OsPlatformComputer(new List<ICanDriverPhy> { new CanDriverEmulated(0) }));
+            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "0" });
+            try
+            {
+                var globals = monitoring.CompasMonitoringGlobals;
+                Func<Site> site = () => globals.Site.DicoMonitoredSites.Values.FirstOrDefault();
+                Func<string> siteName = () =>
+                {
+                    Site s = site();
+                    ElementDescription name = s == null ? null : s.TableDescription.FirstOrDefault(d => d.Id == 2);
+                    return name == null ? null : name.ValueString;
+                };
+                Func<object> vbat = () =>
+                {
+                    Site s = site();
+                    DcSystem dc = s == null || s.EnergySystem1 == null ? null : s.EnergySystem1.DicoDCSystems.Values.FirstOrDefault();
+                    ElementData d = dc == null ? null : dc.TableData.FirstOrDefault(e => e.Id == 11);
+                    return d == null ? null : d.GetObject();
+                };
+                var sw = Stopwatch.StartNew();
+                while (sw.Elapsed < TimeSpan.FromSeconds(40) && !(siteName() == "North Hill" && Equals(vbat(), 53.88f)))
+                    Thread.Sleep(250);
+
+                Assert.NotNull(site());
+                Assert.NotNull(site().ProxyCXC);
+                Assert.Equal("North Hill", siteName());
+                Assert.Equal(53.88f, vbat());
+                Assert.All(globals.Devices.DicoSnmpDevice.Values, d => Assert.NotNull(d.EquipmentSimpleLink));
+            }
+            finally
+            {
+                monitoring.StopApplication();
                 if (monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1 != null)
                     monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1.Active = false;
             }
