@@ -50,25 +50,27 @@ namespace ZalmeMex.Equipments
         
         public int MyAlarmSeverityLevel;
         
-        protected bool[] AllowedReadUsers;
-        protected bool[] AllowedWriteUsers;
+        protected bool[] AllowedReadUsers = new bool[] { true, true, true, true, true };
+        protected bool[] AllowedWriteUsers = new bool[5];
         
         protected bool SeeParentForSecurity;
 
         // List of Ip address to send trap (more than one can be specify)
-        public string TrapTargetIPs;
+        public string TrapTargetIPs = "inherit";
         
         // Severity minimum that will provoke a new trap (if XML alarm definition include "sendtrap")
         public SomeEnum.SeverityType MinimalSeverityForTraps;
         
-        public bool EquipmentSendTraps;
+        public bool EquipmentSendTraps = true;
         
         // Post XML
-        public bool EquipmentPostXML;
+        public bool EquipmentPostXML = true;
         
         public bool NewEventsToPostToPrimary;
 
         public bool NewEventsToPostToSecondary;
+
+        public bool NewEventsToSendByMail;
 
         /// <summary>
         /// Set to false here; this file never reads it.
