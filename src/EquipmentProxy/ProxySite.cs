@@ -378,10 +378,6 @@ namespace ZalmeMex.EquipmentProxy
             new ElementControl(BindedEqu, 60, "Save", "Inventory", "General",
                 a => BindedEqu.CompasMonitoringGlobals.Devices.SaveInventory() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError,
                 "Writing a '1' to this control element will save the inventory in a XML format. This file is read when the monitoring is starting in order to configure the monitoring.", false, null);
-        }
-
-        public override void InitTableControl()
-        {
             // The firmware upgrade the bootloader's pages start and cancel (site controls 91 and 92).
             new ElementControl(BindedEqu, 91, "Upgrade Node Firmware", "Inventory", "CAN Bus",
                 value => BindedEqu.CompasMonitoringGlobals.CANChannels[0].StartBootloadFromString(value),

@@ -23,7 +23,6 @@ namespace ZalmeMex.Equipments
             DicoOfRectifiers = new Dictionary<uint, Rectifier>();
             DicoOfBattery = new Dictionary<uint, BatteryString>();
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
-            ListVodDCSystem = new List<VodEntry>();
         }
 
         public Dictionary<uint, Rectifier> DicoOfRectifiers;

@@ -9,10 +9,7 @@ using System.Threading;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
-using ZalmeMex.OsPlatform.Windows;
 using ZalmeMex.SnmpLib;
 
 namespace CompasEmulator.Tests
@@ -45,15 +42,6 @@ namespace CompasEmulator.Tests
             _agent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             _agent.Client.ReceiveTimeout = 500;
             _agentThread = new Thread(Answer) { IsBackground = true };
-        }
-
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         /// <summary>
@@ -126,45 +114,33 @@ namespace CompasEmulator.Tests
             _mib[OidIBat] = SnmpVarBind.FromText(OidIBat, SnmpVarBind.TagInteger, "-250");
             _agentThread.Start();
 
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            var monitoring = new CompasMonitoring(new OsPlatformComputer(new List<ICanDriverPhy> { new CanDriverEmulated(0) }));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "0" });
+            CompasGlobals globals = null;
+            Func<DcSystem> dcSystem = () =>
+            {
+                EnergySystem es = globals == null ? null : globals.Site.EnergySystem1;
+                return es != null && es.DicoDCSystems.ContainsKey(1) ? es.DicoDCSystems[1] : null;
+            };
+            Func<uint, ElementData> data = id =>
+            {
+                DcSystem dc = dcSystem();
+                return dc == null ? null : dc.TableData.FirstOrDefault(d => d.Id == id);
+            };
             try
             {
-                var globals = monitoring.CompasMonitoringGlobals;
-                Func<DcSystem> dcSystem = () =>
-                {
-                    EnergySystem es = globals.Site.EnergySystem1;
-                    return es != null && es.DicoDCSystems.ContainsKey(1) ? es.DicoDCSystems[1] : null;
-                };
-                Func<uint, ElementData> data = id =>
-                {
-                    DcSystem dc = dcSystem();
-                    return dc == null ? null : dc.TableData.FirstOrDefault(d => d.Id == id);
-                };
-                var sw = Stopwatch.StartNew();
-                while (sw.Elapsed < TimeSpan.FromSeconds(40))
-                {
-                    ElementData vbat = data(11);
-                    if (vbat != null && Equals(vbat.GetObject(), 54.12f)) break;
-                    Thread.Sleep(250);
-                }
-
-                Assert.NotNull(dcSystem());
-                Assert.Single(globals.Devices.DicoSnmpDevice);
-                Assert.Same(dcSystem(), globals.Devices.DicoSnmpDevice.Values.First().EquipmentSimpleLink);
-                Assert.Equal(54.12f, data(11).GetObject());
-                Assert.Equal(-2.5f, data(61).GetObject());
-                Assert.True(dcSystem().Present);
-                Assert.True(_requests > 0);
+                StartedProgram.Run(g => globals = g, () => data(11) != null && Equals(data(11).GetObject(), 54.12f), "0");
             }
             finally
             {
-                monitoring.StopApplication();
-                // The trap receiver the SNMP device started (SnmpTrapMgr, UDP 162) is not stopped by the program.
-                if (monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1 != null)
-                    monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1.Active = false;
+                StopTrapReceiver(globals);
             }
+
+            Assert.NotNull(dcSystem());
+            Assert.Single(globals.Devices.DicoSnmpDevice);
+            Assert.Same(dcSystem(), globals.Devices.DicoSnmpDevice.Values.First().EquipmentSimpleLink);
+            Assert.Equal(54.12f, data(11).GetObject());
+            Assert.Equal(-2.5f, data(61).GetObject());
+            Assert.True(dcSystem().Present);
+            Assert.True(_requests > 0);
         }
 
         [Fact]
@@ -182,42 +158,44 @@ namespace CompasEmulator.Tests
             _mib[OidVBat] = SnmpVarBind.FromText(OidVBat, SnmpVarBind.TagInteger, "5388");
             _agentThread.Start();
 
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            var monitoring = new CompasMonitoring(new OsPlatformComputer(new List<ICanDriverPhy> { new CanDriverEmulated(0) }));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "0" });
+            CompasGlobals globals = null;
+            Func<Site> site = () => globals == null ? null : globals.Site.DicoMonitoredSites.Values.FirstOrDefault();
+            Func<string> siteName = () =>
+            {
+                Site s = site();
+                ElementDescription name = s == null ? null : s.TableDescription.FirstOrDefault(d => d.Id == 2);
+                return name == null ? null : name.ValueString;
+            };
+            Func<object> vbat = () =>
+            {
+                Site s = site();
+                DcSystem dc = s == null || s.EnergySystem1 == null ? null : s.EnergySystem1.DicoDCSystems.Values.FirstOrDefault();
+                ElementData d = dc == null ? null : dc.TableData.FirstOrDefault(e => e.Id == 11);
+                return d == null ? null : d.GetObject();
+            };
             try
             {
-                var globals = monitoring.CompasMonitoringGlobals;
-                Func<Site> site = () => globals.Site.DicoMonitoredSites.Values.FirstOrDefault();
-                Func<string> siteName = () =>
-                {
-                    Site s = site();
-                    ElementDescription name = s == null ? null : s.TableDescription.FirstOrDefault(d => d.Id == 2);
-                    return name == null ? null : name.ValueString;
-                };
-                Func<object> vbat = () =>
-                {
-                    Site s = site();
-                    DcSystem dc = s == null || s.EnergySystem1 == null ? null : s.EnergySystem1.DicoDCSystems.Values.FirstOrDefault();
-                    ElementData d = dc == null ? null : dc.TableData.FirstOrDefault(e => e.Id == 11);
-                    return d == null ? null : d.GetObject();
-                };
-                var sw = Stopwatch.StartNew();
-                while (sw.Elapsed < TimeSpan.FromSeconds(40) && !(siteName() == "North Hill" && Equals(vbat(), 53.88f)))
-                    Thread.Sleep(250);
-
-                Assert.NotNull(site());
-                Assert.NotNull(site().ProxyCXC);
-                Assert.Equal("North Hill", siteName());
-                Assert.Equal(53.88f, vbat());
-                Assert.All(globals.Devices.DicoSnmpDevice.Values, d => Assert.NotNull(d.EquipmentSimpleLink));
+                StartedProgram.Run(g => globals = g, () => siteName() == "North Hill" && Equals(vbat(), 53.88f), "0");
             }
             finally
             {
-                monitoring.StopApplication();
-                if (monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1 != null)
-                    monitoring.CompasMonitoringGlobals.SnmpTrapManager.trapmgr1.Active = false;
+                StopTrapReceiver(globals);
             }
+
+            Assert.NotNull(site());
+            Assert.NotNull(site().ProxyCXC);
+            Assert.Equal("North Hill", siteName());
+            Assert.Equal(53.88f, vbat());
+            Assert.All(globals.Devices.DicoSnmpDevice.Values, d => Assert.NotNull(d.EquipmentSimpleLink));
+        }
+
+        /// <summary>
+        /// The trap receiver the SNMP devices start (SnmpTrapMgr, UDP 162) is not stopped by the program.
+        /// </summary>
+        private static void StopTrapReceiver(CompasGlobals globals)
+        {
+            if (globals != null && globals.SnmpTrapManager.trapmgr1 != null)
+                globals.SnmpTrapManager.trapmgr1.Active = false;
         }
     }
 }

@@ -12,7 +12,7 @@ using ZalmeMex.OsPlatform.Windows;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Starts the program in this process as Program.cs does (emulator mode, two emulated CAN drivers, site 1, free
+    /// Starts the program in this process as Program.cs does (emulator mode, two emulated CAN drivers, site 1 or the one given, free
     /// web and SNMP ports), lets the test act on it, waits (at most 40 s) until the test's condition holds, and stops it.
     /// For the tests of the collection "Program".
     /// </summary>
@@ -27,12 +27,12 @@ namespace CompasEmulator.Tests
             return port;
         }
 
-        public static void Run(Action<CompasGlobals> act, Func<bool> done)
+        public static void Run(Action<CompasGlobals> act, Func<bool> done, string site = "1")
         {
             var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
             CompasStaticVars.CompasMode = CompasMode.PcEmulator;
             var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
+            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), site });
             try
             {
                 act(monitoring.CompasMonitoringGlobals);
