@@ -26,6 +26,8 @@ namespace CompasEmulator.Tests
     {
         private const string OidVBat = "1.3.6.1.4.1.7309.4.1.1.1.0";
         private const string OidIBat = "1.3.6.1.4.1.7309.4.1.1.3.0";
+        private const string OidRectAlarm1Active = "1.3.6.1.4.1.7309.4.1.5.1.2.1.3.1";
+        private const string OidRectAlarm1Name = "1.3.6.1.4.1.7309.4.1.5.1.2.1.4.1";
         private const string OidSiteName = "1.3.6.1.4.1.7309.4.1.2.1.0";
 
         private readonly UdpClient _agent;
@@ -112,6 +114,9 @@ namespace CompasEmulator.Tests
             // Battery voltage and current in hundredths (EntryFloatSnmp.FloatToIntDivideBy100).
             _mib[OidVBat] = SnmpVarBind.FromText(OidVBat, SnmpVarBind.TagInteger, "5412");
             _mib[OidIBat] = SnmpVarBind.FromText(OidIBat, SnmpVarBind.TagInteger, "-250");
+            // Row 1 of the controller's rectifier alarm table: active, with its name.
+            _mib[OidRectAlarm1Active] = SnmpVarBind.FromText(OidRectAlarm1Active, SnmpVarBind.TagInteger, "1");
+            _mib[OidRectAlarm1Name] = SnmpVarBind.FromText(OidRectAlarm1Name, SnmpVarBind.TagOctetString, "Rectifier Fail");
             _agentThread.Start();
 
             CompasGlobals globals = null;
@@ -125,9 +130,15 @@ namespace CompasEmulator.Tests
                 DcSystem dc = dcSystem();
                 return dc == null ? null : dc.TableData.FirstOrDefault(d => d.Id == id);
             };
+            Func<ElementAlarm> alarm1 = () =>
+            {
+                DcSystem dc = dcSystem();
+                return dc == null ? null : dc.TableAlarm.FirstOrDefault(a => a.Id == 1);
+            };
             try
             {
-                StartedProgram.Run(g => globals = g, () => data(11) != null && Equals(data(11).GetObject(), 54.12f), "0");
+                StartedProgram.Run(g => globals = g, () => data(11) != null && Equals(data(11).GetObject(), 54.12f)
+                                                          && alarm1() != null && alarm1().IsOn, "0");
             }
             finally
             {
@@ -140,6 +151,10 @@ namespace CompasEmulator.Tests
             Assert.Equal(54.12f, data(11).GetObject());
             Assert.Equal(-2.5f, data(61).GetObject());
             Assert.True(dcSystem().Present);
+            // The controller's alarm rows become the DC system's alarms, named as the controller names them.
+            Assert.True(alarm1().IsOn);
+            Assert.Equal("Rectifier Fail", alarm1().Name);
+            Assert.False(dcSystem().TableAlarm.First(a => a.Id == 2).IsOn);
             Assert.True(_requests > 0);
         }
 
