@@ -366,8 +366,8 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
-        /// The site's saves, as the web menu writes them ('/site/control_table/control/21'): the configuration
-        /// (configuration.xml) and the inventory (devices.xml), both read at start.
+        /// The site's standard controls, its saves as the web menu writes them ('/site/control_table/control/21'): the
+        /// configuration (configuration.xml) and the inventory (devices.xml), both read at start, and the node firmware upgrade.
         /// </summary>
         public override void InitTableControl()
         {

@@ -23,11 +23,12 @@ namespace ZalmeMex.Equipments
             DicoOfRectifiers = new Dictionary<uint, Rectifier>();
             DicoOfBattery = new Dictionary<uint, BatteryString>();
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
+            ListVodDCSystem = new List<VodEntry>();
         }
 
         public Dictionary<uint, Rectifier> DicoOfRectifiers;
         public Dictionary<uint, BatteryString> DicoOfBattery;
-        public List<VodEntry> ListVodDCSystem = new List<VodEntry>();
+        public List<VodEntry> ListVodDCSystem;
 
         private ProxyDcSystemCar _proxyDCSystemCar;
         private ProxyDcSystemCordex _proxyDCSystemCor;

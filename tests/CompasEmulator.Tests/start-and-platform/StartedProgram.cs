@@ -27,12 +27,19 @@ namespace CompasEmulator.Tests
             return port;
         }
 
-        public static void Run(Action<CompasGlobals> act, Func<bool> done, string site = "1")
+        /// <summary>Starts the program with the site emulation given (stop it with StopApplication).</summary>
+        public static CompasMonitoring Start(string site)
         {
             var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
             CompasStaticVars.CompasMode = CompasMode.PcEmulator;
             var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
             monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), site });
+            return monitoring;
+        }
+
+        public static void Run(Action<CompasGlobals> act, Func<bool> done, string site = "1")
+        {
+            var monitoring = Start(site);
             try
             {
                 act(monitoring.CompasMonitoringGlobals);
