@@ -99,7 +99,8 @@ namespace ZalmeMex.Features.License
                     ? "user"
                     : "factory";
 
-            xmlDoc.Load(FileFullPath);
+            using (var stream = File.OpenRead(FileFullPath))
+                xmlDoc.Load(stream);
 
             XmlNode nodeLicenseKey = xmlDoc.SelectSingleNode("/licenseKey");
 

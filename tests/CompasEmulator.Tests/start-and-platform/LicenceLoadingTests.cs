@@ -60,6 +60,9 @@ namespace CompasEmulator.Tests
             Assert.True(licence.HasOption(SomeEnum.LicOptions.Basic));
             Assert.False(licence.HasOption(SomeEnum.LicOptions.Modbus));
             Assert.False(licence.HasOption(LicInfo.Ultimate));
+            var files = new System.Text.StringBuilder();
+            licence.AppendFilesToHtml(files);
+            Assert.Contains("<td>licenseKey_forged.xml</td><td>ultimate</td><td>00-00-00-00-00-00</td><td>False</td>", files.ToString());
         }
 
         [Fact]
