@@ -1,52 +1,27 @@
-using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Emulation.Nodes
 {
     /// <summary>
-    /// Emulated 1000 W rectifier of a CAPTIN FA system; its readings follow Dcload and
-    /// OutputVoltage on each RefreshValues.
+    /// Emulated 1000 W rectifier of a CAPTIN FA system: the 850 W one's readings with 1000 W rated.
     /// </summary>
-    public class Emulated1000W : EmulatedNode
+    public class Emulated1000W : Emulated850W
     {
-        public NodeRectifierCar MyNode;
-
-        public int Dcload;
-        public int OutputVoltage;
-
         public Emulated1000W(CompasGlobals compasMonitoringGlobals, uint id)
-            : base(compasMonitoringGlobals, id)
+            : base(compasMonitoringGlobals, id, PellaNors.RectCAR1048TN1A)
         {
-            Dcload = 50;
-            OutputVoltage = 54;
-
-            MyNode = new NodeRectifierCar(CompasMonitoringGlobals, _CANOpen, DeviceInfoCanOpenNode.IxdefenDefaultEmulated(this));
-            MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdIxdefenEntry.EmulateInfo(PellaNors.RectCAR1048TN1A);
-            MyNode.OdIout.EmulValue(8);
         }
 
-        public void RefreshValues()
+        public override void RefreshValues()
         {
-            if (!Enabled)
+            base.RefreshValues();
+            if (Enabled)
             {
-                return;
+                // Maximum current is the rated power over the output voltage.
+                MyNode.OdImax.EmulValue(1000f / OutputVoltage);
+                MyNode.OdPmax.EmulValue(1000);
             }
-            MyNode.OdEnergy.EmulValue(2500);
-            MyNode.OdFanspeed.EmulValue(5400);
-            // Maximum current is the rated power over the output voltage.
-            MyNode.OdImax.EmulValue(1000f / OutputVoltage);
-            MyNode.OdPmax.EmulValue(1000);
-            MyNode.OdPout.EmulValue(8.5f * Dcload);
-            MyNode.OdPrating.EmulValue(100);
-            MyNode.OdServiceTime.EmulValue(2578);
-            MyNode.OdTamb.EmulValue(55);
-            MyNode.OdThermalAging.EmulValue(4567);
-            MyNode.OdVout.EmulValue(OutputVoltage);
-            MyNode.OdVin.EmulValue(234);
-            MyNode.OdIout.EmulValue(8.5f * Dcload / OutputVoltage);
         }
     }
 }

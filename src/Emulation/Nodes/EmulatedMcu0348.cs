@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using ZalmeMex.Can;
+using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
@@ -42,7 +44,20 @@ namespace ZalmeMex.Emulation.Nodes
             RefreshValues();
         }
 
-        public void RefreshValues()
+        /// <summary>
+        /// For the MCUs built on this one: they make their node and set its first values.
+        /// </summary>
+        protected EmulatedMcu0348(CompasGlobals compasMonitoringGlobals, uint id)
+            : base(compasMonitoringGlobals, id)
+        {
+        }
+
+        protected EmulatedMcu0348(CompasGlobals compasMonitoringGlobals, CANOpen localCANOpen, Dictionary<ListOfNodesKey, EmulatedNode> listOfNodes, uint id)
+            : base(compasMonitoringGlobals, localCANOpen, listOfNodes, id)
+        {
+        }
+
+        public virtual void RefreshValues()
         {
             if (!Enabled)
             {
