@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Sockets;
 using Xunit;
 using ZalmeMex.Elements;
-using ZalmeMex.Equipments;
 using ZalmeMex.SnmpLib;
 
 namespace CompasEmulator.Tests
@@ -14,24 +13,6 @@ namespace CompasEmulator.Tests
     [Collection("Program")]
     public class EventTrapJobTests
     {
-        static ElementAlarm SetFirstAlarm(Equipment equ)
-        {
-            foreach (ElementAlarm alarm in equ.TableAlarm.ItemsCopyCached)
-            {
-                alarm.SeverityType = SomeEnum.SeverityType.Major;
-                alarm.DelaySet = 0;
-                alarm.MyActivationRules = () => true;
-                equ.ProcessAlarmState(alarm);
-                return alarm;
-            }
-            foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
-            {
-                var alarm = SetFirstAlarm(sub);
-                if (alarm != null) return alarm;
-            }
-            return null;
-        }
-
         [Fact]
         public void ANewAlarmEventSendsItsTrapToTheSiteTrapTargets()
         {
@@ -48,7 +29,7 @@ namespace CompasEmulator.Tests
                         if (config.Id == 611)
                             Assert.Equal(SomeEnum.SetValueCode.Ok, config.Set("127.0.0.1"));
                     }
-                    alarm = SetFirstAlarm(globals.Site);
+                    alarm = EventNotificationJobTests.SetAnAlarm(globals.Site);
                     var from = new IPEndPoint(IPAddress.Any, 0);
                     while (trap == null || trap.VarBinds[1].ValueAsText == "1.3.6.1.6.3.1.1.5.1")
                     {
