@@ -361,6 +361,9 @@ namespace ZalmeMex.EquipmentProxy
                         : SomeEnum.SetValueCode.BadArgument;
                 },
                 "Used to define new systems with or without ADIO. Example: dc3(30-100) or es1_dc1(es1_inv1,111). A reboot is required after change of value.", "");
+            // Last, as the other proxies do: the settings every equipment has, with the site's own
+            // (SNMP trap targets, XML event posting).
+            MySite.AddStandardEquipmentConfig();
         }
     }
 }

@@ -50,8 +50,8 @@ namespace ZalmeMex.Equipments
         
         public int MyAlarmSeverityLevel;
         
-        protected bool[] AllowedReadUsers;
-        protected bool[] AllowedWriteUsers;
+        protected bool[] AllowedReadUsers = new bool[5];
+        protected bool[] AllowedWriteUsers = new bool[5];
         
         protected bool SeeParentForSecurity;
 
@@ -61,7 +61,7 @@ namespace ZalmeMex.Equipments
         // Severity minimum that will provoke a new trap (if XML alarm definition include "sendtrap")
         public SomeEnum.SeverityType MinimalSeverityForTraps;
         
-        public bool EquipmentSendTraps;
+        public bool EquipmentSendTraps = true;
         
         // Post XML
         public bool EquipmentPostXML;

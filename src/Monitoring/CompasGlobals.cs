@@ -94,6 +94,7 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.WebSrv.Content.TxtGenerator TxtGenerator;  
  
         public ZalmeMex.SnmpLib.Snmp Snmp;
+        public ZalmeMex.Telnet.ServerTelnetD TelnetServer;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
@@ -207,6 +208,7 @@ namespace ZalmeMex.Monitoring
             CANChannels = LogicalCANChannel.ConfigureLogicalCANChannels(this, PhysicalCANChannels);
             Snmp = new ZalmeMex.SnmpLib.Snmp(this);
             SnmpTrapManager = new ZalmeMex.SnmpDevices.SnmpTrapMgr(this);
+            TelnetServer = new ZalmeMex.Telnet.ServerTelnetD(this);
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
             Authenticator = new Authenticator(this);
             XmlEventPoster = new XmlEventPoster(this);

@@ -337,6 +337,10 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Starting Modbus Master Agent");
             CompasMonitoringGlobals.Threads.ThreadModbusMaster.Start();
 
+            // Run Telnet Server Thread
+            CompasMonitoringGlobals.Debug.AddToListDebug("Starting Telnet Server");
+            CompasMonitoringGlobals.Threads.ThreadTelnetServer.Start();
+
             // Sending SNMP Cold Trap
             CompasMonitoringGlobals.Debug.AddToListDebug("Sending SNMP Cold Trap");
             // Sent only after the agent thread has been started.
@@ -389,6 +393,7 @@ public class CompasMonitoring
 
         CompasMonitoringGlobals.Webserver.Terminate();
         CompasMonitoringGlobals.Snmp.Stop();
+        CompasMonitoringGlobals.TelnetServer.Stop();
 
         if (CompasMonitoringGlobals.TheModbusSlave != null)
             CompasMonitoringGlobals.TheModbusSlave.Dispose();

@@ -25,6 +25,7 @@ namespace ZalmeMex.Monitoring
 		private CxcHpThread _threadModbusMaster;
 		private CxcHpThread _threadAutomaticSaveFiles;
 		private CxcHpThread _threadXmlPosting;
+		private CxcHpThread _threadTelnetServer;
         public bool KeepRunningModbusLoopMaster = true;
 
 		// This is the socket that is waiting for connections
@@ -123,6 +124,21 @@ namespace ZalmeMex.Monitoring
 					_threadModbusSlave = new CxcHpThread(ListOfThreads, "Modbus Slave", ModbusLoopSlave, -1, ThreadPriority.BelowNormal);
 				}
 				return _threadModbusSlave;
+			}
+		}
+
+		/// <summary>
+		/// The Telnet table dump (ServerTelnetD, port 4001); a bind failure is logged and retried after 5 s.
+		/// </summary>
+		public CxcHpThread ThreadTelnetServer
+		{
+			get
+			{
+				if (_threadTelnetServer == null)
+				{
+					_threadTelnetServer = new CxcHpThread(ListOfThreads, "Telnet Server", _compasMonitoringGlobals.TelnetServer.InitServer, 5000, ThreadPriority.BelowNormal);
+				}
+				return _threadTelnetServer;
 			}
 		}
 

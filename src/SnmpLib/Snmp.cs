@@ -365,6 +365,16 @@ namespace ZalmeMex.SnmpLib
             else
             {
                 next = NextOid(site, oid);
+                if (next == null)
+                {
+                    // An oid the tree doesn't hold (the prefix of a subtree, as a walk of one table
+                    // starts): the first one after it, walking the tree from its start.
+                    next = RootOid + "1.0";
+                    for (int step = 0; step < MaxWalkSteps && next != null && CompareOids(next, oid) <= 0; step++)
+                    {
+                        next = NextOid(site, next);
+                    }
+                }
             }
             for (int step = 0; step < MaxWalkSteps && next != null; step++)
             {
