@@ -50,7 +50,7 @@ namespace ZalmeMex.Equipments
         
         public int MyAlarmSeverityLevel;
         
-        protected bool[] AllowedReadUsers = new bool[5];
+        protected bool[] AllowedReadUsers = new bool[] { true, true, true, true, true };
         protected bool[] AllowedWriteUsers = new bool[5];
         
         protected bool SeeParentForSecurity;
@@ -64,11 +64,13 @@ namespace ZalmeMex.Equipments
         public bool EquipmentSendTraps = true;
         
         // Post XML
-        public bool EquipmentPostXML;
+        public bool EquipmentPostXML = true;
         
         public bool NewEventsToPostToPrimary;
 
         public bool NewEventsToPostToSecondary;
+
+        public bool NewEventsToSendByMail;
 
         /// <summary>
         /// Set to false here; this file never reads it.

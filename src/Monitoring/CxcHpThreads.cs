@@ -26,6 +26,7 @@ namespace ZalmeMex.Monitoring
 		private CxcHpThread _threadAutomaticSaveFiles;
 		private CxcHpThread _threadXmlPosting;
 		private CxcHpThread _threadTelnetServer;
+		private CxcHpThread _threadSendEmails;
         public bool KeepRunningModbusLoopMaster = true;
 
 		// This is the socket that is waiting for connections
@@ -175,6 +176,18 @@ namespace ZalmeMex.Monitoring
 					_threadXmlPosting = new CxcHpThread(ListOfThreads, "XML Posting", _compasMonitoringGlobals.XmlEventPoster.PostIfNecessay, 1000, ThreadPriority.BelowNormal);
 				}
 				return _threadXmlPosting;
+			}
+		}
+
+		public CxcHpThread ThreadSendEmails
+		{
+			get
+			{
+				if (_threadSendEmails == null)
+				{
+					_threadSendEmails = new CxcHpThread(ListOfThreads, "Email Sending", _compasMonitoringGlobals.MailerInfo.SendMailIfNecessary, 5000, ThreadPriority.Lowest);
+				}
+				return _threadSendEmails;
 			}
 		}
 

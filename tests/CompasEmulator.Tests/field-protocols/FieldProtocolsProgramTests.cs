@@ -32,6 +32,7 @@ namespace CompasEmulator.Tests
         public readonly int ModbusPort;
         public readonly UdpClient TrapReceiver;
         private readonly List<SnmpPacket> _traps = new List<SnmpPacket>();
+        private readonly CompasMode _savedMode = CompasStaticVars.CompasMode;
 
         public FieldProtocolsProgramFixture()
         {
@@ -175,6 +176,7 @@ namespace CompasEmulator.Tests
         {
             Monitoring.StopApplication();
             TrapReceiver.Close();
+            CompasStaticVars.CompasMode = _savedMode;
         }
     }
 
@@ -244,6 +246,14 @@ namespace CompasEmulator.Tests
             Assert.NotNull(trap);
             Assert.Equal(SnmpPacket.TrapV2, trap.PduType);
             Assert.Equal("1.3.6.1.2.1.1.3.0", trap.VarBinds[0].Oid);
+        }
+
+        [Fact]
+        public void AWrongCommunityIsRefusedWithTheAuthenticationFailureTrap()
+        {
+            Assert.Null(_program.Request(SnmpPacket.GetRequest, Snmp.RootOid + "1.0", 1500, null, "admin:wrong"));
+            // The slow pass of the scheduled tasks sends the trap.
+            Assert.NotNull(_program.WaitForTrap("1.3.6.1.6.3.1.1.5.5", TimeSpan.FromSeconds(20)));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ using ZalmeMex.SnmpLib;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The SNMP agent ZalmeMex.SnmpLib.Snmp: the community check and the alarm trap.
+    /// The SNMP agent ZalmeMex.SnmpLib.Snmp: the form of the alarm trap.
     /// </summary>
     public class SnmpAgentTests
     {
@@ -24,18 +24,6 @@ namespace CompasEmulator.Tests
             Authenticator.CompasUsers.Clear();
             new Authenticator(globals).Init();
             return globals;
-        }
-
-        [Fact]
-        public void AWrongCommunityGetsNoAnswerAndRaisesTheAuthenticationFailure()
-        {
-            var agent = new Snmp(GlobalsWithUsers("pw-of-test"));
-            var request = new SnmpPacket { Community = "admin:wrong", PduType = SnmpPacket.GetRequest, RequestId = 7 };
-            request.VarBinds.Add(new SnmpVarBind(Snmp.RootOid + "1.1.0", SnmpVarBind.TagNull, null));
-            byte[] datagram = request.Encode();
-
-            Assert.Null(agent.ProcessRequest(datagram));
-            Assert.True(agent.AuthenticationFailure);
         }
 
         [Fact]
