@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
+using ZalmeMex.Authentication;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Platform;
@@ -40,6 +41,8 @@ namespace CompasEmulator.Tests
             SnmpPort = FreeUdpPort();
             ModbusPort = FreeTcpPort();
             CompasStaticVars.CompasMode = CompasMode.PcEmulator;
+            // The users' list is static: empty, as in a new process, before StartApplication adds the default users.
+            Authenticator.CompasUsers.Clear();
             Monitoring = new CompasMonitoring(new OsPlatformComputer(new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) }));
             CompasGlobals globals = Monitoring.CompasMonitoringGlobals;
             globals.ModbusPort = ModbusPort;
@@ -292,7 +295,25 @@ namespace CompasEmulator.Tests
             _program.RaiseRebootAlarm();
             using (var client = new TcpClient())
             {
-                client.Connect(IPAddress.Loopback, 4001);
+                // Port 4001 (ServerTelnetD's); the server thread retries its bind every 5 s when a program stopping
+                // before still held it.
+                var sw = Stopwatch.StartNew();
+                while (true)
+                {
+                    try
+                    {
+                        client.Connect(IPAddress.Loopback, 4001);
+                        break;
+                    }
+                    catch (SocketException)
+                    {
+                        if (sw.Elapsed > TimeSpan.FromSeconds(15))
+                        {
+                            throw;
+                        }
+                        Thread.Sleep(500);
+                    }
+                }
                 client.ReceiveTimeout = 5000;
                 var stream = client.GetStream();
                 byte[] command = Encoding.ASCII.GetBytes("list\r\nalarm\r\nquit\r\n");

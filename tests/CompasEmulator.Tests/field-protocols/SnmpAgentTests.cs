@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Runtime.Serialization;
 using nsoftware.IPWorksSSNMP;
 using Xunit;
-using ZalmeMex.Authentication;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpLib;
 
@@ -15,14 +14,11 @@ namespace CompasEmulator.Tests
     /// </summary>
     public class SnmpAgentTests
     {
-        static CompasGlobals GlobalsWithUsers(string defaultPassword)
+        static CompasGlobals Globals()
         {
             // A CompasGlobals without its constructor: the agent reads only Debug (on errors) and Site (traps).
             var globals = (CompasGlobals)FormatterServices.GetUninitializedObject(typeof(CompasGlobals));
-            globals.DefaultAdminPassword = defaultPassword;
             globals.Debug = new CompasDebug(globals);
-            Authenticator.CompasUsers.Clear();
-            new Authenticator(globals).Init();
             return globals;
         }
 
@@ -32,7 +28,7 @@ namespace CompasEmulator.Tests
             using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 receiver.Client.ReceiveTimeout = 5000;
-                var agent = new Snmp(GlobalsWithUsers("pw-of-test"));
+                var agent = new Snmp(Globals());
                 agent.TrapPort = ((IPEndPoint)receiver.Client.LocalEndPoint).Port;
                 var objects = new List<SNMPObject>
                 {
