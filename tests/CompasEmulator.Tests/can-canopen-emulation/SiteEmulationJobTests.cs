@@ -3,43 +3,101 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
 using ZalmeMex.CanOpen.Nodes;
-using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Platform;
+using ZalmeMex.Emulation;
+using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.OsPlatform.Windows;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The site emulation jobs from the program's start: LIST prints the catalogue and takes a choice; site 1's emulated
-    /// MCU is discovered and keeps sending heartbeats on the emulated CAN bus.
+    /// The program started in this process (StartedProgram.Start: as Program.cs starts it, with the site emulation given),
+    /// once for the tests of one class, stopped at the end.
+    /// </summary>
+    public abstract class EmulatedSiteFixture : IDisposable
+    {
+        public readonly CompasMonitoring Monitoring;
+
+        protected EmulatedSiteFixture(string site)
+        {
+            Monitoring = StartedProgram.Start(site);
+        }
+
+        public CompasGlobals Globals
+        {
+            get { return Monitoring.CompasMonitoringGlobals; }
+        }
+
+        /// <summary>The CANopen nodes the device inventory holds now.</summary>
+        public List<CanOpenNode> Nodes()
+        {
+            lock (Globals.Devices.DicoCanOpenNode)
+                return Globals.Devices.DicoCanOpenNode.Values.ToList();
+        }
+
+        /// <summary>Waits (at most 90 s) until the condition holds; returns it.</summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition() && sw.Elapsed < TimeSpan.FromSeconds(90))
+                Thread.Sleep(500);
+            return condition();
+        }
+
+        public string Describe()
+        {
+            return string.Join(", ", Nodes().Select(x => x.GetType().Name + "@" + x.MyNodeId + "->" + (x.EquipmentSimpleLink == null ? "none" : x.EquipmentSimpleLink.GetType().Name)));
+        }
+
+        public void Dispose()
+        {
+            Monitoring.StopApplication();
+        }
+    }
+
+    public sealed class Site1Fixture : EmulatedSiteFixture
+    {
+        public Site1Fixture() : base("1") { }
+    }
+
+    public sealed class Site52Fixture : EmulatedSiteFixture
+    {
+        public Site52Fixture() : base("52") { }
+    }
+
+    public sealed class Site31Fixture : EmulatedSiteFixture
+    {
+        public Site31Fixture() : base("31") { }
+    }
+
+    public sealed class Site11Fixture : EmulatedSiteFixture
+    {
+        public Site11Fixture() : base("11") { }
+    }
+
+    public sealed class Site5Fixture : EmulatedSiteFixture
+    {
+        public Site5Fixture() : base("5") { }
+    }
+
+    /// <summary>
+    /// LIST, through the program itself (mono CompasEmulator.exe PORT PORT LIST): the catalogue and the choice.
     /// Same collection as every test that starts the program (ports, static state).
     /// </summary>
     [Collection("Program")]
     public class SiteEmulationJobTests
     {
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void ListPrintsTheCatalogueAndTakesTheChoice()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompasEmulator.exe");
             var work = Path.Combine(Path.GetTempPath(), "compas-list-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
-            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + FreePort() + " " + FreePort() + " LIST")
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST")
             {
                 WorkingDirectory = work,
                 UseShellExecute = false,
@@ -76,36 +134,199 @@ namespace CompasEmulator.Tests
             Assert.DoesNotContain("Invalid System Number", text);
             Assert.Contains("Press Enter To Stop Application", text);
         }
+    }
+
+    /// <summary>
+    /// Site 1 (MCU0948 + 4 CAR0948 + SAM0948 on the emulated CAN bus): SDO answers and heartbeats, discovery and linking.
+    /// </summary>
+    [Collection("Program")]
+    public class Site1EmulationJobTests : IClassFixture<Site1Fixture>
+    {
+        private readonly Site1Fixture _site;
+
+        public Site1EmulationJobTests(Site1Fixture site)
+        {
+            _site = site;
+        }
 
         [Fact]
-        public void Site1NodesStayAvailableOnTheirHeartbeats()
+        public void EmulatedNodesAnswerSdoRequestsAndSendHeartbeats()
         {
-            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
+            Func<NodeMcu> mcu = () => _site.Nodes().OfType<NodeMcu>().FirstOrDefault();
+            Assert.True(EmulatedSiteFixture.WaitFor(() => mcu() != null && mcu().MsBetweenHeartBeat > 0), _site.Describe());
+            // The node's type and software string came from the SDO answers of the emulated MCU (MCU0948M4's software).
+            Assert.StartsWith("SOFT 000030", mcu().SwInfo);
+            // Each heartbeat (0x700 + id, CANOpen.DecodeCANOpenMsg) restarts the node's heartbeat wait and measures the
+            // interval since the last one; without heartbeats the wait runs out.
+            Assert.False(mcu().HeartBeatTimeOut);
+            Assert.True(mcu().IsAvailable);
+        }
+
+        [Fact]
+        public void McuRectifiersAndSamAreDiscoveredAndLinked()
+        {
+            Func<bool> done = () =>
+            {
+                var n = _site.Nodes();
+                return n.Count(x => x is NodeMcu && x.EquipmentSimpleLink is DcSystem) == 1
+                    && n.Count(x => x is NodeRectifierCar && x.EquipmentSimpleLink is Rectifier) == 4
+                    && n.Count(x => x is NodeExtensionSam && x.EquipmentSimpleLink is SensorsAndActuators) == 1;
+            };
+            Assert.True(EmulatedSiteFixture.WaitFor(done), _site.Describe());
+
+            var nodes = _site.Nodes();
+            var dcSystem = (DcSystem)nodes.OfType<NodeMcu>().Single().EquipmentSimpleLink;
+            // The rectifiers stand in the MCU's DC system, the SAM under the site (node 111: SensorsAndActuators 1).
+            Assert.All(nodes.OfType<NodeRectifierCar>(), r => Assert.Same(dcSystem, r.EquipmentSimpleLink.ParentEquipment));
+            var sam = nodes.OfType<NodeExtensionSam>().Single().EquipmentSimpleLink;
+            Assert.Same(_site.Globals.Site, sam.ParentEquipment);
+            Assert.Equal(1u, sam.Id);
+            // The DC system's proxy ended its init on the MCU (its tables are built last).
+            Assert.NotNull(dcSystem.ProxyDCSystemCar);
+            Assert.NotEmpty(dcSystem.TableData);
+            // Discovery raised its event for the nodes.
+            Assert.Contains(_site.Globals.Site.GetLastEvents(1000), e => e.Name.StartsWith("CAN Bus Node Detected : CAN0:101"));
+        }
+    }
+
+    /// <summary>
+    /// Site 52 (an 8R8D extension, node 50, and a shunt mux, node 51, both LSS devices): extensions and the LSS inventory.
+    /// </summary>
+    [Collection("Program")]
+    public class Site52EmulationJobTests : IClassFixture<Site52Fixture>
+    {
+        private readonly Site52Fixture _site;
+
+        public Site52EmulationJobTests(Site52Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void ExtensionsAreLinkedToSensorsAndActuators()
+        {
+            Func<bool> done = () =>
+            {
+                var n = _site.Nodes();
+                return n.Any(x => x is NodeExtension8R8D && x.EquipmentSimpleLink is SensorsAndActuators)
+                    && n.Any(x => x is NodeExtensionShuntMux && x.EquipmentSimpleLink is SensorsAndActuators);
+            };
+            Assert.True(EmulatedSiteFixture.WaitFor(done), _site.Describe());
+            var relays = _site.Nodes().OfType<NodeExtension8R8D>().Single().EquipmentSimpleLink;
+            Assert.Same(_site.Globals.Site, relays.ParentEquipment);
+            Assert.Equal(50u, relays.Id);
+        }
+
+        [Fact]
+        public void LssMasterInventoriesTheLssNodes()
+        {
+            var lss = _site.Globals.CANChannels[0].CANOpenChannels[0].LSSMaster;
+            // driver * 1000 + node id, vendor, product, revision, serial, phase of each configured LSS device.
+            Assert.True(EmulatedSiteFixture.WaitFor(() => lss.GetStringOfActualLssDevices().Split(';').Length == 2), "LSS: '" + lss.GetStringOfActualLssDevices() + "'");
+            var devices = lss.GetStringOfActualLssDevices().Split(';');
+            Assert.StartsWith("(50,", devices.Single(d => d.StartsWith("(50,")));
+            Assert.StartsWith("(51,", devices.Single(d => d.StartsWith("(51,")));
+            // Saving the actual configuration makes it the saved one (what the program keeps for the next start).
+            lss.SaveLssActualConfig();
+            Assert.Equal(lss.GetStringOfActualLssDevices(), lss.GetStringOfSavedLssDevices());
+        }
+    }
+
+    /// <summary>
+    /// Site 31 (one T2S inverter module, an LSS node): linked to an inverter system.
+    /// </summary>
+    [Collection("Program")]
+    public class Site31EmulationJobTests : IClassFixture<Site31Fixture>
+    {
+        private readonly Site31Fixture _site;
+
+        public Site31EmulationJobTests(Site31Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void T2SIsLinkedToAnInverterSystem()
+        {
+            Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeT2S && x.EquipmentSimpleLink is InverterSystem)), _site.Describe());
+        }
+    }
+
+    /// <summary>
+    /// Site 11 (three MCU 6x2600W: 101 master, 102 and 103 slaves in DC mode 4, and CAR2648 rectifiers): the slave
+    /// boards' digital inputs in the DC system.
+    /// </summary>
+    [Collection("Program")]
+    public class Site11EmulationJobTests : IClassFixture<Site11Fixture>
+    {
+        private readonly Site11Fixture _site;
+
+        public Site11EmulationJobTests(Site11Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void SlaveMcuDigitalInputsShowInTheDcSystem()
+        {
+            // Slave 102 joins the DC system of MCU 101 as its board 2: its inputs 1 to 8 are the DC system's data 501 to 508.
+            Func<DcSystem> dc = () => _site.Nodes().OfType<NodeMcu>().Where(x => x.MyNodeId == 102 && x.IsAssignedAsSlave)
+                .Select(x => x.EquipmentSimpleLink as DcSystem).FirstOrDefault();
+            Assert.True(EmulatedSiteFixture.WaitFor(() => dc() != null && dc().TableData.Contains(501)), _site.Describe());
+            Assert.Equal("0", dc().TableData[501].ValueString);
+
+            // The emulated slave closes its input 1; the monitor reads the board's digital inputs by SDO.
+            var slave = (EmulatedMcu3048)_site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 102)];
+            slave.MyNode.CoDigitalInputs.EmulValue(0x1000);
+            Assert.True(EmulatedSiteFixture.WaitFor(() => dc().TableData[501].ValueString == "1"), dc().TableData[501].ValueString);
+            Assert.Equal("0", dc().TableData[502].ValueString);
+        }
+    }
+
+    /// <summary>
+    /// Site 5 (MCU0948 + 2 CAR0948 + SAM0948), a site of its own because a started upgrade resets the MCU: the bootload
+    /// status that advanced.html shows (CANChannels[0].GetHTMLBootloaderInfo), through the site's controls 91 and 92.
+    /// </summary>
+    [Collection("Program")]
+    public class Site5BootloadJobTests : IClassFixture<Site5Fixture>
+    {
+        private readonly Site5Fixture _site;
+
+        public Site5BootloadJobTests(Site5Fixture site)
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void BootloadStatusFollowsAStartedAndCancelledUpgrade()
+        {
+            var site = _site.Globals.Site;
+            Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeMcu && x.MyNodeId == 101)), _site.Describe());
+            Func<string> status = () => _site.Globals.CANChannels[0].GetHTMLBootloaderInfo(false).ToString();
+            Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
+
+            // A firmware file for the MCU in the user's firmware folder (Intel HEX: upper address 0, one 8-byte line).
+            const string file = "SOFT_000030_99.txt";
+            File.WriteAllText(_site.Globals.GetFullPathUser("\\firmware\\" + file), ":020000040000FA\r\n:080000000102030405060708D4\r\n");
             try
             {
-                var devices = monitoring.CompasMonitoringGlobals.Devices;
-                Func<NodeMcu> mcu = () => { lock (devices.DicoCanOpenNode) return devices.DicoCanOpenNode.Values.OfType<NodeMcu>().FirstOrDefault(); };
-                var sw = Stopwatch.StartNew();
-                while (mcu() == null && sw.Elapsed < TimeSpan.FromSeconds(90))
-                    Thread.Sleep(500);
-                Assert.NotNull(mcu());
-                // Each heartbeat (0x700 + id, CANOpen.DecodeCANOpenMsg) restarts the node's heartbeat wait and measures the
-                // interval since the last one; without heartbeats the wait runs out.
-                sw.Restart();
-                while (mcu().MsBetweenHeartBeat == 0 && sw.Elapsed < TimeSpan.FromSeconds(30))
-                    Thread.Sleep(500);
-                Assert.True(mcu().MsBetweenHeartBeat > 0);
-                Assert.False(mcu().HeartBeatTimeOut);
-                Assert.True(mcu().IsAvailable);
+                Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuting,
+                    site.SetValue(site.GetAbolutePath() + "/control_table/control/91", "101," + file, 0));
+                var active = status();
+                Assert.Contains("<td>Bootloader Actif</td><td>True", active);
+                Assert.Contains("<td>Node</td><td>101</td>", active);
+                Assert.Contains("<td>Line Sent /Total Line </td><td>0/1</td>", active);
+                Assert.Contains("<td>File Name</td><td>" + file + "</td>", active);
+
+                Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuted,
+                    site.SetValue(site.GetAbolutePath() + "/control_table/control/92", "1", 0));
+                Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
+                Assert.Contains("<td>State</td><td>99</td>", status());
             }
             finally
             {
-                monitoring.StopApplication();
+                File.Delete(_site.Globals.GetFullPathUser("\\firmware\\" + file));
             }
         }
-
     }
 }
