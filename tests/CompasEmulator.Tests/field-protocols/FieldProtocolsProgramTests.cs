@@ -232,6 +232,21 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void AUserWithoutWriteRightsReadsButCannotSet()
+        {
+            // user1 may read the site (its read users) but is not one of its write users.
+            const string user1 = "user1:<default-admin-password>";
+            string lengthOid = Snmp.RootOid + "15.3.601.0";
+            SnmpPacket get = _program.Request(SnmpPacket.GetRequest, lengthOid, 5000, null, user1);
+            Assert.Equal(SnmpPacket.NoError, get.ErrorStatus);
+            string before = get.VarBinds[0].ValueAsText;
+
+            SnmpPacket set = _program.Request(SnmpPacket.SetRequest, null, 5000, SnmpVarBind.FromText(lengthOid, SnmpVarBind.TagOctetString, "20"), user1);
+            Assert.Equal(SnmpPacket.NoAccess, set.ErrorStatus);
+            Assert.Equal(before, _program.Request(SnmpPacket.GetRequest, lengthOid).VarBinds[0].ValueAsText);
+        }
+
+        [Fact]
         public void TheMibNamesTheTablesWhereTheAgentServesThem()
         {
             var mib = new StringBuilder();
