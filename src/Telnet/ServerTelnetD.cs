@@ -6,7 +6,7 @@ namespace ZalmeMex.Telnet
 {
 	public class ServerTelnetD
 	{
-		private const int PortNumber = 4001;
+		public int PortNumber = 4001;
 		private const int BacklogSize = 20;
 		public CompasGlobals CompasMonitoringGlobals;
 		public bool KeepRunning;

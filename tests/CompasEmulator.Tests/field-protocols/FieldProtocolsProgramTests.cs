@@ -20,9 +20,9 @@ namespace CompasEmulator.Tests
 {
     /// <summary>
     /// Starts the program once, in this process, as Program.cs does (CompasMonitoring on the emulated CAN drivers,
-    /// site 1), with free ports for the web server, the SNMP agent and the Modbus slave (CompasGlobals.ModbusPort,
-    /// which has no argument), the traps sent to a receiver of the test, and the site's trap target 127.0.0.1 in the
-    /// configuration it loads at its start.
+    /// site 1), with free ports for the web server, the SNMP agent, the Modbus slave (CompasGlobals.ModbusPort, which
+    /// has no argument) and the Telnet server (ServerTelnetD.PortNumber, 4001 by default), the traps sent to a
+    /// receiver of the test, and the site's trap target 127.0.0.1 in the configuration it loads at its start.
     /// </summary>
     public sealed class FieldProtocolsProgramFixture : IDisposable
     {
@@ -31,6 +31,7 @@ namespace CompasEmulator.Tests
         public readonly CompasMonitoring Monitoring;
         public readonly int SnmpPort;
         public readonly int ModbusPort;
+        public readonly int TelnetPort;
         public readonly UdpClient TrapReceiver;
         private readonly List<SnmpPacket> _traps = new List<SnmpPacket>();
         private readonly CompasMode _savedMode = CompasStaticVars.CompasMode;
@@ -40,12 +41,14 @@ namespace CompasEmulator.Tests
             TrapReceiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             SnmpPort = FreeUdpPort();
             ModbusPort = FreeTcpPort();
+            TelnetPort = FreeTcpPort();
             CompasStaticVars.CompasMode = CompasMode.PcEmulator;
             // The users' list is static: empty, as in a new process, before StartApplication adds the default users.
             Authenticator.CompasUsers.Clear();
             Monitoring = new CompasMonitoring(new OsPlatformComputer(new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) }));
             CompasGlobals globals = Monitoring.CompasMonitoringGlobals;
             globals.ModbusPort = ModbusPort;
+            globals.TelnetServer.PortNumber = TelnetPort;
             globals.Snmp.TrapPort = ((IPEndPoint)TrapReceiver.Client.LocalEndPoint).Port;
             // As configuration.xml gives it: the site's setting 611, "SNMP Trap Targets IP".
             globals.SiteConfig.SetFromXmlReaderEquipmentLoop(EquipmentConfig.GetXmlReaderAndGoToXpath(
@@ -310,25 +313,7 @@ namespace CompasEmulator.Tests
             _program.RaiseRebootAlarm();
             using (var client = new TcpClient())
             {
-                // Port 4001 (ServerTelnetD's); the server thread retries its bind every 5 s when a program stopping
-                // before still held it.
-                var sw = Stopwatch.StartNew();
-                while (true)
-                {
-                    try
-                    {
-                        client.Connect(IPAddress.Loopback, 4001);
-                        break;
-                    }
-                    catch (SocketException)
-                    {
-                        if (sw.Elapsed > TimeSpan.FromSeconds(15))
-                        {
-                            throw;
-                        }
-                        Thread.Sleep(500);
-                    }
-                }
+                client.Connect(IPAddress.Loopback, _program.TelnetPort);
                 client.ReceiveTimeout = 5000;
                 var stream = client.GetStream();
                 byte[] command = Encoding.ASCII.GetBytes("list\r\nalarm\r\nquit\r\n");
