@@ -392,7 +392,6 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         public override void InitTableControl()
         {
-            BindedEqu.AddStandardEquipmentControl();
             new ElementControl(BindedEqu, 21, "Save XML User Configuration", "Controller", "Save",
                 a => BindedEqu.CompasMonitoringGlobals.XMLGenerator.SaveConfiguration() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError,
                 "Writing a '1' to this control element will save all the configuration of all the connected (or previously connected) equipment in a XML format. This file is read when the monitoring is starting in order to configure the monitoring.", false, null);
@@ -410,6 +409,8 @@ namespace ZalmeMex.EquipmentProxy
                     BindedEqu.CompasMonitoringGlobals.CANChannels[0].CancelBootloading();
                     return SomeEnum.SetValueCode.CommandExecuted;
                 }, "This control element is used to cancel the running firmware upgrade of a CAN bus Node.");
+            // Last, as the other proxies do: the ids then rise in the order an SNMP walk takes them.
+            BindedEqu.AddStandardEquipmentControl();
         }
     }
 }

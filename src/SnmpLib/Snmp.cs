@@ -365,6 +365,16 @@ namespace ZalmeMex.SnmpLib
             else
             {
                 next = NextOid(site, oid);
+                if (next == null)
+                {
+                    // An oid the tree doesn't hold (the prefix of a subtree, as a walk of one table
+                    // starts): the first one after it, walking the tree from its start.
+                    next = RootOid + "1.0";
+                    for (int step = 0; step < MaxWalkSteps && next != null && CompareOids(next, oid) <= 0; step++)
+                    {
+                        next = NextOid(site, next);
+                    }
+                }
             }
             for (int step = 0; step < MaxWalkSteps && next != null; step++)
             {
@@ -384,27 +394,35 @@ namespace ZalmeMex.SnmpLib
         /// </summary>
         private static string NextOid(Equipment site, string oid)
         {
-            string relOid = oid.Substring(RootOid.Length);
-            string nextRel;
-            try
+            string next = oid;
+            // The tree follows each table's ids in the order they were made: an id made after a
+            // higher one comes back lower; such steps are passed over (the walk only moves forward).
+            for (int step = 0; step < MaxWalkSteps; step++)
             {
-                nextRel = site.SNMPGetNextOid(relOid);
+                string nextRel;
+                try
+                {
+                    nextRel = site.SNMPGetNextOid(next.Substring(RootOid.Length));
+                }
+                catch (FormatException)
+                {
+                    return null;
+                }
+                catch (OverflowException)
+                {
+                    return null;
+                }
+                if (string.IsNullOrEmpty(nextRel) || RootOid + nextRel == next)
+                {
+                    return null;
+                }
+                next = RootOid + nextRel;
+                if (CompareOids(next, oid) > 0)
+                {
+                    return next;
+                }
             }
-            catch (FormatException)
-            {
-                return null;
-            }
-            catch (OverflowException)
-            {
-                return null;
-            }
-            if (string.IsNullOrEmpty(nextRel))
-            {
-                return null;
-            }
-            string next = RootOid + nextRel;
-            // The tree walk only moves forward; anything else would loop.
-            return CompareOids(next, oid) > 0 ? next : null;
+            return null;
         }
 
         private static int CompareOids(string a, string b)

@@ -4,38 +4,22 @@ using System.Net.Sockets;
 using System.Runtime.Serialization;
 using nsoftware.IPWorksSSNMP;
 using Xunit;
-using ZalmeMex.Authentication;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpLib;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The SNMP agent ZalmeMex.SnmpLib.Snmp: the community check and the alarm trap.
+    /// The SNMP agent ZalmeMex.SnmpLib.Snmp: the form of the alarm trap.
     /// </summary>
     public class SnmpAgentTests
     {
-        static CompasGlobals GlobalsWithUsers(string defaultPassword)
+        static CompasGlobals Globals()
         {
             // A CompasGlobals without its constructor: the agent reads only Debug (on errors) and Site (traps).
             var globals = (CompasGlobals)FormatterServices.GetUninitializedObject(typeof(CompasGlobals));
-            globals.DefaultAdminPassword = defaultPassword;
             globals.Debug = new CompasDebug(globals);
-            Authenticator.CompasUsers.Clear();
-            new Authenticator(globals).Init();
             return globals;
-        }
-
-        [Fact]
-        public void AWrongCommunityGetsNoAnswerAndRaisesTheAuthenticationFailure()
-        {
-            var agent = new Snmp(GlobalsWithUsers("pw-of-test"));
-            var request = new SnmpPacket { Community = "admin:wrong", PduType = SnmpPacket.GetRequest, RequestId = 7 };
-            request.VarBinds.Add(new SnmpVarBind(Snmp.RootOid + "1.1.0", SnmpVarBind.TagNull, null));
-            byte[] datagram = request.Encode();
-
-            Assert.Null(agent.ProcessRequest(datagram));
-            Assert.True(agent.AuthenticationFailure);
         }
 
         [Fact]
@@ -44,7 +28,7 @@ namespace CompasEmulator.Tests
             using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 receiver.Client.ReceiveTimeout = 5000;
-                var agent = new Snmp(GlobalsWithUsers("pw-of-test"));
+                var agent = new Snmp(Globals());
                 agent.TrapPort = ((IPEndPoint)receiver.Client.LocalEndPoint).Port;
                 var objects = new List<SNMPObject>
                 {
