@@ -38,7 +38,7 @@ namespace CompasEmulator.Tests
         /// The first alarm of the site tree becomes a major alarm whose rule holds: the equipment's alarm processing
         /// sets it and adds its event.
         /// </summary>
-        internal static ElementAlarm SetAnAlarm(Equipment equ)
+        static ElementAlarm SetAnAlarm(Equipment equ)
         {
             foreach (ElementAlarm alarm in equ.TableAlarm.ItemsCopyCached)
             {
