@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using ZalmeMex.CStr;
+using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Registration;
 
 namespace ZalmeMex.Equipments
 {
@@ -32,6 +35,10 @@ namespace ZalmeMex.Equipments
             DicoInverterSystems = new Dictionary<uint, InverterSystem>();
             DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
             new ZalmeMex.EquipmentProxy.ProxyEquipment(this);
+            // The RS485 configuration ("PM9C(3);IEM3150(4)": type and address of each meter on the bus) that the inventory applies.
+            new ElementConfig(this, 150, CStrGeneric.Rs485Configuration, CStrGeneric.Rs485Configuration, CStrGeneric.Rs485ModbusDevice, SomeEnum.Unit.None, () => CompasMonitoringGlobals.Devices.Rs485ExtensionsConfig,
+                value => CompasMonitoringGlobals.Devices.UpdateRs485Configuration(value) ? SomeEnum.SetValueCode.Ok : SomeEnum.SetValueCode.BadArgument,
+                "The list of connected RS485 node. The device need to be supported.", "", LicInfo.Metering);
         }
 
         public static EnergySystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anID, uint equUid)

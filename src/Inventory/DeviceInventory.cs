@@ -203,6 +203,20 @@ namespace ZalmeMex.Inventory
 					xSettings.IgnoreComments = true;
 					XmlReader tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
 
+					// The RS485 Modbus devices (meters) first, before the energy system is made: its RS485 configuration
+					// (setting 150), restored then, finds them by address rather than making them again.
+          while (tableReader.ReadToFollowing(DeviceInfoRs485.Prefix))
+					{
+            DeviceInfoRs485 devRs485 = new DeviceInfoRs485();
+						if (devRs485.LoadSpecificInfoFromXMLNode(tableReader))
+						{
+							DevicesInfoSaved.Add(devRs485);
+							EnsureIndexIsAtLeast(devRs485.TypePrefix, devRs485.Index);
+							Manage(devRs485.GetCorrespondingDevice(CompasMonitoringGlobals));
+						}
+					}
+					tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
+
 					// Premier passage, on lit DeviceInfoEquipment
           while (tableReader.ReadToFollowing(DeviceInfoEquipment.Prefix))
 					{

@@ -170,6 +170,31 @@ namespace CompasEmulator.Tests
             Assert.Equal(new[] { 50f, 50f }, reloaded.TheElementDataRecord.GetArrayLastMinutesMin());
         }
 
+        // Job (issue 8, the inventory's part): an RS485 energy meter configured as Rs485EnergyMeterTests does is saved in
+        // devices.xml and comes back after a restart, linked into the energy system by the slow refresh.
+        [Fact]
+        public void AnRs485MeterSavedInDevicesXmlComesBackAfterARestart()
+        {
+            var first = Start();
+            Assert.True(first.Devices.UpdateRs485Configuration("PM9C(3)"));
+            var es = first.Site.EnergySystem1;
+            Assert.Equal("PM9C(3)", es.TableConfig[150].Get()); // the energy system's RS485 configuration setting
+            Assert.Equal(SomeEnum.SetValueCode.NeedLicense, es.TableConfig[150].SetIfLicenceIsOk("IEM3150(4)", first.MyLicense));
+            uint index = first.Devices.GetRs485ModbusDevice(3).Info.Index;
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var second = Start();
+            var meter = second.Devices.GetRs485ModbusDevice(3);
+            Assert.IsType<ZalmeMex.ModbusDevice.ModbusDevicePm9C>(meter);
+            Assert.Equal(index, meter.Info.Index);
+            second.Devices.ManageUnlinkNodes(true); // CxcHpThreads' slow pass
+            Assert.Same(second.Site.EnergySystem1, meter.EquipmentSimpleLink);
+            Assert.Contains(second.Site.EnergySystem1.TableData, d => d.Id == 1304 && d.Name == "U12");
+            // A meter added later takes a fresh index, not the reloaded one's.
+            Assert.True(second.Devices.UpdateRs485Configuration("PM9C(3);IEM3150(4)"));
+            Assert.NotEqual(index, second.Devices.GetRs485ModbusDevice(4).Info.Index);
+        }
+
         /// <summary>A recorded data, as the proxies make theirs (a float, recording on).</summary>
         private static ElementData BusVoltage(Equipment equipment, Func<float> value)
         {
