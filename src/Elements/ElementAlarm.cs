@@ -432,13 +432,8 @@ namespace ZalmeMex.Elements
         /// configuration of the alarm is loaded.
         /// </summary>
         public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+            : this(anID, aName, group, subgroup, aSeverityType, relayNumber, tempMyActivationRules, ahelp)
         {
-            StartTime = new DateTime(0);
-            StopTime = new DateTime(0);
-            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
-            InitAlarm(anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
-            Subgroup = ElementData.Text(subgroup) ?? "";
-            SubGroupDef = Subgroup;
             LinkWithEquipment(equ);
         }
 
@@ -447,19 +442,30 @@ namespace ZalmeMex.Elements
         /// before the stored configuration of the alarm is loaded, so it can override them.
         /// </summary>
         public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp, int setDelay, int clearDelay)
+            : this(anID, aName, group, subgroup, aSeverityType, relayNumber, tempMyActivationRules, ahelp)
         {
-            StartTime = new DateTime(0);
-            StopTime = new DateTime(0);
-            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
-            InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
-            Subgroup = subgroup ?? "";
-            SubGroupDef = Subgroup;
             this.DelaySet = setDelay;
             this.DelayClear = clearDelay;
             LinkWithEquipment(equ);
         }
 
         public ElementAlarm(Equipment equ, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp, int setDelay)
+            : this(anID, aName, group, subgroup, aSeverityType, relayNumber, tempMyActivationRules, ahelp)
+        {
+            this.DelaySet = setDelay;
+            LinkWithEquipment(equ);
+        }
+
+        public ElementAlarm(LinkableElements linkable, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
+            : this(anID, aName, group, subgroup, aSeverityType, relayNumber, tempMyActivationRules, ahelp)
+        {
+            linkable.Add(this);
+        }
+
+        /// <summary>
+        /// The alarm with a subgroup, not linked yet (the constructors above link it).
+        /// </summary>
+        private ElementAlarm(uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
         {
             StartTime = new DateTime(0);
             StopTime = new DateTime(0);
@@ -467,19 +473,6 @@ namespace ZalmeMex.Elements
             InitAlarm(anID, aName, group, aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
             Subgroup = subgroup ?? "";
             SubGroupDef = Subgroup;
-            this.DelaySet = setDelay;
-            LinkWithEquipment(equ);
-        }
-
-        public ElementAlarm(LinkableElements linkable, uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)
-        {
-            StartTime = new DateTime(0);
-            StopTime = new DateTime(0);
-            int aSeverityLevel = SomeFunctions.DefaultConvertSeverityTypeToLevel(aSeverityType);
-            InitAlarm(anID, ElementData.Text(aName), ElementData.Text(group), aSeverityType, aSeverityLevel, relayNumber, tempMyActivationRules, ahelp);
-            Subgroup = ElementData.Text(subgroup) ?? "";
-            SubGroupDef = Subgroup;
-            linkable.Add(this);
         }
 
         /// <summary>

@@ -322,25 +322,31 @@ namespace ZalmeMex.Equipments
             return value ?? "";
         }
 
+        /// <summary>
+        /// The base element of this id (added with make when the table lacks it), its name, group and subgroup
+        /// read from the element's attributes.
+        /// </summary>
+        static T ReadNameGroupSubgroup<T>(CollectionOfElements<T> table, uint id, Func<uint, T> make, XmlReader xmlReader)
+            where T : IElementId, IElementNameGroupSubGroup
+        {
+            if (!table.Contains(id))
+                table.Add(make(id));
+            T element = table[id];
+            element.Name = AttributeOrEmpty(xmlReader, "name");
+            element.Group = AttributeOrEmpty(xmlReader, "group");
+            element.Subgroup = AttributeOrEmpty(xmlReader, "subgroup");
+            return element;
+        }
+
         void ReadDescription(XmlReader xmlReader, uint id)
         {
-            if (!TableDescriptionBase.Contains(id))
-                TableDescriptionBase.Add(new ElementDescriptionBase(id, ""));
-            ElementDescriptionBase edb = TableDescriptionBase[id];
-            edb.Name = AttributeOrEmpty(xmlReader, "name");
-            edb.Group = AttributeOrEmpty(xmlReader, "group");
-            edb.Subgroup = AttributeOrEmpty(xmlReader, "subgroup");
+            ElementDescriptionBase edb = ReadNameGroupSubgroup(TableDescriptionBase, id, i => new ElementDescriptionBase(i, ""), xmlReader);
             edb.StringValue = xmlReader.ReadString();
         }
 
         void ReadAlarm(XmlReader xmlReader, uint id)
         {
-            if (!TableAlarmBase.Contains(id))
-                TableAlarmBase.Add(new ElementAlarmBase(id, ""));
-            ElementAlarmBase eab = TableAlarmBase[id];
-            eab.Name = AttributeOrEmpty(xmlReader, "name");
-            eab.Group = AttributeOrEmpty(xmlReader, "group");
-            eab.Subgroup = AttributeOrEmpty(xmlReader, "subgroup");
+            ElementAlarmBase eab = ReadNameGroupSubgroup(TableAlarmBase, id, i => new ElementAlarmBase(i, ""), xmlReader);
             string value = xmlReader.GetAttribute("severity_type");
             if (value != null)
                 eab.SetSeverityType(value);
@@ -361,12 +367,7 @@ namespace ZalmeMex.Equipments
 
         void ReadData(XmlReader xmlReader, uint id)
         {
-            if (!TableDataBase.Contains(id))
-                TableDataBase.Add(new ElementDataBase(id, ""));
-            ElementDataBase edb = TableDataBase[id];
-            edb.Name = AttributeOrEmpty(xmlReader, "name");
-            edb.Group = AttributeOrEmpty(xmlReader, "group");
-            edb.Subgroup = AttributeOrEmpty(xmlReader, "subgroup");
+            ElementDataBase edb = ReadNameGroupSubgroup(TableDataBase, id, i => new ElementDataBase(i, ""), xmlReader);
             string recordConf = xmlReader.GetAttribute("record_conf");
             if (recordConf != null)
                 edb.RecordConf = recordConf;
@@ -399,23 +400,13 @@ namespace ZalmeMex.Equipments
 
         void ReadConfig(XmlReader xmlReader, uint id)
         {
-            if (!TableConfigBase.Contains(id))
-                TableConfigBase.Add(new ElementConfigBase(id, ""));
-            ElementConfigBase ecb = TableConfigBase[id];
-            ecb.Name = AttributeOrEmpty(xmlReader, "name");
-            ecb.Group = AttributeOrEmpty(xmlReader, "group");
-            ecb.Subgroup = AttributeOrEmpty(xmlReader, "subgroup");
+            ElementConfigBase ecb = ReadNameGroupSubgroup(TableConfigBase, id, i => new ElementConfigBase(i, ""), xmlReader);
             ecb.stringValue = xmlReader.ReadString();
         }
 
         void ReadControl(XmlReader xmlReader, uint id)
         {
-            if (!TableControlBase.Contains(id))
-                TableControlBase.Add(new ElementControlBase(id, ""));
-            ElementControlBase ecb = TableControlBase[id];
-            ecb.Name = AttributeOrEmpty(xmlReader, "name");
-            ecb.Group = AttributeOrEmpty(xmlReader, "group");
-            ecb.Subgroup = AttributeOrEmpty(xmlReader, "subgroup");
+            ElementControlBase ecb = ReadNameGroupSubgroup(TableControlBase, id, i => new ElementControlBase(i, ""), xmlReader);
             ecb.StringValue = xmlReader.ReadString();
         }
 
