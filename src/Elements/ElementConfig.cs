@@ -415,23 +415,26 @@ namespace ZalmeMex.Elements
 		//to place a licence
 		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
 		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
-		                      string ahelp, string ahelpRange,  SomeEnum.ECType ecType, SomeEnum.LicOptions alic): this (equipment, anid, aName, 
+		                      string ahelp, string ahelpRange,  SomeEnum.ECType ecType, SomeEnum.LicOptions alic): this ((Equipment)null, anid, aName, 
 		                      agroup, asubgroup, aunit,  gd, sd, 
 		                      ahelp, ahelpRange)
 		{
 			MyECType=ecType;
 
 			RequLic=alic;
+			// Linked once the licence is known, so a restored value goes through its check.
+			LinkWithEquipment(equipment);
 		}		
 		//to place a licence
 		public ElementConfig (Equipment equipment,  uint anid,  string aName, 
 		                      string agroup, string asubgroup, SomeEnum.Unit aunit,  MyGetDelegate gd, MySetDelegate sd, 
-		                       string ahelp, string ahelpRange,  SomeEnum.LicOptions alic): this (equipment, anid, aName, 
+		                       string ahelp, string ahelpRange,  SomeEnum.LicOptions alic): this ((Equipment)null, anid, aName, 
 		                      agroup, asubgroup, aunit,  gd, sd, 
 		                       ahelp, ahelpRange)
 		{
 
 			RequLic=alic;
+			LinkWithEquipment(equipment);
 		}
 
 		/// <summary>
@@ -446,9 +449,10 @@ namespace ZalmeMex.Elements
 		}
 
 		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp, LicInfo lic)
-			: this(equipment, anid, aName, agroup, asubgroup, aunit, iconfig, ahelp)
+			: this((Equipment)null, anid, aName, agroup, asubgroup, aunit, iconfig, ahelp)
 		{
 			RequLic=SomeEnum.LicOptionsOf(lic);
+			LinkWithEquipment(equipment);
 		}
 		#endregion
 

@@ -60,6 +60,13 @@ namespace CompasEmulator.Tests
 
             Assert.Equal(SomeEnum.SetValueCode.NeedLicense, setting.SetIfLicenceIsOkAndLog("55", _energySystem, _globals.MyLicense));
             Assert.Equal("54.00", setting.Get());
+
+            // A value saved in configuration.xml is restored through the same check when the setting is made.
+            _energySystem.EquipmentConfig.TableConfigBase.Add(new ElementConfigBase(41, "Boost Voltage") { stringValue = "56" });
+            string boost = "55";
+            new ElementConfig(_energySystem, 41, "Boost Voltage", "Bus Voltage", "", SomeEnum.Unit.Volt, () => boost,
+                v => { boost = v; return SomeEnum.SetValueCode.Ok; }, "", "", SomeEnum.LicOptions.Battery);
+            Assert.Equal("55", boost);
         }
 
         [Fact]
