@@ -42,6 +42,15 @@ namespace ZalmeMex.EquipmentProxy
             MyRemoteSite.AutoRemoveIfAbsent = true;
         }
 
+        /// <summary>
+        /// For the controller's own site (ProxySite), which shares the site description: no remote
+        /// site stands behind it, so the address is not copied.
+        /// </summary>
+        protected ProxyRemoteSite(Equipment equ) : base(equ)
+        {
+            TheDescriptionUser = new Helpers.DescriptionUser();
+        }
+
         public override string MyShortDescription()
         {
             // The default name "Comp@s Site" is shown as an empty short description.

@@ -13,12 +13,12 @@ namespace ZalmeMex.EquipmentProxy
     /// The proxy of the controller's own site (Site.ProxyS): the user description of the site
     /// (name, address, GPS position), the controller's CPU and memory use, the reboot request, the
     /// CAN bus addressing alarm, the CAN node definition and the major/minor status LEDs.
-    /// The remote sites copy their address from it (ProxyRemoteSite.CopyPartOfAddressFromSite).
+    /// The remote sites copy their address from it (ProxyRemoteSite.CopyPartOfAddressFromSite); the site
+    /// description (name, address, GPS position, short description) is the remote site's one.
     /// </summary>
-    public class ProxySite : ProxyEquipment
+    public class ProxySite : ProxyRemoteSite
     {
         public Site MySite;
-        public Helpers.DescriptionUser TheDescriptionUser;
 
         /// <summary>
         /// Set when a configuration change only takes effect after a restart of the monitoring;
@@ -48,16 +48,8 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         public ProxySite(Site site) : base(site)
         {
-            TheDescriptionUser = new Helpers.DescriptionUser();
             MySite = site;
             MySite.ProxyS = this;
-        }
-
-        public override string MyShortDescription()
-        {
-            // The default name "Comp@s Site" is shown as an empty short description.
-            if (TheDescriptionUser.Name != "Comp@s Site") return TheDescriptionUser.Name;
-            return "";
         }
 
         /// <summary>
@@ -157,157 +149,11 @@ namespace ZalmeMex.EquipmentProxy
             return false;
         }
 
-        public override void InitTableDescription()
+        /// <summary>
+        /// The site has no control of its own (the remote site's address copy does not apply to it).
+        /// </summary>
+        public override void InitTableControl()
         {
-            TableDescription.Clear();
-
-            new ElementDescription(BindedEqu, 2, "Site Name", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Name;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Name = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "The name of the site");
-
-            new ElementDescription(BindedEqu, 3, "Short Description", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.ShortDescription;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.ShortDescription = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "A short description of the site");
-
-            new ElementDescription(BindedEqu, 4, "Info", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Info;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Info = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "Some more information about the site");
-
-            #region TheAddress
-
-            new ElementDescription(BindedEqu, 11, "Street", "Address", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheAddress.Street;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.TheAddress.Street = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "Street part of the site address");
-
-            new ElementDescription(BindedEqu, 12, "City", "Address", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheAddress.City;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.TheAddress.City = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "City part of the site address");
-
-            new ElementDescription(BindedEqu, 13, "Province", "Address", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheAddress.Province;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.TheAddress.Province = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "Province part of the site address");
-
-            new ElementDescription(BindedEqu, 14, "Postal Code", "Address", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheAddress.PostalCode;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.TheAddress.PostalCode = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "Postal code part of the site address");
-
-            new ElementDescription(BindedEqu, 15, "Region", "Address", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheAddress.Region;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.TheAddress.Region = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "Region part of the site address");
-
-            new ElementDescription(BindedEqu, 16, "Country", "Address", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheAddress.Country;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.TheAddress.Country = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "Country part of the site address");
-
-            #endregion
-            #region TheGpsPosition
-
-            new ElementDescription(BindedEqu, 31, "Latitude", "GPS Position", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheGpsPosition.Latitude.ToString(CompasStaticVars.TheNumberFormat);
-                },
-                delegate(string value)
-                {
-                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Latitude, -90, 90));
-                },
-                "The latitude of the site", SomeEnum.LicOptions.Asset);
-
-            new ElementDescription(BindedEqu, 32, "Longitude", "GPS Position", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheGpsPosition.Longitude.ToString(CompasStaticVars.TheNumberFormat);
-                },
-                delegate(string value)
-                {
-                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Longitude, -180, 180));
-                },
-                "The longitude of the site", SomeEnum.LicOptions.Asset);
-
-            new ElementDescription(BindedEqu, 33, "Altitude", "GPS Position", "",
-                delegate
-                {
-                    return TheDescriptionUser.TheGpsPosition.Altitude.ToString(CompasStaticVars.TheNumberFormat);
-                },
-                delegate(string value)
-                {
-                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Altitude, -6000, 10000));
-                },
-                "The altitude of the site", SomeEnum.LicOptions.Asset);
-
-            #endregion
         }
 
         public override void InitTableAlarm()
