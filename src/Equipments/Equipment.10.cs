@@ -201,6 +201,8 @@ namespace ZalmeMex.Equipments
 
 		public void AddEvent(ElementEvent newevent)
 		{
+			// Id 0 means "unassigned" (as in the newer Equipment): the event takes the next id of the table.
+			if (newevent.Id == 0) newevent.Id = GetUniqueEventId();
 			// A duplicate id is dropped before taking the lock, so an event already in the table
 			// is never queued or trapped twice.
 			if (TableEvent.Contains(newevent.Id))

@@ -52,6 +52,7 @@ namespace ZalmeMex.Equipments
                 // that null as is.
                 var pas = parent as EnergySystem;
                 rfs = new RemotePowerFeedingSystem(pas, anID, equUid);
+                new ProxyRemotePowerFeedingSystem(rfs);
             }
             return rfs;
         }
