@@ -217,6 +217,7 @@ namespace ZalmeMex.EquipmentProxy
 
         public override void RefreshSlow()
         {
+            RefreshPresence();
             // The alarm vector is requested only when the node reports a change, so unchanged
             // alarms produce no bus traffic.
             if (MyCANConverter.IsAlarmChanged == true)

@@ -397,6 +397,14 @@ namespace ZalmeMex.EquipmentProxy
 		/// Updates the and calculate dc system variables.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		/// <summary>
+		/// The cyclic refresh of the equipment tree: the system's values from its rectifiers.
+		/// </summary>
+		public override void RefreshSlow()
+		{
+			UpdateAndCalculateDcSystemVariables();
+		}
+
 		public void UpdateAndCalculateDcSystemVariables()
 		{
 			uint nbPresent = 0;

@@ -79,7 +79,7 @@ namespace ZalmeMex.Equipments
 
         public bool AutoRemoveIfAbsent = false;
         private readonly Dictionary<string, IEntry> _entries = new Dictionary<string, IEntry>();
-        public bool Present;
+        public bool Present = true;
         public int MyLevel;
         private uint _id;
         private bool _mustBeRemoved;

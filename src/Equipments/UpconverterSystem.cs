@@ -14,6 +14,7 @@ namespace ZalmeMex.Equipments
         public UpConverterSystem(RemotePowerFeedingSystem remotePowerFeedingSystem, uint anID, uint equUid)
             : base(remotePowerFeedingSystem, EquStdInfo.InfoUpConverterSystem, anID, equUid)
         {
+            MyParentConverterSystem = remotePowerFeedingSystem;
         }
 
         /// <summary>
@@ -42,6 +43,7 @@ namespace ZalmeMex.Equipments
                 // system.
                 RemotePowerFeedingSystem MyRectSys = parent as RemotePowerFeedingSystem;
                 myEq = new UpConverterSystem(MyRectSys, anID, equUid);
+                new ProxyUpConverterSystem(myEq);
             }
             return myEq;
         }
