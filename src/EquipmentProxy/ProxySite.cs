@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZalmeMex.Authentication;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Equipments;
@@ -149,13 +150,6 @@ namespace ZalmeMex.EquipmentProxy
             return false;
         }
 
-        /// <summary>
-        /// The site has no control of its own (the remote site's address copy does not apply to it).
-        /// </summary>
-        public override void InitTableControl()
-        {
-        }
-
         public override void InitTableAlarm()
         {
             new ElementAlarm(BindedEqu, 1, "Monitoring Reboot Required", "Monitoring", SomeEnum.SeverityType.Minor, 0,
@@ -207,6 +201,54 @@ namespace ZalmeMex.EquipmentProxy
                         : SomeEnum.SetValueCode.BadArgument;
                 },
                 "Used to define new systems with or without ADIO. Example: dc3(30-100) or es1_dc1(es1_inv1,111). A reboot is required after change of value.", "");
+
+            // The login the web server asks for (Authenticator.TheAuthenticationMode), offered as the
+            // two choices the configuration page lists for ECType.WebAuthentification.
+            new ElementConfig(BindedEqu, 24, "Web Authentication Method", "Web Server", "", SomeEnum.Unit.None,
+                delegate
+                {
+                    return Authenticator.TheAuthenticationMode == Authenticator.AuthenticationMode.DigestAccess ? "Digest access" : "Basic access";
+                },
+                delegate(string value)
+                {
+                    if (value != "Basic access" && value != "Digest access")
+                    {
+                        return SomeEnum.SetValueCode.BadArgument;
+                    }
+                    return Authenticator.SetAuthenticationMode(value == "Digest access" ? Authenticator.AuthenticationMode.DigestAccess : Authenticator.AuthenticationMode.BasicAccess)
+                        ? SomeEnum.SetValueCode.Ok
+                        : SomeEnum.SetValueCode.BadArgument;
+                },
+                SomeEnum.ECType.WebAuthentification, "The web access security can be managed with 2 authentication methods: Basic Access or Digest Access. Digest Access needs every user's password kept in clear (not as an MD5 hash).", "(Basic access)");
+
+            // The site's own settings of Equipment.10 (event table length, SNMP traps, XML event posting, PLC).
+            BindedEqu.AddStandardEquipmentConfig();
+        }
+
+        /// <summary>
+        /// The site's standard controls, its saves as the web menu writes them ('/site/control_table/control/21'): the
+        /// configuration (configuration.xml) and the inventory (devices.xml), both read at start, and the node firmware upgrade.
+        /// </summary>
+        public override void InitTableControl()
+        {
+            BindedEqu.AddStandardEquipmentControl();
+            new ElementControl(BindedEqu, 21, "Save XML User Configuration", "Controller", "Save",
+                a => BindedEqu.CompasMonitoringGlobals.XMLGenerator.SaveConfiguration() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError,
+                "Writing a '1' to this control element will save all the configuration of all the connected (or previously connected) equipment in a XML format. This file is read when the monitoring is starting in order to configure the monitoring.", false, null);
+            new ElementControl(BindedEqu, 60, "Save", "Inventory", "General",
+                a => BindedEqu.CompasMonitoringGlobals.Devices.SaveInventory() ? SomeEnum.SetValueCode.CommandExecuted : SomeEnum.SetValueCode.CommandError,
+                "Writing a '1' to this control element will save the inventory in a XML format. This file is read when the monitoring is starting in order to configure the monitoring.", false, null);
+            // The firmware upgrade the bootloader's pages start and cancel (site controls 91 and 92).
+            new ElementControl(BindedEqu, 91, "Upgrade Node Firmware", "Inventory", "CAN Bus",
+                value => BindedEqu.CompasMonitoringGlobals.CANChannels[0].StartBootloadFromString(value),
+                "This control element is used to start the firmware upgrade of a CAN bus Node. You need to upload first the firmware trough ftp in the /user/firmware path. Then you need to write the id number of the CAN Node, followed by a coma, followed by the file name. Example : '101,SOFT_0000030_01.txt'.",
+                true, () => "0,filename");
+            new ElementControl(BindedEqu, 92, "Cancel Firmware Upgrade", "Inventory", "CAN Bus",
+                delegate
+                {
+                    BindedEqu.CompasMonitoringGlobals.CANChannels[0].CancelBootloading();
+                    return SomeEnum.SetValueCode.CommandExecuted;
+                }, "This control element is used to cancel the running firmware upgrade of a CAN bus Node.");
         }
     }
 }

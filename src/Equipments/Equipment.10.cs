@@ -201,8 +201,9 @@ namespace ZalmeMex.Equipments
 
 		public void AddEvent(ElementEvent newevent)
 		{
-			// Id 0 means "unassigned" (as in the newer Equipment): the event takes the next id of the table.
-			if (newevent.Id == 0) newevent.Id = GetUniqueEventId();
+			// Id 0 means "unassigned" (37 callers pass 0, as the newer version takes it): the next free id.
+			if (newevent.Id == 0)
+				newevent.Id = GetUniqueEventId();
 			// A duplicate id is dropped before taking the lock, so an event already in the table
 			// is never queued or trapped twice.
 			if (TableEvent.Contains(newevent.Id))
@@ -233,6 +234,12 @@ namespace ZalmeMex.Equipments
 					// one being cleared does not hide events from the other.
 					NewEventsToPostToPrimary = true;
 					NewEventsToPostToSecondary = true;
+
+					// The summary mail is only asked for here; the mailer clears the flag once sent.
+					if (newevent.TheEventSeverityType >= CompasMonitoringGlobals.MailerInfo.MinimalSeverityForMail)
+					{
+						CompasMonitoringGlobals.MailerInfo.NeedToSendMail = true;
+					}
 				}
 			}
 		}

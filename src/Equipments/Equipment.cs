@@ -56,19 +56,21 @@ namespace ZalmeMex.Equipments
         protected bool SeeParentForSecurity;
 
         // List of Ip address to send trap (more than one can be specify)
-        public string TrapTargetIPs;
+        public string TrapTargetIPs = "inherit";
         
         // Severity minimum that will provoke a new trap (if XML alarm definition include "sendtrap")
         public SomeEnum.SeverityType MinimalSeverityForTraps;
         
-        public bool EquipmentSendTraps;
+        public bool EquipmentSendTraps = true;
         
         // Post XML
-        public bool EquipmentPostXML;
+        public bool EquipmentPostXML = true;
         
         public bool NewEventsToPostToPrimary;
 
         public bool NewEventsToPostToSecondary;
+
+        public bool NewEventsToSendByMail;
 
         /// <summary>
         /// Set to false here; this file never reads it.
@@ -83,8 +85,8 @@ namespace ZalmeMex.Equipments
         public int MyLevel;
         private uint _id;
         private bool _mustBeRemoved;
-        public string CustomerDescription;
-        public string CustomerReference;
+        public string CustomerDescription = "undefined";
+        public string CustomerReference = "undefined";
         public uint PlcDataNum = 0;
         public uint PlcAlarmNum = 0;
         private List<Equipment> _listOfSubEquipment = new List<Equipment>();

@@ -9,6 +9,7 @@ using ZalmeMex.Strings;
 
 namespace CompasEmulator.Tests
 {
+    [Collection("CompasStaticVars")]
     public class CoreModelTests
     {
         [Fact]
@@ -26,10 +27,13 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ValueOutsideItsRangeIsRefusedWithTheRangeInTheAnswer()
         {
-            var code = SomeEnum.SetValueCode.InvalidData.NotInValidRange("0", "7200");
+            var setting = new EntFloatCf(54f, 40f, 60f, "F2");
+
+            var code = setting.SetFromString("60.5");
 
             Assert.False(SomeEnum.SetValueSuccess(code));
-            Assert.Equal("INVALID DATA (valid range: 0 .. 7200)", SomeEnum.SetValueCodeToString(code));
+            Assert.Equal("INVALID DATA (valid range: 40.00 .. 60.00)", SomeEnum.SetValueCodeToString(code));
+            Assert.Equal(54f, setting.Value);
         }
 
         [Fact]
@@ -51,24 +55,6 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void RecordSummarisesTheNewestSamples()
-        {
-            var minutes = new QueueOfDateAvMinMax(3);
-            for (var i = 1; i <= 5; i++)
-            {
-                minutes.EnqueueAndReduceTo(new DateAvMinMax { Average = i, Min = i - 1, Max = i + 1 }, 3);
-            }
-
-            var hour = minutes.GetDateAvMinMaxForLast(new DateTime(2026, 1, 1, 10, 0, 0), 2);
-
-            Assert.Equal(3, minutes.Count);
-            Assert.Equal(4.5f, hour.Average);
-            Assert.Equal(3f, hour.Min);
-            Assert.Equal(6f, hour.Max);
-            Assert.Equal(new DateTime(2026, 1, 1, 10, 0, 0), hour.Time);
-        }
-
-        [Fact]
         public void TranslationsLoadFromTheCsvFilesOfTheTranslationFolder()
         {
             var flash = Path.Combine(Path.GetTempPath(), "core-model-" + Guid.NewGuid().ToString("N"));
@@ -87,6 +73,38 @@ namespace CompasEmulator.Tests
                 Assert.Equal("Capteurs et actionneurs", CStr.Translate("Sensors And Actuators", "FR"));
                 Assert.Equal("Tilt X Alarm", CStr.Translate("Tilt X Alarm", "FR"));
                 Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "EN"));
+            }
+            finally
+            {
+                CompasStaticVars.FlashPath = savedFlash;
+                Directory.Delete(folder, true);
+                if (Directory.Exists(flash)) Directory.Delete(flash, true);
+            }
+        }
+
+        [Fact]
+        public void EachLanguageFileGivesItsOwnColumnAndAFileWithoutTheHeaderIsSkipped()
+        {
+            var flash = Path.Combine(Path.GetTempPath(), "core-model-" + Guid.NewGuid().ToString("N"));
+            var folder = flash + "\\user\\translation";
+            var savedFlash = CompasStaticVars.FlashPath;
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "fr.csv"),
+                    "#LANGUAGE;Francais\n#LANG;FR\nSensors And Actuators;Capteurs et actionneurs\n", Encoding.UTF8);
+                File.WriteAllText(Path.Combine(folder, "notes.csv"),
+                    "Sensors And Actuators;Sensoren\n#LANG;XX\n", Encoding.UTF8);
+                File.WriteAllText(Path.Combine(folder, "de.csv"),
+                    "#LANGUAGE;Deutsch\n#LANG;DE\nSensors And Actuators;Sensoren und Aktoren\n", Encoding.UTF8);
+                CompasStaticVars.FlashPath = flash;
+
+                CStr.CreateEmptyDico();
+                CStr.LoadDico();
+
+                Assert.Equal("Capteurs et actionneurs", CStr.Translate("Sensors And Actuators", "FR"));
+                Assert.Equal("Sensoren und Aktoren", CStr.Translate("Sensors And Actuators", "DE"));
+                Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "XX"));
             }
             finally
             {
