@@ -67,6 +67,20 @@ namespace ZalmeMex.Equipments
             return new Site(compasGlobal, parent, anID, equUid);
         }
 
+        /// <summary>
+        /// A monitored site takes the SNMP device of its CXC controller (DeviceInventory hands it over), as
+        /// InverterSystem takes its CXC device: its proxy reads the site's values from it.
+        /// </summary>
+        public override bool NotifyNewIDevice(Inventory.IDevice devNew)
+        {
+            SnmpDevices.SnmpDeviceCXCForSite cxc = devNew as SnmpDevices.SnmpDeviceCXCForSite;
+            if (cxc != null)
+            {
+                return new ProxySiteCXC(this).InitWithCXC(cxc);
+            }
+            return false;
+        }
+
         public override void ExecuteOnSubEquipmentListChanged()
         {
             UpdateDicoOfType(ref DicoOfSensorsAndActuators);
