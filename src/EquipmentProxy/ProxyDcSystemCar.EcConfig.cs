@@ -176,7 +176,7 @@ namespace ZalmeMex.EquipmentProxy
                                                                         SetBatteryChargeLimit1,
                                                                       "The maximal battery current when the battery is charging. The monitoring regulates the bus voltage in order to satisfy this condition. This parameter is often equal to the nominal battery capacity divided by 10.",
                                                                       SomeFunctions.Range(_sysModel.MyConfigBatteryMin.ChLim1, _sysModel.MyConfigBatteryMax.ChLim1, _sysModel.MyConfigBattery.ChLim1));
-                // Capacity is stored as a double in Ah. The range comes from the Battery Min and
+                // Capacity is stored in whole Ah. The range comes from the Battery Min and
                 // Max models.
                 this._ecBatteryStringCapacity = new ElementConfig(BindedEqu, 32, CStr.DcSyst.BatteryStringCapacity, CStr.DcSyst.Battery, null, SomeEnum.Unit.Ah,
                                                                     GetBatteryCapacity,
@@ -258,8 +258,8 @@ namespace ZalmeMex.EquipmentProxy
             // StrPtrWithParams with 2 or 3 as the parameter.
             if ((this.McuModel == PellaNors.MCU3048M6))
             {
-                // Each string has its own charge limit field, ChLim2 or ChLim3, with the same zero
-                // rule as string 1 when BatSensor is false.
+                // Each string has its own charge limit field, ChLim2 or ChLim3, within the bounds of
+                // string 1's.
                 this._ecBatteryChargeCurrentLimit2 = new ElementConfig(BindedEqu, 42, CStr.DcSyst.Battery2ChargeCurrentLimit, StrPtrWithParams.New(CStr.DcSyst.Battery, 2), null, SomeEnum.Unit.DcAmps,
                                                                         GetBatteryChargeLimit2,
                                                                         SetBatteryChargeLimit2,
@@ -355,7 +355,7 @@ namespace ZalmeMex.EquipmentProxy
 
 
                 // The help texts of ids 10 and 70 state that the end voltage should stay above the
-                // LVD disconnect voltage. Neither setter compares the two values.
+                // LVD disconnect voltage; the end voltage's setter (ams) takes it as its lower bound.
                 this._ecBatteryTestEndVoltage = new ElementConfig(BindedEqu, 70, CStr.DcSyst.BatteryTestEndVoltage, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Volt,
                                                                     amr,
                                                                     ams,
