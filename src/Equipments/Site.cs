@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using ZalmeMex.EquipmentProxy;
+using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
+using ZalmeMex.SnmpDevices;
 
 namespace ZalmeMex.Equipments
 {
@@ -68,17 +70,15 @@ namespace ZalmeMex.Equipments
         }
 
         /// <summary>
-        /// A monitored site takes the SNMP device of its CXC controller (DeviceInventory hands it over), as
-        /// InverterSystem takes its CXC device: its proxy reads the site's values from it.
+        /// A CXC site read over SNMP (DeviceInventory.ManageUnlinkNodes hands it to a new monitored
+        /// site): the site gets its CXC proxy, which builds its tables and polls the device.
         /// </summary>
-        public override bool NotifyNewIDevice(Inventory.IDevice devNew)
+        public override bool NotifyNewIDevice(IDevice devNew)
         {
-            SnmpDevices.SnmpDeviceCXCForSite cxc = devNew as SnmpDevices.SnmpDeviceCXCForSite;
-            if (cxc != null)
-            {
-                return new ProxySiteCXC(this).InitWithCXC(cxc);
-            }
-            return false;
+            SnmpDeviceCXCForSite cxc = devNew as SnmpDeviceCXCForSite;
+            if (cxc == null || ParentEquipment == null)
+                return false;
+            return new ProxySiteCXC(this).InitWithCXC(cxc);
         }
 
         public override void ExecuteOnSubEquipmentListChanged()
