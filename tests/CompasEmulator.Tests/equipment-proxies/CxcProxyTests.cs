@@ -82,18 +82,18 @@ namespace CompasEmulator.Tests
         {
             using (var site = new EmulatedSite("61"))
             {
-                DcSystem dc = site.Equipment<DcSystem>(30);                   // /site/1/site/1/energy_system/1/dc_system/1
+                DcSystem dc = site.Equipment<DcSystem>();                   // /site/1/site/1/energy_system/1/dc_system/1
                 Assert.NotNull(dc);
                 Assert.NotNull(dc.ProxyDcSystemCxc);
                 Site monitored = site.Globals.Site.DicoMonitoredSites[1];
                 Assert.NotNull(monitored.ProxyCXC);
                 Assert.Equal("127.0.0.1", EmulatedSite.Data(monitored, 1));     // the controller's address
 
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 11) == "54.1", 30));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 11) == "54.1"));
                 Assert.Equal("-2.5", EmulatedSite.Data(dc, 61));
 
                 _values["1.3.6.1.4.1.7309.4.1.1.1.0"] = "5350";                  // the next poll follows the controller
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 11) == "53.5", 30));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 11) == "53.5"));
             }
         }
     }

@@ -50,11 +50,11 @@ namespace CompasEmulator.Tests
         public void DcSystemShowsTheLiveValuesOfTheEmulatedMcuAndRectifiers()
         {
             EmulatedMcu0948 mcu = EmulatedMcu();
-            Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 32) == "4", 60));
+            Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 32) == "4"));
 
             Assert.Equal("MCU0948M4", EmulatedSite.Description(_dc, 11));
             // The bus voltage follows the MCU's (54 V, 49 V while the emulated site is in mains failure).
-            Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 11) == mcu.MyNode.CoVbus.Value.ToString("F1", CultureInfo.InvariantCulture), 10));
+            Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 11) == mcu.MyNode.CoVbus.Value.ToString("F1", CultureInfo.InvariantCulture)));
             Assert.Equal("4", EmulatedSite.Data(_dc, 31));                    // rectifiers max
             float rectifiers = Number(EmulatedSite.Data(_dc, 22));
             float battery = Number(EmulatedSite.Data(_dc, 61));
@@ -72,10 +72,10 @@ namespace CompasEmulator.Tests
         {
             ElementConfig extraLow = _dc.TableConfig.GetByKeyNullIfNotFound(2);
             EmulatedMcu0948 mcu = EmulatedMcu();
-            Assert.True(EmulatedSite.Until(() => mcu.MyNode.CoConfVbusExtraLow.Value == 45f, 30)); // the model's value, synchronised
+            Assert.True(EmulatedSite.Until(() => mcu.MyNode.CoConfVbusExtraLow.Value == 45f)); // the model's value, synchronised
 
             Assert.Equal(SomeEnum.SetValueCode.Ok, extraLow.SetIfLicenceIsOkAndLog("44.00", _dc, _site.Globals.MyLicense));
-            Assert.True(EmulatedSite.Until(() => mcu.MyNode.CoConfVbusExtraLow.Value == 44f, 30));
+            Assert.True(EmulatedSite.Until(() => mcu.MyNode.CoConfVbusExtraLow.Value == 44f));
 
             // Outside the model's range (40..60): refused, the node keeps its value.
             Assert.NotEqual(SomeEnum.SetValueCode.Ok, extraLow.SetIfLicenceIsOkAndLog("12", _dc, _site.Globals.MyLicense));
@@ -95,16 +95,16 @@ namespace CompasEmulator.Tests
             try
             {
                 // The bus voltage is now the rectifiers' mean output, 54 V.
-                Assert.True(EmulatedSite.Until(() => car.TheOutput.Voltage == 54f, 30));
+                Assert.True(EmulatedSite.Until(() => car.TheOutput.Voltage == 54f));
                 Assert.Equal(SomeEnum.SetValueCode.Ok, hysteresis.Set("1.00"));
                 Assert.Equal(SomeEnum.SetValueCode.Ok, threshold.Set("53.00"));
-                Assert.True(EmulatedSite.Until(() => high.IsOn, 30));
+                Assert.True(EmulatedSite.Until(() => high.IsOn));
 
                 Assert.Equal(SomeEnum.SetValueCode.Ok, threshold.Set("54.50"));   // 54 > 54.5 - 1: stays on
                 Assert.True(car.DcBusHigh());
 
                 Assert.Equal(SomeEnum.SetValueCode.Ok, threshold.Set("55.50"));   // 54 < 55.5 - 1: clears
-                Assert.True(EmulatedSite.Until(() => !high.IsOn, 30));
+                Assert.True(EmulatedSite.Until(() => !high.IsOn));
                 Assert.False(car.DcBusHigh());
             }
             finally
@@ -140,10 +140,10 @@ namespace CompasEmulator.Tests
 
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, open.ExecuteIfLicenceIsOk("1", _site.Globals.MyLicense));
             Assert.Equal("Forced Opened", EmulatedSite.Data(_dc, 101));
-            Assert.True(EmulatedSite.Until(() => mcu.MustOpenLvd, 10));   // the LVD command of the MCU, open bit set
+            Assert.True(EmulatedSite.Until(() => mcu.MustOpenLvd));   // the LVD command of the MCU, open bit set
 
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, close.ExecuteIfLicenceIsOk("1", _site.Globals.MyLicense));
-            Assert.True(EmulatedSite.Until(() => !mcu.MustOpenLvd, 10));
+            Assert.True(EmulatedSite.Until(() => !mcu.MustOpenLvd));
             Assert.Equal("Closed", EmulatedSite.Data(_dc, 101));
         }
 
@@ -151,21 +151,21 @@ namespace CompasEmulator.Tests
         public void RectifierIsSwitchedOffByTheForcedRemoteOffList()
         {
             Rectifier second = null;
-            Assert.True(EmulatedSite.Until(() => (second = _dc.ListOfSubEquipment.OfType<Rectifier>().FirstOrDefault(r => r.Id == 2)) != null, 30));
+            Assert.True(EmulatedSite.Until(() => (second = _dc.ListOfSubEquipment.OfType<Rectifier>().FirstOrDefault(r => r.Id == 2)) != null));
             ElementAlarm remoteOff = second.TableAlarm.GetByKeyNullIfNotFound(4);
             Assert.False(remoteOff.IsOn);
 
             Assert.Equal(SomeEnum.SetValueCode.Ok, _dc.TableConfig.GetByKeyNullIfNotFound(27).SetIfLicenceIsOkAndLog("2", _dc, _site.Globals.MyLicense));
             try
             {
-                Assert.True(EmulatedSite.Until(() => remoteOff.IsOn, 30));
+                Assert.True(EmulatedSite.Until(() => remoteOff.IsOn));
                 Assert.False(_dc.ListOfSubEquipment.OfType<Rectifier>().Single(r => r.Id == 1).TableAlarm.GetByKeyNullIfNotFound(4).IsOn);
             }
             finally
             {
                 _dc.TableConfig.GetByKeyNullIfNotFound(27).Set("");
             }
-            Assert.True(EmulatedSite.Until(() => !remoteOff.IsOn, 30));
+            Assert.True(EmulatedSite.Until(() => !remoteOff.IsOn));
         }
     }
 }

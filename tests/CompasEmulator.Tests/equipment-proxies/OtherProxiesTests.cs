@@ -20,10 +20,10 @@ namespace CompasEmulator.Tests
                 Assert.NotNull(dc.ProxyDCSystemCor);
 
                 // The emulated Cordex 4kW answers its name and product code only: the rectifiers are counted present.
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 32) == "75", 30));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 32) == "75"));
                 Assert.Equal("Cordex", EmulatedSite.Description(dc, 2));
                 Rectifier first = dc.DicoOfRectifiers[1];
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Description(first, 1) == "Cordex 4KW", 30));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Description(first, 1) == "Cordex 4KW"));
                 Assert.NotNull(dc.TableConfig.GetByKeyNullIfNotFound(1));         // float voltage at 25 degC
                 Assert.NotNull(dc.TableControl.GetByKeyNullIfNotFound(1));
             }
@@ -37,13 +37,13 @@ namespace CompasEmulator.Tests
                 RemotePowerFeedingSystem feeding = null;
                 Assert.True(EmulatedSite.Until(() => (feeding = site.Globals.Site.EnergySystem1.MyRemotePowerFeedingSystem) != null
                     && feeding.DicoRemoteSite.ContainsKey(5)
-                    && feeding.DicoRemoteSite[5].TableData.Count > 0, 60));
+                    && feeding.DicoRemoteSite[5].TableData.Count > 0));
                 RemoteSite remote = feeding.DicoRemoteSite[5];
                 UpConverterSystem shelf = feeding.DicoUpConverterSystem[1];
 
                 Assert.Equal("CEM03", EmulatedSite.Description(shelf, 11));
                 Assert.Equal("5,6,7,8", EmulatedSite.Data(shelf, 52));            // monitored sites of shelf 1
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(remote, 12) != "0", 30)); // input voltage from the remote
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(remote, 12) != "0")); // input voltage from the remote
                 Assert.Equal("True", EmulatedSite.Data(remote, 2));               // line configured for monitoring
 
                 // The site description rows of the remote site are the controller site's (one piece serves both).
@@ -60,12 +60,12 @@ namespace CompasEmulator.Tests
                 Assert.NotNull(system);
 
                 // The system's totals come from its converters once each is seen present.
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 70) == "10", 30));
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 60) == "27.00", 30));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 70) == "10"));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 60) == "27.00"));
                 Converter first = system.DicoOfConverters[1];
                 Assert.Equal("CXDF 48-24", EmulatedSite.Description(first, 1));
                 Assert.Equal("27.0", EmulatedSite.Data(first, 2));
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 61) != "0", 30));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 61) != "0"));
                 float sum = system.DicoOfConverters.Values.Sum(c => float.Parse(EmulatedSite.Data(c, 1), System.Globalization.CultureInfo.InvariantCulture));
                 Assert.Equal(sum, float.Parse(EmulatedSite.Data(system, 61), System.Globalization.CultureInfo.InvariantCulture), 0);
             }
@@ -79,7 +79,7 @@ namespace CompasEmulator.Tests
                 InverterSystem system = site.Equipment<InverterSystem>();
                 Assert.NotNull(system);
 
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 19) == "10", 30)); // modules seen by the T2S
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 19) == "10")); // modules seen by the T2S
                 Assert.Equal("205", EmulatedSite.Description(system, 10));      // T2S serial number
                 Assert.Equal("221", EmulatedSite.Data(system, 1));              // output voltage
                 Assert.Equal("50", EmulatedSite.Data(system, 5));               // output frequency
