@@ -15,12 +15,11 @@ namespace CompasEmulator.Tests
         {
             using (var site = new EmulatedSite("21"))                          // 75 Cordex 4kW rectifiers
             {
-                DcSystem dc = site.Equipment<DcSystem>();
-                Assert.NotNull(dc);
-                Assert.NotNull(dc.ProxyDCSystemCor);
-
                 // The emulated Cordex 4kW answers its name and product code only: the rectifiers are counted present.
-                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(dc, 32) == "75"));
+                // (The site's UCC MCU may reach the DC system first: its Cordex proxy then takes it over.)
+                DcSystem dc = null;
+                Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null
+                    && dc.Proxy == dc.ProxyDCSystemCor && EmulatedSite.Data(dc, 32) == "75"));
                 Assert.Equal("Cordex", EmulatedSite.Description(dc, 2));
                 Rectifier first = dc.DicoOfRectifiers[1];
                 Assert.True(EmulatedSite.Until(() => EmulatedSite.Description(first, 1) == "Cordex 4KW"));
