@@ -16,7 +16,7 @@ namespace CompasEmulator.Tests
             using (var site = new EmulatedSite("21"))                          // 75 Cordex 4kW rectifiers
             {
                 // The emulated Cordex 4kW answers its name and product code only: the rectifiers are counted present.
-                // (The site's UCC MCU may reach the DC system first: its Cordex proxy then takes it over.)
+                // (The tables may stand before the DC system holds its proxy: its constructor builds them.)
                 DcSystem dc = null;
                 Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null
                     && dc.Proxy == dc.ProxyDCSystemCor && EmulatedSite.Data(dc, 32) == "75"));
