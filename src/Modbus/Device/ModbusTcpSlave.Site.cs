@@ -1,3 +1,4 @@
+using System;
 using System.Net.Sockets;
 using ZalmeMex.Equipments;
 using ZalmeMex.Modbus.Message;
@@ -6,8 +7,9 @@ using ZalmeMex.Monitoring;
 namespace ZalmeMex.Modbus.Device
 {
     /// <summary>
-    /// The controller's Modbus TCP slave: it serves the site's data store, filled from the site's
-    /// alarms and data before each request, and runs the controls whose coils a request set.
+    /// The controller's Modbus TCP slave: it serves the data store of the equipment a request's unit
+    /// id names, filled from its alarms and data before each request, and runs the controls whose
+    /// coils a request set.
     /// </summary>
     public partial class ModbusTcpSlave
     {
@@ -18,23 +20,47 @@ namespace ZalmeMex.Modbus.Device
             _compasGlobals = compasGlobals;
         }
 
+        /// <summary>
+        /// Units 1 to 4 are the first four DC systems (by id), as the change log of 0.1.0.84 gives
+        /// it; any other unit is the site.
+        /// </summary>
+        private Equipment EquipmentOfUnit(byte unitId)
+        {
+            Site site = _compasGlobals != null ? _compasGlobals.Site : null;
+            DcSystem dcSystem;
+            if (site != null && site.EnergySystem1 != null && unitId <= 4 && site.EnergySystem1.DicoDcSystems.TryGetValue(unitId, out dcSystem))
+            {
+                return dcSystem;
+            }
+            return site;
+        }
+
         partial void OnRequestReceived(IModbusMessage request)
         {
-            Equipment site = _compasGlobals != null ? _compasGlobals.Site : null;
-            if (site == null)
+            Equipment equipment = EquipmentOfUnit(request.SlaveAddress);
+            if (equipment == null)
             {
                 return;
             }
-            DataStore = site.ModbusDataStore;
-            EquipmentModbusSlave.UpdateModbusDatabase(site);
+            DataStore = equipment.ModbusDataStore;
+            // A data whose value is no float (a DC system's counts) ends the update there; the
+            // request is still answered from the store.
+            try
+            {
+                EquipmentModbusSlave.UpdateModbusDatabase(equipment);
+            }
+            catch (Exception ex)
+            {
+                _compasGlobals.Debug.DebugStringsExceptions.AddException(ex);
+            }
         }
 
         partial void OnRequestApplied(IModbusMessage request)
         {
-            Equipment site = _compasGlobals != null ? _compasGlobals.Site : null;
-            if (site != null && (request.FunctionCode == Modbus.WriteSingleCoil || request.FunctionCode == Modbus.WriteMultipleCoils))
+            Equipment equipment = EquipmentOfUnit(request.SlaveAddress);
+            if (equipment != null && (request.FunctionCode == Modbus.WriteSingleCoil || request.FunctionCode == Modbus.WriteMultipleCoils))
             {
-                EquipmentModbusSlave.ExecuteModbusCoil(site);
+                EquipmentModbusSlave.ExecuteModbusCoil(equipment);
             }
         }
     }

@@ -14,6 +14,7 @@ namespace ZalmeMex.Modbus.Device
     {
         private readonly object _mastersLock = new object();
         private readonly Dictionary<string, ModbusMasterTcpConnection> _masters = new Dictionary<string, ModbusMasterTcpConnection>();
+        private readonly object _serveLock = new object();
         private TcpListener _server;
 
         private ModbusTcpSlave(byte unitId, TcpListener tcpListener) : base(unitId, new EmptyTransport())
@@ -113,14 +114,18 @@ namespace ZalmeMex.Modbus.Device
 
         /// <summary>
         /// Applies a request received by a connection; partial so a host can feed the data store
-        /// before the request and act on what it wrote after.
+        /// before the request and act on what it wrote after. One request at a time, as the host
+        /// may point DataStore at another store for each.
         /// </summary>
         internal IModbusMessage ServeRequest(IModbusMessage request)
         {
-            OnRequestReceived(request);
-            IModbusMessage response = ApplyRequest(request);
-            OnRequestApplied(request);
-            return response;
+            lock (_serveLock)
+            {
+                OnRequestReceived(request);
+                IModbusMessage response = ApplyRequest(request);
+                OnRequestApplied(request);
+                return response;
+            }
         }
 
         partial void OnRequestReceived(IModbusMessage request);

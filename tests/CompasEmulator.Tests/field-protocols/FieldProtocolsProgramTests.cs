@@ -294,16 +294,45 @@ namespace CompasEmulator.Tests
                 client.Connect(IPAddress.Loopback, _program.ModbusPort);
                 client.ReceiveTimeout = 5000;
                 ModbusIpMaster master = ModbusIpMaster.CreateIp(client);
+                // Units 1 to 4 are the DC systems; any other unit is the site.
                 // Alarm id N is discrete input N (Modbus address N - 1): alarm 1 (reboot required) is on, alarm 2
                 // (CAN addressing) off.
-                Assert.Equal(new[] { true, false }, master.ReadInputs(1, 0, 2));
+                Assert.Equal(new[] { true, false }, master.ReadInputs(100, 0, 2));
                 // Input registers 5 to 10 (addresses 4 to 9): the site's date and time.
-                ushort[] date = master.ReadInputRegisters(1, 4, 6);
+                ushort[] date = master.ReadInputRegisters(100, 4, 6);
                 Assert.Equal(DateTime.Now.Year, date[2]);
                 Assert.InRange(date[1], (ushort)1, (ushort)12);
-                // A coil write is answered (the slave then runs the site's controls open to Modbus).
-                master.WriteSingleCoil(1, 500, true);
-                Assert.Equal(new[] { true }, master.ReadCoils(1, 500, 1));
+            }
+        }
+
+        [Fact]
+        public void AModbusMasterWritesTheDcSystemsCoilAndItsControlRuns()
+        {
+            // Site 1's MCU 101 becomes DC system 1, with its controls open to Modbus (11: open the LVD, 12: close it).
+            Func<DcSystem> dcSystem = () =>
+            {
+                DcSystem dc;
+                EnergySystem es = _program.Monitoring.CompasMonitoringGlobals.Site.EnergySystem1;
+                return es != null && es.DicoDcSystems.TryGetValue(1, out dc) && dc.ProxyDCSystemCar != null && dc.TableControl.Contains(11u) ? dc : null;
+            };
+            var sw = Stopwatch.StartNew();
+            while (dcSystem() == null && sw.Elapsed < TimeSpan.FromSeconds(30))
+            {
+                Thread.Sleep(200);
+            }
+            Assert.NotNull(dcSystem());
+            using (var client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, _program.ModbusPort);
+                client.ReceiveTimeout = 5000;
+                ModbusIpMaster master = ModbusIpMaster.CreateIp(client);
+                Assert.Equal(DateTime.Now.Year, master.ReadInputRegisters(1, 6, 1)[0]);
+                master.WriteSingleCoil(1, 10, true);
+                Assert.True(dcSystem().ProxyDCSystemCar.TheBatteryVar.ForceOpenLvd);
+                // The coil is cleared as its control runs.
+                Assert.Equal(new[] { false }, master.ReadCoils(1, 10, 1));
+                master.WriteSingleCoil(1, 11, true);
+                Assert.False(dcSystem().ProxyDCSystemCar.TheBatteryVar.ForceOpenLvd);
             }
         }
 
