@@ -12,6 +12,35 @@ using ZalmeMex.SnmpLib;
 
 namespace nsoftware.IPWorksSSNMP
 {
+    /// <summary>
+    /// The receive of the managers' loops: the next datagram on udp and its sender; null once udp
+    /// is closed or no longer the one in use (a socket error while in use is passed over).
+    /// </summary>
+    internal static class UdpReceive
+    {
+        internal static byte[] Next(UdpClient udp, Func<bool> inUse, ref IPEndPoint remote)
+        {
+            while (true)
+            {
+                try
+                {
+                    return udp.Receive(ref remote);
+                }
+                catch (ObjectDisposedException)
+                {
+                    return null;
+                }
+                catch (SocketException)
+                {
+                    if (!inUse())
+                    {
+                        return null;
+                    }
+                }
+            }
+        }
+    }
+
     public enum SNMPObjectTypes
     {
         otInteger = 2,
@@ -362,22 +391,10 @@ namespace nsoftware.IPWorksSSNMP
             while (true)
             {
                 IPEndPoint remote = null;
-                byte[] data;
-                try
-                {
-                    data = udp.Receive(ref remote);
-                }
-                catch (ObjectDisposedException)
+                byte[] data = UdpReceive.Next(udp, () => _udp == udp, ref remote);
+                if (data == null)
                 {
                     return;
-                }
-                catch (SocketException)
-                {
-                    if (_udp != udp)
-                    {
-                        return;
-                    }
-                    continue;
                 }
 
                 SnmpPacket packet;
@@ -563,22 +580,10 @@ namespace nsoftware.IPWorksSSNMP
             while (true)
             {
                 IPEndPoint remote = null;
-                byte[] data;
-                try
-                {
-                    data = udp.Receive(ref remote);
-                }
-                catch (ObjectDisposedException)
+                byte[] data = UdpReceive.Next(udp, () => _udp == udp, ref remote);
+                if (data == null)
                 {
                     return;
-                }
-                catch (SocketException)
-                {
-                    if (_udp != udp)
-                    {
-                        return;
-                    }
-                    continue;
                 }
 
                 SnmpPacket packet = null;

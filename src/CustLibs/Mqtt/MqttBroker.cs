@@ -288,22 +288,17 @@ namespace ZalmeMex.CustLibs.Mqtt
                     {
                         case MqttPacket.Publish:
                             string topic;
-                            ushort messageId;
                             byte[] message;
-                            packet.ParsePublish(out topic, out messageId, out message);
-                            if (packet.QosLevel == 1)
+                            MqttPacket ack = packet.ParsePublish(out topic, out message);
+                            if (ack != null)
                             {
-                                SendWithId(MqttPacket.PubAck, 0, messageId);
-                            }
-                            else if (packet.QosLevel == 2)
-                            {
-                                SendWithId(MqttPacket.PubRec, 0, messageId);
+                                Send(ack);
                             }
                             _broker.OnPublish(this, topic, message, packet.QosLevel, packet.Retain);
                             break;
                         case MqttPacket.PubRel:
                             int relOffset = 0;
-                            SendWithId(MqttPacket.PubComp, 0, MqttPacket.ReadUInt16(packet.Body, ref relOffset));
+                            Send(MqttPacket.WithId(MqttPacket.PubComp, 0, MqttPacket.ReadUInt16(packet.Body, ref relOffset)));
                             break;
                         case MqttPacket.Subscribe:
                             {
@@ -339,7 +334,7 @@ namespace ZalmeMex.CustLibs.Mqtt
                                         _subscriptions.Remove(filter);
                                     }
                                 }
-                                SendWithId(MqttPacket.UnsubAck, 0, id);
+                                Send(MqttPacket.WithId(MqttPacket.UnsubAck, 0, id));
                                 break;
                             }
                         case MqttPacket.PingReq:
@@ -377,13 +372,6 @@ namespace ZalmeMex.CustLibs.Mqtt
             catch (ObjectDisposedException)
             {
             }
-        }
-
-        private void SendWithId(byte type, byte flags, ushort messageId)
-        {
-            var body = new List<byte>();
-            MqttPacket.AddUInt16(body, messageId);
-            Send(new MqttPacket(type, flags, body.ToArray()));
         }
 
         private void Send(MqttPacket packet)

@@ -232,16 +232,11 @@ namespace ZalmeMex.CustLibs.Mqtt
                             break;
                         case MqttPacket.Publish:
                             string topic;
-                            ushort messageId;
                             byte[] message;
-                            packet.ParsePublish(out topic, out messageId, out message);
-                            if (packet.QosLevel == 1)
+                            MqttPacket ack = packet.ParsePublish(out topic, out message);
+                            if (ack != null)
                             {
-                                SendAck(MqttPacket.PubAck, 0, messageId);
-                            }
-                            else if (packet.QosLevel == 2)
-                            {
-                                SendAck(MqttPacket.PubRec, 0, messageId);
+                                Send(ack);
                             }
                             MqttMsgPublishEventHandler handler = MqttMsgPublishReceived;
                             if (handler != null)
@@ -251,7 +246,7 @@ namespace ZalmeMex.CustLibs.Mqtt
                             break;
                         case MqttPacket.PubRel:
                             int offset = 0;
-                            SendAck(MqttPacket.PubComp, 0, MqttPacket.ReadUInt16(packet.Body, ref offset));
+                            Send(MqttPacket.WithId(MqttPacket.PubComp, 0, MqttPacket.ReadUInt16(packet.Body, ref offset)));
                             break;
                     }
                 }
@@ -273,13 +268,6 @@ namespace ZalmeMex.CustLibs.Mqtt
                     closed(this, EventArgs.Empty);
                 }
             }
-        }
-
-        private void SendAck(byte type, byte flags, ushort messageId)
-        {
-            var body = new List<byte>();
-            MqttPacket.AddUInt16(body, messageId);
-            Send(new MqttPacket(type, flags, body.ToArray()));
         }
 
         private void Close()

@@ -151,13 +151,28 @@ namespace ZalmeMex.CustLibs.Mqtt
         /// <summary>
         /// Reads a PUBLISH packet's topic, message id (0 at QoS 0) and message.
         /// </summary>
-        public void ParsePublish(out string topic, out ushort messageId, out byte[] message)
+        /// <summary>
+        /// Reads a received publish; returns the answer its QoS asks (1: PubAck, 2: PubRec), null
+        /// for QoS 0.
+        /// </summary>
+        public MqttPacket ParsePublish(out string topic, out byte[] message)
         {
             int offset = 0;
             topic = ReadString(Body, ref offset);
-            messageId = QosLevel > 0 ? ReadUInt16(Body, ref offset) : (ushort)0;
+            ushort messageId = QosLevel > 0 ? ReadUInt16(Body, ref offset) : (ushort)0;
             message = new byte[Body.Length - offset];
             Buffer.BlockCopy(Body, offset, message, 0, message.Length);
+            return QosLevel == 1 ? WithId(PubAck, 0, messageId) : QosLevel == 2 ? WithId(PubRec, 0, messageId) : null;
+        }
+
+        /// <summary>
+        /// A packet whose body is a message id alone (the acknowledgements).
+        /// </summary>
+        public static MqttPacket WithId(byte type, byte flags, ushort messageId)
+        {
+            var body = new List<byte>();
+            AddUInt16(body, messageId);
+            return new MqttPacket(type, flags, body.ToArray());
         }
 
         public byte QosLevel

@@ -1,4 +1,5 @@
 using System;
+using ZalmeMex.Modbus.Utility;
 
 namespace ZalmeMex.Modbus.Message
 {
@@ -42,6 +43,50 @@ namespace ZalmeMex.Modbus.Message
             set { _messageImpl.SlaveAddress = value; }
         }
 
+        /// <summary>
+        /// The first coil or register named, in the messages that carry one.
+        /// </summary>
+        public ushort StartAddress
+        {
+            get { return _messageImpl.StartAddress.Value; }
+            set { _messageImpl.StartAddress = value; }
+        }
+
+        /// <summary>
+        /// How many coils or registers, in the messages that carry it; at most
+        /// MaximumNumberOfPoints.
+        /// </summary>
+        public ushort NumberOfPoints
+        {
+            get { return _messageImpl.NumberOfPoints.Value; }
+            set
+            {
+                if (value > MaximumNumberOfPoints)
+                {
+                    throw new ArgumentOutOfRangeException("NumberOfPoints", "Maximum amount of data " + MaximumNumberOfPoints
+                        + (MaximumNumberOfPoints == Modbus.MaximumDiscreteRequestResponseSize ? " coils." : " registers."));
+                }
+                _messageImpl.NumberOfPoints = value;
+            }
+        }
+
+        /// <summary>
+        /// The most coils or registers a request may name (a read, a write of registers).
+        /// </summary>
+        internal virtual int MaximumNumberOfPoints
+        {
+            get { return ushort.MaxValue; }
+        }
+
+        /// <summary>
+        /// The bytes of data that follow, in the messages that carry it.
+        /// </summary>
+        public byte ByteCount
+        {
+            get { return _messageImpl.ByteCount.Value; }
+            set { _messageImpl.ByteCount = value; }
+        }
+
         public byte[] MessageFrame
         {
             get { return _messageImpl.MessageFrame; }
@@ -72,5 +117,26 @@ namespace ZalmeMex.Modbus.Message
         }
 
         protected abstract void InitializeUnique(byte[] frame);
+
+        /// <summary>
+        /// Reads the start address and the number of points at bytes 2 and 4 of a frame.
+        /// </summary>
+        protected void InitializeStartAndNumberOfPoints(byte[] frame)
+        {
+            StartAddress = ModbusUtility.NetworkToHostUInt16(frame, 2);
+            NumberOfPoints = ModbusUtility.NetworkToHostUInt16(frame, 4);
+        }
+
+        /// <summary>
+        /// A write's response must name the start address and the number of points of its request.
+        /// </summary>
+        internal void ValidateStartAndNumberOfPoints(IModbusMessage response)
+        {
+            var typedResponse = (ModbusMessage)response;
+            if (StartAddress != typedResponse.StartAddress || NumberOfPoints != typedResponse.NumberOfPoints)
+            {
+                throw new System.IO.IOException("Response does not match the request.");
+            }
+        }
     }
 }

@@ -1,96 +1,66 @@
-using System;
-using ZalmeMex.Modbus.Utility;
-
 namespace ZalmeMex.Modbus.Message
 {
     /// <summary>
     /// Read coils (1) or discrete inputs (2).
     /// </summary>
-    public class ReadCoilsInputsRequest : ModbusMessage, IModbusRequest
+    public class ReadCoilsInputsRequest : ReadRequest
     {
         public ReadCoilsInputsRequest()
         {
         }
 
-        public ReadCoilsInputsRequest(byte functionCode, byte slaveAddress, ushort startAddress, ushort numberOfPoints) : base(slaveAddress, functionCode)
+        public ReadCoilsInputsRequest(byte functionCode, byte slaveAddress, ushort startAddress, ushort numberOfPoints) : base(functionCode, slaveAddress, startAddress, numberOfPoints)
         {
-            StartAddress = startAddress;
-            NumberOfPoints = numberOfPoints;
         }
 
-        public ushort StartAddress
+        internal override int MaximumNumberOfPoints
         {
-            get { return MessageImpl.StartAddress.Value; }
-            set { MessageImpl.StartAddress = value; }
+            get { return Modbus.MaximumDiscreteRequestResponseSize; }
         }
 
-        public ushort NumberOfPoints
+        internal override int ExpectedByteCount
         {
-            get { return MessageImpl.NumberOfPoints.Value; }
-            set
-            {
-                if (value > Modbus.MaximumDiscreteRequestResponseSize)
-                {
-                    throw new ArgumentOutOfRangeException("NumberOfPoints", "Maximum amount of data " + Modbus.MaximumDiscreteRequestResponseSize + " coils.");
-                }
-                MessageImpl.NumberOfPoints = value;
-            }
-        }
-
-        public override int MinimumFrameSize
-        {
-            get { return 6; }
-        }
-
-        public void ValidateResponse(IModbusMessage response)
-        {
-            var typedResponse = (ReadCoilsInputsResponse)response;
-            int expectedByteCount = (NumberOfPoints + 7) / 8;
-            if (expectedByteCount != typedResponse.ByteCount)
-            {
-                throw new System.IO.IOException("Unexpected byte count. Expected " + expectedByteCount + ", received " + typedResponse.ByteCount + ".");
-            }
-        }
-
-        protected override void InitializeUnique(byte[] frame)
-        {
-            StartAddress = ModbusUtility.NetworkToHostUInt16(frame, 2);
-            NumberOfPoints = ModbusUtility.NetworkToHostUInt16(frame, 4);
+            get { return (NumberOfPoints + 7) / 8; }
         }
     }
 
     /// <summary>
     /// Read holding registers (3) or input registers (4).
     /// </summary>
-    public class ReadHoldingInputRegistersRequest : ModbusMessage, IModbusRequest
+    public class ReadHoldingInputRegistersRequest : ReadRequest
     {
         public ReadHoldingInputRegistersRequest()
         {
         }
 
-        public ReadHoldingInputRegistersRequest(byte functionCode, byte slaveAddress, ushort startAddress, ushort numberOfPoints) : base(slaveAddress, functionCode)
+        public ReadHoldingInputRegistersRequest(byte functionCode, byte slaveAddress, ushort startAddress, ushort numberOfPoints) : base(functionCode, slaveAddress, startAddress, numberOfPoints)
+        {
+        }
+
+        internal override int MaximumNumberOfPoints
+        {
+            get { return Modbus.MaximumRegisterRequestResponseSize; }
+        }
+
+        internal override int ExpectedByteCount
+        {
+            get { return NumberOfPoints * 2; }
+        }
+    }
+
+    /// <summary>
+    /// A read: the start address and the number of points; its response carries the bytes they take.
+    /// </summary>
+    public abstract class ReadRequest : ModbusMessage, IModbusRequest
+    {
+        internal ReadRequest()
+        {
+        }
+
+        internal ReadRequest(byte functionCode, byte slaveAddress, ushort startAddress, ushort numberOfPoints) : base(slaveAddress, functionCode)
         {
             StartAddress = startAddress;
             NumberOfPoints = numberOfPoints;
-        }
-
-        public ushort StartAddress
-        {
-            get { return MessageImpl.StartAddress.Value; }
-            set { MessageImpl.StartAddress = value; }
-        }
-
-        public ushort NumberOfPoints
-        {
-            get { return MessageImpl.NumberOfPoints.Value; }
-            set
-            {
-                if (value > Modbus.MaximumRegisterRequestResponseSize)
-                {
-                    throw new ArgumentOutOfRangeException("NumberOfPoints", "Maximum amount of data " + Modbus.MaximumRegisterRequestResponseSize + " registers.");
-                }
-                MessageImpl.NumberOfPoints = value;
-            }
         }
 
         public override int MinimumFrameSize
@@ -98,20 +68,23 @@ namespace ZalmeMex.Modbus.Message
             get { return 6; }
         }
 
+        /// <summary>
+        /// The byte count the response to this request must give.
+        /// </summary>
+        internal abstract int ExpectedByteCount { get; }
+
         public void ValidateResponse(IModbusMessage response)
         {
-            var typedResponse = (ReadHoldingInputRegistersResponse)response;
-            int expectedByteCount = NumberOfPoints * 2;
-            if (expectedByteCount != typedResponse.ByteCount)
+            byte byteCount = ((ModbusMessage)response).ByteCount;
+            if (ExpectedByteCount != byteCount)
             {
-                throw new System.IO.IOException("Unexpected byte count. Expected " + expectedByteCount + ", received " + typedResponse.ByteCount + ".");
+                throw new System.IO.IOException("Unexpected byte count. Expected " + ExpectedByteCount + ", received " + byteCount + ".");
             }
         }
 
         protected override void InitializeUnique(byte[] frame)
         {
-            StartAddress = ModbusUtility.NetworkToHostUInt16(frame, 2);
-            NumberOfPoints = ModbusUtility.NetworkToHostUInt16(frame, 4);
+            InitializeStartAndNumberOfPoints(frame);
         }
     }
 }

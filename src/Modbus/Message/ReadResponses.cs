@@ -8,7 +8,7 @@ namespace ZalmeMex.Modbus.Message
     /// <summary>
     /// Answer to a read of coils or discrete inputs: a byte count, then the bits packed.
     /// </summary>
-    internal class ReadCoilsInputsResponse : ModbusMessageWithData<DiscreteCollection>
+    internal class ReadCoilsInputsResponse : ReadResponse<DiscreteCollection>
     {
         public ReadCoilsInputsResponse()
         {
@@ -20,32 +20,16 @@ namespace ZalmeMex.Modbus.Message
             Data = data;
         }
 
-        public byte ByteCount
+        protected override DiscreteCollection DataOf(byte[] bytes)
         {
-            get { return MessageImpl.ByteCount.Value; }
-            set { MessageImpl.ByteCount = value; }
-        }
-
-        public override int MinimumFrameSize
-        {
-            get { return 3; }
-        }
-
-        protected override void InitializeUnique(byte[] frame)
-        {
-            if (frame.Length < 3 + frame[2])
-            {
-                throw new FormatException("Message frame data segment does not contain enough bytes.");
-            }
-            ByteCount = frame[2];
-            Data = new DiscreteCollection(CollectionUtility.Slice(frame, 3, ByteCount));
+            return new DiscreteCollection(bytes);
         }
     }
 
     /// <summary>
     /// Answer to a read of holding or input registers: a byte count, then the registers.
     /// </summary>
-    internal class ReadHoldingInputRegistersResponse : ModbusMessageWithData<RegisterCollection>
+    internal class ReadHoldingInputRegistersResponse : ReadResponse<RegisterCollection>
     {
         public ReadHoldingInputRegistersResponse()
         {
@@ -61,16 +45,34 @@ namespace ZalmeMex.Modbus.Message
             Data = data;
         }
 
-        public byte ByteCount
+        protected override RegisterCollection DataOf(byte[] bytes)
         {
-            get { return MessageImpl.ByteCount.Value; }
-            set { MessageImpl.ByteCount = value; }
+            return new RegisterCollection(bytes);
+        }
+    }
+
+    /// <summary>
+    /// Answer to a read: a byte count, then the data.
+    /// </summary>
+    internal abstract class ReadResponse<TData> : ModbusMessageWithData<TData> where TData : IModbusMessageDataCollection
+    {
+        protected ReadResponse()
+        {
+        }
+
+        protected ReadResponse(byte slaveAddress, byte functionCode) : base(slaveAddress, functionCode)
+        {
         }
 
         public override int MinimumFrameSize
         {
             get { return 3; }
         }
+
+        /// <summary>
+        /// The data the byte-count bytes of a frame hold.
+        /// </summary>
+        protected abstract TData DataOf(byte[] bytes);
 
         protected override void InitializeUnique(byte[] frame)
         {
@@ -79,7 +81,7 @@ namespace ZalmeMex.Modbus.Message
                 throw new FormatException("Message frame data segment does not contain enough bytes.");
             }
             ByteCount = frame[2];
-            Data = new RegisterCollection(CollectionUtility.Slice(frame, 3, ByteCount));
+            Data = DataOf(CollectionUtility.Slice(frame, 3, ByteCount));
         }
     }
 
