@@ -55,7 +55,7 @@ namespace CompasEmulator.Tests
 
         public void Dispose()
         {
-            Monitoring.StopApplication();
+            StartedProgram.Stop(Monitoring);
         }
     }
 

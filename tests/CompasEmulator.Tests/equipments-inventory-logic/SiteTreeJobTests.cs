@@ -1,17 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
-using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
-using ZalmeMex.OsPlatform.Windows;
 
 namespace CompasEmulator.Tests
 {
@@ -23,23 +17,11 @@ namespace CompasEmulator.Tests
     [Collection("Program")]
     public class SiteTreeJobTests
     {
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         // Job: the default tree (Site, EnergySystem1) with the DC systems under it.
         [Fact]
         public void DcSystemOfTheDiscoveredMcuStandsUnderEnergySystem1WithItsTables()
         {
-            var drivers = new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) };
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            var monitoring = new CompasMonitoring(new OsPlatformComputer(drivers));
-            monitoring.StartApplication(new[] { FreePort().ToString(), FreePort().ToString(), "1" });
+            var monitoring = StartedProgram.Start("1");
             try
             {
                 var site = monitoring.CompasMonitoringGlobals.Site;
@@ -61,7 +43,7 @@ namespace CompasEmulator.Tests
             }
             finally
             {
-                monitoring.StopApplication();
+                StartedProgram.Stop(monitoring);
             }
         }
     }

@@ -9,18 +9,15 @@ using System.Threading;
 using Xunit;
 using ZalmeMex.Authentication;
 using ZalmeMex.Equipments;
-using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.Platform;
 using ZalmeMex.Modbus.Device;
 using ZalmeMex.Monitoring;
-using ZalmeMex.OsPlatform.Windows;
 using ZalmeMex.SnmpLib;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Starts the program once, in this process, as Program.cs does (CompasMonitoring on the emulated CAN drivers,
-    /// site 1), with free ports for the web server, the SNMP agent, the Modbus slave (CompasGlobals.ModbusPort, which
+    /// Starts the program once, in this process, by StartedProgram (as Program.cs does: CompasMonitoring on the emulated
+    /// CAN drivers, site 1), with free ports for the web server, the SNMP agent, the Modbus slave (CompasGlobals.ModbusPort, which
     /// has no argument) and the Telnet server (ServerTelnetD.PortNumber, 4001 by default), the traps sent to a
     /// receiver of the test, and the site's trap target 127.0.0.1 in the configuration it loads at its start.
     /// </summary>
@@ -34,26 +31,24 @@ namespace CompasEmulator.Tests
         public readonly int TelnetPort;
         public readonly UdpClient TrapReceiver;
         private readonly List<SnmpPacket> _traps = new List<SnmpPacket>();
-        private readonly CompasMode _savedMode = CompasStaticVars.CompasMode;
 
         public FieldProtocolsProgramFixture()
         {
             TrapReceiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            SnmpPort = FreeUdpPort();
-            ModbusPort = FreeTcpPort();
-            TelnetPort = FreeTcpPort();
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-            // The users' list is static: empty, as in a new process, before StartApplication adds the default users.
-            Authenticator.CompasUsers.Clear();
-            Monitoring = new CompasMonitoring(new OsPlatformComputer(new List<ICanDriverPhy> { new CanDriverEmulated(0), new CanDriverEmulated(1) }));
-            CompasGlobals globals = Monitoring.CompasMonitoringGlobals;
-            globals.ModbusPort = ModbusPort;
-            globals.TelnetServer.PortNumber = TelnetPort;
-            globals.Snmp.TrapPort = ((IPEndPoint)TrapReceiver.Client.LocalEndPoint).Port;
-            // As configuration.xml gives it: the site's setting 611, "SNMP Trap Targets IP".
-            globals.SiteConfig.SetFromXmlReaderEquipmentLoop(EquipmentConfig.GetXmlReaderAndGoToXpath(
-                new StringBuilder("<site id=\"1\"><config id=\"611\">127.0.0.1</config></site>"), "site"), true);
-            Monitoring.StartApplication(new[] { FreeTcpPort().ToString(), SnmpPort.ToString(), "1" });
+            ModbusPort = StartedProgram.FreePort();
+            TelnetPort = StartedProgram.FreePort();
+            Monitoring = StartedProgram.Start("1", globals =>
+            {
+                // The users' list is static: empty, as in a new process, before StartApplication adds the default users.
+                Authenticator.CompasUsers.Clear();
+                globals.ModbusPort = ModbusPort;
+                globals.TelnetServer.PortNumber = TelnetPort;
+                globals.Snmp.TrapPort = ((IPEndPoint)TrapReceiver.Client.LocalEndPoint).Port;
+                // As configuration.xml gives it: the site's setting 611, "SNMP Trap Targets IP".
+                globals.SiteConfig.SetFromXmlReaderEquipmentLoop(EquipmentConfig.GetXmlReaderAndGoToXpath(
+                    new StringBuilder("<site id=\"1\"><config id=\"611\">127.0.0.1</config></site>"), "site"), true);
+            });
+            SnmpPort = Monitoring.CompasMonitoringGlobals.Snmp.AgentPort;
 
             // The agent and the slave run on threads of their own: wait until both answer.
             var sw = Stopwatch.StartNew();
@@ -80,23 +75,6 @@ namespace CompasEmulator.Tests
             catch (SocketException)
             {
                 return false;
-            }
-        }
-
-        private static int FreeTcpPort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        private static int FreeUdpPort()
-        {
-            using (var u = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                return ((IPEndPoint)u.Client.LocalEndPoint).Port;
             }
         }
 
@@ -180,9 +158,8 @@ namespace CompasEmulator.Tests
 
         public void Dispose()
         {
-            Monitoring.StopApplication();
+            StartedProgram.Stop(Monitoring);
             TrapReceiver.Close();
-            CompasStaticVars.CompasMode = _savedMode;
         }
     }
 
