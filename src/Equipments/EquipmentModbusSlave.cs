@@ -90,9 +90,8 @@ namespace ZalmeMex.Equipments
                     }
                     else
                     {
-                        // Here a failing cast is not caught, so it leaves the method and later
-                        // entries are not written on this pass.
-                        fValue = (float)ed.GetObject();
+                        // Counts come as boxed integers: converted, not cast, so they are written too.
+                        fValue = Convert.ToSingle(ed.GetObject(), CompasStaticVars.TheCultureInfo);
                         switch (ed.TheModbusConversion)
                         {
                             case ModbusConversion.CastAsShort:

@@ -43,8 +43,7 @@ namespace ZalmeMex.Modbus.Device
                 return;
             }
             DataStore = equipment.ModbusDataStore;
-            // A data whose value is no float (a DC system's counts) ends the update there; the
-            // request is still answered from the store.
+            // An update that fails is logged; the request is still answered from the store.
             try
             {
                 EquipmentModbusSlave.UpdateModbusDatabase(equipment);

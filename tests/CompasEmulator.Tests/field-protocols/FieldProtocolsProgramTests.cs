@@ -304,6 +304,8 @@ namespace CompasEmulator.Tests
                 client.ReceiveTimeout = 5000;
                 ModbusIpMaster master = ModbusIpMaster.CreateIp(client);
                 Assert.Equal(DateTime.Now.Year, master.ReadInputRegisters(1, 6, 1)[0]);
+                // Data 32, the number of present rectifiers (a count), is input register 32.
+                Assert.Equal(4, master.ReadInputRegisters(1, 31, 1)[0]);
                 master.WriteSingleCoil(1, 10, true);
                 Assert.True(dcSystem().ProxyDCSystemCar.TheBatteryVar.ForceOpenLvd);
                 // The coil is cleared as its control runs.
