@@ -14,7 +14,7 @@ using ZalmeMex.Features.License;
 using ZalmeMex.Optimization;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Inventory;
-using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.PmsFeatures.PowerPlan
 {
@@ -55,7 +55,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
             {
                 // Entries that ended more than 48 hours before now are dropped first, so the list
                 // does not grow without bound.
-                DateTime borderUtc = TimeMgr.CachedNow.AddHours(-48);
+                DateTime borderUtc = CompasStaticVars.CachedNow.ToUniversalTime().AddHours(-48);
                 for (int i = Count - 1; i >= 0; i--)
                 {
                     if (this[i].End < borderUtc)
@@ -146,7 +146,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
         /// </summary>
         public PowerPlanning(XmlReader xmlReader)
         {
-            DateTime cachedNowUtc = TimeMgr.CachedNow;
+            DateTime cachedNowUtc = CompasStaticVars.CachedNow.ToUniversalTime();
             if (xmlReader == null)
             {
                 return;
@@ -222,7 +222,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
         {
             return "<CommandResponse><EAN>" + SecurityElement.Escape(Ean) +
                    "</EAN><unitName>" + SecurityElement.Escape(UnitName) +
-                   "</unitName><commandsProcessed>" + Valid.ToString(StringMgr.TheCultureInfo).ToLower() + "</commandsProcessed></CommandResponse>";
+                   "</unitName><commandsProcessed>" + Valid.ToString(CompasStaticVars.TheCultureInfo).ToLower() + "</commandsProcessed></CommandResponse>";
         }
 
         /// <summary>

@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.ExpressionEvaluation.STInterpreter;
 using ZalmeMex.Features.SiteMgr;
 using ZalmeMex.Features.SiteMgr.GenericCommands;
 using ZalmeMex.Lua;
+using ZalmeMex.PmsFeatures.PowerPlan;
 
 namespace CompasEmulator.Tests
 {
@@ -62,6 +64,35 @@ namespace CompasEmulator.Tests
                 File.Delete(dir + @"\bad_active.lua");
                 Directory.Delete(dir, true);
             }
+        }
+
+        // Job: the power plan (PmsFeatures/PowerPlan): a CommandRequest XML is parsed and the planned power
+        // for a given time is read back; an intraday request merged in wins where it covers the time.
+        [Fact]
+        public void PowerPlanXmlIsParsedAndThePlannedPowerReadBackForAGivenTime()
+        {
+            // Tomorrow (UTC): a merge drops entries that ended more than 48 h ago.
+            var t = DateTime.UtcNow.Date.AddDays(1).AddHours(10.5);
+            Func<double, string> at = h => t.AddHours(h).ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
+            string xml = "<CommandRequest><EAN>871</EAN><unitName>Gen1</unitName>" +
+                "<CommandDetail><Power>1500</Power><Start>" + at(-0.5) + "</Start><End>" + at(0.5) + "</End></CommandDetail>" +
+                "<CommandDetail><Power>900</Power><Start>" + at(0.5) + "</Start><End>" + at(1.5) + "</End></CommandDetail>" +
+                "</CommandRequest>";
+            var plan = new PowerPlanning(XmlReader.Create(new StringReader(xml)));
+            Assert.True(plan.Valid);
+            Assert.Equal("Gen1", plan.UnitName);
+            Assert.Equal(2, plan.Count);
+            Assert.Equal(1500, plan.GetPlanAt(t).Power);
+            Assert.Equal(900, plan.GetPlanAt(t.AddHours(1)).Power);
+            Assert.Null(plan.GetPlanAt(t.AddHours(2)));
+            Assert.Contains("<commandsProcessed>true</commandsProcessed>", plan.GetResponse());
+
+            var later = new PowerPlanning(new PowerPlanSetpointReq
+                { ean = "871", unitName = "Gen1", power_kw = 200, start = at(-0.25), end = at(0.25) },
+                DateTime.UtcNow.AddSeconds(1));
+            plan.MergeWith(later);
+            Assert.Equal(200, plan.GetPlanAt(t).Power);
+            Assert.Equal(1500, plan.GetPlanAt(t.AddMinutes(-20)).Power);
         }
 
         // Job: generic commands (Features/SiteMgr): a command line is split and the DELAY command runs.
