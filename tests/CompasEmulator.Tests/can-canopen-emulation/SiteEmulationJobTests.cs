@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using Xunit;
 using ZalmeMex.CanOpen.Nodes;
@@ -16,13 +15,13 @@ namespace CompasEmulator.Tests
 {
     /// <summary>
     /// The program started in this process (StartedProgram.Start: as Program.cs starts it, with the site emulation given),
-    /// once for the tests of one class, stopped at the end.
+    /// for one test or (as a class fixture) for the tests of one class, stopped at the end.
     /// </summary>
-    public abstract class EmulatedSiteFixture : IDisposable
+    public class EmulatedSiteFixture : IDisposable
     {
         public readonly CompasMonitoring Monitoring;
 
-        protected EmulatedSiteFixture(string site)
+        public EmulatedSiteFixture(string site)
         {
             Monitoring = StartedProgram.Start(site);
         }
@@ -69,24 +68,9 @@ namespace CompasEmulator.Tests
         public Site52Fixture() : base("52") { }
     }
 
-    public sealed class Site31Fixture : EmulatedSiteFixture
-    {
-        public Site31Fixture() : base("31") { }
-    }
-
-    public sealed class Site11Fixture : EmulatedSiteFixture
-    {
-        public Site11Fixture() : base("11") { }
-    }
-
-    public sealed class Site5Fixture : EmulatedSiteFixture
-    {
-        public Site5Fixture() : base("5") { }
-    }
-
     /// <summary>
-    /// LIST, through the program itself (mono CompasEmulator.exe PORT PORT LIST): the catalogue and the choice.
-    /// Same collection as every test that starts the program (ports, static state).
+    /// LIST, through the program itself (mono CompasEmulator.exe PORT PORT LIST): the catalogue and the choice; then the
+    /// sites of one test each. Same collection as every test that starts the program (ports, static state).
     /// </summary>
     [Collection("Program")]
     public class SiteEmulationJobTests
@@ -94,45 +78,87 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ListPrintsTheCatalogueAndTakesTheChoice()
         {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompasEmulator.exe");
-            var work = Path.Combine(Path.GetTempPath(), "compas-list-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(work);
-            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST")
+            using (var program = new ProgramProcess(StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST"))
             {
-                WorkingDirectory = work,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            var output = new StringBuilder();
-            using (var p = Process.Start(psi))
-            {
-                p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-                p.BeginOutputReadLine();
-                var sw = Stopwatch.StartNew();
-                while (sw.Elapsed < TimeSpan.FromSeconds(60))
-                {
-                    lock (output) if (output.ToString().Contains("Please enter your choice")) break;
-                    Thread.Sleep(100);
-                }
-                p.StandardInput.WriteLine("0");
-                while (sw.Elapsed < TimeSpan.FromSeconds(90))
-                {
-                    lock (output) if (output.ToString().Contains("Press Enter To Stop Application")) break;
-                    Thread.Sleep(100);
-                }
-                p.StandardInput.WriteLine();
-                if (!p.WaitForExit(20000)) p.Kill();
+                Assert.True(program.WaitFor("Please enter your choice"), program.Output);
+                program.WriteLine("0");
+                Assert.True(program.WaitFor("Press Enter To Stop Application"), program.Output);
+                var text = program.Output;
+                Assert.Contains("List of available site emulation:", text);
+                Assert.Contains("1   - " + "1x CAPTIN FA/BW 850W".PadRight(30) + " - MCU0948 + 4xCAR0948 + SAM0948", text);
+                Assert.Contains("53  - ", text);
+                Assert.DoesNotContain("Invalid System Number", text);
             }
-            try { Directory.Delete(work, true); } catch (IOException) { } // files the stopping program still writes
+        }
 
-            var text = output.ToString();
-            Assert.Contains("List of available site emulation:", text);
-            Assert.Contains("1   - " + "1x CAPTIN FA/BW 850W".PadRight(30) + " - MCU0948 + 4xCAR0948 + SAM0948", text);
-            Assert.Contains("53  - ", text);
-            Assert.DoesNotContain("Invalid System Number", text);
-            Assert.Contains("Press Enter To Stop Application", text);
+        /// <summary>Site 31 (one T2S inverter module, an LSS node): linked to an inverter system.</summary>
+        [Fact]
+        public void T2SIsLinkedToAnInverterSystem()
+        {
+            using (var site = new EmulatedSiteFixture("31"))
+                Assert.True(EmulatedSiteFixture.WaitFor(() => site.Nodes().Any(x => x is NodeT2S && x.EquipmentSimpleLink is InverterSystem)), site.Describe());
+        }
+
+        /// <summary>
+        /// Site 11 (three MCU 6x2600W: 101 master, 102 and 103 slaves in DC mode 4, and CAR2648 rectifiers): the slave
+        /// boards' digital inputs in the DC system.
+        /// </summary>
+        [Fact]
+        public void SlaveMcuDigitalInputsShowInTheDcSystem()
+        {
+            using (var site = new EmulatedSiteFixture("11"))
+            {
+                // Slave 102 joins the DC system of MCU 101 as its board 2: its inputs 1 to 8 are the DC system's data 501 to 508.
+                Func<DcSystem> dc = () => site.Nodes().OfType<NodeMcu>().Where(x => x.MyNodeId == 102 && x.IsAssignedAsSlave)
+                    .Select(x => x.EquipmentSimpleLink as DcSystem).FirstOrDefault();
+                Assert.True(EmulatedSiteFixture.WaitFor(() => dc() != null && dc().TableData.Contains(501)), site.Describe());
+                Assert.Equal("0", dc().TableData[501].ValueString);
+
+                // The emulated slave closes its input 1; the monitor reads the board's digital inputs by SDO.
+                var slave = (EmulatedMcu3048)site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 102)];
+                slave.MyNode.CoDigitalInputs.EmulValue(0x1000);
+                Assert.True(EmulatedSiteFixture.WaitFor(() => dc().TableData[501].ValueString == "1"), dc().TableData[501].ValueString);
+                Assert.Equal("0", dc().TableData[502].ValueString);
+            }
+        }
+
+        /// <summary>
+        /// Site 5 (MCU0948 + 2 CAR0948 + SAM0948), a site of its own because a started upgrade resets the MCU: the bootload
+        /// status that advanced.html shows (CANChannels[0].GetHTMLBootloaderInfo), through the site's controls 91 and 92.
+        /// </summary>
+        [Fact]
+        public void BootloadStatusFollowsAStartedAndCancelledUpgrade()
+        {
+            using (var running = new EmulatedSiteFixture("5"))
+            {
+                var site = running.Globals.Site;
+                Assert.True(EmulatedSiteFixture.WaitFor(() => running.Nodes().Any(x => x is NodeMcu && x.MyNodeId == 101)), running.Describe());
+                Func<string> status = () => running.Globals.CANChannels[0].GetHTMLBootloaderInfo(false).ToString();
+                Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
+
+                // A firmware file for the MCU in the user's firmware folder (Intel HEX: upper address 0, one 8-byte line).
+                const string file = "SOFT_000030_99.txt";
+                File.WriteAllText(running.Globals.GetFullPathUser("\\firmware\\" + file), ":020000040000FA\r\n:080000000102030405060708D4\r\n");
+                try
+                {
+                    Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuting,
+                        site.SetValue(site.GetAbolutePath() + "/control_table/control/91", "101," + file, 0));
+                    var active = status();
+                    Assert.Contains("<td>Bootloader Actif</td><td>True", active);
+                    Assert.Contains("<td>Node</td><td>101</td>", active);
+                    Assert.Contains("<td>Line Sent /Total Line </td><td>0/1</td>", active);
+                    Assert.Contains("<td>File Name</td><td>" + file + "</td>", active);
+
+                    Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuted,
+                        site.SetValue(site.GetAbolutePath() + "/control_table/control/92", "1", 0));
+                    Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
+                    Assert.Contains("<td>State</td><td>99</td>", status());
+                }
+                finally
+                {
+                    File.Delete(running.Globals.GetFullPathUser("\\firmware\\" + file));
+                }
+            }
         }
     }
 
@@ -232,101 +258,4 @@ namespace CompasEmulator.Tests
         }
     }
 
-    /// <summary>
-    /// Site 31 (one T2S inverter module, an LSS node): linked to an inverter system.
-    /// </summary>
-    [Collection("Program")]
-    public class Site31EmulationJobTests : IClassFixture<Site31Fixture>
-    {
-        private readonly Site31Fixture _site;
-
-        public Site31EmulationJobTests(Site31Fixture site)
-        {
-            _site = site;
-        }
-
-        [Fact]
-        public void T2SIsLinkedToAnInverterSystem()
-        {
-            Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeT2S && x.EquipmentSimpleLink is InverterSystem)), _site.Describe());
-        }
-    }
-
-    /// <summary>
-    /// Site 11 (three MCU 6x2600W: 101 master, 102 and 103 slaves in DC mode 4, and CAR2648 rectifiers): the slave
-    /// boards' digital inputs in the DC system.
-    /// </summary>
-    [Collection("Program")]
-    public class Site11EmulationJobTests : IClassFixture<Site11Fixture>
-    {
-        private readonly Site11Fixture _site;
-
-        public Site11EmulationJobTests(Site11Fixture site)
-        {
-            _site = site;
-        }
-
-        [Fact]
-        public void SlaveMcuDigitalInputsShowInTheDcSystem()
-        {
-            // Slave 102 joins the DC system of MCU 101 as its board 2: its inputs 1 to 8 are the DC system's data 501 to 508.
-            Func<DcSystem> dc = () => _site.Nodes().OfType<NodeMcu>().Where(x => x.MyNodeId == 102 && x.IsAssignedAsSlave)
-                .Select(x => x.EquipmentSimpleLink as DcSystem).FirstOrDefault();
-            Assert.True(EmulatedSiteFixture.WaitFor(() => dc() != null && dc().TableData.Contains(501)), _site.Describe());
-            Assert.Equal("0", dc().TableData[501].ValueString);
-
-            // The emulated slave closes its input 1; the monitor reads the board's digital inputs by SDO.
-            var slave = (EmulatedMcu3048)_site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 102)];
-            slave.MyNode.CoDigitalInputs.EmulValue(0x1000);
-            Assert.True(EmulatedSiteFixture.WaitFor(() => dc().TableData[501].ValueString == "1"), dc().TableData[501].ValueString);
-            Assert.Equal("0", dc().TableData[502].ValueString);
-        }
-    }
-
-    /// <summary>
-    /// Site 5 (MCU0948 + 2 CAR0948 + SAM0948), a site of its own because a started upgrade resets the MCU: the bootload
-    /// status that advanced.html shows (CANChannels[0].GetHTMLBootloaderInfo), through the site's controls 91 and 92.
-    /// </summary>
-    [Collection("Program")]
-    public class Site5BootloadJobTests : IClassFixture<Site5Fixture>
-    {
-        private readonly Site5Fixture _site;
-
-        public Site5BootloadJobTests(Site5Fixture site)
-        {
-            _site = site;
-        }
-
-        [Fact]
-        public void BootloadStatusFollowsAStartedAndCancelledUpgrade()
-        {
-            var site = _site.Globals.Site;
-            Assert.True(EmulatedSiteFixture.WaitFor(() => _site.Nodes().Any(x => x is NodeMcu && x.MyNodeId == 101)), _site.Describe());
-            Func<string> status = () => _site.Globals.CANChannels[0].GetHTMLBootloaderInfo(false).ToString();
-            Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
-
-            // A firmware file for the MCU in the user's firmware folder (Intel HEX: upper address 0, one 8-byte line).
-            const string file = "SOFT_000030_99.txt";
-            File.WriteAllText(_site.Globals.GetFullPathUser("\\firmware\\" + file), ":020000040000FA\r\n:080000000102030405060708D4\r\n");
-            try
-            {
-                Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuting,
-                    site.SetValue(site.GetAbolutePath() + "/control_table/control/91", "101," + file, 0));
-                var active = status();
-                Assert.Contains("<td>Bootloader Actif</td><td>True", active);
-                Assert.Contains("<td>Node</td><td>101</td>", active);
-                Assert.Contains("<td>Line Sent /Total Line </td><td>0/1</td>", active);
-                Assert.Contains("<td>File Name</td><td>" + file + "</td>", active);
-
-                Assert.Equal(ZalmeMex.Elements.SomeEnum.SetValueCode.CommandExecuted,
-                    site.SetValue(site.GetAbolutePath() + "/control_table/control/92", "1", 0));
-                Assert.Contains("<td>Bootloader Actif</td><td>False</td>", status());
-                Assert.Contains("<td>State</td><td>99</td>", status());
-            }
-            finally
-            {
-                File.Delete(_site.Globals.GetFullPathUser("\\firmware\\" + file));
-            }
-        }
-    }
 }

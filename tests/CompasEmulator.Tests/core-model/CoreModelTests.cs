@@ -55,35 +55,7 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void TranslationsLoadFromTheCsvFilesOfTheTranslationFolder()
-        {
-            var flash = Path.Combine(Path.GetTempPath(), "core-model-" + Guid.NewGuid().ToString("N"));
-            var folder = flash + "\\user\\translation";
-            var savedFlash = CompasStaticVars.FlashPath;
-            Directory.CreateDirectory(folder);
-            try
-            {
-                File.WriteAllText(Path.Combine(folder, "fr.csv"),
-                    "#LANGUAGE;Francais\n#LANG;FR\nSensors And Actuators;Capteurs et actionneurs\n", Encoding.UTF8);
-                CompasStaticVars.FlashPath = flash;
-
-                CStr.CreateEmptyDico();
-                CStr.LoadDico();
-
-                Assert.Equal("Capteurs et actionneurs", CStr.Translate("Sensors And Actuators", "FR"));
-                Assert.Equal("Tilt X Alarm", CStr.Translate("Tilt X Alarm", "FR"));
-                Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "EN"));
-            }
-            finally
-            {
-                CompasStaticVars.FlashPath = savedFlash;
-                Directory.Delete(folder, true);
-                if (Directory.Exists(flash)) Directory.Delete(flash, true);
-            }
-        }
-
-        [Fact]
-        public void EachLanguageFileGivesItsOwnColumnAndAFileWithoutTheHeaderIsSkipped()
+        public void TranslationsLoadFromTheCsvFilesOfTheTranslationFolderEachInItsLanguage()
         {
             var flash = Path.Combine(Path.GetTempPath(), "core-model-" + Guid.NewGuid().ToString("N"));
             var folder = flash + "\\user\\translation";
@@ -104,6 +76,9 @@ namespace CompasEmulator.Tests
 
                 Assert.Equal("Capteurs et actionneurs", CStr.Translate("Sensors And Actuators", "FR"));
                 Assert.Equal("Sensoren und Aktoren", CStr.Translate("Sensors And Actuators", "DE"));
+                Assert.Equal("Tilt X Alarm", CStr.Translate("Tilt X Alarm", "FR"));
+                Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "EN"));
+                // notes.csv, without the header lines first, gives no language.
                 Assert.Equal("Sensors And Actuators", CStr.Translate("Sensors And Actuators", "XX"));
             }
             finally

@@ -76,14 +76,18 @@ namespace CompasEmulator.Tests
         {
             var first = Start();
             Assert.Equal(SomeEnum.SetValueCode.Ok, first.Site.TableConfig[601].Set("250"));
-            first.Site.AddEvent(new ElementEvent(first.Site.GetUniqueEventId(), "Door opened", SomeEnum.SeverityType.Major));
+            // An event of each type: each is saved with its type as text and must read back as that type.
+            var types = (SomeEnum.EventType[])Enum.GetValues(typeof(SomeEnum.EventType));
+            foreach (var type in types)
+                first.Site.AddEvent(new ElementEvent(first.Site.GetUniqueEventId(), "Door opened " + type, SomeEnum.SeverityType.Major, type));
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/21", "1", 0));
             first.XMLGenerator.ForceEventsSaveAsync();
             first.XMLGenerator.SaveFilesIfNecessary();
 
             var second = Start();
             Assert.Equal("250", second.Site.TableConfig[601].Get());
-            Assert.Contains(second.Site.TableEvent, e => e.Name == "Door opened" && e.TheEventSeverityType == SomeEnum.SeverityType.Major);
+            foreach (var type in types)
+                Assert.Single(second.Site.TableEvent, e => e.Name == "Door opened " + type && e.EventType == type && e.TheEventSeverityType == SomeEnum.SeverityType.Major);
         }
 
         // Job: a user expression ("@(data351)*2", the PLC data of an equipment) computes a data.

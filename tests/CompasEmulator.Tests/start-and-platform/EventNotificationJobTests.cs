@@ -59,35 +59,12 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ANewAlarmIsPostedAsXmlToTheConfiguredUrl()
         {
-            var port = StartedProgram.FreePort();
-            using (var listener = new HttpListener())
+            using (var server = new OneRequestHttpServer("/events/"))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/events/");
-                listener.Start();
-                string body = null;
-                var server = new Thread(() =>
-                {
-                    try
-                    {
-                        var ctx = listener.GetContext();
-                        using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
-                        ctx.Response.Close();
-                    }
-                    catch (HttpListenerException)
-                    {
-                    }
-                    catch (ObjectDisposedException)
-                    {
-                    }
-                }) { IsBackground = true };
-                server.Start();
-
-                var alarmName = RunStarted(g => g.XmlEventPoster.PostTargetUrlPrimary = "http://127.0.0.1:" + port + "/events/",
-                           () => !server.IsAlive);
-
-                Assert.NotNull(body);
-                Assert.Contains("type=\"alarm set\"", body);
-                Assert.Contains(">" + alarmName + "</event>", body);
+                var alarmName = RunStarted(g => g.XmlEventPoster.PostTargetUrlPrimary = server.Url, () => server.Received(0));
+                Assert.NotNull(server.Body);
+                Assert.Contains("type=\"alarm set\"", server.Body);
+                Assert.Contains(">" + alarmName + "</event>", server.Body);
             }
         }
 

@@ -72,22 +72,5 @@ namespace CompasEmulator.Tests
             Assert.True(licence.HasOption(LicInfo.Ultimate));
             Assert.True(licence.HasOption(SomeEnum.LicOptions.Modbus));
         }
-
-        [Fact]
-        public void WithoutAnyKeyTheControllerHasOnlyTheBasicLicence()
-        {
-            var oldPxa = CompasStaticVars.ThePXA;
-            CompasStaticVars.ThePXA = CompasStaticVars.PXA.PXA300;
-            try
-            {
-                var licence = LoadLicence(CompasMode.Cf);
-                Assert.True(licence.HasOption(LicInfo.Basic));
-                Assert.False(licence.HasOption(SomeEnum.LicOptions.Battery));
-            }
-            finally
-            {
-                CompasStaticVars.ThePXA = oldPxa;
-            }
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
@@ -13,15 +12,6 @@ namespace CompasEmulator.Tests
 {
     public class XmlEventPostingTests
     {
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         static XmlEventPoster NewPoster()
         {
             var globals = (CompasGlobals)FormatterServices.GetUninitializedObject(typeof(CompasGlobals));
@@ -38,65 +28,83 @@ namespace CompasEmulator.Tests
         [Fact]
         public void PendingEventsArePostedAsXmlWithBasicAuthenticationOnce()
         {
-            var port = FreePort();
-            using (var listener = new HttpListener())
+            using (var server = new OneRequestHttpServer("/events/"))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/events/");
-                listener.Start();
-                string body = null, auth = null, contentType = null;
-                var server = new Thread(() =>
-                {
-                    var ctx = listener.GetContext();
-                    using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
-                    auth = ctx.Request.Headers["Authorization"];
-                    contentType = ctx.Request.ContentType;
-                    var ok = Encoding.UTF8.GetBytes("ok");
-                    ctx.Response.OutputStream.Write(ok, 0, ok.Length);
-                    ctx.Response.Close();
-                }) { IsBackground = true };
-                server.Start();
-
                 var poster = NewPoster();
-                poster.PostTargetUrlPrimary = "http://127.0.0.1:" + port + "/events/";
+                poster.PostTargetUrlPrimary = server.Url;
                 poster.PostLoginPrimary = "compas";
                 poster.PostPasswordPrimary = "secret";
                 SetPendingEvents(poster, Encoding.UTF8.GetBytes("<site id=\"1\"/>"));
 
                 poster.PostIfNecessay();
-                Assert.True(server.Join(5000));
+                Assert.True(server.Received(5000));
 
-                Assert.Equal("<site id=\"1\"/>", body);
-                Assert.Equal("text/xml", contentType);
-                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("compas:secret")), auth);
+                Assert.Equal("<site id=\"1\"/>", server.Body);
+                Assert.Equal("text/xml", server.ContentType);
+                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("compas:secret")), server.Authorization);
             }
         }
 
         [Fact]
         public void WhenThePrimaryServerIsDownTheEventsGoToTheSecondary()
         {
-            var port = FreePort();
-            using (var listener = new HttpListener())
+            using (var server = new OneRequestHttpServer("/backup/"))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/backup/");
-                listener.Start();
-                string body = null;
-                var server = new Thread(() =>
-                {
-                    var ctx = listener.GetContext();
-                    using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
-                    ctx.Response.Close();
-                }) { IsBackground = true };
-                server.Start();
-
                 var poster = NewPoster();
-                poster.PostTargetUrlPrimary = "http://127.0.0.1:" + FreePort() + "/events/";
-                poster.PostTargetUrlSecondary = "http://127.0.0.1:" + port + "/backup/";
+                poster.PostTargetUrlPrimary = "http://127.0.0.1:" + StartedProgram.FreePort() + "/events/";
+                poster.PostTargetUrlSecondary = server.Url;
                 SetPendingEvents(poster, Encoding.UTF8.GetBytes("<events/>"));
 
                 poster.PostIfNecessay();
-                Assert.True(server.Join(5000));
-                Assert.Equal("<events/>", body);
+                Assert.True(server.Received(5000));
+                Assert.Equal("<events/>", server.Body);
             }
+        }
+    }
+
+    /// <summary>An HTTP server on 127.0.0.1 that takes one request at its path and keeps its body and headers.</summary>
+    sealed class OneRequestHttpServer : IDisposable
+    {
+        readonly HttpListener _listener = new HttpListener();
+        readonly Thread _thread;
+        public readonly string Url = "http://127.0.0.1:" + StartedProgram.FreePort();
+        public volatile string Body, Authorization, ContentType;
+
+        public OneRequestHttpServer(string path)
+        {
+            Url += path;
+            _listener.Prefixes.Add(Url);
+            _listener.Start();
+            _thread = new Thread(() =>
+            {
+                try
+                {
+                    var ctx = _listener.GetContext();
+                    Authorization = ctx.Request.Headers["Authorization"];
+                    ContentType = ctx.Request.ContentType;
+                    using (var r = new StreamReader(ctx.Request.InputStream)) Body = r.ReadToEnd();
+                    ctx.Response.Close();
+                }
+                catch (HttpListenerException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }) { IsBackground = true };
+            _thread.Start();
+        }
+
+        /// <summary>Waits at most the time given for the request; returns whether it has come.</summary>
+        public bool Received(int milliseconds)
+        {
+            return _thread.Join(milliseconds);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+            _thread.Join(5000);
         }
     }
 }

@@ -10,26 +10,21 @@ namespace CompasEmulator.Tests
     /// their equipments are created with the standard description and reference (never written).
     /// </summary>
     [Collection("Program")]
-    public class EntriesTxtTests : IClassFixture<WebServerFixture>
+    public class EntriesTxtTests
     {
-        private readonly WebServerFixture _web;
-
-        public EntriesTxtTests(WebServerFixture web)
-        {
-            _web = web;
-        }
-
         [Fact]
         public void EntriesTxtAnswersWhileTheEquipmentsComeIn()
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(8);
-            while (DateTime.UtcNow < end)
+            using (var web = new WebServerFixture())
             {
-                var answer = _web.Get("/entries.txt");
-                Assert.Equal(HttpStatusCode.OK, answer.Status);
-                Thread.Sleep(200);
+                DateTime end = DateTime.UtcNow.AddSeconds(8);
+                while (DateTime.UtcNow < end)
+                {
+                    Assert.Equal(HttpStatusCode.OK, web.Get("/entries.txt").Status);
+                    Thread.Sleep(200);
+                }
+                Assert.Contains("descr", web.Get("/entries.txt").Text);
             }
-            Assert.Contains("descr", _web.Get("/entries.txt").Text);
         }
     }
 }

@@ -2,85 +2,43 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Starts the program (mono CompasEmulator.exe WEBPORT SNMPPORT SITE) once for the web tests, in
-    /// a folder of its own, waits until its web port answers on 127.0.0.1, and stops it at the end
-    /// (Enter, then a kill of that process if it is still running after 10 s).
+    /// Starts the program (ProgramProcess: mono CompasEmulator.exe WEBPORT SNMPPORT 1) once for the web tests, waits until
+    /// it has ended its start and its web server answers on 127.0.0.1, and stops it at the end.
     /// </summary>
     public sealed class WebServerFixture : IDisposable
     {
         public const string User = "admin";
+        public const string Password = "<default-admin-password>";
 
-        public readonly int Port;
-        public readonly string Password;
-        public readonly string WorkingFolder;
-        private readonly Process _process;
-        private volatile bool _started;
+        public readonly int Port = StartedProgram.FreePort();
+        private readonly ProgramProcess _program;
 
         public WebServerFixture()
         {
-            Port = FreePort();
-            int snmpPort = FreePort();
-            Password = "<default-admin-password>";
-            WorkingFolder = Path.Combine(Path.GetTempPath(), "compas-web-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(WorkingFolder);
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompasEmulator.exe");
-            _process = new Process
-            {
-                StartInfo = new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " " + snmpPort + " 1")
-                {
-                    WorkingDirectory = WorkingFolder,
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                }
-            };
-            // Started once it has printed its last line of start-up (StartApplication has returned).
-            _process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("Press Enter To Stop Application")) _started = true; };
-            _process.ErrorDataReceived += (s, e) => { };
-            _process.Start();
-            _process.BeginOutputReadLine();
-            _process.BeginErrorReadLine();
-
-            DateTime limit = DateTime.UtcNow.AddSeconds(90);
+            _program = new ProgramProcess(Port + " " + StartedProgram.FreePort() + " 1");
+            var sw = Stopwatch.StartNew();
             while (true)
             {
                 try
                 {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect(IPAddress.Loopback, Port);
-                        if (_started) break;
-                        if (DateTime.UtcNow > limit) throw new InvalidOperationException("The program did not finish its start");
-                        Thread.Sleep(200);
-                    }
+                    if (_program.WaitFor("Press Enter To Stop Application") && Get("/").Status == HttpStatusCode.OK) return;
                 }
-                catch (SocketException)
+                catch (WebException)
                 {
-                    if (_process.HasExited || DateTime.UtcNow > limit)
-                    {
-                        Dispose();
-                        throw new InvalidOperationException("The program's web server did not start on port " + Port);
-                    }
-                    Thread.Sleep(200);
                 }
+                if (sw.Elapsed > TimeSpan.FromSeconds(90))
+                {
+                    Dispose();
+                    throw new InvalidOperationException("The program's web server did not start on port " + Port);
+                }
+                Thread.Sleep(200);
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public HttpWebRequest Request(string pathAndQuery, string method = "GET", string user = User, string password = null)
@@ -145,33 +103,7 @@ namespace CompasEmulator.Tests
 
         public void Dispose()
         {
-            try
-            {
-                if (!_process.HasExited)
-                {
-                    _process.StandardInput.WriteLine();
-                    _process.StandardInput.Flush();
-                    if (!_process.WaitForExit(10000))
-                    {
-                        _process.Kill();
-                        _process.WaitForExit(5000);
-                    }
-                }
-            }
-            catch (InvalidOperationException)
-            {
-            }
-            _process.Dispose();
-            try
-            {
-                Directory.Delete(WorkingFolder, true);
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
+            _program.Dispose();
         }
 
         public sealed class Answer

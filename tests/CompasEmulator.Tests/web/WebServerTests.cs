@@ -21,31 +21,33 @@ namespace CompasEmulator.Tests
             _web = web;
         }
 
-        [Fact]
-        public void RootRedirectsToIndex()
-        {
-            var answer = _web.Get("/");
-            Assert.Equal(HttpStatusCode.OK, answer.Status);
-            Assert.Contains("url=./index.html", answer.Text);
-        }
-
         [Theory]
-        [InlineData("/index.html", "lefttree")]
-        [InlineData("/head.html", "header1")]
-        [InlineData("/content.html", "</html>")]
-        [InlineData("/config.html?path=/site/1", "</html>")]
-        [InlineData("/summary.html", "Site Summary")]
-        [InlineData("/advanced.html", "</html>")]
-        [InlineData("/rename.html", "header1")]
-        [InlineData("/manual.html", "header1")]
-        [InlineData("/logout.html", "Back to main page")]
-        [InlineData("/treeview.html", "/site/1/emulator/1")]
-        [InlineData("/leftmenu.html", "/site/1/energy_system/1")]
-        public void HtmlPageAnswers(string page, string part)
+        [InlineData("/", "text/html", "url=./index.html")]
+        [InlineData("/index.html", "text/html", "lefttree")]
+        [InlineData("/head.html", "text/html", "header1")]
+        [InlineData("/content.html", "text/html", "</html>")]
+        [InlineData("/config.html?path=/site/1", "text/html", "</html>")]
+        [InlineData("/summary.html", "text/html", "Site Summary")]
+        [InlineData("/advanced.html", "text/html", "</html>")]
+        [InlineData("/rename.html", "text/html", "header1")]
+        [InlineData("/manual.html", "text/html", "header1")]
+        [InlineData("/logout.html", "text/html", "Back to main page")]
+        [InlineData("/treeview.html", "text/html", "/site/1/emulator/1")]
+        [InlineData("/leftmenu.html", "text/html", "/site/1/energy_system/1")]
+        [InlineData("/custom/upload.html", "text/html", "multipart/form-data")]
+        [InlineData("/threads.txt", "text/plain", "")]
+        [InlineData("/exceptions.txt", "text/plain", "")]
+        [InlineData("/debug_can.txt", "text/plain", "")]
+        [InlineData("/files.txt", "text/plain", "")]
+        [InlineData("/devices.txt", "text/plain", "")]
+        [InlineData("/entries.txt", "text/plain", "")]
+        [InlineData("/Compas.mib", "", "DEFINITIONS")]
+        [InlineData("/translation.csv", "", "#LANGUAGE;")]
+        public void PageAnswers(string page, string contentType, string part)
         {
             var answer = _web.Get(page);
             Assert.Equal(HttpStatusCode.OK, answer.Status);
-            Assert.StartsWith("text/html", answer.ContentType);
+            Assert.StartsWith(contentType, answer.ContentType);
             Assert.Contains(part, answer.Text);
         }
 
@@ -76,20 +78,6 @@ namespace CompasEmulator.Tests
             var xls = _web.Get("/site.xml.xls");
             Assert.Equal(HttpStatusCode.OK, xls.Status);
             Assert.StartsWith("application/vnd.ms-excel", xls.ContentType);
-        }
-
-        [Theory]
-        [InlineData("/threads.txt")]
-        [InlineData("/exceptions.txt")]
-        [InlineData("/debug_can.txt")]
-        [InlineData("/files.txt")]
-        [InlineData("/devices.txt")]
-        [InlineData("/entries.txt")]
-        public void DebugTextPageAnswers(string file)
-        {
-            var answer = _web.Get(file);
-            Assert.Equal(HttpStatusCode.OK, answer.Status);
-            Assert.StartsWith("text/plain", answer.ContentType);
         }
 
         [Fact]
@@ -132,14 +120,14 @@ namespace CompasEmulator.Tests
             {
                 // Basic is refused now; an answer to the Digest challenge (realm "Compas") gets in.
                 Assert.Equal(HttpStatusCode.Unauthorized, _web.Get("/index.html").Status);
-                var answer = _web.Send(DigestRequest("/index.html", "GET", _web.Password));
+                var answer = _web.Send(DigestRequest("/index.html", "GET", WebServerFixture.Password));
                 Assert.Equal(HttpStatusCode.OK, answer.Status);
                 Assert.Contains("lefttree", answer.Text);
                 Assert.Equal(HttpStatusCode.Unauthorized, _web.Send(DigestRequest("/index.html", "GET", "wrong")).Status);
             }
             finally
             {
-                _web.Send(DigestRequest("/SetValue.cgi", "POST", _web.Password), Encoding.UTF8.GetBytes(mode + "Basic access"));
+                _web.Send(DigestRequest("/SetValue.cgi", "POST", WebServerFixture.Password), Encoding.UTF8.GetBytes(mode + "Basic access"));
             }
             Assert.Equal(HttpStatusCode.OK, _web.Get("/index.html").Status);
         }
@@ -202,14 +190,6 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void MibDownloads()
-        {
-            var answer = _web.Get("/Compas.mib");
-            Assert.Equal(HttpStatusCode.OK, answer.Status);
-            Assert.Contains("DEFINITIONS", answer.Text);
-        }
-
-        [Fact]
         public void DataRecordCsvAnswersAgain()
         {
             // Without a path it shows DC system 1, which the emulated CAN nodes bring in soon
@@ -226,13 +206,6 @@ namespace CompasEmulator.Tests
             }
         }
 
-        [Fact]
-        public void TranslationCsvAnswers()
-        {
-            var answer = _web.Get("/translation.csv");
-            Assert.Equal(HttpStatusCode.OK, answer.Status);
-            Assert.StartsWith("#LANGUAGE;", answer.Text);
-        }
         [Fact]
         public void SetValueCgiWritesAndRefusesAnUnknownPath()
         {
@@ -285,14 +258,6 @@ namespace CompasEmulator.Tests
             var request = _web.Request("/upload.cgi", "POST", "user1");
             request.ContentType = "multipart/form-data; boundary=x";
             Assert.Equal("ACCESS_DENIED", _web.Send(request, Encoding.UTF8.GetBytes("--x\r\n\r\n--x--\r\n")).Text);
-        }
-
-        [Fact]
-        public void CustomFolderAnswers()
-        {
-            var answer = _web.Get("/custom/upload.html");
-            Assert.Equal(HttpStatusCode.OK, answer.Status);
-            Assert.Contains("multipart/form-data", answer.Text);
         }
     }
 }
