@@ -78,17 +78,12 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ListPrintsTheCatalogueAndTakesTheChoice()
         {
-            using (var program = new ProgramProcess(StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST"))
-            {
-                Assert.True(program.WaitFor("Please enter your choice"), program.Output);
-                program.WriteLine("0");
-                Assert.True(program.WaitFor("Press Enter To Stop Application"), program.Output);
-                var text = program.Output;
-                Assert.Contains("List of available site emulation:", text);
-                Assert.Contains("1   - " + "1x CAPTIN FA/BW 850W".PadRight(30) + " - MCU0948 + 4xCAR0948 + SAM0948", text);
-                Assert.Contains("53  - ", text);
-                Assert.DoesNotContain("Invalid System Number", text);
-            }
+            var text = ProgramProcess.Run(StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST", "0");
+            Assert.Contains("List of available site emulation:", text);
+            Assert.Contains("1   - " + "1x CAPTIN FA/BW 850W".PadRight(30) + " - MCU0948 + 4xCAR0948 + SAM0948", text);
+            Assert.Contains("53  - ", text);
+            Assert.Contains("Please enter your choice", text);
+            Assert.DoesNotContain("Invalid System Number", text);
         }
 
         /// <summary>Site 31 (one T2S inverter module, an LSS node): linked to an inverter system.</summary>

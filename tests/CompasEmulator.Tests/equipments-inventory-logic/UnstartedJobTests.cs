@@ -20,8 +20,8 @@ namespace CompasEmulator.Tests
         public void StructuredTextProgramIsParsedAndItsMainBlockRun()
         {
             const string program =
-                "FUNCTION_BLOCK PRG\n" +
-                "VAR_INPUT\n" +
+                "FUNCTION_BLOCK PRG (* main\nblock *)\n" +
+                "VAR_INPUT // inputs\n" +
                 "  x : UINT := 5;\n" +
                 "END_VAR\n" +
                 "VAR_OUTPUT\n" +
@@ -31,8 +31,9 @@ namespace CompasEmulator.Tests
                 "END_FUNCTION_BLOCK\n";
             var interpreter = new STInterpreter(null, program);
             interpreter.Start();
-            Assert.True(interpreter.DicoParsedTextLines.ContainsKey(8));
-            Assert.Equal(4, interpreter.DicoParsedTextLines[8].Count); // y := TRUE ;
+            // Comments are skipped and the lines counted through them.
+            Assert.True(interpreter.DicoParsedTextLines.ContainsKey(9));
+            Assert.Equal(4, interpreter.DicoParsedTextLines[9].Count); // y := TRUE ;
         }
 
         // Job: Lua scripts run (MoonSharp); a failing one counts an error.

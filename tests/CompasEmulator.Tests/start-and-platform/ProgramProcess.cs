@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
+using Xunit;
 
 namespace CompasEmulator.Tests
 {
@@ -49,9 +50,18 @@ namespace CompasEmulator.Tests
             return Output.Contains(text);
         }
 
-        public void WriteLine(string line)
+        /// <summary>Starts the program with the arguments, writes the line to its console, waits for its last line of
+        /// start-up, presses Enter and returns all it printed once it has stopped by itself.</summary>
+        public static string Run(string args, string input)
         {
-            _process.StandardInput.WriteLine(line);
+            using (var program = new ProgramProcess(args))
+            {
+                if (input != null) program._process.StandardInput.WriteLine(input);
+                Assert.True(program.WaitFor("Press Enter To Stop Application"), program.Output);
+                Thread.Sleep(2000); // the threads start after the banner
+                Assert.True(program.Stop(), program.Output);
+                return program.Output;
+            }
         }
 
         /// <summary>Presses Enter and waits for the program's end; returns whether it stopped by itself.</summary>
