@@ -106,14 +106,15 @@ namespace CompasEmulator.Tests
                 // Slave 102 joins the DC system of MCU 101 as its board 2: its inputs 1 to 8 are the DC system's data 501 to 508.
                 Func<DcSystem> dc = () => site.Nodes().OfType<NodeMcu>().Where(x => x.MyNodeId == 102 && x.IsAssignedAsSlave)
                     .Select(x => x.EquipmentSimpleLink as DcSystem).FirstOrDefault();
-                Assert.True(EmulatedSiteFixture.WaitFor(() => dc() != null && dc().TableData.Contains(501)), site.Describe());
-                Assert.Equal("0", dc().TableData[501].ValueString);
+                DcSystem dcs = null;
+                Assert.True(EmulatedSiteFixture.WaitFor(() => (dcs = dc()) != null && dcs.TableData.Contains(501)), site.Describe());
+                Assert.Equal("0", dcs.TableData[501].ValueString);
 
                 // The emulated slave closes its input 1; the monitor reads the board's digital inputs by SDO.
                 var slave = (EmulatedMcu3048)site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 102)];
                 slave.MyNode.CoDigitalInputs.EmulValue(0x1000);
-                Assert.True(EmulatedSiteFixture.WaitFor(() => dc().TableData[501].ValueString == "1"), dc().TableData[501].ValueString);
-                Assert.Equal("0", dc().TableData[502].ValueString);
+                Assert.True(EmulatedSiteFixture.WaitFor(() => dcs.TableData[501].ValueString == "1"), dcs.TableData[501].ValueString);
+                Assert.Equal("0", dcs.TableData[502].ValueString);
             }
         }
 

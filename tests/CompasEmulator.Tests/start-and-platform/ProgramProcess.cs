@@ -67,9 +67,12 @@ namespace CompasEmulator.Tests
         /// <summary>Presses Enter and waits for the program's end; returns whether it stopped by itself.</summary>
         public bool Stop()
         {
-            if (_process.HasExited) return true;
             _process.StandardInput.WriteLine();
-            if (_process.WaitForExit(20000)) return true;
+            if (_process.WaitForExit(20000))
+            {
+                _process.WaitForExit(); // and the end of what it printed
+                return true;
+            }
             _process.Kill();
             _process.WaitForExit(5000);
             return false;

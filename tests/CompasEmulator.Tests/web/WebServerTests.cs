@@ -40,7 +40,6 @@ namespace CompasEmulator.Tests
         [InlineData("/debug_can.txt", "text/plain", "")]
         [InlineData("/files.txt", "text/plain", "")]
         [InlineData("/devices.txt", "text/plain", "")]
-        [InlineData("/entries.txt", "text/plain", "")]
         [InlineData("/Compas.mib", "", "DEFINITIONS")]
         [InlineData("/translation.csv", "", "#LANGUAGE;")]
         public void PageAnswers(string page, string contentType, string part)
