@@ -9,26 +9,17 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
-using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The program started in this process (StartedProgram.Start: as Program.cs starts it, with the site emulation given),
-    /// for one test or (as a class fixture) for the tests of one class, stopped at the end.
+    /// The program started in this process on the site emulation given (EmulatedSite), for one test or (as a class
+    /// fixture) for the tests of one class, with its CANopen nodes.
     /// </summary>
-    public class EmulatedSiteFixture : IDisposable
+    public class EmulatedSiteFixture : EmulatedSite
     {
-        public readonly CompasMonitoring Monitoring;
-
-        public EmulatedSiteFixture(string site)
+        public EmulatedSiteFixture(string site) : base(site)
         {
-            Monitoring = StartedProgram.Start(site);
-        }
-
-        public CompasGlobals Globals
-        {
-            get { return Monitoring.CompasMonitoringGlobals; }
         }
 
         /// <summary>The CANopen nodes the device inventory holds now.</summary>
@@ -50,11 +41,6 @@ namespace CompasEmulator.Tests
         public string Describe()
         {
             return string.Join(", ", Nodes().Select(x => x.GetType().Name + "@" + x.MyNodeId + "->" + (x.EquipmentSimpleLink == null ? "none" : x.EquipmentSimpleLink.GetType().Name)));
-        }
-
-        public void Dispose()
-        {
-            StartedProgram.Stop(Monitoring);
         }
     }
 

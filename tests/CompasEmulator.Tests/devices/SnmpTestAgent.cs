@@ -20,6 +20,7 @@ namespace CompasEmulator.Tests
         private volatile bool _stop;
         public Func<string, SnmpVarBind> Default = oid => new SnmpVarBind(oid, SnmpVarBind.TagNoSuchObject, null);
         public int Requests;
+        public string Community;
 
         public SnmpTestAgent(int port = 0)
         {
@@ -49,6 +50,7 @@ namespace CompasEmulator.Tests
                     var from = new IPEndPoint(IPAddress.Any, 0);
                     byte[] data = _udp.Receive(ref from);
                     SnmpPacket request = SnmpPacket.Decode(data, data.Length);
+                    Community = request.Community;
                     var response = new SnmpPacket
                     {
                         Version = request.Version,

@@ -9,7 +9,7 @@ namespace CompasEmulator.Tests
     /// <summary>
     /// The program started in this process on one emulated site (StartedProgram.Start), in a working folder of its own so
     /// that no inventory an earlier start saved (c:\COMPAS_FLASH\User\devices.xml, relative on Mono) is loaded. Stopped
-    /// (StopApplication) on Dispose.
+    /// (StartedProgram.Stop) on Dispose.
     /// </summary>
     public class EmulatedSite : IDisposable
     {
@@ -79,7 +79,7 @@ namespace CompasEmulator.Tests
 
         public void Dispose()
         {
-            Monitoring.StopApplication();
+            StartedProgram.Stop(Monitoring);
             Directory.SetCurrentDirectory(_savedFolder);
             try
             {
