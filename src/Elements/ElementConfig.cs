@@ -1,4 +1,4 @@
-﻿using System;
+using System;
 using System.Xml;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;

@@ -394,10 +394,6 @@ namespace ZalmeMex.EquipmentProxy
 		}
 
 		/// <summary>
-		/// Updates the and calculate dc system variables.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		/// <summary>
 		/// The cyclic refresh of the equipment tree: the system's values from its rectifiers.
 		/// </summary>
 		public override void RefreshSlow()
@@ -405,6 +401,10 @@ namespace ZalmeMex.EquipmentProxy
 			UpdateAndCalculateDcSystemVariables();
 		}
 
+		/// <summary>
+		/// Updates the and calculate dc system variables.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void UpdateAndCalculateDcSystemVariables()
 		{
 			uint nbPresent = 0;

@@ -149,10 +149,7 @@ namespace ZalmeMex.CustLibs.Mqtt
         }
 
         /// <summary>
-        /// Reads a PUBLISH packet's topic, message id (0 at QoS 0) and message.
-        /// </summary>
-        /// <summary>
-        /// Reads a received publish; returns the answer its QoS asks (1: PubAck, 2: PubRec), null
+        /// Reads a received publish (its topic and message); returns the answer its QoS asks (1: PubAck, 2: PubRec), null
         /// for QoS 0.
         /// </summary>
         public MqttPacket ParsePublish(out string topic, out byte[] message)
