@@ -44,6 +44,12 @@ namespace CompasEmulator.Tests
                 Assert.Equal("50.00", Data(es, 1310).GetString());
                 Assert.Equal("-1.50", Data(es, 1311).GetString());
                 Assert.False(es.TableAlarm.First(a => a.Id == 1300 && a.Name == "Communication Lost").MyActivationRules());
+                // The control "Reset All" is written to register 200 (0x1000) at the next read.
+                Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, es.TableControl.First(c => c.Id == 1304 && c.Name == "Reset All").ExecuteIfLicenceIsOk("", es.CompasMonitoringGlobals.MyLicense));
+                var sw = Stopwatch.StartNew();
+                while (Register(registers, 200) != 0x1000 && sw.Elapsed < TimeSpan.FromSeconds(10))
+                    Thread.Sleep(100);
+                Assert.Equal(0x1000, Register(registers, 200));
             }, es => Data(es, 1300)?.GetString() == "12.34" && Data(es, 1303)?.Disabled == true); // IN off in system type 1
         }
 
@@ -64,6 +70,13 @@ namespace CompasEmulator.Tests
                 Assert.Equal("-5.00", Data(es, 1410).GetString());
                 Assert.True(Data(es, 1401).Disabled); // I2
             }, es => Data(es, 1400)?.GetString() == "10.00" && Data(es, 1412)?.GetString() == "1234.57");
+        }
+
+        private static int Register(Dictionary<int, ushort> registers, int number)
+        {
+            ushort value;
+            lock (registers)
+                return registers.TryGetValue(number, out value) ? value : -1;
         }
 
         private static ElementData Data(EnergySystem energySystem, uint id)
@@ -87,10 +100,20 @@ namespace CompasEmulator.Tests
                     while (!stop)
                     {
                         byte[] request = peer.Read(8, 200);
-                        if (request.Length != 8 || request[0] != address || request[1] != 3 || !CrcIsRight(request))
+                        if (request.Length != 8 || request[0] != address || !CrcIsRight(request))
                             continue;
                         int start = (request[2] << 8) | request[3];
                         int count = (request[4] << 8) | request[5];
+                        if (request[1] == 6) // write single register: kept, and the request echoed
+                        {
+                            lock (registers)
+                                registers[start] = (ushort)count;
+                            Thread.Sleep(20);
+                            peer.Write(request);
+                            continue;
+                        }
+                        if (request[1] != 3)
+                            continue;
                         var answer = new byte[5 + 2 * count];
                         answer[0] = address;
                         answer[1] = 3;
@@ -98,7 +121,8 @@ namespace CompasEmulator.Tests
                         for (int i = 0; i < count; i++)
                         {
                             ushort value;
-                            registers.TryGetValue(start + i, out value);
+                            lock (registers)
+                                registers.TryGetValue(start + i, out value);
                             answer[3 + 2 * i] = (byte)(value >> 8);
                             answer[4 + 2 * i] = (byte)value;
                         }
