@@ -1,26 +1,22 @@
-// Stands in for the Dallas Semiconductor 1-Wire API for .NET (access provider, port adapter, CRC8),
-// which no package registry serves. Only the members the program calls are here: the DS9097U
-// adapter (a DS2480B serial 1-Wire line driver) opened on a serial port, reset, byte and block
-// transfers, device selection and the 1-Wire ROM search, done with the DS2480B's command and data
-// modes at regular speed; and the 1-Wire CRC8.
+// Stands in for the Dallas Semiconductor 1-Wire API for .NET (access provider, port adapter, CRC8) and the
+// adapter behind it, a device (a DS9097U on a serial port) that no package registry serves. A plain stand-in:
+// no adapter is plugged into this computer, so GetAdapter finds none; a caller (a test) may make a PortAdapter
+// with the 1-Wire devices it sets on its bus. Only the members the program calls are here; the CRC8 is the
+// real 1-Wire one.
 
 namespace ZalmeMex.OneWire.DalSemi
 {
-    using System;
+    using System.IO;
     using ZalmeMex.OneWire.DalSemi.Adapter;
 
     /// <summary>
-    /// Gives the port adapter of the given type opened on the given port.
+    /// Gives the port adapter of the given type on the given port: none is plugged in.
     /// </summary>
     public static class AccessProvider
     {
         public static PortAdapter GetAdapter(string adapterName, string portName)
         {
-            if (adapterName != "DS9097U")
-            {
-                throw new ArgumentException("Unknown 1-Wire adapter " + adapterName);
-            }
-            return new PortAdapter(portName);
+            throw new IOException("No 1-Wire adapter " + adapterName + " on " + portName);
         }
     }
 }
@@ -28,7 +24,7 @@ namespace ZalmeMex.OneWire.DalSemi
 namespace ZalmeMex.OneWire.DalSemi.Adapter
 {
     using System;
-    using System.IO.Ports;
+    using System.Collections.Generic;
     using System.Threading;
 
     public enum OWSpeed
@@ -39,8 +35,25 @@ namespace ZalmeMex.OneWire.DalSemi.Adapter
     }
 
     /// <summary>
-    /// A DS2480B on a serial port. The driver starts in command mode; bytes sent in data mode go
-    /// on the 1-Wire bus and the byte read back is what the bus carried.
+    /// A 1-Wire device on the stand-in bus: its 8-byte ROM address (family code first, CRC8 last) and the bytes it
+    /// sends after a read command (0xBE), one for each 0xFF the master writes.
+    /// </summary>
+    public class BusDevice
+    {
+        public byte[] Address;
+        public byte[] ReadBytes;
+
+        public BusDevice(byte[] address, byte[] readBytes)
+        {
+            Address = address;
+            ReadBytes = readBytes;
+        }
+    }
+
+    /// <summary>
+    /// A port adapter with the devices set on its bus. After a reset, Skip ROM (0xCC) or Match ROM (0x55 and an
+    /// address) addresses the devices; after a read command (0xBE) each 0xFF written reads the addressed device's
+    /// next byte; every other byte written is read back as it was sent.
     /// </summary>
     public class PortAdapter
     {
@@ -49,40 +62,17 @@ namespace ZalmeMex.OneWire.DalSemi.Adapter
         public const int RESET_ALARM = 2;
         public const int RESET_NOPRESENCE = 3;
 
-        private const byte ModeData = 0xE1;
-        private const byte ModeCommand = 0xE3;
-        private const byte CmdReset = 0xC1;
-        private const byte CmdBit = 0x81;
+        public readonly List<BusDevice> Devices = new List<BusDevice>();
 
-        private readonly SerialPort _port;
         private readonly object _exclusive = new object();
-        private bool _dataMode;
-        private bool _alarmOnly;
-
-        // ROM search state (application note 187 algorithm)
-        private readonly byte[] _rom = new byte[8];
-        private int _lastDiscrepancy;
-        private bool _lastDevice;
+        private readonly List<byte> _romCommand = new List<byte>();
+        private BusDevice _selected;
+        private bool _romDone;
+        private bool _reading;
+        private int _readIndex;
+        private int _searchIndex;
 
         public OWSpeed Speed { get; set; }
-
-        public PortAdapter(string portName)
-        {
-            _port = new SerialPort(portName, 9600, Parity.None, 8, StopBits.One);
-            _port.ReadTimeout = 500;
-            _port.WriteTimeout = 500;
-            _port.Open();
-            // A break resets the DS2480B; the first reset command then sets its baud timing.
-            _port.BreakState = true;
-            Thread.Sleep(2);
-            _port.BreakState = false;
-            Thread.Sleep(2);
-            _port.DiscardInBuffer();
-            _port.Write(new[] { CmdReset }, 0, 1);
-            Thread.Sleep(5);
-            _port.DiscardInBuffer();
-            Speed = OWSpeed.SPEED_REGULAR;
-        }
 
         public void BeginExclusive(bool blocking)
         {
@@ -100,34 +90,29 @@ namespace ZalmeMex.OneWire.DalSemi.Adapter
 
         public void SetSearchAllDevices()
         {
-            _alarmOnly = false;
         }
 
         public void TargetAllFamilies()
         {
-            // The search takes every family: no family code is included or excluded.
         }
 
-        /// <summary>
-        /// Sends a reset pulse; gives RESET_PRESENCE, RESET_ALARM, RESET_SHORT or RESET_NOPRESENCE.
-        /// </summary>
         public int Reset()
         {
-            return ResetPresence();
+            _romCommand.Clear();
+            _selected = null;
+            _romDone = false;
+            _reading = false;
+            _readIndex = 0;
+            return Devices.Count > 0 ? RESET_PRESENCE : RESET_NOPRESENCE;
         }
 
         public void PutByte(int value)
         {
-            SetDataMode();
-            byte b = (byte)value;
-            if (b == ModeCommand)
-                _port.Write(new[] { b }, 0, 1);
-            Exchange(b);
+            Exchange((byte)value);
         }
 
         public int GetByte()
         {
-            SetDataMode();
             return Exchange(0xFF);
         }
 
@@ -147,141 +132,69 @@ namespace ZalmeMex.OneWire.DalSemi.Adapter
         /// </summary>
         public void DataBlock(byte[] buffer, int off, int len)
         {
-            SetDataMode();
             for (int i = 0; i < len; i++)
-            {
-                byte b = buffer[off + i];
-                if (b == ModeCommand)
-                    _port.Write(new[] { b }, 0, 1);
-                buffer[off + i] = Exchange(b);
-            }
+                buffer[off + i] = Exchange(buffer[off + i]);
         }
 
         /// <summary>
-        /// Resets the bus and addresses one device with Match ROM. False when no device answers
-        /// the reset.
+        /// Resets the bus and addresses one device with Match ROM. False when no device answers the reset.
         /// </summary>
         public bool SelectDevice(byte[] address, int off)
         {
-            if (ResetPresence() == RESET_NOPRESENCE)
+            if (Reset() == RESET_NOPRESENCE)
                 return false;
-            byte[] block = new byte[9];
-            block[0] = 0x55;
-            Array.Copy(address, off, block, 1, 8);
-            DataBlock(block, 0, 9);
+            Exchange(0x55);
+            for (int i = 0; i < 8; i++)
+                Exchange(address[off + i]);
             return true;
         }
 
         public bool GetFirstDevice(byte[] address, int off)
         {
-            _lastDiscrepancy = 0;
-            _lastDevice = false;
-            return Search(address, off);
+            _searchIndex = 0;
+            return GetNextDevice(address, off);
         }
 
         public bool GetNextDevice(byte[] address, int off)
         {
-            return Search(address, off);
-        }
-
-        private int ResetPresence()
-        {
-            SetCommandMode();
-            byte r = Exchange(CmdReset);
-            switch (r & 0x03)
-            {
-                case 0: return RESET_SHORT;
-                case 1: return RESET_PRESENCE;
-                case 2: return RESET_ALARM;
-                default: return RESET_NOPRESENCE;
-            }
-        }
-
-        private bool Search(byte[] address, int off)
-        {
-            if (_lastDevice)
+            Reset();
+            if (_searchIndex >= Devices.Count)
                 return false;
-            if (ResetPresence() == RESET_NOPRESENCE)
-            {
-                _lastDiscrepancy = 0;
-                return false;
-            }
-            PutByte(_alarmOnly ? 0xEC : 0xF0);
-
-            int lastZero = 0;
-            for (int bit = 1; bit <= 64; bit++)
-            {
-                int byteIndex = (bit - 1) / 8;
-                byte mask = (byte)(1 << ((bit - 1) % 8));
-                bool idBit = ReadBit();
-                bool cmpBit = ReadBit();
-                if (idBit && cmpBit)
-                {
-                    // No device took part in this bit: the search ends without a device.
-                    _lastDiscrepancy = 0;
-                    return false;
-                }
-                bool direction;
-                if (idBit != cmpBit)
-                {
-                    direction = idBit;
-                }
-                else
-                {
-                    if (bit < _lastDiscrepancy)
-                        direction = (_rom[byteIndex] & mask) != 0;
-                    else
-                        direction = bit == _lastDiscrepancy;
-                    if (!direction)
-                        lastZero = bit;
-                }
-                if (direction)
-                    _rom[byteIndex] |= mask;
-                else
-                    _rom[byteIndex] &= (byte)~mask;
-                WriteBit(direction);
-            }
-            _lastDiscrepancy = lastZero;
-            if (_lastDiscrepancy == 0)
-                _lastDevice = true;
-            if (Utils.CRC8.Compute(_rom, 0, 8) != 0)
-                return false;
-            Array.Copy(_rom, 0, address, off, 8);
+            Array.Copy(Devices[_searchIndex++].Address, 0, address, off, 8);
             return true;
         }
 
-        private bool ReadBit()
+        private byte Exchange(byte written)
         {
-            return WriteBit(true);
+            if (!_romDone)
+            {
+                _romCommand.Add(written);
+                if (_romCommand[0] == 0xCC)
+                {
+                    _romDone = true;
+                }
+                else if (_romCommand[0] == 0x55 && _romCommand.Count == 9)
+                {
+                    _romDone = true;
+                    _selected = Devices.Find(d => SameAddress(d.Address, _romCommand));
+                }
+                return written;
+            }
+            if (_reading && written == 0xFF && _selected != null && _readIndex < _selected.ReadBytes.Length)
+                return _selected.ReadBytes[_readIndex++];
+            if (written == 0xBE)
+                _reading = true;
+            return written;
         }
 
-        private bool WriteBit(bool value)
+        private static bool SameAddress(byte[] address, List<byte> matchRom)
         {
-            SetCommandMode();
-            byte r = Exchange((byte)(CmdBit | (value ? 0x10 : 0x00)));
-            return (r & 0x01) != 0;
-        }
-
-        private void SetDataMode()
-        {
-            if (_dataMode)
-                return;
-            _port.Write(new[] { ModeData }, 0, 1);
-            _dataMode = true;
-        }
-
-        private void SetCommandMode()
-        {
-            if (!_dataMode)
-                return;
-            _port.Write(new[] { ModeCommand }, 0, 1);
-            _dataMode = false;
-        }
-
-        private byte Exchange(byte b)
-        {
-            _port.Write(new[] { b }, 0, 1);
-            return (byte)_port.ReadByte();
+            for (int i = 0; i < 8; i++)
+            {
+                if (address[i] != matchRom[i + 1])
+                    return false;
+            }
+            return true;
         }
     }
 }

@@ -37,6 +37,15 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// The form of a collection whose alarms, data and configurations start at the same id (LinkableOneWireModule,
+        /// made by OneWireController).
+        /// </summary>
+        public LinkableElements InitAndGetCollection(List<LinkableElements> collOwner, uint startId)
+        {
+            return InitAndGetCollection(collOwner, startId, startId, startId);
+        }
+
+        /// <summary>
         /// Takes the elements out of the equipment they were linked with; their stored settings stay in its
         /// configuration (for a later link) unless removeInEquConfig is set.
         /// </summary>

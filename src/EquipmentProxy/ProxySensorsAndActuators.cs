@@ -26,6 +26,19 @@ namespace ZalmeMex.EquipmentProxy
 
         }
 
+        /// <summary>
+        /// Links the 1-Wire controller: the tables of the modules it has found are made now, those of the modules it
+        /// finds later when it finds them (OneWireController.RefreshData).
+        /// </summary>
+        public void LinkWithOneWireController(ZalmeMex.OneWire.OneWireController controller)
+        {
+            BindedEqu.InitTableAll();
+            MyExtNode = controller;
+            MyExtNode.EquipmentSimpleLink = BindedEqu;
+            controller.AutoCreateSensorsAndActuatorsTables(BindedEqu);
+            BindedEqu.Present = true;
+        }
+
         public ProxySensorsAndActuators(SensorsAndActuators saa) :base (saa)
         {
 

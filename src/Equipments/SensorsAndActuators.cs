@@ -34,8 +34,8 @@ namespace ZalmeMex.Equipments
         }
 
         /// <summary>
-        /// Only CANopen nodes are accepted. Each accepted node replaces ProxySA with a fresh proxy
-        /// linked to it, and any other device returns false.
+        /// Only CANopen nodes and the 1-Wire controller are accepted. Each accepted device replaces ProxySA with a
+        /// fresh proxy linked to it, and any other device returns false.
         /// </summary>
         public override bool NotifyNewIDevice(IDevice devNew)
         {
@@ -45,6 +45,13 @@ namespace ZalmeMex.Equipments
             {
                 this.ProxySA = new ProxySensorsAndActuators(this);
                 this.ProxySA.LinkWithNode(myCoDev);
+                return true;
+            }
+            ZalmeMex.OneWire.OneWireController oneWireController = devNew as ZalmeMex.OneWire.OneWireController;
+            if (oneWireController != null)
+            {
+                this.ProxySA = new ProxySensorsAndActuators(this);
+                this.ProxySA.LinkWithOneWireController(oneWireController);
                 return true;
             }
             return false;

@@ -45,6 +45,10 @@ namespace ZalmeMex.Inventory
 		/// (LowLevelSerialDriver.CreateOrGetSerialMaster).
 		/// </summary>
 		public ZalmeMex.Serial.LowLevelSerialDriver SerialDriver;
+		/// <summary>
+		/// The 1-Wire controller, made by the slow pass (CxcHpThreads) once its adapter's port is found.
+		/// </summary>
+		public ZalmeMex.OneWire.OneWireController OneWireController;
 
 		public string Rs485ExtensionsConfig = "";
 		Dictionary<byte, Rs485DevConf> _listRs485Devs = new Dictionary<byte, Rs485DevConf>();
@@ -715,6 +719,12 @@ namespace ZalmeMex.Inventory
 							}
 						}
 					}
+				}
+
+				//one wire: its modules go into sensors and actuators 101 of the site
+				if (OneWireController != null && OneWireController.EquipmentSimpleLink == null)
+				{
+					SensorsAndActuators.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, 101, 0).NotifyNewIDevice(OneWireController);
 				}
 			}
 			catch (Exception ex)

@@ -370,6 +370,9 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Email Sending'");
             CompasMonitoringGlobals.Threads.ThreadSendEmails.Start();
 
+            CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'One Wire Device Polling'");
+            CompasMonitoringGlobals.Threads.ThreadOneWireDevice.Start();
+
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Automatic Save Events'");
             CompasMonitoringGlobals.Threads.ThreadAutomaticSaveFiles.Start();
 

@@ -27,6 +27,8 @@ namespace ZalmeMex.Monitoring
 		private CxcHpThread _threadXmlPosting;
 		private CxcHpThread _threadTelnetServer;
 		private CxcHpThread _threadSendEmails;
+		private CxcHpThread _threadOneWireDevice;
+		private int _slowCounter;
         public bool KeepRunningModbusLoopMaster = true;
 
 		// This is the socket that is waiting for connections
@@ -188,6 +190,29 @@ namespace ZalmeMex.Monitoring
 					_threadSendEmails = new CxcHpThread(ListOfThreads, "Email Sending", _compasMonitoringGlobals.MailerInfo.SendMailIfNecessary, 5000, ThreadPriority.Lowest);
 				}
 				return _threadSendEmails;
+			}
+		}
+
+		public CxcHpThread ThreadOneWireDevice
+		{
+			get
+			{
+				if (_threadOneWireDevice == null)
+				{
+					_threadOneWireDevice = new CxcHpThread(ListOfThreads, "One Wire Device Polling", OneWireDevicesProcess, 5000, ThreadPriority.BelowNormal);
+				}
+				return _threadOneWireDevice;
+			}
+		}
+
+		/// <summary>
+		/// Process one wire devices
+		/// </summary>
+		public void OneWireDevicesProcess()
+		{
+			if (_compasMonitoringGlobals.Devices.OneWireController != null)
+			{
+				_compasMonitoringGlobals.Devices.OneWireController.RefreshData();
 			}
 		}
 
@@ -386,6 +411,7 @@ namespace ZalmeMex.Monitoring
 			{
 				_compasMonitoringGlobals.TickTemp = Environment.TickCount;
 				_compasMonitoringGlobals.WaitTicks.ResetSlowRefresh();
+				_slowCounter++;
 				// The flag is cleared before the inventory starts. A new request made while it
 				// runs is therefore kept and picked up on a later slow pass.
 				if (_compasMonitoringGlobals.MustStartNewInventory)
@@ -409,6 +435,19 @@ namespace ZalmeMex.Monitoring
 					// stays set and the trap is tried again on the next slow pass.
 					_compasMonitoringGlobals.Snmp.SendTrapAuthenticationfailure();
 					_compasMonitoringGlobals.Snmp.AuthenticationFailure = false;
+				}
+				//Creation required for OneWire : try until we find one wire controller hardware id and then create the controller...
+				if (0 == _slowCounter % 10)
+				{
+					if (null == _compasMonitoringGlobals.Devices.OneWireController)
+					{
+						Int32 oneWireControllerHardwareId = ZalmeMex.OneWire.OneWireController.ControllerHardwareComId;
+						if (0 != oneWireControllerHardwareId)
+						{
+							_compasMonitoringGlobals.Devices.OneWireController = new ZalmeMex.OneWire.OneWireController(oneWireControllerHardwareId, _compasMonitoringGlobals);
+							_compasMonitoringGlobals.Devices.Manage(_compasMonitoringGlobals.Devices.OneWireController);
+						}
+					}
 				}
 				_compasMonitoringGlobals.TickSlowRefresh = Environment.TickCount - _compasMonitoringGlobals.TickTemp;
 				if (_compasMonitoringGlobals.TickSlowRefresh > _compasMonitoringGlobals.TickSlowRefreshMax)

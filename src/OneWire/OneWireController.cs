@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Text;
 using System.Threading;
-using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.EquLinkables;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
@@ -359,7 +357,7 @@ namespace ZalmeMex.OneWire
             Index = 1
         });
 
-        public CollectionIEntry<Entry.IEntry> Entries => new CollectionIEntry<Entry.IEntry>();
+        public Dictionary<string, Entry.IEntry> Entries => new Dictionary<string, Entry.IEntry>();
 
         public void RefreshSlow()
         {
@@ -433,7 +431,7 @@ namespace ZalmeMex.OneWire
                 i++;
                 LinkableOneWireModule ixdefen = new LinkableOneWireModule(i, owd);
                 ixdefen.InitAndGetCollection(CollectionOfLinkable, i * 10).LinkWithEquipment(equipment);
-                foreach (ILinkableToEquipment linked in ixdefen)
+                foreach (IElementNameGroupSubGroupWithDefault linked in ixdefen.ElementCollection)
                 {
                     if(linked is ElementData)
                     {

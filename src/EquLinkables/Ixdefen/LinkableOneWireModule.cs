@@ -1,4 +1,4 @@
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.OneWire;
@@ -8,14 +8,24 @@ using System.Runtime.CompilerServices;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
+    using CStr = ZalmeMex.Strings.CStr;
     /// <summary>
     /// Exposes the temperature and humidity readings of a one-wire module as recordable data points
     /// labelled with module Id.
     /// </summary>
-    public class LinkableOneWireModule : LinkableCollectionWithSameStartId
+    public class LinkableOneWireModule : Elements.LinkableElements
     {
         public uint Id;
         OneWireDevice _oneWireDevice = null;
+
+        /// <summary>
+        /// Module number id (in the element names) and the device whose readings it shows (OneWireController).
+        /// </summary>
+        public LinkableOneWireModule(uint id, OneWireDevice oneWireDevice)
+        {
+            Id = id;
+            _oneWireDevice = oneWireDevice;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void InitWithoutIdShifts()

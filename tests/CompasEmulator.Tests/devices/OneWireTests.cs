@@ -1,0 +1,53 @@
+using System.Linq;
+using System.Reflection;
+using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+using ZalmeMex.Monitoring;
+using ZalmeMex.OneWire;
+using ZalmeMex.OneWire.DalSemi.Adapter;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// The 1-Wire (USB adapter) job through the started program: the controller the slow pass makes once its adapter's
+    /// port is found (CxcHpThreads), polled by the "One Wire Device Polling" thread, linked by the slow pass
+    /// (ManageUnlinkNodes) to sensors and actuators 101 of the site, whose data get the modules' readings.
+    /// The adapter is a stand-in (stubs/DalSemiOneWire.cs) with a DS18B20 on its bus. Mono on Linux never lists a port
+    /// "COM6" (OneWireController.ControllerHardwareComId and CheckAdapter), so the test makes the controller as the slow
+    /// pass does for COM6 and hands it the adapter through its private field, as the serial tests hand a port.
+    /// </summary>
+    [Collection("Program")]
+    public class OneWireTests
+    {
+        [Fact]
+        public void ADs18b20OnTheAdapterGetsItsTemperatureInSensorsAndActuators101()
+        {
+            var adapter = new PortAdapter();
+            // DS18B20 (family 0x28); scratchpad: 0x0191 = 401 x 1/16 degree = 25.0625.
+            var address = new byte[] { 0x28, 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07 };
+            adapter.Devices.Add(new BusDevice(address, new byte[] { 0x91, 0x01, 0x4B, 0x46, 0x7F, 0xFF, 0x0F, 0x10, 0x00 }));
+            OneWireController controller = null;
+            ElementData temperature = null;
+            StartedProgram.Run(g =>
+            {
+                controller = new OneWireController(6, g);
+                typeof(OneWireController).GetField("_adapter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, adapter);
+                g.Devices.OneWireController = controller;
+                g.Devices.Manage(controller);
+            }, () =>
+            {
+                var equipment = controller.EquipmentSimpleLink;
+                temperature = equipment == null ? null : equipment.TableData.FirstOrDefault(d => d.Id == 11);
+                return temperature != null && temperature.GetString() == "25.06";
+            }, "0");
+
+            Assert.True(controller.OneWireDevices.ContainsKey("0706050403020128"));
+            var sensors = Assert.IsType<SensorsAndActuators>(controller.EquipmentSimpleLink);
+            Assert.Equal(101u, sensors.Id);
+            Assert.NotNull(temperature);
+            Assert.Equal("Temperature Module 1", temperature.Name);
+            Assert.Equal("25.06", temperature.GetString());
+        }
+    }
+}
