@@ -51,3 +51,48 @@ namespace CompasEmulator.Tests
         }
     }
 }
+
+namespace CompasEmulator.Tests
+{
+    using ZalmeMex.OneWire.DalSemi.Utils;
+
+    /// <summary>
+    /// The DS2438 (temperature and humidity module) read of OneWireDevice.RefreshDatas, the path of the 1-Wire job's
+    /// humidity: page 0 checked by its CRC8, temperature in 1/32 degree, humidity from the voltage.
+    /// </summary>
+    public class OneWireDs2438Tests
+    {
+        static readonly byte[] Address = { 0x26, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17 };
+
+        static PortAdapter AdapterWithPage0(bool goodCrc)
+        {
+            // Status 7, temperature 0x1900 >> 3 = 800 x 1/32 = 25.0 degrees, voltage 250 x 10 mV = 2.5 V.
+            var page = new byte[] { 0x07, 0x00, 0x19, 0xFA, 0x00, 0x00, 0x00, 0x00, 0x00 };
+            page[8] = (byte)CRC8.Compute(page, 0, 8);
+            if (!goodCrc)
+                page[8] ^= 0x01;
+            var adapter = new PortAdapter();
+            adapter.Devices.Add(new BusDevice(Address, page));
+            return adapter;
+        }
+
+        [Fact]
+        public void Page0GivesTemperatureAndHumidity()
+        {
+            var device = new OneWireDevice(Address);
+            device.RefreshDatas(AdapterWithPage0(true), null);
+            Assert.Equal(25.0f, device.Datas[OneWireDevice.T].Value);
+            // (2.5 V - 0.958) / 0.0307 = 50.228 %
+            Assert.Equal(50.23f, device.Datas[OneWireDevice.H].Value);
+        }
+
+        [Fact]
+        public void APageWithAWrongCrcLeavesTheValuesAsTheyWere()
+        {
+            var device = new OneWireDevice(Address);
+            device.RefreshDatas(AdapterWithPage0(false), null);
+            Assert.True(float.IsNaN(device.Datas[OneWireDevice.T].Value));
+            Assert.True(float.IsNaN(device.Datas[OneWireDevice.H].Value));
+        }
+    }
+}
