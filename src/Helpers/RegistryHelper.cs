@@ -1,28 +1,33 @@
 using System;
 using Microsoft.Win32;
 
-namespace ZalmeMex.Helpers {
+namespace ZalmeMex.Helpers
+{
     /// <summary>
     /// Writes registry values only where they differ (OneWireController.InstallRegistryDriver, the WinCE platform's
     /// network settings), telling the caller whether something changed (a reload or reboot is then needed).
     /// </summary>
-    public static class RegistryHelper {
-
+    public static class RegistryHelper
+    {
         /// <summary>
         /// Sets name to value (of kind) in key unless it already holds that value; sets changeWasMade when it wrote.
         /// </summary>
-        public static void UpdateKeyIfNecessary(RegistryKey key, string name, object value, RegistryValueKind kind, ref bool changeWasMade) {
+        public static void UpdateKeyIfNecessary(RegistryKey key, string name, object value, RegistryValueKind kind, ref bool changeWasMade)
+        {
             var current = key.GetValue(name);
             var currentArray = current as string[];
             var valueArray = value as string[];
             bool same;
-            if (currentArray != null && valueArray != null) {
+            if (currentArray != null && valueArray != null)
+            {
                 same = currentArray.Length == valueArray.Length;
-                for (int i = 0; same && i < valueArray.Length; i++) {
+                for (int i = 0; same && i < valueArray.Length; i++)
+                {
                     same = currentArray[i] == valueArray[i];
                 }
             }
-            else {
+            else
+            {
                 same = current != null && Convert.ToString(current) == Convert.ToString(value);
             }
             if (same)
