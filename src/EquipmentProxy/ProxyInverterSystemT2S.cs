@@ -46,7 +46,6 @@ namespace ZalmeMex.EquipmentProxy
         public override void InitTableAlarm()
         {
             BindedEqu.TableAlarm.Clear();
-            MyNodeT2S.AddToAlarmTable(BindedEqu);
 
             // Alarm 1 needs exactly one inverter in alarm and alarm 2 needs two or more, so the
             // two never fire together. The count is recomputed at the end of each available
@@ -61,6 +60,9 @@ namespace ZalmeMex.EquipmentProxy
                 new ElementAlarm.ActivationRules(() => _numberInverterInAlarm > 1),
                 "More than one Inverter are in alarm", 10);
 
+            // The node's alarms (ids up to 255) come after 1 and 2: the SNMP alarm bit vector is
+            // sized from the id of the last row.
+            MyNodeT2S.AddToAlarmTable(BindedEqu);
 
         }
 

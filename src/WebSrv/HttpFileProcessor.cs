@@ -376,7 +376,7 @@ namespace ZalmeMex.WebSrv
                         thisEquipment = _compasMonitoringGlobals.Site.GetEquipment(infoResponseGeneration.Hash["path"].ToString());
                     }
                     if (thisEquipment == null &&
-                        _compasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems[1]!=null)
+                        _compasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems.ContainsKey(1))
                     {
                         thisEquipment = _compasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems[1];
                     }

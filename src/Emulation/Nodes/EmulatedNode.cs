@@ -52,7 +52,8 @@ namespace ZalmeMex.Emulation.Nodes
         }
 
         /// <summary>
-        /// The node goes on the given bus and into the given list, under its node id.
+        /// The node goes on the given bus and into the given list, under its node id. The manual
+        /// pages' fake equipment (PellaNor.GetFakeEquipment) makes its node on no bus (driver 0).
         /// </summary>
         protected EmulatedNode(CompasGlobals compasMonitoringGlobals, CANOpen localCANOpen, Dictionary<ListOfNodesKey, EmulatedNode> listOfNodes, uint id)
         {
@@ -60,7 +61,7 @@ namespace ZalmeMex.Emulation.Nodes
             CompasMonitoringGlobals = compasMonitoringGlobals;
             _CANOpen = localCANOpen;
             nodeID = id;
-            CANDriverID = localCANOpen.CANDriverID;
+            CANDriverID = localCANOpen != null ? localCANOpen.CANDriverID : 0;
             listOfNodes.Add(new ListOfNodesKey(CANDriverID, nodeID), this);
         }
 
