@@ -147,8 +147,6 @@ namespace ZalmeMex.WebSrv
 
             _listenerWeb.Close();
 
-            AllDone.Reset();
-
             _listenerWeb = null;
         }
 

@@ -1,5 +1,8 @@
 using System.Net;
+using System.Threading;
 using Xunit;
+using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv;
 
 namespace CompasEmulator.Tests
 {
@@ -21,6 +24,23 @@ namespace CompasEmulator.Tests
                 request.Timeout = 20000;
                 var e = Assert.Throws<WebException>(() => request.GetResponse());
                 Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)e.Response).StatusCode);
+            }
+        }
+
+        [Fact]
+        public void WebServerThreadEndsWhenStopped()
+        {
+            // The program's "Web Server" thread (a foreground thread) listens in StartListening until Terminate calls
+            // StopListening; one run of the site sweep never ended on Enter.
+            for (int i = 0; i < 50; i++)
+            {
+                var listener = new RequestListener(new CompasDebug(null));
+                int port = StartedProgram.FreePort();
+                var thread = new Thread(() => listener.StartListening(port)) { IsBackground = true };
+                thread.Start();
+                Thread.Sleep(20);
+                listener.StopListening();
+                Assert.True(thread.Join(1000), "the listening thread still waits after stop " + i);
             }
         }
     }
