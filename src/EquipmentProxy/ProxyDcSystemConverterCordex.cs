@@ -1098,7 +1098,7 @@ namespace ZalmeMex.EquipmentProxy
         SomeEnum.SetValueCode SetConverterInputVoltageRestart(string value) { return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref SysModel.Converters.InputVoltageRestart, SysModel.ConvertersMin.InputVoltageRestart, SysModel.ConvertersMax.InputVoltageRestart)); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        string GetConverterStartDelayText() { return SysModel.Converters.StartDelay.ToString("F2", CompasStaticVars.TheNumberFormat); }
+        string GetConverterStartDelayText() { return SysModel.Converters.StartDelay.ToString(CompasStaticVars.TheNumberFormat); }
 
         /// <summary>
         /// The start delay is parsed as an unsigned integer even though its text is shown with two
