@@ -85,7 +85,7 @@ namespace ZalmeMex.Telnet
                 theCon.Writer.WriteLine(
                     control.Id.ToString(CompasStaticVars.TheCultureInfo).PadRight(4) + 
                     control.Name.PadRight(40) +
-                    control.Get().PadRight(35)
+                    (control.Get() ?? "").PadRight(35)
                     );
             }
         }
