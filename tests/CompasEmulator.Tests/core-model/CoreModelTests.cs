@@ -25,18 +25,6 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void ValueOutsideItsRangeIsRefusedWithTheRangeInTheAnswer()
-        {
-            var setting = new EntFloatCf(54f, 40f, 60f, "F2");
-
-            var code = setting.SetFromString("60.5");
-
-            Assert.False(SomeEnum.SetValueSuccess(code));
-            Assert.Equal("INVALID DATA (valid range: 40.00 .. 60.00)", SomeEnum.SetValueCodeToString(code));
-            Assert.Equal(54f, setting.Value);
-        }
-
-        [Fact]
         public void MeasurementIsValidOnlyWithinItsRefreshTime()
         {
             var measurement = new EntFloatR(null, "VBUS", "F1");

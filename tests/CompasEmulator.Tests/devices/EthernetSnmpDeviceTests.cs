@@ -46,7 +46,7 @@ namespace CompasEmulator.Tests
                 "<Equ Index=\"2\" Tag=\"energy_system\" Id=\"1\" ParentIndex=\"1\" />" +
                 "<Equ Index=\"3\" Tag=\"dc_system\" Id=\"1\" ParentIndex=\"2\" /></EquTable>\n" +
                 "<SnmpTable><Snmp Index=\"1\" EquIndex=\"3\" IpAddress=\"127.0.0.1\" Port=\"" + _agent.Port +
-                "\" ReadCommunity=\"public\" Type=\"CXC_DC\" SubType=\"\" /></SnmpTable>\n</Devices>\n");
+                "\" ReadCommunity=\"site-ro\" Type=\"CXC_DC\" SubType=\"\" /></SnmpTable>\n</Devices>\n");
             // Battery voltage and current in hundredths (EntryFloatSnmp.FloatToIntDivideBy100).
             _agent.Set(OidVBat, SnmpVarBind.TagInteger, "5412");
             _agent.Set(OidIBat, SnmpVarBind.TagInteger, "-250");
@@ -91,6 +91,7 @@ namespace CompasEmulator.Tests
             Assert.Equal("Rectifier Fail", alarm1().Name);
             Assert.False(dcSystem().TableAlarm.First(a => a.Id == 2).IsOn);
             Assert.True(_agent.Requests > 0);
+            Assert.Equal("site-ro", _agent.Community); // the read community of devices.xml
         }
 
         /// <summary>

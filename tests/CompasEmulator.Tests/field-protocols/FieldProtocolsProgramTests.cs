@@ -280,6 +280,24 @@ namespace CompasEmulator.Tests
                 Assert.Equal(DateTime.Now.Year, date[2]);
                 Assert.InRange(date[1], (ushort)1, (ushort)12);
             }
+            // As any master sees it on the wire: the year (register 7) big-endian after the MBAP header.
+            using (var client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, _program.ModbusPort);
+                client.ReceiveTimeout = 5000;
+                NetworkStream stream = client.GetStream();
+                // Transaction 0x0102, protocol 0, length 6, unit 100, function 4, address 6, one register.
+                var request = new byte[] { 1, 2, 0, 0, 0, 6, 100, 4, 0, 6, 0, 1 };
+                stream.Write(request, 0, request.Length);
+                var response = new byte[11];
+                for (int read = 0, n; read < response.Length; read += n)
+                {
+                    n = stream.Read(response, read, response.Length - read);
+                    Assert.True(n > 0);
+                }
+                int year = DateTime.Now.Year;
+                Assert.Equal(new byte[] { 1, 2, 0, 0, 0, 5, 100, 4, 2, (byte)(year >> 8), (byte)year }, response);
+            }
         }
 
         [Fact]

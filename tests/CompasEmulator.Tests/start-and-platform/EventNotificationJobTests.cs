@@ -61,10 +61,17 @@ namespace CompasEmulator.Tests
         {
             using (var server = new OneRequestHttpServer("/events/"))
             {
-                var alarmName = RunStarted(g => g.XmlEventPoster.PostTargetUrlPrimary = server.Url, () => server.Received(0));
+                var alarmName = RunStarted(g =>
+                {
+                    g.XmlEventPoster.PostLoginPrimary = "compas";
+                    g.XmlEventPoster.PostPasswordPrimary = "secret";
+                    g.XmlEventPoster.PostTargetUrlPrimary = server.Url;
+                }, () => server.Received(0));
                 Assert.NotNull(server.Body);
                 Assert.Contains("type=\"alarm set\"", server.Body);
                 Assert.Contains(">" + alarmName + "</event>", server.Body);
+                Assert.Equal("text/xml", server.ContentType);
+                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("compas:secret")), server.Authorization);
             }
         }
 

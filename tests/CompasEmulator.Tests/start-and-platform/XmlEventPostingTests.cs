@@ -26,26 +26,6 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void PendingEventsArePostedAsXmlWithBasicAuthenticationOnce()
-        {
-            using (var server = new OneRequestHttpServer("/events/"))
-            {
-                var poster = NewPoster();
-                poster.PostTargetUrlPrimary = server.Url;
-                poster.PostLoginPrimary = "compas";
-                poster.PostPasswordPrimary = "secret";
-                SetPendingEvents(poster, Encoding.UTF8.GetBytes("<site id=\"1\"/>"));
-
-                poster.PostIfNecessay();
-                Assert.True(server.Received(5000));
-
-                Assert.Equal("<site id=\"1\"/>", server.Body);
-                Assert.Equal("text/xml", server.ContentType);
-                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("compas:secret")), server.Authorization);
-            }
-        }
-
-        [Fact]
         public void WhenThePrimaryServerIsDownTheEventsGoToTheSecondary()
         {
             using (var server = new OneRequestHttpServer("/backup/"))

@@ -35,11 +35,11 @@ namespace CompasEmulator.Tests
         [InlineData("/treeview.html", "text/html", "/site/1/emulator/1")]
         [InlineData("/leftmenu.html", "text/html", "/site/1/energy_system/1")]
         [InlineData("/custom/upload.html", "text/html", "multipart/form-data")]
-        [InlineData("/threads.txt", "text/plain", "")]
+        [InlineData("/threads.txt", "text/plain", "Web Server: ")]
         [InlineData("/exceptions.txt", "text/plain", "")]
-        [InlineData("/debug_can.txt", "text/plain", "")]
+        [InlineData("/debug_can.txt", "text/plain", "State : ")]
         [InlineData("/files.txt", "text/plain", "")]
-        [InlineData("/devices.txt", "text/plain", "")]
+        [InlineData("/devices.txt", "text/plain", "Equ_1")]
         [InlineData("/Compas.mib", "", "DEFINITIONS")]
         [InlineData("/translation.csv", "", "#LANGUAGE;")]
         public void PageAnswers(string page, string contentType, string part)
@@ -52,7 +52,7 @@ namespace CompasEmulator.Tests
 
         [Theory]
         [InlineData("/site.xml")]
-        [InlineData("/site.xml?level=1&alarm=false&event=false")]
+        [InlineData("/site.xml?level=1&alarm=false&event=false", "<alarm")]
         [InlineData("/dc_system.xml")]
         [InlineData("/alarm.xml")]
         [InlineData("/event.xml")]
@@ -60,12 +60,16 @@ namespace CompasEmulator.Tests
         [InlineData("/data_record.xml?hour=true")]
         [InlineData("/config.xml")]
         [InlineData("/control.xml")]
-        public void EtsiXmlFileIsXml(string file)
+        public void EtsiXmlFileIsXml(string file, string leftOut = null)
         {
             var answer = _web.Get(file);
             Assert.Equal(HttpStatusCode.OK, answer.Status);
             Assert.StartsWith("text/xml", answer.ContentType);
             new XmlDocument().Load(new MemoryStream(answer.Bytes));
+            if (leftOut != null)
+            {
+                Assert.DoesNotContain(leftOut, answer.Text); // what the query options leave out
+            }
         }
 
         [Fact]
