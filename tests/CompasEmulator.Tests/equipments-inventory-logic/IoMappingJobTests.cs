@@ -1,0 +1,52 @@
+using System.Linq;
+using Xunit;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Elements;
+using ZalmeMex.Emulation;
+using ZalmeMex.Emulation.Nodes;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// The I/O mapping of the running version (issue 6): Features/IoMgr stays out (nothing of any version in the tree makes
+    /// its entries), the running one is the ADIO extensions' own: each digital input a named alarm (LinkableObject.DigitalInput),
+    /// each output relay driven by a boolean condition of the equipment (LinkableObject.OutputRelay, written to the module's
+    /// outputs by NodeExtensionAdio10Mcu.RefreshSlow). The program started on site 51 (ADIO 7, 8, 9 and 10).
+    /// </summary>
+    [Collection("Program")]
+    public class IoMappingJobTests
+    {
+        [Fact]
+        public void AnAdioInputBecomesANamedAlarmThatARelayFollows()
+        {
+            using (var site = new EmulatedSiteFixture("51"))
+            {
+                NodeExtensionAdio10Mcu node = null;
+                Assert.True(EmulatedSiteFixture.WaitFor(() => (node = site.Nodes().OfType<NodeExtensionAdio10Mcu>()
+                    .FirstOrDefault(x => x.EquipmentSimpleLink != null && x.EquipmentSimpleLink.TableConfig.Contains(121))) != null), site.Describe());
+                var equ = node.EquipmentSimpleLink;
+                var module = (EmulatedAdio10)site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 114)];
+
+                // Input 1 named: its alarm takes the name; relay 1 set to follow that alarm.
+                Assert.Equal(SomeEnum.SetValueCode.Ok, equ.TableConfig[71].Set("Door Open"));
+                Assert.Equal("Door Open", equ.TableAlarm[71].Name);
+                Assert.Equal(SomeEnum.SetValueCode.Ok, equ.TableConfig[121].Set("@(alarm71)"));
+                Assert.False(equ.TableAlarm[71].IsOn);
+
+                // The module closes input 1 (normally closed by default: the alarm is on); the monitor then writes relay 1
+                // energized into the module's outputs (0x6201 sub 1, the node's OdGpo; the emulated module takes no write
+                // but to 0x2021, so the value seen is the one the monitor wrote, the module's own stays 0).
+                module.MyNode.OdGpi.EmulValue(1);
+                Assert.True(EmulatedSiteFixture.WaitFor(() => equ.TableAlarm[71].IsOn), "alarm 71 off");
+                Assert.Equal(SomeEnum.SeverityType.Warning, equ.TableAlarm[71].SeverityType);
+                Assert.True(EmulatedSiteFixture.WaitFor(() => (node.OdGpo.Value & 1) == 1), "DO " + node.OdGpo.Value);
+                Assert.Equal(0u, node.OdGpo.Value & 2);
+                Assert.Equal(0u, module.MyNode.OdGpo.Value);
+
+                // Input 1 set normally open: the same closed input is now its normal state and the alarm clears.
+                Assert.Equal(SomeEnum.SetValueCode.Ok, equ.TableConfig[72].Set("False"));
+                Assert.True(EmulatedSiteFixture.WaitFor(() => !equ.TableAlarm[71].IsOn), "alarm 71 on");
+            }
+        }
+    }
+}
