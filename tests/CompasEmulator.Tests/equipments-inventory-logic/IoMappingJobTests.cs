@@ -4,6 +4,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Equipments;
 
 namespace CompasEmulator.Tests
 {
@@ -11,7 +12,9 @@ namespace CompasEmulator.Tests
     /// The I/O mapping of the running version (issue 6): Features/IoMgr stays out (nothing of any version in the tree makes
     /// its entries), the running one is the ADIO extensions' own: each digital input a named alarm (LinkableObject.DigitalInput),
     /// each output relay driven by a boolean condition of the equipment (LinkableObject.OutputRelay, written to the module's
-    /// outputs by NodeExtensionAdio10Mcu.RefreshSlow). The program started on site 51 (ADIO 7, 8, 9 and 10).
+    /// outputs by NodeExtensionAdio10Mcu.RefreshSlow), and on the MCU each alarm's relay number naming the relay it drives
+    /// (Equipment.GetRelayVector, written to the MCU by ProxyDcSystemCar). The program started on site 51 (ADIO 7, 8, 9 and 10)
+    /// and site 1 (MCU0948 with its rectifiers).
     /// </summary>
     [Collection("Program")]
     public class IoMappingJobTests
@@ -46,6 +49,31 @@ namespace CompasEmulator.Tests
                 // Input 1 set normally open: the same closed input is now its normal state and the alarm clears.
                 Assert.Equal(SomeEnum.SetValueCode.Ok, equ.TableConfig[72].Set("False"));
                 Assert.True(EmulatedSiteFixture.WaitFor(() => !equ.TableAlarm[71].IsOn), "alarm 71 on");
+            }
+        }
+
+        [Fact]
+        public void AnMcuAlarmDrivesTheRelayItsRelayNumberNames()
+        {
+            using (var site = new EmulatedSiteFixture("1"))
+            {
+                NodeMcu mcu = null;
+                Assert.True(EmulatedSiteFixture.WaitFor(() => (mcu = site.Nodes().OfType<NodeMcu>().FirstOrDefault(x => x.EquipmentSimpleLink is DcSystem
+                    && x.EquipmentSimpleLink.TableAlarm.Contains(6) && x.CoVectorRelays.Valid)) != null), site.Describe());
+                var dc = mcu.EquipmentSimpleLink;
+                var module = (EmulatedMcu0948)site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 101)];
+
+                // Mains Failure drives relay 4 by default; its relay number set to 1.
+                Assert.Equal(4, dc.TableAlarm[6].RelayNumber);
+                Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableAlarm[6].SetRelayNumber("1"));
+                Assert.Equal(SomeEnum.SetValueCode.BadArgument, dc.TableAlarm[6].SetRelayNumber("5"));
+
+                // The emulated MCU loses its mains (its alarm vector raises Mains Failure): the monitor writes relay 1 alone into the
+                // MCU's relay vector (0x2006, as the ADIO's outputs: the value the monitor wrote, the module's own stays 0).
+                module.ACFailure = true;
+                Assert.True(EmulatedSiteFixture.WaitFor(() => dc.TableAlarm[6].IsOn), "alarm 6 off");
+                Assert.True(EmulatedSiteFixture.WaitFor(() => mcu.CoVectorRelays.Value == 1), "relays " + mcu.CoVectorRelays.Value);
+                Assert.Equal(0u, module.MyNode.CoVectorRelays.Value);
             }
         }
     }
