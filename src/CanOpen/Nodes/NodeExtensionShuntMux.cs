@@ -369,7 +369,7 @@ namespace ZalmeMex.CanOpen.Nodes
                                                          return SomeEnum.SetValueCode.BadArgument;
                                                      },
                                                      "Shunt max",
-                                                     SomeFunctions.Range(0, 100000, ShuntSizeConfig)));
+                                                     SomeFunctions.Range(0, 100000, ShuntSizeConfig[localShuntSize])));
                 shuntSizeOD++;
              }
         }
