@@ -416,9 +416,9 @@ namespace ZalmeMex.Equipments
 				}
 			else
 				{
-				// Sized from the highest id (rows need not be sorted by id). Example: highest id 17
-				// gives 17/8+1 = 3 bytes, enough for bits 0 to 23.
-				NumberOfBytes = (Int32)System.Linq.Enumerable.Max(this.TableAlarm.ListOfKeys)/8+1;
+				// Sized from the id of the last row, which assumes rows are sorted by id. Example:
+				// last id 17 gives 17/8+1 = 3 bytes, enough for bits 0 to 23.
+				NumberOfBytes = (Int32)this.TableAlarm[this.TableAlarm.Count-1].Id/8+1;
 				}
 			byte[] BitVector=new byte[NumberOfBytes]; // need enough for all the alarm config
 
