@@ -1100,10 +1100,6 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetConverterStartDelayText() { return SysModel.Converters.StartDelay.ToString(CompasStaticVars.TheNumberFormat); }
 
-        /// <summary>
-        /// The start delay is parsed as an unsigned integer even though its text is shown with two
-        /// decimals.
-        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         SomeEnum.SetValueCode SetConverterStartDelay(string value) { return TrySet(SomeFunctions.TryParseAndWriteUInt(value, ref SysModel.Converters.StartDelay, SysModel.ConvertersMin.StartDelay, SysModel.ConvertersMax.StartDelay)); }
 
