@@ -10,6 +10,20 @@ namespace CompasEmulator.Tests
     public class ProxySweepFaultTests
     {
         [Fact]
+        public void InverterSystemOfSite31GivesItsSnmpAlarmSummary()
+        {
+            // The summary (also sent in each event trap) is sized from the last alarm row; the T2S's emulated
+            // "Specific Alarm" (255) is on.
+            using (var site = new EmulatedSite("31"))
+            {
+                InverterSystem inverters = null;
+                Assert.True(EmulatedSite.Until(() => (inverters = site.Equipment<InverterSystem>()) != null
+                    && inverters.TableAlarm.Contains(255) && inverters.TableAlarm.GetByKeyNullIfNotFound(255).IsOn));
+                Assert.NotEmpty(inverters.GetSNMPAlarmBitVector());
+            }
+        }
+
+        [Fact]
         public void ConverterStartDelayTakesBackTheValueItShows()
         {
             // configuration.xml keeps each setting as it is shown and restores it through its setter.
