@@ -149,6 +149,7 @@ namespace ZalmeMex.Elements
             Subgroup = asubgroup;
             SubGroupDef = asubgroup;
             Unit = aunit;
+            TheModbusConversion = EquipmentModbusSlave.GetDefaultConversion(aunit);
             _getString = getstringd;
             _getObject = getobjectd;
             Help = ahelp;
