@@ -38,6 +38,9 @@ namespace ZalmeMex.SnmpLib
         private readonly int _startTick = Environment.TickCount;
         private UdpClient _udpAgent;
         private volatile bool _keepRunning;
+        private readonly object _sortedOidsLock = new object();
+        private List<string> _sortedOids;
+        private int _sortedOidsTick;
 
         /// <summary>
         /// UDP port the agent listens on.
@@ -294,6 +297,12 @@ namespace ZalmeMex.SnmpLib
             }
 
             byte[] encoded = response.Encode();
+            // A get-bulk answer is cut to the bindings that fit (RFC 3416 4.2.3); the others get tooBig.
+            while (request.PduType == SnmpPacket.GetBulkRequest && encoded.Length > 1472 && response.VarBinds.Count > 1)
+            {
+                response.VarBinds.RemoveAt(response.VarBinds.Count - 1);
+                encoded = response.Encode();
+            }
             if (encoded.Length > 1472 && response.VarBinds.Count > 1)
             {
                 // A response that does not fit one datagram: tooBig, with the request's bindings.
@@ -364,17 +373,8 @@ namespace ZalmeMex.SnmpLib
             }
             else
             {
+                // Also for an oid the tree doesn't hold (the prefix of a subtree, as a walk of one table starts).
                 next = NextOid(site, oid);
-                if (next == null)
-                {
-                    // An oid the tree doesn't hold (the prefix of a subtree, as a walk of one table
-                    // starts): the first one after it, walking the tree from its start.
-                    next = RootOid + "1.0";
-                    for (int step = 0; step < MaxWalkSteps && next != null && CompareOids(next, oid) <= 0; step++)
-                    {
-                        next = NextOid(site, next);
-                    }
-                }
             }
             for (int step = 0; step < MaxWalkSteps && next != null; step++)
             {
@@ -390,39 +390,58 @@ namespace ZalmeMex.SnmpLib
         }
 
         /// <summary>
-        /// The OID the equipment tree puts after oid, or null when none follows.
+        /// The first OID of the equipment tree after oid, or null when none follows.
         /// </summary>
-        private static string NextOid(Equipment site, string oid)
+        private string NextOid(Equipment site, string oid)
         {
-            string next = oid;
-            // The tree follows each table's ids in the order they were made: an id made after a
-            // higher one comes back lower; such steps are passed over (the walk only moves forward).
-            for (int step = 0; step < MaxWalkSteps; step++)
+            List<string> oids = SortedOids(site);
+            int index = oids.BinarySearch(oid, Comparer<string>.Create(CompareOids));
+            index = index < 0 ? ~index : index + 1;
+            return index < oids.Count ? oids[index] : null;
+        }
+
+        /// <summary>
+        /// Every OID of the equipment tree in OID order, made again after a second. The tree gives each
+        /// table's ids in the order they were made (an id made after a higher one comes after it), so
+        /// its chain from the first OID is sorted here.
+        /// </summary>
+        private List<string> SortedOids(Equipment site)
+        {
+            lock (_sortedOidsLock)
             {
-                string nextRel;
-                try
+                if (_sortedOids == null || Environment.TickCount - _sortedOidsTick > 1000)
                 {
-                    nextRel = site.SNMPGetNextOid(next.Substring(RootOid.Length));
+                    var oids = new List<string>();
+                    var seen = new HashSet<string>();
+                    string next = RootOid + "1.0";
+                    for (int step = 0; step < MaxWalkSteps && seen.Add(next); step++)
+                    {
+                        oids.Add(next);
+                        string nextRel;
+                        try
+                        {
+                            nextRel = site.SNMPGetNextOid(next.Substring(RootOid.Length));
+                        }
+                        catch (FormatException)
+                        {
+                            break;
+                        }
+                        catch (OverflowException)
+                        {
+                            break;
+                        }
+                        if (string.IsNullOrEmpty(nextRel))
+                        {
+                            break;
+                        }
+                        next = RootOid + nextRel;
+                    }
+                    oids.Sort(CompareOids);
+                    _sortedOids = oids;
+                    _sortedOidsTick = Environment.TickCount;
                 }
-                catch (FormatException)
-                {
-                    return null;
-                }
-                catch (OverflowException)
-                {
-                    return null;
-                }
-                if (string.IsNullOrEmpty(nextRel) || RootOid + nextRel == next)
-                {
-                    return null;
-                }
-                next = RootOid + nextRel;
-                if (CompareOids(next, oid) > 0)
-                {
-                    return next;
-                }
+                return _sortedOids;
             }
-            return null;
         }
 
         private static int CompareOids(string a, string b)
