@@ -279,11 +279,11 @@ namespace ZalmeMex.Elements
 
 			Equip = equ;
 
+			// In the table before the saved value is restored: a setter may read its own element there (PLC names and expressions).
+			equ.TableConfig.AddOrReplace(this);
+
 			//this is used to recover settings from previous execs
 			LoadFromEquConfig(equ);
-
-			//after load, because we want to set up the configuration
-			equ.TableConfig.AddOrReplace(this);
 		}
 
 		public void UnLinkFromEquipment(Equipment equ)

@@ -394,10 +394,12 @@ namespace ZalmeMex.EquipmentProxy
 		}
 
 		/// <summary>
-		/// The cyclic refresh of the equipment tree: the system's values from its rectifiers.
+		/// The cyclic refresh of the equipment tree: the system is present (as the CAR proxy's without an MCU; one
+		/// loaded from devices.xml starts absent) and takes its values from its rectifiers.
 		/// </summary>
 		public override void RefreshSlow()
 		{
+			MyDcSystem.Present = true;
 			UpdateAndCalculateDcSystemVariables();
 		}
 

@@ -54,11 +54,14 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
-        /// Takes one sample of the memory used by the monitoring (in units of 1000 bytes) and drops
-        /// the samples older than one minute.
+        /// Marks the site and its energy system present (the controller itself: no device links them again after
+        /// DeviceInventory.LoadInventory has loaded them absent), takes one sample of the memory used by the
+        /// monitoring (in units of 1000 bytes) and drops the samples older than one minute.
         /// </summary>
         public override void RefreshSlow()
         {
+            MySite.Present = true;
+            MySite.EnergySystem1.Present = true;
             int now = Environment.TickCount;
             lock (_memorySamples)
             {

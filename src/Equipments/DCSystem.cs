@@ -141,8 +141,9 @@ namespace ZalmeMex.Equipments
                 // The CAR proxy is created even when this MCU is then refused.
                 CheckProxyCar();
 
-                // An MCU that is neither in codec mode nor assigned as a slave becomes the master.
-                if ((newmcu.CodcMode.Value != (uint)NodeMcu.CodcModeSystem.SYSTEM_WITH_CODEC && !newmcu.IsAssignedAsSlave)) // will be true if NOT codc and if not new slave device
+                // An MCU whose mode is read, neither in codec mode nor assigned as a slave, becomes the master (one
+                // loaded from devices.xml is handed here before its mode is read).
+                if (newmcu.CanBeAssignedAsMaster()) // will be true if NOT codc and if not new slave device
                 {
                     _proxyDCSystemCar.InitWithNodeMcu(newmcu);
                     

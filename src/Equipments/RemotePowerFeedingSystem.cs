@@ -45,7 +45,7 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public static RemotePowerFeedingSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal,Equipment parent, uint anID, uint equUid)
         {
-            var rfs = FindEquipmentInDeviceInventory(compasGlobal,parent, EquStdInfo.InfoRemoteSite, anID, equUid) as RemotePowerFeedingSystem;
+            var rfs = FindEquipmentInDeviceInventory(compasGlobal,parent, EquStdInfo.InfoRemotePowerFeedingSystem, anID, equUid) as RemotePowerFeedingSystem;
             if (rfs == null)
             {
                 // pas is null when parent is not an EnergySystem, and the constructor receives

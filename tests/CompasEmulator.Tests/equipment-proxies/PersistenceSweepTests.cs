@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Monitoring;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// Faults of devices.xml's reload found by the persistence sweep (sites 1 and 21 saved, stopped and started again):
+    /// equipments loaded absent that no proxy marked present again,
+    /// through the start chain's steps on a flash folder of the test's own.
+    /// </summary>
+    [Collection("CompasStaticVars")]
+    public class ProxyPersistenceSweepTests : IDisposable
+    {
+        private readonly string _folder;
+        private readonly string _savedFlash;
+        private readonly CompasMode _savedMode;
+
+        public ProxyPersistenceSweepTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "sweep-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+            _savedFlash = CompasStaticVars.FlashPath;
+            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
+            _savedMode = CompasStaticVars.CompasMode;
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
+        }
+
+        public void Dispose()
+        {
+            CompasStaticVars.FlashPath = _savedFlash;
+            CompasStaticVars.CompasMode = _savedMode;
+            try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>CompasMonitoring.StartApplication's steps for the files and the inventory.</summary>
+        private static CompasGlobals Start()
+        {
+            var globals = new CompasGlobals(new List<ICanDriverPhy>());
+            EquipmentConfig.LoadAllFilesAtStartup(globals);
+            globals.Devices.LoadInventory();
+            globals.Devices.ManageUnlinkNodes(false);
+            return globals;
+        }
+
+        // Site 1: the site and its energy system (no device links them) stayed absent after a restart.
+        [Fact]
+        public void TheSiteAndItsEnergySystemArePresentAgainAfterARestart()
+        {
+            var first = Start();
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var site = Start().Site;
+            site.RefreshSlow(); // CxcHpThreads' slow pass
+            Assert.True(site.Present);
+            Assert.True(site.EnergySystem1.Present);
+        }
+
+        // Site 21: a Cordex DC system stayed absent after a restart though its rectifiers were linked again.
+        [Fact]
+        public void ACordexDcSystemIsPresentAgainAfterARestart()
+        {
+            var first = Start();
+            DcSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0).CheckProxyCordex();
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var dc = Start().Site.EnergySystem1.DicoDCSystems[1];
+            Assert.False(dc.Present);
+            dc.CheckProxyCordex(); // as a Cordex rectifier linked again does (Rectifier.NotifyNewIDevice)
+            dc.RefreshSlow();
+            Assert.True(dc.Present);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Monitoring;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// Faults of devices.xml's reload found by the persistence sweep (sites 11 and 41 saved, stopped and started again),
+    /// through the start chain's steps on a flash folder of the test's own.
+    /// </summary>
+    [Collection("CompasStaticVars")]
+    public class InventoryPersistenceSweepTests : IDisposable
+    {
+        private readonly string _folder;
+        private readonly string _savedFlash;
+        private readonly CompasMode _savedMode;
+
+        public InventoryPersistenceSweepTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "sweep-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+            _savedFlash = CompasStaticVars.FlashPath;
+            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
+            _savedMode = CompasStaticVars.CompasMode;
+            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
+        }
+
+        public void Dispose()
+        {
+            CompasStaticVars.FlashPath = _savedFlash;
+            CompasStaticVars.CompasMode = _savedMode;
+            try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>CompasMonitoring.StartApplication's steps for the files and the inventory.</summary>
+        private static CompasGlobals Start()
+        {
+            var globals = new CompasGlobals(new List<ICanDriverPhy>());
+            EquipmentConfig.LoadAllFilesAtStartup(globals);
+            globals.Devices.LoadInventory();
+            globals.Devices.ManageUnlinkNodes(false);
+            return globals;
+        }
+
+        // Site 41: the remote power feeding system saved in devices.xml is the one the central nodes find again
+        // (it was looked up as a remote site, so a second one was made).
+        [Fact]
+        public void TheRemotePowerFeedingSystemSavedInDevicesXmlIsFoundAgainAfterARestart()
+        {
+            var first = Start();
+            uint index = RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0).Info.Index;
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var second = Start();
+            var es = second.Site.EnergySystem1;
+            var found = RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(second, es, 1, 0); // as ManageNodeCentral
+            Assert.Equal(index, found.Info.Index);
+            Assert.Single(es.ListOfSubEquipment.OfType<RemotePowerFeedingSystem>());
+        }
+
+        // Site 11: MCUs saved with their DC system are handed back to it before their mode is read; a slave MCU was
+        // taken as the master (each in turn), so the DC system ran on the last one and its slaves were lost.
+        [Fact]
+        public void AnMcuReloadedFromDevicesXmlIsNotMadeMasterBeforeItsModeIsRead()
+        {
+            File.WriteAllText(CompasStaticVars.FlashPath + @"\User\devices.xml",
+                "<Devices><CanTable>" +
+                "<Can Index=\"1\" EquIndex=\"4\" Adressing=\"STATIC\" DriverId=\"0\" NodeId=\"101\" SoftwareCode=\"SOFT 000070 03\" SerialNbr=\"\" />" +
+                "<Can Index=\"2\" EquIndex=\"4\" Adressing=\"STATIC\" DriverId=\"0\" NodeId=\"102\" SoftwareCode=\"SOFT 000070 03\" SerialNbr=\"\" />" +
+                "</CanTable><EquTable>" +
+                "<Equ Index=\"1\" Tag=\"site\" Id=\"1\" ParentIndex=\"0\" />" +
+                "<Equ Index=\"3\" Tag=\"energy_system\" Id=\"1\" ParentIndex=\"1\" />" +
+                "<Equ Index=\"4\" Tag=\"dc_system\" Id=\"1\" ParentIndex=\"3\" />" +
+                "</EquTable></Devices>");
+
+            var globals = Start();
+            var dc = globals.Site.EnergySystem1.DicoDCSystems[1];
+            Assert.Equal(2, globals.Devices.DicoNodeMCU.Count);
+            Assert.True(dc.ProxyDCSystemCar == null || dc.ProxyDCSystemCar.MyNodeMcuMaster == null);
+        }
+    }
+}
