@@ -279,7 +279,8 @@ namespace ZalmeMex.EquipmentProxy
 
 
         /// <summary>
-        /// Does nothing until InitWithCXC has run; after each slow refresh the site is marked
+        /// Does nothing until InitWithCXC has run; after each slow refresh the site, and its energy system if it
+        /// has one (no device links it again after DeviceInventory.LoadInventory has loaded it absent), are marked
         /// present.
         /// </summary>
         public override void RefreshSlow()
@@ -290,6 +291,8 @@ namespace ZalmeMex.EquipmentProxy
             _snmpCxcForSite.RefreshSlow();
 
             MySite.Present = true;
+            if (MySite.EnergySystem1 != null)
+                MySite.EnergySystem1.Present = true;
         }
 
 

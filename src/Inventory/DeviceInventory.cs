@@ -797,12 +797,12 @@ namespace ZalmeMex.Inventory
 		}
 		public void ManageNodeExtension8R8D(NodeExtension8R8D node)
 		{
-			SensorsAndActuators sna = SensorsAndActuators.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, node.MyNodeId, 1);
+			SensorsAndActuators sna = SensorsAndActuators.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, node.MyNodeId, 0);
 			sna.NotifyNewIDevice(node);
 		}
 		public void ManageNodeExtensionShuntMux(NodeExtensionShuntMux node)
 		{
-			SensorsAndActuators sna = SensorsAndActuators.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, node.MyNodeId, 2);
+			SensorsAndActuators sna = SensorsAndActuators.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, node.MyNodeId, 0);
 			sna.NotifyNewIDevice(node);
 		}
 		/// <summary>

@@ -76,5 +76,36 @@ namespace CompasEmulator.Tests
             dc.RefreshSlow();
             Assert.True(dc.Present);
         }
+
+        // Site 61: the energy system of a site monitored through a CXC stayed absent after a restart.
+        [Fact]
+        public void TheEnergySystemOfAMonitoredCxcSiteIsPresentAgainAfterARestart()
+        {
+            using (var agent = new SnmpTestAgent())
+            {
+                // As site 61 saves it: the monitored site 1 (index 4) under the site, its energy system, the CXC.
+                File.WriteAllText(CompasStaticVars.FlashPath + @"\User\devices.xml",
+                    "<Devices><SnmpTable><Snmp Index=\"1\" EquIndex=\"4\" IpAddress=\"127.0.0.1\" Port=\"" + agent.Port +
+                    "\" ReadCommunity=\"public\" Type=\"CXC_SITE\" SubType=\"\" /></SnmpTable><EquTable>" +
+                    "<Equ Index=\"1\" Tag=\"site\" Id=\"1\" ParentIndex=\"0\" />" +
+                    "<Equ Index=\"3\" Tag=\"energy_system\" Id=\"1\" ParentIndex=\"1\" />" +
+                    "<Equ Index=\"4\" Tag=\"site\" Id=\"1\" ParentIndex=\"1\" />" +
+                    "<Equ Index=\"5\" Tag=\"energy_system\" Id=\"1\" ParentIndex=\"4\" /></EquTable></Devices>");
+                var globals = Start();
+                try
+                {
+                    var monitored = globals.Site.DicoMonitoredSites[1];
+                    Assert.False(monitored.EnergySystem1.Present);
+                    monitored.RefreshSlow();
+                    Assert.True(monitored.Present);
+                    Assert.True(monitored.EnergySystem1.Present);
+                }
+                finally
+                {
+                    if (globals.SnmpTrapManager.trapmgr1 != null)
+                        globals.SnmpTrapManager.trapmgr1.Active = false; // the trap receiver the SNMP devices start
+                }
+            }
+        }
     }
 }

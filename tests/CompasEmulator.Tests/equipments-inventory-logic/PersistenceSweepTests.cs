@@ -85,5 +85,21 @@ namespace CompasEmulator.Tests
             Assert.Equal(2, globals.Devices.DicoNodeMCU.Count);
             Assert.True(dc.ProxyDCSystemCar == null || dc.ProxyDCSystemCar.MyNodeMcuMaster == null);
         }
+
+        // Site 52: an 8R8D or shunt-mux extension's sensors and actuators took inventory index 1 or 2 (the site's and
+        // the emulator's), which then dropped out of devices.xml; at the next start the extension's equipment named
+        // itself as its parent and the load stopped there.
+        [Fact]
+        public void AShuntMuxExtensionsSensorsAndActuatorsTakeAnInventoryIndexOfTheirOwn()
+        {
+            File.WriteAllText(CompasStaticVars.FlashPath + @"\User\devices.xml",
+                "<Devices><CanTable><Can Index=\"1\" EquIndex=\"\" Adressing=\"LSS\" DriverId=\"0\" NodeId=\"51\" VendorId=\"283\" " +
+                "ProductCode=\"12346\" RevNbr=\"6\" SerialNbr=\"2\" /></CanTable></Devices>");
+
+            var globals = Start();
+            var sa = globals.Site.DicoOfSensorsAndActuators[51];
+            Assert.NotEqual(globals.Site.Info.Index, sa.Info.Index);
+            Assert.NotEqual(globals.Site.EquNodeEmulator.Info.Index, sa.Info.Index);
+        }
     }
 }
