@@ -234,6 +234,9 @@ namespace ZalmeMex.EquipmentProxy
 
         public override void RefreshSlow()
         {
+            // Present while refreshed, as the CAR DC system's proxy without an MCU (one loaded from devices.xml
+            // starts absent and no device links it again).
+            _remotePowerFeeding.Present = true;
             // The totals are built in local lists and assigned at the end, so the public fields
             // change together.
             List<uint> monitoredSitesId = new List<uint>();

@@ -30,9 +30,10 @@ namespace ZalmeMex.Emulation.System
     private bool initok = false;
     public override void RefreshEmulation()
     {
-      // Relations can be set only once the feeding system exists and has up converter systems.
-      // Until then this retries on every refresh, and afterwards it never runs again.
-      if (!initok && (_compasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem != null) && (_compasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem.DicoUpConverterSystem.Count > 0))
+      // Relations can be set only once the feeding system exists and has the five up converter systems set below
+      // (after a restart they come back one by one). Until then this retries on every refresh, and afterwards it
+      // never runs again.
+      if (!initok && (_compasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem != null) && (_compasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem.DicoUpConverterSystem.Count >= 5))
       {
         // Centrals 1 to 5 each get a block of four sites starting 5 apart: 5..8, 10..13, 15..18,
         // 20..23, 25..28.

@@ -107,5 +107,20 @@ namespace CompasEmulator.Tests
                 }
             }
         }
+
+        // Site 41: the remote power feeding system stayed absent after a restart though its centrals were linked again.
+        [Fact]
+        public void TheRemotePowerFeedingSystemIsPresentAgainAfterARestart()
+        {
+            var first = Start();
+            RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0);
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var globals = Start();
+            var rpfs = RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(globals, globals.Site.EnergySystem1, 1, 0);
+            Assert.False(rpfs.Present);
+            rpfs.RefreshSlow();
+            Assert.True(rpfs.Present);
+        }
     }
 }
