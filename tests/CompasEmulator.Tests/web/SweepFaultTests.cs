@@ -1,0 +1,47 @@
+using System.Net;
+using System.Threading;
+using Xunit;
+using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// Faults found by running each site of the catalogue and crawling its web pages.
+    /// </summary>
+    [Collection("Program")]
+    public class WebSweepFaultTests
+    {
+        [Fact]
+        public void DataRecordCsvAnswersOnASiteWithoutDcSystem()
+        {
+            using (var site = new EmulatedSite("0"))
+            {
+                var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + site.Globals.Webserver.Port + "/data_record.csv");
+                request.Headers["Authorization"] = "Basic " + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(
+                    WebServerFixture.User + ":" + WebServerFixture.Password));
+                request.KeepAlive = false;
+                request.Timeout = 20000;
+                var e = Assert.Throws<WebException>(() => request.GetResponse());
+                Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)e.Response).StatusCode);
+            }
+        }
+
+        [Fact]
+        public void WebServerThreadEndsWhenStopped()
+        {
+            // The program's "Web Server" thread (a foreground thread) listens in StartListening until Terminate calls
+            // StopListening; one run of the site sweep never ended on Enter.
+            for (int i = 0; i < 50; i++)
+            {
+                var listener = new RequestListener(new CompasDebug(null));
+                int port = StartedProgram.FreePort();
+                var thread = new Thread(() => listener.StartListening(port)) { IsBackground = true };
+                thread.Start();
+                Thread.Sleep(20);
+                listener.StopListening();
+                Assert.True(thread.Join(1000), "the listening thread still waits after stop " + i);
+            }
+        }
+    }
+}
