@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
@@ -7,8 +9,17 @@ using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
 {
-    public class LocalLoginTests
+    // The user list is static: these tests give it back as they found it, for the program started by later tests.
+    public class LocalLoginTests : IDisposable
     {
+        private readonly List<UserInfo> _savedUsers = new List<UserInfo>(Authenticator.CompasUsers);
+
+        public void Dispose()
+        {
+            Authenticator.CompasUsers.Clear();
+            Authenticator.CompasUsers.AddRange(_savedUsers);
+        }
+
         static void InitUsers(string defaultPassword)
         {
             // A CompasGlobals without its constructor: Init only reads DefaultAdminPassword.
