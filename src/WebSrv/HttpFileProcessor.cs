@@ -686,7 +686,7 @@ namespace ZalmeMex.WebSrv
                         parametervalue = parametervalue.Remove(parametervalue.IndexOf("\r\n"), parametervalue.Length - parametervalue.IndexOf("\r\n"));
                     }
                     string[] paths = parameterpath.Split('=');
-                    string[] values = parametervalue.Split('=');
+                    string[] values = parametervalue.Split(new[] { '=' }, 2);
 
                     if (paths.Length == 2 && values.Length == 2 &&
                         paths[0] == "path" && values[0] == "value")
