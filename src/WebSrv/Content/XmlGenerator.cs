@@ -776,11 +776,11 @@ namespace ZalmeMex.WebSrv.Content
             ws.AddVirtualFileXmlDoc("chart_data.xml", delegate(InfoForResponseGeneration info)
             {
                 // A request with no path shows a fixed default data record at second resolution.
-                // Both keys are added so that the period cannot be missing.
+                // The period is set to second, in place of any period the request gave.
                 if (info.Hash["path"] == null)
                 {
                     info.Hash.Add("path", "/site/1/data_record_table/32");
-                    info.Hash.Add("period", "second");
+                    info.Hash["period"] = "second";
                 }
                 return _compasMonitoringGlobals.XMLGenerator.BuildXMLforChart(info.Hash["path"].ToString(), info.Hash, info.Lang);
             });
