@@ -15,29 +15,8 @@ namespace CompasEmulator.Tests
     /// program's own classes on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]
-    public class EmulationPersistenceSweepTests : IDisposable
+    public class EmulationPersistenceSweepTests : FlashFolderTest
     {
-        private readonly string _folder;
-        private readonly string _savedFlash;
-        private readonly CompasMode _savedMode;
-
-        public EmulationPersistenceSweepTests()
-        {
-            _folder = Path.Combine(Path.GetTempPath(), "sweep-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            _savedFlash = CompasStaticVars.FlashPath;
-            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
-            _savedMode = CompasStaticVars.CompasMode;
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-        }
-
-        public void Dispose()
-        {
-            CompasStaticVars.FlashPath = _savedFlash;
-            CompasStaticVars.CompasMode = _savedMode;
-            try { Directory.Delete(_folder, true); } catch (IOException) { }
-        }
-
         // Site 41 after a restart: the up converter systems come back one by one; the emulation set the relations of
         // up converters 1 to 5 as soon as there was one, threw on each slow pass, and the pass (inventory, refresh
         // of the tree) never ran again.

@@ -15,29 +15,8 @@ namespace CompasEmulator.Tests
     /// through the start chain's steps on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]
-    public class ConfigurationPersistenceSweepTests : IDisposable
+    public class ConfigurationPersistenceSweepTests : FlashFolderTest
     {
-        private readonly string _folder;
-        private readonly string _savedFlash;
-        private readonly CompasMode _savedMode;
-
-        public ConfigurationPersistenceSweepTests()
-        {
-            _folder = Path.Combine(Path.GetTempPath(), "sweep-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            _savedFlash = CompasStaticVars.FlashPath;
-            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
-            _savedMode = CompasStaticVars.CompasMode;
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-        }
-
-        public void Dispose()
-        {
-            CompasStaticVars.FlashPath = _savedFlash;
-            CompasStaticVars.CompasMode = _savedMode;
-            try { Directory.Delete(_folder, true); } catch (IOException) { }
-        }
-
         /// <summary>CompasMonitoring.StartApplication's steps for the files, the licence and the inventory.</summary>
         private static CompasGlobals Start()
         {

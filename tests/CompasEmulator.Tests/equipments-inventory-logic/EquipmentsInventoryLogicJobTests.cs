@@ -17,45 +17,13 @@ namespace CompasEmulator.Tests
     /// DeviceInventory.LoadInventory), on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]
-    public class EquipmentsInventoryLogicJobTests : IDisposable
+    public class EquipmentsInventoryLogicJobTests : FlashFolderTest
     {
-        private readonly string _folder;
-        private readonly string _savedFlash;
-        private readonly CompasMode _savedMode;
-
-        public EquipmentsInventoryLogicJobTests()
-        {
-            _folder = Path.Combine(Path.GetTempPath(), "eil-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            _savedFlash = CompasStaticVars.FlashPath;
-            // The program writes FlashPath + "\User\..." : under Linux, files of the test folder.
-            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
-            // As the emulator runs (the default tree then holds the node emulator too).
-            _savedMode = CompasStaticVars.CompasMode;
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-        }
-
-        public void Dispose()
-        {
-            CompasStaticVars.FlashPath = _savedFlash;
-            CompasStaticVars.CompasMode = _savedMode;
-            try { Directory.Delete(_folder, true); } catch (IOException) { }
-        }
-
-        /// <summary>The start chain's steps for the files and the tree (CompasMonitoring.StartApplication).</summary>
-        private static CompasGlobals Start()
-        {
-            var globals = new CompasGlobals(new List<ICanDriverPhy>());
-            EquipmentConfig.LoadAllFilesAtStartup(globals);
-            globals.Devices.LoadInventory();
-            return globals;
-        }
-
         // Job: the inventory loads and saves devices.xml; the default tree is made when there is none.
         [Fact]
         public void DefaultTreeIsMadeThenSavedInDevicesXmlAndReloadedWithItsDcSystem()
         {
-            var first = Start();
+            var first = StartFilesAndInventory();
             Assert.NotNull(first.Site);
             Assert.NotNull(first.Site.EnergySystem1);
             Assert.Same(first.Site, first.Site.EnergySystem1.ParentEquipment);
@@ -63,7 +31,7 @@ namespace CompasEmulator.Tests
             uint dcIndex = dc.Info.Index;
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
 
-            var second = Start();
+            var second = StartFilesAndInventory();
             Assert.True(second.Site.EnergySystem1.DicoDCSystems.ContainsKey(1));
             Assert.Equal(dcIndex, second.Site.EnergySystem1.DicoDCSystems[1].Info.Index);
             Assert.False(second.Site.EnergySystem1.DicoDCSystems[1].Present); // absent until its device is seen again
@@ -72,9 +40,9 @@ namespace CompasEmulator.Tests
 
         // Job: configuration.xml and the events are saved and load at start.
         [Fact]
-        public void ConfigurationAndEventsAreSavedAndLoadAtStart()
+        public void ConfigurationAndEventsAreSavedAndLoadAtStartFilesAndInventory()
         {
-            var first = Start();
+            var first = StartFilesAndInventory();
             Assert.Equal(SomeEnum.SetValueCode.Ok, first.Site.TableConfig[601].Set("250"));
             // An event of each type: each is saved with its type as text and must read back as that type.
             var types = (SomeEnum.EventType[])Enum.GetValues(typeof(SomeEnum.EventType));
@@ -84,7 +52,7 @@ namespace CompasEmulator.Tests
             first.XMLGenerator.ForceEventsSaveAsync();
             first.XMLGenerator.SaveFilesIfNecessary();
 
-            var second = Start();
+            var second = StartFilesAndInventory();
             Assert.Equal("250", second.Site.TableConfig[601].Get());
             foreach (var type in types)
                 Assert.Single(second.Site.TableEvent, e => e.Name == "Door opened " + type && e.EventType == type && e.TheEventSeverityType == SomeEnum.SeverityType.Major);
@@ -94,7 +62,7 @@ namespace CompasEmulator.Tests
         [Fact]
         public void PlcDataExpressionComputesFromAnotherDataAndFollowsIt()
         {
-            var site = Start().Site;
+            var site = StartFilesAndInventory().Site;
             site.AddStandardEquipmentPlcDataWithConfig(1);
             site.AddStandardEquipmentPlcDataWithConfig(2);
             Assert.Equal(SomeEnum.SetValueCode.Ok, site.TableConfig[1302].Set("21"));
@@ -116,7 +84,7 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ThresholdAlarmSetsAndClearsWithAnEventEach()
         {
-            var site = Start().Site;
+            var site = StartFilesAndInventory().Site;
             site.AddStandardEquipmentPlcDataWithConfig(1);
             site.AddStandardEquipmentPlcAlarmWithConfig(1);
             site.TableConfig[1302].Set("48");
@@ -148,7 +116,7 @@ namespace CompasEmulator.Tests
         [Fact]
         public void RecordMinutesExportAsCsvAndReloadFromDataRecordsXml()
         {
-            var first = Start();
+            var first = StartFilesAndInventory();
             float value = 0;
             var busVoltage = BusVoltage(first.Site, () => value);
             // Two minutes (CxcHpThreads.CheckProcessDataRecords shifts each second, then each minute).
@@ -168,7 +136,7 @@ namespace CompasEmulator.Tests
             Assert.EndsWith(";54.00", first.Site.GetCSVFile("minute", "max").ToString().TrimEnd());
             Assert.True(first.XMLGenerator.SaveRecords("", false));
 
-            var second2 = Start();
+            var second2 = StartFilesAndInventory();
             var reloaded = BusVoltage(second2.Site, () => 0f);
             Assert.Equal(new[] { 52f, 52f }, reloaded.TheElementDataRecord.GetArrayLastMinutes());
             Assert.Equal(new[] { 50f, 50f }, reloaded.TheElementDataRecord.GetArrayLastMinutesMin());
@@ -179,7 +147,7 @@ namespace CompasEmulator.Tests
         [Fact]
         public void AnRs485MeterSavedInDevicesXmlComesBackAfterARestart()
         {
-            var first = Start();
+            var first = StartFilesAndInventory();
             Assert.True(first.Devices.UpdateRs485Configuration("PM9C(3)"));
             var es = first.Site.EnergySystem1;
             Assert.Equal("PM9C(3)", es.TableConfig[150].Get()); // the energy system's RS485 configuration setting
@@ -187,7 +155,7 @@ namespace CompasEmulator.Tests
             uint index = first.Devices.GetRs485ModbusDevice(3).Info.Index;
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
 
-            var second = Start();
+            var second = StartFilesAndInventory();
             var meter = second.Devices.GetRs485ModbusDevice(3);
             Assert.IsType<ZalmeMex.ModbusDevice.ModbusDevicePm9C>(meter);
             Assert.Equal(index, meter.Info.Index);

@@ -16,35 +16,12 @@ namespace CompasEmulator.Tests
     /// through the start chain's steps on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]
-    public class InventoryPersistenceSweepTests : IDisposable
+    public class InventoryPersistenceSweepTests : FlashFolderTest
     {
-        private readonly string _folder;
-        private readonly string _savedFlash;
-        private readonly CompasMode _savedMode;
-
-        public InventoryPersistenceSweepTests()
-        {
-            _folder = Path.Combine(Path.GetTempPath(), "sweep-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            _savedFlash = CompasStaticVars.FlashPath;
-            CompasStaticVars.FlashPath = Path.Combine(_folder, "flash");
-            _savedMode = CompasStaticVars.CompasMode;
-            CompasStaticVars.CompasMode = CompasMode.PcEmulator;
-        }
-
-        public void Dispose()
-        {
-            CompasStaticVars.FlashPath = _savedFlash;
-            CompasStaticVars.CompasMode = _savedMode;
-            try { Directory.Delete(_folder, true); } catch (IOException) { }
-        }
-
         /// <summary>CompasMonitoring.StartApplication's steps for the files and the inventory.</summary>
         private static CompasGlobals Start()
         {
-            var globals = new CompasGlobals(new List<ICanDriverPhy>());
-            EquipmentConfig.LoadAllFilesAtStartup(globals);
-            globals.Devices.LoadInventory();
+            var globals = StartFilesAndInventory();
             globals.Devices.ManageUnlinkNodes(false);
             return globals;
         }
