@@ -1,4 +1,3 @@
-using System.IO;
 using System.Net;
 using System.Text;
 using Xunit;
@@ -18,20 +17,20 @@ namespace CompasEmulator.Tests
             // SetValueAndRefresh.cgi; a boolean condition such as "2 >= 1" was dropped (empty page, value kept).
             using (var site = new EmulatedSite("1"))
             {
-                string url = "http://127.0.0.1:" + site.Globals.Webserver.Port + "/";
+                int port = site.Globals.Webserver.Port;
                 string path = "/site/1/energy_system/1/dc_system/1/config_table/config/111";
-                Assert.True(EmulatedSite.Until(() => Read(url + "get.txt?path=" + path + "/value") == "False"), "no DC system");
-                string page = Send(url + "SetValueAndRefresh.cgi", "path=" + path + "\r\nvalue=2 >= 1\r\n", url + "index2.html");
+                Assert.True(EmulatedSite.Until(() => Read(port, "/get.txt?path=" + path + "/value") == "False"), "no DC system");
+                string page = Post(port, "/SetValueAndRefresh.cgi", "path=" + path + "\r\nvalue=2 >= 1\r\n", "http://127.0.0.1:" + port + "/index2.html");
                 Assert.Contains("REFRESH", page);
-                Assert.Equal("2 >= 1", Read(url + "get.txt?path=" + path + "/value"));
+                Assert.Equal("2 >= 1", Read(port, "/get.txt?path=" + path + "/value"));
             }
         }
 
-        private static string Read(string url)
+        private static string Read(int port, string pathAndQuery)
         {
             try
             {
-                return Send(url, null, null).Trim();
+                return WebServerFixture.Send(WebServerFixture.Request(port, pathAndQuery)).Text.Trim();
             }
             catch (WebException)
             {
@@ -39,30 +38,13 @@ namespace CompasEmulator.Tests
             }
         }
 
-        private static string Send(string url, string body, string referer)
+        /// <summary>The page's form posted as the browser posts it: text/plain, with the page as Referer.</summary>
+        private static string Post(int port, string pathAndQuery, string body, string referer)
         {
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            request.Headers["Authorization"] = "Basic " + System.Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                WebServerFixture.User + ":" + WebServerFixture.Password));
-            request.KeepAlive = false;
-            request.Timeout = 20000;
-            if (body != null)
-            {
-                request.Method = "POST";
-                request.ContentType = "text/plain";
-                request.Referer = referer;
-                byte[] bytes = Encoding.UTF8.GetBytes(body);
-                request.ContentLength = bytes.Length;
-                using (Stream s = request.GetRequestStream())
-                {
-                    s.Write(bytes, 0, bytes.Length);
-                }
-            }
-            using (var response = (HttpWebResponse)request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                return reader.ReadToEnd();
-            }
+            var request = WebServerFixture.Request(port, pathAndQuery, "POST");
+            request.ContentType = "text/plain";
+            request.Referer = referer;
+            return WebServerFixture.Send(request, Encoding.UTF8.GetBytes(body)).Text;
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Net;
 using Xunit;
 
@@ -17,17 +16,9 @@ namespace CompasEmulator.Tests
             // time (ArgumentException) and the connection dropped.
             using (var site = new EmulatedSite("1"))
             {
-                var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + site.Globals.Webserver.Port + "/chart_data.xml?period=minute");
-                request.Headers["Authorization"] = "Basic " + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(
-                    WebServerFixture.User + ":" + WebServerFixture.Password));
-                request.KeepAlive = false;
-                request.Timeout = 20000;
-                using (var response = (HttpWebResponse)request.GetResponse())
-                using (var reader = new StreamReader(response.GetResponseStream()))
-                {
-                    Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                    Assert.Contains("<?xml", reader.ReadToEnd());
-                }
+                var answer = WebServerFixture.Send(WebServerFixture.Request(site.Globals.Webserver.Port, "/chart_data.xml?period=minute"));
+                Assert.Equal(HttpStatusCode.OK, answer.Status);
+                Assert.Contains("<?xml", answer.Text);
             }
         }
     }

@@ -43,7 +43,15 @@ namespace CompasEmulator.Tests
 
         public HttpWebRequest Request(string pathAndQuery, string method = "GET", string user = User, string password = null)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + Port + pathAndQuery);
+            return Request(Port, pathAndQuery, method, user, password);
+        }
+
+        /// <summary>
+        /// A request to the web server on the given port (a program started in-process, EmulatedSite), logged in as user.
+        /// </summary>
+        public static HttpWebRequest Request(int port, string pathAndQuery, string method = "GET", string user = User, string password = null)
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + pathAndQuery);
             request.Method = method;
             request.KeepAlive = false;
             request.Timeout = 20000;
@@ -59,7 +67,7 @@ namespace CompasEmulator.Tests
         /// <summary>
         /// Sends the request (with the body, if any) and returns the status, content type and body.
         /// </summary>
-        public Answer Send(HttpWebRequest request, byte[] body = null)
+        public static Answer Send(HttpWebRequest request, byte[] body = null)
         {
             if (body != null)
             {

@@ -96,8 +96,8 @@ namespace CompasEmulator.Tests
             Assert.Equal("OK", _web.Post("/SetValue.cgi", readers + "2").Text);
             try
             {
-                Assert.Equal(HttpStatusCode.Unauthorized, _web.Send(_web.Request("/get.txt?path=site/status", user: "user1")).Status);
-                Assert.Equal(HttpStatusCode.OK, _web.Send(_web.Request("/get.txt?path=site/status", user: "user2")).Status);
+                Assert.Equal(HttpStatusCode.Unauthorized, WebServerFixture.Send(_web.Request("/get.txt?path=site/status", user: "user1")).Status);
+                Assert.Equal(HttpStatusCode.OK, WebServerFixture.Send(_web.Request("/get.txt?path=site/status", user: "user2")).Status);
             }
             finally
             {
@@ -108,9 +108,9 @@ namespace CompasEmulator.Tests
         [Fact]
         public void WrongPasswordGets401()
         {
-            var answer = _web.Send(_web.Request("/index.html", password: "wrong"));
+            var answer = WebServerFixture.Send(_web.Request("/index.html", password: "wrong"));
             Assert.Equal(HttpStatusCode.Unauthorized, answer.Status);
-            var none = _web.Send(_web.Request("/index.html", user: null));
+            var none = WebServerFixture.Send(_web.Request("/index.html", user: null));
             Assert.Equal(HttpStatusCode.Unauthorized, none.Status);
         }
 
@@ -123,14 +123,14 @@ namespace CompasEmulator.Tests
             {
                 // Basic is refused now; an answer to the Digest challenge (realm "Compas") gets in.
                 Assert.Equal(HttpStatusCode.Unauthorized, _web.Get("/index.html").Status);
-                var answer = _web.Send(DigestRequest("/index.html", "GET", WebServerFixture.Password));
+                var answer = WebServerFixture.Send(DigestRequest("/index.html", "GET", WebServerFixture.Password));
                 Assert.Equal(HttpStatusCode.OK, answer.Status);
                 Assert.Contains("lefttree", answer.Text);
-                Assert.Equal(HttpStatusCode.Unauthorized, _web.Send(DigestRequest("/index.html", "GET", "wrong")).Status);
+                Assert.Equal(HttpStatusCode.Unauthorized, WebServerFixture.Send(DigestRequest("/index.html", "GET", "wrong")).Status);
             }
             finally
             {
-                _web.Send(DigestRequest("/SetValue.cgi", "POST", WebServerFixture.Password), Encoding.UTF8.GetBytes(mode + "Basic access"));
+                WebServerFixture.Send(DigestRequest("/SetValue.cgi", "POST", WebServerFixture.Password), Encoding.UTF8.GetBytes(mode + "Basic access"));
             }
             Assert.Equal(HttpStatusCode.OK, _web.Get("/index.html").Status);
         }
@@ -141,7 +141,7 @@ namespace CompasEmulator.Tests
         /// </summary>
         private HttpWebRequest DigestRequest(string uri, string method, string password)
         {
-            var challenge = _web.Send(_web.Request(uri, user: null));
+            var challenge = WebServerFixture.Send(_web.Request(uri, user: null));
             string nonce = System.Text.RegularExpressions.Regex.Match(challenge.Authenticate, "nonce=\"([^\"]*)\"").Groups[1].Value;
             const string cnonce = "0a4f113b", nc = "00000001";
             string ha1 = Md5Hex(WebServerFixture.User + ":Compas:" + password);
@@ -165,11 +165,11 @@ namespace CompasEmulator.Tests
         public void AnotherUserReadsTheSiteButMayNotWrite()
         {
             // Users 1 to 5 read every equipment and write none until the equipment's access lists say so.
-            var site = _web.Send(_web.Request("/site.xml", user: "user1"));
+            var site = WebServerFixture.Send(_web.Request("/site.xml", user: "user1"));
             Assert.Equal(HttpStatusCode.OK, site.Status);
             new XmlDocument().Load(new MemoryStream(site.Bytes));
             var set = _web.Request("/SetValue.cgi", "POST", "user1");
-            Assert.Equal("ACCESS_DENIED", _web.Send(set, Encoding.UTF8.GetBytes("path=site/config_table/config/24/value\r\nvalue=Basic access")).Text);
+            Assert.Equal("ACCESS_DENIED", WebServerFixture.Send(set, Encoding.UTF8.GetBytes("path=site/config_table/config/24/value\r\nvalue=Basic access")).Text);
         }
 
         [Fact]
@@ -181,7 +181,7 @@ namespace CompasEmulator.Tests
             var request = _web.Request("/MonitoringWs.asmx", "POST");
             request.ContentType = "text/xml; charset=utf-8";
             request.Headers["SOAPAction"] = "\"http://tempuri.org/HelloWorld\"";
-            var post = _web.Send(request, Encoding.UTF8.GetBytes(
+            var post = WebServerFixture.Send(request, Encoding.UTF8.GetBytes(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
                 "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
                 "<HelloWorld xmlns=\"http://tempuri.org/\" /></soap:Body></soap:Envelope>"));
@@ -228,7 +228,7 @@ namespace CompasEmulator.Tests
         {
             var request = _web.Request("/SetValueAndRefresh.cgi", "POST");
             request.Referer = "http://127.0.0.1:" + _web.Port + "/content.html";
-            var answer = _web.Send(request, Encoding.UTF8.GetBytes("path=site/nothing_here\r\nvalue=1"));
+            var answer = WebServerFixture.Send(request, Encoding.UTF8.GetBytes("path=site/nothing_here\r\nvalue=1"));
             Assert.Contains("url=http://127.0.0.1:" + _web.Port + "/content.html", answer.Text);
         }
 
@@ -260,7 +260,7 @@ namespace CompasEmulator.Tests
         {
             var request = _web.Request("/upload.cgi", "POST", "user1");
             request.ContentType = "multipart/form-data; boundary=x";
-            Assert.Equal("ACCESS_DENIED", _web.Send(request, Encoding.UTF8.GetBytes("--x\r\n\r\n--x--\r\n")).Text);
+            Assert.Equal("ACCESS_DENIED", WebServerFixture.Send(request, Encoding.UTF8.GetBytes("--x\r\n\r\n--x--\r\n")).Text);
         }
     }
 }
