@@ -5,8 +5,9 @@ using static ZalmeMex.Elements.SomeEnum;
 namespace ZalmeMex.Equipments.Parts
 {
     /// <summary>
-    /// A part that, like the bus, gives its equipment a name and a description, in its own range of element ids
-    /// (MaxElementCount ids a part from the kind's first id) and under the folder "Kind Id": the shunt and the lvd.
+    /// A part that gives its equipment a name and a description, in its own range of element ids (MaxElementCount ids
+    /// a part from the kind's first id: bus 1 from 12000, bus 3 from 12020) and under the folder "Kind Id": the bus,
+    /// the shunt and the lvd.
     /// </summary>
     public abstract class PartNameAndDescription : Part
     {
