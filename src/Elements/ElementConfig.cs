@@ -454,6 +454,15 @@ namespace ZalmeMex.Elements
 			RequLic=SomeEnum.LicOptionsOf(lic);
 			LinkWithEquipment(equipment);
 		}
+
+		/// <summary>
+		/// The same in a linkable collection (LinkableMqttAgent), which links it.
+		/// </summary>
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp, LicInfo lic)
+			: this((Equipment)null, anid, aName, "", "", aunit, iconfig, ahelp, lic)
+		{
+			linkableElements.Add(this);
+		}
 		#endregion
 
 		

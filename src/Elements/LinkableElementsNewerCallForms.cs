@@ -37,12 +37,17 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
-        /// The form of a collection whose alarms, data and configurations start at the same id (LinkableOneWireModule,
+        /// The form of a collection whose alarms, data, configurations and controls start at the same id (LinkableOneWireModule,
         /// made by OneWireController).
         /// </summary>
         public LinkableElements InitAndGetCollection(List<LinkableElements> collOwner, uint startId)
         {
-            return InitAndGetCollection(collOwner, startId, startId, startId);
+            InitAndGetCollection(collOwner, startId, startId, startId);
+            foreach (var item in ElementCollection)
+            {
+                if (item is ElementControl) { item.Id += startId; }
+            }
+            return this;
         }
 
         /// <summary>

@@ -370,10 +370,11 @@ namespace ZalmeMex.Elements {
             Modbus,
             UnderDev,
             /// <summary>
-            /// The licences of the same names (Registration.LicInfo.Metering, Beldatia) that elements ask for.
+            /// The licences of the same names (Registration.LicInfo.Metering, Beldatia, Premium) that elements ask for.
             /// </summary>
             Metering,
             Beldatia,
+            Premium,
             /// <summary>
             /// Older names of Basic, read by the elements: no licence option is needed.
             /// </summary>
@@ -442,6 +443,8 @@ namespace ZalmeMex.Elements {
                     return "metering";
                 case LicOptions.Beldatia:
                     return "beldatia";
+                case LicOptions.Premium:
+                    return "premium";
                 default:
                     return "basic";
             }

@@ -251,6 +251,9 @@ namespace ZalmeMex.EquipmentProxy
                     BindedEqu.CompasMonitoringGlobals.CANChannels[0].CancelBootloading();
                     return SomeEnum.SetValueCode.CommandExecuted;
                 }, "This control element is used to cancel the running firmware upgrade of a CAN bus Node.");
+            // The MQTT link's settings (171..177), state (data 171) and "Apply" control (171), linked with the controls:
+            // InitTableAll clears each table before its Init, the controls last.
+            BindedEqu.CompasMonitoringGlobals.CompasMqtt.LinkableMqttAgent.InitAndGetCollection(null, 171).LinkWithEquipment(BindedEqu);
             // Last, as the other proxies do: the ids then rise in the order an SNMP walk takes them.
             BindedEqu.AddStandardEquipmentControl();
         }

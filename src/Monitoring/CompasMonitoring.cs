@@ -373,6 +373,9 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'One Wire Device Polling'");
             CompasMonitoringGlobals.Threads.ThreadOneWireDevice.Start();
 
+            CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'MQTT'");
+            CompasMonitoringGlobals.Threads.ThreadMqtt.Start();
+
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Automatic Save Events'");
             CompasMonitoringGlobals.Threads.ThreadAutomaticSaveFiles.Start();
 
@@ -400,6 +403,7 @@ public class CompasMonitoring
         CompasMonitoringGlobals.Webserver.Terminate();
         CompasMonitoringGlobals.Snmp.Stop();
         CompasMonitoringGlobals.TelnetServer.Stop();
+        CompasMonitoringGlobals.CompasMqtt.Stop();
 
         if (CompasMonitoringGlobals.TheModbusSlave != null)
             CompasMonitoringGlobals.TheModbusSlave.Dispose();

@@ -28,6 +28,7 @@ namespace ZalmeMex.Monitoring
 		private CxcHpThread _threadTelnetServer;
 		private CxcHpThread _threadSendEmails;
 		private CxcHpThread _threadOneWireDevice;
+		private CxcHpThread _threadMqtt;
 		private int _slowCounter;
         public bool KeepRunningModbusLoopMaster = true;
 
@@ -202,6 +203,21 @@ namespace ZalmeMex.Monitoring
 					_threadOneWireDevice = new CxcHpThread(ListOfThreads, "One Wire Device Polling", OneWireDevicesProcess, 5000, ThreadPriority.BelowNormal);
 				}
 				return _threadOneWireDevice;
+			}
+		}
+
+		/// <summary>
+		/// The MQTT link (CompasMqtt): one pass of its connection management each second.
+		/// </summary>
+		public CxcHpThread ThreadMqtt
+		{
+			get
+			{
+				if (_threadMqtt == null)
+				{
+					_threadMqtt = new CxcHpThread(ListOfThreads, "MQTT", _compasMonitoringGlobals.CompasMqtt.ThreadFunction, 1000, ThreadPriority.BelowNormal);
+				}
+				return _threadMqtt;
 			}
 		}
 

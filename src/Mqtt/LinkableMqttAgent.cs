@@ -1,15 +1,17 @@
 using ZalmeMex.Elements;
-using ZalmeMex.EquLinkables;
+using ZalmeMex.Features.Mqtt;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.Mqtt
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     /// <summary>
     /// Exposes the cloud messaging settings as config elements with a state element and an apply
     /// command; all but the enable switch start disabled.
     /// </summary>
-    public class LinkableMqttAgent : LinkableCollectionWithSameStartId
+    public class LinkableMqttAgent : LinkableElements
     {
         private readonly CompasMqtt _compasMqtt;
 
@@ -22,6 +24,11 @@ namespace ZalmeMex.Mqtt
         private ElementData _edState;
         private ElementControl _ecApply;
         private ElementAlarm _eaIotFailure;
+
+        public LinkableMqttAgent(CompasMqtt compasMqtt)
+        {
+            _compasMqtt = compasMqtt;
+        }
 
         public override void InitWithoutIdShifts()
         {

@@ -1,20 +1,27 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Web;
 using ZalmeMex.CustLibs.jsonCF;
 using ZalmeMex.CustLibs.Mqtt;
 using ZalmeMex.CustLibs.Mqtt.Messages;
 using static ZalmeMex.Elements.SomeEnum;
+using Encoding = System.Text.Encoding;
 using ZalmeMex.Entry;
 using ZalmeMex.Authentication;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Helpers;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Mqtt;
+using ZalmeMex.WebSrv;
 using ZalmeMex.Optimization;
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Crypto.Macs;
@@ -22,7 +29,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 
 namespace ZalmeMex.Features.Mqtt
 {
-	public class CompasMqtt : CompasFeatureWithThread
+	public class CompasMqtt : CompasFeature
 	{
 		public enum BrokerMode
 		{
@@ -53,11 +60,9 @@ namespace ZalmeMex.Features.Mqtt
 
 		public readonly EntBoolCf MqttPostEnabled;
 
-		internal readonly UserInfo Credential = new UserInfo();
+		internal readonly UserInfo Credential = new UserInfo(0, "", "");
 
 		private bool _needRestart;
-
-		private HttpRequestProcessor _httpRequestProcessor;
 
 		private MqttClient _client;
 
@@ -95,6 +100,25 @@ namespace ZalmeMex.Features.Mqtt
 
 		private bool _first;
 
+		/// <summary>
+		/// The MQTT link's settings, all off or empty (the port is the broker's default,
+		/// CompasMqttBroker.MqttBrokerPort); the site links them as its settings 171..177
+		/// (LinkableMqttAgent). The thread is CxcHpThreads.ThreadMqtt; its first pass reads MqttEnabled.
+		/// </summary>
+		public CompasMqtt(CompasGlobals compasGlobals)
+			: base(compasGlobals, "MQTT")
+		{
+			MqttEnabled = new EntBoolCf(false, RefreshElements);
+			MqttServer = new EntStringCf("");
+			MqttPort = new EntUintCf(1883, 1, 65535);
+			MqttCluster = new EntStringCf("");
+			MqttCredential = new EntStringCfDelegates(Credential.GetStringLogPassword, Password_Delegate_Set);
+			MqttSecured = new EntBoolCf(false);
+			MqttPostEnabled = new EntBoolCf(false);
+			LinkableMqttAgent = new LinkableMqttAgent(this);
+			_first = true;
+		}
+
 		public override string FeatureDescription()
 		{
 			return "Implement MQTT client";
@@ -107,7 +131,7 @@ namespace ZalmeMex.Features.Mqtt
 
 		protected override void StopFeature()
 		{
-			CompasThread.StopThread();
+			CompasGlobals.Threads.ThreadMqtt.Stop();
 			Disconnect();
 		}
 
@@ -137,9 +161,19 @@ namespace ZalmeMex.Features.Mqtt
 		public int Id { get; private set; }
 
 
-		protected override void InitFeature()
+		/// <summary>
+		/// The answer of the program's own web server (its port on the loopback) to the request's bytes;
+		/// null when it gives none.
+		/// </summary>
+		private byte[] GetResponse(byte[] httpRequest)
 		{
-			_httpRequestProcessor = new HttpRequestProcessor(base.CompasGlobals, base.CompasGlobals.WebServer);
+			using (var tcpClient = new TcpClient("127.0.0.1", CompasGlobals.Webserver.Port) { ReceiveTimeout = 30000 })
+			using (var response = new MemoryStream())
+			{
+				tcpClient.GetStream().Write(httpRequest, 0, httpRequest.Length);
+				tcpClient.GetStream().CopyTo(response);
+				return response.Length == 0 ? null : response.ToArray();
+			}
 		}
 
 		public string GetState()
@@ -211,7 +245,7 @@ namespace ZalmeMex.Features.Mqtt
 
 		public static string GenerateSasToken(string resourceUri, string key, string policyName, int expiryInSeconds)
 		{
-			TimeSpan timeSpan = TimeMgr.DateTimeProvider.UtcNow - new DateTime(1970, 1, 1);
+			TimeSpan timeSpan = DateTime.UtcNow - new DateTime(1970, 1, 1);
 			string text = Convert.ToString((int)timeSpan.TotalSeconds + expiryInSeconds);
 			string text2 = HttpUtility.UrlEncode(resourceUri) + "\n" + text;
 			string text3 = Convert.ToBase64String(HashHmacSha256(text2, key));
@@ -226,7 +260,7 @@ namespace ZalmeMex.Features.Mqtt
 		private bool Connect()
 		{
 			connectCounter++;
-			mac = base.CompasGlobals.NetworkConfig.MacAddressString;
+			mac = base.CompasGlobals.NetConnection.MacAddressString;
 			try
 			{
 				int num;
@@ -240,14 +274,14 @@ namespace ZalmeMex.Features.Mqtt
 					num = _client.Connect(_clientId, text, password);
 					if (num == 0)
 					{
-						Console.WriteLine(DateTimeOptimized.ToStringKindUtcToIso(TimeMgr.CachedNow, ETimeZone.Local) + " Connected on Azure");
+						Console.WriteLine(DateTimeOptimized.ToStringKindUtcToIso(CompasStaticVars.CachedNow, ETimeZone.Local) + " Connected on Azure");
 					}
 				}
 				else
 				{
-					if (PlatformMgr.CompasMode == CompasMode.PcEmulator)
+					if (CompasStaticVars.CompasMode == CompasMode.PcEmulator)
 					{
-						string strA = PlatformMgr.CompasExeFile.ToLower();
+						string strA = AppDomain.CurrentDomain.FriendlyName.ToLower();
 						string text2 = "compas";
 						if (strA.IndexOf("inview") != -1)
 						{
@@ -306,11 +340,6 @@ namespace ZalmeMex.Features.Mqtt
 
 		private void ManageConnection()
 		{
-			if (base.CompasGlobals.NetworkConfig.WaitForWanMgr)
-			{
-				base.Logger.Info("Waiting for Wan Mgr to run");
-				return;
-			}
 			if (!_enabled)
 			{
 				return;
@@ -322,7 +351,7 @@ namespace ZalmeMex.Features.Mqtt
 					_port = MqttPort.Value;
 					_server = MqttServer.Value;
 					_login = Credential.Username;
-					_password = Credential.DecryptedPassword;
+					_password = Credential.Password;
 					_secured = MqttSecured.Value;
 					_cluster = MqttCluster.Value;
 					_needRestart = false;
@@ -358,7 +387,7 @@ namespace ZalmeMex.Features.Mqtt
 			catch (Exception ex)
 			{
 				base.Logger.Exception(ex);
-				if (!CompasThread.MustBeStopped)
+				if (!CompasGlobals.Threads.ThreadMqtt.MustBeStopped)
 				{
 					LastExceptionMsg = ex.Message;
 					Thread.Sleep(10000);
@@ -494,16 +523,16 @@ namespace ZalmeMex.Features.Mqtt
 						using (JsonReader reader = new JsonReader(@string))
 						{
 							MqttHttpRequest mqttHttpRequest = JsonDeserializer.Deserialize<MqttHttpRequest>(reader);
-							HttpReq httpReq = new HttpReq(mqttHttpRequest.HttpRequest, base.CompasGlobals);
+							Request httpReq = new Request(new List<byte>(mqttHttpRequest.HttpRequest), base.CompasGlobals);
 							if (httpReq.Valid)
 							{
-								Console.WriteLine(httpReq.Path);
-								ResponseHttp response = _httpRequestProcessor.GetResponse(httpReq);
+								Console.WriteLine(httpReq.UrlAbsolutePath);
+								byte[] response = GetResponse(mqttHttpRequest.HttpRequest);
 								string arg = "{\"status\":200, \"payload\":\"OK\"}";
 								string topic = e.Topic.Replace("/POST/HttpRequest/", "/res/200/");
 								byte[] bytes = Encoding.UTF8.GetBytes(arg);
 								_client.Publish(topic, bytes);
-								WebRequestSimple.PostRawBody(mqttHttpRequest.PostResponseTo, response.GetMemoryStream().ToArray(), 30000);
+								WebRequestSimple.PostRawBody(mqttHttpRequest.PostResponseTo, response, 30000);
 							}
 						}
 					}
@@ -518,13 +547,13 @@ namespace ZalmeMex.Features.Mqtt
 				}
 				else
 				{
-					HttpReq httpReq2 = new HttpReq(e.Message, base.CompasGlobals);
+					Request httpReq2 = new Request(new List<byte>(e.Message), base.CompasGlobals);
 					if (httpReq2.Valid)
 					{
-						ResponseHttp response2 = _httpRequestProcessor.GetResponse(httpReq2);
+						byte[] response2 = GetResponse(e.Message);
 						if (response2 != null)
 						{
-							_client.Publish(e.Topic.Replace("request", "response"), response2.GetMemoryStream().ToArray());
+							_client.Publish(e.Topic.Replace("request", "response"), response2);
 						}
 						else
 						{
@@ -539,7 +568,7 @@ namespace ZalmeMex.Features.Mqtt
 			}
 		}
 
-		public override void ThreadFunction()
+		public void ThreadFunction()
 		{
 			MqttThreadLoop();
 		}
@@ -548,12 +577,8 @@ namespace ZalmeMex.Features.Mqtt
 		{
 			if (MqttEnabled.Value)
 			{
-				if (!base.CompasGlobals.NetworkConfig.WaitForWanMgr)
-				{
-					base.Logger.Notice("Changing local connection from " + from + " to " + to);
-					_needRestart = true;
-					StopWaiting();
-				}
+				base.Logger.Notice("Changing local connection from " + from + " to " + to);
+				_needRestart = true;
 			}
 		}
 
@@ -564,7 +589,7 @@ namespace ZalmeMex.Features.Mqtt
 			{
 				return SetValueCode.BadArgument;
 			}
-			Credential.UpdateFromConfigmWithoutGroup(value, base.Logger);
+			Credential.UpdateFromConfig(value);
 			return SetValueCode.Ok;
 		}
 	}
