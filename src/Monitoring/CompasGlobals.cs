@@ -95,8 +95,8 @@ namespace ZalmeMex.Monitoring
  
         public ZalmeMex.SnmpLib.Snmp Snmp;
         public ZalmeMex.Telnet.ServerTelnetD TelnetServer;
-        public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
+        public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         public List<PhysicalCANChannel> PhysicalCANChannels;
@@ -211,8 +211,8 @@ namespace ZalmeMex.Monitoring
             Snmp = new ZalmeMex.SnmpLib.Snmp(this);
             SnmpTrapManager = new ZalmeMex.SnmpDevices.SnmpTrapMgr(this);
             TelnetServer = new ZalmeMex.Telnet.ServerTelnetD(this);
-            CompasMqtt = new ZalmeMex.Features.Mqtt.CompasMqtt(this);
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
+            CompasMqtt = new ZalmeMex.Features.Mqtt.CompasMqtt(this);
             Authenticator = new Authenticator(this);
             XmlEventPoster = new XmlEventPoster(this);
             MailerInfo = new ZalmeMex.Mailer.MailerInfo(this);

@@ -402,8 +402,8 @@ public class CompasMonitoring
 
         CompasMonitoringGlobals.Webserver.Terminate();
         CompasMonitoringGlobals.Snmp.Stop();
-        CompasMonitoringGlobals.TelnetServer.Stop();
         CompasMonitoringGlobals.CompasMqtt.Stop();
+        CompasMonitoringGlobals.TelnetServer.Stop();
 
         if (CompasMonitoringGlobals.TheModbusSlave != null)
             CompasMonitoringGlobals.TheModbusSlave.Dispose();
