@@ -95,6 +95,7 @@ namespace ZalmeMex.Monitoring
  
         public ZalmeMex.SnmpLib.Snmp Snmp;
         public ZalmeMex.Telnet.ServerTelnetD TelnetServer;
+        public ZalmeMex.Features.Mqtt.CompasMqttBroker CompasMqttBroker;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
@@ -210,6 +211,7 @@ namespace ZalmeMex.Monitoring
             Snmp = new ZalmeMex.SnmpLib.Snmp(this);
             SnmpTrapManager = new ZalmeMex.SnmpDevices.SnmpTrapMgr(this);
             TelnetServer = new ZalmeMex.Telnet.ServerTelnetD(this);
+            CompasMqttBroker = new ZalmeMex.Features.Mqtt.CompasMqttBroker(this);
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
             Authenticator = new Authenticator(this);
             XmlEventPoster = new XmlEventPoster(this);

@@ -341,6 +341,10 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Starting Telnet Server");
             CompasMonitoringGlobals.Threads.ThreadTelnetServer.Start();
 
+            // Run Mqtt Broker
+            CompasMonitoringGlobals.Debug.AddToListDebug("Starting Mqtt Broker");
+            CompasMonitoringGlobals.CompasMqttBroker.InitIfnot();
+
             // Sending SNMP Cold Trap
             CompasMonitoringGlobals.Debug.AddToListDebug("Sending SNMP Cold Trap");
             // Sent only after the agent thread has been started.
@@ -400,6 +404,7 @@ public class CompasMonitoring
         CompasMonitoringGlobals.Webserver.Terminate();
         CompasMonitoringGlobals.Snmp.Stop();
         CompasMonitoringGlobals.TelnetServer.Stop();
+        CompasMonitoringGlobals.CompasMqttBroker.Stop();
 
         if (CompasMonitoringGlobals.TheModbusSlave != null)
             CompasMonitoringGlobals.TheModbusSlave.Dispose();

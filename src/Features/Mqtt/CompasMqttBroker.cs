@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using ZalmeMex.CustLibs.Mqtt;
 using ZalmeMex.CustLibs.Mqtt.Messages;
-using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.WebSrv;
@@ -69,7 +68,7 @@ namespace ZalmeMex.Features.Mqtt
 		public void Publish(string topic, string content)
 		{
 			byte[] payLoad = Encoding.UTF8.GetBytes(content);
-			if (Logger.IsFullDebug)
+			if (Logger.NeedLog(LogEntryLevel.Debug))
 			{
 				Logger.Debug("[TX] " + topic + " (" + payLoad.Length + ")");
 			}
@@ -88,6 +87,7 @@ namespace ZalmeMex.Features.Mqtt
 				{
 					Console.WriteLine(e);
 				}
+				_broker = null;
 			}
 		}
 
@@ -140,10 +140,10 @@ namespace ZalmeMex.Features.Mqtt
 
 		public void RegisterContent()
 		{
-			AddRoute(HttpRoute.Get("", "mqtt_broker.txt"), ProcessRequestDelegate);
+			CompasGlobals.Webserver.AddVirtualFileStringBuilder("mqtt_broker.txt", ProcessRequestDelegate);
 		}
 
-		private void ProcessRequestDelegate(HttpReq httpReq)
+		private void ProcessRequestDelegate(ref StringBuilder strB, ZalmeMex.WebSrv.InfoForResponseGeneration info)
 		{
 			StringBuilder strb = new StringBuilder();
 			if (_broker != null)
@@ -155,7 +155,7 @@ namespace ZalmeMex.Features.Mqtt
 				strb.Append("Broker is not started");
 			}
 
-			httpReq.TheResponse.ContentStrb = strb;
+			strB = strb;
 		}
 
 		private void b_ClientConnected(MqttBrokerClient c)

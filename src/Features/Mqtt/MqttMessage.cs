@@ -1,7 +1,7 @@
 using System.Text;
 
 using ZalmeMex.CustLibs.Mqtt.Messages;
-using ZalmeMex.Features.Time;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Mqtt
 {
@@ -37,7 +37,7 @@ namespace ZalmeMex.Features.Mqtt
         {
             _e = e;
             _split = (e.Topic).Split('/');
-            _tickCountReceived = TimeMgr.CachedTickCount;
+            _tickCountReceived = CompasStaticVars.CachedTickCount;
         }
 
         /// <summary>

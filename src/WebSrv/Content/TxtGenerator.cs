@@ -36,6 +36,7 @@ namespace ZalmeMex.WebSrv.Content
 			webserver.AddVirtualFileStringBuilder("DaltaliaCompas.mib", method);
 			webserver.AddVirtualFileStringBuilder("Compas.mib", method);
 			webserver.AddVirtualFileStringBuilder("get.txt", new WebServer.StringBuilderFromInfoDelegate(this.CreateGetTxt));
+			this._compasMonitoringGlobals.CompasMqttBroker.RegisterContent();
 		}
 		public TxtGenerator(Monitoring.CompasGlobals compasMonitoringGlobals)
 		{
