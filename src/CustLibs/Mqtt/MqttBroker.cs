@@ -132,7 +132,17 @@ namespace ZalmeMex.CustLibs.Mqtt
                 {
                     break;
                 }
-                var client = new MqttBrokerClient(this, tcpClient);
+                MqttBrokerClient client;
+                try
+                {
+                    client = new MqttBrokerClient(this, tcpClient);
+                }
+                catch (SocketException)
+                {
+                    // Reset by the peer before it was accepted: it has no remote end point left.
+                    tcpClient.Close();
+                    continue;
+                }
                 new Thread(client.Serve) { IsBackground = true, Name = "MqttBroker client" }.Start();
             }
         }

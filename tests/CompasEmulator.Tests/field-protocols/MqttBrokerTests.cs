@@ -47,6 +47,34 @@ namespace CompasEmulator.Tests
             }
         }
 
+        [Fact]
+        public void ClientsResetAtOnceLeaveTheBrokerServing()
+        {
+            // Reset as soon as connected (as a port scan does), a client is accepted with no remote end point left: the
+            // exception this raised ended the broker's accept thread (and, in the program, the whole program).
+            int port = StartedProgram.FreePort();
+            CompasMqttBroker.MqttBrokerPort = port;
+            var monitoring = StartedProgram.Start("1");
+            try
+            {
+                for (int i = 0; i < 50; i++)
+                {
+                    var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    socket.Connect(IPAddress.Loopback, port);
+                    socket.LingerState = new LingerOption(true, 0);
+                    socket.Close();
+                }
+                var client = new MqttClient(null, "127.0.0.1", port, false, null, null, MqttSslProtocols.None);
+                Assert.Equal(0, client.Connect("after-reset-clients", null, null));
+                client.Disconnect();
+            }
+            finally
+            {
+                StartedProgram.Stop(monitoring);
+                CompasMqttBroker.MqttBrokerPort = 1883;
+            }
+        }
+
         private static void EchoAndPage(int port, int webPort)
         {
             var client = new MqttClient(null, "127.0.0.1", port, false, null, null, MqttSslProtocols.None);
