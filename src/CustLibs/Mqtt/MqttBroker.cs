@@ -265,8 +265,8 @@ namespace ZalmeMex.CustLibs.Mqtt
                 }
                 int offset = 0;
                 MqttPacket.ReadString(connect.Body, ref offset);
-                offset++;
-                byte flags = connect.Body[offset++];
+                // The protocol level, then the flags (a truncated packet throws IOException).
+                byte flags = (byte)MqttPacket.ReadUInt16(connect.Body, ref offset);
                 MqttPacket.ReadUInt16(connect.Body, ref offset);
                 ClientId = MqttPacket.ReadString(connect.Body, ref offset);
                 if ((flags & 0x04) != 0)
