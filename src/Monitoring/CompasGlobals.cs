@@ -97,6 +97,7 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Telnet.ServerTelnetD TelnetServer;
         public ZalmeMex.Features.Mqtt.CompasMqttBroker CompasMqttBroker;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
+        public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         public List<PhysicalCANChannel> PhysicalCANChannels;
@@ -213,6 +214,7 @@ namespace ZalmeMex.Monitoring
             TelnetServer = new ZalmeMex.Telnet.ServerTelnetD(this);
             CompasMqttBroker = new ZalmeMex.Features.Mqtt.CompasMqttBroker(this);
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
+            CompasMqtt = new ZalmeMex.Features.Mqtt.CompasMqtt(this);
             Authenticator = new Authenticator(this);
             XmlEventPoster = new XmlEventPoster(this);
             MailerInfo = new ZalmeMex.Mailer.MailerInfo(this);

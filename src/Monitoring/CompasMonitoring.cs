@@ -377,6 +377,9 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'One Wire Device Polling'");
             CompasMonitoringGlobals.Threads.ThreadOneWireDevice.Start();
 
+            CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'MQTT'");
+            CompasMonitoringGlobals.Threads.ThreadMqtt.Start();
+
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Automatic Save Events'");
             CompasMonitoringGlobals.Threads.ThreadAutomaticSaveFiles.Start();
 
@@ -403,6 +406,7 @@ public class CompasMonitoring
 
         CompasMonitoringGlobals.Webserver.Terminate();
         CompasMonitoringGlobals.Snmp.Stop();
+        CompasMonitoringGlobals.CompasMqtt.Stop();
         CompasMonitoringGlobals.TelnetServer.Stop();
         CompasMonitoringGlobals.CompasMqttBroker.Stop();
 
