@@ -95,6 +95,7 @@ namespace ZalmeMex.Monitoring
  
         public ZalmeMex.SnmpLib.Snmp Snmp;
         public ZalmeMex.Telnet.ServerTelnetD TelnetServer;
+        public ZalmeMex.Features.Mqtt.CompasMqttBroker CompasMqttBroker;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
@@ -211,6 +212,7 @@ namespace ZalmeMex.Monitoring
             Snmp = new ZalmeMex.SnmpLib.Snmp(this);
             SnmpTrapManager = new ZalmeMex.SnmpDevices.SnmpTrapMgr(this);
             TelnetServer = new ZalmeMex.Telnet.ServerTelnetD(this);
+            CompasMqttBroker = new ZalmeMex.Features.Mqtt.CompasMqttBroker(this);
             NetConnection = new ZalmeMex.OperatingSystem.NetConnection(this);
             CompasMqtt = new ZalmeMex.Features.Mqtt.CompasMqtt(this);
             Authenticator = new Authenticator(this);
