@@ -397,7 +397,31 @@ namespace ZalmeMex.SnmpLib
             List<string> oids = SortedOids(site);
             int index = oids.BinarySearch(oid, Comparer<string>.Create(CompareOids));
             index = index < 0 ? ~index : index + 1;
-            return index < oids.Count ? oids[index] : null;
+            string next = index < oids.Count ? oids[index] : null;
+            // In an equipment the chain from the first OID doesn't enter (level 3: a DC system's rectifiers, the
+            // converters, a remote power feeding's CEMs and remote sites), the tree's own get-next goes on.
+            string treeNext = TreeNextOid(site, oid);
+            return treeNext != null && CompareOids(treeNext, oid) > 0 && (next == null || CompareOids(treeNext, next) < 0) ? treeNext : next;
+        }
+
+        /// <summary>
+        /// The tree's get-next of oid (Equipment.SNMPGetNextOid), or null when it gives none.
+        /// </summary>
+        private static string TreeNextOid(Equipment site, string oid)
+        {
+            try
+            {
+                string nextRel = site.SNMPGetNextOid(oid.Substring(RootOid.Length));
+                return string.IsNullOrEmpty(nextRel) ? null : RootOid + nextRel;
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
+            catch (OverflowException)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -417,24 +441,11 @@ namespace ZalmeMex.SnmpLib
                     for (int step = 0; step < MaxWalkSteps && seen.Add(next); step++)
                     {
                         oids.Add(next);
-                        string nextRel;
-                        try
-                        {
-                            nextRel = site.SNMPGetNextOid(next.Substring(RootOid.Length));
-                        }
-                        catch (FormatException)
+                        next = TreeNextOid(site, next);
+                        if (next == null)
                         {
                             break;
                         }
-                        catch (OverflowException)
-                        {
-                            break;
-                        }
-                        if (string.IsNullOrEmpty(nextRel))
-                        {
-                            break;
-                        }
-                        next = RootOid + nextRel;
                     }
                     oids.Sort(CompareOids);
                     _sortedOids = oids;
