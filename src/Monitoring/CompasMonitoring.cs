@@ -341,6 +341,10 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Starting Telnet Server");
             CompasMonitoringGlobals.Threads.ThreadTelnetServer.Start();
 
+            // Run Mqtt Broker
+            CompasMonitoringGlobals.Debug.AddToListDebug("Starting Mqtt Broker");
+            CompasMonitoringGlobals.CompasMqttBroker.InitIfnot();
+
             // Sending SNMP Cold Trap
             CompasMonitoringGlobals.Debug.AddToListDebug("Sending SNMP Cold Trap");
             // Sent only after the agent thread has been started.
@@ -373,6 +377,9 @@ public class CompasMonitoring
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'One Wire Device Polling'");
             CompasMonitoringGlobals.Threads.ThreadOneWireDevice.Start();
 
+            CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'MQTT'");
+            CompasMonitoringGlobals.Threads.ThreadMqtt.Start();
+
             CompasMonitoringGlobals.Debug.AddToListDebug("Start Task 'Automatic Save Events'");
             CompasMonitoringGlobals.Threads.ThreadAutomaticSaveFiles.Start();
 
@@ -399,7 +406,9 @@ public class CompasMonitoring
 
         CompasMonitoringGlobals.Webserver.Terminate();
         CompasMonitoringGlobals.Snmp.Stop();
+        CompasMonitoringGlobals.CompasMqtt.Stop();
         CompasMonitoringGlobals.TelnetServer.Stop();
+        CompasMonitoringGlobals.CompasMqttBroker.Stop();
 
         if (CompasMonitoringGlobals.TheModbusSlave != null)
             CompasMonitoringGlobals.TheModbusSlave.Dispose();
