@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -20,30 +18,10 @@ namespace CompasEmulator.Tests
     [Collection("Program")]
     public class MqttLinkTests
     {
-        private static int FreePortAbove20000()
-        {
-            var random = new Random();
-            for (int i = 0; i < 50; i++)
-            {
-                int port = random.Next(20001, 60000);
-                try
-                {
-                    var listener = new TcpListener(IPAddress.Any, port);
-                    listener.Start();
-                    listener.Stop();
-                    return port;
-                }
-                catch (SocketException)
-                {
-                }
-            }
-            throw new InvalidOperationException("No free port above 20000");
-        }
-
         [Fact]
         public void AnHttpRequestPublishedOnTheLinksTopicIsAnsweredWithTheWebServersPage()
         {
-            int brokerPort = FreePortAbove20000();
+            int brokerPort = StartedProgram.FreePort();
             var broker = new MqttBroker(null, brokerPort);
             broker.Start();
             // The users' list is static: empty, as in a new process, before StartApplication adds the default users.
