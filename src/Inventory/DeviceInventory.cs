@@ -205,6 +205,7 @@ namespace ZalmeMex.Inventory
 					xSettings.ConformanceLevel = ConformanceLevel.Fragment;
 					xSettings.IgnoreWhitespace = true;
 					xSettings.IgnoreComments = true;
+					xSettings.CloseInput = true;
 					XmlReader tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
 
 					// The RS485 Modbus devices (meters) first, before the energy system is made: its RS485 configuration
@@ -219,6 +220,7 @@ namespace ZalmeMex.Inventory
 							Manage(devRs485.GetCorrespondingDevice(CompasMonitoringGlobals));
 						}
 					}
+					tableReader.Close();
 					tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
 
 					// Premier passage, on lit DeviceInfoEquipment
@@ -241,6 +243,7 @@ namespace ZalmeMex.Inventory
 						}
 					}
 
+					tableReader.Close();
 					//Deuxieme passage, on lit les DeviceInfoCanOpenNode
 					tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoCanOpenNode.Prefix))
@@ -256,6 +259,7 @@ namespace ZalmeMex.Inventory
 						}
 					}
 
+					tableReader.Close();
 					//Troisieme passage, on lit les DeviceInfoSNMP
 					tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoSNMP.Prefix))
@@ -277,6 +281,7 @@ namespace ZalmeMex.Inventory
 
 					// Dernier passage, on lit DeviceInfoPart
 					var partFactory = new PartFactory(CompasMonitoringGlobals, CompasMonitoringGlobals.Parts);
+					tableReader.Close();
 			    tableReader = XmlReader.Create(File.OpenRead(file), xSettings);
           while (tableReader.ReadToFollowing(DeviceInfoPart.Prefix))
           {
@@ -287,6 +292,7 @@ namespace ZalmeMex.Inventory
               partFactory.AddNewPart(devPart); // Création de la part depuis les infos
             }
           }
+					tableReader.Close();
 				}
 				// Runs whether or not the file exists, so Site and EnergySystem1 are created on a
 				// first start too.
