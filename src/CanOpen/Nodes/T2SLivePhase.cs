@@ -104,7 +104,7 @@ namespace ZalmeMex.CanOpen.Nodes
             OdPhase1BRatioInstalledW = new OdEntUInt(null, "AcOutRatioInstW" + id, _index, 3, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1BRatioInstalledW);
 
-            // This is the only unsigned entry with 4 as the fourth argument; the others use 1.
+            // The power entries (I) take 4 as the fourth argument, the byte entries (B) 1.
             // Keep this value in step with the size the node sends for this sub-index.
             OdPhase1IAvailablePowerInVa = new OdEntUInt(null, "AcOutAvPowVa" + id, _index, 4, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IAvailablePowerInVa);
@@ -126,28 +126,28 @@ namespace ZalmeMex.CanOpen.Nodes
             OdPhase1WacOutFreq = new OdEntFloat(null, "AcOutFreq" + id, _index, 9, 2, 10000, SomeDelegates.FloatFromSint16DivBy10);
             Add(OdPhase1WacOutFreq);
 
-            OdPhase1IPinDC = new OdEntUInt(null, "AcOutPinDc" + id, _index, 10, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1IPinDC = new OdEntUInt(null, "AcOutPinDc" + id, _index, 10, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IPinDC);
 
-            OdPhase1IPinAcw = new OdEntUInt(null, "AcOutPinAcW" + id, _index, 11, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1IPinAcw = new OdEntUInt(null, "AcOutPinAcW" + id, _index, 11, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IPinAcw);
 
-            OdPhase1IPinAcva = new OdEntUInt(null, "AcOutPinAcVA" + id, _index, 12, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1IPinAcva = new OdEntUInt(null, "AcOutPinAcVA" + id, _index, 12, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IPinAcva);
 
-            OdPhase1ICurrentPowerInVa = new OdEntUInt(null, "AcOutPowVa" + id, _index, 13, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1ICurrentPowerInVa = new OdEntUInt(null, "AcOutPowVa" + id, _index, 13, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1ICurrentPowerInVa);
 
-            OdPhase1ICurrentPowerInW = new OdEntUInt(null, "AcOutPowW" + id, _index, 14, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1ICurrentPowerInW = new OdEntUInt(null, "AcOutPowW" + id, _index, 14, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1ICurrentPowerInW);
 
-            OdPhase1IInstalledPowerInW = new OdEntUInt(null, "AcOutInstPowW" + id, _index, 15, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1IInstalledPowerInW = new OdEntUInt(null, "AcOutInstPowW" + id, _index, 15, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IInstalledPowerInW);
 
-            OdPhase1IInstalledPowerInVa = new OdEntUInt(null, "AcOutInstPowVA" + id, _index, 16, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1IInstalledPowerInVa = new OdEntUInt(null, "AcOutInstPowVA" + id, _index, 16, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IInstalledPowerInVa);
 
-            OdPhase1IAvailablePowerInW = new OdEntUInt(null, "AcOutAvPowW" + id, _index, 17, 1, 10000, SomeDelegates.OdUIntDelegateNothing);
+            OdPhase1IAvailablePowerInW = new OdEntUInt(null, "AcOutAvPowW" + id, _index, 17, 4, 10000, SomeDelegates.OdUIntDelegateNothing);
             Add(OdPhase1IAvailablePowerInW);
 
             OdPhase1BRatioInstalledVa = new OdEntUInt(null, "AcOutAvPowVA" + id, _index, 18, 1, 10000, SomeDelegates.OdUIntDelegateNothing);

@@ -24,6 +24,21 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void InverterSystemOfSite31ShowsTheT2SPowersWhole()
+        {
+            // The emulated T2S gives 2000 W out of 10 modules of 1000 W; its output phase's power entries are four bytes.
+            using (var site = new EmulatedSite("31"))
+            {
+                InverterSystem inverters = null;
+                Assert.True(EmulatedSite.Until(() => (inverters = site.Equipment<InverterSystem>()) != null
+                    && EmulatedSite.Data(inverters, 19) == "10"));
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(inverters, 15) != "0"));
+                Assert.Equal("2000", EmulatedSite.Data(inverters, 3));  // output power
+                Assert.Equal("10000", EmulatedSite.Data(inverters, 15)); // installed power in W
+            }
+        }
+
+        [Fact]
         public void ConverterStartDelayTakesBackTheValueItShows()
         {
             // configuration.xml keeps each setting as it is shown and restores it through its setter.
