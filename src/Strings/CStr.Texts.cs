@@ -52,7 +52,7 @@ namespace ZalmeMex.Strings
         public partial class DcSyst
         {
             public static readonly Features.Strings.StrPtr ShuntXRatingAt60mV = Features.Strings.StrPtr.New("Shunt {0} Rating At60m V");
-            public static readonly Features.Strings.StrPtr ACPhaseXPLC = Features.Strings.StrPtr.New("AC Phase XPLC");
+            public static readonly Features.Strings.StrPtr ACPhaseXPLC = Features.Strings.StrPtr.New("AC Phase {0} PLC");
             public static readonly Features.Strings.StrPtr AdioX = Features.Strings.StrPtr.New("Adio {0}");
             public static readonly Features.Strings.StrPtr AlternateRegulationPointerSettings = Features.Strings.StrPtr.New("Alternate Regulation Pointer Settings");
             public static readonly Features.Strings.StrPtr Autonomy = Features.Strings.StrPtr.New("Autonomy");
@@ -81,24 +81,24 @@ namespace ZalmeMex.Strings
             public static readonly Features.Strings.StrPtr ForceBatteryStringXTest = Features.Strings.StrPtr.New("Force Battery String {0} Test");
             public static readonly Features.Strings.StrPtr ForcedRemoteOffBooleanCondition = Features.Strings.StrPtr.New("Forced Remote Off Boolean Condition");
             public static readonly Features.Strings.StrPtr LVDState = Features.Strings.StrPtr.New("LVD State");
-            public static readonly Features.Strings.StrPtr LVDXOpen = Features.Strings.StrPtr.New("LVDX Open");
+            public static readonly Features.Strings.StrPtr LVDXOpen = Features.Strings.StrPtr.New("LVD {0} Open");
             public static readonly Features.Strings.StrPtr LastBatteryTestDischargedCapacity = Features.Strings.StrPtr.New("Last Battery Test Discharged Capacity");
             public static readonly Features.Strings.StrPtr LastBatteryTestDischargedCapacityRatio = Features.Strings.StrPtr.New("Last Battery Test Discharged Capacity Ratio");
             public static readonly Features.Strings.StrPtr LastBatteryTestFinalVoltage = Features.Strings.StrPtr.New("Last Battery Test Final Voltage");
             public static readonly Features.Strings.StrPtr LeadAcid = Features.Strings.StrPtr.New("Lead Acid");
-            public static readonly Features.Strings.StrPtr MCUX = Features.Strings.StrPtr.New("MCUX");
-            public static readonly Features.Strings.StrPtr MCUXDigitalInputX = Features.Strings.StrPtr.New("MCUX Digital Input {0}");
-            public static readonly Features.Strings.StrPtr MCUXHardwareReference = Features.Strings.StrPtr.New("MCUX Hardware Reference");
-            public static readonly Features.Strings.StrPtr MCUXHardwareRevision = Features.Strings.StrPtr.New("MCUX Hardware Revision");
-            public static readonly Features.Strings.StrPtr MCUXManufacturingDate = Features.Strings.StrPtr.New("MCUX Manufacturing Date");
-            public static readonly Features.Strings.StrPtr MCUXManufacturingID = Features.Strings.StrPtr.New("MCUX Manufacturing ID");
-            public static readonly Features.Strings.StrPtr MCUXProductName = Features.Strings.StrPtr.New("MCUX Product Name");
-            public static readonly Features.Strings.StrPtr MCUXSerialNumber = Features.Strings.StrPtr.New("MCUX Serial Number");
-            public static readonly Features.Strings.StrPtr MCUXShuntVoltage = Features.Strings.StrPtr.New("MCUX Shunt Voltage");
-            public static readonly Features.Strings.StrPtr MCUXSoftwareReference = Features.Strings.StrPtr.New("MCUX Software Reference");
-            public static readonly Features.Strings.StrPtr MCUXTemperatureX = Features.Strings.StrPtr.New("MCUX Temperature {0}");
-            public static readonly Features.Strings.StrPtr MCUXVoltageSense = Features.Strings.StrPtr.New("MCUX Voltage Sense");
-            public static readonly Features.Strings.StrPtr MCUXVoltageSenseX = Features.Strings.StrPtr.New("MCUX Voltage Sense {0}");
+            public static readonly Features.Strings.StrPtr MCUX = Features.Strings.StrPtr.New("MCU {0}");
+            public static readonly Features.Strings.StrPtr MCUXDigitalInputX = Features.Strings.StrPtr.New("MCU {0} Digital Input {1}");
+            public static readonly Features.Strings.StrPtr MCUXHardwareReference = Features.Strings.StrPtr.New("MCU {0} Hardware Reference");
+            public static readonly Features.Strings.StrPtr MCUXHardwareRevision = Features.Strings.StrPtr.New("MCU {0} Hardware Revision");
+            public static readonly Features.Strings.StrPtr MCUXManufacturingDate = Features.Strings.StrPtr.New("MCU {0} Manufacturing Date");
+            public static readonly Features.Strings.StrPtr MCUXManufacturingID = Features.Strings.StrPtr.New("MCU {0} Manufacturing ID");
+            public static readonly Features.Strings.StrPtr MCUXProductName = Features.Strings.StrPtr.New("MCU {0} Product Name");
+            public static readonly Features.Strings.StrPtr MCUXSerialNumber = Features.Strings.StrPtr.New("MCU {0} Serial Number");
+            public static readonly Features.Strings.StrPtr MCUXShuntVoltage = Features.Strings.StrPtr.New("MCU {0} Shunt Voltage");
+            public static readonly Features.Strings.StrPtr MCUXSoftwareReference = Features.Strings.StrPtr.New("MCU {0} Software Reference");
+            public static readonly Features.Strings.StrPtr MCUXTemperatureX = Features.Strings.StrPtr.New("MCU {0} Temperature {1}");
+            public static readonly Features.Strings.StrPtr MCUXVoltageSense = Features.Strings.StrPtr.New("MCU {0} Voltage Sense");
+            public static readonly Features.Strings.StrPtr MCUXVoltageSenseX = Features.Strings.StrPtr.New("MCU {0} Voltage Sense {1}");
             public static readonly Features.Strings.StrPtr MainsPhaseXVoltage = Features.Strings.StrPtr.New("Mains Phase {0} Voltage");
             public static readonly Features.Strings.StrPtr MaxDepthOfDischargeForAutonomyEstimation = Features.Strings.StrPtr.New("Max Depth Of Discharge For Autonomy Estimation");
             public static readonly Features.Strings.StrPtr MaximumPowerUsage = Features.Strings.StrPtr.New("Maximum Power Usage");
