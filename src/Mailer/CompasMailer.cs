@@ -187,7 +187,7 @@ namespace ZalmeMex.Mailer
                 strb.Append("<table >");
                 strb.Append("<thead>" + "<tr>");
                 strb.Append(Head("From"));
-                strb.Append(Head("Name</th>"));
+                strb.Append(Head("Name"));
                 strb.Append(Head("Start Date-Time"));
                 strb.Append(Head("Ack"));
                 strb.Append(Head("Severity"));

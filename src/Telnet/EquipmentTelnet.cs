@@ -96,7 +96,12 @@ namespace ZalmeMex.Telnet
         {
             // The "s" format gives a sortable time such as 2000-01-01T00:00:00, 19 characters,
             // wider than the 15-character column, so the severity text follows it with no space.
-            foreach (var ev in equ.TableEvent) {
+            // The copy is taken under the table's lock (AddEvent's), so an event added meanwhile is not in this dump.
+            ElementEvent[] events;
+            lock (equ.TableEvent) {
+                events = equ.TableEvent.ItemsCopyCached;
+            }
+            foreach (var ev in events) {
                 theCon.Writer.WriteLine(
                     ev.Time.ToString("s", CompasStaticVars.TheCultureInfo).PadRight(15) + 
                     SomeEnum.SeverityTypeToString(ev.TheEventSeverityType).PadRight(10) +

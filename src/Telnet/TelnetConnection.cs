@@ -32,7 +32,7 @@ namespace ZalmeMex.Telnet
             _stream = new NetworkStream(socket, true);
             Writer = new StreamWriter(_stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\r\n" };
             Reader = new StreamReader(_stream, Encoding.UTF8);
-            new Thread(Serve) { IsBackground = true, Name = "Telnet " + socket.RemoteEndPoint }.Start();
+            new Thread(Serve) { IsBackground = true, Name = "Telnet" }.Start();
         }
 
         private void Serve()
