@@ -191,11 +191,12 @@ namespace ZalmeMex.Equipments
 
         /// <summary>
         /// Reader over XML text, placed as CompasGlobals.GetXMLReaderAndGoToXpath places one over a
-        /// file: before the first node for "" or "/", else on the last element of the path.
+        /// file: before the first node for "" or "/", else on the last element of the path. A leading
+        /// byte order mark (a posted file saved as the program saves its XML) is skipped as a file reader skips it.
         /// </summary>
         public static XmlReader GetXmlReaderAndGoToXpath(StringBuilder xmlText, string xpath)
         {
-            XmlReader reader = XmlReader.Create(new StringReader(xmlText.ToString()), GetReaderSettings());
+            XmlReader reader = XmlReader.Create(new StringReader(xmlText.ToString().TrimStart('\uFEFF')), GetReaderSettings());
             if (xpath.StartsWith("/"))
                 xpath = xpath.Substring(1);
             if (xpath == "")

@@ -68,7 +68,7 @@ namespace ZalmeMex.WebSrv
                 string data = shtml.Substring(begin + 15, ende - begin - 15);
                 string result = "";
                 SomeEnum.SetValueCode success =_compasMonitoringGlobals.Site.GetValue(data, ref result, httpReq.AuthID);
-                if (success != SomeEnum.SetValueCode.CommandExecuted)
+                if (success != SomeEnum.SetValueCode.Ok)
                 {
                     if (success == Elements.SomeEnum.SetValueCode.AccessDenied)
                     {
