@@ -296,6 +296,11 @@ namespace ZalmeMex.SnmpLib
                     break;
             }
 
+            if (response.ErrorStatus != SnmpPacket.NoError)
+            {
+                // An error answer carries the request's bindings (RFC 1157 4.1.2, RFC 3416 4.2.1).
+                response.VarBinds = request.VarBinds;
+            }
             byte[] encoded = response.Encode();
             // A get-bulk answer is cut to the bindings that fit (RFC 3416 4.2.3); the others get tooBig.
             while (request.PduType == SnmpPacket.GetBulkRequest && encoded.Length > 1472 && response.VarBinds.Count > 1)
