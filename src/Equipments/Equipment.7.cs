@@ -41,10 +41,10 @@ namespace ZalmeMex.Equipments
 
 			if (IntOidArray.Length>1) // Not just equipment's root oid asked
 				{
-				// Arcs 1 to 15 need write rights, so an unauthorised caller gets 6 even for a
-				// config write; arc 16 and above skip this check here and rely on the table's own
-				// licence and access results.
-				if (IntOidArray[0]<16 && !IsWriteAllowed(authID))
+				// Arcs 1 to 16 (this equipment's own tables, controls included) need write rights,
+				// so an unauthorised caller gets 6 even for a config write; higher arcs go on to the
+				// sub-equipment, which checks its own.
+				if (IntOidArray[0]<=16 && !IsWriteAllowed(authID))
 					{ 
 					return 6; // Not allowed to set anything but configuration variables
 					}

@@ -11,6 +11,8 @@ namespace CompasEmulator.Tests
     [Collection("Program")]
     public class SweepSnmpV1V2Tests : IClassFixture<FieldProtocolsProgramFixture>
     {
+        private const string User1 = "user1:<default-admin-password>";
+
         private readonly FieldProtocolsProgramFixture _program;
 
         public SweepSnmpV1V2Tests(FieldProtocolsProgramFixture program)
@@ -48,6 +50,26 @@ namespace CompasEmulator.Tests
             Assert.Equal(SnmpPacket.NoSuchName, next.ErrorStatus);
             Assert.Equal(2, next.ErrorIndex);
             Assert.Equal(names.Select(vb => vb.Oid), next.VarBinds.Select(vb => vb.Oid));
+        }
+
+        [Fact]
+        public void AUserWithoutWriteRightsCannotRunAControl()
+        {
+            // Site control 511, "Add Event": the admin's text becomes an event; user1 (a read user only) gets noAccess
+            // and no event, as for a setting.
+            string control = Snmp.RootOid + "16.3.511.0";
+            SnmpPacket admin = Process(SnmpPacket.VersionV2c, FieldProtocolsProgramFixture.Community, SnmpPacket.SetRequest,
+                SnmpVarBind.FromText(control, SnmpVarBind.TagOctetString, "sweep event by admin"));
+            Assert.Equal(SnmpPacket.NoError, admin.ErrorStatus);
+            SnmpPacket user = Process(SnmpPacket.VersionV2c, User1, SnmpPacket.SetRequest,
+                SnmpVarBind.FromText(control, SnmpVarBind.TagOctetString, "sweep event by user1"));
+            Assert.Equal(SnmpPacket.NoAccess, user.ErrorStatus);
+            var site = _program.Monitoring.CompasMonitoringGlobals.Site;
+            lock (site.TableEvent)
+            {
+                Assert.Contains(site.TableEvent.List, e => e.Name == "sweep event by admin");
+                Assert.DoesNotContain(site.TableEvent.List, e => e.Name == "sweep event by user1");
+            }
         }
     }
 }
