@@ -65,6 +65,18 @@ namespace ZalmeMex.Equipments
             return true;
         }
 
+        /// <summary>
+        /// A meter the inventory removes (taken out of the RS485 configuration): its elements leave this energy system.
+        /// </summary>
+        public override bool NotifyRemovalOfIDevice(IDevice devOld)
+        {
+            Rs485ModbusDevice meter = devOld as Rs485ModbusDevice;
+            if (meter == null)
+                return false;
+            meter.UnLinkWithEquipment(this);
+            return true;
+        }
+
         public override void ExecuteOnSubEquipmentListChanged()
         {
             UpdateDicoOfType(ref DicoDCSystems);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Modbus.Utility;
 using ZalmeMex.Monitoring;
@@ -9,7 +10,8 @@ namespace ZalmeMex.ModbusDevice
     /// <summary>
     /// The Modbus RTU master of the RS485 devices: builds RTU frames (address, function, data,
     /// CRC) and exchanges them on the serial port shared through LowLevelSerialDriver. A request
-    /// that gets no valid answer returns null.
+    /// made while another user holds the port returns null; one that gets no valid answer throws
+    /// (the devices' RefreshData counts that as a lost communication, LastReadTimeOut).
     /// </summary>
     public class ModbusRtuSerialLight
     {
@@ -52,7 +54,8 @@ namespace ZalmeMex.ModbusDevice
         }
 
         /// <summary>
-        /// Reads numberOfPoints holding registers; null when the device did not answer correctly.
+        /// Reads numberOfPoints holding registers; null when the port is held by another user or the
+        /// answer has another byte count.
         /// </summary>
         public ushort[] ReadHoldingRegisters(byte slaveAddress, ushort startAddress, ushort numberOfPoints)
         {
@@ -70,7 +73,8 @@ namespace ZalmeMex.ModbusDevice
         }
 
         /// <summary>
-        /// Writes one holding register; false when the device did not echo the request.
+        /// Writes one holding register; false when the port is held by another user or the device
+        /// echoed another value.
         /// </summary>
         public bool WriteSingleRegister(byte slaveAddress, ushort registerAddress, ushort value)
         {
@@ -80,8 +84,8 @@ namespace ZalmeMex.ModbusDevice
 
         /// <summary>
         /// Sends a request of two 16-bit fields and reads a response of responseLength bytes, CRC
-        /// included; null on no access to the port, no answer, a bad CRC or another address or
-        /// function.
+        /// included; null on no access to the port; throws on no answer, a bad CRC or another
+        /// address or function.
         /// </summary>
         private byte[] Exchange(byte slaveAddress, byte functionCode, ushort field1, ushort field2, int responseLength)
         {
@@ -110,19 +114,14 @@ namespace ZalmeMex.ModbusDevice
                 byte[] response = _serialDriver.ReadBytesIfAtLeast(responseLength);
                 if (response == null || response[0] != slaveAddress || response[1] != functionCode)
                 {
-                    return null;
+                    throw new TimeoutException("No valid answer from RS485 device " + slaveAddress);
                 }
                 byte[] responseCrc = ModbusUtility.CalculateCrc(response, responseLength - 2);
                 if (responseCrc[0] != response[responseLength - 2] || responseCrc[1] != response[responseLength - 1])
                 {
-                    return null;
+                    throw new IOException("Bad CRC from RS485 device " + slaveAddress);
                 }
                 return response;
-            }
-            catch (Exception e)
-            {
-                _compasGlobals.Debug.AddToListExceptions(e);
-                return null;
             }
             finally
             {

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
+using ZalmeMex.Monitoring;
+using ZalmeMex.Serial;
+
+namespace CompasEmulator.Tests
+{
+    /// <summary>
+    /// Faults on the RS485 bus as the program runs it: the energy system's RS485 configuration (setting 150) names the
+    /// meters, the "Modbus Master" thread reads them over Modbus RTU on the serial driver, here a SerialPeer on which the
+    /// test plays several meters (one per address, each from its own registers) that it can silence or make answer
+    /// with a wrong CRC.
+    /// </summary>
+    [Collection("Program")]
+    public class Rs485BusFaultTests
+    {
+        private enum Reply { Answer, Silent, BadCrc }
+
+        private sealed class Meter
+        {
+            public readonly Dictionary<int, ushort> Registers = new Dictionary<int, ushort>();
+            public volatile Reply Reply = Reply.Answer;
+        }
+
+        // Two meters on the bus: each read into its own elements; one that stops answering (then answers with a wrong
+        // CRC) raises its "Communication Lost" while the other is still read, and clears it when it answers again.
+        [Fact]
+        public void AMeterThatStopsAnsweringRaisesCommunicationLostUntilItAnswersAgain()
+        {
+            var pm9c = new Meter();
+            pm9c.Registers[1001] = 12340;                  // I1: 12.34 A
+            var iem = new Meter();
+            iem.Registers[2999] = 0x4120;                  // I1: 10.0 A
+            OnBus(new Dictionary<byte, Meter> { [3] = pm9c, [4] = iem }, "PM9C(3);IEM3150(4)", es =>
+            {
+                Func<uint, ElementAlarm> lost = id => es.TableAlarm.First(a => a.Id == id && a.Name == "Communication Lost");
+                Assert.True(WaitFor(() => Data(es, 1300)?.GetString() == "12.34" && Data(es, 1400)?.GetString() == "10.00"));
+                Assert.False(lost(1300).MyActivationRules());
+
+                pm9c.Reply = Reply.Silent;
+                Assert.True(WaitFor(() => lost(1300).MyActivationRules()), "a silent meter raises no Communication Lost");
+                lock (iem.Registers)
+                    iem.Registers[2999] = 0x4130;          // I1: 11.0 A: the other meter is still read
+                Assert.True(WaitFor(() => Data(es, 1400).GetString() == "11.00"));
+                Assert.False(lost(1400).MyActivationRules());
+
+                pm9c.Reply = Reply.BadCrc;
+                lock (pm9c.Registers)
+                    pm9c.Registers[1001] = 5000;           // 5.00 A, but under a wrong CRC: not taken
+                Thread.Sleep(6000);                        // more than one pass of the Modbus master (5 s)
+                Assert.True(lost(1300).MyActivationRules());
+                Assert.Equal("12.34", Data(es, 1300).GetString());
+
+                pm9c.Reply = Reply.Answer;
+                Assert.True(WaitFor(() => !lost(1300).MyActivationRules() && Data(es, 1300).GetString() == "5.00"));
+            });
+        }
+
+        // Changing the configuration: a meter taken out of it leaves the inventory, the Modbus master's list and the
+        // energy system (its elements go); a bad address is refused and the configuration kept.
+        [Fact]
+        public void AMeterTakenOutOfTheConfigurationLeavesTheEnergySystem()
+        {
+            OnBus(new Dictionary<byte, Meter> { [3] = new Meter(), [4] = new Meter() }, "PM9C(3);IEM3150(4)", es =>
+            {
+                CompasGlobals globals = es.CompasMonitoringGlobals;
+                Assert.True(WaitFor(() => Data(es, 1300) != null && Data(es, 1400) != null));
+
+                Assert.Equal(SomeEnum.SetValueCode.Ok, es.TableConfig[150].Set("IEM3150(4)"));
+                Assert.Null(globals.Devices.GetRs485ModbusDevice(3));
+                Assert.Single(globals.Devices.DicoRs485ModbusDevice.Values);
+                Assert.Null(Data(es, 1300));
+                Assert.DoesNotContain(es.TableAlarm, a => a.Id == 1300);
+                Assert.DoesNotContain(es.TableControl, c => c.Id == 1304);
+                Assert.NotNull(Data(es, 1400));
+
+                Assert.Equal(SomeEnum.SetValueCode.BadArgument, es.TableConfig[150].Set("PM9C(x)"));
+                Assert.Equal("IEM3150(4)", es.TableConfig[150].Get());
+                Assert.NotNull(globals.Devices.GetRs485ModbusDevice(4));
+            });
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition() && sw.Elapsed < TimeSpan.FromSeconds(20))
+                Thread.Sleep(200);
+            return condition();
+        }
+
+        private static ElementData Data(EnergySystem energySystem, uint id)
+        {
+            return energySystem.TableData.FirstOrDefault(d => d.Id == id);
+        }
+
+        /// <summary>
+        /// Starts the program (no site emulation) with its serial driver on a SerialPeer that plays the meters given (by
+        /// address: reads of holding registers, writes of one register echoed), sets the RS485 configuration by the
+        /// setting's own setter (the web and SNMP set it behind the Metering licence), then checks.
+        /// </summary>
+        private static void OnBus(Dictionary<byte, Meter> meters, string configuration, Action<EnergySystem> check)
+        {
+            using (var peer = new SerialPeer())
+            {
+                bool stop = false;
+                var busThread = new Thread(() =>
+                {
+                    while (!stop)
+                    {
+                        byte[] request = peer.Read(8, 200);
+                        Meter meter;
+                        if (request.Length != 8 || !meters.TryGetValue(request[0], out meter) || !CrcIsRight(request) || meter.Reply == Reply.Silent)
+                            continue;
+                        int start = (request[2] << 8) | request[3];
+                        int count = (request[4] << 8) | request[5];
+                        byte[] answer;
+                        if (request[1] == 6)
+                        {
+                            lock (meter.Registers)
+                                meter.Registers[start] = (ushort)count;
+                            answer = request;
+                        }
+                        else
+                        {
+                            answer = new byte[5 + 2 * count];
+                            answer[0] = request[0];
+                            answer[1] = 3;
+                            answer[2] = (byte)(2 * count);
+                            for (int i = 0; i < count; i++)
+                            {
+                                ushort value;
+                                lock (meter.Registers)
+                                    meter.Registers.TryGetValue(start + i, out value);
+                                answer[3 + 2 * i] = (byte)(value >> 8);
+                                answer[4 + 2 * i] = (byte)value;
+                            }
+                            ushort crc = Crc(answer, answer.Length - 2);
+                            answer[answer.Length - 2] = (byte)crc;
+                            answer[answer.Length - 1] = (byte)(crc >> 8);
+                        }
+                        if (meter.Reply == Reply.BadCrc)
+                            answer[answer.Length - 1] ^= 0x55;
+                        Thread.Sleep(20); // a meter's turnaround: the driver drops what comes in while it writes
+                        peer.Write(answer);
+                    }
+                }) { IsBackground = true };
+                busThread.Start();
+
+                var monitoring = StartedProgram.Start("0", g =>
+                {
+                    g.Devices.SerialDriver = new LowLevelSerialDriver();
+                    peer.PutInto(g.Devices.SerialDriver);
+                });
+                try
+                {
+                    EnergySystem energySystem = monitoring.CompasMonitoringGlobals.Site.EnergySystem1;
+                    Assert.Equal(SomeEnum.SetValueCode.Ok, energySystem.TableConfig[150].Set(configuration));
+                    check(energySystem);
+                }
+                finally
+                {
+                    StartedProgram.Stop(monitoring);
+                    stop = true;
+                    busThread.Join(2000);
+                }
+            }
+        }
+
+        /// <summary>The Modbus RTU CRC-16 (polynomial 0xA001 reflected, start 0xFFFF), low byte sent first.</summary>
+        private static ushort Crc(byte[] frame, int length)
+        {
+            ushort crc = 0xFFFF;
+            for (int i = 0; i < length; i++)
+            {
+                crc ^= frame[i];
+                for (int bit = 0; bit < 8; bit++)
+                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
+            }
+            return crc;
+        }
+
+        private static bool CrcIsRight(byte[] frame)
+        {
+            ushort crc = Crc(frame, frame.Length - 2);
+            return frame[frame.Length - 2] == (byte)crc && frame[frame.Length - 1] == (byte)(crc >> 8);
+        }
+    }
+}
