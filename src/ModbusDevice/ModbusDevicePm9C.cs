@@ -533,11 +533,9 @@ namespace ZalmeMex.ModbusDevice
 			uint h = (uint) hb;
 			uint l = (uint) lb;
 			uint ret = h*256*256 + l;
-			// The 32-bit sum is cast to short, so only the low word survives and the high word is
-			// discarded; example: hb=0, lb=0xFFFE gives -2, and hb=1, lb=5 gives 5, not 65541.
-			// Totals and per-phase powers read through this method therefore range only from
-			// -327.68 to 327.67 after the divide by 100.
-			return (float) ((short) ret);
+			// The 32-bit sum is read as a signed 32-bit value; example: hb=0xFFFF, lb=0xFFFE gives
+			// -2, and hb=1, lb=5 gives 65541.
+			return (float) ((int) ret);
 		}
 	}
 }

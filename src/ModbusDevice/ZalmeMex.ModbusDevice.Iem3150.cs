@@ -193,11 +193,11 @@ namespace ZalmeMex.ModbusDevice
 				_currentPhase1 = GetFloatFromByteArray(arrayCurrent[0], arrayCurrent[1]);
 				_currentPhase2 = GetFloatFromByteArray(arrayCurrent[2], arrayCurrent[3]);
 				_currentPhase3 = GetFloatFromByteArray(arrayCurrent[4], arrayCurrent[5]);
-				// Indices 22 to 33 hold the six voltage floats at two registers each, and indices
-				// 6 to 21 are skipped.
-				_voltage12 = GetFloatFromByteArray(arrayCurrent[22], arrayCurrent[23]);
-				_voltage23 = GetFloatFromByteArray(arrayCurrent[24], arrayCurrent[25]);
-				_voltage31 = GetFloatFromByteArray(arrayCurrent[26], arrayCurrent[27]);
+				// Indices 20 to 25 hold the line-to-line voltages (registers 3019 to 3024) and 28 to
+				// 33 the line-to-neutral ones (3027 to 3032), two registers each.
+				_voltage12 = GetFloatFromByteArray(arrayCurrent[20], arrayCurrent[21]);
+				_voltage23 = GetFloatFromByteArray(arrayCurrent[22], arrayCurrent[23]);
+				_voltage31 = GetFloatFromByteArray(arrayCurrent[24], arrayCurrent[25]);
 				_voltage_1N = GetFloatFromByteArray(arrayCurrent[28], arrayCurrent[29]);
 				_voltage_2N = GetFloatFromByteArray(arrayCurrent[30], arrayCurrent[31]);
 				_voltage_3N = GetFloatFromByteArray(arrayCurrent[32], arrayCurrent[33]);

@@ -86,6 +86,28 @@ namespace CompasEmulator.Tests
             });
         }
 
+        // Decoding as the other versions of these meters map them: the PM9C's signed powers are 32-bit (high word
+        // first), so 400.00 kW stays positive; the IEM3150's line-to-line voltages start at register 3019 (U12), two
+        // registers before its U23.
+        [Fact]
+        public void MetersDecodePowersAboveSixteenBitsAndLineVoltagesFromTheirRegisters()
+        {
+            var pm9c = new Meter();
+            pm9c.Registers[1023] = 40000;                              // Ptot: 0x0000:0x9C40 = 40000 -> 400.00 kW
+            pm9c.Registers[1044] = 0xFFFF; pm9c.Registers[1045] = 0xFF6A; // P1: -150 -> -1.50 kW
+            var iem = new Meter();
+            iem.Registers[2999] = 0x4120;                              // I1: 10.0 A
+            iem.Registers[3019] = 0x43C8;                              // U12: 400.0 V
+            iem.Registers[3021] = 0x43C9;                              // U23: 402.0 V
+            OnBus(new Dictionary<byte, Meter> { [3] = pm9c, [4] = iem }, "PM9C(3);IEM3150(4)", es =>
+            {
+                Assert.True(WaitFor(() => Data(es, 1322)?.GetString() == "-1.50" && Data(es, 1400)?.GetString() == "10.00"));
+                Assert.Equal("400.00", Data(es, 1311).GetString());
+                Assert.Equal("400.00", Data(es, 1403).GetString());
+                Assert.Equal("402.00", Data(es, 1404).GetString());
+            });
+        }
+
         private static bool WaitFor(Func<bool> condition)
         {
             var sw = Stopwatch.StartNew();

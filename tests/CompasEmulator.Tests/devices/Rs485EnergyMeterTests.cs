@@ -31,7 +31,7 @@ namespace CompasEmulator.Tests
                 [1001] = 12340,                 // I1: 12.340 A
                 [1008] = 6, [1009] = 6784,      // U12: 6 x 65536 + 6784 = 400000 -> 400.000 V
                 [1021] = 5000,                  // frequency: 50.00 Hz
-                [1023] = 0xFF6A,                // Ptot: -150 -> -1.50 kW
+                [1022] = 0xFFFF, [1023] = 0xFF6A, // Ptot: -150 (32-bit) -> -1.50 kW
                 [102] = 1                       // system type 1 (3-3 Ct): no neutral
             };
             PlayMeter(3, registers, "PM9C(3)", es =>
