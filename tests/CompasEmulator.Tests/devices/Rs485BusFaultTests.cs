@@ -28,8 +28,9 @@ namespace CompasEmulator.Tests
             public volatile Reply Reply = Reply.Answer;
         }
 
-        // Two meters on the bus: each read into its own elements; one that stops answering (then answers with a wrong
-        // CRC) raises its "Communication Lost" while the other is still read, and clears it when it answers again.
+        // Two meters on the bus: each read into its own elements; one that answers with a wrong CRC raises its
+        // "Communication Lost" (its values are not taken) and clears it when it answers again; when it stops answering
+        // it raises it again while the other meter is still read.
         [Fact]
         public void AMeterThatStopsAnsweringRaisesCommunicationLostUntilItAnswersAgain()
         {
@@ -43,22 +44,21 @@ namespace CompasEmulator.Tests
                 Assert.True(WaitFor(() => Data(es, 1300)?.GetString() == "12.34" && Data(es, 1400)?.GetString() == "10.00"));
                 Assert.False(lost(1300).MyActivationRules());
 
+                lock (pm9c.Registers)
+                    pm9c.Registers[1001] = 5000;           // 5.00 A, but under a wrong CRC: not taken
+                pm9c.Reply = Reply.BadCrc;
+                Assert.True(WaitFor(() => lost(1300).MyActivationRules()), "a wrong CRC raises no Communication Lost");
+                Assert.Equal("12.34", Data(es, 1300).GetString());
+
+                pm9c.Reply = Reply.Answer;
+                Assert.True(WaitFor(() => !lost(1300).MyActivationRules() && Data(es, 1300).GetString() == "5.00"));
+
                 pm9c.Reply = Reply.Silent;
                 Assert.True(WaitFor(() => lost(1300).MyActivationRules()), "a silent meter raises no Communication Lost");
                 lock (iem.Registers)
                     iem.Registers[2999] = 0x4130;          // I1: 11.0 A: the other meter is still read
                 Assert.True(WaitFor(() => Data(es, 1400).GetString() == "11.00"));
                 Assert.False(lost(1400).MyActivationRules());
-
-                pm9c.Reply = Reply.BadCrc;
-                lock (pm9c.Registers)
-                    pm9c.Registers[1001] = 5000;           // 5.00 A, but under a wrong CRC: not taken
-                Thread.Sleep(6000);                        // more than one pass of the Modbus master (5 s)
-                Assert.True(lost(1300).MyActivationRules());
-                Assert.Equal("12.34", Data(es, 1300).GetString());
-
-                pm9c.Reply = Reply.Answer;
-                Assert.True(WaitFor(() => !lost(1300).MyActivationRules() && Data(es, 1300).GetString() == "5.00"));
             });
         }
 
