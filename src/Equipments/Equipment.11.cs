@@ -422,7 +422,7 @@ namespace ZalmeMex.Equipments
 
 			for (int index = 0; index < this.ListOfSubEquipment.Count; index++)
 			{
-				if (subPath.StartsWith(this.ListOfSubEquipment[index].GetRelPath()))
+				if (SomeFunctions.CheckIfPathStartsWith(subPath, this.ListOfSubEquipment[index].GetRelPath()))
 				{
 					return this.ListOfSubEquipment[index].GetElementDataRecord(subPath);
 				}

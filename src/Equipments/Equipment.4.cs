@@ -214,7 +214,7 @@ namespace ZalmeMex.Equipments
 
 					for (l = 0; l < ListOfSubEquipment.Count; l++)
 					{
-						if(path.StartsWith(ListOfSubEquipment[l].GetRelPath()))
+						if(SomeFunctions.CheckIfPathStartsWith(path, ListOfSubEquipment[l].GetRelPath()))
 						{
 							ListOfSubEquipment[l].XmlWriterAddNodeInfo(
 								path,
