@@ -137,7 +137,7 @@ namespace CompasEmulator.Tests
                     {
                         byte[] request = peer.Read(8, 200);
                         Meter meter;
-                        if (request.Length != 8 || !meters.TryGetValue(request[0], out meter) || !CrcIsRight(request) || meter.Reply == Reply.Silent)
+                        if (request.Length != 8 || !meters.TryGetValue(request[0], out meter) || !Rs485EnergyMeterTests.CrcIsRight(request) || meter.Reply == Reply.Silent)
                             continue;
                         int start = (request[2] << 8) | request[3];
                         int count = (request[4] << 8) | request[5];
@@ -162,7 +162,7 @@ namespace CompasEmulator.Tests
                                 answer[3 + 2 * i] = (byte)(value >> 8);
                                 answer[4 + 2 * i] = (byte)value;
                             }
-                            ushort crc = Crc(answer, answer.Length - 2);
+                            ushort crc = Rs485EnergyMeterTests.Crc(answer, answer.Length - 2);
                             answer[answer.Length - 2] = (byte)crc;
                             answer[answer.Length - 1] = (byte)(crc >> 8);
                         }
@@ -192,25 +192,6 @@ namespace CompasEmulator.Tests
                     busThread.Join(2000);
                 }
             }
-        }
-
-        /// <summary>The Modbus RTU CRC-16 (polynomial 0xA001 reflected, start 0xFFFF), low byte sent first.</summary>
-        private static ushort Crc(byte[] frame, int length)
-        {
-            ushort crc = 0xFFFF;
-            for (int i = 0; i < length; i++)
-            {
-                crc ^= frame[i];
-                for (int bit = 0; bit < 8; bit++)
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-            }
-            return crc;
-        }
-
-        private static bool CrcIsRight(byte[] frame)
-        {
-            ushort crc = Crc(frame, frame.Length - 2);
-            return frame[frame.Length - 2] == (byte)crc && frame[frame.Length - 1] == (byte)(crc >> 8);
         }
     }
 }

@@ -167,7 +167,7 @@ namespace CompasEmulator.Tests
         }
 
         /// <summary>The Modbus RTU CRC-16 (polynomial 0xA001 reflected, start 0xFFFF), low byte sent first.</summary>
-        private static ushort Crc(byte[] frame, int length)
+        internal static ushort Crc(byte[] frame, int length)
         {
             ushort crc = 0xFFFF;
             for (int i = 0; i < length; i++)
@@ -179,7 +179,7 @@ namespace CompasEmulator.Tests
             return crc;
         }
 
-        private static bool CrcIsRight(byte[] frame)
+        internal static bool CrcIsRight(byte[] frame)
         {
             ushort crc = Crc(frame, frame.Length - 2);
             return frame[frame.Length - 2] == (byte)crc && frame[frame.Length - 1] == (byte)(crc >> 8);
