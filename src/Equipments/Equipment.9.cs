@@ -160,13 +160,9 @@ namespace ZalmeMex.Equipments {
                 // the exception, so the whole refresh is skipped.
                 if(!CompasMonitoringGlobals.CANChannels[0].IsDiscoveringDevices()) {
                     foreach(Equipment eqpt in ListOfSubEquipment) {
+                        // The child updates its own alarms and status at the end of its pass (once
+                        // a pass: the set/clear delays count passes), before this equipment does.
                         eqpt.RecursiveRefreshSlow();
-                        // Children are refreshed before this equipment, so a parent's alarm and
-                        // status update runs after its sub-equipment has already been updated in
-                        // this pass.
-                        if(CompasMonitoringGlobals.Time.GetUptime().TotalSeconds > 5) {     // don't call UpdateAlarmTableAndStatus before the first refreshslow of all has been made
-                            eqpt.UpdateAlarmTableAndStatus();
-                        }
                         if(eqpt.NeedRefreshSub)
                             eqpt.RefreshSubElements(false);
                     }

@@ -56,6 +56,7 @@ namespace CompasEmulator.Tests
             // The bus voltage follows the MCU's (54 V, 49 V while the emulated site is in mains failure).
             Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 11) == mcu.MyNode.CoVbus.Value.ToString("F1", CultureInfo.InvariantCulture)));
             Assert.Equal("4", EmulatedSite.Data(_dc, 31));                    // rectifiers max
+            Assert.True(EmulatedSite.Until(() => Number(EmulatedSite.Data(_dc, 61)) > 0)); // out of the site's mains failure (10 s of each ~50 s)
             float rectifiers = Number(EmulatedSite.Data(_dc, 22));
             float battery = Number(EmulatedSite.Data(_dc, 61));
             float load = Number(EmulatedSite.Data(_dc, 52));
