@@ -18,22 +18,14 @@ namespace CompasEmulator.Tests
     [Collection("CompasStaticVars")]
     public class ProxyPersistenceSweepTests : FlashFolderTest
     {
-        /// <summary>CompasMonitoring.StartApplication's steps for the files and the inventory.</summary>
-        private static CompasGlobals Start()
-        {
-            var globals = StartFilesAndInventory();
-            globals.Devices.ManageUnlinkNodes(false);
-            return globals;
-        }
-
         // Site 1: the site and its energy system (no device links them) stayed absent after a restart.
         [Fact]
         public void TheSiteAndItsEnergySystemArePresentAgainAfterARestart()
         {
-            var first = Start();
+            var first = StartFilesInventoryAndLinks();
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
 
-            var site = Start().Site;
+            var site = StartFilesInventoryAndLinks().Site;
             site.RefreshSlow(); // CxcHpThreads' slow pass
             Assert.True(site.Present);
             Assert.True(site.EnergySystem1.Present);
@@ -43,11 +35,11 @@ namespace CompasEmulator.Tests
         [Fact]
         public void ACordexDcSystemIsPresentAgainAfterARestart()
         {
-            var first = Start();
+            var first = StartFilesInventoryAndLinks();
             DcSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0).CheckProxyCordex();
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
 
-            var dc = Start().Site.EnergySystem1.DicoDCSystems[1];
+            var dc = StartFilesInventoryAndLinks().Site.EnergySystem1.DicoDCSystems[1];
             Assert.False(dc.Present);
             dc.CheckProxyCordex(); // as a Cordex rectifier linked again does (Rectifier.NotifyNewIDevice)
             dc.RefreshSlow();
@@ -68,7 +60,7 @@ namespace CompasEmulator.Tests
                     "<Equ Index=\"3\" Tag=\"energy_system\" Id=\"1\" ParentIndex=\"1\" />" +
                     "<Equ Index=\"4\" Tag=\"site\" Id=\"1\" ParentIndex=\"1\" />" +
                     "<Equ Index=\"5\" Tag=\"energy_system\" Id=\"1\" ParentIndex=\"4\" /></EquTable></Devices>");
-                var globals = Start();
+                var globals = StartFilesInventoryAndLinks();
                 try
                 {
                     var monitored = globals.Site.DicoMonitoredSites[1];
@@ -89,11 +81,11 @@ namespace CompasEmulator.Tests
         [Fact]
         public void TheRemotePowerFeedingSystemIsPresentAgainAfterARestart()
         {
-            var first = Start();
+            var first = StartFilesInventoryAndLinks();
             RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0);
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
 
-            var globals = Start();
+            var globals = StartFilesInventoryAndLinks();
             var rpfs = RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(globals, globals.Site.EnergySystem1, 1, 0);
             Assert.False(rpfs.Present);
             rpfs.RefreshSlow();

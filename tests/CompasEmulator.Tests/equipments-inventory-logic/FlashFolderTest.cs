@@ -44,5 +44,13 @@ namespace CompasEmulator.Tests
             globals.Devices.LoadInventory();
             return globals;
         }
+
+        /// <summary>The same, then the inventory's links of the nodes (ManageUnlinkNodes), as the start goes on.</summary>
+        protected static CompasGlobals StartFilesInventoryAndLinks()
+        {
+            var globals = StartFilesAndInventory();
+            globals.Devices.ManageUnlinkNodes(false);
+            return globals;
+        }
     }
 }

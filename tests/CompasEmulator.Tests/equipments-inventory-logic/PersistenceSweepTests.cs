@@ -18,24 +18,16 @@ namespace CompasEmulator.Tests
     [Collection("CompasStaticVars")]
     public class InventoryPersistenceSweepTests : FlashFolderTest
     {
-        /// <summary>CompasMonitoring.StartApplication's steps for the files and the inventory.</summary>
-        private static CompasGlobals Start()
-        {
-            var globals = StartFilesAndInventory();
-            globals.Devices.ManageUnlinkNodes(false);
-            return globals;
-        }
-
         // Site 41: the remote power feeding system saved in devices.xml is the one the central nodes find again
         // (it was looked up as a remote site, so a second one was made).
         [Fact]
         public void TheRemotePowerFeedingSystemSavedInDevicesXmlIsFoundAgainAfterARestart()
         {
-            var first = Start();
+            var first = StartFilesInventoryAndLinks();
             uint index = RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(first, first.Site.EnergySystem1, 1, 0).Info.Index;
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
 
-            var second = Start();
+            var second = StartFilesInventoryAndLinks();
             var es = second.Site.EnergySystem1;
             var found = RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(second, es, 1, 0); // as ManageNodeCentral
             Assert.Equal(index, found.Info.Index);
@@ -57,7 +49,7 @@ namespace CompasEmulator.Tests
                 "<Equ Index=\"4\" Tag=\"dc_system\" Id=\"1\" ParentIndex=\"3\" />" +
                 "</EquTable></Devices>");
 
-            var globals = Start();
+            var globals = StartFilesInventoryAndLinks();
             var dc = globals.Site.EnergySystem1.DicoDCSystems[1];
             Assert.Equal(2, globals.Devices.DicoNodeMCU.Count);
             Assert.True(dc.ProxyDCSystemCar == null || dc.ProxyDCSystemCar.MyNodeMcuMaster == null);
@@ -73,7 +65,7 @@ namespace CompasEmulator.Tests
                 "<Devices><CanTable><Can Index=\"1\" EquIndex=\"\" Adressing=\"LSS\" DriverId=\"0\" NodeId=\"51\" VendorId=\"283\" " +
                 "ProductCode=\"12346\" RevNbr=\"6\" SerialNbr=\"2\" /></CanTable></Devices>");
 
-            var globals = Start();
+            var globals = StartFilesInventoryAndLinks();
             var sa = globals.Site.DicoOfSensorsAndActuators[51];
             Assert.NotEqual(globals.Site.Info.Index, sa.Info.Index);
             Assert.NotEqual(globals.Site.EquNodeEmulator.Info.Index, sa.Info.Index);
