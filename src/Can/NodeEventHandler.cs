@@ -8,8 +8,9 @@ namespace ZalmeMex.Can
 {
     /// <summary>
     /// Keeps the node dictionary of a logical CAN channel in step with the node added/removed
-    /// events of its CANOpen buses. Nodes are keyed by node id; a second dictionary, when given,
-    /// is kept in step too.
+    /// events of its CANOpen buses. Nodes are keyed by bus and node id (bus 1, node 5 gives 1005;
+    /// on bus 0 the key is the node id), the "Channel ID" the CAN bus node lists show; a second
+    /// dictionary, when given, is kept in step too.
     /// </summary>
     public class NodeEventHandler<TNode, TArgs>
         where TNode : CanOpenNode
@@ -52,10 +53,10 @@ namespace ZalmeMex.Can
                 return;
             lock (dico)
             {
-                // The first node of an id stays: a node of the same id on another bus is not
-                // taken.
-                if (!dico.ContainsKey(node.MyNodeId))
-                    dico.Add(node.MyNodeId, node);
+                // The first node of a key stays.
+                uint key = Key(node);
+                if (!dico.ContainsKey(key))
+                    dico.Add(key, node);
             }
         }
 
@@ -66,9 +67,15 @@ namespace ZalmeMex.Can
             lock (dico)
             {
                 CanOpenNode known;
-                if (dico.TryGetValue(node.MyNodeId, out known) && ReferenceEquals(known, node))
-                    dico.Remove(node.MyNodeId);
+                uint key = Key(node);
+                if (dico.TryGetValue(key, out known) && ReferenceEquals(known, node))
+                    dico.Remove(key);
             }
+        }
+
+        private static uint Key(TNode node)
+        {
+            return node.CANOpen == null ? node.MyNodeId : node.CANOpen.CANDriverID * 1000 + node.MyNodeId;
         }
     }
 }
