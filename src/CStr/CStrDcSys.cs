@@ -97,6 +97,7 @@ namespace ZalmeMex.CStr
         public readonly static StrPtr Internal = StrPtr.New("Internal");
         public readonly static StrPtr InternalNotOk = StrPtr.New("Internal Not Ok");
         public readonly static StrPtr LeadAcid = StrPtr.New("Lead Acid");
+        public readonly static StrPtr LoadAndBattery = StrPtr.New("Load And Battery");
         public readonly static StrPtr Lvd = StrPtr.New("Lvd");
         public readonly static StrPtr LvdClosedImpossibleToOpenElectronicLvd = StrPtr.New("Lvd Closed Impossible To Open Electronic Lvd");
         public readonly static StrPtr LvdDisconnectDelay = StrPtr.New("Lvd Disconnect Delay");
