@@ -11,7 +11,7 @@ namespace ZalmeMex.Elements
     /// <summary>
     /// An alarm that can be bind to exact one equipment
     /// </summary>
-    public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, IElementNameGroupSubGroup, IElementId
+    public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IElementNameGroupSubGroup, IElementId
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -207,6 +207,17 @@ namespace ZalmeMex.Elements
 
                 LoadFromEquConfig(equ);
             }
+        }
+
+        /// <summary>
+        /// Takes the element out of the equipment it was last linked with; its stored settings stay in the
+        /// equipment's configuration (for a later link) unless removeInEquConfig is set.
+        /// </summary>
+        public void UnLinkFromEquipment(bool removeInEquConfig)
+        {
+            if (Equip == null) return;
+            if (removeInEquConfig) UnLinkFromEquipment(Equip);
+            else Equip.TableAlarm.RemoveIfExist(this);
         }
 
         public void UnLinkFromEquipment(Equipment equ)
@@ -460,6 +471,16 @@ namespace ZalmeMex.Elements
             : this(anID, aName, group, subgroup, aSeverityType, relayNumber, tempMyActivationRules, ahelp)
         {
             linkable.Add(this);
+        }
+
+        /// <summary>
+        /// An alarm named by translatable texts, with no relay, linked with no equipment yet (a linkable collection
+        /// adds and links it).
+        /// </summary>
+        public ElementAlarm(uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, Entry.EntryDelegates.ActivationRules tempMyActivationRules, string ahelp)
+            : this(anID, ElementData.Text(aName), ElementData.Text(group), ElementData.Text(subgroup), aSeverityType, 0,
+                   tempMyActivationRules == null ? null : new ActivationRules(tempMyActivationRules), ahelp)
+        {
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace ZalmeMex.Elements
 	/// <summary>
 	/// Description of ElementConfig.
 	/// </summary>
-	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault,  IEntry
+	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry
 	{
 		public SomeEnum.Unit Unit;//normally none, but can be set different than the entry
 		
@@ -284,6 +284,17 @@ namespace ZalmeMex.Elements
 
 			//this is used to recover settings from previous execs
 			LoadFromEquConfig(equ);
+		}
+
+		/// <summary>
+		/// Takes the element out of the equipment it was last linked with; its stored settings stay in the
+		/// equipment's configuration (for a later link) unless removeInEquConfig is set.
+		/// </summary>
+		public void UnLinkFromEquipment(bool removeInEquConfig)
+		{
+			if (Equip == null) return;
+			if (removeInEquConfig) UnLinkFromEquipment(Equip);
+			else Equip.TableConfig.RemoveIfExist(this);
 		}
 
 		public void UnLinkFromEquipment(Equipment equ)

@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault
+    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -18,6 +18,11 @@ namespace ZalmeMex.Elements
         public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
 
         public delegate SomeEnum.SetValueCode AFunction( string value );
+
+        /// <summary>
+        /// The function of a control, under the name the newer callers use.
+        /// </summary>
+        public delegate SomeEnum.SetValueCode ControlFunction(string value);
 
         public delegate string GetArgument();
 
@@ -115,6 +120,17 @@ namespace ZalmeMex.Elements
             LoadFromEquConfig(equ);
         }
 
+        /// <summary>
+        /// Takes the element out of the equipment it was last linked with; its stored settings stay in the
+        /// equipment's configuration (for a later link) unless removeInEquConfig is set.
+        /// </summary>
+        public void UnLinkFromEquipment(bool removeInEquConfig)
+        {
+            if (Equip == null) return;
+            if (removeInEquConfig) UnLinkFromEquipment(Equip);
+            else Equip.TableControl.RemoveIfExist(this);
+        }
+
         public void UnLinkFromEquipment(Equipment equ)
         {
             if (equ == null) return;
@@ -139,6 +155,19 @@ namespace ZalmeMex.Elements
             _myFunction = afunction;
             MyGetArgument = myGetArg;
             linkableElements.Add(this);
+        }
+
+        /// <summary>
+        /// A control named by translatable texts and linked with no equipment yet (a linkable collection adds and
+        /// links it); when myGetArg is given, the control takes an argument, read from that entry.
+        /// </summary>
+        public ElementControl(uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup,
+            ControlFunction afunction, string ahelp, Entry.IEntry myGetArg)
+            : base(anid, ElementData.Text(aName))
+        {
+            InitControl(anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ahelp, myGetArg != null);
+            if (afunction != null) _myFunction = new AFunction(afunction);
+            if (myGetArg != null) MyGetArgument = () => myGetArg.ValueString;
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, IEntry
+    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -232,6 +232,18 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// A data named by translatable texts and linked with no equipment yet (a linkable collection adds and links
+        /// it); its value is read from the entry.
+        /// </summary>
+        public ElementData(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : base(anid, Text(aName))
+        {
+            TheIdata = idata;
+            _getObject = (() => TheIdata.Obj);
+            InitElementData(anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), null, _getObject, IsRecordActive(recordMode), ahelp);
+        }
+
+        /// <summary>
         /// The text of a name, group or subgroup given as a string pointer; none gives null.
         /// </summary>
         internal static string Text(IStrPtr str)
@@ -294,6 +306,17 @@ namespace ZalmeMex.Elements
         /// Removes the element from the live table and from the stored configuration, so a later
         /// link builds a fresh entry from the current names.
         /// </summary>
+        /// <summary>
+        /// Takes the element out of the equipment it was last linked with; its stored settings stay in the
+        /// equipment's configuration (for a later link) unless removeInEquConfig is set.
+        /// </summary>
+        public void UnLinkFromEquipment(bool removeInEquConfig)
+        {
+            if (Equip == null) return;
+            if (removeInEquConfig) UnLinkFromEquipment(Equip);
+            else Equip.TableData.RemoveIfExist(this);
+        }
+
         public void UnLinkFromEquipment(Equipment equ)
         {
             if (equ == null) return;

@@ -17,7 +17,7 @@ namespace ZalmeMex.Elements
     /// name, group and subgroup can be renamed and later reset to the defaults captured in
     /// InitDescription.
     /// </summary>
-    public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, IEntry, IElementId, IElementNameGroupSubGroup
+    public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IElementId, IElementNameGroupSubGroup
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -255,6 +255,17 @@ namespace ZalmeMex.Elements
                 LoadFromEquConfig(equ);
                 equ.TableDescription.AddOrReplace(this);
             }
+        }
+
+        /// <summary>
+        /// Takes the element out of the equipment it was last linked with; its stored settings stay in the
+        /// equipment's configuration (for a later link) unless removeInEquConfig is set.
+        /// </summary>
+        public void UnLinkFromEquipment(bool removeInEquConfig)
+        {
+            if (Equip == null) return;
+            if (removeInEquConfig) UnLinkFromEquipment(Equip);
+            else Equip.TableDescription.RemoveIfExist(this);
         }
 
         public void UnLinkFromEquipment(Equipment equ)

@@ -6,7 +6,7 @@ namespace ZalmeMex.Elements
 	/// An element whose name, group and subgroup can be renamed and reset to their defaults, and
 	/// that joins or leaves the tables of an equipment.
 	/// </summary>
-	public interface IElementNameGroupSubGroupWithDefault : IElementNameGroupSubGroup, IElementId
+	public interface IElementNameGroupSubGroupWithDefault : IElementNameGroupSubGroup, IElementId, ILinkableToEquipment
 	{
 		string NameDef { get; set; }
 
@@ -21,8 +21,6 @@ namespace ZalmeMex.Elements
 		void ResetDefaultSubGroup();
 
 		void ResetDefaultNameGroupSubGroup();
-
-		void LinkWithEquipment(Equipment equ);
 
 		void UnLinkFromEquipment(Equipment equ);
 	}

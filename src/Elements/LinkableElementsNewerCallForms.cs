@@ -1,14 +1,67 @@
+using System.Collections;
 using System.Collections.Generic;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements
 {
     /// <summary>
     /// The call forms of the newer linkable collections that a running caller uses on this one (LinkableNiMh, made by
     /// ProxyDcSystemCar): elements built by the collection itself with shifted ids, unlinked with or without their
-    /// stored settings.
+    /// stored settings. The newer collections (Collections/LinkableCollection and the ones built on it) derive from
+    /// this one: they read it as a list of its elements and make their elements through it.
     /// </summary>
-    public partial class LinkableElements
+    public partial class LinkableElements : IEnumerable<IElementNameGroupSubGroupWithDefault>
     {
+        public int Count { get { return ElementCollection.Count; } }
+
+        public void Clear()
+        {
+            ElementCollection.Clear();
+        }
+
+        public IEnumerator<IElementNameGroupSubGroupWithDefault> GetEnumerator()
+        {
+            return ElementCollection.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        /// <summary>
+        /// Makes a control named by translatable texts and adds it to the collection.
+        /// </summary>
+        public ElementControl ElementControl(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup,
+            Elements.ElementControl.ControlFunction afunction, string ahelp, Entry.IEntry myGetArg)
+        {
+            var tp = new Elements.ElementControl(anid, aName, agroup, asubgroup, afunction, ahelp, myGetArg);
+            Add(tp);
+            return tp;
+        }
+
+        /// <summary>
+        /// Makes a data named by translatable texts and adds it to the collection.
+        /// </summary>
+        protected ElementData ElemData(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup,
+            Unit aunit, Entry.IEntry idata, RecordMode recordActiveDef, string ahelp)
+        {
+            var tp = new ElementData(anid, aName, agroup, asubgroup, aunit, idata, recordActiveDef, ahelp);
+            Add(tp);
+            return tp;
+        }
+
+        /// <summary>
+        /// Makes an alarm named by translatable texts and adds it to the collection.
+        /// </summary>
+        protected ElementAlarm ElemAlarm(uint id, IStrPtr name, IStrPtr group, IStrPtr subgroup,
+            SomeEnum.SeverityType severityType, Entry.EntryDelegates.ActivationRules tempMyActivationRules, string help)
+        {
+            var tp = new ElementAlarm(id, name, group, subgroup, severityType, tempMyActivationRules, help);
+            Add(tp);
+            return tp;
+        }
+
         /// <summary>
         /// Makes the elements of a collection that builds them itself (LinkableNiMh), their ids counted from 0;
         /// InitAndGetCollection shifts them.

@@ -1,0 +1,15 @@
+using ZalmeMex.Equipments;
+
+namespace ZalmeMex.Elements
+{
+	/// <summary>
+	/// An element that a linkable collection joins to the tables of an equipment, and takes out of
+	/// them again (with or without its stored settings).
+	/// </summary>
+	public interface ILinkableToEquipment : IElementId
+	{
+		void LinkWithEquipment(Equipment equ);
+
+		void UnLinkFromEquipment(bool removeInEquConfig);
+	}
+}
