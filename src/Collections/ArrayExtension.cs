@@ -40,5 +40,13 @@ namespace ZalmeMex.Collections
         {
             return GetIndexOf(inList, find, from, 0);
         }
+
+        /// <summary>
+        /// Searches the whole array.
+        /// </summary>
+        public static int GetIndexOf(this byte[] inList, byte[] find)
+        {
+            return GetIndexOf(inList, find, 0, 0);
+        }
     }
 }

@@ -16,5 +16,21 @@ namespace ZalmeMex.Elements
 				return elements;
 			}
 		}
+
+		/// <summary>
+		/// The elements of that group and subgroup, in the order they were added; an empty (or null) group or
+		/// subgroup picks them all.
+		/// </summary>
+		public Collections.CollOfElementNameGroupSubGroup FilterBy (string group, string subgroup) {
+			var elements = new Collections.CollOfElementNameGroupSubGroup ();
+			foreach (T t in Items) {
+				var withGroup = t as IElementNameGroupSubGroup;
+				if (withGroup == null) continue;
+				if (!string.IsNullOrEmpty (group) && withGroup.Group != group) continue;
+				if (!string.IsNullOrEmpty (subgroup) && withGroup.Subgroup != subgroup) continue;
+				elements.Add (withGroup);
+			}
+			return elements;
+		}
 	}
 }

@@ -353,6 +353,13 @@ namespace ZalmeMex.Elements
             str.Append("}");
         }
 
+        //    the texts of the name, group and subgroup (the running element model reads them as strings)
+        string IElementNameGroupSubGroup.ElementName { get { return ElementName.Str; } }
+        string IElementNameGroupSubGroup.GroupNameConcat { get { return GroupSubgroupNameConcat; } }
+        string IElementNameGroupSubGroup.Group { get { return GroupPtr.Str; } set { GroupPtr = InternalStr.New(value ?? ""); } }
+        string IElementNameGroupSubGroup.Subgroup { get { return SubgroupPtr.Str; } set { SubgroupPtr = InternalStr.New(value ?? ""); } }
+        string IElementId.Name { get { return NamePtr.Str; } set { NamePtr = InternalStr.New(value ?? ""); } }
+
         //    Xml
         protected void AddXmlAttributeViewLevel(XmlWriter writer, EtsiXmlInfo.EViewlevelInfo info)
         {

@@ -8,6 +8,11 @@ namespace ZalmeMex.Elements
 	/// </summary>
 	public interface ILinkableToEquipment : IElementId
 	{
+		/// <summary>
+		/// The equipment the element was last linked with; null before.
+		/// </summary>
+		Equipment Equip { get; }
+
 		void LinkWithEquipment(Equipment equ);
 
 		void UnLinkFromEquipment(bool removeInEquConfig);

@@ -3,7 +3,7 @@ using System;
 using System.Xml;
 
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.EquipmentBase
 {
@@ -12,7 +12,6 @@ namespace ZalmeMex.EquipmentBase
 		static public string Prefix = "Equ";
 		public string Tag;
 		public uint Id;
-		public uint ParentIndex;
 		
 		public DeviceInfoEquipment()
 		{
@@ -23,7 +22,7 @@ namespace ZalmeMex.EquipmentBase
 		/// Index is written before the other attributes; Status comes from the device passed in,
 		/// not from this object.
 		/// </summary>
-		public override bool SaveSpecificInfoToXmlNode(IDevice idev, XmlWriter xmlwriter)
+		public override bool SaveSpecificInfoToXMLNode(IDevice idev, XmlWriter xmlwriter)
 		{
 			xmlwriter.WriteStartElement(Prefix);
 
@@ -34,13 +33,13 @@ namespace ZalmeMex.EquipmentBase
 			AddAttribute(xmlwriter, "Tag", Tag);
 			AddAttribute(xmlwriter, "Id", Id.ToString());
 			AddAttribute(xmlwriter, "ParentIndex", ParentIndex.ToString());
-			AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus).Str);
+			AddAttribute(xmlwriter, "Status", SomeEnum.DevStatusToString(idev.DevStatus));
 			
 			xmlwriter.WriteEndElement();
 			return true;
 		}
 
-		public override bool LoadSpecificInfoFromXmlNode(XmlReader xmlReader)
+		public override bool LoadSpecificInfoFromXMLNode(XmlReader xmlReader)
 		{
 			string indexStr = xmlReader.GetAttribute("Index");
 			Tag = xmlReader.GetAttribute("Tag");
@@ -51,10 +50,9 @@ namespace ZalmeMex.EquipmentBase
 			// when absent.
 			if (indexStr == null || Tag == null || idStr == null)	return false;
 			uint indexUint = 0;
-			// Index must parse within 1 to 10000, but the parsed value is not stored and Index is
-			// set to 0.
+			// Index must parse within 1 to 10000.
 			if (!SomeFunctions.TryParseAndWriteUInt(indexStr, ref indexUint, 1, 10000)) return false;
-			Index = 0;
+			Index = indexUint;
 			if (parentIndexStr != null && !SomeFunctions.TryParseAndWriteUInt(parentIndexStr, ref ParentIndex, 0, 10000)) return false;
 			// Id must parse within 1 to 10000; a failure here can leave Tag and ParentIndex
 			// already updated.
@@ -62,9 +60,9 @@ namespace ZalmeMex.EquipmentBase
 			return true;
 		}
 
-		public override string ToStringSummary()
+		public string ToStringSummary()
 		{
-			return Key.Str + "(" + Tag + "-" + Id + ")";
+			return Key + "(" + Tag + "-" + Id + ")";
 		}
 
 	}

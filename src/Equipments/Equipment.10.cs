@@ -11,6 +11,7 @@ namespace ZalmeMex.Equipments
 	using ZalmeMex.Equipments.Parts;
 	using ZalmeMex.Inventory;
 	using ZalmeMex.Monitoring;
+	using DeviceInfoEquipment = ZalmeMex.EquipmentBase.DeviceInfoEquipment;
 
 	public abstract partial class Equipment :
 		          IDevice

@@ -14,6 +14,7 @@ using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Features.Platform;
+using DeviceInfoEquipment = ZalmeMex.EquipmentBase.DeviceInfoEquipment;
 
 namespace ZalmeMex.Inventory
 {

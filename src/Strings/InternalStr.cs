@@ -46,6 +46,17 @@ namespace ZalmeMex.Features.Strings
         }
 
         /// <summary>
+        /// The key of that text if one was made, else null (no key is made).
+        /// </summary>
+        public static InternalStr FindOrNull(string str)
+        {
+            lock (AllStrPr)
+            {
+                return AllStrPr.Contains(str) ? AllStrPr[str] : null;
+            }
+        }
+
+        /// <summary>
         /// The text itself, where a plain string is asked for.
         /// </summary>
         public static implicit operator string(InternalStr strPtr)
@@ -103,6 +114,7 @@ namespace ZalmeMex.Features.Strings
             public static InternalStr CanOpenNodes0                     = InternalStr.New("canopen_nodes0");
             public static InternalStr CanOpenNodes1                     = InternalStr.New("canopen_nodes1");
             public static InternalStr Rs485Information                  = InternalStr.New("RS485_bus_information");
+            public static InternalStr EthernetDevices                   = InternalStr.New("ethernet_devices");
             public static InternalStr CanAvailableUpgrades              = InternalStr.New("can_available_upgrades");
             public static InternalStr UploadBootloaderFile              = InternalStr.New("uploade_bootloader_file");
             public static InternalStr EquipmentsWithActiveAlarms        = InternalStr.New("equipments_with_active_alarms");
