@@ -1,5 +1,6 @@
 using System.Security.Cryptography;
 using System.Text;
+using ZalmeMex.Features.Authentication;
 
 namespace ZalmeMex.Authentication
 {
@@ -16,16 +17,37 @@ namespace ZalmeMex.Authentication
         public byte[] Hash;
         public string EncPassword;
 
+        /// <summary>
+        /// What the login may reach in the pages that check a level: admin (Id 0) everything, the
+        /// other users what each equipment allows them (Custom).
+        /// </summary>
+        public AuthLevel AuthLevel;
+
         public UserInfo(int id, string username, string password)
         {
             Id = id;
             Username = username;
             Password = password;
             EncPassword = password;
+            AuthLevel = id == 0 ? AuthLevel.Admin : AuthLevel.Custom;
             using (MD5 md5 = MD5.Create())
             {
                 Hash = md5.ComputeHash(new UTF8Encoding(false, false).GetBytes(password));
             }
+        }
+
+        /// <summary>
+        /// The password in plain text, as the digest login needs it; empty when only the hash is
+        /// kept.
+        /// </summary>
+        public string DecryptedPassword
+        {
+            get { return Password; }
+        }
+
+        public static string BytesToHex(byte[] bytes)
+        {
+            return Authenticator.BytesToHex(bytes);
         }
 
         /// <summary>

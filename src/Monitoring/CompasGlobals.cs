@@ -106,6 +106,11 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Mailer.MailerInfo MailerInfo;
         public Manual Manual;
         public MyLicence MyLicense;
+        /// <summary>
+        /// The logs by subject of the Features files (LogMgr.Logger, LogStringsExceptions ...).
+        /// </summary>
+        public ZalmeMex.Features.Log.LogMgr LogMgr;
+        public ZalmeMex.Features.Authentication.AuthenticationMgr AuthenticationMgr;
         public WebServer Webserver;
         public WaitTicks WaitTicks;
         public SiteEmulation SiteEmulator;
@@ -204,6 +209,7 @@ namespace ZalmeMex.Monitoring
             SiteConfig = new EquipmentConfig(this, null, EquStdInfo.InfoSite, 1);
             Devices = new DeviceInventory(this);
             Debug = new CompasDebug(this);
+            LogMgr = new ZalmeMex.Features.Log.LogMgr();
             Time = new ZalmeMex.TimeLib.Time(this);
             // Physical CAN channels are discovered first because the logical channels are
             // configured from that list.
