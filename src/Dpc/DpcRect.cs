@@ -6,6 +6,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Dpc

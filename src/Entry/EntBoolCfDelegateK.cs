@@ -1,5 +1,6 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 

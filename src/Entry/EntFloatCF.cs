@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Entry

@@ -1,5 +1,6 @@
 using System.Globalization;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Entry
 {

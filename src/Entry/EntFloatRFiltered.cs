@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Entry
 {

@@ -1,4 +1,5 @@
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Entry

@@ -1,5 +1,6 @@
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Entry
 {

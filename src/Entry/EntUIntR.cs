@@ -1,5 +1,6 @@
 using ZalmeMex.Features.Time;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Entry

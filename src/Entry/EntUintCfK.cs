@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Entry
 {

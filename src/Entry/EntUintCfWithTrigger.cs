@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Strings;
 using System;
 using System.Runtime.CompilerServices;

@@ -1,4 +1,5 @@
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Entry
 {

@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Strings;
 using ZalmeMex.WebSrv;
 

@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Elements;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Optimization;

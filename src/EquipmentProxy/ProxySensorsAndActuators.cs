@@ -2,6 +2,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.EquipmentProxy
 {

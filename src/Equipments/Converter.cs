@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments

@@ -5,6 +5,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpDevices;
 using ZalmeMex.Features.CanOpen.OdEntries;

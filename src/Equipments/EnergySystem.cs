@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;

@@ -11,6 +11,7 @@ using nsoftware.IPWorksSSNMP;
 using System.Net.NetworkInformation;
 
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;

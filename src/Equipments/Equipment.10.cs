@@ -10,6 +10,7 @@ namespace ZalmeMex.Equipments
 	using ZalmeMex.Entry;
 	using ZalmeMex.Equipments.Parts;
 	using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 	using ZalmeMex.Monitoring;
 
 	public abstract partial class Equipment :

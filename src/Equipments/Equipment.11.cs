@@ -5,6 +5,7 @@ using System.Text;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Helpers;
 using System.Xml.XPath;
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.CanOpen;

@@ -15,6 +15,7 @@ namespace ZalmeMex.Equipments
     using Elements;
 
     using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
     public abstract partial class Equipment : IDevice
     {

@@ -5,6 +5,7 @@ using ZalmeMex.Elements;
 
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using static ZalmeMex.Elements.SomeEnum;
 using Unit = ZalmeMex.Elements.SomeEnum.Unit;
 namespace ZalmeMex.Equipments

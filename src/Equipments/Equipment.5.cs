@@ -19,6 +19,7 @@ using ZalmeMex.Helpers;
 using ZalmeMex.Elements;
 using ZalmeMex.Strings;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Models;
 using ZalmeMex.Authentication;

@@ -6,6 +6,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpLib;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using static ZalmeMex.Elements.SomeEnum;
 using SnmpagentObjTypes2 = ZalmeMex.Features.Snmp.SnmpagentObjTypes2;
 

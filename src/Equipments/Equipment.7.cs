@@ -6,6 +6,7 @@ using System.Timers;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
 	{

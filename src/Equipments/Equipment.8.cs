@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments

@@ -7,6 +7,7 @@ using ZalmeMex.Equipments.Parts;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments {

@@ -10,6 +10,7 @@ using ZalmeMex.WebSrv.Content;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
 {

@@ -1,6 +1,7 @@
 using System;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 using ZalmeMex.Monitoring;
 using ZalmeMex.EquipmentProxy;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.SnmpDevices;
 using ZalmeMex.Monitoring;

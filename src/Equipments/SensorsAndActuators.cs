@@ -4,6 +4,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpDevices;
 

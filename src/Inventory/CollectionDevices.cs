@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Inventory
 {

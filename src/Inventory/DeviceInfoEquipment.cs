@@ -1,3 +1,4 @@
+using ZalmeMex.Features.Inventory;
 using System.Xml;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;

@@ -1,3 +1,4 @@
+using ZalmeMex.Features.Inventory;
 using System;
 using ZalmeMex.Elements;
 using System.Xml;

@@ -10,6 +10,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.OneWire.DalSemi;

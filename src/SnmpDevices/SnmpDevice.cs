@@ -7,6 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.SnmpDevices{

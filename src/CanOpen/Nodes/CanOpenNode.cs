@@ -3,7 +3,7 @@ using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 
 namespace ZalmeMex.CanOpen.Nodes {
-	public class CanOpenNode : ZalmeMex.Inventory.IDevice {
+	public class CanOpenNode : ZalmeMex.Features.Inventory.IDevice {
 		public int				CounterInRemoveCondition;
 		public CanOpenNodeType	MyCanOpenNodeType;
 		public bool				IsEmulated;
@@ -111,7 +111,7 @@ namespace ZalmeMex.CanOpen.Nodes {
             return !InfoCO.IsLss;
           }
         }
-        public bool EqualTo(ZalmeMex.Inventory.IDevice idev)
+        public bool EqualTo(ZalmeMex.Features.Inventory.IDevice idev)
     			{
 				CanOpenNode aCon = idev as CanOpenNode;
 				if (aCon == null)

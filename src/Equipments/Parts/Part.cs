@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;

@@ -4,32 +4,28 @@ using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Feature;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Features.Inventory
 {
 	/// <summary>
-	/// EqualTo compares devices by identity rather than by reference; IdForSorting gives a stable
-	/// order.
+	/// EqualTo compares devices by identity rather than by reference.
 	/// </summary>
 	public interface IDevice
 	{
 		DeviceInfo Info { get; }
 
-		CollectionIEntry<IEntryK> Entries { get; }
-
-		List<LinkableElements> CollectionOfLinkable { get; }
+		Dictionary<string, IEntry> Entries { get; }
 
 		void RefreshSlow();
 
-		EquipmentBase.Equipment EquipmentSimpleLink { get; set; }
+		Equipments.Equipment EquipmentSimpleLink { get; set; }
 
 		bool IsAvailable { get; }
 
 		DevStatus DevStatus { get; }
 
 		bool EqualTo(IDevice idev);
-
-		uint IdForSorting { get; }
 	}
 	public interface IDeviceWithSerialAndSoft : IDevice
 	{
