@@ -123,6 +123,25 @@ namespace ZalmeMex.Equipments
         public static EquStdInfo InfoUpConverterSystem =
             new EquStdInfo(ListOfEquStdInfo, "Up Converter System", "up_converter_system", "upconvs", 20, "upconvs", UpConverterSystem.CreateOrGetFromDeviceInventory);
 
+        public static EquStdInfo InfoLoggerSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Logger System", "logger_system", "log", 2, "log", LoggerSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoLoad =
+            new EquStdInfo(ListOfEquStdInfo, "Load", "load", "Load", 22, "load", Load.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoRemoDcSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Remote DC System", "remote_dc_system", "RemDcSys", 27, "rdcs", RemoteDcSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoWindPowerSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Wind Power System", "wind_power_system", "WindPowSys", 31, "wps", WindPowerSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoSolarPowerSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Solar Power System", "solar_power_system", "SolarPowSys", 32, "sps", SolarPowerSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoFuelCellSystem =
+            new EquStdInfo(ListOfEquStdInfo, "Fuel Cell System", "fuel_cell_system", "FuellCellSys", 33, "fcs", FuelCellSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoEvseSystem =
+            new EquStdInfo(ListOfEquStdInfo, "EVSE System", "evse_system", "EvseSys", 21, "evses", EvseSystem.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoEvseGroup =
+            new EquStdInfo(ListOfEquStdInfo, "EVSE Group", "evse_group", "EvseG", 21, "evseg", EvseGroup.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoEvse =
+            new EquStdInfo(ListOfEquStdInfo, "EVSE", "evse", "Evse", 37, "evse", EvseEqu.CreateOrGetFromDeviceInventory);
+
         public static EquStdInfo InfoEmulator =
             new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null);
 

@@ -2,7 +2,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments

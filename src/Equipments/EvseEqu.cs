@@ -2,7 +2,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 
 using ZalmeMex.Features.Inventory;
 
@@ -11,6 +10,11 @@ namespace ZalmeMex.Equipments
 	public partial class EvseEqu : Equipment
 	{
 		/*** membres ***/
+
+		public EvseEqu(Equipment parent, uint anId, uint equUid)
+			: base(parent, EquStdInfo.InfoEvse, anId, equUid)
+		{
+		}
 		
 		public override bool NotifyRemovalOfIDevice(IDevice devNew)
 		{

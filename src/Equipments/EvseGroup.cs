@@ -3,7 +3,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 
 
 namespace ZalmeMex.Equipments
@@ -12,6 +11,12 @@ namespace ZalmeMex.Equipments
 	{
 		/*** membres ***/
 		public Dictionary<uint, EvseEqu>	DicoOfEvseEqus;
+
+		public EvseGroup(CompasGlobals compasGlobal, EvseSystem parent, uint anId, uint equUid)
+			: base(compasGlobal, parent, EquStdInfo.InfoEvseGroup, anId, equUid)
+		{
+			DicoOfEvseEqus = new Dictionary<uint, EvseEqu>();
+		}
 
 
 		/// <summary>
@@ -31,7 +36,7 @@ namespace ZalmeMex.Equipments
 			return result;
 		}
 
-		protected override void ExecuteOnSubEquipmentListChanged()
+		public override void ExecuteOnSubEquipmentListChanged()
 		{
 			// Rebuilds the charger dictionary from the current child list; passed by ref so the
 			// field itself can be replaced.

@@ -3,7 +3,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 
 
 namespace ZalmeMex.Equipments
@@ -13,6 +12,13 @@ namespace ZalmeMex.Equipments
         /*** membres ***/
 
         public Dictionary<uint, EvseGroup> DicoOfEvseGroups;
+
+        public EvseSystem(CompasGlobals compasGlobal, Site parent, uint anId, uint equUid)
+            : base(compasGlobal, parent, EquStdInfo.InfoEvseSystem, anId, equUid)
+        {
+            DicoOfEvseGroups = new Dictionary<uint, EvseGroup>();
+        }
+
         /// <summary>
         /// Looks in the inventory first and only creates on a miss, so repeated calls return the
         /// same system.
@@ -30,7 +36,7 @@ namespace ZalmeMex.Equipments
             return result;
         }
 
-        protected override void ExecuteOnSubEquipmentListChanged()
+        public override void ExecuteOnSubEquipmentListChanged()
         {
             // Keeps DicoOfEvseGroups in step with the child list each time it changes.
             UpdateDicoOfType<EvseGroup>(ref DicoOfEvseGroups);

@@ -2,14 +2,18 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
 {
-    public partial class FuelCellSystem : ZalmeMex.EquipmentBase.Equipment
+    public partial class FuelCellSystem : Equipment
     {
         /*** membres ***/
+        public FuelCellSystem(EnergySystem parent, uint anId, uint equUid)
+            : base(parent, EquStdInfo.InfoFuelCellSystem, anId, equUid)
+        {
+        }
+
         public static FuelCellSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
         {
             // An inventory entry of another type casts to null and so leads to creation.

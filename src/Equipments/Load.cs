@@ -3,7 +3,6 @@ using ZalmeMex.EquipmentBase;
 
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
@@ -17,6 +16,12 @@ namespace ZalmeMex.Equipments
 
         public	EntFloat		Current;
 		public EntBool		 	BreakerOk	;
+
+		public Load(uint anId, DcSystem parent, uint equUid)
+			: base(parent, EquStdInfo.InfoLoad, anId, equUid)
+		{
+			MyDcSystem = parent;
+		}
 
 		/// <summary>
 		/// Returns the matching inventory load, or a new one attached to the parent DC system.

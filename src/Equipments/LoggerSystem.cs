@@ -2,7 +2,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
@@ -10,6 +9,11 @@ namespace ZalmeMex.Equipments
     public partial class LoggerSystem : Equipment
     {
         /*** membres ***/
+        public LoggerSystem(CompasGlobals compasGlobal, Site parent, uint anId, uint equUid)
+            : base(compasGlobal, parent, EquStdInfo.InfoLoggerSystem, anId, equUid)
+        {
+        }
+
         public static LoggerSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
         {
             // A miss in the inventory, or an entry of another type, leads to creation.

@@ -3,7 +3,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 
 using ZalmeMex.Features.Inventory;
 
@@ -13,11 +12,19 @@ namespace ZalmeMex.Equipments
 	{
 		/*** membres ***/
 		public Dictionary<uint, RemoteSite> DicoRemoteSite;
+
+		public RemoteDcSystem(EnergySystem parent, uint anId, uint equUid)
+			: base(parent, EquStdInfo.InfoRemoDcSystem, anId, equUid)
+		{
+			DicoOfSensorsAndActuators = new Dictionary<uint, SensorsAndActuators>();
+			DicoRemoteSite = new Dictionary<uint, RemoteSite>();
+		}
+
 		/// <summary>
 		/// Both dictionaries are rebuilt on every change in the child list, one child type at a
 		/// time.
 		/// </summary>
-		protected override void ExecuteOnSubEquipmentListChanged()
+		public override void ExecuteOnSubEquipmentListChanged()
 		{
 			UpdateDicoOfType<SensorsAndActuators>(ref DicoOfSensorsAndActuators);
 			UpdateDicoOfType<RemoteSite>(ref DicoRemoteSite);

@@ -4,7 +4,6 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
@@ -14,6 +13,14 @@ namespace ZalmeMex.Equipments
 		/*** membres ***/
 		public Dictionary<uint, Converter> DicoOfConverters;
 		public Dictionary<uint, Inverter> DicoOfInverters;
+
+		public SolarPowerSystem(EnergySystem parent, uint anId, uint equUid)
+			: base(parent, EquStdInfo.InfoSolarPowerSystem, anId, equUid)
+		{
+			DicoOfConverters = new Dictionary<uint, Converter>();
+			DicoOfInverters = new Dictionary<uint, Inverter>();
+		}
+
 
 		public static SolarPowerSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
 		{
@@ -29,7 +36,7 @@ namespace ZalmeMex.Equipments
 			}
 			return result;
 		}
-		protected override void ExecuteOnSubEquipmentListChanged()
+		public override void ExecuteOnSubEquipmentListChanged()
 		{
 			// The lock is taken on the dictionary object read before the update; a null dictionary
 			// makes the lock throw, and a replaced one is no longer the object locked.

@@ -2,14 +2,18 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Abstractions;
-using System.Data.SQLite;
 using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Equipments
 {
-    public partial class WindPowerSystem : EquipmentBase.Equipment
+    public partial class WindPowerSystem : Equipment
     {
         /*** membres ***/
+        public WindPowerSystem(EnergySystem parent, uint anId, uint equUid)
+            : base(parent, EquStdInfo.InfoWindPowerSystem, anId, equUid)
+        {
+        }
+
         public static	WindPowerSystem CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId, uint equUid)
         {
             // The inventory lookup comes first; only when nothing of this type is found is a new

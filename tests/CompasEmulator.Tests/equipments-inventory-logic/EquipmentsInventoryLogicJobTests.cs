@@ -38,6 +38,41 @@ namespace CompasEmulator.Tests
             Assert.NotEmpty(second.Site.EquNodeEmulator.TableControl); // the reloaded emulator, not a second one
         }
 
+        // Job: the equipments of the energy system (solar, wind, fuel cell and remote DC systems, a DC system's load)
+        // and of the site (logger system, EVSE system, group and chargers) are saved in devices.xml and made again
+        // by their tags when the inventory loads.
+        [Fact]
+        public void EquipmentsOfEveryKindAreSavedInDevicesXmlAndMadeAgainByTheirTags()
+        {
+            var first = StartFilesAndInventory();
+            var es = first.Site.EnergySystem1;
+            SolarPowerSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
+            WindPowerSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
+            FuelCellSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
+            RemoteDcSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
+            Load.CreateOrGetFromDeviceInventory(first, DcSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0), 1, 0);
+            LoggerSystem.CreateOrGetFromDeviceInventory(first, first.Site, 1, 0);
+            var group = EvseGroup.CreateOrGetFromDeviceInventory(first, EvseSystem.CreateOrGetFromDeviceInventory(first, first.Site, 1, 0), 1, 0);
+            EvseEqu.CreateOrGetFromDeviceInventory(first, group, 1, 0);
+            EvseEqu.CreateOrGetFromDeviceInventory(first, group, 2, 0);
+            Assert.Equal(new uint[] { 1, 2 }, group.DicoOfEvseEqus.Keys.OrderBy(k => k));
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, first.Site.SetValue("site/control_table/control/60", "1", 0));
+
+            var second = StartFilesAndInventory();
+            var es2 = second.Site.EnergySystem1;
+            Assert.Single(es2.ListOfSubEquipment.OfType<SolarPowerSystem>());
+            Assert.Single(es2.ListOfSubEquipment.OfType<WindPowerSystem>());
+            Assert.Single(es2.ListOfSubEquipment.OfType<FuelCellSystem>());
+            Assert.Single(es2.ListOfSubEquipment.OfType<RemoteDcSystem>());
+            var load = Assert.Single(es2.DicoDCSystems[1].ListOfSubEquipment.OfType<Load>());
+            Assert.Same(es2.DicoDCSystems[1], load.MyDcSystem);
+            Assert.Single(second.Site.ListOfSubEquipment.OfType<LoggerSystem>());
+            var evseSystem = Assert.Single(second.Site.ListOfSubEquipment.OfType<EvseSystem>());
+            var group2 = Assert.Single(evseSystem.DicoOfEvseGroups.Values);
+            Assert.Equal(new uint[] { 1, 2 }, group2.DicoOfEvseEqus.Keys.OrderBy(k => k));
+            Assert.False(group2.DicoOfEvseEqus[2].Present); // absent until a device is linked to it again
+        }
+
         // Job: configuration.xml and the events are saved and load at start.
         [Fact]
         public void ConfigurationAndEventsAreSavedAndLoadAtStartFilesAndInventory()
