@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Web;
-using ZalmeMex.DeviceHandler;
 using ZalmeMex.Elements;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.WebSrv.Content;
-using ZalmeMex.WebSrv.Content.Xml;
 using ZalmeMex.Xml;
-using ZalmeMex.Srv.Wcf;
-using ZalmeMex.Elecdroid2;
-using ZalmeMex.Strings.Gen;
 
 namespace ZalmeMex.WebSrv
 {

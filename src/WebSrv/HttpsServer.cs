@@ -7,6 +7,7 @@ using System.Threading;
 using ZalmeMex.Entry;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.WebSrv
 {
@@ -160,9 +161,9 @@ namespace ZalmeMex.WebSrv
                     Directory.CreateDirectory(RunningFolder);
                 }
 
-                if (CompasStaticVars.CompasMode == CompasMode.Embedded)
+                if (CompasStaticVars.CompasMode == CompasMode.Cf)
                 {
-                    Compression.ExtractFilesToFolder(@"ZalmeMex.EmbeddedResources.BinariesZipped.zip",
+                    Features.Files.Compression.ExtractFilesToFolder(@"ZalmeMex.EmbeddedResources.BinariesZipped.zip",
                                               new List<string>
                                                   {
                                                       "libeay32.dll",

@@ -4,8 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.Helpers;
-using ZalmeMex.Properties;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 // ReSharper disable UnusedVariable
 
 namespace ZalmeMex.WebSrv

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using ZalmeMex.Features.Authentication;
 using System.IO;
 using System.Net;
-using ZalmeMex.Monitoring.CompasLists;
 
 namespace ZalmeMex.Features.Content
 {

@@ -5,9 +5,11 @@ using System.Globalization;
 using System.Text;
 using ZalmeMex.CStr;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;
+using ZalmeMex.WebSrv.Content.HtmlV2;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
 using ZalmeMex.Optimization;
@@ -526,7 +528,7 @@ namespace ZalmeMex.Features.Html
         /// The four header cells must match the cells written per alarm by
         /// GetHtmlTableActiveAlarms.
         /// </summary>
-        public static StringBuilder AppendtTableOfAllActiveAlarms(ZalmeMex.EquipmentBase.Equipment equ, string lang)
+        public static StringBuilder AppendtTableOfAllActiveAlarms(ZalmeMex.Equipments.Equipment equ, string lang)
         {
             // Nous appelons la méthode qui remplira les informations du tableau au bout du binôme
             StringBuilder sb = new StringBuilder();

@@ -8,7 +8,6 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.Files;
-using ZalmeMex.Features.Ftp;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Collections;
 using ZalmeMex.Entry;

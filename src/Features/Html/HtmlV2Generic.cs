@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Diagnostics.CodeAnalysis;
-using ZalmeMex.Config.Base;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
-using ZalmeMex.EquipmentBase.Extensions.Database;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.Strings;
 

@@ -1,12 +1,9 @@
 using System.Text;
 using System.Diagnostics.CodeAnalysis;
-using ZalmeMex.Config.Base;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Elements;
-using ZalmeMex.EquipmentBase.Extensions.Database;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.Html;
-using ZalmeMex.Features.Datas;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 

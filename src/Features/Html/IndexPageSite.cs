@@ -9,6 +9,7 @@ using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Equipments;
+using ZalmeMex.Authentication;
 namespace ZalmeMex.Features.Html
 {
     /// <summary>

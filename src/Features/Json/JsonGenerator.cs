@@ -10,6 +10,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Elements;                                 // IElementBase
 using Unit = ZalmeMex.Elements.SomeEnum.Unit;            // Unit
 using ZalmeMex.EquipmentBase;                            // Equipment
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Content;      // ContentMgr
 using ZalmeMex.Features.Feature;      // CompasFeature
 using ZalmeMex.Features.Files;      // EmbeddedRessourcesCached
@@ -23,6 +24,7 @@ using System.Text;
 
 using System.Runtime.CompilerServices;
 using ZalmeMex.Features.Debug;
+using InfoFilteringElem = ZalmeMex.WebSrv.InfoFilteringElem;
 
 namespace ZalmeMex.Features.Json {
   public class JsonGenerator : CompasFeature , IGenerateContent{

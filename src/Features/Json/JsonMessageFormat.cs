@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZalmeMex.Communication;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;

@@ -4,6 +4,7 @@ using ZalmeMex.CustLibs.jsonCF;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
@@ -21,6 +22,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
 using System.Text;
+using InfoFilteringElem = ZalmeMex.WebSrv.InfoFilteringElem;
 
 #pragma warning disable CA1859
 #pragma warning disable CS8321

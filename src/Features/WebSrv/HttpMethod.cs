@@ -1,5 +1,3 @@
-using ZalmeMex.Info;
-using ZalmeMex.Info.Versions;
 
 
 namespace ZalmeMex.Features.WebSrv

@@ -10,13 +10,9 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.WebSrv.Content;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Monitoring.Features.CompasString;
-using ZalmeMex.Monitoring.Features.CompasString.Strings.Exceptions;
-using ZalmeMex.Monitoring.Features.Log;
-using ZalmeMex.Monitoring.Features.WebServer;
-using ZalmeMex.Monitoring.WebService;
+using ZalmeMex.WebSrv;
+using ZalmeMex.Authentication;
 
 namespace ZalmeMex.Features.WebSrv
 {

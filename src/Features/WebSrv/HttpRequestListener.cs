@@ -1,10 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using ZalmeMex.Features.WebSrv.InterMicroService;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Features.Platform;
 using System.Threading;
+using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.Features.WebSrv
 {

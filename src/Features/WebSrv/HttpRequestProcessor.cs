@@ -1,12 +1,8 @@
 using System.Net;
 using ZalmeMex.Features.Authentication;
-using ZalmeMex.Features.DataPoints;
-using ZalmeMex.Features.MicroService;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.Remote;
-using ZalmeMex.Features.WebSrv.InterMicroService;
-using ZalmeMex.Helper.Parameters;
 using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -1,5 +1,6 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Authentication;
+using ZalmeMex.Helpers;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
-using static ZalmeMex.Features.Platform.PlatformSpecific;
 
 namespace ZalmeMex.Features.WebSrv
 {

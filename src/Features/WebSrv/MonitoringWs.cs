@@ -1,12 +1,5 @@
 using System.Web.Services;
-using ZalmeMex.Elements.ProgramElements;
-using ZalmeMex.GeneralUtilities;
-using ZalmeMex.Macros;
 using ZalmeMex.Monitoring;
-using ZalmeMex.SiteManager;
-using ZalmeMex.Config;
-using ZalmeMex.Units.BtManager;
-using ZalmeMex.Devices.GenericDevices;
 
 
 

@@ -2,13 +2,13 @@ using System;
 using System.Collections;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Files;
-using ZalmeMex.Features.Locale;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Strings.InternalStrCat;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Features.Xml;
-using ZalmeMex.Elements.Unit;
+using static ZalmeMex.Elements.Unit;
 using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv;
+using ZalmeMex.Authentication;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -2,6 +2,7 @@ using System;
 using System.Net.Sockets;
 using System.Text;
 using ZalmeMex.Collections;
+using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv;
+using ZalmeMex.Authentication;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using static ZalmeMex.Elements.Unit;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
@@ -11,17 +11,14 @@ using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Files;
-using ZalmeMex.Features.Html.Svg;
 using ZalmeMex.Features.Json;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Threads;
 using ZalmeMex.Features.Time;
-using ZalmeMex.Features.WebApi;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OsPlatform;
-using ZalmeMex.CustLibs.SvgLib;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -2,17 +2,12 @@ using System.Text;
 using System.Linq;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
-using ZalmeMex.Sites;
-using ZalmeMex.Records;
 using ZalmeMex.Models;
 using ZalmeMex.WebSrv.Content;
-using ZalmeMex.Measures.PrimaryRecords;
 using ZalmeMex.Elements;
 using ZalmeMex.Csv;
 using ZalmeMex.Strings;
 using ZalmeMex.Registration;
-using ZalmeMex.Aws;
-using static ZalmeMex.Strings.CStr.Gen;
 
 namespace ZalmeMex.WebSrv.Content
 {

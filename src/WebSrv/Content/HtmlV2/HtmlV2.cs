@@ -3,15 +3,12 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
     using System.Data;
     using System.Globalization;
     using ZalmeMex.Collections;
-    using ZalmeMex.Controllers;
     using ZalmeMex.Devices;
     using ZalmeMex.Elements;
     using ZalmeMex.EthernetDevices;
     using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
     using ZalmeMex.EthernetDevices.SunSpec;
     using ZalmeMex.Equipments;
-    using ZalmeMex.Files;
-    using ZalmeMex.Files.Scripting;
     using ZalmeMex.Helpers;
     using ZalmeMex.Monitoring;
     using ZalmeMex.OperatingSystem;
@@ -19,7 +16,6 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
     using ZalmeMex.Serial;
     using ZalmeMex.Strings;
     using ZalmeMex.WebSrv;
-    using ZalmeMex.WebSrv.HttpUtility;
     using System;
     using System.IO;
     using System.Net;
@@ -30,6 +26,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Linq;
+    using ZalmeMex.Features.Strings;
 
     internal static class HtmlV2 {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -13,6 +13,7 @@ using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OperatingSystem;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2
 {

@@ -9,9 +9,8 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Structural;
 using ZalmeMex.Strings;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2

@@ -4,7 +4,6 @@ using System.Xml;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.SvgLib;
 using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2

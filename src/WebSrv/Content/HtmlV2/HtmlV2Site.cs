@@ -12,10 +12,10 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Strings;
-using ZalmeMex.Strings.InternalStr;
 using ZalmeMex.Registration;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2
 {

@@ -9,7 +9,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
     /// </summary>
     public class SmartPanel
     {
-        public Strings.IStrPtr NamePtr;  // Title 
+        public Features.Strings.IStrPtr NamePtr;  // Title 
         public StringBuilder Content;    // Div tag content is here
         public string DivId;             // Used to build the id of the content div
         public InfoForResponseGeneration Info;            // User info 
@@ -36,7 +36,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
 
         public string ManualHead = null;
 
-        public SmartPanel(Strings.IStrPtr namePtr, StringBuilder content, InfoForResponseGeneration info)
+        public SmartPanel(Features.Strings.IStrPtr namePtr, StringBuilder content, InfoForResponseGeneration info)
         {
             NamePtr = namePtr;
             Content = content;
@@ -47,7 +47,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             Info = info;
         }
 
-        public SmartPanel(Strings.IStrPtr namePtr, StringBuilder content, string divid, InfoForResponseGeneration info, bool withEdit)
+        public SmartPanel(Features.Strings.IStrPtr namePtr, StringBuilder content, string divid, InfoForResponseGeneration info, bool withEdit)
         {
             NamePtr = namePtr;
             Content = content;
@@ -65,7 +65,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             WithEdit = withEdit;
         }
 
-        public static SmartPanel ControllerView(Monitoring.CompasGlobals compasGlobals, Strings.InternalStr viewLink, Strings.IStrPtr namePtr, InfoForResponseGeneration info, string divId)
+        public static SmartPanel ControllerView(Monitoring.CompasGlobals compasGlobals, Features.Strings.InternalStr viewLink, Features.Strings.IStrPtr namePtr, InfoForResponseGeneration info, string divId)
         {
             StringBuilder content;
             if (WebSrv.Content.HtmlV2.HtmlV2Controller.ControllerViewsDelegates.ContainsKey(viewLink))

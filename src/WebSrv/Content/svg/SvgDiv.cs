@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using ZalmeMex.WebSrv.RessourcesManager;
 
 namespace ZalmeMex.WebSrv.Content.svg
 {
@@ -85,7 +84,7 @@ namespace ZalmeMex.WebSrv.Content.svg
         /// </summary>
         public static string GetSvgSourceFromRessources(string path)
         {
-            byte[] finalBytes = EmbeddedRessourcesCached.GetRessourceFromWebFolder("svg/" + path);
+            byte[] finalBytes = Features.Files.EmbeddedRessourcesCached.GetRessource(Monitoring.CompasStaticVars.DefaultWebFolder, "svg/" + path, false);
             if (finalBytes == null)
             {
                 return "";

@@ -1,5 +1,6 @@
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Platform;
 
 namespace ZalmeMex.WebSrv.Content.svg
 {
@@ -25,7 +26,7 @@ namespace ZalmeMex.WebSrv.Content.svg
                 {
                     return GetSvgDcSystemCar(equ as DcSystem, equ.GetRelShortName());
                 }
-                if ((equ as DcSystem).ProxyDcSystemCor != null)
+                if ((equ as DcSystem).ProxyDCSystemCor != null)
                 {
                     return GetSvgDcSystemCar(equ as DcSystem, equ.GetRelShortName());
                 }

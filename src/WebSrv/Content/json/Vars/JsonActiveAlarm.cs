@@ -19,7 +19,7 @@ namespace ZalmeMex.WebSrv.Content.json.Vars
                     Id = elementAlarm.Id,
                     Group = elementAlarm.GroupPtr.Str,
                     Name = elementAlarm.NamePtr.Str,
-                    SeverityType = SomeEnum.SeverityTypeToString(elementAlarm.SeverityType).Str
+                    SeverityType = SomeEnum.SeverityTypeToString(elementAlarm.SeverityType)
                 };
             return jsonActiveAlarm;
         }
