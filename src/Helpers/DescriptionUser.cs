@@ -10,6 +10,8 @@ namespace ZalmeMex.Helpers
 		public string Name = "Comp@s Site";
 		public string ShortDescription = "Compas Site Description";
 		public string Info = "none";
+		public string ContactName = "undefined";
+		public string Location = "undefined";
 		public Address TheAddress = new Address();
 		public GpsPosition TheGpsPosition = new GpsPosition();
 

@@ -7,6 +7,7 @@ using System.Text;
 using nsoftware.IPWorksSSNMP;
 using ZalmeMex.Authentication;
 using ZalmeMex.Elements;
+using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 
@@ -25,6 +26,11 @@ namespace ZalmeMex.SnmpLib
         /// Enterprise subtree of the equipments; the site's relative OIDs follow it.
         /// </summary>
         public const string RootOid = "1.3.6.1.4.1.26854.3.2.1.";
+
+        /// <summary>
+        /// The maker's enterprise OID, the agent's sysObjectID.
+        /// </summary>
+        public const string CompanyObjId = "1.3.6.1.4.1.26854";
 
         private const string SysUpTimeOid = "1.3.6.1.2.1.1.3.0";
         private const string SnmpTrapOidOid = "1.3.6.1.6.3.1.1.4.1.0";
@@ -62,6 +68,21 @@ namespace ZalmeMex.SnmpLib
         /// authentication-failure trap and clear it.
         /// </summary>
         public bool AuthenticationFailure;
+
+        /// <summary>
+        /// Requests received (snmpInPkts).
+        /// </summary>
+        public uint TotalCounter;
+
+        /// <summary>
+        /// Requests refused for their community (snmpInBadCommunityNames).
+        /// </summary>
+        public readonly EntUInt EntAuthFailureCounter = new EntUInt(0) { EntState = EEntState.Valid };
+
+        /// <summary>
+        /// Get requests answered with noSuchName (snmpOutNoSuchNames).
+        /// </summary>
+        public readonly EntUInt EntNoSuchNames = new EntUInt(0) { EntState = EEntState.Valid };
 
         public Snmp(CompasGlobals compasGlobals)
         {
@@ -177,6 +198,7 @@ namespace ZalmeMex.SnmpLib
                 return null;
             }
 
+            TotalCounter++;
             int authId;
             lock (_usersLock)
             {
@@ -189,6 +211,7 @@ namespace ZalmeMex.SnmpLib
             if (authId < 0)
             {
                 AuthenticationFailure = true;
+                EntAuthFailureCounter.Value++;
                 return null;
             }
 
@@ -205,6 +228,10 @@ namespace ZalmeMex.SnmpLib
                         SnmpVarBind vb = Get(oid, authId, out error);
                         if (vb == null)
                         {
+                            if (error == SnmpPacket.NoSuchName)
+                            {
+                                EntNoSuchNames.Value++;
+                            }
                             if (v1 || error != SnmpPacket.NoSuchName)
                             {
                                 response.ErrorStatus = v1 ? SnmpPacket.NoSuchName : error;

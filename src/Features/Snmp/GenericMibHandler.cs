@@ -1,5 +1,6 @@
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Authentication;
+using ZalmeMex.SnmpLib;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Monitoring;
 
@@ -27,13 +28,13 @@ namespace ZalmeMex.Features.Snmp
         /// </summary>
         public override SnmpObjectCompas SnmpGet(string relOid, UserInfo user, ref SetValueCode statusOnGet)
         {
-            return EquipmentSnmp.SnmpGet(_compasGlobals.Site, relOid, user, ref statusOnGet);
+            return _compasGlobals.Site.SNMPGet(relOid, user.Id, ref statusOnGet);
         }
 
 
         public override string SnmpGetNextRelOid(string relOid)
         {
-            return EquipmentSnmp.SnmpGetNextOid(_compasGlobals.Site, relOid);
+            return _compasGlobals.Site.SNMPGetNextOid(relOid);
         }
 
 
@@ -43,7 +44,7 @@ namespace ZalmeMex.Features.Snmp
         /// </summary>
         public override ESnmpErrorCode SnmpSet(string oid, string value, UserInfo user)
         {
-            return EquipmentSnmp.SnmpSet(_compasGlobals.Site, oid, value, user);
+            return (ESnmpErrorCode)_compasGlobals.Site.SNMPSet(oid, value, user.Id);
         }
     }
 }

@@ -1,5 +1,6 @@
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Authentication;
+using ZalmeMex.SnmpLib;
 using ZalmeMex.Features.Authentication;
 
 

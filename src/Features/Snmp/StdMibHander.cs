@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZalmeMex.Authentication;
+using ZalmeMex.SnmpLib;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
@@ -30,23 +31,23 @@ namespace ZalmeMex.Features.Snmp
 			});
 			dico.Add("1.2.0", delegate
 			{
-				return new SnmpObjectCompas(SnmpMgr.CompanyObjId, SnmpagentObjTypes2.OtObjectId);
+				return new SnmpObjectCompas(SnmpLib.Snmp.CompanyObjId, SnmpagentObjTypes2.OtObjectId);
 			});
 			dico.Add("1.3.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SnmpMgr.SysUpTime.ToString(StringMgr.TheCultureInfo), SnmpagentObjTypes2.OtTimeTicks);
+				return new SnmpObjectCompas(_compasGlobals.Snmp.SysUpTime.ToString(CompasStaticVars.TheCultureInfo), SnmpagentObjTypes2.OtTimeTicks);
 			});
 			dico.Add("1.4.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SiteMgr.TheDescriptionUser.ContactName.Value, SnmpagentObjTypes2.OtOctetString);
+				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.ContactName, SnmpagentObjTypes2.OtOctetString);
 			});
 			dico.Add("1.5.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SiteMgr.TheDescriptionUser.Name.Value, SnmpagentObjTypes2.OtOctetString);
+				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.Name, SnmpagentObjTypes2.OtOctetString);
 			});
 			dico.Add("1.6.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SiteMgr.TheDescriptionUser.Location.Value, SnmpagentObjTypes2.OtOctetString);
+				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.Location, SnmpagentObjTypes2.OtOctetString);
 			});
 			dico.Add("1.7.0", delegate
 			{
@@ -54,11 +55,11 @@ namespace ZalmeMex.Features.Snmp
 			});
 			dico.Add("11.1.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SnmpMgr.TotalCounter.ToString(), SnmpagentObjTypes2.OtCounter32);
+				return new SnmpObjectCompas(_compasGlobals.Snmp.TotalCounter.ToString(), SnmpagentObjTypes2.OtCounter32);
 			});
 			dico.Add("11.2.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SnmpMgr.TotalCounter.ToString(), SnmpagentObjTypes2.OtCounter32);
+				return new SnmpObjectCompas(_compasGlobals.Snmp.TotalCounter.ToString(), SnmpagentObjTypes2.OtCounter32);
 			});
 			dico.Add("11.3.0", delegate
 			{
@@ -66,11 +67,11 @@ namespace ZalmeMex.Features.Snmp
 			});
 			dico.Add("11.4.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SnmpMgr.EntAuthFailureCounter.ValueString, SnmpagentObjTypes2.OtCounter32);
+				return new SnmpObjectCompas(_compasGlobals.Snmp.EntAuthFailureCounter.ValueString, SnmpagentObjTypes2.OtCounter32);
 			});
 			dico.Add("11.5.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SnmpMgr.EntAuthFailureCounter.ValueString, SnmpagentObjTypes2.OtCounter32);
+				return new SnmpObjectCompas(_compasGlobals.Snmp.EntAuthFailureCounter.ValueString, SnmpagentObjTypes2.OtCounter32);
 			});
 			dico.Add("11.6.0", delegate
 			{
@@ -82,7 +83,7 @@ namespace ZalmeMex.Features.Snmp
 			});
 			dico.Add("11.9.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.SnmpMgr.EntNoSuchNames.ValueString, SnmpagentObjTypes2.OtCounter32);
+				return new SnmpObjectCompas(_compasGlobals.Snmp.EntNoSuchNames.ValueString, SnmpagentObjTypes2.OtCounter32);
 			});
 		}
 
@@ -131,7 +132,7 @@ namespace ZalmeMex.Features.Snmp
 		{
 			// Authorisation is checked before the id, so an unauthorised set on a read-only id
 			// reports an authorisation error.
-			if (!_compasGlobals.Site.IsWriteAllowed(user))
+			if (!_compasGlobals.Site.IsWriteAllowed(user.Id))
 			{
 				return ESnmpErrorCode.AuthorizationError;
 			}
@@ -140,13 +141,13 @@ namespace ZalmeMex.Features.Snmp
 			switch (oid)
 			{
 			case "1.4.0":
-				_compasGlobals.SiteMgr.TheDescriptionUser.ContactName.Value = value;
+				_compasGlobals.Site.ProxyS.TheDescriptionUser.ContactName = value;
 				return ESnmpErrorCode.NoError;
 			case "1.5.0":
-				_compasGlobals.SiteMgr.TheDescriptionUser.Name.Value = value;
+				_compasGlobals.Site.ProxyS.TheDescriptionUser.Name = value;
 				return ESnmpErrorCode.NoError;
 			case "1.6.0":
-				_compasGlobals.SiteMgr.TheDescriptionUser.Location.Value = value;
+				_compasGlobals.Site.ProxyS.TheDescriptionUser.Location = value;
 				return ESnmpErrorCode.NoError;
 			default:
 				return ESnmpErrorCode.ReadOnly;
