@@ -1,4 +1,5 @@
 using ZalmeMex.Elements;
+using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 

@@ -1,3 +1,4 @@
+using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 namespace ZalmeMex.SnmpDevices

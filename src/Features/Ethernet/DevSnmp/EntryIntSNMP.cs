@@ -1,4 +1,5 @@
 using ZalmeMex.Entry;
+using ZalmeMex.SnmpDevices;
 using ZalmeMex.Elements;
 
 namespace ZalmeMex.Features.Ethernet.DevSnmp
@@ -29,7 +30,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
 
         public IntToIntDelegate GetSetIntDelegate;
 
-        public EntryIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid, IntToIntDelegate anOnGetSet)
+        public EntryIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid, IntToIntDelegate anOnGetSet)
             : base(ethernetSnmpDev, key, oid)
         {
             GetSetIntDelegate = anOnGetSet;
@@ -38,7 +39,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         /// <summary>
         /// Without a conversion the raw value is returned unchanged.
         /// </summary>
-        public EntryIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid)
+        public EntryIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid)
             : base(ethernetSnmpDev, key, oid)
         {
             GetSetIntDelegate = IntToIntNoConversion;
@@ -52,10 +53,10 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             {
                 // A missing or unparsable value, or a null get conversion, reads as 0, which is
                 // indistinguishable from a real zero.
-                if (!string.IsNullOrEmpty(ObjSNMPAsString))
+                if (!string.IsNullOrEmpty(ObjSNMP.Value))
                 {
                     int value = 0;
-                    if (SomeFunctions.TryParseAndWriteInt(ObjSNMPAsString, ref value, true, int.MinValue, int.MaxValue))
+                    if (SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref value, true, int.MinValue, int.MaxValue))
                     {
                         if (GetSetIntDelegate.GetDelegate != null)
                         {

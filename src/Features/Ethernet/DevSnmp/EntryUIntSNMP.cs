@@ -1,4 +1,5 @@
 using ZalmeMex.Entry;
+using ZalmeMex.SnmpDevices;
 
 namespace ZalmeMex.Features.Ethernet.DevSnmp
 {
@@ -14,10 +15,10 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         {
             get
             {
-                if (!string.IsNullOrEmpty(ObjSNMPAsString))
+                if (!string.IsNullOrEmpty(ObjSNMP.Value))
                 {
                     int intValue = 0;
-                    if (Elements.SomeFunctions.TryParseAndWriteInt(ObjSNMPAsString, ref intValue, true))
+                    if (Elements.SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref intValue, true, int.MinValue, int.MaxValue))
                     {
                         if (GetSetUIntDelegate.GetDelegate != null)
                         {
@@ -42,12 +43,12 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             get { return Value; }
         }
 
-        public EntryUIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid, UintToIntDelegate anOnGetSet) : base(ethernetSnmpDev, key, oid)
+        public EntryUIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid, UintToIntDelegate anOnGetSet) : base(ethernetSnmpDev, key, oid)
         {
             GetSetUIntDelegate = anOnGetSet;
         }
 
-        public EntryUIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid) : base(ethernetSnmpDev, key, oid)
+        public EntryUIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid) : base(ethernetSnmpDev, key, oid)
         {
             GetSetUIntDelegate = UIntToIntNoConversion;
         }
