@@ -1,5 +1,6 @@
 using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using SiteEmulationInfo = ZalmeMex.Features.Emulation.Site.SiteEmulationInfo;
+using EmulatedSystemMCU3048 = ZalmeMex.Features.Emulation.System.EmulatedSystemMCU3048;
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;

@@ -1,8 +1,8 @@
 using System;
 
-using ZalmeMex.Features.Emulation.Nodes;
+using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Products;
+using ZalmeMex.Models;
 
 namespace ZalmeMex.Features.Emulation.System
 {
@@ -13,7 +13,7 @@ namespace ZalmeMex.Features.Emulation.System
         private readonly uint _rectQt;
         private readonly uint _mcuQt;
 
-        public EmulatedSystemMCU3048(CompasGlobals compasGlobals, uint dcId, LandatraProductRectifier productRectifier, uint numberOfMCU, uint numberOfRect)
+        public EmulatedSystemMCU3048(CompasGlobals compasGlobals, uint dcId, PellaNorRectifier productRectifier, uint numberOfMCU, uint numberOfRect)
             : base(compasGlobals)
         {
             _mcuQt = numberOfMCU;
@@ -27,12 +27,12 @@ namespace ZalmeMex.Features.Emulation.System
             for (uint ii = 0; ii < _mcuQt; ii++)
                 _monitoring[ii] = new EmulatedMcu3048(CompasGlobals, 100u + dcId + ii);
 
-            if (productRectifier == CompatibleProducts.RectCar2648Tn)
+            if (productRectifier == PellaNors.RectCAR2648TN)
             {
                 _rect2600W = new Emulated2600W[_rectQt];
                 // Rectifier ids start at 1 + (dcId-1)*6, e.g. dcId 4 starts at 19.
                 for (uint ii = 0; ii < _rectQt; ii++)
-                    _rect2600W[ii] = new Emulated2600W(CompasGlobals,
+                    _rect2600W[ii] = new Emulated2600W(CompasGlobals, CanOpenList[0], ListOfCanOpenNodes,
                         1u + ii + ((dcId - 1) * 6));
                 return;
             }
