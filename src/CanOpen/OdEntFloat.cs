@@ -46,6 +46,15 @@ namespace ZalmeMex.CanOpen
 			Valid = true;
 		}
 
+		/// <summary>
+		/// As EmulValue: the emulated nodes of Features.Emulation set their values this way.
+		/// </summary>
+		public void Update(float avalue)
+		{
+			CoEntValue = OnGetSetDelegate.SetDelegate(avalue);
+			Valid = true;
+		}
+
 		public override string GetString => Value.ToString(FormatString, CompasStaticVars.TheNumberFormat);
 
 		public override object GetObject => Value;

@@ -55,5 +55,14 @@ namespace ZalmeMex.Emulation.Nodes
             : base(compasMonitoringGlobals, localCANOpen, listOfNodes, id, info => new NodeExtensionAdio10Mcu(compasMonitoringGlobals, localCANOpen, info), PellaNors.Adio10)
         {
         }
+
+        /// <summary>
+        /// The id combines driver and node (1112 is node 112 on CAN driver 1), as the emulated systems of
+        /// Features.Emulation give it.
+        /// </summary>
+        public EmulatedAdio10(CompasGlobals compasMonitoringGlobals, uint id)
+            : this(compasMonitoringGlobals, compasMonitoringGlobals.CANChannels[0].GetCANOpenChannelByID((int)(id / 1000)), compasMonitoringGlobals.CANChannels[0].EmulationOfNodes.ListOfNodes, id % 1000)
+        {
+        }
     }
 }

@@ -18,12 +18,28 @@ namespace ZalmeMex.Emulation.Nodes
             Dictionary<ListOfNodesKey, EmulatedNode> listOfNodes, uint nodeID)
             : base(compasMonitoringGlobals, localCANOpen, listOfNodes, nodeID)
         {
-            var deviceInfoCanOpenNode = LssCordex.GetRandomDeviceInfo(localCANOpen.CANDriverID, nodeID, 0x24);
+            _myNode = Init();
+        }
+
+        /// <summary>
+        /// The id combines driver and node (2005 is node 5 on CAN driver 2), as the emulated systems of
+        /// Features.Emulation give it.
+        /// </summary>
+        public EmulatedCordex4kW(CompasGlobals compasMonitoringGlobals, uint id)
+            : base(compasMonitoringGlobals, id)
+        {
+            _myNode = Init();
+        }
+
+        private NodeRectifierCordex Init()
+        {
+            var deviceInfoCanOpenNode = LssCordex.GetRandomDeviceInfo(_CANOpen.CANDriverID, nodeID, 0x24);
             deviceInfoCanOpenNode.Emulated = true;
-            _myNode = new NodeRectifierCordex(CompasMonitoringGlobals, localCANOpen, deviceInfoCanOpenNode);
+            var _myNode = new NodeRectifierCordex(CompasMonitoringGlobals, _CANOpen, deviceInfoCanOpenNode);
             MyCanOpenNode = _myNode;
             _myNode.TheObjDictStdDeviceEntry.OdProductCode.EmulValue(deviceInfoCanOpenNode.LssInfo.ProductId);
             _myNode.OdManufacturerDeviceName.EmulValue("Cordex 4KW");
+            return _myNode;
         }
     }
 }

@@ -1,6 +1,8 @@
 using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using SiteEmulationInfo = ZalmeMex.Features.Emulation.Site.SiteEmulationInfo;
 using EmulatedSystemMCU3048 = ZalmeMex.Features.Emulation.System.EmulatedSystemMCU3048;
+using EmulatedSystemMCU1X6 = ZalmeMex.Features.Emulation.System.EmulatedSystemMCU1X6;
+using EmulatedSystemCordex = ZalmeMex.Features.Emulation.System.EmulatedSystemCordex;
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;
@@ -94,16 +96,16 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 12, "DC System 1800W", "MCU1x6",
                       delegate()
                       {
-                          new EmulatedSystemMCU1x6(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR1848TN1A, 1, 0);
+                          new EmulatedSystemMCU1X6(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR1848TN1A, 1, 0);
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 13, "4x DC System 1800W", "4xMCU1x6",
                       delegate()
                       {
-                          new EmulatedSystemMCU1x6(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR1848TN1A, 1, 0);
-                          new EmulatedSystemMCU1x6(this.CompasMonitoringGlobals, 2, Models.PellaNors.RectCAR1848TN1A, 1, 0);
-                          new EmulatedSystemMCU1x6(this.CompasMonitoringGlobals, 3, Models.PellaNors.RectCAR1848TN1A, 1, 0);
-                          new EmulatedSystemMCU1x6(this.CompasMonitoringGlobals, 4, Models.PellaNors.RectCAR1848TN1A, 1, 0);
+                          new EmulatedSystemMCU1X6(this.CompasMonitoringGlobals, 1, Models.PellaNors.RectCAR1848TN1A, 1, 0);
+                          new EmulatedSystemMCU1X6(this.CompasMonitoringGlobals, 2, Models.PellaNors.RectCAR1848TN1A, 1, 0);
+                          new EmulatedSystemMCU1X6(this.CompasMonitoringGlobals, 3, Models.PellaNors.RectCAR1848TN1A, 1, 0);
+                          new EmulatedSystemMCU1X6(this.CompasMonitoringGlobals, 4, Models.PellaNors.RectCAR1848TN1A, 1, 0);
                       });
             new SiteEmulationInfo(this.SiteEmulationInfos, 14, "DC System 110V", "1xMCU30110",
                       delegate()
@@ -118,7 +120,7 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 21, "DC System Cordex 4KW", "75xCordex4KW + 2xUccMcu",
                       delegate()
                       {
-                          new EmulatedSystemCordex(this.CompasMonitoringGlobals, 2, 75);
+                          new EmulatedSystemCordex(this.CompasMonitoringGlobals, 2, 75, 0, 111);
                       });
 
             new SiteEmulationInfo(this.SiteEmulationInfos, 22, "DC System Cordex Converters", "10 Converters",
@@ -147,7 +149,7 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 33, "Cordex 24x4kW + Inverter System 4x - 32/32/32/4", "4xT2S",
                       delegate()
                       {
-                          new EmulatedSystemCordex(this.CompasMonitoringGlobals, 1, 24);
+                          new EmulatedSystemCordex(this.CompasMonitoringGlobals, 1, 24, 0, 111);
 
                           new EmulatedSystemInverterSystT2S(this.CompasMonitoringGlobals, 50, 32);
                           new EmulatedSystemInverterSystT2S(this.CompasMonitoringGlobals, 51, 32);

@@ -1,8 +1,9 @@
 using System;
 
-using ZalmeMex.Features.Emulation.Nodes;
+using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.Models;
 
 namespace ZalmeMex.Features.Emulation.System
 {
@@ -13,7 +14,7 @@ namespace ZalmeMex.Features.Emulation.System
         private readonly uint _rectQt;
         private readonly uint _mcuQt;
 
-        public EmulatedSystemMCU1X6(CompasGlobals compasGlobals, uint dcId, LandatraProductRectifier productRectifier, uint numberOfMCU, uint numberOfRect)
+        public EmulatedSystemMCU1X6(CompasGlobals compasGlobals, uint dcId, PellaNorRectifier productRectifier, uint numberOfMCU, uint numberOfRect)
             : base(compasGlobals)
         {
             _mcuQt = numberOfMCU;
@@ -30,8 +31,8 @@ namespace ZalmeMex.Features.Emulation.System
                 // Controller ids start at 100 plus dcId, e.g. dcId 2 and two controllers give 102
                 // and 103.
                 _monitoring[ii] =
-                    new EmulatedMcu1X6(CompasGlobals, 100u + dcId + ii);
-                if (productRectifier == CompatibleProducts.RectCar1024Tp)
+                    new EmulatedMcu1X6(CompasGlobals, CanOpenList[0], ListOfCanOpenNodes, 100u + dcId + ii);
+                if (productRectifier == PellaNors.RectCAR1024TP)
                 {
                     _monitoring[ii].MyNode.CoDigitalInputs.EmulValue(0x2000);
                 }
@@ -39,7 +40,7 @@ namespace ZalmeMex.Features.Emulation.System
 
             // These products get no separate rectifier objects; instead the first controller
             // reports output currents, which throws if numberOfMCU is zero.
-            if ((productRectifier == CompatibleProducts.RectCar1848Tn1A)||(productRectifier == CompatibleProducts.RectCar1024Tp))
+            if ((productRectifier == PellaNors.RectCAR1848TN1A)||(productRectifier == PellaNors.RectCAR1024TP))
             {
                 _monitoring[0].MyNode.CoRectIout1.Update(5.0f);
                 _monitoring[0].MyNode.CoRectIout2.Update(5.0f);
@@ -49,11 +50,11 @@ namespace ZalmeMex.Features.Emulation.System
 
             // Each dcId owns a block of six rectifier positions, e.g. dcId 3 gives ids 13, 14 and
             // up.
-            if (productRectifier == CompatibleProducts.RectCar2648Tn)
+            if (productRectifier == PellaNors.RectCAR2648TN)
             {
                 _rect2600W = new Emulated2600W[_rectQt];
                 for (uint ii = 0; ii < _rectQt; ii++)
-                    _rect2600W[ii] = new Emulated2600W(CompasGlobals,
+                    _rect2600W[ii] = new Emulated2600W(CompasGlobals, CanOpenList[0], ListOfCanOpenNodes,
                         1u + ii + ((dcId - 1) * 6));
                 return;
             }

@@ -2,6 +2,7 @@ using System;
 
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Products;
 using ZalmeMex.Models;
 
 namespace ZalmeMex.Features.Emulation.System
