@@ -3,6 +3,7 @@ using SiteEmulationInfo = ZalmeMex.Features.Emulation.Site.SiteEmulationInfo;
 using EmulatedSystemMCU3048 = ZalmeMex.Features.Emulation.System.EmulatedSystemMCU3048;
 using EmulatedSystemMCU1X6 = ZalmeMex.Features.Emulation.System.EmulatedSystemMCU1X6;
 using EmulatedSystemCordex = ZalmeMex.Features.Emulation.System.EmulatedSystemCordex;
+using EmulatedSystemInverterSystT2S = ZalmeMex.Features.Emulation.System.EmulatedSystemInverterSystT2S;
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;

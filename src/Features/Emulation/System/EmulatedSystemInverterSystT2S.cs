@@ -1,4 +1,4 @@
-using ZalmeMex.Features.Emulation.Nodes;
+using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Emulation.System
@@ -16,6 +16,15 @@ namespace ZalmeMex.Features.Emulation.System
 
             InverterSysT2S = new EmulatedT2S(CompasGlobals, nodeid, numberOfModule);
 
+        }
+
+        /// <summary>
+        /// The shelf's values are refreshed with the emulated systems (nothing else of the running emulation
+        /// calls the node's EmulateValues).
+        /// </summary>
+        public override void RefreshEmulation()
+        {
+            InverterSysT2S.EmulateValues();
         }
     }
 }
