@@ -12,6 +12,7 @@ using ZalmeMex.Devices.CanOpen.Gardera;
 using static ZalmeMex.Elements.SomeEnum;
 using Unit = ZalmeMex.Elements.SomeEnum.Unit;
 using System.Globalization;
+using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
 #pragma warning disable 1591
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -4,6 +4,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.Devices.CanOpen.Gardera;
 using System.Collections.Generic;
+using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
 #if CECOMPLET
 #endif
 

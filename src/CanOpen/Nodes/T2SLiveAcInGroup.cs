@@ -1,6 +1,7 @@
 using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
+using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

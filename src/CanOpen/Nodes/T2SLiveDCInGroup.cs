@@ -3,6 +3,7 @@ using System.Globalization;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
+using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

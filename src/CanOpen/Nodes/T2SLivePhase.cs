@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
+using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
 
 
 namespace ZalmeMex.CanOpen.Nodes

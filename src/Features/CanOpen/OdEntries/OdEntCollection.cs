@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using CanOpenNode = ZalmeMex.CanOpen.Nodes.CanOpenNode; // the running nodes and entries (the newer ones of Features.CanOpen are repeats)
+using OdEnt = ZalmeMex.CanOpen.OdEnt;
 
 namespace ZalmeMex.Features.CanOpen.OdEntries
 {
