@@ -61,6 +61,27 @@ namespace ZalmeMex.Helpers
 			Decrement();
 		}
 
+        /// <summary>
+        /// As AppendSummary, where collect says whether the collection runs first; without it the
+        /// counts still hold the unreachable objects that no finalizer has reached yet.
+        /// </summary>
+        public static void AppendSummary(StringBuilder strB, bool collect)
+        {
+            if (collect)
+            {
+                AppendSummary(strB);
+                return;
+            }
+            lock (Locker)
+            {
+                foreach (Type type in TypeCounts.Keys)
+                {
+                    if ((object) type == null) continue;
+                    strB.Append(type + " : " + TypeCounts[type].Value.ToString(CultureInfo.InvariantCulture) + "\r\n");
+                }
+            }
+        }
+
         public static void AppendSummary(StringBuilder strB)
         {
             // Forces a collection first so finalizers of unreachable objects can lower the counts

@@ -42,6 +42,14 @@ namespace ZalmeMex.OperatingSystem
         /// </summary>
         public readonly NetworkInterfaceInfo NetworkInterfaceInfoPrimary;
 
+        /// <summary>
+        /// The name of that interface, as the platform's firewall takes it.
+        /// </summary>
+        public string NetworkInterfaceEthPrimaryName
+        {
+            get { return NetworkInterfaceInfoPrimary.Name; }
+        }
+
         public NetworkConfig(CompasGlobals compasMonitoringGlobals)
         {
             NetworkInterfaceInfoPrimary = new NetworkInterfaceInfo(this, "Ethernet");

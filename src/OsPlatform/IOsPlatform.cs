@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using ZalmeMex.Entry;
 using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.OsPlatform
@@ -14,6 +16,16 @@ namespace ZalmeMex.OsPlatform
     public interface IOsPlatform
     {
         List<ICanDriverPhy> CanDriversPhy { get; }
+
+        OsFirewall OsFirewall { get; }
+
+        PlatformFeatures PlatformFeatures { get; }
+
+        IEntryString HardwarePn { get; }
+
+        IEntryString HardwareSerial { get; }
+
+        void SetLedsMajorMinorStatus(LedsConfig ledsConfig);
 
         string BaseFlashPath { get; }
 

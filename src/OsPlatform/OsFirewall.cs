@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZalmeMex.Entry;
 using ZalmeMex.Features.Log;
 
 namespace ZalmeMex.OsPlatform
@@ -10,6 +11,28 @@ namespace ZalmeMex.OsPlatform
     public abstract class OsFirewall
     {
         public bool InitDone { get; protected set; }
+
+        /// <summary>
+        /// The ports opened for the served protocols, by rule name (the cybersecurity elements list
+        /// them).
+        /// </summary>
+        public readonly Dictionary<string, uint> OpenedTcpPorts = new Dictionary<string, uint>();
+        public readonly Dictionary<string, uint> OpenedUdpPorts = new Dictionary<string, uint>();
+
+        /// <summary>
+        /// The settings of the firewall beside the served ports: ping and traceroute, the secured
+        /// shell, plain HTTP, and the addresses the MQTT broker accepts (where the firewall filters
+        /// by address, HasFeatureFilterIp).
+        /// </summary>
+        public readonly EntBoolCf EntAllowPing = new EntBoolCf(true);
+        public readonly EntBoolCf EntAllowSsh = new EntBoolCf(false);
+        public readonly EntBoolCf EntAllowHttp = new EntBoolCf(true);
+        public readonly EntStringCf EntMqttBrokerAllowedIps = new EntStringCf("");
+
+        public virtual bool HasFeatureFilterIp()
+        {
+            return false;
+        }
 
         public abstract void Init(CircularLog logger, List<string> interfaces, List<string> otherInterfaces);
 
@@ -35,6 +58,17 @@ namespace ZalmeMex.OsPlatform
 
         public override void ConfigureTcpPort(string ruleName, uint port, bool open)
         {
+            lock (OpenedTcpPorts)
+            {
+                if (open)
+                {
+                    OpenedTcpPorts[ruleName] = port;
+                }
+                else
+                {
+                    OpenedTcpPorts.Remove(ruleName);
+                }
+            }
         }
     }
 }

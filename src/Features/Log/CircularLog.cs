@@ -27,6 +27,15 @@ namespace ZalmeMex.Features.Log
             return level != LogEntryLevel.Disabled && level <= Level;
         }
 
+        /// <summary>
+        /// True when the log keeps its debug entries: callers build their costly debug texts only
+        /// then.
+        /// </summary>
+        public bool IsFullDebug
+        {
+            get { return NeedLog(LogEntryLevel.Debug); }
+        }
+
         private void Add(LogEntryLevel level, string text)
         {
             if (!NeedLog(level))
