@@ -348,6 +348,15 @@ namespace ZalmeMex.Monitoring
 
 
         /// <summary>
+        /// Full path of a file or folder of the flash folder; subPath starts with a separator
+        /// (ex: "\\records\\" gives FlashPath + "\\records\\").
+        /// </summary>
+        public String GetFullPath(String subPath)
+        {
+            return CompasStaticVars.FlashPath + subPath;
+        }
+
+        /// <summary>
         /// Full path of a file or folder of the user flash folder; subPath starts with a
         /// separator (ex: "\\firmware\\" gives FlashPath + "\\user\\firmware\\").
         /// </summary>

@@ -202,7 +202,7 @@ namespace ZalmeMex.SpecificLic.Syneno
                         }
 
                         int iri = 0;
-                        ZalmeMex.Elements.SomeFunctions.TryParseAndWriteInt(suri, ref iri);
+                        ZalmeMex.Elements.SomeFunctions.TryParseAndWriteInt(suri, ref iri, true, int.MinValue, int.MaxValue);
                         // Start is parsed with the shared culture, but End uses the current thread
                         // culture. A parse failure throws out of the constructor.
                         DateTime dten = DateTime.Parse(suen, CompasStaticVars.TheCultureInfo);
