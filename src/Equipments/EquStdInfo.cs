@@ -153,6 +153,33 @@ namespace ZalmeMex.Equipments
             return new List<EquStdInfo>() { InfoDCSystem, InfoDCSystemConverter, InfoInverterSystem };
         }
 
+        public static List<string> GetListOfShortNamesUnderEnergySystem()
+        {
+            var listOfEquStdInfoUnderEnergySystem = GetListOfEquStdInfoUnderEnergySystem();
+            var listOfShortNamesUnderEnergySystem = new List<string>(listOfEquStdInfoUnderEnergySystem.Count);
+
+            foreach (var equStdInfo in listOfEquStdInfoUnderEnergySystem)
+            {
+                listOfShortNamesUnderEnergySystem.Add(equStdInfo.Shortname);
+            }
+            return listOfShortNamesUnderEnergySystem;
+        }
+
+        /// <summary>
+        /// Returns the first entry with this short name, or null if there is none.
+        /// </summary>
+        public static EquStdInfo GetEquStdInfoOfShortName(string shortName)
+        {
+            foreach (EquStdInfo equInfo in ListOfEquStdInfo)
+            {
+                if (equInfo.Shortname == shortName)
+                {
+                    return equInfo;
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// A short path (PLC expressions: "dc1", "invs1") that starts with the short name of an equipment the
         /// energy system holds.

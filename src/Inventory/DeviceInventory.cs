@@ -1089,5 +1089,61 @@ namespace ZalmeMex.Inventory
               Type = type;
           }
       }
+
+    /// <summary>
+    /// The full equipment path of a short one, as the newer device infos give it ("dc1" gives
+    /// "/site/energy_system/1/dc_system/1").
+    /// </summary>
+    public static string ConvertShortPathToFullPath(string shortPath)
+    {
+      var strFull = "";
+      var allPath = EquStdInfo.GetListOfShortNamesUnderEnergySystem();
+      foreach (var item in allPath)
+      {
+        // A short path that starts with a name under the energy system is rooted at energy system
+        // 1.
+        if (shortPath.StartsWith(item))
+        {
+          strFull += "/site/energy_system/1";
+          break;
+        }
+      }
+
+      if (strFull == "" && (shortPath.StartsWith("sa") || shortPath.StartsWith("es")))
+      {
+        strFull += "/site";
+      }
+      else if (shortPath.StartsWith(EquStdInfo.InfoEvseGroup.Shortname))
+      {
+        strFull += "/site/" + EquStdInfo.InfoEvseSystem.TagName + "/1";
+      }
+      // Each "_" token is split at its first digit into a short name and an id. For example, "dc2"
+      // becomes short name "dc" and id "2". A token with no digit, or with an unknown short name,
+      // adds nothing.
+      var strTab = shortPath.Split('_');
+
+      foreach (var str in strTab)
+      {
+        var strP = "";
+        var strS = "";
+        for (var i = 0; i < str.Length; i++)
+        {
+          if (Char.IsDigit(str[i]))
+          {
+            strP = str.Substring(0, i);
+            strS = str.Substring((i));
+            break;
+          }
+        }
+
+        var info = EquStdInfo.GetEquStdInfoOfShortName(strP);
+        if (info != null)
+        {
+          strFull += "/" + info.TagName + "/" + strS;
+        }
+      }
+
+      return strFull;
+    }
 	}
 }

@@ -1,6 +1,7 @@
 namespace ZalmeMex.Features.Inventory
 {
     using ZalmeMex.Elements;
+    using ZalmeMex.Inventory;
     using System;
     using System.Xml;
     using System.Xml.Serialization;

@@ -1,6 +1,7 @@
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.License;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Features.Inventory
 {
@@ -10,7 +11,7 @@ namespace ZalmeMex.Features.Inventory
 	/// </summary>
 	public interface IManageMyIntegration
 	{
-		bool TryToIntegrateInSite(InventoryMgr inventoryMgr);
+		bool TryToIntegrateInSite(DeviceInventory inventoryMgr);
 
 		bool ManageRemoval();
 
