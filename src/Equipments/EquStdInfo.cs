@@ -141,6 +141,8 @@ namespace ZalmeMex.Equipments
             new EquStdInfo(ListOfEquStdInfo, "EVSE Group", "evse_group", "EvseG", 21, "evseg", EvseGroup.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoEvse =
             new EquStdInfo(ListOfEquStdInfo, "EVSE", "evse", "Evse", 37, "evse", EvseEqu.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoEnergyMeter =
+            new EquStdInfo(ListOfEquStdInfo, "Energy Meter", "energy_meter", "EnergyMeter", 30, "em", EnergyMeterEqu.CreateOrGetFromDeviceInventory);
 
         public static EquStdInfo InfoEmulator =
             new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null);

@@ -38,7 +38,7 @@ namespace CompasEmulator.Tests
             Assert.NotEmpty(second.Site.EquNodeEmulator.TableControl); // the reloaded emulator, not a second one
         }
 
-        // Job: the equipments of the energy system (solar, wind, fuel cell and remote DC systems, a DC system's load)
+        // Job: the equipments of the energy system (solar, wind, fuel cell and remote DC systems, an energy meter, a DC system's load)
         // and of the site (logger system, EVSE system, group and chargers) are saved in devices.xml and made again
         // by their tags when the inventory loads.
         [Fact]
@@ -50,6 +50,7 @@ namespace CompasEmulator.Tests
             WindPowerSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
             FuelCellSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
             RemoteDcSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0);
+            EnergyMeterEqu.CreateOrGetFromDeviceInventory(first, es, 1);
             Load.CreateOrGetFromDeviceInventory(first, DcSystem.CreateOrGetFromDeviceInventory(first, es, 1, 0), 1, 0);
             LoggerSystem.CreateOrGetFromDeviceInventory(first, first.Site, 1, 0);
             var group = EvseGroup.CreateOrGetFromDeviceInventory(first, EvseSystem.CreateOrGetFromDeviceInventory(first, first.Site, 1, 0), 1, 0);
@@ -64,6 +65,7 @@ namespace CompasEmulator.Tests
             Assert.Single(es2.ListOfSubEquipment.OfType<WindPowerSystem>());
             Assert.Single(es2.ListOfSubEquipment.OfType<FuelCellSystem>());
             Assert.Single(es2.ListOfSubEquipment.OfType<RemoteDcSystem>());
+            Assert.Single(es2.ListOfSubEquipment.OfType<EnergyMeterEqu>());
             var load = Assert.Single(es2.DicoDCSystems[1].ListOfSubEquipment.OfType<Load>());
             Assert.Same(es2.DicoDCSystems[1], load.MyDcSystem);
             Assert.Single(second.Site.ListOfSubEquipment.OfType<LoggerSystem>());
