@@ -12,6 +12,7 @@ namespace ZalmeMex.Equipments
 	using ZalmeMex.Inventory;
 using ZalmeMex.Features.Inventory;
 	using ZalmeMex.Monitoring;
+	using DeviceInfoEquipment = ZalmeMex.EquipmentBase.DeviceInfoEquipment;
 
 	public abstract partial class Equipment :
 		          IDevice
