@@ -9,7 +9,7 @@ namespace ZalmeMex.Features.SiteMgr.GenericCommands
     public override SomeEnum.SetValueCode Run(string args, Monitoring.CompasGlobals cg)
     {
       // Only logs the name and arguments, and always reports success.
-      cg.SiteMgr.Logger.Notice("Specific Command: " + this.Name + " args: " + args);
+      cg.LogMgr.Logger.Notice("Specific Command: " + this.Name + " args: " + args);
 
       return SomeEnum.SetValueCode.CommandExecuted;
     }
