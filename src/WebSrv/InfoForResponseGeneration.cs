@@ -31,6 +31,22 @@ namespace ZalmeMex.WebSrv
         }
 
         /// <summary>
+        /// The group asked by ?group=, or "" (as RequestInfo.Group of the Features version).
+        /// </summary>
+        public string Group
+        {
+            get { return Hash.Contains("group") ? (string)Hash["group"] : ""; }
+        }
+
+        /// <summary>
+        /// The subgroup asked by ?subgroup=, or "" (as RequestInfo.Subgroup of the Features version).
+        /// </summary>
+        public string Subgroup
+        {
+            get { return Hash.Contains("subgroup") ? (string)Hash["subgroup"] : ""; }
+        }
+
+        /// <summary>
         /// True when ?help=true is asked (as RequestInfo.Help of the Features version).
         /// </summary>
         public bool Help

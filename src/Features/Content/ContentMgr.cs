@@ -146,12 +146,12 @@ namespace ZalmeMex.Features.Content
         }
 
         /// <summary>
-        /// Guest routes need no user; other levels need a logged-in user whose level is at least
+        /// Routes of level None need no user; other levels need a logged-in user whose level is at least
         /// the route's, relying on the enum's ordering.
         /// </summary>
         public bool ValidUserFor(HttpReq httpReq, AuthLevel authLevel)
         {
-            if (authLevel == AuthLevel.Guest)
+            if (authLevel == AuthLevel.None)
                 return true;
             if (httpReq.User == null)
                 return false;
@@ -189,7 +189,7 @@ namespace ZalmeMex.Features.Content
             _footerClass = "footerB3L";
             // The supplier-derived mail and website are read lazily through delegates, so they
             // follow later supplier changes without rebuilding.
-            SelectedSupplier = CompasSuppliers.QuaroVex;
+            SelectedSupplier = CompasSuppliers.GarderaPower;
             EntSupplier = new EntStringListCf(SelectedSupplier.Name, CompasSuppliers.SupplierList, OnChangeSupplier);
             EntSupportMail = new EntStringDelegate(() => SelectedSupplier.SupportMail);
             EntSupplierWebsite = new EntStringDelegate(() => SelectedSupplier.Website);

@@ -58,7 +58,7 @@ namespace ZalmeMex.Features.Json
                 Id = elementAlarm.Id,
                 Group = elementAlarm.GroupPtr.Str,
                 Name = elementAlarm.NamePtr.Str,
-                SeverityType = SomeEnum.SeverityTypeToString(elementAlarm.SeverityType).Str
+                SeverityType = SomeEnum.SeverityTypeToString(elementAlarm.SeverityType)
             };
 
             return a;

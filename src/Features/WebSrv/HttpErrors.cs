@@ -1,4 +1,5 @@
 using System.Net;
+using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.Features.WebSrv
 {

@@ -198,7 +198,7 @@ namespace ZalmeMex.Features.WebSrv
                     var data = new byte[1024];
                     source.Read(data, 0, data.Length);
 
-                    int indexOf = data.GetIndexOf(find);
+                    int indexOf = data.GetIndexOf(find, 0);
                     return indexOf == -1 ? -1 : from + indexOf;
                 }
             }
@@ -568,14 +568,14 @@ namespace ZalmeMex.Features.WebSrv
             _method = HttpMethod.Invalid;
 
             IsOverMqtt = true;
-            _webServer = compasMonitoringGlobals.WebServer;
+            _webServer = compasMonitoringGlobals.Webserver;
             try
             {
                 if (readbytes.Length == 0)
                 {
                     return;
                 }
-                int endOfHeader = readbytes.GetIndexOf(EndHeaderPattern);
+                int endOfHeader = readbytes.GetIndexOf(EndHeaderPattern, 0);
                 if (endOfHeader == -1)
                 {
                     Valid = false;
@@ -600,7 +600,7 @@ namespace ZalmeMex.Features.WebSrv
                 }
                 else if (contentLength > 0 || ContentSize > 0)
                 {
-                    compasMonitoringGlobals.WebServer.Logger.Error("For request " + Path + ", content-length header does not match body length: " + ContentSize + " vs " + contentLength);
+                    compasMonitoringGlobals.Webserver.Logger.Error("For request " + Path + ", content-length header does not match body length: " + ContentSize + " vs " + contentLength);
                     ContentArray = new byte[contentLength];
                     Array.Copy(readbytes, endOfHeader + 4, ContentArray, 0, contentLength);
                 }
@@ -964,7 +964,7 @@ namespace ZalmeMex.Features.WebSrv
                     return false;
                 }
 
-                if (HttpRequestListener.ManageKeepAlive == false)
+                if (RequestListener.ManageKeepAlive == false)
                     return false;
 
                 return (Headers.ContainsKey("connection") && ((string)(Headers["connection"])).ToLower() == "keep-alive");

@@ -51,7 +51,7 @@ namespace ZalmeMex.Features.WebSrv
 		/// <returns></returns>
 		public ResponseHttp GetResponse(HttpReq httpReq)
 		{
-			if (!httpReq.IsOverMqtt && _compasMonitoringGlobals.WebServer.EntRedirectHttps.Value && 
+			if (!httpReq.IsOverMqtt && _compasMonitoringGlobals.Webserver.EntRedirectHttps.Value && 
 				_compasMonitoringGlobals.HttpsServer.WebHttpsPort.Value != 0 && httpReq.IpAddress != "127.0.0.1")
 			{
 				HttpErrors.RedirectToHttps(httpReq.TheResponse, "Http Website disabled. Please use https", _compasMonitoringGlobals.HttpsServer.WebHttpsPort.Value);

@@ -91,7 +91,7 @@ namespace ZalmeMex.Features.WebSrv
 			{
 				var pemReader = new PemReader(strReader);
 
-				var obj = pemReader.ReadObjectFixedForCF();
+				var obj = pemReader.ReadObject();
 				while(obj != null)
 				{
 					if(obj is X509Certificate)
@@ -108,7 +108,7 @@ namespace ZalmeMex.Features.WebSrv
 						privKey = obj as RsaPrivateCrtKeyParameters;
 					}
 
-					obj = pemReader.ReadObjectFixedForCF();
+					obj = pemReader.ReadObject();
 				}
 					
 			}

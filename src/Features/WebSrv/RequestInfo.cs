@@ -352,7 +352,7 @@ namespace ZalmeMex.Features.WebSrv
             get
             {   
                 if (_infoFilteringElem != null) return _infoFilteringElem;
-                _infoFilteringElem = new InfoFilteringElem(this);
+                _infoFilteringElem = new InfoFilteringElem(new InfoForResponseGeneration { Hash = Hash });
                 return _infoFilteringElem;
             }
         }
@@ -363,7 +363,7 @@ namespace ZalmeMex.Features.WebSrv
             get
             {   
                 if (_infoFilteringEqu != null) return _infoFilteringEqu;
-                _infoFilteringEqu = new InfoFilteringEqu(this);
+                _infoFilteringEqu = new InfoFilteringEqu(new InfoForResponseGeneration { Hash = Hash });
                 return _infoFilteringEqu;
             }
         }
@@ -407,7 +407,7 @@ namespace ZalmeMex.Features.WebSrv
 			{ 
 				// A request with no authenticated user never sees advanced elements.
 				return 		(User != null) 
-						&&	(User.AuthLevel >= AuthLevel.Advanced); 
+						&&	(User.AuthLevel >= AuthLevel.Expert); 
 			}
 		}
 

@@ -255,7 +255,7 @@ namespace ZalmeMex.Features.WebSrv
             {
                 switch (_httpReq.Auth)
                 {
-                    case WebAuthentication.AuthenticationMode.Basic:
+                    case WebAuthentication.AuthenticationMode.BasicAccess:
                     case WebAuthentication.AuthenticationMode.RadiusAndBasic:
                         // The literal "undefined" is the cookie value written below for a rejected
                         // token, so it counts as having no token.
