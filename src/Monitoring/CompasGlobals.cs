@@ -348,6 +348,28 @@ namespace ZalmeMex.Monitoring
 
 
         /// <summary>
+        /// Full path of a file or folder of the flash folder; subPath starts with a separator
+        /// (ex: "\\RTCSync.exe" gives FlashPath + "\\RTCSync.exe").
+        /// </summary>
+        public String GetFullPath(String subPath)
+        {
+            return CompasStaticVars.FlashPath + subPath;
+        }
+
+        /// <summary>
+        /// The folder of the user's certificates (the HTTPS server's .pem files), made when missing.
+        /// </summary>
+        public String FlashPathUserCertificate
+        {
+            get
+            {
+                String path = GetFullPathUser("\\certificate");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>
         /// Full path of a file or folder of the user flash folder; subPath starts with a
         /// separator (ex: "\\firmware\\" gives FlashPath + "\\user\\firmware\\").
         /// </summary>
