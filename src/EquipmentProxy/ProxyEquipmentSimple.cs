@@ -14,10 +14,10 @@ namespace ZalmeMex.EquipmentProxy {
         /// </summary>
         public Entry.IEntryString EntDescriptionReference;
 
-        private ProxyEquipmentSimple(EquipmentBase.Equipment equ)
+        private ProxyEquipmentSimple(Equipments.Equipment equ)
             : base(equ) { }
 
-        public static ProxyEquipmentSimple BindSimpleProxy(EquipmentBase.Equipment equ) {
+        public static ProxyEquipmentSimple BindSimpleProxy(Equipments.Equipment equ) {
             // The proxy is returned without any entry set; a caller must assign
             // EntDescriptionReference for a reference to be readable.
             var proxy = new ProxyEquipmentSimple(equ); // link equipment to this proxy (so equipment can refer to this object)
