@@ -13,7 +13,7 @@ namespace ZalmeMex.EquipmentProxy
     // 
     //*************************************
 
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
         /// <summary>
         /// Battery Temp is above the final threshold for high battery temp

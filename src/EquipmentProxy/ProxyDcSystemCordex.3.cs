@@ -9,7 +9,7 @@ namespace ZalmeMex.EquipmentProxy
 {
 using CStr = ZalmeMex.Strings.CStr;
 
-public partial class ProxyDcSystemCordex : ProxyDcSystem
+public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
 {
   /// <summary>
   /// This method defines all the tables, and all the element descriptions.

@@ -9,7 +9,7 @@ namespace ZalmeMex.EquipmentProxy
 {
 	using CStr = ZalmeMex.Strings.CStr;
 
-	public partial class ProxyDcSystemCordex : ProxyDcSystem
+	public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
 	{
 		/// <summary>
 		/// NoInlining keeps this method as its own stack frame, so it shows up by name in stack

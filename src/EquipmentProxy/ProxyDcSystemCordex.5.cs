@@ -25,7 +25,7 @@ namespace ZalmeMex.EquipmentProxy
 	/// <summary>
 	/// Cordex DcSystem
 	/// </summary>
-	public partial class ProxyDcSystemCordex : ProxyDcSystem
+	public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
 	{
         public CANChannelMask GetCanBusId
         {
@@ -727,7 +727,7 @@ namespace ZalmeMex.EquipmentProxy
 		/// </summary>
 		/// <param name="startTime"> The start time. </param>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void UpdateCurrentIntegrationInfo(DateTime startTime)
+		public override void UpdateCurrentIntegrationInfo(DateTime startTime)
 		{
 			// The analyser is created once, on first use, and reused afterwards.
 			if (_tempEBatCurAnalyser == null)
@@ -750,7 +750,7 @@ namespace ZalmeMex.EquipmentProxy
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ExitBatteryTestMode(SomeEnum.BatteryTestState btstate, bool decideToChangeOfMode)
+		public override void ExitBatteryTestMode(SomeEnum.BatteryTestState btstate, bool decideToChangeOfMode)
 		{
 			// Only a running battery test can be exited; other modes return without recording.
 			if (MyDCMode != SomeEnum.DCMode.BatteryTest)

@@ -7,7 +7,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Features.CanOpen.OdEntries;
 namespace ZalmeMex.EquipmentProxy
 {
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
         /// <summary>
         /// Registers every object-dictionary entry of the DC system with its index, subindex, data

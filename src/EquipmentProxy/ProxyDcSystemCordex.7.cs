@@ -7,7 +7,7 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {
-    public partial class ProxyDcSystemCordex: ProxyDcSystem
+    public partial class ProxyDcSystemCordex: ProxyDcSystemWithDcMode
     {
         #region variable paramétrées
         #region ========== Configuration DCSystem ==========

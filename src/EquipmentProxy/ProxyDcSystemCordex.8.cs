@@ -7,7 +7,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 namespace ZalmeMex.EquipmentProxy {
-public partial class ProxyDcSystemCordex : ProxyDcSystem {
+public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private string GetIsDischargingCurrent()
     {

@@ -4,7 +4,7 @@ using ZalmeMex.SnmpDevices;
 
 namespace ZalmeMex.EquipmentProxy
 {
-  public partial class ProxyDcSystemCordex : ProxyDcSystem
+  public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
   {
     /// <summary>
     /// Each accessor forwards its fixed relay number, from 25 to 32, unchanged to TrySetRelay or

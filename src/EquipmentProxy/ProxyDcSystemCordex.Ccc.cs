@@ -4,7 +4,7 @@ using ZalmeMex.Features.CanBus;
 
 namespace ZalmeMex.EquipmentProxy
 {
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
         /// <summary>
         /// The next step of the battery charge current regulation, in percent of the rectifier

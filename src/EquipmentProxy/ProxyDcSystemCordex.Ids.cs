@@ -1,6 +1,6 @@
 namespace ZalmeMex.EquipmentProxy
 {
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
         /// <summary>
         /// Element ids of the DC system data table. The ids are the ones the CAR, DPC and rectifier

@@ -5,7 +5,7 @@ using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
         /// <summary>
         /// The system start delay in seconds, shown with no decimals like the module start delay.

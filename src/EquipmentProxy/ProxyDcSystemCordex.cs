@@ -22,13 +22,11 @@ namespace ZalmeMex.EquipmentProxy
 {
     using CStr = ZalmeMex.Strings.CStr;
 
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
 
         #region [ "Variables" ]
         public DcSystemModel SysModel = DcSystemModel.DcSystem6X4Kw48VAlpha;
-        public DCMode MyDCMode;
-        public DCMode MyPreviousDCMode;
 
         private float _dcSystemLoad;
         private float _dcSystemLoadNominal;
@@ -63,8 +61,6 @@ namespace ZalmeMex.EquipmentProxy
         private uint _numberRectEfficiencyOptimised;
         private int _rectifierMaxOfMinCurrentRatio = 10;
 
-        private BatteryTestState _myBatteryTestState;
-        private BatteryTestState _myPreviousBatteryTestState;
 
         private float _actualBatteryCurrentIntegrationAMinutes;
         private float _actualBatteryCurrentIntegrationAh;
@@ -230,30 +226,8 @@ namespace ZalmeMex.EquipmentProxy
         private WaitForTicks _waitToSetOff = new WaitForTicks(TimeSpan.FromSeconds(31));
         private WaitForTicks _waitToSetOn = new WaitForTicks(TimeSpan.FromSeconds(5));
         private readonly Random _rand = new Random();
-        public bool ArmedThresholdLowVoltageForEqualize;
-        private float _equalizeRemainingTime;
         public int AccumulatedOffsetCcc;
 
-        /// <summary>
-        /// Tick stamps start at the current cached tick count so elapsed-time checks begin from
-        /// construction rather than from zero.
-        /// </summary>
-        private int _tickstampLastModeChange = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastModeChange = CompasStaticVars.CachedNow;
-        private int _tickstampLastMainsFailStart = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastMainsFailStart = new DateTime();
-        private int _tickstampLastMainsFailEnd = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastMainsFailEnd = new DateTime();
-        private int _tickstampLastBatTestStart = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastBatTestStart = new DateTime();
-        private int _tickstampLastBatTestEnd = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastBatTestEnd = DateTime.MinValue;
-        private int _tickstampLastEqualizeStart = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastEqualizeStart = new DateTime();
-        private int _tickstampLastEqualizeEnd = CompasStaticVars.CachedTickCount;
-        private DateTime _timeLastEqualizeEnd = new DateTime();
-        private bool _crossedEqualizeCurrentThresold;
-        private int _tickEquCrossedCurrentThresold;
         #endregion
 
         #region [ "Properties" ]

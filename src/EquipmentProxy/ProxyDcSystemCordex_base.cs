@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace ZalmeMex.EquipmentProxy
 {
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public partial class ProxyDcSystemCordex : ProxyDcSystemWithDcMode
     {
         //Measurements
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -18,13 +18,11 @@ namespace ZalmeMex.EquipmentProxy
 {
     using CStr = ZalmeMex.Strings.CStr;
 
-    public class ProxyDcSystemDpc : ProxyDcSystem
+    public class ProxyDcSystemDpc : ProxyDcSystemWithDcMode
     {
         DpcSystem _dpcForDcSystem;
 
         public DcSystem DcSystem;
-        public SomeEnum.DCMode MyDCMode;
-        public SomeEnum.DCMode MyPreviousDCMode;
 
         float _dcSystemLoad;
         float _dcSystemLoadNominal;
@@ -57,8 +55,6 @@ namespace ZalmeMex.EquipmentProxy
         float _averageACMainsVoltage;
 
         // For DC System Modelisation    
-        SomeEnum.BatteryTestState _myBatteryTestState;
-        SomeEnum.BatteryTestState _myPreviousBatteryTestState;
 
         // Nodes Ucc
         public Dictionary<uint, NodeExtensionAdio10Mcu> MyUccNodesMcus = new Dictionary<uint, NodeExtensionAdio10Mcu>();
@@ -656,118 +652,6 @@ namespace ZalmeMex.EquipmentProxy
         ElementConfig _ecCurrentHysteresisForDischargingAlarm;
         #endregion
 
-        #region change DC mode
-
-        /// <summary>
-        /// Changes Dc mode. It is the most important function for the top level instance of [ProxyDcSystemDpc]. It
-        /// realizes the state machine of the DC System.
-        /// </summary>
-        /// <param name="dcmode"></param>
-        public void ChangeDcMode(SomeEnum.DCMode dcmode)
-        {
-            // Re-entering the current mode would restart its timers and log a second event, so a
-            // request for the same mode is ignored.
-            if (dcmode == MyDCMode)
-                return;
-
-            // Mode timers such as the battery test timeout and the equalize duration are measured
-            // from this tick stamp, so it is taken on every real transition.
-            _tickstampLastModeChange = CompasStaticVars.CachedTickCount;
-            _timeLastModeChange = CompasStaticVars.CachedNow;
-
-            // Exit actions run on the old mode before MyDCMode is overwritten. ExitBatteryTestMode
-            // needs MyDCMode to still be BatteryTest, and the end timestamps must belong to the
-            // mode that is being left.
-            switch (MyDCMode)
-            {
-                case SomeEnum.DCMode.ACFailure:
-                    {
-                        _tickstampLastMainsFailEnd = CompasStaticVars.CachedTickCount;
-                        _timeLastMainsFailEnd = CompasStaticVars.CachedNow;
-
-                    }
-                    break;
-
-                case SomeEnum.DCMode.BatteryTest:
-                    {
-                        _tickstampLastBatTestEnd = CompasStaticVars.CachedTickCount;
-                        _timeLastBatTestEnd = CompasStaticVars.CachedNow;
-
-                        // Leaving a test that has not finished counts as a cancel. The false
-                        // argument keeps ExitBatteryTestMode from requesting another mode change
-                        // while this one is in progress.
-                        if (_myBatteryTestState == SomeEnum.BatteryTestState.OnGoing)
-                        {
-                            ExitBatteryTestMode(SomeEnum.BatteryTestState.FailedCanceled, false);
-                        }
-                    }
-                    break;
-
-                case SomeEnum.DCMode.Equalize:
-                    {
-                        // The arming flag is cleared once equalize ends. A new auto equalize needs
-                        // the bus to drop below the arming voltage again.
-                        ArmedThresholdLowVoltageForEqualize = false;
-                        _equalizeRemainingTime = 0.0f;
-                        _tickstampLastEqualizeEnd = CompasStaticVars.CachedTickCount;
-                        _timeLastEqualizeEnd = CompasStaticVars.CachedNow;
-
-                    }
-                    break;
-            }
-
-
-            MyPreviousDCMode = MyDCMode;
-            MyDCMode = dcmode;
-
-            // Entry actions run after the new mode is assigned. In BatteryTest the integration is
-            // reset to the test start time before the state becomes OnGoing.
-            switch (MyDCMode)
-            {
-                case SomeEnum.DCMode.ACFailure:
-                    {
-                        _tickstampLastMainsFailStart = CompasStaticVars.CachedTickCount;
-                        _timeLastMainsFailStart = CompasStaticVars.CachedNow;
-
-                    }
-                    break;
-
-                case SomeEnum.DCMode.BatteryTest:
-                    {
-                        _tickstampLastBatTestStart = CompasStaticVars.CachedTickCount;
-                        _timeLastBatTestStart = CompasStaticVars.CachedNow;
-                        // Starts the current integration from the test start, so the discharged
-                        // capacity counts only this test.
-                        UpdateCurrentIntegrationInfo(_timeLastBatTestStart);
-
-                        _myPreviousBatteryTestState = _myBatteryTestState;
-                        _myBatteryTestState = SomeEnum.BatteryTestState.OnGoing;
-                    }
-                    break;
-
-                case SomeEnum.DCMode.Equalize:
-                    {
-                        // Clears the battery-current termination tracking, so a crossing recorded
-                        // in an earlier equalize cannot end this one early.
-                        _tickEquCrossedCurrentThresold = 0;
-                        _crossedEqualizeCurrentThresold = false;
-                        _tickstampLastEqualizeStart = CompasStaticVars.CachedTickCount;
-                        _timeLastEqualizeStart = CompasStaticVars.CachedNow;
-
-                    }
-                    break;
-
-
-            }
-
-            MyDcSystem.AddEvent(
-                new ElementEvent(0, new StrPtrEventName(CStr.Event.DCModeChanged, StrPtr.New(SomeEnum.DCModeToString(MyDCMode))),
-                                CStr.Gen.System,
-                                null,
-                                SomeEnum.SeverityType.None,
-                                SomeEnum.EventType.Information));
-        }
-        #endregion
 
         private WaitForTicks _waitTimeoutBatteryIntegration;
         void ResetWaitTimeoutBatteryIntegration()
@@ -776,7 +660,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         ElementBatteryCurrentAnalyser _tempEBatCurAnalyser;
-        public void UpdateCurrentIntegrationInfo(DateTime startTime)
+        public override void UpdateCurrentIntegrationInfo(DateTime startTime)
         {
             if (_tempEBatCurAnalyser == null)
             {
@@ -810,27 +694,9 @@ namespace ZalmeMex.EquipmentProxy
         /// This configuration will be used, even when comp@s isn't plugged. (If the MCU have been saved in flash previously.)
         /// </summary>
         bool _allConfigIsSavedInMcu = false;
-        int _tickstampLastModeChange;
-        DateTime _timeLastModeChange;
-        int _tickstampLastMainsFailStart;
-        DateTime _timeLastMainsFailStart;
-        int _tickstampLastMainsFailEnd;
-        DateTime _timeLastMainsFailEnd;
-        int _tickstampLastBatTestStart;
-        DateTime _timeLastBatTestStart;
-        int _tickstampLastBatTestEnd;
-        DateTime _timeLastBatTestEnd;
 
         // For Boost and Equalize Modelisation
-        public bool ArmedThresholdLowVoltageForEqualize = false;
-        float _equalizeRemainingTime;
-        int _tickstampLastEqualizeStart;
-        DateTime _timeLastEqualizeStart;
-        int _tickstampLastEqualizeEnd;
-        DateTime _timeLastEqualizeEnd;
 
-        bool _crossedEqualizeCurrentThresold = false;
-        int _tickEquCrossedCurrentThresold;
 
         public DcSystemModel SysModel;
         public ProxyDcSystemCordex.Output TheOutput;
@@ -902,14 +768,6 @@ namespace ZalmeMex.EquipmentProxy
         public ElementAlarm Ea20BatteryTemperatureSensorFailure;
         #endregion
 
-        public void DebugMsg(string msg)
-        {
-            if (CompasStaticVars.CompasMode == CompasMode.Pc)
-            {
-                Console.WriteLine(msg);
-            }
-            CompasMonitoringGlobals.Debug.DebugStringsRegulation.AddString(msg);
-        }
         bool SetTotalBatteryCapacityIfOnlyOne(float capacity)
         {
             try
@@ -2300,7 +2158,7 @@ namespace ZalmeMex.EquipmentProxy
         }
         #endregion
 
-        public void ExitBatteryTestMode(SomeEnum.BatteryTestState btstate, bool decideToChangeOfMode)
+        public override void ExitBatteryTestMode(SomeEnum.BatteryTestState btstate, bool decideToChangeOfMode)
         {
             // Does nothing outside BatteryTest. ChangeDcMode calls this method before it switches
             // MyDCMode, so the check still passes on that path.

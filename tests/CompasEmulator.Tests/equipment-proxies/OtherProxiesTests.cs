@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 
 namespace CompasEmulator.Tests
@@ -25,6 +26,19 @@ namespace CompasEmulator.Tests
                 Assert.True(EmulatedSite.Until(() => EmulatedSite.Description(first, 1) == "Cordex 4KW"));
                 Assert.NotNull(dc.TableConfig.GetByKeyNullIfNotFound(1));         // float voltage at 25 degC
                 Assert.NotNull(dc.TableControl.GetByKeyNullIfNotFound(1));
+
+                // The DC mode state machine (ProxyDcSystemWithDcMode, the one piece the DPC proxy has too): equalize by
+                // control 4, back to float by control 1, each change an event of the DC system.
+                ZalmeMex.EquipmentProxy.ProxyDcSystemCordex cordex = dc.ProxyDCSystemCor;
+                Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, dc.TableControl.GetByKeyNullIfNotFound(4).ExecuteIfLicenceIsOk("1", site.Globals.MyLicense));
+                Assert.Equal(SomeEnum.DCMode.Equalize, cordex.MyDCMode);
+                Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, dc.TableControl.GetByKeyNullIfNotFound(1).ExecuteIfLicenceIsOk("1", site.Globals.MyLicense));
+                Assert.Equal(SomeEnum.DCMode.Float, cordex.MyDCMode);
+                Assert.Equal(SomeEnum.DCMode.Equalize, cordex.MyPreviousDCMode);
+                lock (dc.TableEvent)
+                {
+                    Assert.Contains(dc.TableEvent, e => e.Name.StartsWith("DC Mode Changed") && e.Name.Contains("Equalize"));
+                }
             }
         }
 

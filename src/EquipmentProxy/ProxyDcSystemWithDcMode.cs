@@ -1,22 +1,72 @@
 using System;
 using ZalmeMex.Elements;
+using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Monitoring;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.EquipmentProxy
 {
     using CStr = ZalmeMex.Strings.CStr;
 
     /// <summary>
-    /// The DC mode state machine and the regulation debug trace of the Cordex DC system, the same
-    /// as those of ProxyDcSystemDpc, which runs the same modes on the same fields.
+    /// The DC mode state machine (float, equalize, battery test, mains failure) and the regulation
+    /// debug trace that ProxyDcSystemCordex and ProxyDcSystemDpc both run, on the mode and the
+    /// start/end stamps of each mode that they share.
     /// </summary>
-    public partial class ProxyDcSystemCordex : ProxyDcSystem
+    public abstract class ProxyDcSystemWithDcMode : ProxyDcSystem
     {
+        public DCMode MyDCMode;
+        public DCMode MyPreviousDCMode;
+
+        protected BatteryTestState _myBatteryTestState;
+        protected BatteryTestState _myPreviousBatteryTestState;
+
+        public bool ArmedThresholdLowVoltageForEqualize;
+        protected float _equalizeRemainingTime;
 
         /// <summary>
-        /// Changes Dc mode. It is the most important function for the top level instance of [ProxyDcSystemCordex]. It
+        /// Tick stamps start at the current cached tick count so elapsed-time checks begin from
+        /// construction rather than from zero.
+        /// </summary>
+        protected int _tickstampLastModeChange = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastModeChange = CompasStaticVars.CachedNow;
+        protected int _tickstampLastMainsFailStart = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastMainsFailStart = new DateTime();
+        protected int _tickstampLastMainsFailEnd = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastMainsFailEnd = new DateTime();
+        protected int _tickstampLastBatTestStart = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastBatTestStart = new DateTime();
+        protected int _tickstampLastBatTestEnd = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastBatTestEnd = DateTime.MinValue;
+        protected int _tickstampLastEqualizeStart = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastEqualizeStart = new DateTime();
+        protected int _tickstampLastEqualizeEnd = CompasStaticVars.CachedTickCount;
+        protected DateTime _timeLastEqualizeEnd = new DateTime();
+        protected bool _crossedEqualizeCurrentThresold;
+        protected int _tickEquCrossedCurrentThresold;
+
+        protected ProxyDcSystemWithDcMode(DcSystem dcsystem)
+            : base(dcsystem)
+        {
+        }
+
+        /// <summary>
+        /// Starts the battery current integration from the given time (the start of a battery test).
+        /// </summary>
+        public abstract void UpdateCurrentIntegrationInfo(DateTime startTime);
+
+        /// <summary>
+        /// Ends the running battery test with the given state; with decideToChangeOfMode the system
+        /// also leaves the battery test mode.
+        /// </summary>
+        public abstract void ExitBatteryTestMode(SomeEnum.BatteryTestState btstate, bool decideToChangeOfMode);
+
+        #region change DC mode
+
+        /// <summary>
+        /// Changes Dc mode. It is the most important function for the top level instance of [ProxyDcSystemDpc]. It
         /// realizes the state machine of the DC System.
         /// </summary>
         /// <param name="dcmode"></param>
@@ -124,6 +174,8 @@ namespace ZalmeMex.EquipmentProxy
                                 SomeEnum.SeverityType.None,
                                 SomeEnum.EventType.Information));
         }
+
+        #endregion
 
         public void DebugMsg(string msg)
         {
