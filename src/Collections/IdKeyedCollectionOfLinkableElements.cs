@@ -6,7 +6,7 @@ namespace ZalmeMex.Collections
     /// <summary>
     /// Keyed collection whose replace also detaches the old element from its equipment.
     /// </summary>
-    public class IdKeyedCollectionOfLinkableElements<T> : IdKeyedCollectionOfElements<T> where T : ElementNameGroupSubgroup, ILinkableToEquipment
+    public class IdKeyedCollectionOfLinkableElements<T> : IdKeyedCollectionOfElements<T> where T : IElementNameGroupSubGroupWithDefault, ILinkableToEquipment
     {
         public void AddOrReplaceWithUnlink(T elem)
         {

@@ -1,4 +1,5 @@
 using ZalmeMex.CStr;
+using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Collections
@@ -33,8 +34,8 @@ namespace ZalmeMex.Collections
                 _group = value;
                 foreach (Elements.ILinkableToEquipment linkableItem in this)
                 {
-                    Elements.ElementNameGroupSubgroup niceLinkableItem =
-                        linkableItem as Elements.ElementNameGroupSubgroup;
+                    Elements.IElementNameGroupSubGroupWithDefault niceLinkableItem =
+                        linkableItem as Elements.IElementNameGroupSubGroupWithDefault;
                     if (niceLinkableItem != null) niceLinkableItem.GroupPtr = _group;
                 }
             }
@@ -52,7 +53,7 @@ namespace ZalmeMex.Collections
                 _subgroup = value;
                 foreach (Elements.ILinkableToEquipment linkableItem in this)
                 {
-                    var niceLinkableItem = linkableItem as Elements.ElementNameGroupSubgroup;
+                    var niceLinkableItem = linkableItem as Elements.IElementNameGroupSubGroupWithDefault;
                     if (niceLinkableItem != null) niceLinkableItem.SubgroupPtr = _subgroup;
                 }
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZalmeMex.Elements;
 
 namespace ZalmeMex.Collections
 {

@@ -14,6 +14,13 @@ namespace ZalmeMex.Elements
 
 		string SubGroupDef { get; set; }
 
+		/// <summary>
+		/// The group and subgroup as translatable texts (a linkable collection sets those of its elements).
+		/// </summary>
+		Features.Strings.IStrPtr GroupPtr { get; set; }
+
+		Features.Strings.IStrPtr SubgroupPtr { get; set; }
+
 		void ResetDefaultName();
 
 		void ResetDefaultGroup();

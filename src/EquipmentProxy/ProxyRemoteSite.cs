@@ -9,7 +9,7 @@ namespace ZalmeMex.EquipmentProxy
     public class ProxyRemoteSite : ProxyEquipment
     {
         public Equipments.RemoteSite MyRemoteSite;
-        public Helpers.DescriptionUser TheDescriptionUser;
+        public Features.SiteMgr.DescriptionUser TheDescriptionUser;
         public bool RemoteMonitoringAvailable = false;
 
         // Table Alarm
@@ -36,7 +36,7 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         public ProxyRemoteSite(Equipments.RemoteSite rs) : base(rs)
         {
-            TheDescriptionUser = new Helpers.DescriptionUser();
+            TheDescriptionUser = new Features.SiteMgr.DescriptionUser(null);
             MyRemoteSite = rs;
             MyRemoteSite.ProxyRS = this;
             MyRemoteSite.AutoRemoveIfAbsent = true;
@@ -48,13 +48,13 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         protected ProxyRemoteSite(Equipment equ) : base(equ)
         {
-            TheDescriptionUser = new Helpers.DescriptionUser();
+            TheDescriptionUser = new Features.SiteMgr.DescriptionUser(null);
         }
 
         public override string MyShortDescription()
         {
-            // The default name "Comp@s Site" is shown as an empty short description.
-            if(TheDescriptionUser.Name != "Comp@s Site") return TheDescriptionUser.Name;
+            // The default name "Compas Site" is shown as an empty short description.
+            if(TheDescriptionUser.Name.Value != "Compas Site") return TheDescriptionUser.Name.Value;
             return "";
         }
 
@@ -66,12 +66,12 @@ namespace ZalmeMex.EquipmentProxy
         {
             if (TheDescriptionUser == null || MyRemoteSite == null || MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS == null) return;
 
-            TheDescriptionUser.TheAddress.City = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.City;
-            TheDescriptionUser.TheAddress.Country = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.Country;
-            TheDescriptionUser.TheAddress.PostalCode = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.PostalCode;
-            TheDescriptionUser.TheAddress.Province = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.Province;
-            TheDescriptionUser.TheAddress.Region = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.Region;
-            TheDescriptionUser.TheAddress.ZipCode = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.ZipCode;
+            TheDescriptionUser.TheAddress.City.Value = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.City.Value;
+            TheDescriptionUser.TheAddress.Country.Value = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.Country.Value;
+            TheDescriptionUser.TheAddress.PostalCode.Value = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.PostalCode.Value;
+            TheDescriptionUser.TheAddress.Province.Value = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.Province.Value;
+            TheDescriptionUser.TheAddress.Region.Value = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.Region.Value;
+            TheDescriptionUser.TheAddress.ZipCode.Value = MyRemoteSite.CompasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheAddress.ZipCode.Value;
         }
 
         public override void InitTableDescription()
@@ -85,11 +85,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 2, "Site Name", "Site", "",
                 delegate
                 {
-                    return TheDescriptionUser.Name;
+                    return TheDescriptionUser.Name.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.Name = value;
+                    TheDescriptionUser.Name.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "The name of the site");
@@ -97,11 +97,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 3, "Short Description", "Site", "",
                 delegate
                 {
-                    return TheDescriptionUser.ShortDescription;
+                    return TheDescriptionUser.ShortDescription.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.ShortDescription = value;
+                    TheDescriptionUser.ShortDescription.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "A short description of the site");
@@ -109,11 +109,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 4, "Info", "Site", "",
                 delegate
                 {
-                    return TheDescriptionUser.Info;
+                    return TheDescriptionUser.Info.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.Info = value;
+                    TheDescriptionUser.Info.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "Some more information about the site");
@@ -122,11 +122,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 11, "Street", "Address", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheAddress.Street;
+                    return TheDescriptionUser.TheAddress.Street.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.TheAddress.Street = value;
+                    TheDescriptionUser.TheAddress.Street.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "Street part of the site address");
@@ -134,11 +134,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 12, "City", "Address", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheAddress.City;
+                    return TheDescriptionUser.TheAddress.City.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.TheAddress.City = value;
+                    TheDescriptionUser.TheAddress.City.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "City part of the site address");
@@ -146,11 +146,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 13, "Province", "Address", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheAddress.Province;
+                    return TheDescriptionUser.TheAddress.Province.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.TheAddress.Province = value;
+                    TheDescriptionUser.TheAddress.Province.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "Province part of the site address");
@@ -158,11 +158,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 14, "Postal Code", "Address", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheAddress.PostalCode;
+                    return TheDescriptionUser.TheAddress.PostalCode.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.TheAddress.PostalCode = value;
+                    TheDescriptionUser.TheAddress.PostalCode.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "Postal Code part of the site address");
@@ -170,11 +170,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 15, "Region", "Address", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheAddress.Region;
+                    return TheDescriptionUser.TheAddress.Region.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.TheAddress.Region = value;
+                    TheDescriptionUser.TheAddress.Region.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "Region part of the site address");
@@ -182,11 +182,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 16, "Country", "Address", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheAddress.Country;
+                    return TheDescriptionUser.TheAddress.Country.Value;
                 },
                 delegate(string value)
                 {
-                    TheDescriptionUser.TheAddress.Country = value;
+                    TheDescriptionUser.TheAddress.Country.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 },
                 "Country part of the site address");
@@ -197,36 +197,36 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 31, "Latitude", "GPS Position", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheGpsPosition.Latitude.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
+                    return TheDescriptionUser.TheGpsPosition.Latitude.Value.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
                 },
                 delegate(string value)
                 {
                     // Latitude is accepted only within -90..90, longitude within -180..180 and
                     // altitude within -6000..10000. Values outside these ranges are passed to
                     // TrySet as a failed parse.
-                    return TrySet( SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Latitude, -90, 90));
+                    return TrySet(TheDescriptionUser.TheGpsPosition.Latitude.SetValue(value, -90, 90) == SomeEnum.SetValueCode.Ok);
                 },
                 "The latitude of the site", SomeEnum.LicOptions.Asset);
 
             new ElementDescription(BindedEqu, 32, "Longitude", "GPS Position", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheGpsPosition.Longitude.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
+                    return TheDescriptionUser.TheGpsPosition.Longitude.Value.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
                 },
                 delegate(string value)
                 {
-                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Longitude, -180, 180));
+                    return TrySet(TheDescriptionUser.TheGpsPosition.Longitude.SetValue(value, -180, 180) == SomeEnum.SetValueCode.Ok);
                 },
                 "The longitude of the site", SomeEnum.LicOptions.Asset);
 
             new ElementDescription(BindedEqu, 33, "Altitude", "GPS Position", "",
                 delegate
                 {
-                    return TheDescriptionUser.TheGpsPosition.Altitude.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
+                    return TheDescriptionUser.TheGpsPosition.Altitude.Value.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
                 },
                 delegate(string value)
                 {
-                    return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Altitude, -6000, 10000));
+                    return TrySet(TheDescriptionUser.TheGpsPosition.Altitude.SetValue(value, -6000, 10000) == SomeEnum.SetValueCode.Ok);
                 },
                 "The altitude of the site", SomeEnum.LicOptions.Asset);
 

@@ -17,7 +17,7 @@ namespace ZalmeMex.EquipmentProxy
     /// </summary>
     public class ProxySiteCXC: ProxyEquipment
     {
-        readonly DescriptionUser TheDescriptionUser = new DescriptionUser();
+        readonly Features.SiteMgr.DescriptionUser TheDescriptionUser = new Features.SiteMgr.DescriptionUser(null);
 
         public string Rs485ExtensionsConfig = "";
 
@@ -108,11 +108,11 @@ namespace ZalmeMex.EquipmentProxy
 
                 , delegate
                 {
-                    return TheDescriptionUser.ShortDescription;
+                    return TheDescriptionUser.ShortDescription.Value;
                 }
                 , delegate(string value)
                 {
-                    TheDescriptionUser.ShortDescription = value;
+                    TheDescriptionUser.ShortDescription.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 }
                 , "A short description of the site"
@@ -121,11 +121,11 @@ namespace ZalmeMex.EquipmentProxy
             new ElementDescription(BindedEqu, 4, "Info", "Site", ""
                 , delegate
                 {
-                    return TheDescriptionUser.Info;
+                    return TheDescriptionUser.Info.Value;
                 }
                 , delegate(string value)
                 {
-                    TheDescriptionUser.Info = value;
+                    TheDescriptionUser.Info.Value = value;
                     return SomeEnum.SetValueCode.Ok;
                 }
                 , "Some more information about the site"
@@ -148,8 +148,8 @@ namespace ZalmeMex.EquipmentProxy
 
 
             new ElementDescription(BindedEqu, 11, "Street", "Address", ""
-                , delegate { return TheDescriptionUser.TheAddress.Street;}
-                , delegate(string value) { TheDescriptionUser.TheAddress.Street = value; return SomeEnum.SetValueCode.Ok; }
+                , delegate { return TheDescriptionUser.TheAddress.Street.Value;}
+                , delegate(string value) { TheDescriptionUser.TheAddress.Street.Value = value; return SomeEnum.SetValueCode.Ok; }
                 , "Street part of the site address"
                 );
 
@@ -160,14 +160,14 @@ namespace ZalmeMex.EquipmentProxy
                 );
 
             new ElementDescription(BindedEqu, 13, "Province", "Address", ""
-                , delegate { return TheDescriptionUser.TheAddress.Province;}
-                , delegate(string value) { TheDescriptionUser.TheAddress.Province = value; return SomeEnum.SetValueCode.Ok; }
+                , delegate { return TheDescriptionUser.TheAddress.Province.Value;}
+                , delegate(string value) { TheDescriptionUser.TheAddress.Province.Value = value; return SomeEnum.SetValueCode.Ok; }
                 , "Province part of the site address"
                 );
 
             new ElementDescription(BindedEqu, 14, "Postal Code", "Address", ""
-                , delegate { return TheDescriptionUser.TheAddress.PostalCode;}
-                , delegate(string value) { TheDescriptionUser.TheAddress.PostalCode = value; return SomeEnum.SetValueCode.Ok; }
+                , delegate { return TheDescriptionUser.TheAddress.PostalCode.Value;}
+                , delegate(string value) { TheDescriptionUser.TheAddress.PostalCode.Value = value; return SomeEnum.SetValueCode.Ok; }
                 , "Postal Code part of the site address"
                 );
 
@@ -188,22 +188,22 @@ namespace ZalmeMex.EquipmentProxy
             // Latitude is limited to -90 to 90, longitude to -180 to 180 and altitude to -6000 to
             // 6000; each needs the Asset licence option.
             new ElementDescription(BindedEqu, 31, "Latitude", "GPS Position", "", 
-                delegate { return TheDescriptionUser.TheGpsPosition.Latitude.ToString(CompasStaticVars.TheNumberFormat); }
-                , delegate(string value) { return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Latitude, -90, 90)); }
+                delegate { return TheDescriptionUser.TheGpsPosition.Latitude.Value.ToString(CompasStaticVars.TheNumberFormat); }
+                , delegate(string value) { return TrySet(TheDescriptionUser.TheGpsPosition.Latitude.SetValue(value, -90, 90) == SomeEnum.SetValueCode.Ok); }
                 , "The latitude of the site"
                 , SomeEnum.LicOptions.Asset
                 );
 
             new ElementDescription(BindedEqu, 32, "Longitude", "GPS Position", "", 
-                delegate { return TheDescriptionUser.TheGpsPosition.Longitude.ToString(CompasStaticVars.TheNumberFormat); }
-                , delegate(string value) { return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Longitude, -180, 180)); }
+                delegate { return TheDescriptionUser.TheGpsPosition.Longitude.Value.ToString(CompasStaticVars.TheNumberFormat); }
+                , delegate(string value) { return TrySet(TheDescriptionUser.TheGpsPosition.Longitude.SetValue(value, -180, 180) == SomeEnum.SetValueCode.Ok); }
                 , "The longitude of the site"
                 , SomeEnum.LicOptions.Asset
                 );
 
             new ElementDescription(BindedEqu, 33, "Altitude", "GPS Position", "", 
-                delegate { return TheDescriptionUser.TheGpsPosition.Altitude.ToString(CompasStaticVars.TheNumberFormat); }
-                , delegate(string value) { return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref TheDescriptionUser.TheGpsPosition.Altitude, -6000, 6000)); }
+                delegate { return TheDescriptionUser.TheGpsPosition.Altitude.Value.ToString(CompasStaticVars.TheNumberFormat); }
+                , delegate(string value) { return TrySet(TheDescriptionUser.TheGpsPosition.Altitude.SetValue(value, -6000, 6000) == SomeEnum.SetValueCode.Ok); }
                 , "The altitude of the site"
                 , SomeEnum.LicOptions.Asset
                 );

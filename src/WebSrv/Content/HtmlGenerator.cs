@@ -30,9 +30,9 @@ namespace ZalmeMex.WebSrv.Content {
 				string pageTitle = CStr.Translate("Comp@s : the FendaZo Monitoring System", lang);
 				if (_compasMonitoringGlobals.Site != null
 				    && _compasMonitoringGlobals.Site.ProxyS != null
-				    && _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.Name !="Comp@s Site"
+				    && _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.Name.Value !="Compas Site"
 				   ) {
-					pageTitle = _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.Name +" - " + pageTitle;
+					pageTitle = _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.Name.Value +" - " + pageTitle;
 				}
 				return pageTitle;
 			}
@@ -230,8 +230,8 @@ namespace ZalmeMex.WebSrv.Content {
 		NumberFormatInfo nfi;
 		nfi = new NumberFormatInfo();
 		nfi.NumberDecimalSeparator = ".";
-		string siteLatitude = _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheGpsPosition.Latitude.ToString(nfi);
-		string siteLongitude = _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheGpsPosition.Longitude.ToString(nfi);
+		string siteLatitude = _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheGpsPosition.Latitude.Value.ToString(nfi);
+		string siteLongitude = _compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheGpsPosition.Longitude.Value.ToString(nfi);
 		if ((siteLatitude != "0") && (siteLongitude != "0")) {
 			html.Append(@"<div class=""leftblock""><a href=""http://maps.google.com/maps?f=q&amp;hl=fr&amp;q="
 			            + siteLatitude + "," + siteLongitude
