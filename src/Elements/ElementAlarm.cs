@@ -192,6 +192,17 @@ namespace ZalmeMex.Elements
         /// </summary>
         /// <param name="equ"></param>
         /// <summary>
+        /// Set for an element that the user may rename (a PLC alarm, a relay or an input that the user names).
+        /// </summary>
+        public bool AllowRenaming;
+
+        public ElementAlarm SetAllowRenaming()
+        {
+            AllowRenaming = true;
+            return this;
+        }
+
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }

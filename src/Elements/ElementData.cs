@@ -290,6 +290,17 @@ namespace ZalmeMex.Elements
 
 
         /// <summary>
+        /// Set for an element that the user may rename (a PLC data, a relay or an input that the user names).
+        /// </summary>
+        public bool AllowRenaming;
+
+        public ElementData SetAllowRenaming()
+        {
+            AllowRenaming = true;
+            return this;
+        }
+
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }

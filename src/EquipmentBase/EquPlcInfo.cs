@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZalmeMex.Equipments;
 
 namespace ZalmeMex.EquipmentBase
 {

@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentBase

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZalmeMex.Collections;
+using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
@@ -15,6 +16,16 @@ public class LinkablePlcAlarm : LinkableCollection
     public readonly uint Id;
 
     private ExpressionEvalEqu evalAl;
+
+    /// <summary>
+    /// The PLC alarm number id (from 1) of the equipment that plcInfo describes, grouped under PLC / Alarm id.
+    /// </summary>
+    public LinkablePlcAlarm(uint id, EquPlcInfo plcInfo)
+        : base(CStrGeneric.Plc, StrPtrWithParams.New(CStrGeneric.AlarmX, id))
+    {
+        Id = id;
+        evalAl = new ExpressionEvalEqu(plcInfo.Equip);
+    }
 }
 
 /// <summary>
@@ -28,6 +39,17 @@ public class LinkablePlcData : LinkableCollection
     private readonly ExpressionEvalEqu evalD1;
     private EntStringCfWithTriggerAndValidation EntUnit;
     private ElementData _edPlc;
+
+    /// <summary>
+    /// The PLC data number id (from 1) of the equipment that plcInfo describes, grouped under PLC / Data id; its value
+    /// is computed by the equipment's expression evaluator.
+    /// </summary>
+    public LinkablePlcData(uint id, EquPlcInfo plcInfo)
+        : base(CStrGeneric.Plc, StrPtrWithParams.New(CStrGeneric.DataX, id))
+    {
+        Id = id;
+        evalD1 = new ExpressionEvalEqu(plcInfo.Equip);
+    }
 
     /// <summary>
     /// Refuses unit text that Unit.FromString cannot parse, before it is stored.
