@@ -3,6 +3,7 @@ namespace ZalmeMex.ElementFact
     using ZalmeMex.CanOpen;
     using ZalmeMex.Elements;
     using ZalmeMex.Monitoring;
+    using ZalmeMex.Features.Strings;
     using ZalmeMex.Strings;
 
     internal static class EfControl

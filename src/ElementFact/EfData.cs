@@ -2,6 +2,7 @@ namespace ZalmeMex.ElementFact
 {
     using ZalmeMex.Elements;
     using ZalmeMex.Entry;
+    using ZalmeMex.Features.Strings;
     using ZalmeMex.Strings;
 
     internal static class EfData
@@ -43,7 +44,7 @@ namespace ZalmeMex.ElementFact
                 strPtrGradientName,
                 CStr.Sensact.TemperatureSensors,
                 strPtrName,
-                SomeEnum.Unit.degreePerMinute,
+                Unit.DegreePerMinute,
                 entryTemperatureGradient,
                 RecordMode.EnabledByDefault,
                 "Temperature Gradient " + number);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZalmeMex.Optimization;
 
 
 
@@ -33,9 +34,9 @@ namespace ZalmeMex.Elements
                 if (DatesAsTick != null && DatesAsTick.Count > 0)
                 {
                     // Ticks are stored as uint and turned into dates through
-                    // DeltaDataRecord.FromTimeStamp1970.
-                    ci.MinDate = DeltaDataRecord.FromTimeStamp1970(DatesAsTick[0]);
-                    ci.MaxDate = DeltaDataRecord.FromTimeStamp1970(DatesAsTick[DatesAsTick.Count - 1]);
+                    // DateTimeOptimized.FromTimeStamp1970.
+                    ci.MinDate = DatesAsTick[0].FromTimeStamp1970();
+                    ci.MaxDate = DatesAsTick[DatesAsTick.Count - 1].FromTimeStamp1970();
                 }
             // With no data in either list, MinDate and MaxDate keep ChartInfo's defaults.
             return ci;

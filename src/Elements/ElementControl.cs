@@ -171,6 +171,19 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// A control named by translatable texts and linked with no equipment yet, in the form of the constructors
+        /// above (its argument read through myGetArg).
+        /// </summary>
+        public ElementControl(uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup,
+            AFunction afunction, string ahelp, bool arguments, GetArgument myGetArg)
+            : base(anid, ElementData.Text(aName))
+        {
+            InitControl(anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ahelp, arguments);
+            _myFunction = afunction;
+            MyGetArgument = myGetArg;
+        }
+
+        /// <summary>
         /// A control that takes no argument.
         /// </summary>
         public ElementControl(Equipment equ, uint anid, string aName,

@@ -235,12 +235,12 @@ namespace ZalmeMex.Elements
         /// A data named by translatable texts and linked with no equipment yet (a linkable collection adds and links
         /// it); its value is read from the entry.
         /// </summary>
-        public ElementData(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
             : base(anid, Text(aName))
         {
             TheIdata = idata;
             _getObject = (() => TheIdata.Obj);
-            InitElementData(anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), null, _getObject, IsRecordActive(recordMode), ahelp);
+            InitElementData(anid, Text(aName), Text(agroup), Text(asubgroup), aunit, null, _getObject, IsRecordActive(recordMode), ahelp);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Features.Xml;
 using ZalmeMex.Optimization;
 
 namespace ZalmeMex.Elements
