@@ -4,6 +4,7 @@ using System.Xml;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.EquipmentBase
 {
