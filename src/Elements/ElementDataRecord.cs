@@ -42,6 +42,14 @@ namespace ZalmeMex.Elements
         // last Days 
         public QueueOfDateAvMinMax LastDays;
 
+        /// <summary>
+        /// The number format the records write their values in (two decimals, as FastFloatToString writes them).
+        /// </summary>
+        public string GetFormat()
+        {
+            return "F2";
+        }
+
 
 
         public int SizeLastSeconds { get { return _sizeLastSeconds; } }

@@ -1,5 +1,4 @@
 using ZalmeMex.Features.ModbusAgent;
-using ZalmeMex.Features.ModbusMaster;
 
 namespace ZalmeMex.Elements
 {

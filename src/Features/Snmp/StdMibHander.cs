@@ -39,15 +39,15 @@ namespace ZalmeMex.Features.Snmp
 			});
 			dico.Add("1.4.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.ContactName, SnmpagentObjTypes2.OtOctetString);
+				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.ContactName.Value, SnmpagentObjTypes2.OtOctetString);
 			});
 			dico.Add("1.5.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.Name, SnmpagentObjTypes2.OtOctetString);
+				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.Name.Value, SnmpagentObjTypes2.OtOctetString);
 			});
 			dico.Add("1.6.0", delegate
 			{
-				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.Location, SnmpagentObjTypes2.OtOctetString);
+				return new SnmpObjectCompas(_compasGlobals.Site.ProxyS.TheDescriptionUser.Location.Value, SnmpagentObjTypes2.OtOctetString);
 			});
 			dico.Add("1.7.0", delegate
 			{
@@ -141,13 +141,13 @@ namespace ZalmeMex.Features.Snmp
 			switch (oid)
 			{
 			case "1.4.0":
-				_compasGlobals.Site.ProxyS.TheDescriptionUser.ContactName = value;
+				_compasGlobals.Site.ProxyS.TheDescriptionUser.ContactName.Value = value;
 				return ESnmpErrorCode.NoError;
 			case "1.5.0":
-				_compasGlobals.Site.ProxyS.TheDescriptionUser.Name = value;
+				_compasGlobals.Site.ProxyS.TheDescriptionUser.Name.Value = value;
 				return ESnmpErrorCode.NoError;
 			case "1.6.0":
-				_compasGlobals.Site.ProxyS.TheDescriptionUser.Location = value;
+				_compasGlobals.Site.ProxyS.TheDescriptionUser.Location.Value = value;
 				return ESnmpErrorCode.NoError;
 			default:
 				return ESnmpErrorCode.ReadOnly;
