@@ -1,6 +1,5 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.Timer;
 using ZalmeMex.OsPlatform;
 using System;
 using System.Collections.Generic;

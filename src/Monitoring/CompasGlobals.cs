@@ -111,6 +111,10 @@ namespace ZalmeMex.Monitoring
         /// </summary>
         public ZalmeMex.Features.Log.LogMgr LogMgr;
         public ZalmeMex.Features.Authentication.AuthenticationMgr AuthenticationMgr;
+        /// <summary>
+        /// Which core features the Features files make, and a few of their switches.
+        /// </summary>
+        public CoreFeaturesOptions CoreOptions = new CoreFeaturesOptions();
         public WebServer Webserver;
         public WaitTicks WaitTicks;
         public SiteEmulation SiteEmulator;

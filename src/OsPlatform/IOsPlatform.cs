@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 
@@ -26,6 +27,10 @@ namespace ZalmeMex.OsPlatform
         IEntryString HardwareSerial { get; }
 
         void SetLedsMajorMinorStatus(LedsConfig ledsConfig);
+
+        CircularLog Logger { get; }
+
+        ZalmeMex.Features.Files.FileVersionInfo GetVersionInfo(string file);
 
         string BaseFlashPath { get; }
 

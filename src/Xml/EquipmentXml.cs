@@ -7,6 +7,7 @@ using System.Xml;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Xml;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;

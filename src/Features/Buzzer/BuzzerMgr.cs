@@ -4,6 +4,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.CStr;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Entry;

@@ -4,11 +4,9 @@ using ZalmeMex.Elements;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
-using ZalmeMex.Architecture;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Can;
 using ZalmeMex.CStr;
-using ZalmeMex.DeviceInventory;
 
 
 namespace ZalmeMex.Features.Configuration

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using ZalmeMex.Entry.Xml;
-using ZalmeMex.Features.Notification.Events;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.State;
 using ZalmeMex.Features.Xml;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;

@@ -3,7 +3,6 @@ using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
-using ZalmeMex.Exceptions;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
@@ -54,7 +53,7 @@ namespace ZalmeMex.Features.Cybersecurity
             BindElements(CompasGlobals.Site);
         }
 
-        private void BindElements(EquipmentBase.Equipment equ)
+        private void BindElements(Equipments.Equipment equ)
         {
             new ElementData(equ, 340, CStrGeneric.ListeningTcpPorts, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneString,
                             EntOpenedTcp, RecordMode.DisabledByDefault, "");

@@ -1,5 +1,6 @@
 using System;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Products;
 

@@ -1,6 +1,7 @@
 using System.Threading;
 using ZalmeMex.Features.Threads;
 using ZalmeMex.Monitoring;
+using CompasThread = ZalmeMex.Features.Threads.CompasThread;
 
 namespace ZalmeMex.Features.Feature
 {

@@ -6,8 +6,8 @@ using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Features.WebSrv;
-using ZalmeMex.Features.Web;
 using ZalmeMex.Monitoring;
+using ScheduledFunction = ZalmeMex.Features.Scheduler.ScheduledFunction;
 
 namespace ZalmeMex.Features.Feature
 {
@@ -445,7 +445,7 @@ namespace ZalmeMex.Features.Feature
                 if(info!=null)
                 {
                     stringBuilder.Append(info.DevMaturity.Name.PadRight(15));
-                    stringBuilder.Append(info.RelatedEquipment.DisplayName.ValueString.PadRight(30));
+                    stringBuilder.Append(info.RelatedEquipment.DisplayName.PadRight(30));
                     stringBuilder.Append(info.ElementIdStart.ToString().PadRight(10));
                     stringBuilder.Append(info.ElementIdRangeSize.ToString().PadRight(10));
                     stringBuilder.Append("\r\n");
@@ -458,7 +458,7 @@ namespace ZalmeMex.Features.Feature
             }
         }
 
-        public void BindCf140To145(EquipmentBase.Equipment bindedEqu)
+        public void BindCf140To145(Equipments.Equipment bindedEqu)
         {
             // The number 140 is the element id under which the extension list is configured.
             new Elements.ElementConfig(bindedEqu, 140, CStr.CStrGeneric.Extensions, CStr.CStrGeneric.Controller, CStr.CStrGeneric.Features, Elements.Unit.NoneString, _entExtensionsFeatures,
@@ -468,7 +468,7 @@ namespace ZalmeMex.Features.Feature
         public void CountObjects(StringBuilder strb, bool collect)
         {
             strb.Append("## Objects usage : ##\r\n\r\n");
-            Elements.CountObject.AppendSummary(strb,collect);
+            Helpers.CountObject.AppendSummary(strb,collect);
 
             strb.Append("\r\n## Events used : ##\r\n\r\n");
             Elements.CountableEventHandler.AppendSummary(strb);

@@ -3,7 +3,7 @@ using System.Text;
 using System.IO;
 using System.Collections.Generic;
 using ZalmeMex.Elements;
-using ZalmeMex.EquipmentBase.EquApi;
+using static ZalmeMex.EquipmentBase.EquApi;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.WebSrv;
@@ -1064,7 +1064,7 @@ namespace ZalmeMex.Features.Files
          AddRoute(HttpRoute.Get("files/**/**/**", "*"), ProcessFlashFileRequestWithFileInfo);
       }
 
-      public void BindCt110To113(EquipmentBase.Equipment bindedEqu)
+      public void BindCt110To113(Equipments.Equipment bindedEqu)
       {
          // The control ids 110 to 113 must stay in step with the "/control_table/control/111",
          // "112" and "113" URLs that GetFileSpecificInfo builds for the file actions.

@@ -1,8 +1,8 @@
 using ZalmeMex.CStr;
-using ZalmeMex.Communication;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Features.WebSrv.RouteInfo;

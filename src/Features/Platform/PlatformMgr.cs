@@ -1,27 +1,20 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.CStr;
-using ZalmeMex.Entities;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Feature;
-using ZalmeMex.Features.Platform.Rasp;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OsPlatform;
-using ZalmeMex.Features.Ftp;
-using ZalmeMex.Features.MpaLight;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Scheduler.AgingPrioritized;
-using ZalmeMex.Monitoring.Clause;
-using ZalmeMex.Monitoring.Util;
 using System.Reflection;
 using System.Net.NetworkInformation;
-using ZalmeMex.OsPlatform.Linux;
 namespace ZalmeMex.Features.Platform
 {
 	public class PlatformMgr : CompasFeature
@@ -33,7 +26,7 @@ namespace ZalmeMex.Features.Platform
 
 		public static IOsPlatform OsPlatformInterface = null;
 		public static ControllerHardware Hardware = ControllerHardware.Unknown;
-		public static readonly EntStringDelegate EntHardwareString = () => HardwareString;
+		public static readonly EntStringDelegate EntHardwareString = new EntStringDelegate(() => HardwareString);
         
 		public static SomBoard TheSomBoard = SomBoard.Unknown;
 
@@ -345,7 +338,7 @@ namespace ZalmeMex.Features.Platform
 			}
 		}
 
-		public static EntStringDelegate EntCompasAssemblyInformationalVersionAttribute = () => CompasAssemblyInformationalVersionAttribute;
+		public static EntStringDelegate EntCompasAssemblyInformationalVersionAttribute = new EntStringDelegate(() => CompasAssemblyInformationalVersionAttribute);
 
 		private static EntString _entCompasAssemblyVersion = new EntString("");
 

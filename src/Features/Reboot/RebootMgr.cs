@@ -3,33 +3,24 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
-using ZalmeMex.CustLibs.Crontab;
+using NCrontab;
 using ZalmeMex.Devices.CanOpen.Landatra;
 using ZalmeMex.Devices.CanOpen.Landatra.Dc;
-using ZalmeMex.Domain.Compas.View;
-using ZalmeMex.Domain.Show.Records;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Feature;
-using ZalmeMex.Features.Html.HtmlV2Wizards;
-using ZalmeMex.Features.Kernel;
+using static ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 using ZalmeMex.Features.License;
-using ZalmeMex.Features.Ota;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Threads;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Entry;
-using ZalmeMex.Equipments.BatteryDeprecated;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Services.Helpers;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Events;
 using ZalmeMex.Features.Scheduler;
-using ZalmeMex.Services.Helpers.Diagnostic;
 using ZalmeMex.Devices;
-using ZalmeMex.Services.Helpers.Commands;
 
 namespace ZalmeMex.Features.Reboot
 {

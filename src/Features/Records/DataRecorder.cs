@@ -19,7 +19,6 @@ namespace ZalmeMex.Features.Records
   using ZalmeMex.Features.WebSrv;
   using ZalmeMex.Monitoring;
   using ZalmeMex.Optimization;
-  using ZalmeMex.Site;
 
   public class DataRecorder : CompasFeature, IGenerateContent
   {

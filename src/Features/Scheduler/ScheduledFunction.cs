@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using ZalmeMex.Elements;
+using ZalmeMex.Helpers;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Features.Threads;
 using ZalmeMex.Monitoring;
@@ -163,16 +164,16 @@ namespace ZalmeMex.Features.Scheduler
 					{
 						if (i > stats.Max)
 						{
-							stats.Max = i;
+							stats.Max = (int)i;
 						}
 						if (i < stats.Min)
 						{
-							stats.Min = i;
+							stats.Min = (int)i;
 						}
 						tot += i;
 					}
 
-					stats.Average = (uint)(tot / _methodRuntimes.Count);
+					stats.Average = (int)(tot / _methodRuntimes.Count);
 				}
 
 				return stats;

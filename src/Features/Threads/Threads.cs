@@ -12,7 +12,7 @@ using ZalmeMex.Features.WebSrv;
 using ZalmeMex.OsPlatform.WinCE;
 using ZalmeMex.Monitoring;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
-using ControlFunction = ZalmeMex.Elements.ElementControl.ControlFunction;
+using ControlFunction = ZalmeMex.Elements.ElementControl.AFunction;
 
 namespace ZalmeMex.Features.Threads
 {
@@ -114,16 +114,16 @@ namespace ZalmeMex.Features.Threads
                     foreach (uint t in _methodRuntimes)
                     {
                         if (t > st.Max)
-                            st.Max = t;
+                            st.Max = (int)t;
                         if (t < st.Min)
-                            st.Min = t;
+                            st.Min = (int)t;
                         // The sum can wrap if 100 samples together pass uint range, which would
                         // need runs of about 43 seconds each.
                         sum += t;
                     }
                     // Integer average, rounded down: for example samples 3, 4 and 4 give 11 / 3 =
                     // 3.
-                    st.Average = (uint)(sum / _methodRuntimes.Count);
+                    st.Average = (int)(sum / _methodRuntimes.Count);
                 }
                 return st;
             }

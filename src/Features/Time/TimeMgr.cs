@@ -4,20 +4,17 @@ using System.Text;
 using ZalmeMex.Optimization;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
-using ZalmeMex.Features.Html.HTML_Embedded;
-using ZalmeMex.Features.Html.HtmlV2Wizards;
+using ZalmeMex.Equipments;
+using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
+using static ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.SiteMgr;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.IHmr;
-using ZalmeMex.Log;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CStr;
 
-using ZalmeMex.Intern3.v12x.TimeZones;
 
-using ZalmeMex.Features.Html;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.Features.Time

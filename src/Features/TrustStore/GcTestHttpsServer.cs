@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.SiteMgr;
 using ZalmeMex.Monitoring;
+using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
 
 namespace ZalmeMex.Features.TrustStore
 {

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
-using ZalmeMex.Entry.EntryDelegates;
+using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
 

@@ -5,13 +5,13 @@ using ZalmeMex.CStr;
 using ZalmeMex.Devices.Usb;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
-using ZalmeMex.EquipmentStandard;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using System.Threading;
 
 namespace ZalmeMex.Features.Usb
