@@ -119,6 +119,27 @@ namespace ZalmeMex.Monitoring
         public WaitTicks WaitTicks;
         public SiteEmulation SiteEmulator;
         /// <summary>
+        /// The schedulers of the Features files: each ScheduledFunctions adds itself to
+        /// SchedulerList; ScheduledFunctions is the default one, ScheduledFunctionsSlow the slow one.
+        /// </summary>
+        public List<ZalmeMex.Features.Scheduler.ScheduledFunctions> SchedulerList = new List<ZalmeMex.Features.Scheduler.ScheduledFunctions>();
+        public ZalmeMex.Features.Scheduler.ScheduledFunctions ScheduledFunctions;
+        public ZalmeMex.Features.Scheduler.ScheduledFunctions ScheduledFunctionsSlow;
+        public ZalmeMex.Features.Cybersecurity.CyberSecurityMgr CyberSecurityMgr;
+        public ZalmeMex.Features.Terminal.TerminalMgr TerminalMgr;
+
+        /// <summary>
+        /// What the program runs as: the monitoring itself, or one of its tools (CompasToolsHelper:
+        /// the products' bootloader), which shows no start-up banner.
+        /// </summary>
+        public enum EFeatureMode
+        {
+            Monitoring,
+            Tools
+        }
+
+        public static EFeatureMode FeatureMode = EFeatureMode.Monitoring;
+        /// <summary>
         /// Initialised here, so it is never null before the constructor runs.
         /// </summary>
         public List<EventToAppend> ListEventsToAppend = new List<EventToAppend>();

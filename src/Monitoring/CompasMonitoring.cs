@@ -29,6 +29,33 @@ public class CompasMonitoring
     }
 
     /// <summary>
+    /// The platform gives the CAN drivers it holds; the options say which core features the
+    /// Features files make (CompasGlobals.CoreOptions).
+    /// </summary>
+    public CompasMonitoring(IOsPlatform osPlatform, CoreFeaturesOptions coreFeaturesOptions)
+        : this(osPlatform)
+    {
+        CompasMonitoringGlobals.CoreOptions = coreFeaturesOptions;
+    }
+
+    /// <summary>
+    /// The globals under the name the Features files read them.
+    /// </summary>
+    public CompasGlobals CompasGlobals
+    {
+        get { return CompasMonitoringGlobals; }
+    }
+
+    /// <summary>
+    /// An extension (another product's features) makes and registers its own features on the
+    /// globals.
+    /// </summary>
+    public void AddFeatures(ZalmeMex.Features.Feature.ICompasFeatureExtender extender)
+    {
+        extender.InitFeatures(CompasMonitoringGlobals);
+    }
+
+    /// <summary>
     /// Startup order matters: the licence is loaded before its options are checked, and the
     /// inventory is loaded before any thread starts. An exception escaping a step without its own
     /// catch skips every later step.

@@ -71,6 +71,32 @@ namespace ZalmeMex.Monitoring
 			}
 		}
 
+		private ZalmeMex.Features.Threads.CompasThreads _compasThreads;
+
+		/// <summary>
+		/// The thread manager of the Features files (CompasFeatureWithThread and the others reach
+		/// it as CompasGlobals.Threads), made on first use.
+		/// </summary>
+		public ZalmeMex.Features.Threads.CompasThreads CompasThreads
+		{
+			get { return _compasThreads ?? (_compasThreads = new ZalmeMex.Features.Threads.CompasThreads(_compasMonitoringGlobals)); }
+		}
+
+		public ZalmeMex.Features.Threads.CompasThread RegisterThread(string name, ThreadStart method, int periodMs, ThreadPriority threadPriority)
+		{
+			return CompasThreads.RegisterThread(name, method, periodMs, threadPriority);
+		}
+
+		public void RunInNormalPriorityThreadNonBlocking(ZalmeMex.Features.Threads.CompasThreads.FunctionToRun function, string functionName)
+		{
+			CompasThreads.RunInNormalPriorityThreadNonBlocking(function, functionName);
+		}
+
+		public StringBuilder GetTextThreads()
+		{
+			return _compasMonitoringGlobals.Debug.GetTextThreads();
+		}
+
         public CxcHpThread ThreadProcessScheduledTasks
 		{
 			get

@@ -30,6 +30,11 @@ namespace ZalmeMex.Emulation.Site
         /// </summary>
         public bool FromArmada;
 
+        /// <summary>
+        /// The id of the emulated site, as InitId selected it.
+        /// </summary>
+        public uint EmulationId;
+
         #region Definition des lieux de tests
 
         /// <summary>
@@ -254,6 +259,7 @@ namespace ZalmeMex.Emulation.Site
         /// </summary>
         public void InitId(uint id)
         {
+            EmulationId = id;
             if (this.SiteEmulationInfos.ContainsKey(id))
                 this.SiteEmulationInfos[id].CreateDevicesFunct();
 

@@ -19,6 +19,10 @@ namespace ZalmeMex.Features.Platform
 		Linux,
 		GateEntry,
 		/// <summary>
+		/// The cpx controller: it emulates no site and reads no start arguments.
+		/// </summary>
+		Cpx,
+		/// <summary>
 		/// The name the older parts of the program give the controller itself: the same as Cf.
 		/// </summary>
 		Normal = Cf

@@ -4,12 +4,14 @@ using ZalmeMex.CStr;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
+using PhysicalCANChannel = ZalmeMex.Can.PhysicalCANChannel;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OsPlatform;
+using ZalmeMex.Features.Ftp;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Elements;
@@ -184,7 +186,7 @@ namespace ZalmeMex.Features.Platform
 			// because later steps and ResetWatchdogDuringStartupIfRelevant send on
 			// PhysicalCANChannel0.
 			List<PhysicalCANChannel> channels = PhysicalCANChannel.DiscoverPhysicalCANChannels(CompasGlobals, OsPlatformInterface.CanDriversPhy);
-			CompasGlobals.CanMgr.SetPhysicalChannels(channels);
+			CompasGlobals.PhysicalCANChannels = channels;
 
 			CompasGlobals.LogMgr.Logger.NoticeAccurate("Detecting board and versions");
 		    OsPlatformInterface.DetectPlatformDetailsAndUpdateStaticVars(CompasGlobals);
@@ -247,10 +249,10 @@ namespace ZalmeMex.Features.Platform
 							// Both delegates query the disk each time they are read, for the root
 							// of the file manager's path. The first gives two decimals in the
 							// shared number format.
-							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.FileMgr.GetFullPath("")).ToString("F2", StringMgr.TheNumberFormat);
+							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.GetFullPath("")).ToString("F2", StringMgr.TheNumberFormat);
 						}, delegate
 						{
-							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.FileMgr.GetFullPath(""));
+							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.GetFullPath(""));
 						}, RecordMode.DisabledByDefault,
 						"This is free flash memory available on the Compas card, in Megabytes");
 			try
@@ -487,7 +489,7 @@ namespace ZalmeMex.Features.Platform
 	        {
                 Logger.Notice("Sending CAN msg to reset watchdog on " + Hardware);
 	            CanMsg sendData = CanOpenMsg.SdoRequestWriteExpedited(0x65, 0x2041, 0x02, 0x01, 0x01);
-	            CompasGlobals.CanMgr.PhysicalCANChannel0.SendMsgUnmanaged(sendData);
+	            CompasGlobals.PhysicalCANChannels[0].AddToPrioritySendMessageQueue(sendData);
 	        }
             else if (IsRunningOnCf && Hardware == ControllerHardware.Ucc ) {
                 Logger.Notice("Force reset watchdog on " + Hardware);

@@ -26,6 +26,11 @@ namespace ZalmeMex.Features.Terminal
 
         #endregion
 
+        public TerminalMgr(CompasGlobals compasGlobals)
+            : base(compasGlobals, "Terminal Manager")
+        {
+        }
+
         #region Args
 
         private string[] _args;
@@ -137,7 +142,7 @@ namespace ZalmeMex.Features.Terminal
                         // above uint range; the catch below then keeps the current port. A value
                         // that parses is stored without any range check, so 70000 is accepted.
                         uint port = uint.Parse(Args[0]);
-                        CompasGlobals.WebServer.EntPort.Value = port;
+                        CompasGlobals.Webserver.Port = (int)port;
                     }
                     catch (Exception ex)
                     {
@@ -151,7 +156,7 @@ namespace ZalmeMex.Features.Terminal
                         try
                         {
                             uint port = uint.Parse(Args[1]);
-                            CompasGlobals.SnmpMgr.EntAgentPort.Value = port;
+                            CompasGlobals.Snmp.AgentPort = (int)port;
                         }
                         catch (Exception ex)
                         {
@@ -251,8 +256,8 @@ namespace ZalmeMex.Features.Terminal
                     {
                         // Indexes the emulation table by the running emulator's id, so that id
                         // must exist in the table or this lookup fails.
-                        string name = ZalmeMex.Features.Emulation.Site.SiteEmulation.SiteEmulationInfos[CompasGlobals.SiteEmulator.EmulationId].Name;
-                        string url = "http://127.0.0.1:" + CompasGlobals.WebServer.EntPort.Value.ToString(StringMgr.TheCultureInfo);
+                        string name = CompasGlobals.SiteEmulator.SiteEmulationInfos[CompasGlobals.SiteEmulator.EmulationId].Name;
+                        string url = "http://127.0.0.1:" + CompasGlobals.Webserver.Port.ToString(StringMgr.TheCultureInfo);
 
                         Console.WriteLine(
                             CompasGlobals.SiteEmulator.EmulationId.ToString().PadRight(5) +
@@ -265,13 +270,13 @@ namespace ZalmeMex.Features.Terminal
                         Console.WriteLine("\r\n");
                         Console.WriteLine("TESTING WEB INTERFACE");
                         // Port 80 is the HTTP default, so the URL is shown without a port.
-                        if (CompasGlobals.WebServer.EntPort.Value == 80)
+                        if (CompasGlobals.Webserver.Port == 80)
                         {
                             Console.WriteLine("* Url: http://127.0.0.1");
                         }
                         else
                         {
-                            Console.WriteLine("* Url http://127.0.0.1:" + CompasGlobals.WebServer.EntPort.Value.ToString(StringMgr.TheCultureInfo));
+                            Console.WriteLine("* Url http://127.0.0.1:" + CompasGlobals.Webserver.Port.ToString(StringMgr.TheCultureInfo));
                         }
 
                         Console.WriteLine("* Default login:     " + AuthenticationMgr.DefaultAdmin);
@@ -280,7 +285,7 @@ namespace ZalmeMex.Features.Terminal
                         Console.WriteLine("\r\n");
 
                         Console.WriteLine("TESTING SNMP agent");
-                        Console.WriteLine("* Address: 127.0.0.1  (port is " + CompasGlobals.SnmpMgr.EntAgentPort.Value.ToString(StringMgr.TheCultureInfo) + ")");
+                        Console.WriteLine("* Address: 127.0.0.1  (port is " + CompasGlobals.Snmp.AgentPort.ToString(StringMgr.TheCultureInfo) + ")");
                         Console.WriteLine("* Read Community  :  " + AuthenticationMgr.DefaultAdmin + ":" + AuthenticationMgr.DefaultAdminPassword);
                         Console.WriteLine("* Write Community :  " + AuthenticationMgr.DefaultAdmin + ":" + AuthenticationMgr.DefaultAdminPassword);
 
@@ -293,13 +298,13 @@ namespace ZalmeMex.Features.Terminal
                     break;
                 case CompasMode.Pc:
                     Console.WriteLine("CONNECTING WEB INTERFACE");
-                    if (CompasGlobals.WebServer.EntPort.Value == 80)
+                    if (CompasGlobals.Webserver.Port == 80)
                     {
                         Console.WriteLine("* Url: http://127.0.0.1");
                     }
                     else
                     {
-                        Console.WriteLine("* Url http://127.0.0.1:" + CompasGlobals.WebServer.EntPort.Value.ToString(StringMgr.TheCultureInfo));
+                        Console.WriteLine("* Url http://127.0.0.1:" + CompasGlobals.Webserver.Port.ToString(StringMgr.TheCultureInfo));
                     }
 
                     Console.WriteLine("--- You can use also your hostname or your network ip.");
@@ -310,7 +315,7 @@ namespace ZalmeMex.Features.Terminal
                     Console.WriteLine("\r\n");
 
                     Console.WriteLine("TESTING SNMP agent");
-                    Console.WriteLine("* Address: 127.0.0.1  (port is " + CompasGlobals.SnmpMgr.EntAgentPort.Value.ToString(StringMgr.TheCultureInfo) + ")");
+                    Console.WriteLine("* Address: 127.0.0.1  (port is " + CompasGlobals.Snmp.AgentPort.ToString(StringMgr.TheCultureInfo) + ")");
                     Console.WriteLine("* Read Community  :  " + AuthenticationMgr.DefaultAdmin + ":" + AuthenticationMgr.DefaultAdminPassword);
                     Console.WriteLine("* Write Community :  " + AuthenticationMgr.DefaultAdmin + ":" + AuthenticationMgr.DefaultAdminPassword);
                     Console.WriteLine("\r\n");

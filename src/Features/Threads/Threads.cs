@@ -12,7 +12,7 @@ using ZalmeMex.Features.WebSrv;
 using ZalmeMex.OsPlatform.WinCE;
 using ZalmeMex.Monitoring;
 using SetValueCode = ZalmeMex.Elements.SomeEnum.SetValueCode;
-using ControlFunction = ZalmeMex.Elements.ElementControl.AFunction;
+using ControlFunction = ZalmeMex.Elements.ElementControl.ControlFunction;
 
 namespace ZalmeMex.Features.Threads
 {
