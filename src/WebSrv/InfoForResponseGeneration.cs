@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Net;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.WebSrv
 {
@@ -28,6 +29,64 @@ namespace ZalmeMex.WebSrv
         public string Mode
         {
             get { return Hash.Contains("mode") ? Hash["mode"].ToString() : ""; }
+        }
+
+        /// <summary>
+        /// The page asked by ?page=, or "" (as RequestInfo.Page of the Features version).
+        /// </summary>
+        public string Page
+        {
+            get { return Hash.Contains("page") ? Hash["page"].ToString() : ""; }
+        }
+
+        /// <summary>
+        /// The subpage asked by ?subpage=, or "" (as RequestInfo.SubPage of the Features version).
+        /// </summary>
+        public string SubPage
+        {
+            get { return Hash.Contains("subpage") ? Hash["subpage"].ToString() : ""; }
+        }
+
+        /// <summary>
+        /// The view asked by ?view=, or "" (as RequestInfo.View of the Features version).
+        /// </summary>
+        public string View
+        {
+            get { return Hash.Contains("view") ? (string)Hash["view"] : ""; }
+        }
+
+        /// <summary>
+        /// The view asked, among InternalStr.IntStrViews: the dashboard on the site page when none
+        /// is asked, Unknown when the name is none of them (as RequestInfo.EquView of the Features
+        /// version).
+        /// </summary>
+        public InternalStr EquView
+        {
+            get
+            {
+                var view = View;
+                if (String.IsNullOrEmpty(view) && Page == "site")
+                {
+                    return InternalStr.IntStrViews.Dashboard;
+                }
+                foreach (var iv in InternalStr.IntStrViews.List)
+                {
+                    if (iv.Str == view)
+                    {
+                        return iv;
+                    }
+                }
+                return InternalStr.IntStrViews.Unknown;
+            }
+        }
+
+        /// <summary>
+        /// True when the file asked holds "config", or ?mode=config is asked (as RequestInfo.ConfigMode
+        /// of the Features version).
+        /// </summary>
+        public bool ConfigMode
+        {
+            get { return AskedFile.IndexOf("config", StringComparison.Ordinal) != -1 || Mode == "config"; }
         }
 
         /// <summary>
