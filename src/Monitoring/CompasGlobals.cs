@@ -111,6 +111,15 @@ namespace ZalmeMex.Monitoring
         /// </summary>
         public ZalmeMex.Features.Log.LogMgr LogMgr;
         public ZalmeMex.Features.Authentication.AuthenticationMgr AuthenticationMgr;
+        /// <summary>
+        /// The web routes of the Features files (CompasFeature.AddRoute, HttpReq).
+        /// </summary>
+        public ZalmeMex.Features.Content.ContentMgr ContentMgr;
+        /// <summary>
+        /// When set, the folder where uploaded files are written instead of the user upload folder
+        /// (HttpReqParserFactoryExtension.GetUploadRandomFileName).
+        /// </summary>
+        public string TempFolderOverride;
         public WebServer Webserver;
         public WaitTicks WaitTicks;
         public SiteEmulation SiteEmulator;

@@ -60,6 +60,16 @@ namespace ZalmeMex.Monitoring
 		}
 
 		/// <summary>
+		/// Runs the handler of a web route of low priority (ContentMgr) on a thread of lowest
+		/// priority.
+		/// </summary>
+		public void RunInLowestPriorityThread(ZalmeMex.Features.Content.ContentMgr.ProcessRequestDelegate del, ZalmeMex.Features.WebSrv.HttpReq httpReq)
+		{
+			var thread = new Thread(() => del(httpReq)) { Priority = ThreadPriority.Lowest, IsBackground = true, Name = "RunInLowestPriorityThread" };
+			thread.Start();
+		}
+
+		/// <summary>
         /// Appends strB with the description of all threads
 		/// </summary>
 		/// <param name="strB"></param>

@@ -22,6 +22,12 @@ namespace ZalmeMex.WebSrv
         private readonly CompasGlobals _compasMonitoringGlobals;
 
         /// <summary>
+        /// The folder that a request's ?custom_storage= names, which the custom2 pages read from
+        /// (set by the Features HttpReq, read by HtmlV2Site).
+        /// </summary>
+        public static string CustomStorage = @"C:\test";
+
+        /// <summary>
         /// constructor is main module that will run many interface for Compas and the web, as well as xml and csv files and the equipment status.
         /// </summary>
         /// <param name="compasMonitoringGlobals">The compasMonitoringGlobals.</param>
@@ -322,14 +328,12 @@ namespace ZalmeMex.WebSrv
                 }
                 else if (infoResponseGeneration.HttpStatus == HttpStatusCode.Unauthorized)
                 {
-                    HttpErrors.Error(ref httpReq, "Unauthorized",
-                        HttpStatusCode.Unauthorized);
+                    httpReq.SendErrorPage("Unauthorized", HttpStatusCode.Unauthorized);
                     return;
                 }
                 else
                 {
-                    HttpErrors.Error(ref httpReq, "Bad Request",
-                        HttpStatusCode.BadRequest);
+                    httpReq.SendErrorPage("Bad Request", HttpStatusCode.BadRequest);
                     return;
                 }
             }
@@ -497,8 +501,7 @@ namespace ZalmeMex.WebSrv
             }
             else
             {
-                HttpErrors.Error(ref httpReq, "File Not Found",
-                                 HttpStatusCode.NotFound);
+                httpReq.SendErrorPage("File Not Found", HttpStatusCode.NotFound);
                 return;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using ZalmeMex.Authentication;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 namespace ZalmeMex.WebSrv
 {
@@ -232,6 +233,29 @@ namespace ZalmeMex.WebSrv
         public HttpProcessorWebResponse GetResponse()
         {
             return HttpResponse;
+        }
+
+        /// <summary>
+        /// Sends at once, on this request's socket, the error page of Features/WebSrv/HttpErrors with
+        /// the status code given (the page is written on a ResponseHttp, of which only the body and
+        /// its content type are read).
+        /// </summary>
+        public void SendErrorPage(string message, System.Net.HttpStatusCode statusCode)
+        {
+            var page = new ResponseHttp(null);
+            if (statusCode == System.Net.HttpStatusCode.InternalServerError)
+            {
+                HttpErrors.InternalServerError(page, message);
+            }
+            else
+            {
+                HttpErrors.Error(page, message);
+            }
+            HttpProcessorWebResponse response = GetResponse();
+            response.StatusCode = statusCode;
+            response.StatusDescription = message;
+            response.ContentType = page.ContentType;
+            response.SendToClient(page.ContentStr, WorkingSocketManager, DigestOk);
         }
     }
 

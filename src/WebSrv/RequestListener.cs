@@ -51,6 +51,11 @@ namespace ZalmeMex.WebSrv
         private int _port;
 
         /// <summary>
+        /// Whether a request asking Connection: keep-alive is kept open (read by the Features HttpReq).
+        /// </summary>
+        public static bool ManageKeepAlive = true;
+
+        /// <summary>
         /// constructor is main module that listen for http request.
         /// </summary>
         /// <param name="debug">The debug item into compasGlobals.</param>

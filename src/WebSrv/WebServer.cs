@@ -5,6 +5,12 @@ using System.Xml;
 using System.Text;
 using ZalmeMex.Monitoring;
 using ZalmeMex.WebSrv.SoapModule;
+using ZalmeMex.CStr;
+using ZalmeMex.Entry;
+using ZalmeMex.Features.Log;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.Features.WebSrv;
+using static ZalmeMex.Elements.Unit;
 
 namespace ZalmeMex.WebSrv
 {
@@ -40,6 +46,38 @@ namespace ZalmeMex.WebSrv
         private HttpRequestExtractor hre;
 
         public CompasGlobals CompasMonitoringGlobals;
+
+        /// <summary>
+        /// The globals under the name the Features web classes (HttpReq ...) read them.
+        /// </summary>
+        public CompasGlobals CompasGlobals
+        {
+            get { return CompasMonitoringGlobals; }
+        }
+
+        public static string DefaultPageForPlatform = "index.html?page=site";
+
+        private string _defaultPage = DefaultPageForPlatform;
+        public string DefaultPage
+        {
+            get { return _defaultPage; }
+            // An empty or null value falls back to DefaultPageForPlatform.
+            set { _defaultPage = string.IsNullOrEmpty(value) ? DefaultPageForPlatform : value; }
+        }
+
+        private CircularLog _logger;
+        public CircularLog Logger
+        {
+            get { return _logger ?? (_logger = new CircularLog("web_server", 200)); }
+        }
+
+        public WebAuthentication WebAuthentication;
+
+        public readonly EntStringEnumCf<TemperatureUnit> EntTemperatureUnit = new EntStringEnumCf<TemperatureUnit>(TemperatureUnit.Celsius,
+                            new Dictionary<TemperatureUnit, IStrPtr> {
+                                {TemperatureUnit.Celsius, CStrGeneric.Celsius},
+                                {TemperatureUnit.Fahrenheit, CStrGeneric.Fahrenheit}
+                            }, null);
 
         public void AddVirtualFileStringBuilder(string vfile, StringBuilderFromInfoDelegate strBuildFromInfo)
         {
@@ -103,7 +141,7 @@ namespace ZalmeMex.WebSrv
             // any file or SOAP handling.
             if (httpReq.AuthID == -1)
             {
-                HttpErrors.Error(ref httpReq, "Unauthorized", System.Net.HttpStatusCode.Unauthorized);
+                httpReq.SendErrorPage("Unauthorized", System.Net.HttpStatusCode.Unauthorized);
                 return;
             }
 
@@ -216,7 +254,7 @@ namespace ZalmeMex.WebSrv
                     }
                     else
                     {
-                        HttpErrors.InternalServerError(ref httpReq, "Unsupported extension");
+                        httpReq.SendErrorPage("Unsupported extension", System.Net.HttpStatusCode.InternalServerError);
                     }
                     break;
 
@@ -233,7 +271,7 @@ namespace ZalmeMex.WebSrv
                     }
                     else
                     {
-                        HttpErrors.InternalServerError(ref httpReq, "Unsupported extension");
+                        httpReq.SendErrorPage("Unsupported extension", System.Net.HttpStatusCode.InternalServerError);
                     }
                     break;
 
@@ -254,7 +292,7 @@ namespace ZalmeMex.WebSrv
                     break;
 
                 default:
-                    HttpErrors.InternalServerError(ref httpReq, "Unsupported extension");
+                    httpReq.SendErrorPage("Unsupported extension", System.Net.HttpStatusCode.InternalServerError);
                     break;
             }
         }

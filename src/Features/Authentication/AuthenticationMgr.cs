@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using ZalmeMex.Authentication;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Authentication
@@ -34,9 +35,15 @@ namespace ZalmeMex.Features.Authentication
 
         private readonly CompasGlobals _compasGlobals;
 
+        /// <summary>
+        /// The tokens of the token login mode.
+        /// </summary>
+        public readonly TokenMgr TokenMgr;
+
         public AuthenticationMgr(CompasGlobals compasGlobals)
         {
             _compasGlobals = compasGlobals;
+            TokenMgr = new TokenMgr(this);
             DefaultAdminPassword = compasGlobals.DefaultAdminPassword;
         }
 

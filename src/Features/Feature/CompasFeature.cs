@@ -1,4 +1,6 @@
+using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Log;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Feature
@@ -63,6 +65,33 @@ namespace ZalmeMex.Features.Feature
                 }
                 return _logger;
             }
+        }
+
+        /// <summary>
+        /// Registers a web route of this feature with the content manager; the route is returned, so
+        /// that its description can follow (WithInfo).
+        /// </summary>
+        protected HttpRoute AddRoute(HttpRoute route, ContentMgr.ProcessRequestDelegate processRequestDelegate)
+        {
+            CompasGlobals.ContentMgr.AddRouteToDico(route, processRequestDelegate);
+            return route;
+        }
+
+        /// <summary>
+        /// Registers a virtual file of this feature whose text the delegate writes.
+        /// </summary>
+        protected HttpRoute AddVirtualFileWithInfo(string vfile, ContentMgr.StringBuilderFromInfoDelegate strBuildFromInfo)
+        {
+            return CompasGlobals.ContentMgr.AddVirtualFileStringBuilder(vfile, strBuildFromInfo);
+        }
+
+        /// <summary>
+        /// Registers a virtual file of this feature whose text the delegate writes, with no request
+        /// information.
+        /// </summary>
+        protected HttpRoute AddVirtualFileSimple(string vfile, ContentMgr.StringBuilderDelegate strBuild)
+        {
+            return AddRoute(HttpRoute.Get("", vfile), httpReq => ContentMgr.ProcessStringBuilderFromInfo(httpReq, strBuild));
         }
 
         protected void InitLogger(string name, int size)

@@ -146,6 +146,16 @@ namespace ZalmeMex.Registration
         }
 
         /// <summary>
+        /// An option named by the Features version's LicInfo is the licence of the same name; one
+        /// that this version does not know is never held.
+        /// </summary>
+        public bool HasOption(ZalmeMex.Features.License.LicInfo aLicOption)
+        {
+            LicInfo lic;
+            return LicInfo.LicInfos.TryGetValue(aLicOption.Name, out lic) && HasOption(lic);
+        }
+
+        /// <summary>
         /// Does nothing outside the two emulator modes, and never adds an option twice.
         /// </summary>
         internal void AddOptionForEmulatorMode(LicInfo option)

@@ -979,7 +979,7 @@ namespace ZalmeMex.Features.WebSrv
         {
             if (QueryHash.ContainsKey("custom_storage"))
             {
-                FileMgr.CustomStorage = ((string)QueryHash["custom_storage"]).Replace("/", @"\"); ;
+                HttpFileProcessor.CustomStorage = ((string)QueryHash["custom_storage"]).Replace("/", @"\"); ;
             }
         }
 

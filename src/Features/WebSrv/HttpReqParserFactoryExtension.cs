@@ -24,7 +24,7 @@ namespace ZalmeMex.Features.WebSrv
             return null;
         }
 
-         internal static string GetUploadRandomFileName(this FileMgr fileMgr)
+         internal static string GetUploadRandomFileName(this CompasGlobals fileMgr)
         {
             string file = fileMgr.GetRandomFileName();
 
@@ -38,7 +38,7 @@ namespace ZalmeMex.Features.WebSrv
             }
         }
 
-        internal static string GetRandomFileName(this FileMgr fileMgr)
+        internal static string GetRandomFileName(this CompasGlobals fileMgr)
         {
             return (Guid.NewGuid().ToString()) + ".tmp";
         }

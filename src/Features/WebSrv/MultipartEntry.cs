@@ -98,12 +98,12 @@ namespace ZalmeMex.Features.WebSrv
                     if (disposeEntry.StartsWith(" filename=\""))
                     {
                         IsFile = true; // hack this might not be a file but a base64 multipart post, but for now it is the only way to distinguish it from a string
-                        FilePath = _globals.FileMgr.GetUploadRandomFileName();
+                        FilePath = _globals.GetUploadRandomFileName();
                         _binaryWriter = new BinaryWriter(File.Open(FilePath, FileMode.Create));
                         string rawName = disposeEntry.Substring(" filename=\"".Length).TrimEnd('"');
                         if (FilesApi.IsRisky(rawName))
                         {
-                            FileName = _globals.FileMgr.GetRandomFileName();
+                            FileName = _globals.GetRandomFileName();
                         }
                         else
                         {

@@ -91,7 +91,7 @@ namespace ZalmeMex.WebSrv.SoapModule
         private void SendError(HttpProcessorWebRequest httpReq, Exception e)
         {
             _webServer.CompasMonitoringGlobals.Debug.AddToListExceptions(e);
-            HttpErrors.InternalServerError(ref httpReq, "Web service request failed");
+            httpReq.SendErrorPage("Web service request failed", System.Net.HttpStatusCode.InternalServerError);
         }
     }
 }

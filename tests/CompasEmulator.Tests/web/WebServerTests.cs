@@ -50,6 +50,20 @@ namespace CompasEmulator.Tests
             Assert.Contains(part, answer.Text);
         }
 
+        /// <summary>
+        /// The running server's error pages are those of Features/WebSrv/HttpErrors: an unknown
+        /// extension is refused with 500 and its page, whose link goes to the platform's default page.
+        /// </summary>
+        [Fact]
+        public void UnknownExtensionAnswersTheErrorPage()
+        {
+            var answer = _web.Get("/page.unknown");
+            Assert.Equal(HttpStatusCode.InternalServerError, answer.Status);
+            Assert.StartsWith("text/html", answer.ContentType);
+            Assert.Contains("Unsupported extension", answer.Text);
+            Assert.Contains("href ='index.html?page=site'", answer.Text);
+        }
+
         [Theory]
         [InlineData("/site.xml")]
         [InlineData("/site.xml?level=1&alarm=false&event=false", "<alarm")]
