@@ -115,6 +115,15 @@ namespace ZalmeMex.Monitoring
         /// Which core features the Features files make, and a few of their switches.
         /// </summary>
         public CoreFeaturesOptions CoreOptions = new CoreFeaturesOptions();
+        /// <summary>
+        /// The web routes of the Features files (CompasFeature.AddRoute, HttpReq).
+        /// </summary>
+        public ZalmeMex.Features.Content.ContentMgr ContentMgr;
+        /// <summary>
+        /// When set, the folder where uploaded files are written instead of the user upload folder
+        /// (HttpReqParserFactoryExtension.GetUploadRandomFileName).
+        /// </summary>
+        public string TempFolderOverride;
         public WebServer Webserver;
         public WaitTicks WaitTicks;
         public SiteEmulation SiteEmulator;
@@ -374,11 +383,24 @@ namespace ZalmeMex.Monitoring
 
         /// <summary>
         /// Full path of a file or folder of the flash folder; subPath starts with a separator
-        /// (ex: "\\records\\" gives FlashPath + "\\records\\").
+        /// (ex: "\\RTCSync.exe" gives FlashPath + "\\RTCSync.exe").
         /// </summary>
         public String GetFullPath(String subPath)
         {
             return CompasStaticVars.FlashPath + subPath;
+        }
+
+        /// <summary>
+        /// The folder of the user's certificates (the HTTPS server's .pem files), made when missing.
+        /// </summary>
+        public String FlashPathUserCertificate
+        {
+            get
+            {
+                String path = GetFullPathUser("\\certificate");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
         }
 
         /// <summary>
