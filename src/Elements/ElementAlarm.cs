@@ -495,6 +495,15 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// An alarm of an equipment named by translatable texts, its help too, with no relay.
+        /// </summary>
+        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, Entry.EntryDelegates.ActivationRules tempMyActivationRules, IStrPtr ahelp)
+            : this(anID, aName, group, subgroup, aSeverityType, tempMyActivationRules, ElementData.Text(ahelp))
+        {
+            LinkWithEquipment(equ);
+        }
+
+        /// <summary>
         /// The alarm with a subgroup, not linked yet (the constructors above link it).
         /// </summary>
         private ElementAlarm(uint anID, string aName, string group, string subgroup, SomeEnum.SeverityType aSeverityType, int relayNumber, ActivationRules tempMyActivationRules, string ahelp)

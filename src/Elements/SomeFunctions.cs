@@ -171,6 +171,24 @@ namespace ZalmeMex.Elements
         /// There is no character filter here. The default parse style accepts surrounding spaces
         /// and a leading '+', and negative values overflow and return false.
         /// </summary>
+        /// <summary>
+        /// The forms without bounds: any value of the type is taken (a sign too, for an Int32).
+        /// </summary>
+        static public bool TryParseAndWriteInt(this string astring, ref Int32 refToInt)
+        {
+            return TryParseAndWriteInt(astring, ref refToInt, true, Int32.MinValue, Int32.MaxValue);
+        }
+
+        static public bool TryParseAndWriteUInt(this string astring, ref UInt32 refToUInt)
+        {
+            return TryParseAndWriteUInt(astring, ref refToUInt, UInt32.MinValue, UInt32.MaxValue);
+        }
+
+        static public bool TryParseAndWriteFloat(this string astring, ref float refToFloat)
+        {
+            return TryParseAndWriteFloat(astring, ref refToFloat, float.MinValue, float.MaxValue);
+        }
+
         static public bool TryParseAndWriteUShort(this string astring, ref UInt16 refToUInt, UInt16 minvalue, UInt16 maxvalue)
         {
             try
