@@ -192,6 +192,17 @@ namespace ZalmeMex.Elements
         /// </summary>
         /// <param name="equ"></param>
         /// <summary>
+        /// Set for an element that the user may rename (a PLC alarm, a relay or an input that the user names).
+        /// </summary>
+        public bool AllowRenaming;
+
+        public ElementAlarm SetAllowRenaming()
+        {
+            AllowRenaming = true;
+            return this;
+        }
+
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }
@@ -481,6 +492,15 @@ namespace ZalmeMex.Elements
             : this(anID, ElementData.Text(aName), ElementData.Text(group), ElementData.Text(subgroup), aSeverityType, 0,
                    tempMyActivationRules == null ? null : new ActivationRules(tempMyActivationRules), ahelp)
         {
+        }
+
+        /// <summary>
+        /// An alarm of an equipment named by translatable texts, its help too, with no relay.
+        /// </summary>
+        public ElementAlarm(Equipment equ, uint anID, IStrPtr aName, IStrPtr group, IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, Entry.EntryDelegates.ActivationRules tempMyActivationRules, IStrPtr ahelp)
+            : this(anID, aName, group, subgroup, aSeverityType, tempMyActivationRules, ElementData.Text(ahelp))
+        {
+            LinkWithEquipment(equ);
         }
 
         /// <summary>
