@@ -217,6 +217,29 @@ namespace ZalmeMex.CanOpen
         }
 
         /// <summary>
+        /// The object dictionary of every node of the bus, node after node (the diagnostics'
+        /// ods.txt).
+        /// </summary>
+        public void AppendOdsInfo(StringBuilder str)
+        {
+            CanOpenNode[] nodes;
+            lock (DicoCanOpenNode)
+            {
+                nodes = new CanOpenNode[DicoCanOpenNode.Count];
+                DicoCanOpenNode.Values.CopyTo(nodes, 0);
+            }
+            str.Append("Object dictionnaries: " + nodes.Length.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
+            foreach (CanOpenNode canNode in nodes)
+            {
+                str.Append("#############################################\r\n");
+                str.Append("Node " + canNode.MyNodeId.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
+                str.Append("#############################################\r\n");
+                canNode.AppendAllInfo(str);
+                str.Append("\r\n\r\n\r\n");
+            }
+        }
+
+        /// <summary>
         /// Each node's upload rate is doubled before it is listed and added to the total.
         /// </summary>
         public StringBuilder GetBandwithStat()

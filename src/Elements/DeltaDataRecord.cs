@@ -73,7 +73,7 @@ namespace ZalmeMex.Elements
 
         public DateValMinMaxOptimisedCopy AsOptimisedCopy(uint lastMax)
         {
-            DateValMinMaxOptimisedCopy copy = new DateValMinMaxOptimisedCopy(100, false);
+            DateValMinMaxOptimisedCopy copy = new DateValMinMaxOptimisedCopy(100, false, false);
 
             if (File.Exists(FilePath))
             {

@@ -1422,6 +1422,11 @@ namespace ZalmeMex.Elements
         }
 
         // used for export xml resolutions choice
+        /// <summary>
+        /// The delta record kept beside this data record (the changes only, on flash), or null.
+        /// </summary>
+        public DeltaDataRecord DeltaDataRecord;
+
         public class RecordResolutionsToGet
         {
             /// <summary>
@@ -1440,6 +1445,18 @@ namespace ZalmeMex.Elements
             public bool Hour;
             public bool Minute;
             public bool Second;
+
+            /// <summary>
+            /// The newer exports' choices (EtsiXmlInfo reads them from the request): the delta and
+            /// distribution records, the writer of the values, only the records after a date, only
+            /// some records by id, and the record to continue from.
+            /// </summary>
+            public bool Delta;
+            public bool Distribution;
+            public FastWriterForDateAvMinMax.AlgoToString WriterAlgo;
+            public DateTime AllRecordsAfterThisDateUtc;
+            public List<uint> DataRecordIds;
+            public uint Next;
         }
     }
 }

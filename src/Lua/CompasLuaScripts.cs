@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using ZalmeMex.Features.Files;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.WebSrv.Content;
@@ -388,7 +389,7 @@ namespace ZalmeMex.Lua
             }
             // The plain name "tutorial" gets the tutorial template and every other name gets the
             // empty template. "tutorial.lua" gets the empty one.
-            var bytes = EmbeddedRessourcesCached.GetRessource(value == "tutorial" ? "Compas/Lua/Tutorial.lua" : "Compas/Lua/Empty.lua");
+            var bytes = EmbeddedRessourcesCached.GetRessource("Compas", value == "tutorial" ? "Lua/Tutorial.lua" : "Lua/Empty.lua", false);
             try
             {
                 using (var w = new BinaryWriter(fileSystem.File.OpenWrite(scriptFile)))

@@ -37,6 +37,10 @@ namespace ZalmeMex.Monitoring
         public readonly CircularDebug DebugStringsBattery;
         public readonly CircularDebug DebugStringsExceptions;
         public readonly CircularDebug DebugStringsEmail;
+        /// <summary>
+        /// The Lua scripts' restarts and faults (CompasLuaScripts).
+        /// </summary>
+        public readonly CircularDebug DebugLuaScripts;
 
         public CompasDebug(CompasGlobals compasMonitoringGlobals)
         {
@@ -55,6 +59,7 @@ namespace ZalmeMex.Monitoring
             DebugStringsBattery = new CircularDebug("Battery", _debugStringsBattery);
             DebugStringsExceptions = new CircularDebug("Exceptions", _debugStringsExceptions);
             DebugStringsEmail = new CircularDebug("Email", 200);
+            DebugLuaScripts = new CircularDebug("Lua", 200);
         }
 
         #region fonctions ajouts de debugs

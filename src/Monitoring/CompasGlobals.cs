@@ -136,6 +136,24 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Scheduler.ScheduledFunctions ScheduledFunctionsSlow;
         public ZalmeMex.Features.Cybersecurity.CyberSecurityMgr CyberSecurityMgr;
         public ZalmeMex.Features.Terminal.TerminalMgr TerminalMgr;
+        public ZalmeMex.Features.Files.FileMgr FileMgr;
+        /// <summary>
+        /// The Lua scripts, when something makes them (nothing of the start does).
+        /// </summary>
+        public ZalmeMex.Lua.CompasLuaScripts LuaScripting;
+
+        /// <summary>
+        /// The XML generator and the web server under the names the Features files read them.
+        /// </summary>
+        public ZalmeMex.WebSrv.Content.XmlGenerator XmlGenerator
+        {
+            get { return XMLGenerator; }
+        }
+
+        public WebServer WebServer
+        {
+            get { return Webserver; }
+        }
 
         /// <summary>
         /// What the program runs as: the monitoring itself, or one of its tools (CompasToolsHelper:

@@ -245,6 +245,24 @@ namespace ZalmeMex.Monitoring
 		/// <summary>
 		/// The MQTT link (CompasMqtt): one pass of its connection management each second.
 		/// </summary>
+		private CxcHpThread _threadLuaScripting;
+
+		/// <summary>
+		/// Runs the background Lua scripts (CompasGlobals.LuaScripting) each second, made on first
+		/// read; nothing of the start reads it.
+		/// </summary>
+		public CxcHpThread ThreadLuaScripting
+		{
+			get
+			{
+				if (_threadLuaScripting == null)
+				{
+					_threadLuaScripting = new CxcHpThread(ListOfThreads, "Lua Scripting", _compasMonitoringGlobals.LuaScripting.RunBackgroundScripts, 1000, ThreadPriority.BelowNormal);
+				}
+				return _threadLuaScripting;
+			}
+		}
+
 		public CxcHpThread ThreadMqtt
 		{
 			get

@@ -107,7 +107,7 @@ namespace ZalmeMex.WebSrv
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public bool Match(ElementNameGroupSubgroup element)
+            public bool Match(IElementNameGroupSubGroupWithDefault element)
             {
                 // Inside the range the list holds remainders modulo Step: with "10-20:5:0,2", id
                 // 17 gives (17-10)%5=2 and matches, id 13 gives 3 and does not.
@@ -164,19 +164,19 @@ namespace ZalmeMex.WebSrv
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("ReSharper", "ReturnTypeCanBeNotNullable")]
-        public bool Match(ElementNameGroupSubgroup element)
+        public bool Match(IElementNameGroupSubGroupWithDefault element)
         {
             // A null list means no filter on that field.
             if (Groups != null)
             {
-                if (!Groups.Contains(element.GroupPtr.Str))
+                if (!Groups.Contains(element.Group))
                 {
                     return false;
                 }
             }
             if (Subgroups != null)
             {
-                if (!Subgroups.Contains(element.SubgroupPtr.Str))
+                if (!Subgroups.Contains(element.Subgroup))
                 {
                     return false;
                 }
@@ -185,7 +185,7 @@ namespace ZalmeMex.WebSrv
             if (!string.IsNullOrEmpty(NamePattern))
             {
                 // The name pattern uses SQL LIKE syntax.
-                if (!SqlLikeStringUtilities.SqlLike(NamePattern, element.NamePtr.Str))
+                if (!SqlLikeStringUtilities.SqlLike(NamePattern, element.ElementName))
                 {
                     return false;
                 }

@@ -48,6 +48,34 @@ namespace ZalmeMex.WebSrv
         public CompasGlobals CompasMonitoringGlobals;
 
         /// <summary>
+        /// The resource holder of web files served before the default ones
+        /// (CompasStaticVars.DefaultWebFolder), or null: this server serves the default ones.
+        /// </summary>
+        public string PrimaryRessource;
+
+        /// <summary>
+        /// The page that a single-page web application answers for paths without extension, or
+        /// empty.
+        /// </summary>
+        public string SinglePageAppIndex = "";
+
+        /// <summary>
+        /// The web users' sessions as the diagnostics list them: this server keeps none.
+        /// </summary>
+        public StringBuilder GetWebUserInfosTxt()
+        {
+            return new StringBuilder("No user session's connected");
+        }
+
+        /// <summary>
+        /// The server's sockets as the threads report shows them.
+        /// </summary>
+        public CompasSockets CompasSockets
+        {
+            get { return new CompasSockets(this); }
+        }
+
+        /// <summary>
         /// The globals under the name the Features web classes (HttpReq ...) read them.
         /// </summary>
         public CompasGlobals CompasGlobals

@@ -55,23 +55,23 @@ namespace ZalmeMex.Features.Cybersecurity
 
         private void BindElements(Equipments.Equipment equ)
         {
-            new ElementData(equ, 340, CStrGeneric.ListeningTcpPorts, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneString,
+            new ElementData(equ, 340, CStrGeneric.ListeningTcpPorts.Str, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneString,
                             EntOpenedTcp, RecordMode.DisabledByDefault, "");
 
-            new ElementData(equ, 341, CStrGeneric.ListeningUdpPorts, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneString,
+            new ElementData(equ, 341, CStrGeneric.ListeningUdpPorts.Str, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneString,
                             EntOpenedUdp, RecordMode.DisabledByDefault, "");
 
             // The config elements are created in emulation mode or when a firewall other than the
             // fake one is present, so they stay hidden on devices without a firewall.
             if (PlatformMgr.IsEmulationMode || PlatformMgr.OsPlatformInterface.OsFirewall != OsPlatform.OsFirewallNotAvailable.FakeOsFirewall)
             {
-                new ElementConfig(equ, 350, CStrGeneric.AllowIcmp, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneBool,
+                new ElementConfig(equ, 350, CStrGeneric.AllowIcmp.Str, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneBool,
                                   _osFirewall.EntAllowPing, "Enable support for Ping and Traceroute");
 
-                new ElementConfig(equ, 351, CStrGeneric.AllowDebugConnection, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneBool,
+                new ElementConfig(equ, 351, CStrGeneric.AllowDebugConnection.Str, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneBool,
                                   _osFirewall.EntAllowSsh, "Enable Secured Shell");
 
-                new ElementConfig(equ, 352, CStrGeneric.AllowHttp, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneBool,
+                new ElementConfig(equ, 352, CStrGeneric.AllowHttp.Str, CStrSite.Network, CStrGeneric.Firewall, Unit.NoneBool,
                                   _osFirewall.EntAllowHttp, "Enable Http");
 
                 // The broker IP filter element is only created when the firewall reports IP

@@ -2,12 +2,20 @@ using System;
 using System.Text;
 using System.IO;
 using System.Collections.Generic;
+using System.Threading;
+using System.Web;
+using ZalmeMex.Can;
+using ZalmeMex.CanOpen;
 using ZalmeMex.Elements;
-using static ZalmeMex.EquipmentBase.EquApi;
+using ZalmeMex.Helpers;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.Xml;
+using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv.Content;
+using RouteInfo = ZalmeMex.Features.WebSrv.RouteInfo;
 
 
 namespace ZalmeMex.Features.Files
@@ -43,6 +51,16 @@ namespace ZalmeMex.Features.Files
 
       public bool DisableFlashUsageForNow;
       public static string CustomStorage = @"C:\test";
+
+      public FileMgr(CompasGlobals compasGlobals)
+         : base(compasGlobals, "File Manager", null, 1000, ThreadPriority.BelowNormal)
+      {
+         _filesInUseThatCannotBeDeleted = new List<string>();
+         DicoSpecificFileVirtualPath = new Dictionary<string, string>();
+         DiagnosticsExtraFilesBytesDelegates = new Dictionary<string, GetFilesBytesDelegate>();
+         _eventsRootOpen = Encoding.UTF8.GetBytes("<events>");
+         _eventsRootClose = Encoding.UTF8.GetBytes("</events>");
+      }
 
       public override string FeatureDescription()
       {
@@ -192,9 +210,9 @@ namespace ZalmeMex.Features.Files
          // Save the site.xml file
          CompasGlobals.XmlGenerator.SaveFilesIfNecessary();
          // but also save all the data and delta records and throughput files
-         for (int i = 0; i < CompasGlobals.DataRecorder.ElementDataRecords.Count; i++)
+         for (int i = 0; i < CompasGlobals.ElementDataRecords.Count; i++)
          {
-            ElementDataRecord rec = CompasGlobals.DataRecorder.ElementDataRecords[i];
+            ElementDataRecord rec = CompasGlobals.ElementDataRecords[i];
             if (rec.DeltaDataRecord != null)
             {
                try
@@ -786,7 +804,7 @@ namespace ZalmeMex.Features.Files
 
          try
          {
-            zip.Add("inventory.xml", CompasGlobals.XmlGenerator.GetXmlTextWriterInventory());
+            zip.Add("inventory.xml", CompasGlobals.XmlGenerator.GetXmlTextWriterDevices());
          }
          catch (Exception ex)
          {
@@ -796,7 +814,7 @@ namespace ZalmeMex.Features.Files
          try
          {
             // Secrets are hidden in the configuration copy whenever password recovery is disabled.
-            zip.Add("configuration.xml", CompasGlobals.XmlGenerator.GetConfigurationXmlMemoryStream(false, new EtsiXmlInfo { HideSecret = CompasGlobals.CoreOptions.IsPasswordRecoveryDisabled }));
+            zip.Add("configuration.xml", CompasGlobals.XmlGenerator.GetConfigurationXmlMemoryStream());
          }
          catch (Exception ex)
          {
@@ -835,7 +853,7 @@ namespace ZalmeMex.Features.Files
          try
          {
             strb.Clear();
-            CompasGlobals.CanOpenMgr.AppendOdsInfo(strb);
+            foreach (LogicalCANChannel canChannel in CompasGlobals.CANChannels) foreach (CANOpen canOpen in canChannel.CANOpenChannels) canOpen.AppendOdsInfo(strb);
             zip.Add("ods.txt", enc.GetBytes(strb.ToString()));
          }
          catch (Exception ex)
@@ -868,7 +886,7 @@ namespace ZalmeMex.Features.Files
          try
          {
             strb.Clear();
-            CompasGlobals.CanOpenMgr.GetBandwithStat(strb);
+            foreach (LogicalCANChannel canChannel in CompasGlobals.CANChannels) strb.Append(canChannel.GetBandwithStat());
             zip.Add("bandwidth.txt", enc.GetBytes(strb.ToString()));
 
          }
@@ -880,7 +898,7 @@ namespace ZalmeMex.Features.Files
          try
          {
             strb.Clear();
-            CompasGlobals.InventoryMgr.AppendEntriesTxt(strb);
+            strb.Append(HelperInventory.GenerateTxtInfoForInventoryEntries(CompasGlobals.Devices));
             zip.Add("entries.txt", enc.GetBytes(strb.ToString()));
          }
          catch (Exception ex)
@@ -1273,15 +1291,15 @@ namespace ZalmeMex.Features.Files
                      compressed = true;
                      httpReq.TheResponse.ExpiresInXDays = 2; httpReq.TheResponse.Unprotected = true;
                   }
-                  else if (EmbeddedRessourcesCached.RessourceExist(WebServer.DefaultWebFolder, httpReq.Path))
+                  else if (EmbeddedRessourcesCached.RessourceExist(CompasStaticVars.DefaultWebFolder, httpReq.Path))
                   {
-                     httpReq.TheResponse.ContentBytes = EmbeddedRessourcesCached.GetRessource(WebServer.DefaultWebFolder, httpReq.Path, httpReq.CanCompressGzip);
+                     httpReq.TheResponse.ContentBytes = EmbeddedRessourcesCached.GetRessource(CompasStaticVars.DefaultWebFolder, httpReq.Path, httpReq.CanCompressGzip);
                      httpReq.TheResponse.ExpiresInXDays = 2; httpReq.TheResponse.Unprotected = true;
                      compressed = httpReq.CanCompressGzip;
                   }
-                  else if (EmbeddedRessourcesCached.RessourceExist(WebServer.DefaultWebFolder, httpReq.Path + ".gz"))
+                  else if (EmbeddedRessourcesCached.RessourceExist(CompasStaticVars.DefaultWebFolder, httpReq.Path + ".gz"))
                   {
-                     httpReq.TheResponse.ContentBytes = EmbeddedRessourcesCached.GetRessource(WebServer.DefaultWebFolder, httpReq.Path + ".gz", false);
+                     httpReq.TheResponse.ContentBytes = EmbeddedRessourcesCached.GetRessource(CompasStaticVars.DefaultWebFolder, httpReq.Path + ".gz", false);
                      compressed = true;
                      httpReq.TheResponse.ExpiresInXDays = 2; httpReq.TheResponse.Unprotected = true;
                   }
@@ -1311,7 +1329,7 @@ namespace ZalmeMex.Features.Files
                         {
                            path = httpReq.QueryHash["path"].ToString();
                         }
-                        Target targetSource = new Target();
+                        Equipments.Equipment.EquTypeIdTxt targetSource = new Equipments.Equipment.EquTypeIdTxt();
                         // The path query is URL-decoded and split on '/' before Site.DecodePath
                         // fills the target. Only a data_record target with a nonzero id present in
                         // that equipment's TableData yields content. Any other combination leaves
@@ -1319,12 +1337,12 @@ namespace ZalmeMex.Features.Files
                         path = HttpUtility.UrlDecode(path);
                         CompasGlobals.Site.DecodePath(path.Split(new[] { '/' }), targetSource);
 
-                        if (targetSource.TargetEqu != null &&
-                            targetSource.TargetType == "data_record" &&
-                            targetSource.TargetId != 0 &&
-                            targetSource.TargetEqu.TableData.Contains((uint)targetSource.TargetId))
+                        if (targetSource.AnEqu != null &&
+                            targetSource.Atype == "data_record" &&
+                            targetSource.Anid != 0 &&
+                            targetSource.AnEqu.TableData.Contains((uint)targetSource.Anid))
                         {
-                           ElementDataRecord rec = targetSource.TargetEqu.TableData[(uint)targetSource.TargetId].TheElementDataRecord;
+                           ElementDataRecord rec = targetSource.AnEqu.TableData[(uint)targetSource.Anid].TheElementDataRecord;
                            if (rec.DeltaDataRecord != null)
                            {
                               httpReq.TheResponse.ContentStrb = rec.DeltaDataRecord.GetCsvRecordsAsStringBuilder(httpReq.GetRequestInfo().TimeZone);
@@ -1336,7 +1354,7 @@ namespace ZalmeMex.Features.Files
                         // The first record in ElementDataRecords order whose ShortName occurs
                         // anywhere in the file name is served, and the search stops there.
                         int startTime = Time.TimeMgr.CachedTickCount;
-                        foreach (ElementDataRecord rec in CompasGlobals.DataRecorder.ElementDataRecords)
+                        foreach (ElementDataRecord rec in CompasGlobals.ElementDataRecords)
                         {
 
                            if (rec.DeltaDataRecord != null)
@@ -1492,7 +1510,7 @@ namespace ZalmeMex.Features.Files
             // splits on the first comma-separated fields.
             finfo.StandardActions.Add(
                               new FileSpecificInfo.FileAction("delete", "Delete",
-                                 CompasGlobals.Site.GetAbsolutePath() + "/control_table/control/111",
+                                 CompasGlobals.Site.GetAbolutePath() + "/control_table/control/111",
                                  fname + "," + folder));
          }
 
@@ -1567,13 +1585,13 @@ namespace ZalmeMex.Features.Files
             {
 
                finfo.SpecificActions.Add(new FileSpecificInfo.FileAction("move", nameOfActions,
-                  CompasGlobals.Site.GetAbsolutePath() + "/control_table/control/112", param));
+                  CompasGlobals.Site.GetAbolutePath() + "/control_table/control/112", param));
             }
 
             if (type == "Extract")
             {
                finfo.SpecificActions.Add(new FileSpecificInfo.FileAction("extract", nameOfActions,
-                  CompasGlobals.Site.GetAbsolutePath() + "/control_table/control/113", param));
+                  CompasGlobals.Site.GetAbolutePath() + "/control_table/control/113", param));
             }
 
          }
@@ -1596,7 +1614,7 @@ namespace ZalmeMex.Features.Files
             }
 
             FileSpecificInfo.FileAction upgradeAction = new FileSpecificInfo.FileAction("upgradeOS", nameOfAction,
-               CompasGlobals.Site.GetAbsolutePath()+ "/control_table/control/103", fname);
+               CompasGlobals.Site.GetAbolutePath()+ "/control_table/control/103", fname);
             if (!fname.EndsWith(".upg") && !fname.EndsWith(".swu"))
             {
                upgradeAction.CmdInfo = "Upgrade bootloader before OS";

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Web;
 using Ionic.Zip;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
@@ -9,6 +10,7 @@ using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using ZalmeMex.WebClient;
 
 namespace ZalmeMex.Features.Files
 {

@@ -6,6 +6,7 @@ using System.Text;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
@@ -47,7 +48,7 @@ namespace ZalmeMex.Features.Strings
             {
                 LoadWebStringDelegate();
             }
-            StrPtr.LoadDico(CompasGlobals);
+            StrPtr.LoadDico();
         }
 
         private static void Load(string name, StrPtr item)
@@ -146,7 +147,7 @@ namespace ZalmeMex.Features.Strings
         /// </summary>
         private SomeEnum.SetValueCode ReloadTranslationFiles(string a)
         {
-            StrPtr.LoadDico(CompasGlobals);
+            StrPtr.LoadDico();
             return SomeEnum.SetValueCode.CommandExecuted;
         }
 

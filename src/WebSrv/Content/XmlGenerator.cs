@@ -63,6 +63,25 @@ namespace ZalmeMex.WebSrv.Content
         }
 
         /// <summary>
+        /// The style sheets the Features files may ask for with the site's XML; this writer links
+        /// none.
+        /// </summary>
+        public enum EXmlStyleSheet
+        {
+            None
+        }
+
+        /// <summary>
+        /// The site tree as an EtsiXmlInfo of the Features files describes it (path, depth, the
+        /// sections and the record resolutions), for the admin's view.
+        /// </summary>
+        public MemoryStream GetSiteXmlMemoryStream(ZalmeMex.Features.Xml.EtsiXmlInfo ei, EXmlStyleSheet styleSheet)
+        {
+            return GetSiteXmlMemoryStream(ei.Path, ei.Level, ei.GetDescription, ei.GetAlarm, ei.GetEvent, ei.GetData, ei.GetDataRecord, ei.GetConfiguration,
+                ei.GetControl, ei.GetAlarmUnactive, ei.GetOnlyEventToSend, 0, ei.GetHelp, ei.GetFix, ei.GetLicInfo, false, false, ei.Resolutions);
+        }
+
+        /// <summary>
         /// Writes the site tree from the given path down to the given depth, including only the
         /// sections whose flags are set.
         /// </summary>
