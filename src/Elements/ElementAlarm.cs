@@ -202,6 +202,34 @@ namespace ZalmeMex.Elements
             return this;
         }
 
+
+        #region the forms of the newer linkable collections
+        // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones, and the severity
+        // level (not a relay: these alarms drive none); where no group and subgroup are given, the collection's own
+        // apply. The alarm goes into the collection, which links it.
+
+        public ElementAlarm(Collections.LinkableCollection owner, uint anID, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr group, Features.Strings.IStrPtr subgroup, SomeEnum.SeverityType aSeverityType, int aSeverityLevel, ActivationRules tempMyActivationRules, string ahelp)
+            : this(anID, ElementData.Text(aName), ElementData.Text(group), ElementData.Text(subgroup), aSeverityType, 0, tempMyActivationRules, ahelp)
+        {
+            SeverityLevel = aSeverityLevel;
+            owner.Add(this);
+        }
+
+        public ElementAlarm(Collections.LinkableCollection owner, uint anID, Features.Strings.IStrPtr aName, SomeEnum.SeverityType aSeverityType, int aSeverityLevel, ActivationRules tempMyActivationRules, string ahelp)
+            : this(owner, anID, aName, owner.Group, owner.Subgroup, aSeverityType, aSeverityLevel, tempMyActivationRules, ahelp)
+        {
+        }
+
+        /// <summary>
+        /// The elements that tell of this alarm's cause (its input's name, the measure it watches), shown beside it.
+        /// </summary>
+        public readonly System.Collections.Generic.List<IElementNameGroupSubGroup> LinkedElements = new System.Collections.Generic.List<IElementNameGroupSubGroup>();
+
+        public void LinkWithElement(IElementNameGroupSubGroup element)
+        {
+            if (element != null && !LinkedElements.Contains(element)) LinkedElements.Add(element);
+        }
+        #endregion
         /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>

@@ -267,6 +267,42 @@ namespace ZalmeMex.Elements
 		
 		#region Link
 
+
+		#region the forms of the newer linkable collections
+		// A collection of Collections/ (LinkableCollection) gives its texts as translatable ones; where no group and
+		// subgroup are given, the collection's own apply. The element goes into the collection, which links it.
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this((LinkableElements)owner, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Unit aunit, MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(owner, anid, aName, agroup, asubgroup, ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Unit aunit, MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+			: this(owner, anid, aName, owner.Group, owner.Subgroup, ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
+		{
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp)
+			: this((Equipment)null, anid, ElementData.Text(aName), ElementData.Text(owner.Group), ElementData.Text(owner.Subgroup), aunit, iconfig, ahelp)
+		{
+			owner.Add(this);
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Unit aunit, IEntryW iconfig, string ahelp)
+			: this(owner, anid, aName, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
+		{
+		}
+		#endregion
 		/// <summary>
 		/// The equipment the element was last linked with; null before.
 		/// </summary>

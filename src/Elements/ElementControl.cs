@@ -105,6 +105,17 @@ namespace ZalmeMex.Elements
             LinkWithEquipment(equ);
         }
 
+
+        #region the forms of the newer linkable collections
+        // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones. The control goes
+        // into the collection, which links it.
+
+        public ElementControl(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup,
+            AFunction afunction, string ahelp, bool arguments, GetArgument myGetArg)
+            : this((LinkableElements)owner, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), afunction, ahelp, arguments, myGetArg)
+        {
+        }
+        #endregion
         /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>

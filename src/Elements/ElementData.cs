@@ -300,6 +300,51 @@ namespace ZalmeMex.Elements
             return this;
         }
 
+
+        #region the forms of the newer linkable collections
+        // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones; where no group and
+        // subgroup are given, the collection's own apply. The element goes into the collection, which links it.
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this((LinkableElements)owner, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, agroup, asubgroup, ToSomeEnumUnit(aunit), getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this((LinkableElements)owner, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, agroup, asubgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, idata, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
+        {
+        }
+        #endregion
         /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>

@@ -242,6 +242,42 @@ namespace ZalmeMex.Elements
         {
         }
 
+
+        #region the forms of the newer linkable collections
+        // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones; where no group and
+        // subgroup are given, the collection's own apply. The element goes into the collection, which links it.
+
+        public ElementDescription(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, ElementDescription.MyGetDelegate gd, ElementDescription.MySetDelegate sd, string ahelp)
+            : this((LinkableElements)owner, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), gd, sd, ahelp)
+        {
+        }
+
+        public ElementDescription(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, IEntry entry, string ahelp)
+            : this((LinkableElements)owner, anid, ElementData.Text(aName), ElementData.Text(owner.Group), ElementData.Text(owner.Subgroup), entry, ahelp)
+        {
+        }
+
+        public ElementDescription(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, ElementDescription.MyGetDelegate gd, ElementDescription.MySetDelegate sd, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, gd, sd, ahelp)
+        {
+        }
+
+        public ElementDescription(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, ElementDescription.MyGetDelegate gd, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, gd, null, ahelp)
+        {
+        }
+
+        /// <summary>
+        /// The unit the value is given in (none by default).
+        /// </summary>
+        public SomeEnum.Unit Unit;
+
+        /// <summary>
+        /// The values the description may be set to, offered as a list where the description is edited; none gives a
+        /// free text.
+        /// </summary>
+        public ElementControl.GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments;
+        #endregion
         /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
