@@ -299,7 +299,7 @@ namespace ZalmeMex.Elements
         }
         protected void AppendJsonModbusInfo(StringBuilder str, ICanSupportModbus elem)
         {
-            if (elem.TheModbusConversion != EModbusConversion.None)
+            if (elem.TheModbusConversion != Features.ModbusAgent.ModbusConversion.NotSupported)
             {
                 str.Append(", ");
                 JsonSiteApi.Js(str, "modbusAddress", elem.ModbusInfoAddress());
@@ -363,7 +363,7 @@ namespace ZalmeMex.Elements
         //    Xml
         protected void AddXmlAttributeViewLevel(XmlWriter writer, EtsiXmlInfo.EViewlevelInfo info)
         {
-            if (info == EtsiXmlInfo.EViewlevelInfo.None) return;
+            if (info == EtsiXmlInfo.EViewlevelInfo.No) return;
             // With partial info, only real overrides (values other than 0 and 1) are written;
             // defaults are left implicit.
             if (info == EtsiXmlInfo.EViewlevelInfo.All || (OverrideViewLevel != 0 && OverrideViewLevel != 1))
@@ -375,7 +375,7 @@ namespace ZalmeMex.Elements
         }
         protected void AddXmlAttributeAdvancedLevel(XmlWriter writer, EtsiXmlInfo.EAdvancedlevelInfo info)
         {
-            if (info == EtsiXmlInfo.EAdvancedlevelInfo.None) return;
+            if (info == EtsiXmlInfo.EAdvancedlevelInfo.No) return;
             // The same rule applies here: "All" writes every level, and otherwise only the
             // overrides are written.
             if (info == EtsiXmlInfo.EAdvancedlevelInfo.All || (OverrideAdvancedLevel != 0 && OverrideAdvancedLevel != 1))

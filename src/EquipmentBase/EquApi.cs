@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 
 
 using ZalmeMex.Entry;
@@ -95,7 +96,7 @@ namespace ZalmeMex.EquipmentBase
 			/// </summary>
 			public bool ContextAllowsToWrite()
 			{
-				if (HttpRequestInfo != null && !TargetEqu.IsWriteAllowed(HttpRequestInfo.User)) return false;
+				if (HttpRequestInfo != null && !TargetEqu.IsWriteAllowed(HttpRequestInfo.User.Id)) return false;
 				return true;
 			}
 
@@ -107,7 +108,12 @@ namespace ZalmeMex.EquipmentBase
 			{
 				SetRequest request = new SetRequest();
 				path = HttpUtility.UrlDecode(path);
-				site.DecodePath(path.Split(new char[] { '/' }), request);
+				Equipment.EquTypeIdTxt decoded = new Equipment.EquTypeIdTxt();
+				site.DecodePath(path.Split(new char[] { '/' }), decoded);
+				request.TargetEqu = decoded.AnEqu;
+				request.TargetType = decoded.Atype;
+				request.TargetId = decoded.Anid;
+				request.TargetProperty = decoded.TxtAfterid;
 				request.WantedValue = value;
 				return request;
 			}
@@ -129,14 +135,14 @@ namespace ZalmeMex.EquipmentBase
 								// TargetId is cast to uint, so a negative id wraps to a large key
 								// and is normally not found.
 								ElementDescription elementDescription = TargetEqu.TableDescription.GetByKeyNullIfNotFound((uint)TargetId);
-								if(elementDescription!=null) return elementDescription.RestPut(this);
+								if(elementDescription!=null) return elementDescription.RestPut(TargetProperty, WantedValue, TargetEqu);
 							}
 							break;
 						case "alarm":
 							{
 								ElementAlarm elementAlarm = TargetEqu.TableAlarm.GetByKeyNullIfNotFound((uint)TargetId);
-								// Alarms take a write through SetLogged rather than RestPut.
-								if(elementAlarm!=null) return elementAlarm.SetLogged(this);
+								// Alarms take the write on their own (no equipment argument).
+								if(elementAlarm!=null) return elementAlarm.RestPut(TargetProperty, WantedValue);
 							}
 							break;
 						case "data":
@@ -154,19 +160,19 @@ namespace ZalmeMex.EquipmentBase
 									}
 									return SomeEnum.SetValueCode.CommandError;
 								}
-								else if(elementData!=null) return elementData.RestPut(this);
+								else if(elementData!=null) return elementData.RestPut(TargetProperty, WantedValue, TargetEqu);
 							}
 							break;
 						case "config":
 							{
 								ElementConfig elementConfig = TargetEqu.TableConfig.GetByKeyNullIfNotFound((uint)TargetId);
-								if(elementConfig!=null) return elementConfig.RestPut(this);
+								if(elementConfig!=null) return elementConfig.RestPut(TargetProperty, WantedValue, TargetEqu);
 							}
 							break;
 						case "control":
 							{
 								ElementControl elementControl = TargetEqu.TableControl.GetByKeyNullIfNotFound((uint)TargetId);
-								if(elementControl!=null) return elementControl.RestPut(this);
+								if(elementControl!=null) return elementControl.RestPut(TargetProperty, WantedValue, TargetEqu);
 							}
 							break;
 						default:
