@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Records;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;

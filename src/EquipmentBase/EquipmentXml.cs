@@ -1,6 +1,6 @@
 using System.Xml;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Records;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Features.Xml;
