@@ -231,6 +231,10 @@ namespace ZalmeMex.Elements
         }
         #endregion
         /// <summary>
+        /// The element's kind and id as the pages show it ("AL12").
+        /// </summary>
+        public string SuffixId { get { return InternalStr.Al.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }

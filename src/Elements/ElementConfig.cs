@@ -304,6 +304,24 @@ namespace ZalmeMex.Elements
 		}
 		#endregion
 		/// <summary>
+		/// The element's kind and id as the pages show it ("CF12").
+		/// </summary>
+		public string SuffixId { get { return InternalStr.Cf.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+
+		/// <summary>
+		/// The value has no unit to show (a number, a text, a state ...).
+		/// </summary>
+		public bool HasNoUnit { get { return SomeEnum.UnitToString(Unit) == ""; } }
+
+		/// <summary>
+		/// The value followed by its unit, when it has one; "Need License" where the licence lacks the setting's option.
+		/// </summary>
+		public string GetIfLicenceIsOkWithUnit(MyLicence myLicense)
+		{
+			if (RequLic != SomeEnum.LicOptions.None && !myLicense.HasOption(RequLic)) return "Need License";
+			return HasNoUnit ? Get() : Get() + " " + SomeEnum.UnitToString(Unit);
+		}
+		/// <summary>
 		/// The equipment the element was last linked with; null before.
 		/// </summary>
 		public Equipment Equip { get; private set; }

@@ -117,6 +117,20 @@ namespace ZalmeMex.Elements
         }
         #endregion
         /// <summary>
+        /// The element's kind and id as the pages show it ("CT12").
+        /// </summary>
+        public string SuffixId { get { return Features.Strings.InternalStr.Ct.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+
+        /// <summary>
+        /// Shown in the dashboard of its equipment.
+        /// </summary>
+        public bool InDashboardDefault { get; set; }
+
+        public bool InDashboard
+        {
+            get { return InDashboardDefault; }
+        }
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }

@@ -346,6 +346,50 @@ namespace ZalmeMex.Elements
         }
         #endregion
         /// <summary>
+        /// The element's kind and id as the pages show it ("DA12").
+        /// </summary>
+        public string SuffixId { get { return InternalStr.Da.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+
+        /// <summary>
+        /// The value has no unit to show (a number, a text, a state ...).
+        /// </summary>
+        public bool HasNoUnit { get { return SomeEnum.UnitToString(Unit) == ""; } }
+
+        /// <summary>
+        /// The value followed by its unit, when it has one.
+        /// </summary>
+        public string GetStringWithUnit()
+        {
+            return HasNoUnit ? GetString() : GetString() + " " + SomeEnum.UnitToString(Unit);
+        }
+
+        /// <summary>
+        /// As GetIfLicenceIsOk, followed by the unit when the value is shown.
+        /// </summary>
+        public string GetIfLicenceIsOkWithUnit(MyLicence myLicense)
+        {
+            if (RequLic != SomeEnum.LicOptions.None && !myLicense.HasOption(RequLic)) return GetIfLicenceIsOk(myLicense);
+            return GetStringWithUnit();
+        }
+
+        /// <summary>
+        /// The same with the licence of the equipment the data is linked with (none linked: no check).
+        /// </summary>
+        public string GetIfLicenceIsOkWithUnit()
+        {
+            return Equip == null ? GetStringWithUnit() : GetIfLicenceIsOkWithUnit(Equip.CompasMonitoringGlobals.MyLicense);
+        }
+
+        /// <summary>
+        /// Group, subgroup and name translated, joined by " - " (an empty group or subgroup is left out).
+        /// </summary>
+        public string GroupSubgroupNameConcatTranslatedForWeb(string lang)
+        {
+            string grp = string.IsNullOrEmpty(Group) ? "" : GroupPtr.Translate(lang) + " - ";
+            string sub = string.IsNullOrEmpty(Subgroup) ? "" : SubgroupPtr.Translate(lang) + " - ";
+            return grp + sub + NamePtr.Translate(lang);
+        }
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }

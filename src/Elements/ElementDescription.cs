@@ -279,6 +279,25 @@ namespace ZalmeMex.Elements
         public ElementControl.GetArrayOfAvailableArguments MyGetArrayOfAvailableArguments;
         #endregion
         /// <summary>
+        /// The element's kind and id as the pages show it ("DE12").
+        /// </summary>
+        public string SuffixId { get { return InternalStr.De.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+
+        /// <summary>
+        /// The description can be set (it has a setter).
+        /// </summary>
+        public bool Writable { get { return Set != null; } }
+
+        /// <summary>
+        /// As GetIfLicenceIsOk, followed by the unit when the description has one.
+        /// </summary>
+        public string GetIfLicenceIsOkWithUnit(MyLicence myLicense)
+        {
+            string unit = SomeEnum.UnitToString(Unit);
+            string value = GetIfLicenceIsOk(myLicense);
+            return unit == "" || (RequLic != SomeEnum.LicOptions.None && !myLicense.HasOption(RequLic)) ? value : value + " " + unit;
+        }
+        /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
         public Equipment Equip { get; private set; }

@@ -67,6 +67,11 @@ namespace ZalmeMex.Elements
 			get { return "event"; }
 		}
 
+		/// <summary>
+		/// The element's kind and id as the pages show it ("EV12").
+		/// </summary>
+		public string SuffixId { get { return InternalStr.Ev.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+
 		public string GroupNameConcat
 		{
 			get { return Group + " " + Name; }

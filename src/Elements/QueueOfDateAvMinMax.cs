@@ -47,6 +47,25 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// The samples of the queue as a chart's copy (dates kept as DateTime, with their minimum and maximum); with
+        /// lastMax, only the newest lastMax samples.
+        /// </summary>
+        public DateValMinMaxOptimisedCopy AsOptimisedCopy(int? lastMax = null)
+        {
+            lock (Locker)
+            {
+                int skip = lastMax.HasValue && lastMax.Value < Count ? Count - lastMax.Value : 0;
+                var copy = new DateValMinMaxOptimisedCopy(Count - skip, true, false);
+                foreach (DateAvMinMax dat in this)
+                {
+                    if (skip > 0) { skip--; continue; }
+                    copy.Values.AddS(dat);
+                }
+                return copy;
+            }
+        }
+
+        /// <summary>
         /// Get a DateTime array from the queue
         /// </summary>
         public DateTime[] ArrayDateTime
