@@ -8,6 +8,8 @@ using ZalmeMex.Elements;
 using ZalmeMex.Csv;
 using ZalmeMex.Strings;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.Strings;
+using static ZalmeMex.Strings.CStr.Gen;
 
 namespace ZalmeMex.WebSrv.Content
 {
@@ -22,12 +24,12 @@ namespace ZalmeMex.WebSrv.Content
 
             webServer.AddVirtualFileStringBuilder("user_default_strings.csv", (ref StringBuilder strB, InfoForResponseGeneration info) =>
             {
-                DefaultNameGroupSubgroupSubgroup2.AppendAllUsedDefaultStringsAsCSV(ref strB);
+                DefaultNameGroupSubgroupSubgroup2.AppendAllUsedDefaultStringsAsCsv(ref strB);
             });
 
             webServer.AddVirtualFileStringBuilder("translation.csv", (ref StringBuilder strB, InfoForResponseGeneration info) =>
             {
-                StrPtr.AppendTranslationCsv(strB, info.Lang);
+                StrPtr.AppendTranslationCsv(strB, info.Lang, true);
             });
 
             // Query "path" selects the equipment; when it is absent or unknown, DC system 1 is
@@ -65,7 +67,7 @@ namespace ZalmeMex.WebSrv.Content
 
              webServer.AddVirtualFileStringBuilder("alpha_products.csv", (ref StringBuilder html, InfoForResponseGeneration info) =>
              {
-                  html.Append(PellaNors.GetAllProductInfoCsv());
+                  html.Append(PellaNors.GetAllProductInfoCSV());
              });
         }
 

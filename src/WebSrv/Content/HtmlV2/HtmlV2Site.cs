@@ -12,6 +12,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Strings;
+using static ZalmeMex.Features.Strings.InternalStr;
 using ZalmeMex.Registration;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Entry;
@@ -19,6 +20,8 @@ using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2
 {
+    using CStr = ZalmeMex.Strings.CStr;
+
     static class HtmlV2Site
     {
         public class IframeInfo
