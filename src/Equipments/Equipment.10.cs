@@ -10,7 +10,9 @@ namespace ZalmeMex.Equipments
 	using ZalmeMex.Entry;
 	using ZalmeMex.Equipments.Parts;
 	using ZalmeMex.Inventory;
+using ZalmeMex.Features.Inventory;
 	using ZalmeMex.Monitoring;
+	using DeviceInfoEquipment = ZalmeMex.EquipmentBase.DeviceInfoEquipment;
 
 	public abstract partial class Equipment :
 		          IDevice
