@@ -22,6 +22,12 @@ namespace ZalmeMex.WebSrv
         public string NamePattern;
 
         /// <summary>
+        /// Whether the elements themselves are listed, or only their groups and subgroups (read by
+        /// JsonSiteApi).
+        /// </summary>
+        public bool Elements = true;
+
+        /// <summary>
         /// Id filter for one table. Accepted forms: "true" or "active_only", "from-to",
         /// "from-to:step:r1,r2" and a plain list "i1,i2".
         /// </summary>

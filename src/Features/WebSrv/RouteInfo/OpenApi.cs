@@ -249,6 +249,14 @@ namespace ZalmeMex.Features.WebSrv.RouteInfo
             return new OperationObjectInfo(firstTag, summary, description);
         }
 
+        /// <summary>
+        /// An operation with no description (the form JsonSiteApi calls).
+        /// </summary>
+        public static OperationObjectInfo Init(string firstTag, string summary)
+        {
+            return Init(firstTag, summary, "");
+        }
+
         public OperationObjectInfo AddRequestQueryParams(List<SchemaObject> queryParams)
         {
             QueryParameters.AddRange(queryParams);
@@ -275,6 +283,14 @@ namespace ZalmeMex.Features.WebSrv.RouteInfo
         {
             ResponseInfos.Add(new ResponseInfo(httpStatusCode, contentType, param, description));
             return this;
+        }
+
+        /// <summary>
+        /// A response with no description (the form JsonSiteApi calls).
+        /// </summary>
+        public OperationObjectInfo AddResponse(HttpStatusCode httpStatusCode, string contentType, SchemaObject param)
+        {
+            return AddResponse(httpStatusCode, contentType, param, "");
         }
 
         public OperationObjectInfo AddResponseUnauthorizedHtml()
