@@ -112,6 +112,10 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Log.LogMgr LogMgr;
         public ZalmeMex.Features.Authentication.AuthenticationMgr AuthenticationMgr;
         /// <summary>
+        /// Which core features the Features files make, and a few of their switches.
+        /// </summary>
+        public CoreFeaturesOptions CoreOptions = new CoreFeaturesOptions();
+        /// <summary>
         /// The web routes of the Features files (CompasFeature.AddRoute, HttpReq).
         /// </summary>
         public ZalmeMex.Features.Content.ContentMgr ContentMgr;
@@ -123,6 +127,45 @@ namespace ZalmeMex.Monitoring
         public WebServer Webserver;
         public WaitTicks WaitTicks;
         public SiteEmulation SiteEmulator;
+        /// <summary>
+        /// The schedulers of the Features files: each ScheduledFunctions adds itself to
+        /// SchedulerList; ScheduledFunctions is the default one, ScheduledFunctionsSlow the slow one.
+        /// </summary>
+        public List<ZalmeMex.Features.Scheduler.ScheduledFunctions> SchedulerList = new List<ZalmeMex.Features.Scheduler.ScheduledFunctions>();
+        public ZalmeMex.Features.Scheduler.ScheduledFunctions ScheduledFunctions;
+        public ZalmeMex.Features.Scheduler.ScheduledFunctions ScheduledFunctionsSlow;
+        public ZalmeMex.Features.Cybersecurity.CyberSecurityMgr CyberSecurityMgr;
+        public ZalmeMex.Features.Terminal.TerminalMgr TerminalMgr;
+        public ZalmeMex.Features.Files.FileMgr FileMgr;
+        /// <summary>
+        /// The Lua scripts, when something makes them (nothing of the start does).
+        /// </summary>
+        public ZalmeMex.Lua.CompasLuaScripts LuaScripting;
+
+        /// <summary>
+        /// The XML generator and the web server under the names the Features files read them.
+        /// </summary>
+        public ZalmeMex.WebSrv.Content.XmlGenerator XmlGenerator
+        {
+            get { return XMLGenerator; }
+        }
+
+        public WebServer WebServer
+        {
+            get { return Webserver; }
+        }
+
+        /// <summary>
+        /// What the program runs as: the monitoring itself, or one of its tools (CompasToolsHelper:
+        /// the products' bootloader), which shows no start-up banner.
+        /// </summary>
+        public enum EFeatureMode
+        {
+            Monitoring,
+            Tools
+        }
+
+        public static EFeatureMode FeatureMode = EFeatureMode.Monitoring;
         /// <summary>
         /// Initialised here, so it is never null before the constructor runs.
         /// </summary>
