@@ -191,7 +191,7 @@ namespace ZalmeMex.WebSrv
             if (!string.IsNullOrEmpty(NamePattern))
             {
                 // The name pattern uses SQL LIKE syntax.
-                if (!SqlLikeStringUtilities.SqlLike(NamePattern, element.ElementName))
+                if (!SqlLikeStringUtilities.SqlLike(NamePattern, element.Name))
                 {
                     return false;
                 }
