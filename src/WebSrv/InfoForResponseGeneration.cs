@@ -113,6 +113,26 @@ namespace ZalmeMex.WebSrv
             get { return Hash.Contains("help") && Hash["help"].ToString() == "true"; }
         }
 
+        private InfoFilteringElem _infoFilteringElem;
+        /// <summary>
+        /// The element filters of this request, made on first use (as RequestInfo.InfoFilteringElem
+        /// of the Features version).
+        /// </summary>
+        public InfoFilteringElem InfoFilteringElem
+        {
+            get { return _infoFilteringElem ?? (_infoFilteringElem = new InfoFilteringElem(this)); }
+        }
+
+        private InfoFilteringEqu _infoFilteringEqu;
+        /// <summary>
+        /// The equipment filters of this request, made on first use (as RequestInfo.InfoFilteringEqu
+        /// of the Features version).
+        /// </summary>
+        public InfoFilteringEqu InfoFilteringEqu
+        {
+            get { return _infoFilteringEqu ?? (_infoFilteringEqu = new InfoFilteringEqu(this)); }
+        }
+
         public string AskedFile;
         public string AskedFileWithPath;
         int _authID;

@@ -11,6 +11,9 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.Features.Files;
+using ZalmeMex.CustLibs.jsonCF;
 using ZalmeMex.WebSrv.Content.json;
 using ZalmeMex.WebSrv.Content.json.Vars;
 using ZalmeMex.WebSrv.Content.HtmlV2;
@@ -238,17 +241,17 @@ namespace ZalmeMex.WebSrv.Content
 			str.Append(", ");
 			Js(str, "parent", equ.ParentPath);
 			str.Append(", ");
-			Js(str, "status", SomeEnum.StatusToString(equ.Status).Str);
+			Js(str, "status", SomeEnum.StatusToString(equ.Status));
 			// Severity fields are emitted only while the equipment status is Alarms.
 			if (equ.Status == SomeEnum.Status.Alarms)
 			{
 				str.Append(", ");
-				Js(str, "severityType", SomeEnum.SeverityTypeToString(equ.MyAlarmSeverityType).Str);
+				Js(str, "severityType", SomeEnum.SeverityTypeToString(equ.MyAlarmSeverityType));
 				str.Append(", ");
 				Js(str, "severityLevel", equ.MyAlarmSeverityLevel.ToString(CultureInfo.InvariantCulture));
 			}
 			str.Append(", ");
-			Js(str, "name", equ.StdInfo.DisplayName.Str);
+			Js(str, "name", equ.StdInfo.DisplayName);
 			str.Append(", ");
 			Js(str, "level", equ.MyLevel.ToString(CultureInfo.InvariantCulture));
 
