@@ -1,5 +1,5 @@
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Devices.Usb
 {
