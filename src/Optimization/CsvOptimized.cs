@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Optimization
 {
@@ -11,12 +12,12 @@ namespace ZalmeMex.Optimization
         public delegate T ParseFunction<T>(string s);
 
         /// <summary>
-        /// Uses the shared StringMgr number format so parsing does not depend on the current
+        /// Uses the shared number format (CompasStaticVars) so parsing does not depend on the current
         /// culture.
         /// </summary>
-        public static readonly ParseFunction<float> ParseFloatStd = s => float.Parse(s, StringMgr.TheNumberFormat);
+        public static readonly ParseFunction<float> ParseFloatStd = s => float.Parse(s, CompasStaticVars.TheNumberFormat);
 
-        public static readonly ParseFunction<int> ParseIntStd = s => int.Parse(s, StringMgr.TheNumberFormat);
+        public static readonly ParseFunction<int> ParseIntStd = s => int.Parse(s, CompasStaticVars.TheNumberFormat);
 
         /// <summary>
         /// This one parses with the current culture, unlike the float and int parsers.

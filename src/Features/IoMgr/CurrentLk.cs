@@ -1,4 +1,5 @@
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.Features.IoMgr

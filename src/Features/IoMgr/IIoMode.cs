@@ -1,5 +1,6 @@
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 
 namespace ZalmeMex.Features.IoMgr
 {
