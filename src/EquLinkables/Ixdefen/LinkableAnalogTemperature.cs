@@ -4,6 +4,8 @@ using ZalmeMex.EquLinkables;
 using ZalmeMex.Strings;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {

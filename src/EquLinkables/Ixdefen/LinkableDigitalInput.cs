@@ -4,6 +4,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 // ReSharper disable once CheckNamespace
 namespace ZalmeMex.EquLinkables.Ixdefen

@@ -4,6 +4,8 @@ using ZalmeMex.Elements;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 using Dac63Node = ZalmeMex.CanOpen.Nodes.NodeExtensionFosc.FoscOdEntries;
 
@@ -35,7 +37,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void InitWithoutIdShifts()
+        protected override void InitWithoutIdShifts()
         {
             // Statuses
             EdStatus = new ElementData(this, 0, StrPtrWithParams.New(CStr.Specific.FoscXStatus, Id),  SomeEnum.Unit.None,

@@ -4,6 +4,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {

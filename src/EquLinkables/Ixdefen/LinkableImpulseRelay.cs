@@ -5,6 +5,8 @@ using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.ExpressionEvaluation;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.EquipmentBase;
 // ReSharper disable LocalizableElement
 
 // ReSharper disable once CheckNamespace

@@ -9,6 +9,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
  
 using ZalmeMex.Elements;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 using SomeEnum=ZalmeMex.Elements.SomeEnum;
 using SomeFunctions = ZalmeMex.Elements.SomeFunctions;
 
@@ -211,7 +213,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         /// uses 10×slot to 10×slot+2, so slot 4 uses 40 to 42.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void InitWithoutIdShifts()
+        protected override void InitWithoutIdShifts()
         {
             new ElementDescription(this, 0, StrPtrWithParams.New(CStr._Remote.ModuleXDeviceName, Id), Group, Subgroup, GetManufacturerDeviceName, null,
                     "The product name");

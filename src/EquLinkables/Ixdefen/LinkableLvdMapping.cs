@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {

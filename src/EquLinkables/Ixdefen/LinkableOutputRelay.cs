@@ -7,6 +7,9 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.ExpressionEvaluation;
 using System.Runtime.CompilerServices;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.EquipmentBase;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {

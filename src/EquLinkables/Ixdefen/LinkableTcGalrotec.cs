@@ -9,6 +9,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
@@ -301,7 +303,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void InitWithoutIdShifts()
+		protected override void InitWithoutIdShifts()
 		{
 			EdName = new ElementDescription(this, 0, StrPtrWithParams.New(CStr.Specific.ReferenceX, Id),
 				() => Subgroup.Str,

@@ -3,6 +3,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 // ReSharper disable once CheckNamespace
 namespace ZalmeMex.EquLinkables.Ixdefen
@@ -122,7 +124,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         /// The init method, without any shift.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void InitWithoutIdShifts()
+        protected override void InitWithoutIdShifts()
         {
             EcA = new ElementConfig(this, 0, new StrPtr("Threshold Overvoltage (A)"), SomeEnum.Unit.mVolt, ThresholdOvervoltageA, string.Empty);
             EcC = new ElementConfig(this, 1, new StrPtr("Threshold Critical (C)"), SomeEnum.Unit.mVolt, ThresholdCriticalC, string.Empty);
