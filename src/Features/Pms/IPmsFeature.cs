@@ -3,6 +3,7 @@ using ZalmeMex.Features.Authentication;
 using ZalmeMex.Features.License;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Products;
 
 namespace ZalmeMex.Features.Pms
 {

@@ -1,5 +1,6 @@
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.License;
+using ZalmeMex.Products;
 
 // ReSharper disable once CheckNamespace
 namespace ZalmeMex.Features.Pms

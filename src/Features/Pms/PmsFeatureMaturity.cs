@@ -1,3 +1,4 @@
+using ZalmeMex.Products;
 
 namespace ZalmeMex.Features.Pms
 {

@@ -19,6 +19,7 @@ using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
 using ZalmeMex.Features.Json;
+using ZalmeMex.Products;
 
 namespace ZalmeMex.PmsFeatures.PowerPlan
 {
