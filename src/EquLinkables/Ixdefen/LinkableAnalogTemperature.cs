@@ -30,6 +30,23 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         private bool minMaxOnRaw;
 
         /// <summary>
+        /// The temperature is rawValue * slope - offset; the alarm bounds are raw values when
+        /// minMaxOnRaw is set, degrees Celsius otherwise.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableAnalogTemperature(float slope, float offset, float minBeforeAlarm, float maxBeforeAlarm, bool minMaxOnRaw, int id, IEntryFloat rawValue)
+            : base(CStr.Sensact.TemperatureSensors, StrPtrWithParams.New(CStr.Sensact.TemperatureX, id))
+        {
+            this.slope = slope;
+            this.offset = offset;
+            this.minBeforeAlarm = minBeforeAlarm;
+            this.maxBeforeAlarm = maxBeforeAlarm;
+            this.minMaxOnRaw = minMaxOnRaw;
+            this.id = id;
+            this.rawValue = rawValue;
+        }
+
+        /// <summary>
         /// Bounds are compared in raw units when minMaxOnRaw is set, otherwise in degrees Celsius.
         /// The comparisons are strict, so a value equal to a bound does not raise the alarm.
         /// </summary>

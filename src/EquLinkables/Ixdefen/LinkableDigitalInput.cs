@@ -34,6 +34,18 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         /// </summary>
         public ElementAlarm Ea;
 
+        /// <summary>
+        /// The input's alarm is named by the subgroup, "Digital Input {id}" until renamed.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public LinkableDigitalInput(uint id, IStrPtr group, IEntryBool dIp)
+            : base(group, StrPtrWithParams.New(CStr.Sensact.DigitalInputX, id))
+        {
+            Id = id;
+            DiPointer = dIp;
+            NormallyClosed = new EntBoolCf(true);
+        }
+
         ///<summary>
         /// Check if there is an alarm
         ///</summary>

@@ -25,6 +25,15 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         public EntUintCfWithTrigger RemoteSiteId;
 
         /// <summary>
+        /// Its creator sets Id, DiPointer, NormallyClosed and RemoteSiteId before the collection is initialised.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableDigitalInputForRpfs(IStrPtr group, IStrPtr subgroup)
+            : base(group, subgroup)
+        {
+        }
+
+        /// <summary>
         /// The input is in alarm when its raw value equals NormallyClosed. With NormallyClosed
         /// true, a raw true reading is the alarm state; with false, a raw false reading is.
         /// </summary>

@@ -5,6 +5,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Strings;
 using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
@@ -49,6 +50,20 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 		#endregion
 
         /// <summary>
+        /// Detection starts disabled, with the usual thresholds of the settings' help: 20 kOhm and 5 mA.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableGroundFaultDetection(IEntryFloat minimumResistancePointer, IEntryFloat currentToGroundPointer)
+            : base(CStr.CStrSensAct.GroundFaultDetection, CStr.Gen.Empty)
+        {
+            this.minimumResistancePointer = minimumResistancePointer;
+            this.currentToGroundPointer = currentToGroundPointer;
+            cfActivateGroundFaultDetection = new EntBoolCf(false);
+            cfminimalResistorBeforeAlarm = new EntUintCf(20, 0, uint.MaxValue);
+            cfMaximalGroundCurrentBeforeAlarm = new EntFloatCf(5f, 0f, float.MaxValue, "F1");
+        }
+
+        /// <summary>
         /// Reads the configured flag live on each call, so a change in the setting takes effect
         /// without reinitialising.
         /// </summary>
@@ -79,14 +94,14 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         {
             // Data ids 0 and 1 and config ids 0 to 2 are separate numbering spaces per element
             // kind; keep each index stable, as it identifies the element within this collection.
-            new ElementData(this, 0, CStr.Sensact.ResistanceToGround, Group, Subgroup, SomeEnum.Unit.kOhm, minimumResistancePointer, RecordMode.DisabledByDefault, "Measurement of the resistance between ground and power alimentation. If this value is too low, there is probably an insulation problem or measurement system conflit. Check you installation.");
+            new ElementData(this, 0, CStr.Sensact.ResistanceToGround, Group, Subgroup, Unit.KiloOhm, minimumResistancePointer, RecordMode.DisabledByDefault, "Measurement of the resistance between ground and power alimentation. If this value is too low, there is probably an insulation problem or measurement system conflit. Check you installation.");
 
 
             new ElementData(this, 1, CStr.Sensact.CurrentToGround, Group, Subgroup, SomeEnum.Unit.mAmpere, currentToGroundPointer, RecordMode.DisabledByDefault, "Measurement of the current between ground and power alimentation. If this value is too high, there is probably an insulation problem or measurement system conflit. Check you installation.");
 
             new Elements.ElementConfig(this, 0, CStr.Sensact.GroundFaultDetectionEnabled, SomeEnum.Unit.NoneBool, cfActivateGroundFaultDetection, "Activate the ground fault detection system. Be carefull, ground current can kill.");
 
-            new Elements.ElementConfig(this, 1, CStr.Sensact.MinimalGroundResistanceBeforeAlarm, SomeEnum.Unit.kOhm, cfminimalResistorBeforeAlarm, "Minimal resistance between ground and power lines before having an alarm. Usually this value is 20 kOhms. Be carefull, ground current can kill.");
+            new Elements.ElementConfig(this, 1, CStr.Sensact.MinimalGroundResistanceBeforeAlarm, Unit.KiloOhm, cfminimalResistorBeforeAlarm, "Minimal resistance between ground and power lines before having an alarm. Usually this value is 20 kOhms. Be carefull, ground current can kill.");
 
             new Elements.ElementConfig(this, 2, CStr.Sensact.MaximalGroundCurrentBeforeAlarm, SomeEnum.Unit.mAmpere, cfMaximalGroundCurrentBeforeAlarm, "Maximal ground current measured in mA before having an alarm. Usually this value is 5 mA. Be carefull, ground current can kill.");
             

@@ -5,6 +5,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Strings;
 using ZalmeMex.Collections;
+using ZalmeMex.Elements;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
@@ -31,6 +33,19 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 		/// Defines the mapping numbers of relays that are simoultaneously switched
 		/// </summary>
 		private readonly EntStringCfWithRangeOfIntWithTrigger cfLvdMapping;
+
+        /// <summary>
+        /// Relay 1 is mapped at first (the setting's text names at least one relay); the setting
+        /// takes relay numbers 1 to numberOfRelay.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableLvdMapping(uint numberOfRelay, IEntryBool lvdOverrideIsActive)
+            : base(CStr.Sensact.LvdMapping, CStr.Gen.Empty)
+        {
+            this.numberOfRelay = numberOfRelay;
+            this.lvdOverrideIsActive = lvdOverrideIsActive;
+            cfLvdMapping = new EntStringCfWithRangeOfIntWithTrigger("1", 1, (int)numberOfRelay, RecalculateMapping);
+        }
 
         /// <summary>
         /// Mapping with the = sum 2^i -1

@@ -24,6 +24,14 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 
         public uint CounterPulse;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableOutputRelay(Equipment equ, uint id, IStrPtr group)
+            : base(group, StrPtrWithParams.New(CStr.CStrSensAct.RelayX, id))
+        {
+            _equ = equ;
+            Id = id;
+        }
+
         private bool _enabledConditionWithPulseCache = false;
 
         /// <summary>
