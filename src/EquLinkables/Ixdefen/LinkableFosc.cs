@@ -31,6 +31,15 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         public ElementData EdDiffCurrentTrunk = null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableFosc(CompasGlobals compasGlobals, uint id, Dac63Node odFosc)
+            : base(StrPtr.New("FOSC"), StrPtrWithParams.New(StrPtr.New("FOSC {0}"), id))
+        {
+            _compasGlobals = compasGlobals;
+            Id = id;
+            OdFosc = odFosc;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AlarmA()
         {
             return true;

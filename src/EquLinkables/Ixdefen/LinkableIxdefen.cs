@@ -49,33 +49,33 @@ namespace ZalmeMex.EquLinkables.Ixdefen
             if (cg.Site.DicoOfSensorsAndActuators.ContainsKey(1))
             {
                 SensorsAndActuators sa = cg.Site.DicoOfSensorsAndActuators[1];
-                if (sa.ProxySa != null)
+                if (sa.ProxySA != null)
                 {
-                    ProxySensorsAndActuators p = cg.Site.DicoOfSensorsAndActuators[1].ProxySa;
+                    ProxySensorsAndActuators p = cg.Site.DicoOfSensorsAndActuators[1].ProxySA;
                     if (p != null)
                     {
-                        Sp151 = p.MyIDevice as NodeExtensionAdioSp0151;
+                        Sp151 = p.MyExtNode as NodeExtensionAdioSp0151;
                     }
                 }
             }
             if (cg.Site.DicoOfSensorsAndActuators.ContainsKey(2))
             {
                 SensorsAndActuators sa = cg.Site.DicoOfSensorsAndActuators[2];
-                if (sa.ProxySa != null)
+                if (sa.ProxySA != null)
                 {
-                    ProxySensorsAndActuators p = cg.Site.DicoOfSensorsAndActuators[2].ProxySa;
+                    ProxySensorsAndActuators p = cg.Site.DicoOfSensorsAndActuators[2].ProxySA;
                     if (p != null)
                     {
-                        Sp1512 = p.MyIDevice as NodeExtensionAdioSp0151;
+                        Sp1512 = p.MyExtNode as NodeExtensionAdioSp0151;
                     }
                 }
             }
             if (cg.Site.DicoOfSensorsAndActuators.ContainsKey(3))
             {
                 SensorsAndActuators sa = cg.Site.DicoOfSensorsAndActuators[3];
-                if (sa.ProxySa != null && sa.ProxySa.MyIDevice is NodeExtensionAdio7)
+                if (sa.ProxySA != null && sa.ProxySA.MyExtNode is NodeExtensionAdio7)
                 {
-                    Adio7 = sa.ProxySa.MyIDevice as NodeExtensionAdio7;
+                    Adio7 = sa.ProxySA.MyExtNode as NodeExtensionAdio7;
                 }
             }
             // Entry 101 is kept only if its table holds both 11 and 12.
@@ -102,6 +102,14 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         /// Starts at 0, so every measurement reads 0 A until a rating is configured.
         /// </summary>
         private float shuntRatingAt60mV;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableShunt(uint id, IEntryFloat shuntPointer)
+            : base(CStr.Sensact.CurrentSensors, StrPtrWithParams.New(CStr.Sensact.ShuntX, id))
+        {
+            this.id = id;
+            this.shuntPointer = shuntPointer;
+        }
 
         public float ShuntRatingAt60mV
         {
@@ -325,14 +333,21 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         private CanOpenNode _node;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableIxdefenStdCanOpenNodeDesc(CanOpenNode node)
+            : base(CStr.Gen.ProductInfo, CStr.Gen.Empty)
+        {
+            _node = node;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void InitWithoutIdShifts()
         {
-            new ElementDescription(this, 0, CStr.Gen.ProductName, _node.ProductName, "The commercial name of the extension card.");
-            new ElementDescription(this, 1, CStr.Gen.HardwareReference, _node.HwInfo, "The hardware refence");
+            new ElementDescription(this, 0, CStr.Gen.ProductName, () => _node.ProductName, "The commercial name of the extension card.");
+            new ElementDescription(this, 1, CStr.Gen.HardwareReference, () => _node.HwInfo, "The hardware refence");
             new ElementDescription(this, 2, CStr.Gen.HardwareRevision, _node.TheObjDictStdIxdefenEntry.OdHwRev, "The hardware revision");
-            new ElementDescription(this, 3, CStr.Gen.SoftwareReference, _node.SwInfo, "The software reference");
-            new ElementDescription(this, 5, CStr.Gen.SerialNumber, _node.SerialNumber, "The serial number.");
-            new ElementDescription(this, 7, CStr.Gen.ManufacturingDate, _node.TheObjDictStdIxdefenEntry.MfgDates, "The production date.");
+            new ElementDescription(this, 3, CStr.Gen.SoftwareReference, () => _node.SwInfo, "The software reference");
+            new ElementDescription(this, 5, CStr.Gen.SerialNumber, () => _node.SerialNumber, "The serial number.");
+            new ElementDescription(this, 7, CStr.Gen.ManufacturingDate, () => _node.MfgDate, "The production date.");
         }
 
     }

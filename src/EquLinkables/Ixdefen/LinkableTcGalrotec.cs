@@ -11,6 +11,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 using ZalmeMex.Collections;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.WebSrv.Content.HtmlV2;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
@@ -108,6 +109,30 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 			LkTc = new[] {"0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12"};
 		}
 
+		/// <summary>
+		/// Track circuit id of the ADIO SP0151 (1 to 12), read from its digital input and its received
+		/// voltage. Its settings start empty: no code, length, frequency or thresholds, status
+		/// monitoring off, and an integration time of one sample.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LinkableTcGalrotec(CompasGlobals compasGlobals, uint id, EntBoolDelegate diPointer, OdEntUInt voltage)
+			: base(CStr.Specific.TrackCircuitsConfiguration, StrPtrWithParams.New(StrPtr.New("TC {0}"), id))
+		{
+			_compasGlobals = compasGlobals;
+			Id = id;
+			DiPointer = diPointer;
+			_voltage = voltage;
+			TcCode = new EntStringCf(Codes[0]);
+			TcLength = new EntUintCf(0, 0, uint.MaxValue);
+			TcFreq = new EntUintCf(0, 0, uint.MaxValue);
+			SeuilB = new EntUintCf(0, 0, uint.MaxValue);
+			TcInes = new EntStringCf("");
+			TcTechPost = new EntStringCf("");
+			DeltaTminutes = new EntUintCf(0, 0, uint.MaxValue);
+			IntegrationTime = new EntUintCf(1, 1, uint.MaxValue);
+			TcStatusEnabled = new EntBoolCf(false);
+		}
+
 		public uint StateDurationInMs
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -202,7 +227,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 				if (Mode == TcMode.Tx || Mode == TcMode.Disabled || !TcStatusEnabled.Value) return "--";
 				switch (NodeExtensionAdioSp0151.AdvTcConfig.TheFreeOccupiedSource)
 				{
-					case LinkableTcGalrotecAdvancedConfig.FreeOccupiedSource.AlarmsOnly:
+					case LinkableTcGalrotecAdvancedConfig.FreeOccupiedSource.ADIO7:
 				    {
                         // If sensor set 3 or alarm 70 + Id is absent, the break falls through to
                         // "--".
@@ -320,7 +345,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 				MyGetArrayOfAvailableArguments = () => Codes
 			};
 			EdLength = new ElementDescription(this, 3, StrPtrWithParams.New(CStr.Specific.LengthX, Id), TcLength,
-				"The length of the track circuit") {Unit = SomeEnum.Unit.meter};
+				"The length of the track circuit") {Unit = Unit.Meter};
 			EdTechPost = new ElementDescription(this, 6, StrPtrWithParams.New(CStr.Specific.TechPostX, Id), TcTechPost,
 				"The Technical Post of the track circuit") {Unit = SomeEnum.Unit.None};
 			EdInes = new ElementDescription(this, 7, StrPtrWithParams.New(CStr.Specific.InesIdX, Id), TcInes,
@@ -334,7 +359,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 	        EdRefRxVoltage = new ElementData(this, 5, StrPtrWithParams.New(CStr.Specific.CvXRefRxVoltage, Id), SomeEnum.Unit.mVolt, () => RefRxVoltage.ToString(CultureInfo.InvariantCulture), () => RefRxVoltage, RecordMode.DisabledByDefault, "The reference measured voltage, at a certain date, by an operator") {FctInitState = astring => SomeFunctions.TryParseAndWriteInt(astring, ref RefRxVoltage, true, -1, 3000) ? SomeEnum.SetValueCode.Ok : SomeEnum.SetValueCode.InvalidData};
 	        EdDateRefRxVoltage = new ElementData(this, 6, StrPtrWithParams.New(CStr.Specific.CvXDatetimeRefRxVoltage, Id), SomeEnum.Unit.None, () => DatetimeRefRxVoltage.ToString("s"), null, RecordMode.DisabledByDefault, "The Date and Time of the reference measured voltage")
 	        {
-		        FctInitState = astring => SomeFunctions.TryParseAndWriteDatetime(astring, ref DatetimeRefRxVoltage) ? SomeEnum.SetValueCode.Ok : SomeEnum.SetValueCode.InvalidData
+		        FctInitState = astring => SomeFunctions.TryParseAndWriteDateTime(astring, ref DatetimeRefRxVoltage) ? SomeEnum.SetValueCode.Ok : SomeEnum.SetValueCode.InvalidData
 	        };
 	        EdOperatorRefVoltage = new ElementData(this, 7, StrPtrWithParams.New(CStr.Specific.CvXOpeatorRefRxVoltage, Id), SomeEnum.Unit.None, () => RefOperatorName, null, RecordMode.DisabledByDefault, "The operator name who stored the reference measured voltage") { FctInitState = astring => { RefOperatorName = astring; return SomeEnum.SetValueCode.Ok; } };
 
@@ -386,7 +411,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 				return SomeEnum.SetValueCode.CommandExecuted;
 			}, "", true, () => "operator");
 
-			EcStoreRxVoltage.Wizard = new WizardInfo(WizardPages.GalrotecRefStoreWizard, () => "path=" + EcStoreRxVoltage.Equip.FullPath + "/control_table/" + EcStoreRxVoltage.Id + "&TC=" + EdName.ValueString);
+			EcStoreRxVoltage.Wizard = new HtmlV2Wizards.WizardInfo(HtmlV2Wizards.WizardPages.GalrotecRefStoreWizard, () => "path=" + EcStoreRxVoltage.Equip.FullPath + "/control_table/" + EcStoreRxVoltage.Id + "&TC=" + EdName.ValueString);
 
 		    EcTcSetTcAlarmsDelays = new ElementControl(this, 8, StrPtrWithParams.New(CStr.Specific.TcSetTCAlarmsDelays, Id), Group, Subgroup, value =>
 			{

@@ -5,6 +5,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Strings;
 using ZalmeMex.Collections;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.CanOpen.Nodes;
 
 // ReSharper disable once CheckNamespace
 namespace ZalmeMex.EquLinkables.Ixdefen
@@ -77,6 +78,20 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         public ElementConfig EcThresholdFreeOccupiedStatus;
 
         /// <summary>
+        /// Shared by the ADIO SP0151 nodes (NodeExtensionAdioSp0151.AdvTcConfig); the thresholds start
+        /// at 0 mV and the free/occupied status comes from the ADIO7.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public LinkableTcGalrotecAdvancedConfig(NodeExtensionAdioSp0151 node)
+            : base(CStr.Specific.TrackCircuitsAlarmConfiguration, CStr.Gen.Empty)
+        {
+            ThresholdOvervoltageA = new EntUintCf(0, 0, uint.MaxValue);
+            ThresholdCriticalC = new EntUintCf(0, 0, uint.MaxValue);
+            ThresholdTcBusy = new EntUintCf(0, 0, uint.MaxValue);
+            ThresholdFreeOccupiedStatus = new EntUintCf(0, 0, uint.MaxValue);
+        }
+
+        /// <summary>
         /// Free occupied sources
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -126,20 +141,20 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void InitWithoutIdShifts()
         {
-            EcA = new ElementConfig(this, 0, new StrPtr("Threshold Overvoltage (A)"), SomeEnum.Unit.mVolt, ThresholdOvervoltageA, string.Empty);
-            EcC = new ElementConfig(this, 1, new StrPtr("Threshold Critical (C)"), SomeEnum.Unit.mVolt, ThresholdCriticalC, string.Empty);
-            EcBusy = new ElementConfig(this, 2, new StrPtr("Threshold TC Busy"), SomeEnum.Unit.mVolt, ThresholdTcBusy, string.Empty);
+            EcA = new ElementConfig(this, 0, StrPtr.New("Threshold Overvoltage (A)"), SomeEnum.Unit.mVolt, ThresholdOvervoltageA, string.Empty);
+            EcC = new ElementConfig(this, 1, StrPtr.New("Threshold Critical (C)"), SomeEnum.Unit.mVolt, ThresholdCriticalC, string.Empty);
+            EcBusy = new ElementConfig(this, 2, StrPtr.New("Threshold TC Busy"), SomeEnum.Unit.mVolt, ThresholdTcBusy, string.Empty);
             // Index 5 follows index 2 with a gap; indexes 3 and 4 are not used here.
             // ImpactOtherElements is set because changing this value enables or disables the
             // threshold element.
-            EcFreeOccupiedSource = new ElementConfig(this, 5, new StrPtr("Free-Occupied Status Source"), SomeEnum.Unit.NoneString, FreeOccupiedSourceToString, SetFreeOccupiedSource,
+            EcFreeOccupiedSource = new ElementConfig(this, 5, StrPtr.New("Free-Occupied Status Source"), SomeEnum.Unit.NoneString, FreeOccupiedSourceToString, SetFreeOccupiedSource,
                 "The data source of the occupied status: We use ADIO7 inputs or a voltage threshold or we disable the status.", string.Empty)
             {
                 GetArrayOfChoices = FreeOccupiedSources,
                 ImpactOtherElements = true
             };
 
-            EcThresholdFreeOccupiedStatus = new ElementConfig(this, 6, new StrPtr("Threshold Free-Occupied Status"), SomeEnum.Unit.mVolt, ThresholdFreeOccupiedStatus, "Voltage threshold for free-Occupied status when the device is configured in Voltage Threshold Mode.");
+            EcThresholdFreeOccupiedStatus = new ElementConfig(this, 6, StrPtr.New("Threshold Free-Occupied Status"), SomeEnum.Unit.mVolt, ThresholdFreeOccupiedStatus, "Voltage threshold for free-Occupied status when the device is configured in Voltage Threshold Mode.");
             // This call sets the initial enabled state of the threshold element to match the
             // source loaded from configuration.
             EnableDisableElements();
