@@ -1,3 +1,4 @@
+using ZalmeMex.Features.Inventory;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +15,7 @@ using ZalmeMex.ModbusDevice;
 using ZalmeMex.SnmpDevices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Features.Platform;
+using DeviceInfoEquipment = ZalmeMex.EquipmentBase.DeviceInfoEquipment;
 
 namespace ZalmeMex.Inventory
 {
