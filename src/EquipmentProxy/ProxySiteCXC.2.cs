@@ -3,6 +3,7 @@ using System;
 
 using ZalmeMex.Elements;
 using ZalmeMex.Helpers;
+using ZalmeMex.Devices.Ethernet.Telletia;
 using ZalmeMex.SnmpDevices;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;
@@ -25,7 +26,7 @@ namespace ZalmeMex.EquipmentProxy
         
 
 
-        private SnmpDeviceCXCForSite _snmpCxcForSite;
+        private SnmpDeviceCxcForSite _snmpCxcForSite;
 
 
 
@@ -48,7 +49,7 @@ namespace ZalmeMex.EquipmentProxy
         /// Same order as the DC system proxy: the device must be stored before InitTableAll builds
         /// tables that read from it.
         /// </summary>
-        public bool InitWithCXC(SnmpDeviceCXCForSite snmpCxcForSite)
+        public bool InitWithCXC(SnmpDeviceCxcForSite snmpCxcForSite)
         {
             _snmpCxcForSite = snmpCxcForSite;
 

@@ -3,6 +3,7 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Devices.Ethernet.Telletia;
 using ZalmeMex.SnmpDevices;
 
 namespace ZalmeMex.Equipments
@@ -76,7 +77,7 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public override bool NotifyNewIDevice(IDevice devNew)
         {
-            SnmpDeviceCXCForSite cxc = devNew as SnmpDeviceCXCForSite;
+            SnmpDeviceCxcForSite cxc = devNew as SnmpDeviceCxcForSite;
             if (cxc == null || ParentEquipment == null)
                 return false;
             return new ProxySiteCXC(this).InitWithCXC(cxc);

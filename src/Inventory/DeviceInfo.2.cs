@@ -7,6 +7,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Features.CanOpen.Lss;
 using ZalmeMex.Elements;
+using ZalmeMex.Devices.Ethernet.Telletia;
 using ZalmeMex.SnmpDevices;
 using System.Xml.Schema;
 
@@ -417,7 +418,7 @@ namespace ZalmeMex.Inventory
 			if (Type == "CXC_DC")
 				return new SnmpDeviceCXCForDCSystem(compasMonitoringGlobals, this);
 			if (Type == "CXC_SITE")
-				return new SnmpDeviceCXCForSite(compasMonitoringGlobals, this);
+				return new SnmpDeviceCxcForSite(compasMonitoringGlobals, this);
 			if (Type == "CXC_INVERTER")
 				return new SnmpDeviceCXCForInverterSystem(compasMonitoringGlobals, this);
 			if (Type == "GENERIC")

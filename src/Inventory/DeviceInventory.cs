@@ -12,6 +12,7 @@ using ZalmeMex.Inventory.Physical;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
+using ZalmeMex.Devices.Ethernet.Telletia;
 using ZalmeMex.SnmpDevices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Features.Platform;
@@ -660,9 +661,9 @@ namespace ZalmeMex.Inventory
 
 						if (!founded)
 						{
-							if (device is SnmpDeviceCXCForSite)
+							if (device is SnmpDeviceCxcForSite)
 							{
-								SnmpDeviceCXCForSite snmpSite = device as SnmpDeviceCXCForSite;
+								SnmpDeviceCxcForSite snmpSite = device as SnmpDeviceCxcForSite;
 								// Each unlinked site proxy gets a monitored site at the first free
 								// index. The loop stops after one is linked.
 								uint clientIndex = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
@@ -1022,6 +1023,16 @@ namespace ZalmeMex.Inventory
             }
         }
         #endregion
+    }
+
+    /// <summary>
+    /// A new monitored site under the site, at the first free id (what a CXC site device read over
+    /// SNMP is bound to).
+    /// </summary>
+    public Site GetNewSubSite()
+    {
+        uint id = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
+        return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
     }
 
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)

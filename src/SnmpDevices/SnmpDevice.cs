@@ -6,6 +6,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Features.Ethernet.DevSnmp;
+using ZalmeMex.Features.License;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Monitoring;
@@ -215,6 +216,14 @@ namespace ZalmeMex.SnmpDevices{
         public bool EqualTo(IDevice idev) {
             // -- not implemented 
             return false;
+        }
+
+        /// <summary>
+        /// The licence an SNMP device needs to be integrated (IManageMyIntegration), as its newer
+        /// version EthernetSnmpDevice (an EthernetDevice) asks.
+        /// </summary>
+        public virtual LicInfo RequiredLicence() {
+            return LicInfo.EquipmentPackGardera;
         }
 
         #endregion

@@ -2,6 +2,9 @@ using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Ethernet.DevSnmp;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.EquipmentProxy;
+using ZalmeMex.Inventory;
+using ZalmeMex.SnmpDevices;
 using ZalmeMex.Monitoring;
 
 
@@ -30,7 +33,7 @@ namespace ZalmeMex.Devices.Ethernet.Telletia
             MySubType = "";
         }
         
-        public SnmpDeviceCxcForSite(CompasGlobals compasMonitoringGlobals, DeviceInfoSnmp devInfoSnmp)
+        public SnmpDeviceCxcForSite(CompasGlobals compasMonitoringGlobals, DeviceInfoSNMP devInfoSnmp)
            : base(compasMonitoringGlobals, devInfoSnmp) 
         {
             // Each entry maps one string field to its SNMP object; all twelve share one branch,
@@ -57,11 +60,11 @@ namespace ZalmeMex.Devices.Ethernet.Telletia
         /// Every call asks for a new sub-site and binds it, so each call adds one more site to the
         /// inventory.
         /// </summary>
-        public bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         
         { 
             Site newSite = inventoryMgr.GetNewSubSite();
-            ProxySiteCxc.BindWithSite(newSite,this);
+            new ProxySiteCXC(newSite).InitWithCXC(this);
             // Always reports success, since a fresh site is always available to bind to.
             return true;
         }
