@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Collections;
+using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Inventory;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
@@ -82,7 +84,7 @@ public class SerialDevice : CountObject, IDevice
     /// <summary>
     /// A new empty collection is built on every read, so anything added to it is lost.
     /// </summary>
-    public CollectionIEntry<IEntry> Entries
+    public Dictionary<string, IEntry> Entries
     {
         [MethodImpl(MethodImplOptions.NoInlining)] get => new();
     }
