@@ -5,7 +5,7 @@ namespace ZalmeMex.Abstractions
 	/// <summary>
 	/// The measures of an energy meter; a measure the meter does not give is null.
 	/// </summary>
-	public interface IEnergyMeter
+	public interface IEnergyMeter : ISystem
 	{
 		IEntryFloatR EntCurrent { get; }
 

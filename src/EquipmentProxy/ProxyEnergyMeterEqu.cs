@@ -77,7 +77,7 @@ namespace ZalmeMex.EquipmentProxy {
         /// anything is created. Each entry that is null is skipped, so a meter exposes only the
         /// readings it has.
         /// </summary>
-        public static void CreateStandardEnergyMeterElements(EquipmentBase.Equipment equ, Abstractions.IEnergyMeter energyMeter)
+        public static void CreateStandardEnergyMeterElements(Equipments.Equipment equ, Abstractions.IEnergyMeter energyMeter)
         {
             if (energyMeter == null) return;
             // On EVSE equipment the total active power is the one element recorded as
@@ -142,7 +142,7 @@ namespace ZalmeMex.EquipmentProxy {
         /// and 71 for reactive power. The three-phase per-phase elements start one above, 62 to 64
         /// and 72 to 74, so both sets can exist on one equipment.
         /// </summary>
-        public static void CreateStandardSinglePhaseEnergyMeterElements(EquipmentBase.Equipment equ, Abstractions.IEnergyMeterSinglePhase energyMeter)
+        public static void CreateStandardSinglePhaseEnergyMeterElements(Equipments.Equipment equ, Abstractions.IEnergyMeterSinglePhase energyMeter)
         {
             //create elements from the interface
             if (energyMeter.EntReactivePower != null)
@@ -222,7 +222,7 @@ namespace ZalmeMex.EquipmentProxy {
         /// phases that are not null are created, so a meter missing a phase leaves a gap in the
         /// ids.
         /// </summary>
-        public static void CreateStandardThreePhaseEnergyMeterElements(EquipmentBase.Equipment equ, Abstractions.IEnergyMeterThreePhase energyMeter)
+        public static void CreateStandardThreePhaseEnergyMeterElements(Equipments.Equipment equ, Abstractions.IEnergyMeterThreePhase energyMeter)
         {
             if (energyMeter.EntCurrentN != null)
                 new Elements.ElementData(equ, 35u,
@@ -256,7 +256,7 @@ namespace ZalmeMex.EquipmentProxy {
         /// currents are 31 (average), 32 to 34 (phases) and 35 (neutral). An id of 3 or more would
         /// give 35 or 5, the ids already used for neutral current and average line-to-line voltage.
         /// </summary>
-        public static void CreateStandardThreePhaseEnergyMeterElementsByPhase(EquipmentBase.Equipment equ, Abstractions.AcPhase energyMeter, uint id)
+        public static void CreateStandardThreePhaseEnergyMeterElementsByPhase(Equipments.Equipment equ, Abstractions.AcPhase energyMeter, uint id)
         {
             // phase0 labels line-to-neutral values, phase1 labels line-to-line values and phase2
             // labels everything measured on the phase alone.

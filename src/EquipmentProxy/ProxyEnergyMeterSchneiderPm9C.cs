@@ -9,7 +9,7 @@ namespace ZalmeMex.EquipmentProxy
     public class ProxyEnergyMeterSchneiderPm9C : ProxyEnergyMeterEqu
     {
         public ProxyEnergyMeterSchneiderPm9C(EnergyMeterEqu energyMeterEqu)
-            : base(energyMeterEqu)
+            : base(energyMeterEqu, null)
         { }
     }
 }

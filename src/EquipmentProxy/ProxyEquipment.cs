@@ -74,6 +74,15 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
+        /// The serial number of the device behind the equipment, read by the site API; empty when
+        /// none is known (proxies that know their device's serial override it).
+        /// </summary>
+        public virtual string DescriptionSerialNumber()
+        {
+            return "";
+        }
+
+        /// <summary>
         /// This function returns the short description of the equipment
         /// </summary>
         public virtual string MyShortDescription()
