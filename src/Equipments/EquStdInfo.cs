@@ -141,6 +141,8 @@ namespace ZalmeMex.Equipments
             new EquStdInfo(ListOfEquStdInfo, "EVSE Group", "evse_group", "EvseG", 21, "evseg", EvseGroup.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoEvse =
             new EquStdInfo(ListOfEquStdInfo, "EVSE", "evse", "Evse", 37, "evse", EvseEqu.CreateOrGetFromDeviceInventory);
+        public static EquStdInfo InfoEnergyMeter =
+            new EquStdInfo(ListOfEquStdInfo, "Energy Meter", "energy_meter", "EnergyMeter", 30, "em", EnergyMeterEqu.CreateOrGetFromDeviceInventory);
 
         public static EquStdInfo InfoEmulator =
             new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null);
@@ -151,6 +153,33 @@ namespace ZalmeMex.Equipments
         public static List<EquStdInfo> GetListOfEquStdInfoUnderEnergySystem()
         {
             return new List<EquStdInfo>() { InfoDCSystem, InfoDCSystemConverter, InfoInverterSystem };
+        }
+
+        public static List<string> GetListOfShortNamesUnderEnergySystem()
+        {
+            var listOfEquStdInfoUnderEnergySystem = GetListOfEquStdInfoUnderEnergySystem();
+            var listOfShortNamesUnderEnergySystem = new List<string>(listOfEquStdInfoUnderEnergySystem.Count);
+
+            foreach (var equStdInfo in listOfEquStdInfoUnderEnergySystem)
+            {
+                listOfShortNamesUnderEnergySystem.Add(equStdInfo.Shortname);
+            }
+            return listOfShortNamesUnderEnergySystem;
+        }
+
+        /// <summary>
+        /// Returns the first entry with this short name, or null if there is none.
+        /// </summary>
+        public static EquStdInfo GetEquStdInfoOfShortName(string shortName)
+        {
+            foreach (EquStdInfo equInfo in ListOfEquStdInfo)
+            {
+                if (equInfo.Shortname == shortName)
+                {
+                    return equInfo;
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using ZalmeMex.Inventory.Physical;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
+using ZalmeMex.Devices.Ethernet.Telletia;
 using ZalmeMex.SnmpDevices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Features.Platform;
@@ -660,9 +661,9 @@ namespace ZalmeMex.Inventory
 
 						if (!founded)
 						{
-							if (device is SnmpDeviceCXCForSite)
+							if (device is SnmpDeviceCxcForSite)
 							{
-								SnmpDeviceCXCForSite snmpSite = device as SnmpDeviceCXCForSite;
+								SnmpDeviceCxcForSite snmpSite = device as SnmpDeviceCxcForSite;
 								// Each unlinked site proxy gets a monitored site at the first free
 								// index. The loop stops after one is linked.
 								uint clientIndex = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
@@ -1024,6 +1025,16 @@ namespace ZalmeMex.Inventory
         #endregion
     }
 
+    /// <summary>
+    /// A new monitored site under the site, at the first free id (what a CXC site device read over
+    /// SNMP is bound to).
+    /// </summary>
+    public Site GetNewSubSite()
+    {
+        uint id = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
+        return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
+    }
+
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
     {
         foreach (Rs485ModbusDevice mbDev in DicoRs485ModbusDevice.Values)
@@ -1090,5 +1101,61 @@ namespace ZalmeMex.Inventory
               Type = type;
           }
       }
+
+    /// <summary>
+    /// The full equipment path of a short one, as the newer device infos give it ("dc1" gives
+    /// "/site/energy_system/1/dc_system/1").
+    /// </summary>
+    public static string ConvertShortPathToFullPath(string shortPath)
+    {
+      var strFull = "";
+      var allPath = EquStdInfo.GetListOfShortNamesUnderEnergySystem();
+      foreach (var item in allPath)
+      {
+        // A short path that starts with a name under the energy system is rooted at energy system
+        // 1.
+        if (shortPath.StartsWith(item))
+        {
+          strFull += "/site/energy_system/1";
+          break;
+        }
+      }
+
+      if (strFull == "" && (shortPath.StartsWith("sa") || shortPath.StartsWith("es")))
+      {
+        strFull += "/site";
+      }
+      else if (shortPath.StartsWith(EquStdInfo.InfoEvseGroup.Shortname))
+      {
+        strFull += "/site/" + EquStdInfo.InfoEvseSystem.TagName + "/1";
+      }
+      // Each "_" token is split at its first digit into a short name and an id. For example, "dc2"
+      // becomes short name "dc" and id "2". A token with no digit, or with an unknown short name,
+      // adds nothing.
+      var strTab = shortPath.Split('_');
+
+      foreach (var str in strTab)
+      {
+        var strP = "";
+        var strS = "";
+        for (var i = 0; i < str.Length; i++)
+        {
+          if (Char.IsDigit(str[i]))
+          {
+            strP = str.Substring(0, i);
+            strS = str.Substring((i));
+            break;
+          }
+        }
+
+        var info = EquStdInfo.GetEquStdInfoOfShortName(strP);
+        if (info != null)
+        {
+          strFull += "/" + info.TagName + "/" + strS;
+        }
+      }
+
+      return strFull;
+    }
 	}
 }

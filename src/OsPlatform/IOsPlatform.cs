@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using ZalmeMex.Entry;
 using ZalmeMex.Features.CanBus;
+using ZalmeMex.Features.Log;
+using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.OsPlatform
@@ -14,6 +17,20 @@ namespace ZalmeMex.OsPlatform
     public interface IOsPlatform
     {
         List<ICanDriverPhy> CanDriversPhy { get; }
+
+        OsFirewall OsFirewall { get; }
+
+        PlatformFeatures PlatformFeatures { get; }
+
+        IEntryString HardwarePn { get; }
+
+        IEntryString HardwareSerial { get; }
+
+        void SetLedsMajorMinorStatus(LedsConfig ledsConfig);
+
+        CircularLog Logger { get; }
+
+        ZalmeMex.Features.Files.FileVersionInfo GetVersionInfo(string file);
 
         string BaseFlashPath { get; }
 

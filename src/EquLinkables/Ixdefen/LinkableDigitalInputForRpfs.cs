@@ -3,6 +3,8 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
@@ -21,6 +23,15 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         public EntBoolCf NormallyClosed;
 
         public EntUintCfWithTrigger RemoteSiteId;
+
+        /// <summary>
+        /// Its creator sets Id, DiPointer, NormallyClosed and RemoteSiteId before the collection is initialised.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableDigitalInputForRpfs(IStrPtr group, IStrPtr subgroup)
+            : base(group, subgroup)
+        {
+        }
 
         /// <summary>
         /// The input is in alarm when its raw value equals NormallyClosed. With NormallyClosed

@@ -1,23 +1,16 @@
 using System;
 using System.IO;
+using System.Web;
 using Ionic.Zip;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.Schedule;
-using ZalmeMex.Elements.SomeEnum;
-using ZalmeMex.Elements.Sys;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Features.Files;
-using ZalmeMex.Features.HttpClient;
 using ZalmeMex.Features.License;
-using ZalmeMex.Features.Maths;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Features.Schedule.Instantaneous;
-using ZalmeMex.Features.Schedule.Monitors;
-using ZalmeMex.Features.Schedule.Monitors.AlarmsConditions;
-using ZalmeMex.Features.Schedule.Monitors.Conditions;
-using ZalmeMex.Features.Schedule.Monitors.Conditions.Base;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using ZalmeMex.WebClient;
 
 namespace ZalmeMex.Features.Files
 {
