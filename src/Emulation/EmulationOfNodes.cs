@@ -8,6 +8,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Modbus.Utility;
 using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
+using EmulatedCordex4Kw = ZalmeMex.Features.Emulation.Nodes.EmulatedCordex4Kw;
 
 namespace ZalmeMex.Emulation
 {
@@ -106,7 +107,7 @@ namespace ZalmeMex.Emulation
                 {
                     // The node constructor is expected to register itself in ListOfNodes; the
                     // created object is not kept here.
-                    new EmulatedCordex4kW(_compasMonitoringGlobals, _CANOpens[0], ListOfNodes, i);
+                    new EmulatedCordex4Kw(_compasMonitoringGlobals, _CANOpens[0].CANDriverID * 1000 + i);
                 }
 
                 new EmulatedUccMcu(_compasMonitoringGlobals, _CANOpens[0], ListOfNodes, extensionOneID);
@@ -132,7 +133,7 @@ namespace ZalmeMex.Emulation
                     // duplicate rectifiers.
                     if (!ListOfNodes.ContainsKey(key))
                     {
-                        new EmulatedCordex4kW(_compasMonitoringGlobals, _CANOpens[(int) channel], ListOfNodes, i);
+                        new EmulatedCordex4Kw(_compasMonitoringGlobals, _CANOpens[(int) channel].CANDriverID * 1000 + i);
                     }
                 }
             }
@@ -150,7 +151,7 @@ namespace ZalmeMex.Emulation
             {
                 // Unlike the overload above, there is no channel range check and no duplicate
                 // check here; parent is not used.
-                new EmulatedCordex4kW(_compasMonitoringGlobals, _CANOpens[(int) channel], ListOfNodes, i);
+                new EmulatedCordex4Kw(_compasMonitoringGlobals, _CANOpens[(int) channel].CANDriverID * 1000 + i);
             }
         }
 

@@ -37,6 +37,31 @@ namespace ZalmeMex.Emulation.Nodes
         }
 
         /// <summary>
+        /// The names the emulated nodes of Features.Emulation read (that version's EmulatedNode, whose
+        /// emulated ADIO nodes need products no catalogue of the tree holds, stays out): node and driver
+        /// id, the node's bus and the globals.
+        /// </summary>
+        public byte NodeId
+        {
+            get { return (byte)nodeID; }
+        }
+
+        public byte CANDriverId
+        {
+            get { return (byte)CANDriverID; }
+        }
+
+        protected CANOpen CanOpenMgr
+        {
+            get { return _CANOpen; }
+        }
+
+        protected CompasGlobals CompasGlobals
+        {
+            get { return CompasMonitoringGlobals; }
+        }
+
+        /// <summary>
         /// The id combines driver and node: 1102 is node 102 on CAN driver 1. The node goes on
         /// that bus of the first logical CAN channel and into its list of emulated nodes.
         /// </summary>

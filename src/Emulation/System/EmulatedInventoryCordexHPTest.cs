@@ -5,6 +5,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory.Physical;
+using EmulatedCordex4Kw = ZalmeMex.Features.Emulation.Nodes.EmulatedCordex4Kw;
 
 namespace ZalmeMex.Emulation.System
 {
@@ -41,7 +42,7 @@ namespace ZalmeMex.Emulation.System
             // nothing. channel must be a valid index into CanOpenList.
             for (uint i = 1; i <= numberOfRectifiers; i++)
             {
-                new EmulatedCordex4kW(_compasMonitoringGlobals, this.CanOpenList[(int)channel], this.ListOfCanOpenNodes, i);
+                new EmulatedCordex4Kw(_compasMonitoringGlobals, this.CanOpenList[(int)channel].CANDriverID * 1000 + i);
             }
         }
     }

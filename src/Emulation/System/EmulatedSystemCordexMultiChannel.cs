@@ -2,6 +2,7 @@ using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Can;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Emulation.Nodes;
+using EmulatedCordex4Kw = ZalmeMex.Features.Emulation.Nodes.EmulatedCordex4Kw;
 
 namespace ZalmeMex.Emulation.System
 {
@@ -25,7 +26,7 @@ namespace ZalmeMex.Emulation.System
 			if( CanOpenList.Count>0 )
 			{
 				for (uint i=1; i<=numberOfRectifiers; i++) {
-					new EmulatedCordex4kW (_compasMonitoringGlobals, CanOpenList [0], ListOfCanOpenNodes, i);
+					new EmulatedCordex4Kw (_compasMonitoringGlobals, CanOpenList [0].CANDriverID * 1000 + i);
 				}
 				new EmulatedUccMcu(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, extensionOneID);
 				new EmulatedUccMcu(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, extensionTwoID);
@@ -45,7 +46,7 @@ namespace ZalmeMex.Emulation.System
 					ListOfNodesKey k = new ListOfNodesKey(channel,i);
 
 					if (!ListOfCanOpenNodes.ContainsKey(k))
-						new EmulatedCordex4kW(_compasMonitoringGlobals, CanOpenList[(int)channel], ListOfCanOpenNodes, i);
+						new EmulatedCordex4Kw(_compasMonitoringGlobals, CanOpenList[(int)channel].CANDriverID * 1000 + i);
 				}
 			}
 		}

@@ -2,6 +2,9 @@ using ZalmeMex.Devices.CanOpen.Telletia;
 using ZalmeMex.Features.CanBus;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -15,7 +18,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
 		{
 			DeviceInfoCanNode deviceInfoCanNode = LssCordex.GetRandomDeviceInfo(base.CANDriverId, base.NodeId, 36U);
 			deviceInfoCanNode.Emulated = true;
-			this._myNode = new NodeRectifierCordex(this.CanOpenMgr, deviceInfoCanNode);
+			this._myNode = new NodeRectifierCordex(this.CompasGlobals, this.CanOpenMgr, deviceInfoCanNode);
 			base.MyCanOpenNode = this._myNode;
 			this._myNode.TheObjDictStdDeviceEntry.OdProductCode.EmulValue(deviceInfoCanNode.LssInfo.ProductId);
 			this._myNode.OdManufacturerDeviceName.EmulValue("Cordex 4KW");

@@ -1,5 +1,5 @@
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Emulation.Nodes;
-using EmulatedCordex4Kw = ZalmeMex.Emulation.Nodes.EmulatedCordex4kW;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
 
