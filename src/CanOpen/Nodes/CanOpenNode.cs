@@ -59,6 +59,13 @@ namespace ZalmeMex.CanOpen.Nodes {
 		private static int 			_totalNodeCreated = 0;
 		
 		public ObjDictStdIxdefenEntry		TheObjDictStdIxdefenEntry = null;
+		/// <summary>
+		/// The name the emulated nodes of Features.Emulation give the node's standard entries.
+		/// </summary>
+		public ObjDictStdIxdefenEntry TheObjDictStdLandatraEntry
+		{
+			get { return TheObjDictStdIxdefenEntry; }
+		}
 		public ObjDictStdDeviceEntry	TheObjDictStdDeviceEntry = null;
 		public bool IsMatchingSoftwareOfProduct(ZalmeMex.Models.PellaNor product)
 		{

@@ -41,14 +41,14 @@ namespace ZalmeMex.Emulation.Nodes
         /// emulated ADIO nodes need products no catalogue of the tree holds, stays out): node and driver
         /// id, the node's bus and the globals.
         /// </summary>
-        public byte NodeId
+        public uint NodeId
         {
-            get { return (byte)nodeID; }
+            get { return nodeID; }
         }
 
-        public byte CANDriverId
+        public uint CANDriverId
         {
-            get { return (byte)CANDriverID; }
+            get { return CANDriverID; }
         }
 
         protected CANOpen CanOpenMgr

@@ -8,6 +8,7 @@ using Xunit;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Equipments;
 
 namespace CompasEmulator.Tests

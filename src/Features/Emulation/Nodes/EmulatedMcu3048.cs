@@ -3,6 +3,9 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -26,7 +29,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             // Must stay at most 6 for the unsigned absent count in RefreshValues.
             NumberOfRect = 6;
 
-            MyNode = new NodeMcu(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeMcu(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
 
             MyNode.TheObjDictStdLandatraEntry.EmulateInfo("SOFT 000070 03","9413 062 65001",
@@ -157,7 +160,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             msg1.Data[1] = (byte)value2;
             msg1.Length = 2;
 
-            CompasGlobals.CanMgr.AddSimulatedReceivedMsg(msg1);    
+            CanOpenMgr.AddSimulatedReceivedMsg(msg1);    
         }
 
         private void EmulatePdo2(uint value)
@@ -169,7 +172,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             msg2.Data[2] = (byte)((value>>16) & 0xFF);
             msg2.Data[3] = (byte)((value>>24) & 0xFF);
 
-            CompasGlobals.CanMgr.AddSimulatedReceivedMsg(msg2);    
+            CanOpenMgr.AddSimulatedReceivedMsg(msg2);    
 
         }
     }

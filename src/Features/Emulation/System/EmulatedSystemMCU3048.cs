@@ -1,5 +1,6 @@
 using System;
 
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
