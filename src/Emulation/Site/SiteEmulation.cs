@@ -4,6 +4,7 @@ using EmulatedSystemMCU3048 = ZalmeMex.Features.Emulation.System.EmulatedSystemM
 using EmulatedSystemMCU1X6 = ZalmeMex.Features.Emulation.System.EmulatedSystemMCU1X6;
 using EmulatedSystemCordex = ZalmeMex.Features.Emulation.System.EmulatedSystemCordex;
 using EmulatedSystemInverterSystT2S = ZalmeMex.Features.Emulation.System.EmulatedSystemInverterSystT2S;
+using EmulatedMcu30110 = ZalmeMex.Features.Emulation.Nodes.EmulatedMcu30110;
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Inventory;
@@ -118,7 +119,7 @@ namespace ZalmeMex.Emulation.Site
                       {
                           // Single nodes are built on the first CANopen channel of CAN channel 0
                           // and share ListOfCanOpenNodes.
-                          new EmulatedMcu30110(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 101);
+                          new EmulatedMcu30110(this.CompasMonitoringGlobals, 101, 4);
                       });
 
 

@@ -3,6 +3,11 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.Models;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using ZalmeMex.Emulation.Nodes; // the running emulated rectifiers (Emulated3000W110V)
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -31,10 +36,10 @@ namespace ZalmeMex.Features.Emulation.Nodes
             _numberOfRect = 4;
             _numberOfRect = numberOfRect;
 
-            MyNode = new NodeMcu(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeMcu(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
 
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Mcu30110M6);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.MCU30110M6);
 
 
             // Nominal 110 V bus; the divisor for the current formulas.
@@ -148,7 +153,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             CanMsg msg1 = CanMsg.CreateFactory(0x180 + NodeId, 2);
             msg1.Data[0] = (byte)value1;
             msg1.Data[1] = (byte)value2;
-            CompasGlobals.CanMgr.AddSimulatedReceivedMsg(msg1);    
+            CanOpenMgr.AddSimulatedReceivedMsg(msg1);    
         }
 
         private void EmulatePdo2(uint value)
@@ -158,7 +163,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             msg2.Data[1] = (byte)((value>>8) & 0xFF);
             msg2.Data[2] = (byte)((value>>16) & 0xFF);
             msg2.Data[3] = (byte)((value>>24) & 0xFF);
-            CompasGlobals.CanMgr.AddSimulatedReceivedMsg(msg2);    
+            CanOpenMgr.AddSimulatedReceivedMsg(msg2);    
 
         }
     }
