@@ -900,13 +900,24 @@ namespace ZalmeMex.CanOpen.Nodes
         #region Modbus RS485
         /// <summary>
         /// RS485 configuration given by the emulation (EmulatedCaptinFa) before any command from
-        /// the web client.
+        /// the web client; the emulated SAM applies it (UpdateRs485Configuration) when it differs
+        /// from the last one applied.
         /// </summary>
-        public string ConfigRs485 = "";
+        public EntStringCf ConfigRs485 = new EntStringCf("");
+        public string LastconfigRs485 = "";
 
         public void ForceRs485Config(string config)
         {
-            ConfigRs485 = config;
+            ConfigRs485.SetFromString(config);
+        }
+
+        /// <summary>
+        /// The RS485 devices of the configuration ("type(address);..."): in this version they are
+        /// the RS485 devices of the inventory (DeviceInventory.UpdateRs485Configuration).
+        /// </summary>
+        public void UpdateRs485Configuration(string newconfig)
+        {
+            CompasMonitoringGlobals.Devices.UpdateRs485Configuration(newconfig);
         }
         #endregion
     }

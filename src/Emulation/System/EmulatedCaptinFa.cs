@@ -5,6 +5,7 @@ namespace ZalmeMex.Emulation.System
     using global::System;
 
     using ZalmeMex.Emulation.Nodes;
+    using EmulatedExtensionSam = ZalmeMex.Features.Emulation.Nodes.EmulatedExtensionSam;
     using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
     using ZalmeMex.Devices;
     using ZalmeMex.Monitoring;

@@ -2,6 +2,10 @@ using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.Models;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -12,9 +16,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
 	{
 		public EmulatedExtensionSam(CompasGlobals compasGlobals, uint id) : base(compasGlobals, id)
 		{
-			this.MyNode = new NodeExtensionSam(this.CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+			this.MyNode = new NodeExtensionSam(this.CompasGlobals, this.CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
 			this.MyCanOpenNode = this.MyNode;
-			this.MyNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Sam0948);
+			this.MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Sam0948);
 		}
 
 		public void RefreshValues()
@@ -53,7 +57,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
 			canMsg.Data[4] = 0;
 			canMsg.Data[5] = 0;
 			canMsg.Data[6] = 0;
-			this.CompasGlobals.CanMgr.AddSimulatedReceivedMsg(canMsg);
+			this.CanOpenMgr.AddSimulatedReceivedMsg(canMsg);
 		}
 
 		public NodeExtensionSam MyNode;
