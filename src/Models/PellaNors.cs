@@ -351,6 +351,7 @@ namespace ZalmeMex.Models
         public static readonly PellaNorRectifier RectPMM0824FP02 = new PellaNorRectifier(ListProduct, PellaNor.ProductType.Rectifier, "RectPMM0824FP02", "", "", "", "");
         public static readonly PellaNor SysCdm = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "SysCdm", "", "", "", "");
         public static readonly PellaNor AdioSp0151 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp0151", "", "", "", "");
+        public static readonly PellaNorMCU MCU0X48 = new PellaNorMCU(ListProduct, "MCU0X48", "", "", "", "");
         #endregion
     }
 }

@@ -6,6 +6,7 @@ namespace ZalmeMex.Emulation.System
 
     using ZalmeMex.Emulation.Nodes;
     using EmulatedExtensionSam = ZalmeMex.Features.Emulation.Nodes.EmulatedExtensionSam;
+    using EmulatedMcu0948 = ZalmeMex.Features.Emulation.Nodes.EmulatedMcu0948;
     using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
     using ZalmeMex.Devices;
     using ZalmeMex.Monitoring;
@@ -99,7 +100,7 @@ namespace ZalmeMex.Emulation.System
 
             // Example: dcId 12 gives hundred 1000 and dcId 2, so the MCU is 1102.
             _monitoring1 = new EmulatedMcu0948(CompasMonitoringGlobals,
-                hundred + 100 + dcId, numberOfRect, _maxNumberOfRectExtens, mcuSpecificId, nimh);
+                hundred + 100 + dcId, numberOfRect, _maxNumberOfRectExtens, mcuSpecificId, nimh ? EmulatedMcu0948.AlternateMcu.Nimh : EmulatedMcu0948.AlternateMcu.Default);
             if ((ReferenceEquals(productRectifier, PellaNors.RectCAR0948TN)))
             {
                 rect850W = new Emulated850W[rectQt];

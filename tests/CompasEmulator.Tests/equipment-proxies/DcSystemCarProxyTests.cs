@@ -3,6 +3,8 @@ using System.Linq;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
+using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
 
@@ -54,7 +56,7 @@ namespace CompasEmulator.Tests
 
             Assert.Equal("MCU0948M4", EmulatedSite.Description(_dc, 11));
             // The bus voltage follows the MCU's (54 V, 49 V while the emulated site is in mains failure).
-            Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 11) == mcu.MyNode.CoVbus.Value.ToString("F1", CultureInfo.InvariantCulture)));
+            Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(_dc, 11) == ((NodeMcu)mcu.MyCanOpenNode).CoVbus.Value.ToString("F1", CultureInfo.InvariantCulture)));
             Assert.Equal("4", EmulatedSite.Data(_dc, 31));                    // rectifiers max
             Assert.True(EmulatedSite.Until(() => Number(EmulatedSite.Data(_dc, 61)) > 0)); // out of the site's mains failure (10 s of each ~50 s)
             float rectifiers = Number(EmulatedSite.Data(_dc, 22));
@@ -73,10 +75,10 @@ namespace CompasEmulator.Tests
         {
             ElementConfig extraLow = _dc.TableConfig.GetByKeyNullIfNotFound(2);
             EmulatedMcu0948 mcu = EmulatedMcu();
-            Assert.True(EmulatedSite.Until(() => mcu.MyNode.CoConfVbusExtraLow.Value == 45f)); // the model's value, synchronised
+            Assert.True(EmulatedSite.Until(() => ((NodeMcu)mcu.MyCanOpenNode).CoConfVbusExtraLow.Value == 45f)); // the model's value, synchronised
 
             Assert.Equal(SomeEnum.SetValueCode.Ok, extraLow.SetIfLicenceIsOkAndLog("44.00", _dc, _site.Globals.MyLicense));
-            Assert.True(EmulatedSite.Until(() => mcu.MyNode.CoConfVbusExtraLow.Value == 44f));
+            Assert.True(EmulatedSite.Until(() => ((NodeMcu)mcu.MyCanOpenNode).CoConfVbusExtraLow.Value == 44f));
 
             // Outside the model's range (40..60): refused, the node keeps its value.
             Assert.NotEqual(SomeEnum.SetValueCode.Ok, extraLow.SetIfLicenceIsOkAndLog("12", _dc, _site.Globals.MyLicense));

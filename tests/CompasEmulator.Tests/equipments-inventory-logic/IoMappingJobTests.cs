@@ -4,6 +4,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Emulation;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Equipments;
 
 namespace CompasEmulator.Tests
@@ -73,7 +74,7 @@ namespace CompasEmulator.Tests
                 module.ACFailure = true;
                 Assert.True(EmulatedSiteFixture.WaitFor(() => dc.TableAlarm[6].IsOn), "alarm 6 off");
                 Assert.True(EmulatedSiteFixture.WaitFor(() => mcu.CoVectorRelays.Value == 1), "relays " + mcu.CoVectorRelays.Value);
-                Assert.Equal(0u, module.MyNode.CoVectorRelays.Value);
+                Assert.Equal(0u, ((NodeMcu)module.MyCanOpenNode).CoVectorRelays.Value);
             }
         }
     }

@@ -3,6 +3,11 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.Models;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using CanOpenMgr = ZalmeMex.CanOpen.CANOpen; // the node's bus
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -33,22 +38,22 @@ namespace ZalmeMex.Features.Emulation.Nodes
 
         private void InitMcu(CanOpenMgr localCanOpenMgr, uint numRect, uint maxNumRect, uint specificNodeId, AlternateMcu alternate)
         {
-            _myNode = new NodeMcu(localCanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            _myNode = new NodeMcu(CompasGlobals, localCanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = _myNode;
 
             // The alternate variant only selects which product identity is emulated; the refresh
             // logic is the same for all three.
             if (alternate == AlternateMcu.Nimh)
             {
-                _myNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Mcu0948M4Ng);
+                _myNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.MCU0948M4NG);
             }
             else if (alternate == AlternateMcu.Mcu0x48)
             {
-                _myNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Mcu0X48);
+                _myNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.MCU0X48);
             }
             else
             {
-                _myNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Mcu0948M4);
+                _myNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.MCU0948M4);
             }
 
 
@@ -190,7 +195,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             msg1.Data[1] = (byte)value2;
             msg1.Length = 2;
 
-            CompasGlobals.CanMgr.AddSimulatedReceivedMsg(msg1);    
+            CanOpenMgr.AddSimulatedReceivedMsg(msg1);    
         }
 
         /// <summary>
@@ -208,7 +213,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             msg2.Data[3] = (byte)((value>>24) & 0xFF);
             msg2.Length = 4;
 
-            CompasGlobals.CanMgr.AddSimulatedReceivedMsg(msg2);    
+            CanOpenMgr.AddSimulatedReceivedMsg(msg2);    
 
         }
 
