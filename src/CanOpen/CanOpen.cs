@@ -596,7 +596,7 @@ namespace ZalmeMex.CanOpen
                         byte[] data = new byte[msg.Length];
                         for (int i = 0; i < msg.Length; i++)
                             data[i] = msg.Data[i];
-                        DicoCanOpenNode[id].Tpdo1.OnReivedPDOStandard(data, msg.Length);
+                        DicoCanOpenNode[id].Tpdo1.OnReivedPdoStandard(data, msg.Length);
                     }
                 }
                 return;
@@ -612,7 +612,7 @@ namespace ZalmeMex.CanOpen
                         byte[] data = new byte[msg.Length];
                         for (int i = 0; i < msg.Length; i++)
                             data[i] = msg.Data[i];
-                        DicoCanOpenNode[id].Tpdo2.OnReivedPDOStandard(data, msg.Length);
+                        DicoCanOpenNode[id].Tpdo2.OnReivedPdoStandard(data, msg.Length);
                     }
                 }
                 return;
@@ -628,7 +628,7 @@ namespace ZalmeMex.CanOpen
                         byte[] data = new byte[msg.Length];
                         for (int i = 0; i < msg.Length; i++)
                             data[i] = msg.Data[i];
-                        DicoCanOpenNode[id].Tpdo3.OnReivedPDOStandard(data, msg.Length);
+                        DicoCanOpenNode[id].Tpdo3.OnReivedPdoStandard(data, msg.Length);
                     }
                 }
                 return;
@@ -644,7 +644,7 @@ namespace ZalmeMex.CanOpen
                         byte[] data = new byte[msg.Length];
                         for (int i = 0; i < msg.Length; i++)
                             data[i] = msg.Data[i];
-                        DicoCanOpenNode[id].Tpdo4.OnReivedPDOStandard(data, msg.Length);
+                        DicoCanOpenNode[id].Tpdo4.OnReivedPdoStandard(data, msg.Length);
                     }
                 }
                 return;

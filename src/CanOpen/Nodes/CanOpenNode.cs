@@ -1,6 +1,7 @@
 using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
+using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 
 namespace ZalmeMex.CanOpen.Nodes {
 	public class CanOpenNode : ZalmeMex.Features.Inventory.IDevice {

@@ -3,6 +3,7 @@ using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Can;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
+using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
@@ -389,7 +390,7 @@ namespace ZalmeMex.CanOpen.Nodes
 			this.DeviceName = new OdEntSegmented(this, 4104, 0, 32u, 7260000);
 			this.TextSerialNumber = new OdEntSegmented(this, 25600, 0, 16u, 7320000);
 			this.Tpdo2 = new TpdoEnt(this, 2, 0);
-			this.Tpdo2.OnReceivedPDO = delegate(byte[] thedata, byte len)
+			this.Tpdo2.OnReceivedPdo = delegate(byte[] thedata, byte len)
 			{
 				if (len != 8)
 				{

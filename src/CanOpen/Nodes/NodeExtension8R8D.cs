@@ -8,6 +8,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
+using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

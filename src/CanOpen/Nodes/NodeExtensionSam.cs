@@ -11,6 +11,7 @@ using ZalmeMex.TimeLib;
 
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
+using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 
 
 namespace ZalmeMex.CanOpen.Nodes
@@ -172,7 +173,7 @@ namespace ZalmeMex.CanOpen.Nodes
                                                              {
                                                              };
             Tpdo1 = new TpdoEnt(this, 1, 0);
-            Tpdo1.OnReceivedPDO = delegate(byte[] thedata, byte len)
+            Tpdo1.OnReceivedPdo = delegate(byte[] thedata, byte len)
                                       {
                                           if (len == 7)
                                           {

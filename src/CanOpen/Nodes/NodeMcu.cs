@@ -9,6 +9,7 @@ namespace ZalmeMex.CanOpen.Nodes
     using ZalmeMex.Models;
     using ZalmeMex.Monitoring;
     using ZalmeMex.Registration;
+    using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 
     /// <summary>
     /// CANopen node for the main controller unit. InitOd creates the object dictionary entries;
@@ -634,9 +635,9 @@ namespace ZalmeMex.CanOpen.Nodes
 			#region PDOInit
 			// TPDO1 carries the mode and TPDO2 the alarm state vector. Their handlers refresh
 			// entries without an SDO read.
-			Tpdo1 = new TpdoEnt(this, 1, 0) { OnReceivedPDO = new TpdoEnt.OnReceivedPdo(pdo1OnReceived) };
-            Tpdo2 = new TpdoEnt(this, 2, 0) { OnReceivedPDO = new TpdoEnt.OnReceivedPdo(pdo2OnReceived) };
-            Tpdo3 = new TpdoEnt(this, 3, 0) { OnReceivedPDO = new TpdoEnt.OnReceivedPdo(pdo3OnReceived) };
+			Tpdo1 = new TpdoEnt(this, 1, 0) { OnReceivedPdo = new TpdoEnt.OnReceivedPdoDelegate(pdo1OnReceived) };
+            Tpdo2 = new TpdoEnt(this, 2, 0) { OnReceivedPdo = new TpdoEnt.OnReceivedPdoDelegate(pdo2OnReceived) };
+            Tpdo3 = new TpdoEnt(this, 3, 0) { OnReceivedPdo = new TpdoEnt.OnReceivedPdoDelegate(pdo3OnReceived) };
             #endregion
 
         }

@@ -12,6 +12,7 @@ using SeverityType = ZalmeMex.Elements.SomeEnum.SeverityType;
 namespace ZalmeMex.CanOpen.Nodes
 {
     using CStr = ZalmeMex.Strings.CStr;
+    using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
     /// <summary>
     /// Car rectifier node.
     /// </summary>
@@ -189,7 +190,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
 			Tpdo1 = new TpdoEnt(this, 1, 0)
 			{
-				OnReceivedPDO = delegate(byte[] thedata, byte len)
+				OnReceivedPdo = delegate(byte[] thedata, byte len)
 				{					
 					if (len == 2)
 					{

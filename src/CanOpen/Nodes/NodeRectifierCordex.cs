@@ -2,6 +2,7 @@ using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
+using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
@@ -110,7 +111,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
 			// The second transmit PDO carries the seven alarm bytes after the marker 69.
 			this.Tpdo2 = new TpdoEnt(this, 2, 0);
-			this.Tpdo2.OnReceivedPDO = delegate(byte[] thedata, byte len)
+			this.Tpdo2.OnReceivedPdo = delegate(byte[] thedata, byte len)
 			{
 				if (len != 8)
 				{

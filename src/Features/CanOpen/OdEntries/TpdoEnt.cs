@@ -1,5 +1,7 @@
 using System;
 using ZalmeMex.Features.Time;
+using CanOpenNode = ZalmeMex.CanOpen.Nodes.CanOpenNode; // the running nodes (Features.CanOpen's is a repeat, out)
+using TimeMgr = ZalmeMex.Monitoring.CompasStaticVars; // the running version's tick count (TimeMgr's cache is refreshed by no running thread)
 
 namespace ZalmeMex.Features.CanOpen.OdEntries
 {
@@ -94,7 +96,7 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
             // that arrives during the call still sets UpdateReceived.
             UpdateReceived = false;
             ResetWaitTick();
-            _theCanOpenNode.CanOpenMgr.TpdoRemoteRequest(_theCanOpenNode.MyNodeId, _id);
+            _theCanOpenNode.CANOpen.TpdoRemoteRequest(_theCanOpenNode.MyNodeId, _id);
         }
     }
 }
