@@ -11,7 +11,7 @@ namespace ZalmeMex.CanOpen
     /// Base for one object dictionary entry of a node: holds the raw 32-bit value, its refresh
     /// schedule and whether the last read or write has been answered.
     /// </summary>
-    public abstract class OdEnt : IEntry
+    public abstract class OdEnt : IEntry, IKey, IRefresh
     {
         public uint CoEntValue;
         public uint CoEntValueToWrite;
@@ -239,5 +239,15 @@ namespace ZalmeMex.CanOpen
         public object Obj { get { return GetObject; } }
 
         public EEntState EntState { get { return Valid ? EEntState.Valid : EEntState.Invalid; } }
+
+        // The key and refresh state as the entries of Features.CanOpen.OdEntries give them (its
+        // OdEntFloat derives from this entry).
+        ZalmeMex.Features.Strings.IStrPtr IKey.Key { get { return ZalmeMex.Features.Strings.InternalStr.New(Key); } }
+
+        int IRefresh.LastUpdateTime { get { return LastUpdateTime; } }
+
+        uint IRefresh.TimeMsSinceLastUpdate { get { return TimeSinceLastUpdateMs; } }
+
+        bool IRefresh.Valid { get { return Valid; } }
     }
 }

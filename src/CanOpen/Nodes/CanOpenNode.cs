@@ -2,6 +2,7 @@ using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using System.Collections.Generic;
 using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes {
 	public class CanOpenNode : ZalmeMex.Features.Inventory.IDevice {

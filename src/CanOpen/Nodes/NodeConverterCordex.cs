@@ -4,6 +4,7 @@ using ZalmeMex.Can;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
 using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -8,6 +8,7 @@ using ZalmeMex.LinkableObject;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -9,6 +9,7 @@ using ZalmeMex.LinkableObject;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using DigitalInput = ZalmeMex.LinkableObject.DigitalInput;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

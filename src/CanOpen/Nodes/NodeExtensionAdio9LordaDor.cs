@@ -11,6 +11,7 @@ using ZalmeMex.Inventory;
 using ZalmeMex.Equipments;
 using ZalmeMex.LinkableObject;
 using ZalmeMex.Models;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -7,6 +7,7 @@ using ZalmeMex.Monitoring;
 using System;
 using static ZalmeMex.Elements.SomeEnum;
 using Unit = ZalmeMex.Elements.SomeEnum.Unit;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

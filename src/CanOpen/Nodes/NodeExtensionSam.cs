@@ -12,6 +12,7 @@ using ZalmeMex.TimeLib;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 
 namespace ZalmeMex.CanOpen.Nodes

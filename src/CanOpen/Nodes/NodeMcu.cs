@@ -10,6 +10,7 @@ namespace ZalmeMex.CanOpen.Nodes
     using ZalmeMex.Monitoring;
     using ZalmeMex.Registration;
     using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
+    using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
     /// <summary>
     /// CANopen node for the main controller unit. InitOd creates the object dictionary entries;

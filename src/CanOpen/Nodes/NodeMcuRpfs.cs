@@ -3,6 +3,7 @@ using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 
 namespace ZalmeMex.CanOpen.Nodes

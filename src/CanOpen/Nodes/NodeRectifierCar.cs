@@ -13,6 +13,7 @@ namespace ZalmeMex.CanOpen.Nodes
 {
     using CStr = ZalmeMex.Strings.CStr;
     using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
+    using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
     /// <summary>
     /// Car rectifier node.
     /// </summary>
@@ -21,17 +22,17 @@ namespace ZalmeMex.CanOpen.Nodes
         #region Visible Object Dictionary Entries
 
 		public Compas.CanOpen.OdEntUInt  OdCarStatus;
-		public Compas.CanOpen.OdEntFloat OdVout;
-        public Compas.CanOpen.OdEntFloat OdVin;
-		public Compas.CanOpen.OdEntFloat OdIout;
-		public Compas.CanOpen.OdEntFloat OdImax;
-		public Compas.CanOpen.OdEntFloat OdPout;
-		public Compas.CanOpen.OdEntFloat OdPmax;
-		public Compas.CanOpen.OdEntFloat OdTamb;
-		public Compas.CanOpen.OdEntFloat OdTmax;
+		public OdEntFloat OdVout;
+        public OdEntFloat OdVin;
+		public OdEntFloat OdIout;
+		public OdEntFloat OdImax;
+		public OdEntFloat OdPout;
+		public OdEntFloat OdPmax;
+		public OdEntFloat OdTamb;
+		public OdEntFloat OdTmax;
 		public Compas.CanOpen.OdEntUInt  OdFanspeed;
-		public Compas.CanOpen.OdEntFloat OdPrating;
-		public Compas.CanOpen.OdEntFloat OdEnergy;
+		public OdEntFloat OdPrating;
+		public OdEntFloat OdEnergy;
 		public Compas.CanOpen.OdEntUInt  OdServiceTime; 
 		public Compas.CanOpen.OdEntUInt  OdThermalAging;
 		public Compas.CanOpen.OdEntUInt  OdClearshorterror;
@@ -148,28 +149,28 @@ namespace ZalmeMex.CanOpen.Nodes
 			{
 				OnRefreshedUintDelegate = OnRefreshCarStatus,
 			};
-			OdVout    = new Compas.CanOpen.OdEntFloat(this, "Vout", 0x2002, 1, 2, 60000, SomeDelegates.FloatDivideBy100FromUint16);
+			OdVout    = new OdEntFloat(this, "Vout", 0x2002, 1, 2, 60000, SomeDelegates.FloatDivideBy100FromUint16);
             // The CXRF48300W and CXRF48350W models get no Vin, fan, rating or energy entries, so
             // those fields stay null for them. Any code that reads them has to allow for null.
             if ((MyProductRect != PellaNors.RectCXRF48300W) && (MyProductRect != PellaNors.RectCXRF48350W))
             {
-                OdVin = new Compas.CanOpen.OdEntFloat(this, "Vin", 0x2002, 6, 2, 30000, SomeDelegates.FloatDivideBy100FromUint16);
+                OdVin = new OdEntFloat(this, "Vin", 0x2002, 6, 2, 30000, SomeDelegates.FloatDivideBy100FromUint16);
             }
-			OdIout = new Compas.CanOpen.OdEntFloat(this, "Iout", 0x2002, 7, 2, 5000, SomeDelegates.FloatDivideBy100FromUint16);
-			OdImax = new Compas.CanOpen.OdEntFloat(this, "Imax", 0x2002, 9, 2, 60000, SomeDelegates.FloatDivideBy100FromUint16);
+			OdIout = new OdEntFloat(this, "Iout", 0x2002, 7, 2, 5000, SomeDelegates.FloatDivideBy100FromUint16);
+			OdImax = new OdEntFloat(this, "Imax", 0x2002, 9, 2, 60000, SomeDelegates.FloatDivideBy100FromUint16);
 			// Power uses a scale of 1/10, while the voltage and current entries use 1/100.
 			// Example: a raw value of 12345 gives a Pout of 1234.5.
-			OdPout = new Compas.CanOpen.OdEntFloat(this, "Pout", 0x2002, 10, 2, 5000, SomeDelegates.FloatDivideBy10FromUint16);
-			OdPmax = new Compas.CanOpen.OdEntFloat(this, "Pmax", 0x2002, 11, 2, 60000, SomeDelegates.FloatDivideBy10FromUint16);
+			OdPout = new OdEntFloat(this, "Pout", 0x2002, 10, 2, 5000, SomeDelegates.FloatDivideBy10FromUint16);
+			OdPmax = new OdEntFloat(this, "Pmax", 0x2002, 11, 2, 60000, SomeDelegates.FloatDivideBy10FromUint16);
 			// The raw value is scaled by 1/100 and then offset by 60. Example: 8500 gives 85.00 -
 			// 60 = 25.00.
-			OdTamb = new Compas.CanOpen.OdEntFloat(this, "T1", 0x2002, 12, 2, 60000, SomeDelegates.FloatDivideBy100Less60FromUint16);
+			OdTamb = new OdEntFloat(this, "T1", 0x2002, 12, 2, 60000, SomeDelegates.FloatDivideBy100Less60FromUint16);
 			
 			if ((MyProductRect != PellaNors.RectCXRF48300W) && (MyProductRect != PellaNors.RectCXRF48350W))
 			{
 				OdFanspeed = new Compas.CanOpen.OdEntUInt(this, "FanS", 0x2002, 17, 2, 60000);
-				OdPrating = new Compas.CanOpen.OdEntFloat(this, "Prating", 0x2002, 18, 2, 30000, SomeDelegates.FloatDivideBy100FromUint16);
-				OdEnergy = new Compas.CanOpen.OdEntFloat(this, "EN", 0x2002, 19, 2, 120000, SomeDelegates.FloatDivideBy100FromUint16);
+				OdPrating = new OdEntFloat(this, "Prating", 0x2002, 18, 2, 30000, SomeDelegates.FloatDivideBy100FromUint16);
+				OdEnergy = new OdEntFloat(this, "EN", 0x2002, 19, 2, 120000, SomeDelegates.FloatDivideBy100FromUint16);
 			}
 			// The service time and thermal aging entries are 4 bytes wide, while the measurements
 			// above are 2 bytes.

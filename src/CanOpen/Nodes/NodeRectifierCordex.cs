@@ -3,6 +3,7 @@ using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
 using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -13,6 +13,7 @@ using static ZalmeMex.Elements.SomeEnum;
 using Unit = ZalmeMex.Elements.SomeEnum.Unit;
 using System.Globalization;
 using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 #pragma warning disable 1591
 namespace ZalmeMex.CanOpen.Nodes
 {

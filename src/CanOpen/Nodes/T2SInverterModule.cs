@@ -5,6 +5,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Devices.CanOpen.Gardera;
 using System.Collections.Generic;
 using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 #if CECOMPLET
 #endif
 

@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

@@ -4,6 +4,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using OdEntCollection = ZalmeMex.Features.CanOpen.OdEntries.OdEntCollection;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes
 {

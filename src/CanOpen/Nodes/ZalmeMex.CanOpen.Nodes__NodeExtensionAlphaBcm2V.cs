@@ -8,6 +8,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
 using System.Xml.Serialization;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 namespace ZalmeMex.CanOpen.Nodes {
   public class NodeExtensionAlphaBcm2V : CanOpenNode {

@@ -1,16 +1,19 @@
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
+using OdEnt = ZalmeMex.CanOpen.OdEnt; // the running entries and nodes (Features.CanOpen's are repeats, out)
+using CanOpenNode = ZalmeMex.CanOpen.Nodes.CanOpenNode;
+using StringMgr = ZalmeMex.Monitoring.CompasStaticVars; // the running version keeps the number format there
 namespace ZalmeMex.Features.CanOpen.OdEntries
 {
 	public class OdEntFloat : OdEnt, IEntryFloatR, IEntryFloat, IEntryK, IEntry, IKey, IRefresh
 	{
-		public SomeDelegates.OdFloatDelegate OnGetSetDelegate;
+		public ZalmeMex.CanOpen.SomeDelegates.OdFloatDelegate OnGetSetDelegate;
 
 		public OdEntFloat.OnReceivedDelegate OnReceived;
 
 		public string FormatString = "F1";
 
-		public OdEntFloat(CanOpenNode canOpenNode, string key, ushort anIndex, byte aSubIndex, byte alength, int aRefreshTimeMilliseconds, SomeDelegates.OdFloatDelegate anOnGetSet) : base(canOpenNode, key, anIndex, aSubIndex, alength, aRefreshTimeMilliseconds)
+		public OdEntFloat(CanOpenNode canOpenNode, string key, ushort anIndex, byte aSubIndex, byte alength, int aRefreshTimeMilliseconds, ZalmeMex.CanOpen.SomeDelegates.OdFloatDelegate anOnGetSet) : base(canOpenNode, key, anIndex, aSubIndex, alength, aRefreshTimeMilliseconds)
 		{
 			this.OnGetSetDelegate = anOnGetSet;
 		}
