@@ -352,6 +352,7 @@ namespace ZalmeMex.Models
         public static readonly PellaNor SysCdm = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "SysCdm", "", "", "", "");
         public static readonly PellaNor AdioSp0151 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp0151", "", "", "", "");
         public static readonly PellaNorMCU MCU0X48 = new PellaNorMCU(ListProduct, "MCU0X48", "", "", "", "");
+        public static readonly PellaNor DIS3001O4FB1B = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "DIS3001O4FB1B", "", "", "", "");
         #endregion
     }
 }

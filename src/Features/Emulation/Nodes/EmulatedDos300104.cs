@@ -2,6 +2,10 @@ using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.Models;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -12,9 +16,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
 	{
 		public EmulatedDos300104(CompasGlobals compasGlobals, uint id) : base(compasGlobals, id)
 		{
-			this.MyNode = new NodeLvd(this.CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+			this.MyNode = new NodeLvd(this.CompasGlobals, this.CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
 			this.MyCanOpenNode = this.MyNode;
-			this.MyNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Dis3001O4Fb1B);
+			this.MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.DIS3001O4FB1B);
 		}
 
 		public NodeLvd MyNode;

@@ -2,6 +2,10 @@ using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
+using ZalmeMex.Models;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -17,9 +21,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
 			this.Batload = 10;
 			this.NumberOfRect = 4U;
 			this.NumberOfRectMax = 4U;
-			this._myNode = new NodeMcu(this.CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+			this._myNode = new NodeMcu(this.CompasGlobals, this.CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
 			this.MyCanOpenNode = this._myNode;
-			this._myNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.Mcu0548M4);
+			this._myNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.MCU0548M4);
 			this._myNode.CoConfVbusFloat25.Update(54f);
 			this._myNode.CoConfSoftSpecificId.EmulValue(0U);
 		}
@@ -112,7 +116,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
 			canMsg.Data[0] = value1;
 			canMsg.Data[1] = value2;
 			canMsg.Length = 2;
-			this.CompasGlobals.CanMgr.AddSimulatedReceivedMsg(canMsg);
+			this.CanOpenMgr.AddSimulatedReceivedMsg(canMsg);
 		}
 
 		/// <summary>
@@ -127,7 +131,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
 			canMsg.Data[2] = (byte)((value >> 16) & 255U);
 			canMsg.Data[3] = (byte)((value >> 24) & 255U);
 			canMsg.Length = 4;
-			this.CompasGlobals.CanMgr.AddSimulatedReceivedMsg(canMsg);
+			this.CanOpenMgr.AddSimulatedReceivedMsg(canMsg);
 		}
 
 		public int Dcload;
