@@ -352,5 +352,20 @@ namespace ZalmeMex.Models
         public static readonly PellaNor SysCdm = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "SysCdm", "", "", "", "");
         public static readonly PellaNor AdioSp0151 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp0151", "", "", "", "");
         #endregion
+
+        /// <summary>
+        /// The products as a CSV table (alpha_products.csv): one line each, in the order they are
+        /// listed, with its type, name, hardware and software references and descriptions.
+        /// </summary>
+        public static string GetAllProductInfoCsv()
+        {
+            var csv = new StringBuilder("Type;Name;HardwareReference;SoftwareReference;ShortDescription;LongDescription\r\n");
+            foreach (PellaNor product in ListProduct)
+            {
+                csv.Append(product.MyProductType + ";" + product.Name + ";" + product.HardwareReference.Trim() + ";" + product.SoftwareReference + ";" +
+                           product.ShortDescription + ";" + product.LongDescription + "\r\n");
+            }
+            return csv.ToString();
+        }
     }
 }

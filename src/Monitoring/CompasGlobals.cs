@@ -137,6 +137,10 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Cybersecurity.CyberSecurityMgr CyberSecurityMgr;
         public ZalmeMex.Features.Terminal.TerminalMgr TerminalMgr;
         public ZalmeMex.Features.Files.FileMgr FileMgr;
+        public ZalmeMex.Features.Configuration.ConfigurationMgr ConfigurationMgr;
+        public ZalmeMex.Features.Feature.FeatureMgr FeatureMgr;
+        public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
+        public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         /// <summary>
         /// The Lua scripts, when something makes them (nothing of the start does).
         /// </summary>

@@ -29,7 +29,7 @@ namespace ZalmeMex.Features.Configuration
         {
             CompasGlobals.LogMgr.Logger.NoticeAccurate("Loading Flash Files");
             // Files saved by SaveConfig are read back here when the monitor starts.
-            StartupFilesLoader.LoadAllFilesAtStartup(CompasGlobals);
+            EquipmentConfig.LoadAllFilesAtStartup(CompasGlobals);
         }
         #region Public functions
 
@@ -44,7 +44,7 @@ namespace ZalmeMex.Features.Configuration
         {
             // The unsaved flag is cleared and the callback runs only when the save succeeds. A
             // failure just logs an event, so alarm 15 stays active.
-            if (CompasGlobals.XmlGenerator.SaveConfiguration(clean))
+            if (CompasGlobals.XmlGenerator.SaveConfiguration())
             {
                 CompasGlobals.ConfigurationMustBeSaved = false;
                 // An optional hook that runs after every successful save.
