@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Features.Usb
 {
@@ -25,7 +26,7 @@ namespace ZalmeMex.Features.Usb
                 _linkedEquExtraInfo = value;
                 if (!string.IsNullOrEmpty(_linkedEquExtraInfo) && string.IsNullOrEmpty(EquPath))
                 {
-                    EquPath = InventoryMgr.ConvertShortPathToFullPath(_linkedEquExtraInfo);
+                    EquPath = DeviceInventory.ConvertShortPathToFullPath(_linkedEquExtraInfo);
                 }
             }
         }
