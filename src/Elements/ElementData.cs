@@ -4,6 +4,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.ModbusAgent;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements

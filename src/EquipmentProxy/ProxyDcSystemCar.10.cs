@@ -3,6 +3,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using LicInfo = ZalmeMex.Elements.SomeEnum.LicOptions;
+using ZalmeMex.Features.ModbusAgent;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.EquipmentProxy

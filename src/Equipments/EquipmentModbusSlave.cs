@@ -2,6 +2,7 @@ using System;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Modbus.Data;
 using ZalmeMex.Elements;
+using ZalmeMex.Features.ModbusAgent;
 
 namespace ZalmeMex.Equipments
 {
