@@ -88,26 +88,3 @@ public class LinkablePlcData : LinkableCollection
         return SomeEnum.SetValueCode.Ok;
     }
 }
-
-/// <summary>
-/// Id list that silently ignores duplicate adds and removals of missing ids. The methods hide
-/// rather than override, so calls through List&lt;uint&gt; bypass the check.
-/// </summary>
-public class ListOfIds : List<uint>
-{
-    public new void Add(uint a)
-    {
-        if(Contains(a) == false)
-        {
-            base.Add(a);
-        }
-    }
-
-    public new void Remove(uint a)
-    {
-        if(Contains(a))
-        {
-            base.Remove(a);
-        }
-    }
-}
