@@ -19,6 +19,12 @@ namespace ZalmeMex.Equipments
         public ListOfIds DataRecordIdsToDisplayInDashboard = new ListOfIds();
 
         /// <summary>
+        /// Whether the dashboard shows this equipment whatever its type says (the PMS features set it on the
+        /// energy system they drive).
+        /// </summary>
+        public EquipmentBase.EDisplayInDashboard DisplayInDashboardOverride;
+
+        /// <summary>
         /// The complete path to this equipment from the site down ("/site/1/energy_system/1").
         /// </summary>
         public string FullPath
@@ -61,6 +67,62 @@ namespace ZalmeMex.Equipments
             if (referenceId != 0 && CustomerReference == "undefined" && defReference != "")
             {
                 CustomerReference = defReference;
+            }
+        }
+
+        /// <summary>
+        /// The active alarms of major or critical severity of this equipment, and of its children when it
+        /// includes their severity (as its own severity does).
+        /// </summary>
+        public uint AlarmCountMajorOrCritical
+        {
+            get { return CountActiveAlarms(SomeEnum.SeverityType.Major, SomeEnum.SeverityType.Critical); }
+        }
+
+        public uint AlarmCountMinor
+        {
+            get { return CountActiveAlarms(SomeEnum.SeverityType.Minor, SomeEnum.SeverityType.Minor); }
+        }
+
+        public uint AlarmCountWarning
+        {
+            get { return CountActiveAlarms(SomeEnum.SeverityType.Warning, SomeEnum.SeverityType.Warning); }
+        }
+
+        private uint CountActiveAlarms(SomeEnum.SeverityType severity, SomeEnum.SeverityType otherSeverity)
+        {
+            uint count = 0;
+            foreach (ElementAlarm alarm in TableAlarm.ItemsCopyCached)
+            {
+                if (alarm.IsOn && (alarm.SeverityType == severity || alarm.SeverityType == otherSeverity))
+                {
+                    count++;
+                }
+            }
+            if (IncludeSeverityOfChilds)
+            {
+                foreach (Equipment equ in ListOfSubEquipment)
+                {
+                    count += equ.CountActiveAlarms(severity, otherSeverity);
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// The relay vector (GetRelayVector) of this equipment and of the equipments below it down to
+        /// maxLevel, or-ed together.
+        /// </summary>
+        public void GetRelayVectorRecursive(uint numberOfRelay, ref uint actualValue, uint maxLevel)
+        {
+            actualValue |= GetRelayVector(numberOfRelay);
+
+            if (maxLevel > MyLevel)
+            {
+                foreach (Equipment equ in ListOfSubEquipment)
+                {
+                    equ.GetRelayVectorRecursive(numberOfRelay, ref actualValue, maxLevel);
+                }
             }
         }
     }

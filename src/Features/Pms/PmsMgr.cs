@@ -12,6 +12,7 @@ using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Features.License;
+using Unit = ZalmeMex.Elements.Unit;
 
 namespace ZalmeMex.Features.Pms
 {

@@ -20,6 +20,10 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
 using ZalmeMex.Features.Json;
 using ZalmeMex.Products;
+using ZalmeMex.Inventory;
+using ScheduledFunction = ZalmeMex.Features.Scheduler.ScheduledFunction;
+using Unit = ZalmeMex.Elements.Unit;
+using Encoding = System.Text.Encoding;
 
 namespace ZalmeMex.PmsFeatures.PowerPlan
 {
@@ -38,7 +42,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
 
         public override string DescriptionSummary => "Power Planning for Producers and Consumers, with XML and JSON api";
 
-        public SiteMgr SiteMgr;
+        public DeviceInventory SiteMgr;
         public readonly List <PowerPlanningHolder> PlanGenerators = new List<PowerPlanningHolder>();
         public readonly List<PowerPlanningHolder> PlanLoads = new List<PowerPlanningHolder>();
 
@@ -301,13 +305,13 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
             consumer.Add("units", unitsCons);
             measurements.Add(consumer);
             json.Add("measurements", measurements);
-            return json.GetStringBuilder();
+            return json.GetStringBuilder(false);
         }
 
         public override void Start()
         {
             _compasGlobals = PmsMgr.CompasGlobals;
-            SiteMgr = _compasGlobals.SiteMgr;
+            SiteMgr = _compasGlobals.Devices;
             // Both counts are limited to 0..16. Changing either one at runtime rebuilds the holder
             // lists through UpdatePlanList.
             EntNumberOfProducer = new EntUintCfWithOnChange(2, 0, 16, UpdatePlanList);
@@ -324,7 +328,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
 
         public override void Stop()
         {
-            _powerPlanningElements?.UnlinkWithEquipment();
+            _powerPlanningElements?.UnlinkWithEquipment(true);
             if (_scf != null) PmsMgr.UnRegisterScheduledFunction(_scf);
             _powerPlanningElements = null;
         }
@@ -345,9 +349,21 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
             return SetValueCode.BadArgument;
         }
 
+        /// <summary>
+        /// The first id of the plan holders' elements on the energy system (PowerPlanningHolder.InitElements:
+        /// producers from 1010, consumers from 1060).
+        /// </summary>
+        private const uint PlanElementsBaseId = 1000;
+
         public class PowerPlanningElements : LinkableCollectionWithSameStartId
         {
             private PmsPowerPlanning _pmsPowerPlanning;
+
+            public PowerPlanningElements(PmsPowerPlanning pmsPowerPlanning)
+                : base(CStrGeneric.PowerManagement, CStrGeneric.PowerPlanning)
+            {
+                _pmsPowerPlanning = pmsPowerPlanning;
+            }
 
             public ElementDescription EdEanProducer;
             public ElementDescription EdEanConsumer;
@@ -388,7 +404,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
                     "The EAN related to the power consumer (loads)") { InDashboardDefault = true };
                 EcCountConsumer = new ElementConfig(this, baseSubgroup + consumerSubgroup, CStrGeneric.Count, Group, CStrGeneric.Consumers, Unit.NoneNumber, _pmsPowerPlanning.EntNumberOfConsumer,
                     "The number of planning to manage");
-                ECoClearAllPlanning = ElementControl(baseSubgroup + 5, InternalStr.New("Clear All Planning"), Group, null, clearAll, "Clear All Planning");
+                ECoClearAllPlanning = ElementControl(baseSubgroup + 5, InternalStr.New("Clear All Planning"), Group, null, clearAll, "Clear All Planning", null);
 
             }
 
@@ -441,7 +457,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
                 uint counter = (uint)(PlanGenerators.Count + 1);
                 var planning = new PowerPlanningHolder(counter, "Producer " + counter, PowerPlanningHolder.EPlanType.Producer, _compasGlobals.Site.EnergySystem1);
                 PlanGenerators.Add(planning);
-                planning.InitElements(_compasGlobals.Site.EnergySystem1);
+                planning.InitElements(_compasGlobals.Site.EnergySystem1, PlanElementsBaseId);
             }
 
             while (PlanLoads.Count > EntNumberOfConsumer.Value)
@@ -455,7 +471,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
                 uint counterLoad = (uint)(PlanLoads.Count + 1);
                 var planningLoad = new PowerPlanningHolder(counterLoad, "Consumer " + counterLoad, PowerPlanningHolder.EPlanType.Consumer, _compasGlobals.Site.EnergySystem1);
                 PlanLoads.Add(planningLoad);
-                planningLoad.InitElements(_compasGlobals.Site.EnergySystem1);
+                planningLoad.InitElements(_compasGlobals.Site.EnergySystem1, PlanElementsBaseId);
             }
 
         }

@@ -203,6 +203,12 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
             public ElementConfig EcPowerEquation;
             private PowerPlanningHolder _pwh;
 
+            public LinkablePlanning(PowerPlanningHolder pwh)
+                : base(CStrGeneric.PowerManagement, InternalStr.New(pwh.EntUnitName.Value))
+            {
+                _pwh = pwh;
+            }
+
             /// <summary>
             /// Index numbers are per element kind, so data 1 and alarm 1 do not clash.
             /// </summary>
