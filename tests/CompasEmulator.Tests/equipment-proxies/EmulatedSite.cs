@@ -69,7 +69,7 @@ namespace CompasEmulator.Tests
 
         public static string Data(Equipment equ, uint id)
         {
-            return equ.TableData.GetByKeyNullIfNotFound(id).ValueString;
+            return equ.TableData.GetByKeyNullIfNotFound(id)?.ValueString;
         }
 
         public static string Description(Equipment equ, uint id)
