@@ -28,6 +28,16 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
 		/// </summary>
 		public readonly GarderaAcInVars AcIn;
 
+		/// <summary>
+		/// AC input group number id (1 to 8) of an Inview gateway, with its own readings; no group
+		/// or subgroup text (its callers give none).
+		/// </summary>
+		public LinkableGarderaAcInGroup (UInt16 id) : base (null, null)
+		{
+			_id = id;
+			AcIn = new GarderaAcInVars ();
+		}
+
 		// ReSharper disable InconsistentNaming
 		private ElementData _edInputVoltage;
 		private ElementData _edInputCurrent;

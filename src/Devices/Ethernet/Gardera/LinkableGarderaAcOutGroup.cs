@@ -22,6 +22,16 @@ namespace ZalmeMex.Devices.Ethernet.Gardera {
         /// </summary>
         public GarderaAcOutVars AcOut;
 
+        /// <summary>
+        /// AC output group number id (1 to 8) of an Inview gateway, with its own readings; no group
+        /// or subgroup text (its callers give none).
+        /// </summary>
+        public LinkableGarderaAcOutGroup(ushort id) : base(null, null)
+        {
+            _id = id;
+            AcOut = new GarderaAcOutVars();
+        }
+
         #region "ElementData Definition"
         private Elements.ElementData _edOutputVoltage;
         private Elements.ElementData _edOutputCurrent;

@@ -36,9 +36,19 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
         private ElementData _edNumberOfModuleInFailure;
 
         /// <summary>
-        /// Set from outside after construction; a null here makes every getter below throw.
+        /// Made by the constructor; the gateway refreshes it in place (UpdateFromTemp).
         /// </summary>
         public GarderaAcOutVars AcOut;
+
+        /// <summary>
+        /// DC output group number id (1 to 8) of an Inview gateway, with its own readings; no group
+        /// or subgroup text (its callers give none).
+        /// </summary>
+        public LinkableGarderaDcOutGroup(ushort id) : base(null, null)
+        {
+            _id = id;
+            AcOut = new GarderaAcOutVars();
+        }
 
         /// <summary>
         /// The numbers passed as second argument are offsets from the collection's shared start id,

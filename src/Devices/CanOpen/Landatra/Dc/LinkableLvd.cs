@@ -6,6 +6,7 @@ using ZalmeMex.Features.Strings;
 using ZalmeMex.CStr;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using System.Collections.Generic;
 using ZalmeMex.Abstractions;
 
@@ -74,6 +75,16 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 
         public float LvdDisconectVoltage;
         public uint LvdDisconnectedDelaySeconds;
+
+        /// <summary>
+        /// The LVD of number id of the DC system equ (the equipment whose alarm table gives the
+        /// open feedback); no group or subgroup text (its callers give none).
+        /// </summary>
+        public LinkableLvd(uint id, Equipment equ) : base(null, null)
+        {
+            Id = id;
+            _bindedEquipment = equ;
+        }
 
         /// <summary>
         /// Opening only happens during mains failure; in any other mode the LVD is always closed.
@@ -229,10 +240,10 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
             // The open and close commands only set or clear ForceOpen; the automatic voltage-based
             // decision keeps running underneath.
             _ecoOpenTheLvd = ElementControl(0, CStrDcSys.OpenTheLvd, Group, Subgroup, (a) => { ForceOpen = true; return SomeEnum.SetValueCode.CommandExecuted; },
-                @"Try to open the LVD. It could not work if the LVD is electronic, and the request will be canceled after 15 sec.");
+                @"Try to open the LVD. It could not work if the LVD is electronic, and the request will be canceled after 15 sec.", null);
 
             _ecoCloseTheLvd = ElementControl(1, CStrDcSys.CloseTheLvd, Group, Subgroup, (a) => { ForceOpen = false; return SomeEnum.SetValueCode.CommandExecuted; },
-                @"The LVD must be closed");
+                @"The LVD must be closed", null);
         }
     }
 }
