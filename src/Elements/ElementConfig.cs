@@ -292,6 +292,17 @@ namespace ZalmeMex.Elements
 		{
 		}
 
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp)
+			: this((Equipment)null, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, iconfig, ahelp)
+		{
+			owner.Add(this);
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Unit aunit, IEntryW iconfig, string ahelp)
+			: this(owner, anid, aName, agroup, asubgroup, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
+		{
+		}
+
 		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp)
 			: this((Equipment)null, anid, ElementData.Text(aName), ElementData.Text(owner.Group), ElementData.Text(owner.Subgroup), aunit, iconfig, ahelp)
 		{

@@ -40,6 +40,11 @@ namespace ZalmeMex.Elements
         public bool AccessibleFromModbus;
 
         /// <summary>
+        /// How the control's argument is given as a Modbus register.
+        /// </summary>
+        public Features.ModbusAgent.ModbusConversion TheModbusConversion = Features.ModbusAgent.ModbusConversion.NotSupported;
+
+        /// <summary>
         /// The page that helps to give the argument, offered beside the control on the web page.
         /// </summary>
         public WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo Wizard;

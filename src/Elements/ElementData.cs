@@ -336,12 +336,12 @@ namespace ZalmeMex.Elements
         {
         }
 
-        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, idata, recordMode, ahelp)
         {
         }
 
-        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
         {
         }

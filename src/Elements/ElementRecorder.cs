@@ -33,6 +33,10 @@ namespace ZalmeMex.Elements
 		EnabledByDefault,
 		DisabledByDefault = 0,
 		MandatoryForBatTest = 3,
-		DefaultLongForEnergyMeter
+		DefaultLongForEnergyMeter,
+		/// <summary>
+		/// Recorded like the modes above (an energy meter's total active power that events are made from).
+		/// </summary>
+		EventProductionOnly
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Net;
 using System.Globalization;
@@ -171,6 +172,14 @@ namespace ZalmeMex.Elements
         /// There is no character filter here. The default parse style accepts surrounding spaces
         /// and a leading '+', and negative values overflow and return false.
         /// </summary>
+        /// <summary>
+        /// The texts joined by semicolons ("a;b;c"); an empty list gives "".
+        /// </summary>
+        static public string ConcatListSemicolon(List<string> list)
+        {
+            return string.Join(";", list);
+        }
+
         /// <summary>
         /// The forms without bounds: any value of the type is taken (a sign too, for an Int32).
         /// </summary>
