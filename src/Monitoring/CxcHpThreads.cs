@@ -60,6 +60,16 @@ namespace ZalmeMex.Monitoring
 		}
 
 		/// <summary>
+		/// Runs the handler of a web route of low priority (ContentMgr) on a thread of lowest
+		/// priority.
+		/// </summary>
+		public void RunInLowestPriorityThread(ZalmeMex.Features.Content.ContentMgr.ProcessRequestDelegate del, ZalmeMex.Features.WebSrv.HttpReq httpReq)
+		{
+			var thread = new Thread(() => del(httpReq)) { Priority = ThreadPriority.Lowest, IsBackground = true, Name = "RunInLowestPriorityThread" };
+			thread.Start();
+		}
+
+		/// <summary>
         /// Appends strB with the description of all threads
 		/// </summary>
 		/// <param name="strB"></param>
@@ -69,6 +79,32 @@ namespace ZalmeMex.Monitoring
 			{
 				strB.Append(cxcHpThreadsItem.AppendTextInfo() + "\r\n");
 			}
+		}
+
+		private ZalmeMex.Features.Threads.CompasThreads _compasThreads;
+
+		/// <summary>
+		/// The thread manager of the Features files (CompasFeatureWithThread and the others reach
+		/// it as CompasGlobals.Threads), made on first use.
+		/// </summary>
+		public ZalmeMex.Features.Threads.CompasThreads CompasThreads
+		{
+			get { return _compasThreads ?? (_compasThreads = new ZalmeMex.Features.Threads.CompasThreads(_compasMonitoringGlobals)); }
+		}
+
+		public ZalmeMex.Features.Threads.CompasThread RegisterThread(string name, ThreadStart method, int periodMs, ThreadPriority threadPriority)
+		{
+			return CompasThreads.RegisterThread(name, method, periodMs, threadPriority);
+		}
+
+		public void RunInNormalPriorityThreadNonBlocking(ZalmeMex.Features.Threads.CompasThreads.FunctionToRun function, string functionName)
+		{
+			CompasThreads.RunInNormalPriorityThreadNonBlocking(function, functionName);
+		}
+
+		public StringBuilder GetTextThreads()
+		{
+			return _compasMonitoringGlobals.Debug.GetTextThreads();
 		}
 
         public CxcHpThread ThreadProcessScheduledTasks
@@ -209,6 +245,24 @@ namespace ZalmeMex.Monitoring
 		/// <summary>
 		/// The MQTT link (CompasMqtt): one pass of its connection management each second.
 		/// </summary>
+		private CxcHpThread _threadLuaScripting;
+
+		/// <summary>
+		/// Runs the background Lua scripts (CompasGlobals.LuaScripting) each second, made on first
+		/// read; nothing of the start reads it.
+		/// </summary>
+		public CxcHpThread ThreadLuaScripting
+		{
+			get
+			{
+				if (_threadLuaScripting == null)
+				{
+					_threadLuaScripting = new CxcHpThread(ListOfThreads, "Lua Scripting", _compasMonitoringGlobals.LuaScripting.RunBackgroundScripts, 1000, ThreadPriority.BelowNormal);
+				}
+				return _threadLuaScripting;
+			}
+		}
+
 		public CxcHpThread ThreadMqtt
 		{
 			get

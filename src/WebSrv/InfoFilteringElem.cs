@@ -22,6 +22,12 @@ namespace ZalmeMex.WebSrv
         public string NamePattern;
 
         /// <summary>
+        /// Whether the elements themselves are listed, or only their groups and subgroups (read by
+        /// JsonSiteApi).
+        /// </summary>
+        public bool Elements = true;
+
+        /// <summary>
         /// Id filter for one table. Accepted forms: "true" or "active_only", "from-to",
         /// "from-to:step:r1,r2" and a plain list "i1,i2".
         /// </summary>
@@ -107,7 +113,7 @@ namespace ZalmeMex.WebSrv
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public bool Match(ElementNameGroupSubgroup element)
+            public bool Match(IElementNameGroupSubGroupWithDefault element)
             {
                 // Inside the range the list holds remainders modulo Step: with "10-20:5:0,2", id
                 // 17 gives (17-10)%5=2 and matches, id 13 gives 3 and does not.
@@ -164,19 +170,19 @@ namespace ZalmeMex.WebSrv
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("ReSharper", "ReturnTypeCanBeNotNullable")]
-        public bool Match(ElementNameGroupSubgroup element)
+        public bool Match(IElementNameGroupSubGroupWithDefault element)
         {
             // A null list means no filter on that field.
             if (Groups != null)
             {
-                if (!Groups.Contains(element.GroupPtr.Str))
+                if (!Groups.Contains(element.Group))
                 {
                     return false;
                 }
             }
             if (Subgroups != null)
             {
-                if (!Subgroups.Contains(element.SubgroupPtr.Str))
+                if (!Subgroups.Contains(element.Subgroup))
                 {
                     return false;
                 }
@@ -185,7 +191,7 @@ namespace ZalmeMex.WebSrv
             if (!string.IsNullOrEmpty(NamePattern))
             {
                 // The name pattern uses SQL LIKE syntax.
-                if (!SqlLikeStringUtilities.SqlLike(NamePattern, element.NamePtr.Str))
+                if (!SqlLikeStringUtilities.SqlLike(NamePattern, element.Name))
                 {
                     return false;
                 }

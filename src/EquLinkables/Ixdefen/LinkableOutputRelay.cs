@@ -7,6 +7,9 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.ExpressionEvaluation;
 using System.Runtime.CompilerServices;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
+using ZalmeMex.EquipmentBase;
 
 namespace ZalmeMex.EquLinkables.Ixdefen
 {
@@ -20,6 +23,14 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         private readonly Equipment _equ;
 
         public uint CounterPulse;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableOutputRelay(Equipment equ, uint id, IStrPtr group)
+            : base(group, StrPtrWithParams.New(CStr.CStrSensAct.RelayX, id))
+        {
+            _equ = equ;
+            Id = id;
+        }
 
         private bool _enabledConditionWithPulseCache = false;
 

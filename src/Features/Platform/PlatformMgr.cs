@@ -1,27 +1,22 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.CStr;
-using ZalmeMex.Entities;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
+using PhysicalCANChannel = ZalmeMex.Can.PhysicalCANChannel;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Features.Feature;
-using ZalmeMex.Features.Platform.Rasp;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OsPlatform;
 using ZalmeMex.Features.Ftp;
-using ZalmeMex.Features.MpaLight;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Scheduler.AgingPrioritized;
-using ZalmeMex.Monitoring.Clause;
-using ZalmeMex.Monitoring.Util;
 using System.Reflection;
 using System.Net.NetworkInformation;
-using ZalmeMex.OsPlatform.Linux;
 namespace ZalmeMex.Features.Platform
 {
 	public class PlatformMgr : CompasFeature
@@ -33,7 +28,7 @@ namespace ZalmeMex.Features.Platform
 
 		public static IOsPlatform OsPlatformInterface = null;
 		public static ControllerHardware Hardware = ControllerHardware.Unknown;
-		public static readonly EntStringDelegate EntHardwareString = () => HardwareString;
+		public static readonly EntStringDelegate EntHardwareString = new EntStringDelegate(() => HardwareString);
         
 		public static SomBoard TheSomBoard = SomBoard.Unknown;
 
@@ -191,7 +186,7 @@ namespace ZalmeMex.Features.Platform
 			// because later steps and ResetWatchdogDuringStartupIfRelevant send on
 			// PhysicalCANChannel0.
 			List<PhysicalCANChannel> channels = PhysicalCANChannel.DiscoverPhysicalCANChannels(CompasGlobals, OsPlatformInterface.CanDriversPhy);
-			CompasGlobals.CanMgr.SetPhysicalChannels(channels);
+			CompasGlobals.PhysicalCANChannels = channels;
 
 			CompasGlobals.LogMgr.Logger.NoticeAccurate("Detecting board and versions");
 		    OsPlatformInterface.DetectPlatformDetailsAndUpdateStaticVars(CompasGlobals);
@@ -254,10 +249,10 @@ namespace ZalmeMex.Features.Platform
 							// Both delegates query the disk each time they are read, for the root
 							// of the file manager's path. The first gives two decimals in the
 							// shared number format.
-							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.FileMgr.GetFullPath("")).ToString("F2", StringMgr.TheNumberFormat);
+							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.GetFullPath("")).ToString("F2", StringMgr.TheNumberFormat);
 						}, delegate
 						{
-							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.FileMgr.GetFullPath(""));
+							return OsPlatformInterface.StorageGetFreeDiskSpaceInMegabyte(CompasGlobals.GetFullPath(""));
 						}, RecordMode.DisabledByDefault,
 						"This is free flash memory available on the Compas card, in Megabytes");
 			try
@@ -345,7 +340,7 @@ namespace ZalmeMex.Features.Platform
 			}
 		}
 
-		public static EntStringDelegate EntCompasAssemblyInformationalVersionAttribute = () => CompasAssemblyInformationalVersionAttribute;
+		public static EntStringDelegate EntCompasAssemblyInformationalVersionAttribute = new EntStringDelegate(() => CompasAssemblyInformationalVersionAttribute);
 
 		private static EntString _entCompasAssemblyVersion = new EntString("");
 
@@ -494,7 +489,7 @@ namespace ZalmeMex.Features.Platform
 	        {
                 Logger.Notice("Sending CAN msg to reset watchdog on " + Hardware);
 	            CanMsg sendData = CanOpenMsg.SdoRequestWriteExpedited(0x65, 0x2041, 0x02, 0x01, 0x01);
-	            CompasGlobals.CanMgr.PhysicalCANChannel0.SendMsgUnmanaged(sendData);
+	            CompasGlobals.PhysicalCANChannels[0].AddToPrioritySendMessageQueue(sendData);
 	        }
             else if (IsRunningOnCf && Hardware == ControllerHardware.Ucc ) {
                 Logger.Notice("Force reset watchdog on " + Hardware);
