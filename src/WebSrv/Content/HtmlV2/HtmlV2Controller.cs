@@ -46,7 +46,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
 
         private static StringBuilder GetCanInformation(CompasGlobals compasGlobals, InfoForResponseGeneration info)
         {
-            return HtmlForCANGenerator.GetHtmlCANInfoV2(compasGlobals.PhysicalCANChannels);
+            return HtmlForCANGenerator.GetHtmlCANInfo(compasGlobals.PhysicalCANChannels);
         }
 
         private static StringBuilder GetCanOpenNodes0(CompasGlobals compasGlobals, InfoForResponseGeneration info)

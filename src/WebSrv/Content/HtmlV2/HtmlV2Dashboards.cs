@@ -98,7 +98,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     if (iframeInfo != null)
                     {
                         var strb = new StringBuilder(iframeInfo.Iframe);
-                        var smartPanel = new SmartPanel(ButtonForEqu(equipment, info), strb, uidContent, info)
+                        var smartPanel = new SmartPanel(ButtonForEqu(equipment, info), strb, uidContent, info, false)
                         {
                             FullScreenUrl = iframeInfo.Url, WithPopupFeature = true
                         };
@@ -142,7 +142,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                         HtmlV2Site.AppendChartForElementData(elementDataList, strb, "second",
                                                              uidContent + "ChartDashboard");
 
-                        var smartPanel = new SmartPanel(ButtonForEqu(equ, info), strb, uidContent, info)
+                        var smartPanel = new SmartPanel(ButtonForEqu(equ, info), strb, uidContent, info, false)
                         {WithPopupFeature = true};
                         list.Add(smartPanel);
                     }
@@ -229,7 +229,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     // The panel starts with the summary rendered now.
                     // LinkForDynamicRefreshOfTheContent points at divEqu.html with the EquSummary
                     // view, so later reloads fetch the same summary.
-                    var smartPanel = new SmartPanel(ButtonForEqu(equipment, info), strb, GetUidDashBoard(), info)
+                    var smartPanel = new SmartPanel(ButtonForEqu(equipment, info), strb, GetUidDashBoard(), info, false)
                     {
                         LinkForDynamicRefreshOfTheContent =
                             "divEqu.html?equPath=" + equipment.FullPath + "&view=" +

@@ -20,7 +20,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         {
             var svgMap = SvgStandards.GetSvgMap(cg, "site_map");
             var map = svgMap.GetHtmlCode(true);
-            var smartPanel = new SmartPanel("Map", map, "mapuid", info);
+            var smartPanel = new SmartPanel("Map", map, "mapuid", info, false);
             strb.Append(smartPanel.GetHtmlBlock());
         }
     }
