@@ -401,7 +401,7 @@ namespace ZalmeMex.Monitoring
 
         /// <summary>
         /// Full path of a file or folder of the flash folder; subPath starts with a separator
-        /// (ex: "\\RTCSync.exe" gives FlashPath + "\\RTCSync.exe").
+        /// (ex: "\\records\\" gives FlashPath + "\\records\\").
         /// </summary>
         public String GetFullPath(String subPath)
         {
