@@ -409,6 +409,19 @@ namespace ZalmeMex.Monitoring
         }
 
         /// <summary>
+        /// The folder of the user's own web files (the custom pages), made when missing.
+        /// </summary>
+        public String FlashPathUserWebsite
+        {
+            get
+            {
+                String path = GetFullPathUser("\\website");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>
         /// The folder of the user's certificates (the HTTPS server's .pem files), made when missing.
         /// </summary>
         public String FlashPathUserCertificate

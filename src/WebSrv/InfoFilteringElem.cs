@@ -113,7 +113,7 @@ namespace ZalmeMex.WebSrv
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public bool Match(IElementNameGroupSubGroupWithDefault element)
+            public bool Match(IElementId element)
             {
                 // Inside the range the list holds remainders modulo Step: with "10-20:5:0,2", id
                 // 17 gives (17-10)%5=2 and matches, id 13 gives 3 and does not.
@@ -170,7 +170,7 @@ namespace ZalmeMex.WebSrv
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("ReSharper", "ReturnTypeCanBeNotNullable")]
-        public bool Match(IElementNameGroupSubGroupWithDefault element)
+        public bool Match<T>(T element) where T : IElementNameGroupSubGroup, IElementId
         {
             // A null list means no filter on that field.
             if (Groups != null)

@@ -160,7 +160,7 @@ namespace ZalmeMex.WebSrv.Content
 				// Disabled check and both Match calls.
 				if (infoElem.ElementFilters[InternalStr.Event].Filter.StartsWith("last"))
 				{
-					IdKeyedCollectionOfElements<ElementEvent> list = equipment.GetLastEvents(20);
+					List<ElementEvent> list = equipment.GetLastEvents(20);
 					foreach (ElementEvent elemEvent in list)
 					{
 						retval.EnsureGroupSubgroupTypeEntriesExists(elemEvent);

@@ -241,7 +241,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     if (File.Exists(folder + filename))
                         return folders[folder] + filename + "?";
                 }
-                if (EmbeddedRessourcesCached.RessourceExist("Compas/" + filename))
+                if (Features.Files.EmbeddedRessourcesCached.RessourceExist("Compas", filename))
                     return "./" + filename + "?";
             }
             return "";
@@ -336,7 +336,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             StringBuilder strSummaryDesc = new StringBuilder();
             AppendDescriptionSummaryForEqu(equ, ref strSummaryDesc, info.Lang);
             SmartPanel smartPanelDesc = new SmartPanel(
-                CStr.Gen.Description,
+                (string)CStr.Gen.Description,
                 strSummaryDesc,
                 "DescriptionSummary",
                 info,
@@ -351,7 +351,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             StringBuilder strSummaryData = new StringBuilder();
             AppendDataSummaryForEqu(equ, ref strSummaryData, info.Lang);
             SmartPanel smartPanelData = new SmartPanel(
-                CStr.Gen.Data,
+                (string)CStr.Gen.Data,
                 strSummaryData,
                 "DataSummary",
                 info,
@@ -369,7 +369,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             StringBuilder strSummaryAlarm = new StringBuilder();
             AppendtTableOfActiveAlarmsForEqu(equ, ref strSummaryAlarm, info.Lang);
             SmartPanel smartPanelAlarm = new SmartPanel(
-                CStr.Gen.ActiveAlarms,
+                (string)CStr.Gen.ActiveAlarms,
                 strSummaryAlarm,
                 "ActiveAlarmSummary",
                 info,
@@ -384,7 +384,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             StringBuilder strSummaryEvent = new StringBuilder();
             AppendtTableOfLastEventsForEqu(equ, ref strSummaryEvent, info.Lang);
             SmartPanel smartPanelEvent = new SmartPanel(
-                CStr.Gen.LastEvents,
+                (string)CStr.Gen.LastEvents,
                 strSummaryEvent,
                 "LastEventsSummary",
                 info,
@@ -399,7 +399,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         }
         public static void AppendtTableOfLastEventsForEqu(Equipment equ, ref StringBuilder html, string lang)
         {
-            IdKeyedCollectionOfElements<ElementEvent> _lastEvents = equ.GetLastEvents(20);//don't use instance variables as could be NULL
+            List<ElementEvent> _lastEvents = equ.GetLastEvents(20);//don't use instance variables as could be NULL
             if (_lastEvents.Count == 0)
             {
                 html.Append("No Events");
@@ -483,13 +483,13 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             {
                 string divId = "sevtype_" + ea.Id.ToString(CompasStaticVars.TheCultureInfo) + "_" + NewUidInputAreaDiv;
                 return HtmlV2Generic.InputSelectModifyGroup(divId, ValuesSeverityType,
-                    SeverityTypeToString(ea.SeverityType).Str,
+                    SeverityTypeToString(ea.SeverityType),
                     lang,
                     "ModifyValueWithReturn('" + ea.Equip.FullPath
                     + "/alarm_table/alarm/" + ea.Id.ToString(CompasStaticVars.TheCultureInfo)
                     + "/severity_type',document.getElementById('" + divId + "').value, '" + divId + "','')");
             }
-            return SeverityTypeToString(ea.SeverityType).Translate(lang);
+            return StrPtr.Translate(SeverityTypeToString(ea.SeverityType), lang);
         }
 
         public static string GetDataValueArea(ElementData ed, string lang)
@@ -523,7 +523,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         {
             StringBuilder path = new StringBuilder();
             bool first = true;
-            List<Unit> listUnit = new List<Unit>();
+            List<SomeEnum.Unit> listUnit = new List<SomeEnum.Unit>();
             foreach (ElementData elementData in elementDatas)
             {
                 if (elementData == null || elementData.Equip == null)
@@ -805,7 +805,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 else
                 {
                     Equipment e = eds[i].Equip;
-                    String leftText = (e).StdInfo.DisplayName.Translate(info.Lang) + " (" + (e).Id.ToString(CompasStaticVars.TheCultureInfo) + ") - ";
+                    String leftText = StrPtr.Translate((e).StdInfo.DisplayName, info.Lang) + " (" + (e).Id.ToString(CompasStaticVars.TheCultureInfo) + ") - ";
                     strB.Append("<td>");
                     String subGroupInLabel = "";
                     if (withSubGroupInLabel)
@@ -847,7 +847,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 }
 
                 SmartPanel sp = new SmartPanel(
-                    CStr.Gen.ListOfTheAvailableRecordedData,
+                    (string)CStr.Gen.ListOfTheAvailableRecordedData,
                     strChart,
                     "stdChartArea",
                     info,
@@ -919,7 +919,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     }
                 }
                 strB.Append("</tbody></table>");
-                SmartPanel sp = new SmartPanel(CStr.Gen.ListOfTheAvailableRecordedData,
+                SmartPanel sp = new SmartPanel((string)CStr.Gen.ListOfTheAvailableRecordedData,
                     strB,
                     "stdChartArea",
                     info,
@@ -1297,7 +1297,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                             }
                             else
                             {
-                                str.Append("<td>" + SeverityTypeToString(ea.SeverityType).Translate(info.Lang) + " (" + ea.SeverityLevel.ToString(CompasStaticVars.TheCultureInfo) + ")</td>");
+                                str.Append("<td>" + StrPtr.Translate(SeverityTypeToString(ea.SeverityType), info.Lang) + " (" + ea.SeverityLevel.ToString(CompasStaticVars.TheCultureInfo) + ")</td>");
                                 if (isDc)
                                     str.Append("<td>" + ea.RelayNumber.ToString(CompasStaticVars.TheCultureInfo) + "</td>");
                                 else
@@ -1347,13 +1347,13 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                             if (info.EquView == IntStrViews.EventTable)
                             {
                                 str.Append("<td class = 'wrap_word' colspan='2'>" + HtmlText(el.NamePtr.Translate(info.Lang)) + "</td>");
-                                str.Append("<td>" + SeverityTypeToString(el.TheEventSeverityType).Translate(info.Lang) + "</td>");
+                                str.Append("<td>" + StrPtr.Translate(SeverityTypeToString(el.TheEventSeverityType), info.Lang) + "</td>");
                                 str.Append("<td>" + HtmlText(el.GroupPtr.Translate(info.Lang)) + "</td>");
                                 str.Append("<td>" + HtmlText(el.SubgroupPtr.Translate(info.Lang)) + "</td>");
                             }
                             else
                             {
-                                str.Append("<td>" + SeverityTypeToString(el.TheEventSeverityType).Translate(info.Lang) + "</td>");
+                                str.Append("<td>" + StrPtr.Translate(SeverityTypeToString(el.TheEventSeverityType), info.Lang) + "</td>");
                                 str.Append("<td class = 'wrap_word' colspan='5'>" + HtmlText(el.NamePtr.Translate(info.Lang)) + "</td>");
                             }
                             str.Append("</tr>");
@@ -1379,7 +1379,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                             str.Append("<td>" + ec.SuffixId + "</td>");
                             if (info.ConfigMode == true && !ec.HasNoUnit)
                             {
-                                toAdd = " (" + UnitToString(ec.Unit).Translate(info.Lang) + ")";
+                                toAdd = " (" + StrPtr.Translate(UnitToString(ec.Unit), info.Lang) + ")";
                             }
                             str.Append("<td>" + HtmlText(ec.NamePtr.Translate(info.Lang) + toAdd) + "</td>");
                             str.Append("<td class='wrap_all' colspan='5'>");
