@@ -127,19 +127,22 @@ namespace ZalmeMex.Equipments {
         }
         /// <summary>
         /// Data, description and config keys share one dictionary, so a key repeated across these
-        /// tables makes Add throw. The dictionary is rebuilt on every read of Entries.
+        /// tables makes Add throw. A new dictionary is made on every read of Entries, so that two
+        /// threads reading them at once (two requests of /entries.txt, for one) never fill or walk
+        /// the same one.
         /// </summary>
         public void UpdateEntries() {
-            this._entries.Clear();
+            var entries = new Dictionary<string, IEntry>();
             foreach(ElementData data in TableData) {
-                this._entries.Add(data.Key, data);
+                entries.Add(data.Key, data);
             }
             foreach(ElementDescription desc in this.TableDescription) {
-                this._entries.Add(desc.Key, desc);
+                entries.Add(desc.Key, desc);
             }
             foreach(ElementConfig conf in this.TableConfig) {
-                this._entries.Add(conf.Key, conf);
+                entries.Add(conf.Key, conf);
             }
+            this._entries = entries;
         }
 
         public string TrapTargetIPsMod {

@@ -81,7 +81,7 @@ namespace ZalmeMex.Equipments
         public uint _tableEventMaxLength = 100;
 
         public bool AutoRemoveIfAbsent = false;
-        private readonly Dictionary<string, IEntry> _entries = new Dictionary<string, IEntry>();
+        private Dictionary<string, IEntry> _entries = new Dictionary<string, IEntry>();
         public bool Present = true;
         public int MyLevel;
         private uint _id;
