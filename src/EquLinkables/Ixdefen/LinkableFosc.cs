@@ -4,6 +4,8 @@ using ZalmeMex.Elements;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Strings;
 
 using Dac63Node = ZalmeMex.CanOpen.Nodes.NodeExtensionFosc.FoscOdEntries;
 
@@ -29,13 +31,22 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         public ElementData EdDiffCurrentTrunk = null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public LinkableFosc(CompasGlobals compasGlobals, uint id, Dac63Node odFosc)
+            : base(StrPtr.New("FOSC"), StrPtrWithParams.New(StrPtr.New("FOSC {0}"), id))
+        {
+            _compasGlobals = compasGlobals;
+            Id = id;
+            OdFosc = odFosc;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AlarmA()
         {
             return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void InitWithoutIdShifts()
+        protected override void InitWithoutIdShifts()
         {
             // Statuses
             EdStatus = new ElementData(this, 0, StrPtrWithParams.New(CStr.Specific.FoscXStatus, Id),  SomeEnum.Unit.None,
