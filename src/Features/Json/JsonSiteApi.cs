@@ -15,6 +15,7 @@ using ZalmeMex.Features.Time;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Features.WebSrv.RouteInfo;
 using ZalmeMex.Helpers;
+using ZalmeMex.WebSrv.Content.HtmlV2;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
 using System;
@@ -186,7 +187,7 @@ namespace ZalmeMex.Features.Json
                     try
                     {
                         var value = "";
-                        var getStatus = CompasGlobals.Site.GetValue(getElem.path, ref value, AuthenticationMgr.UserNoSecurity);
+                        var getStatus = CompasGlobals.Site.GetValue(getElem.path, ref value, AuthenticationMgr.UserNoSecurity.Id);
                         var line = new JsonSimple();
                         line.Add("key", getElem.key);
                         line.Add("status", SomeEnum.SetValueCodeToString(getStatus));
@@ -228,7 +229,7 @@ namespace ZalmeMex.Features.Json
                 foreach (var getElem in getElems)
                 {
                     var value = "";
-                    var getStatus = CompasGlobals.Site.GetValue(getElem.path, ref value, httpReq.GetRequestInfo().User);
+                    var getStatus = CompasGlobals.Site.GetValue(getElem.path, ref value, httpReq.GetRequestInfo().User.Id);
                     var line = new JsonSimple();
                     line.Add("key", getElem.key);
                     line.Add("status", SomeEnum.SetValueCodeToString(getStatus));
@@ -1171,18 +1172,18 @@ namespace ZalmeMex.Features.Json
             str.Append(", ");
             Js(str, "parent", equ.ParentPath);
             str.Append(", ");
-            Js(str, "status", SomeEnum.StatusToString(equ.Status).Str);
+            Js(str, "status", SomeEnum.StatusToString(equ.Status));
 
             if (equ.Status == SomeEnum.Status.Alarms || equ.Status == SomeEnum.Status.Absent)
             {
                 str.Append(", ");
-                Js(str, "severityType", SomeEnum.SeverityTypeToString(equ.MyAlarmSeverityType).Str);
+                Js(str, "severityType", SomeEnum.SeverityTypeToString(equ.MyAlarmSeverityType));
                 str.Append(", ");
                 Js(str, "severityLevel", equ.MyAlarmSeverityLevel.ToString(CultureInfo.InvariantCulture));
             }
 
             str.Append(", ");
-            Js(str, "name", equ.StdInfo.DisplayName.Translate(requestInfo.Lang));
+            Js(str, "name", StrPtr.Translate(equ.StdInfo.DisplayName, requestInfo.Lang));
 
             str.Append(", ");
             Js(str, "level", equ.MyLevel.ToString(CultureInfo.InvariantCulture));
@@ -1215,7 +1216,7 @@ namespace ZalmeMex.Features.Json
 
             if (withDetail)
             {
-                if (requestInfo.Grouping == RequestInfo.EGroupingOption.EquGroupSubgroupType)
+                if (requestInfo.Grouping == RequestInfo.EElemGrouping.GroupSubgroup)
                 {
                     var gSGSubType = GroupByGroupSubGroupTypeAndFilter(equ, requestInfo.InfoFilteringElem);
 
@@ -1426,7 +1427,7 @@ namespace ZalmeMex.Features.Json
             strB.Append("]");
         }
 
-        private void UpdateUnitsWithSpecialRules(Dictionary<Unit, AxisMinMax> units, float min, float max, ElementData theElementData)
+        private void UpdateUnitsWithSpecialRules(Dictionary<SomeEnum.Unit, AxisMinMax> units, float min, float max, ElementData theElementData)
         {
             //specific rule for temperature/ humidity: 0-25/100
             if (theElementData.DataType == InternalDataTypes.Temperature)
@@ -1477,15 +1478,15 @@ namespace ZalmeMex.Features.Json
         {
             var sb = new StringBuilder();
             var yAxesStr = "";
-            if (!theElementData.Unit.HasNoUnit())
+            if (!theElementData.HasNoUnit)
             {
-                yAxesStr = " (" + theElementData.Unit.Name.Str + ")";
+                yAxesStr = " (" + SomeEnum.UnitToString(theElementData.Unit) + ")";
             }
 
             string name = "";
             if (httpReq.QueryHash["label_equ"] != null)
             {
-                name = theElementData.Equip.StdInfo.DisplayName.Translate(httpReq.GetRequestInfo().Lang) + " (" + theElementData.Equip.Id.ToString(StringMgr.TheCultureInfo) + ") - ";
+                name = StrPtr.Translate(theElementData.Equip.StdInfo.DisplayName, httpReq.GetRequestInfo().Lang) + " (" + theElementData.Equip.Id.ToString(StringMgr.TheCultureInfo) + ") - ";
             }
 
             sb.Append("[[{\"label\":\"" + name + theElementData.GroupSubgroupNameConcatTranslatedForWeb(httpReq.GetRequestInfo().Lang) + yAxesStr + "\", \"data\":");
@@ -1559,7 +1560,7 @@ namespace ZalmeMex.Features.Json
 
 
             var oneKpiOnly = path.Length <= 1;
-            var yAxes = new Dictionary<Unit, AxisMinMax>();
+            var yAxes = new Dictionary<SomeEnum.Unit, AxisMinMax>();
             var chartInfos = new List<ChartInfo>();
 
             for (var j = 0; j < path.Length; j++)
@@ -1596,15 +1597,15 @@ namespace ZalmeMex.Features.Json
                         }
 
                         var yAxesStr = "";
-                        if (!theElementData.Unit.HasNoUnit())
+                        if (!theElementData.HasNoUnit)
                         {
-                            yAxesStr = " (" + theElementData.Unit.Name.Str + ")";
+                            yAxesStr = " (" + SomeEnum.UnitToString(theElementData.Unit) + ")";
                         }
 
                         string name = "";
                         if (useLabelEquipment)
                         {
-                            name = theElementData.Equip.StdInfo.DisplayName.Translate(httpReq.GetRequestInfo().Lang) + " (" + theElementData.Equip.Id.ToString(StringMgr.TheCultureInfo) + ") - ";
+                            name = StrPtr.Translate(theElementData.Equip.StdInfo.DisplayName, httpReq.GetRequestInfo().Lang) + " (" + theElementData.Equip.Id.ToString(StringMgr.TheCultureInfo) + ") - ";
                         }
 
                         sb.Append("{\"label\":\"" + name + theElementData.GroupSubgroupNameConcatTranslatedForWeb(httpReq.GetRequestInfo().Lang) + yAxesStr + "\", \"data\":[");
@@ -1717,12 +1718,12 @@ namespace ZalmeMex.Features.Json
 
                 if (yAxes[key].Id == 1)
                 {
-                    sb.Append("{\"position\": \"left\", \"color\": \"gray\", \"axisLabel\" : \"" + key.Name.Str + "\", \"min\":" + minMargin + ",\"max\":" + maxMargin + "}");
+                    sb.Append("{\"position\": \"left\", \"color\": \"gray\", \"axisLabel\" : \"" + SomeEnum.UnitToString(key) + "\", \"min\":" + minMargin + ",\"max\":" + maxMargin + "}");
                 }
                 else
                 {
                     sb.Append(",");
-                    sb.Append("{\"position\": \"right\", \"color\": \"gray\", \"axisLabel\" : \"" + key.Name.Str + "\", \"min\":" + minMargin + ",\"max\":" + maxMargin + "}");
+                    sb.Append("{\"position\": \"right\", \"color\": \"gray\", \"axisLabel\" : \"" + SomeEnum.UnitToString(key) + "\", \"min\":" + minMargin + ",\"max\":" + maxMargin + "}");
                 }
             }
 
