@@ -300,6 +300,95 @@ namespace ZalmeMex.Elements
             return this;
         }
 
+
+        #region the forms of the newer linkable collections
+        // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones; where no group and
+        // subgroup are given, the collection's own apply. The element goes into the collection, which links it.
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this((LinkableElements)owner, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, agroup, asubgroup, ToSomeEnumUnit(aunit), getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this((LinkableElements)owner, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, agroup, asubgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), getstringd, getobjectd, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, idata, recordMode, ahelp)
+        {
+        }
+
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+            : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
+        {
+        }
+        #endregion
+        /// <summary>
+        /// The element's kind and id as the pages show it ("DA12").
+        /// </summary>
+        public string SuffixId { get { return InternalStr.Da.Str + Id.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+
+        /// <summary>
+        /// The value has no unit to show (a number, a text, a state ...).
+        /// </summary>
+        public bool HasNoUnit { get { return SomeEnum.UnitToString(Unit) == ""; } }
+
+        /// <summary>
+        /// The value followed by its unit, when it has one.
+        /// </summary>
+        public string GetStringWithUnit()
+        {
+            return HasNoUnit ? GetString() : GetString() + " " + SomeEnum.UnitToString(Unit);
+        }
+
+        /// <summary>
+        /// As GetIfLicenceIsOk, followed by the unit when the value is shown.
+        /// </summary>
+        public string GetIfLicenceIsOkWithUnit(MyLicence myLicense)
+        {
+            if (RequLic != SomeEnum.LicOptions.None && !myLicense.HasOption(RequLic)) return GetIfLicenceIsOk(myLicense);
+            return GetStringWithUnit();
+        }
+
+        /// <summary>
+        /// The same with the licence of the equipment the data is linked with (none linked: no check).
+        /// </summary>
+        public string GetIfLicenceIsOkWithUnit()
+        {
+            return Equip == null ? GetStringWithUnit() : GetIfLicenceIsOkWithUnit(Equip.CompasMonitoringGlobals.MyLicense);
+        }
+
+        /// <summary>
+        /// Group, subgroup and name translated, joined by " - " (an empty group or subgroup is left out).
+        /// </summary>
+        public string GroupSubgroupNameConcatTranslatedForWeb(string lang)
+        {
+            string grp = string.IsNullOrEmpty(Group) ? "" : GroupPtr.Translate(lang) + " - ";
+            string sub = string.IsNullOrEmpty(Subgroup) ? "" : SubgroupPtr.Translate(lang) + " - ";
+            return grp + sub + NamePtr.Translate(lang);
+        }
         /// <summary>
         /// The equipment the element was last linked with; null before.
         /// </summary>
