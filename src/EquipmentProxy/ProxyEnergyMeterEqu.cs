@@ -260,7 +260,7 @@ namespace ZalmeMex.EquipmentProxy {
         {
             // phase0 labels line-to-neutral values, phase1 labels line-to-line values and phase2
             // labels everything measured on the phase alone.
-            Features.Strings.IStrPtr phase0, phase1, phase2;
+            Features.Strings.StrPtrWithParams phase0, phase1, phase2;
             if (id == 0)
             {
                 phase0 = Features.Strings.StrPtrWithParams.New(CStr.CStrGeneric.PhaseX, "AN");
