@@ -25,6 +25,12 @@ namespace ZalmeMex.Equipments
         public ZalmeMex.EquipmentProxy.ProxyBatteryString ProxyBs;
 
         /// <summary>
+        /// The smart-battery proxy of the string (ProxyBatteryStringV1 or ProxyBatteryStringNg sets
+        /// itself here); null when it has none.
+        /// </summary>
+        public ZalmeMex.EquipmentProxy.IProxyBattery ProxyBat;
+
+        /// <summary>
         /// Returns the battery string already in the device inventory, or builds a new one. A
         /// parent that is not a DCSystem is passed to the constructor as null.
         /// </summary>

@@ -19,6 +19,14 @@ namespace ZalmeMex.Equipments
         public ListOfIds DataRecordIdsToDisplayInDashboard = new ListOfIds();
 
         /// <summary>
+        /// Links the equipment to the assets connected to it; as in the newer equipment, there is
+        /// nothing to link (ProxyEnergyMeterEqu calls it once a meter is bound).
+        /// </summary>
+        public void AddStandardConnectedAssetLinks()
+        {
+        }
+
+        /// <summary>
         /// The complete path to this equipment from the site down ("/site/1/energy_system/1").
         /// </summary>
         public string FullPath
