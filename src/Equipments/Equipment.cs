@@ -110,9 +110,10 @@ namespace ZalmeMex.Equipments
         {
             get
             {
-                // Gives "" when the proxy has no short description, otherwise " - " followed by
-                // it, so the result can be appended straight after the display name.
-                string shortDescription = Proxy.MyShortDescription();
+                // Gives "" when there is no proxy (an equipment reloaded from devices.xml before its
+                // device is seen again) or no short description, otherwise " - " followed by it, so
+                // the result can be appended straight after the display name.
+                string shortDescription = Proxy == null ? "" : Proxy.MyShortDescription();
                 if (shortDescription != "")
                 {
                     return " - " + shortDescription;

@@ -73,6 +73,11 @@ namespace CompasEmulator.Tests
             var group2 = Assert.Single(evseSystem.DicoOfEvseGroups.Values);
             Assert.Equal(new uint[] { 1, 2 }, group2.DicoOfEvseEqus.Keys.OrderBy(k => k));
             Assert.False(group2.DicoOfEvseEqus[2].Present); // absent until a device is linked to it again
+            // The web tree (treeview.html) lists them.
+            var tree = new System.Text.StringBuilder();
+            second.Site.AppendHtmlMyTreeView(ref tree, true, "en");
+            Assert.Contains("Solar Power System (1)", tree.ToString());
+            Assert.Contains("EVSE (2)", tree.ToString());
         }
 
         // Job: configuration.xml and the events are saved and load at start.
