@@ -41,6 +41,20 @@ namespace ZalmeMex.Monitoring
         }
 
         /// <summary>
+        /// Revisions of the controller's FTP server (user copy, factory copy), as PlatformMgr holds
+        /// them: "-" where none is installed, as on the PC.
+        /// </summary>
+        public static string FTPServerUserRevision
+        {
+            get { return PlatformMgr.FtpServerUserRevision; }
+        }
+
+        public static string FTPServerFactoryRevision
+        {
+            get { return PlatformMgr.FtpServerFactoryRevision; }
+        }
+
+        /// <summary>
         /// Tick count and local time as the rest of the program reads them. This version runs no
         /// refresh loop of its own, so each read takes the current value.
         /// </summary>

@@ -7,7 +7,9 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
+using ZalmeMex.CStr;
 using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.WebSrv.Content.HtmlV2;
@@ -22,7 +24,7 @@ namespace ZalmeMex.OperatingSystem {
         private static bool _disabled;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static SomeEnum.SetValueCode ExecuteCommand(string command, MinenorGlobals minenorGlobal) {
+        public static SomeEnum.SetValueCode ExecuteCommand(string command, CompasGlobals minenorGlobal) {
 
             if (string.IsNullOrEmpty(command)) {
                 return SomeEnum.SetValueCode.BadArgument;
@@ -81,7 +83,7 @@ namespace ZalmeMex.OperatingSystem {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static StringBuilder GetManagerHtml(MinenorGlobals minenorGlobal) {
+        public static StringBuilder GetManagerHtml(CompasGlobals minenorGlobal) {
             StringBuilder html = new StringBuilder();
             bool isDisabled = IsDisabled(minenorGlobal);
             UpdateUserList(minenorGlobal);
@@ -151,7 +153,7 @@ namespace ZalmeMex.OperatingSystem {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void Disable(MinenorGlobals minenorGlobal) {
+        private static void Disable(CompasGlobals minenorGlobal) {
             string pathToDisabledFile = minenorGlobal.GetFullPath("\\ftp_disabled.txt");
 
             if (!File.Exists(pathToDisabledFile)) {
@@ -162,7 +164,7 @@ namespace ZalmeMex.OperatingSystem {
             _lastStatusRead = DateTime.UtcNow;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void Enable(MinenorGlobals minenorGlobal) {
+        private static void Enable(CompasGlobals minenorGlobal) {
             string pathToDisabledFile = minenorGlobal.GetFullPath("\\ftp_disabled.txt");
 
             if (File.Exists(pathToDisabledFile)) {
@@ -173,10 +175,10 @@ namespace ZalmeMex.OperatingSystem {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void GetStatusHtml(ref StringBuilder html, bool isDisabled, MinenorGlobals minenorGlobals) {
+        private static void GetStatusHtml(ref StringBuilder html, bool isDisabled, CompasGlobals minenorGlobals) {
             StringBuilder statusDiv = new StringBuilder();
             statusDiv.Append("<div class=\"panel panel-default\"><div class=\"panel-body\"><div class=\"row\">");
-            statusDiv.Append(MinenorStaticVars.IsEmulationMode ? "<div class=\"col-md-1\" ></div><div class=\"col-md-2 alert alert-warning text-center\" >Not running in emulation</div><div class=\"col-md-1\" >" : "<div class=\"col-md-4\" >");
+            statusDiv.Append(CompasStaticVars.IsEmulationMode ? "<div class=\"col-md-1\" ></div><div class=\"col-md-2 alert alert-warning text-center\" >Not running in emulation</div><div class=\"col-md-1\" >" : "<div class=\"col-md-4\" >");
 
             statusDiv.Append("</div>");
 
@@ -204,7 +206,7 @@ namespace ZalmeMex.OperatingSystem {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void GetUserListHtml(ref StringBuilder html, MinenorGlobals minenorGlobal) {
+        private static void GetUserListHtml(ref StringBuilder html, CompasGlobals minenorGlobal) {
             StringBuilder ftpUserDiv = new StringBuilder();
             ftpUserDiv.Append(@"<table class=""table table-hover"">");
             ftpUserDiv.Append(@"<thead><tr><th>User Name</th><th>Access right</th><th>Default directory</th><th>Actions</th></tr></thead><tbody>");
@@ -258,12 +260,12 @@ namespace ZalmeMex.OperatingSystem {
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsDisabled(MinenorGlobals minenorGlobal) {
-            if (MinenorStaticVars.FTPServerUserRevision == "-" && MinenorStaticVars.FTPServerFactoryRevision == "-") {
+        public static bool IsDisabled(CompasGlobals minenorGlobal) {
+            if (CompasStaticVars.FTPServerUserRevision == "-" && CompasStaticVars.FTPServerFactoryRevision == "-") {
                 _disabled = true;
                 return _disabled;
             }
-            string[] version = MinenorStaticVars.FTPServerUserRevision != "-" ? MinenorStaticVars.FTPServerUserRevision.Split('.') : MinenorStaticVars.FTPServerFactoryRevision.Split('.');
+            string[] version = CompasStaticVars.FTPServerUserRevision != "-" ? CompasStaticVars.FTPServerUserRevision.Split('.') : CompasStaticVars.FTPServerFactoryRevision.Split('.');
             if (version.Length != 4 || ( Convert.ToInt16(version[0], CultureInfo.InvariantCulture) <= 2 && Convert.ToInt16(version[1], CultureInfo.InvariantCulture) < 26 )) {
                 _disabled = false;
                 return _disabled;
@@ -281,7 +283,7 @@ namespace ZalmeMex.OperatingSystem {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void UpdateUserList(MinenorGlobals minenorGlobals) {
+        private static void UpdateUserList(CompasGlobals minenorGlobals) {
             if (_userList == null) {
                 _userList = new List<FtpUser>();
             }
@@ -325,7 +327,7 @@ namespace ZalmeMex.OperatingSystem {
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string UserStorageFile(MinenorGlobals minenorGlobal) {
+        private static string UserStorageFile(CompasGlobals minenorGlobal) {
             if (File.Exists(minenorGlobal.GetFullPathUser(@"\Compas_FTPServer.xml"))) {
                 return minenorGlobal.GetFullPathUser(@"\Compas_FTPServer.xml");
             }
@@ -342,7 +344,7 @@ namespace ZalmeMex.OperatingSystem {
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void WriteUserFile(MinenorGlobals minenorGlobal) {
+        private static void WriteUserFile(CompasGlobals minenorGlobal) {
             string pathToUserFile = minenorGlobal.GetFullPathUser(@"\Compas_FTPServer.xml");
             if (File.Exists(pathToUserFile)) {
                 File.Delete(pathToUserFile);
@@ -384,5 +386,21 @@ namespace ZalmeMex.OperatingSystem {
         }
 
         #endregion
+
+        /// <summary>
+        /// DA 35 of the controller (PlatformMgr binds it on the WinCE controller only): the revision
+        /// of the FTP server in use, the user copy before the factory one, "-" when none is installed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void BindDa35(Equipment bindedEqu, CompasGlobals compasGlobals) {
+            new ElementData(bindedEqu, 35, "Ftp Server Revision", CStrGeneric.Controller, CStrGeneric.Software, SomeEnum.Unit.NoneString,
+                            RevisionInUse, RevisionInUse, RecordMode.DisabledByDefault,
+                            "The revision of the FTP server of the controller");
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string RevisionInUse() {
+            return CompasStaticVars.FTPServerUserRevision != "-" ? CompasStaticVars.FTPServerUserRevision : CompasStaticVars.FTPServerFactoryRevision;
+        }
     }
 }

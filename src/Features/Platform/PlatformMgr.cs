@@ -11,7 +11,7 @@ using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OsPlatform;
-using ZalmeMex.Features.Ftp;
+using ZalmeMex.OperatingSystem;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Elements;
