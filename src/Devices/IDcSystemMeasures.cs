@@ -27,8 +27,8 @@ namespace ZalmeMex.Devices
 
 		ZalmeMex.Entry.EntBoolCfDelegateK[] DigitalInputsEntries { get; set; }
 
-		ZalmeMex.Devices.CanOpen.Landatra.LinkableOutputRelay[] LinkableOutputRelays { get; set; }
+		ZalmeMex.EquLinkables.Ixdefen.LinkableOutputRelay[] LinkableOutputRelays { get; set; }
 
-		ZalmeMex.EquipmentBase.Equipment EquipmentSimpleLink { get; set; }
+		ZalmeMex.Equipments.Equipment EquipmentSimpleLink { get; set; }
 	}
 }
