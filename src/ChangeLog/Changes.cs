@@ -34,17 +34,9 @@ namespace ZalmeMex.ChangeLog
 		public static void AppendChangesHtml(StringBuilder html)
 		{
 			var changes = new Changes();
-			html.Append("<table class='table table-condensed'><tbody>");
-			html.Append("<tr><th>Version</th><th>Date</th><th>Type</th><th>Change</th></tr>");
-			for (int i = changes.ListOfChanges.Count - 1; i >= 0; i--)
-			{
-				Change change = changes.ListOfChanges[i];
-				html.Append("<tr><td>" + change.Version.Version + " " + change.Version.Reference + (change.Version.Comment != "" ? " (" + change.Version.Comment + ")" : "") + "</td>");
-				html.Append("<td>" + change.Version.Date.ToString("yyyy-MM-dd") + "</td>");
-				html.Append("<td>" + change.Type + "</td>");
-				html.Append("<td>" + System.Web.HttpUtility.HtmlEncode(change.Text) + "</td></tr>");
-			}
-			html.Append("</tbody></table>");
+			var newestFirst = new System.Collections.Generic.List<Change>(changes.ListOfChanges);
+			newestFirst.Reverse();
+			Changelog.AppendChangesHtml(html, newestFirst);
 		}
 		
 		#region Initial

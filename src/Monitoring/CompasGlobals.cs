@@ -142,6 +142,11 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         /// <summary>
+        /// Gives the change log that the controller's change log page shows (Features/Html
+        /// IndexSubPageControllerChangelog); while null, the page says none is available.
+        /// </summary>
+        public Func<ZalmeMex.ChangeLog.Changelog> GetChangelogDelegate;
+        /// <summary>
         /// The Lua scripts, when something makes them (nothing of the start does).
         /// </summary>
         public ZalmeMex.Lua.CompasLuaScripts LuaScripting;
