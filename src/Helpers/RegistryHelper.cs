@@ -35,5 +35,32 @@ namespace ZalmeMex.Helpers
             key.SetValue(name, value, kind);
             changeWasMade = true;
         }
+
+        /// <summary>
+        /// Same as UpdateKeyIfNecessary, on the key of subKeyPath under HKEY_LOCAL_MACHINE (made when missing).
+        /// </summary>
+        public static void UpdateRegisteryIfNecessary(string subKeyPath, string name, object value, RegistryValueKind kind, ref bool changeWasMade)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(subKeyPath.TrimStart('\\')))
+            {
+                UpdateKeyIfNecessary(key, name, value, kind, ref changeWasMade);
+            }
+        }
+
+        /// <summary>
+        /// Writes the changed registry to its store (the WinCE controller keeps it only when saved), logging why.
+        /// </summary>
+        public static void SaveRegistry(ZalmeMex.Features.Log.CircularLog logger, string reason)
+        {
+            try
+            {
+                Registry.LocalMachine.Flush();
+                logger.Notice("Registry saved (" + reason + ")");
+            }
+            catch (Exception e)
+            {
+                logger.Exception(e);
+            }
+        }
     }
 }

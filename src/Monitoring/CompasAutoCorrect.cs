@@ -9,6 +9,8 @@ using ZalmeMex.Helpers;
 using ZalmeMex.Elements;
 using ZalmeMex.OneWire;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Features.Strings;
 
 internal class CompasAutoCorrect
 {
@@ -25,7 +27,7 @@ internal class CompasAutoCorrect
     {
 
         // Only IO mode is corrected. Every other mode returns false without touching the registry.
-        if (CompasStaticVars.CompasMode != CompasStaticVars.CompasModeType.IO) return false;
+        if (CompasStaticVars.CompasMode != CompasMode.Cf) return false;
         try
         {
             const string pathRtcsync = "\\Windows\\rtcsync.exe";
@@ -170,7 +172,7 @@ internal class CompasAutoCorrect
 
         //c_i compte le temps encour pour le bloquage lock si starter de aide est en train de run
         var updateNeeded = false;
-        var ftpStarterVerParts = CompasStaticVars.StarterRevision.Split('.');
+        var ftpStarterVerParts = PlatformMgr.StarterRevision.Split('.');
 
         if (ftpStarterVerParts.Length == 4)
         {
@@ -221,7 +223,7 @@ internal class CompasAutoCorrect
 
         // Controllers that are not MCU get RS-485 RTS settings on the second UART. MCU on VF50
         // instead points all three UARTs to the DLL name with an underscore prefix.
-        if (CompasStaticVars.Hardware != CompasStaticVars.ControllerHardware.MCU)
+        if (PlatformMgr.Hardware != ControllerHardware.MCU)
         {
             var subKeyPath = vf50 ? "\\Drivers\\BuiltIn\\UARTB" : "\\Drivers\\BuiltIn\\Serial2";
             using (var stkComRs485 = Registry.LocalMachine.OpenSubKey(subKeyPath, true))

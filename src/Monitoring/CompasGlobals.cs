@@ -141,6 +141,7 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Feature.FeatureMgr FeatureMgr;
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
+        public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
         /// <summary>
         /// Gives the change log that the controller's change log page shows (Features/Html
         /// IndexSubPageControllerChangelog); while null, the page says none is available.
@@ -425,6 +426,20 @@ namespace ZalmeMex.Monitoring
             get
             {
                 String path = GetFullPathUser("\\certificate");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>
+        /// The system folder of the flash folder (drivers and tools of the controller), made when
+        /// missing.
+        /// </summary>
+        public String FlashPathSystem
+        {
+            get
+            {
+                String path = GetFullPath("\\system");
                 System.IO.Directory.CreateDirectory(path);
                 return path;
             }

@@ -90,7 +90,7 @@ namespace ZalmeMex.Monitoring
         /// </summary>
         public enum PXA
         {
-            PXA270, PXA300
+            PXA270, PXA300, VF50
         }
         public static PXA ThePXA = PXA.PXA300;
         public static string EthChipName = "DM90001";

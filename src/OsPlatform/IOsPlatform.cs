@@ -54,6 +54,8 @@ namespace ZalmeMex.OsPlatform
 
         float StorageGetFreeDiskSpaceInMegabyte(string directory);
 
+        ZalmeMex.Elements.SomeEnum.SetValueCode StartOsUpgrade(string osImagePath);
+
         bool TimeSetLocal(DateTime aDateTime);
 
         bool TimeSetUtc(DateTime aDateTime);

@@ -4,8 +4,7 @@ using System.Threading;
 using ZalmeMex.CStr;
 using ZalmeMex.Collections;
 using NCrontab;
-using ZalmeMex.Devices.CanOpen.Landatra;
-using ZalmeMex.Devices.CanOpen.Landatra.Dc;
+using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
@@ -89,7 +88,7 @@ namespace ZalmeMex.Features.Reboot
             CompasGlobals.XmlGenerator.ForceEventsSaveSync(false);
             if (saveRecords)
             {
-                CompasGlobals.XmlGenerator.SaveRecords("", false, false);
+                CompasGlobals.XmlGenerator.SaveRecords("", false);
             }
             Thread.Sleep(10000);
             PlatformMgr.OsPlatformInterface.HardResetOrReboot();
@@ -97,7 +96,7 @@ namespace ZalmeMex.Features.Reboot
             CompasGlobals.FeatureMgr.OnResetOrReboot();
             if (CompasGlobals.Site.EnergySystem1.DicoDcSystems.ContainsKey(1))
             {
-                var proxy = CompasGlobals.Site.EnergySystem1.DicoDcSystems[1].Proxy as ProxyDcSystemRectCar;
+                var proxy = CompasGlobals.Site.EnergySystem1.DicoDcSystems[1].Proxy as ProxyDcSystemCar;
                 if (proxy != null) proxy.CmdResetCompas();
             }
         }
@@ -164,14 +163,14 @@ namespace ZalmeMex.Features.Reboot
         {
             // The cron element reads and writes the static rule through the getter and setter
             // delegates.
-            _cronReboot = new ElementConfig(bindedEqu, 150, CStrSite.AutomaticReboot, CStrGeneric.Controller, CStrSite.Reboot, Unit.NoneString,
+            _cronReboot = new ElementConfig(bindedEqu, 150, CStrSite.AutomaticReboot, CStrGeneric.Controller, CStrSite.Reboot, Elements.Unit.NoneString,
                 () => RebootCronRule, SetRebootCronScheduleFromString, "Cron rules used in order to restart automatically the controller. Before rebooting configuration, events and data records are saved.", string.Empty) { Wizard = new WizardInfo(WizardPages.CronRuleWizard, "cron_element=/site/config_table/config/150") };
 
             if (withAllowFactoryResetProcessAndDowngradeConfig)
             {
-                new ElementConfig(bindedEqu, 152, CStrSite.AllowTechnicalDowngradeProcess, CStrGeneric.Controller, CStrGeneric.Maintenance, Unit.NoneBool,
+                new ElementConfig(bindedEqu, 152, CStrSite.AllowTechnicalDowngradeProcess, CStrGeneric.Controller, CStrGeneric.Maintenance, Elements.Unit.NoneBool,
                     EntAllowTechnicalMaintenanceDowngradeProcess, string.Empty);
-                new ElementConfig(bindedEqu, 153, CStrSite.AllowTechnicalFactoryResetProcess, CStrGeneric.Controller, CStrGeneric.Maintenance, Unit.NoneBool,
+                new ElementConfig(bindedEqu, 153, CStrSite.AllowTechnicalFactoryResetProcess, CStrGeneric.Controller, CStrGeneric.Maintenance, Elements.Unit.NoneBool,
                    EntAllowTechnicalMaintenanceFactoryResetProcess, string.Empty);
             }
         }
@@ -199,7 +198,7 @@ namespace ZalmeMex.Features.Reboot
             // The alarm stays active while the time zone changed, MustReboot is set, or the CAN
             // manager reports a duplicate node.
             ElementAlarm ea11 = new ElementAlarm(bindedEqu, 11, CStrSite.ControllerRebootRequired, CStrGeneric.Controller,
-                    CStrSite.Reboot, SeverityType.Major, 0, () => CompasGlobals.TimeMgr.MustRebootBecauseTimeZoneChanged || MustReboot || CompasGlobals.CanOpenMgr.DuplicateNodeAlarm(),
+                    CStrSite.Reboot, SeverityType.Major, 0, () => CompasGlobals.TimeMgr.MustRebootBecauseTimeZoneChanged || MustReboot || CompasGlobals.Site.ProxyS.DuplicateNodeAlarm(),
                     "This alarm is active if the system should be rebooted for some reason : Timezone changed, Duplicate node ID, Specific id of MCU changed, OS update, CAN related change, ...");
             ea11.Fixing = "Reboot system";
         }

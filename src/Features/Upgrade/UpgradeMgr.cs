@@ -37,7 +37,7 @@ namespace ZalmeMex.Features.Upgrade
 
 		private SetValueCode UpdateOs(string filename)
 		{
-			if (PlatformMgr.CompasMode == EnumCompasMode.SiteCcd10p && filename.ToUpper() == "CLEAR REGISTRY")
+			if (PlatformMgr.CompasMode == CompasMode.Cf && filename.ToUpper() == "CLEAR REGISTRY")
 			{
 
 				try
@@ -61,7 +61,7 @@ namespace ZalmeMex.Features.Upgrade
 			if (!File.Exists(fullPathName))
 				return SetValueCode.BadArgument;
 			var result=  PlatformMgr.OsPlatformInterface.StartOsUpgrade(fullPathName);
-			if (result.IsSuccess() )
+			if (SetValueSuccess(result) )
 				CompasGlobals.Site.AddEvent(ElementEvent.NewInformation(new StrPtrEventName(CStrGeneric.StartingOsUpgrade,InternalStr.New(filename)), CStrGeneric.Controller,null, SeverityType.None));
 			return result;
 		}

@@ -6,12 +6,10 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using ZalmeMex.Elements;
-using ZalmeMex.Elements.SomeEnum;
+using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Features.MinenorMgr;
-using ZalmeMex.Features.MinenorMgr.Minenor0Only;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Network;
@@ -19,8 +17,10 @@ using ZalmeMex.Features.OsAccount;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Threads;
-using ZalmeMex.Features.WebSrv.HttpsServer;
+using ZalmeMex.Helpers;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using ZalmeMex.OperatingSystem;
 using Microsoft.Win32;
 using FileVersionInfo = ZalmeMex.Features.Files.FileVersionInfo;
 
@@ -93,7 +93,7 @@ namespace ZalmeMex.OsPlatform.WinCE
         /// <summary>
         /// Gives access to the MinenorGlobals.
         /// </summary>
-        public MinenorGlobals MinenorGlobals { get; set; }
+        public CompasGlobals MinenorGlobals { get; set; }
 
         public CircularLog Logger
         {
@@ -236,7 +236,7 @@ namespace ZalmeMex.OsPlatform.WinCE
 
         public List<ICanDriverPhy> CanDriversPhy { get; private set; }
 
-        public void DetectPlatformDetailsAndUpdateStaticVars(MinenorGlobals minenorGlobals)
+        public void DetectPlatformDetailsAndUpdateStaticVars(CompasGlobals minenorGlobals)
         {
             Int32 _bspMajor = 0;
             Int32 _bspMajorMinor = 0;
@@ -245,7 +245,7 @@ namespace ZalmeMex.OsPlatform.WinCE
             int _hasNoInterrupt = 0;
 
 
-            if (PlatformMgr.MinenorMode == MinenorMode.Site)
+            if (PlatformMgr.CompasMode == CompasMode.Cf)
             {
                 try
                 {
@@ -346,12 +346,12 @@ namespace ZalmeMex.OsPlatform.WinCE
 
         }
 
-        public void ProcessEnvironmentChecks(MinenorGlobals minenorGlobals)
+        public void ProcessEnvironmentChecks(CompasGlobals minenorGlobals)
         {
             WinCeStartup.StartUpAutoCorrect(minenorGlobals);
         }
         
-        public void EventConfigurationXmlParsed(MinenorGlobals minenorGlobals)
+        public void EventConfigurationXmlParsed(CompasGlobals minenorGlobals)
         {
 
         }
@@ -896,7 +896,7 @@ namespace ZalmeMex.OsPlatform.WinCE
 
         private void SetDhcp(ref bool changeWasMade, NetworkConfig nc)
         {
-            if (PlatformMgr.MinenorMode != MinenorMode.Site && PlatformMgr.MinenorMode != MinenorMode.CfEmulator)
+            if (PlatformMgr.CompasMode != CompasMode.Cf && PlatformMgr.CompasMode != CompasMode.CfEmulator)
                 return;
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"\Comm\" + PlatformMgr.EthChipName + @"\Parms\TcpIp", true))
             {
@@ -1034,7 +1034,7 @@ namespace ZalmeMex.OsPlatform.WinCE
                 return SetValueCode.BadArgument.WithInfo("Os File Upgrade Invalid Platform: " + _filenameOsToUpdate);
             }
 
-            Thread update = MinenorThreads.CreateThread(ThreadUpdateOs, ThreadPriority.Normal, "UpdateOs");
+            Thread update = CompasThreads.CreateThread(ThreadUpdateOs, ThreadPriority.Normal, "UpdateOs");
             update.Start();
             return SetValueCode.CommandExecuting.WithInfo("The image is being installed in a background task.");
         }

@@ -3,23 +3,11 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.CStr;
-using ZalmeMex.Communication;
-using ZalmeMex.Communication.Modbus;
-using ZalmeMex.DataSet;
-using ZalmeMex.DataSet.Dto;
-using ZalmeMex.DataStorage;
-using ZalmeMex.Diagnostics;
-using ZalmeMex.Disk;
 using ZalmeMex.Elements;
-using ZalmeMex.Features.Errors;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Platform;
-using ZalmeMex.Generated;
-using ZalmeMex.Generator.FileOs;
-using ZalmeMex.Log;
+using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Site;
-using ZalmeMex.Video;
 
 #endregion
 
@@ -52,30 +40,30 @@ namespace ZalmeMex.OsPlatform.WinCE {
                 // The RTC and Ethernet link probe checks run only on OS major versions below 6;
                 // the IPv6 and USB checks run only on 6 and later.
                 if (Environment.OSVersion.Version.Major < 6) {
-                    correctRtc = EnvAutoCorrect.CheckRtcBug(compasMonitoringGlobals, ref filesToDelete, ref folderToDelete,
+                    correctRtc = CompasAutoCorrect.CheckRtcBug(compasMonitoringGlobals, ref filesToDelete, ref folderToDelete,
                                                             ref licenseToDelete);
                     compasMonitoringGlobals.LogMgr.Logger.NoticeAccurate("Checking RTC(" + correctRtc + ")");
-                    correctLinkProbeTime = EnvAutoCorrect.CorrectBsp3PhyDisabled();
+                    correctLinkProbeTime = CompasAutoCorrect.CorrectBsp3PhyDisabled();
                     compasMonitoringGlobals.LogMgr.Logger.NoticeAccurate("Checking Ethernet linkProbeTime(" + correctLinkProbeTime + ")");
                 } else {
-                    correctIpV6 = EnvAutoCorrect.DisableIpV6Vf50();
+                    correctIpV6 = CompasAutoCorrect.DisableIpV6Vf50();
                     compasMonitoringGlobals.LogMgr.Logger.NoticeAccurate("Checking IPV6 Disabled(" + correctIpV6 + ")");
-                    correctUsbConfig = EnvAutoCorrect.CheckRegistryConfigForUSbVf50();
+                    correctUsbConfig = CompasAutoCorrect.CheckRegistryConfigForUSbVF50();
                     compasMonitoringGlobals.LogMgr.Logger.NoticeAccurate("Checking USB flag(" + correctUsbConfig + ")");
                 }
                 // Never set to true here, so it takes part in the conditions below without
                 // changing their result.
                 bool correctRunWait = false;
-                bool correctRegistryConfigForRs485 = EnvAutoCorrect.CheckRegistryConfigForRs485();
+                bool correctRegistryConfigForRs485 = CompasAutoCorrect.CheckRegistryConfigForRs485();
                 compasMonitoringGlobals.LogMgr.Logger.NoticeAccurate("Checking RS485 registry(" + correctRegistryConfigForRs485 + ")");
                 // The array gives the version the FTP server is compared against; the check fills
                 // the deletion lists.
-                bool correctFtpBinary = EnvAutoCorrect.CheckFtpVersion(compasMonitoringGlobals,
+                bool correctFtpBinary = CompasAutoCorrect.CheckFtpVersion(compasMonitoringGlobals,
                                                                        new int[] {2, 32}, ref
                                                                                                            filesToDelete,
                                                                        ref folderToDelete, ref licenseToDelete);
                 compasMonitoringGlobals.LogMgr.Logger.NoticeAccurate("Checking FTP Server(" + correctFtpBinary + ")");
-                bool correctStarterBinary = EnvAutoCorrect.CheckStarterVersion(compasMonitoringGlobals,
+                bool correctStarterBinary = CompasAutoCorrect.CheckStarterVersion(compasMonitoringGlobals,
                                                                                new int[] {2, 26},
                                                                                ref filesToDelete,
                                                                                ref folderToDelete, ref licenseToDelete);
