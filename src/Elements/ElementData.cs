@@ -382,6 +382,19 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+        /// </summary>
+        public string GroupSubgroupNameConcat
+        {
+            get
+            {
+                string grp = string.IsNullOrEmpty(Group) ? "" : Group + " ";
+                string sub = string.IsNullOrEmpty(Subgroup) ? "" : Subgroup + " ";
+                return grp + sub + Name;
+            }
+        }
+
+        /// <summary>
         /// Group, subgroup and name translated, joined by " - " (an empty group or subgroup is left out).
         /// </summary>
         public string GroupSubgroupNameConcatTranslatedForWeb(string lang)

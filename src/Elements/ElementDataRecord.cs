@@ -43,6 +43,11 @@ namespace ZalmeMex.Elements
         public QueueOfDateAvMinMax LastDays;
 
         /// <summary>
+        /// The record's configuration (its sizes and its configuration text), which the running record holds itself.
+        /// </summary>
+        public ElementDataRecord DataRecordConf { get { return this; } }
+
+        /// <summary>
         /// The number format the records write their values in (two decimals, as FastFloatToString writes them).
         /// </summary>
         public string GetFormat()
