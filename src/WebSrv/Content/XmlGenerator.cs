@@ -32,6 +32,17 @@ namespace ZalmeMex.WebSrv.Content
         private bool _savedSuccesful;
         private string _saverecordsTextToAdd;
 
+        /// <summary>
+        /// The settings of the XML written for the Features files (PmsPowerPlanning's health check),
+        /// as the Features XmlGenerator has them.
+        /// </summary>
+        public static readonly XmlWriterSettings DefaultXmlWriterSettings = new XmlWriterSettings
+        {
+            CloseOutput = false,
+            Encoding = new UTF8Encoding(false),
+            Indent = true,
+        };
+
         public XmlGenerator(CompasGlobals compasMonitoringGlobals)
         {
             _saverecordsTextToAdd = "";
