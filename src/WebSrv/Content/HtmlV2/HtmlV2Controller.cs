@@ -9,6 +9,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Files;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.OperatingSystem;
@@ -125,7 +126,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             html.Append(sb);
 
             //Equipments table           
-            foreach (Equipment equ in compasMonitoringGlobals.Devices.DicoEquipments)
+            foreach (Equipment equ in compasMonitoringGlobals.Devices.DicoEquipments.Values)
             {
                 var groupedElements = CollOfElementNameGroupSubGroup.FilterEquipmentElementBy(equ, "","", TablesToLookAt.AllButEvent).GroupByGroupEmptySubGroup();
                 sb = new StringBuilder();
@@ -211,7 +212,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     sb2.Append("<th>Subgroup</th></tr></thead><tbody>");
                     sb2.Append(sb);
                     sb2.Append("</tbody></table>");
-                    HtmlV2Generic.IncludeInHtmlBlock(ref sb2, equ.StdInfo.DisplayName.Translate(info.Lang) + " (" + equ.Id.ToString(Monitoring.CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ), equ.FullPath);
+                    HtmlV2Generic.IncludeInHtmlBlock(ref sb2, StrPtr.Translate(equ.StdInfo.DisplayName, info.Lang) + " (" + equ.Id.ToString(Monitoring.CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ), equ.FullPath);
                     html.Append(sb2);
                 }
             }
