@@ -10,6 +10,9 @@ using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Equipments;
 using ZalmeMex.Authentication;
+using ZalmeMex.WebSrv;
+using ZalmeMex.WebSrv.Content;
+using ZalmeMex.WebSrv.Content.HtmlV2;
 namespace ZalmeMex.Features.Html
 {
     /// <summary>
@@ -61,7 +64,7 @@ namespace ZalmeMex.Features.Html
             string equPath = equ.ParentPath + equ.GetRelPath();
             html.Append("<div>"
                         + "<div>");
-            string displayName = equ.StdInfo.DisplayName.Translate(lang)+ " (" + equ.Id.ToString(StringMgr.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ);
+            string displayName = StrPtr.Translate(equ.StdInfo.DisplayName, lang)+ " (" + equ.Id.ToString(StringMgr.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ);
 
             // The button colour follows the equipment's own alarm severity.
             var style = HtmlV2Generic.GetBtnStyleForSeverityType(equ.MyAlarmSeverityType);
@@ -166,7 +169,7 @@ namespace ZalmeMex.Features.Html
             bool firstOuterPanelToBeDisplayed = requestInfo.EquView != InternalStr.IntStrViews.AllTable;
             foreach (var currentGroup in groupedCollections.Keys)
             {
-                StringBuilder outPanel = HtmlV2Site.GetGenericElementTable(groupedCollections[currentGroup], requestInfo, currentGroup, firstOuterPanelToBeDisplayed);
+                StringBuilder outPanel = HtmlV2Site.GetGenericElementTable(groupedCollections[currentGroup], new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile }, currentGroup, firstOuterPanelToBeDisplayed);
                 firstOuterPanelToBeDisplayed = false;
 
                 // The panel id is the view prefix plus the group with spaces removed, e.g. "x_de_"
@@ -185,7 +188,7 @@ namespace ZalmeMex.Features.Html
         /// </summary>
         private void AppendEquipmentView(Equipment equ, ref StringBuilder html, RequestInfo requestInfo)
         {
-            if (!equ.IsReadAllowed(requestInfo.User))
+            if (!equ.IsReadAllowed(requestInfo.User.Id))
             {
                 html.Append(CStrGeneric.AccessDenied.Translate(requestInfo.Lang));
                 return;
@@ -193,7 +196,7 @@ namespace ZalmeMex.Features.Html
 
             if (requestInfo.EquView == InternalStr.IntStrViews.Dashboard)
             {
-                HtmlV2Site.AppendHtmlMyDashboard(equ, ref html, requestInfo);
+                HtmlV2Site.AppendHtmlMyDashboard(equ, ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile });
 
             }
             else if (requestInfo.EquView == InternalStr.IntStrViews.DescriptionTable)
@@ -220,7 +223,7 @@ namespace ZalmeMex.Features.Html
                 SortedK2CollOfElementNameGroupSubGroup groupedEvents = events.SortEventByTimePeriod();
 
                 // Events form one untitled panel, always shown as the first one.
-                StringBuilder divContainer = HtmlV2Site.GetGenericElementTable(groupedEvents, requestInfo, CStrApi.Empty, true ); 
+                StringBuilder divContainer = HtmlV2Site.GetGenericElementTable(groupedEvents, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile }, CStrApi.Empty, true ); 
 
                 // Events get a plain block, without the mode and help buttons.
                 HtmlV2Generic.IncludeInHtmlBlock(ref divContainer, "", "");
@@ -233,7 +236,7 @@ namespace ZalmeMex.Features.Html
             }
             else if (requestInfo.EquView == InternalStr.IntStrViews.DataRecordTable)
             {
-                HtmlV2Site.AppendHtmlMyDataRecords(equ, ref html, requestInfo);
+                HtmlV2Site.AppendHtmlMyDataRecords(equ, ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile });
             }
             else if (requestInfo.EquView == InternalStr.IntStrViews.ConfigTable)
             {
@@ -268,7 +271,7 @@ namespace ZalmeMex.Features.Html
             }
             else if (requestInfo.EquView == InternalStr.IntStrViews.EquSummary)
             {
-                HtmlV2Site.AppendDashboardSummaryForEqu(equ, ref html, requestInfo);
+                HtmlV2Site.AppendDashboardSummaryForEqu(equ, ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile });
             }
             else 
             {
@@ -470,7 +473,7 @@ namespace ZalmeMex.Features.Html
 
             html.Append(@"
             <div class='btn-group btn-group-sm'>
-              <a class='btn "+style+@"' href='Javascript:ChangeEquPath(""" + equPath + @""")'>" + equ.StdInfo.DisplayName.Str + "(" + @equ.Id.ToString(StringMgr.TheCultureInfo) + @")</a>
+              <a class='btn "+style+@"' href='Javascript:ChangeEquPath(""" + equPath + @""")'>" + equ.StdInfo.DisplayName + "(" + @equ.Id.ToString(StringMgr.TheCultureInfo) + @")</a>
               ");
 
 
