@@ -437,7 +437,7 @@ namespace ZalmeMex.Elements
 		{
 		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange = "")
 			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}

@@ -302,6 +302,31 @@ namespace ZalmeMex.Elements
         }
 
 
+        #region the forms without help, with translatable texts
+        // A form with eight arguments (no help) is chosen over the built string form with an optional help, so these
+        // take the calls whose texts are IStrPtr without changing the others' meaning.
+
+        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, recordMode, "")
+        {
+        }
+
+        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, recordMode, "")
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, recordMode, "")
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, recordMode, "")
+        {
+        }
+        #endregion
+
         #region the forms of the newer linkable collections
         // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones; where no group and
         // subgroup are given, the collection's own apply. The element goes into the collection, which links it.
