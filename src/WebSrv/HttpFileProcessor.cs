@@ -6,6 +6,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.Elements;
 using ZalmeMex.Strings;
 using ZalmeMex.Helpers;
+using ZalmeMex.Features.Files;
 using System.Xml;
 using System.Web;
 using ZalmeMex.Equipments;

@@ -8,6 +8,7 @@ namespace ZalmeMex.WebSrv.Content
   using System.Threading;
   using ZalmeMex.Monitoring;
   using ZalmeMex.Helpers;
+  using ZalmeMex.Features.Files;
   using ZalmeMex.Features.Platform;
   using Microsoft.Win32;
 
