@@ -142,6 +142,11 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
+        public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
+        /// <summary>
+        /// The files that POST requests bring (TrustStoreMgr's certificate upload).
+        /// </summary>
+        public ZalmeMex.Features.WebSrv.WebPostApi WebPostApi = new ZalmeMex.Features.WebSrv.WebPostApi();
         /// <summary>
         /// Gives the change log that the controller's change log page shows (Features/Html
         /// IndexSubPageControllerChangelog); while null, the page says none is available.

@@ -149,7 +149,7 @@ namespace ZalmeMex.Features.TrustStore
         {
             return new List<ServerName>
             {
-                new ServerName(0, Encoding.ASCII.GetBytes(_serverName))
+                new ServerName(0, System.Text.Encoding.ASCII.GetBytes(_serverName))
             };
 
         }
@@ -243,7 +243,7 @@ namespace ZalmeMex.Features.TrustStore
             var certificate = c.GetEncoded();
             var digest = Sha256DigestOf(certificate);
             var hex = Hex.Encode(digest);
-            var sb = new StringBuilder(ToUpperInvariant(Encoding.ASCII.GetString(hex, 0, hex.Length)));
+            var sb = new StringBuilder(ToUpperInvariant(System.Text.Encoding.ASCII.GetString(hex, 0, hex.Length)));
             int i = 0, n = sb.Length;
             var fingerprint = new StringBuilder();
             fingerprint.Append(sb.ToString(i, 2));
