@@ -34,6 +34,12 @@ namespace ZalmeMex.Elements
 		public bool Disabled{ get; set; }
 		
 		public string stringValue { get; set; }
+
+		/// <summary>
+		/// The value is a secret (the element's entry says so, ISecret): an export that hides
+		/// secrets leaves it out.
+		/// </summary>
+		public bool IsSecret { get; set; }
 		
 		public string Group { get; set; }
 
@@ -47,6 +53,14 @@ namespace ZalmeMex.Elements
 		
 		//Represents Name Group Subgroup value Control or Config elements
 		public void AddXMLText(XmlWriter xmlWriter)
+		{
+			AddXMLText(xmlWriter, false);
+		}
+
+		/// <summary>
+		/// Same as AddXMLText(xmlWriter); with hideSecret, the value of a secret is left out.
+		/// </summary>
+		public void AddXMLText(XmlWriter xmlWriter, bool hideSecret)
 		{
 			xmlWriter.WriteStartElement("config");
 			
@@ -73,7 +87,8 @@ namespace ZalmeMex.Elements
 				xmlWriter.WriteEndAttribute();
 			}
 
-			xmlWriter.WriteString(stringValue);
+			if (!(hideSecret && IsSecret))
+				xmlWriter.WriteString(stringValue);
 			xmlWriter.WriteEndElement();
 		}
 
@@ -203,6 +218,8 @@ namespace ZalmeMex.Elements
 			eab.Group=Group;
 			eab.Subgroup=Subgroup;
 			eab.stringValue=Get();
+			ISecret secret = EntryConfig as ISecret;
+			eab.IsSecret = secret != null && secret.IsSecret;
 		}
 		
 		public void LoadFromEquConfig(Equipment equ)

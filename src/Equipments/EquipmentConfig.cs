@@ -142,6 +142,16 @@ namespace ZalmeMex.Equipments
         /// </summary>
         public void XmlWriterAddEquipmentConfigInfo(XmlWriter xmlWriter)
         {
+            XmlWriterAddEquipmentConfigInfo(xmlWriter, null);
+        }
+
+        /// <summary>
+        /// Same as XmlWriterAddEquipmentConfigInfo(xmlWriter); where etsiInfo asks to hide secrets
+        /// (HideSecret), the value of a secret setting is left out.
+        /// </summary>
+        public void XmlWriterAddEquipmentConfigInfo(XmlWriter xmlWriter, ZalmeMex.Features.Xml.EtsiXmlInfo etsiInfo)
+        {
+            bool hideSecret = etsiInfo != null && etsiInfo.HideSecret;
             if (!MustSaveAndLoadConfig)
                 return;
 
@@ -157,14 +167,14 @@ namespace ZalmeMex.Equipments
             foreach (ElementDataBase edb in TableDataBase)
                 edb.AddXmlText(xmlWriter);
             foreach (ElementConfigBase ecb in TableConfigBase)
-                ecb.AddXMLText(xmlWriter);
+                ecb.AddXMLText(xmlWriter, hideSecret);
             foreach (ElementControlBase ecb in TableControlBase)
                 ecb.AddXMLText(xmlWriter);
 
             lock (ListOfSubEquipmentConfig)
             {
                 foreach (EquipmentConfig sub in ListOfSubEquipmentConfig)
-                    sub.XmlWriterAddEquipmentConfigInfo(xmlWriter);
+                    sub.XmlWriterAddEquipmentConfigInfo(xmlWriter, etsiInfo);
             }
 
             xmlWriter.WriteEndElement();

@@ -814,7 +814,7 @@ namespace ZalmeMex.Features.Files
          try
          {
             // Secrets are hidden in the configuration copy whenever password recovery is disabled.
-            zip.Add("configuration.xml", CompasGlobals.XmlGenerator.GetConfigurationXmlMemoryStream());
+            zip.Add("configuration.xml", CompasGlobals.XmlGenerator.GetConfigurationXmlMemoryStream(new EtsiXmlInfo { HideSecret = CompasGlobals.CoreOptions.IsPasswordRecoveryDisabled }));
          }
          catch (Exception ex)
          {

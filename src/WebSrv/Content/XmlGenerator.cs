@@ -122,6 +122,15 @@ namespace ZalmeMex.WebSrv.Content
 
         public MemoryStream GetConfigurationXmlMemoryStream()
         {
+            return GetConfigurationXmlMemoryStream(null);
+        }
+
+        /// <summary>
+        /// The configuration as GetConfigurationXmlMemoryStream() writes it; where etsiInfo asks
+        /// to hide secrets (HideSecret), the value of a secret setting is left out.
+        /// </summary>
+        public MemoryStream GetConfigurationXmlMemoryStream(ZalmeMex.Features.Xml.EtsiXmlInfo etsiInfo)
+        {
             var startTicks = Environment.TickCount;
 
             var ms = new MemoryStream();
@@ -131,7 +140,7 @@ namespace ZalmeMex.WebSrv.Content
             // The equipment configuration is refreshed from the site tree before it is written, so
             // the output shows the current state.
             _compasMonitoringGlobals.Site.UpdateEquipmentConfigInfoRecursive();
-            _compasMonitoringGlobals.SiteConfig.XmlWriterAddEquipmentConfigInfo(xmlwr);
+            _compasMonitoringGlobals.SiteConfig.XmlWriterAddEquipmentConfigInfo(xmlwr, etsiInfo);
             xmlwr.WriteEndDocument();
             xmlwr.Flush();
             xmlwr.Close();
