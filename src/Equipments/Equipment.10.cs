@@ -530,6 +530,9 @@ using ZalmeMex.Features.Inventory;
 			// alarm status.
 			MyAlarmSeverityType = Alarms.GetHighestAlarmSeverityType(TableAlarm);
 			MyAlarmSeverityLevel = Alarms.GetHighestAlarmSeverityLevel(TableAlarm);
+			MyDeviceSeverity = MyAlarmSeverityType;
+			MyDeviceSeverityWithoutAcked = GetHighestNotAcknowledgedAlarmSeverityType();
+			MyAlarmSeverityTypeWithoutAcked = MyDeviceSeverityWithoutAcked;
 
 			if(IncludeSeverityOfChilds)
 			{
@@ -545,6 +548,11 @@ using ZalmeMex.Features.Inventory;
 						if (alequ.MyAlarmSeverityLevel > MyAlarmSeverityLevel)
 						{
 							MyAlarmSeverityLevel = alequ.MyAlarmSeverityLevel;
+						}
+
+						if (alequ.MyAlarmSeverityTypeWithoutAcked > MyAlarmSeverityTypeWithoutAcked)
+						{
+							MyAlarmSeverityTypeWithoutAcked = alequ.MyAlarmSeverityTypeWithoutAcked;
 						}
 					}
 				}

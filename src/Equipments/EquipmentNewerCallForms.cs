@@ -11,6 +11,32 @@ namespace ZalmeMex.Equipments
     public abstract partial class Equipment
     {
         /// <summary>
+        /// The severity of this equipment's own active alarms, without its children's (the LEDs'
+        /// and buzzer's site-only view); set with MyAlarmSeverityType by UpdateEquSeverityAndStatus.
+        /// </summary>
+        public SomeEnum.SeverityType MyDeviceSeverity;
+
+        /// <summary>
+        /// MyDeviceSeverity and MyAlarmSeverityType counting only the alarms not acknowledged
+        /// (ElementAlarm.AcknowledgementTime still DateTime0).
+        /// </summary>
+        public SomeEnum.SeverityType MyDeviceSeverityWithoutAcked;
+        public SomeEnum.SeverityType MyAlarmSeverityTypeWithoutAcked;
+
+        private SomeEnum.SeverityType GetHighestNotAcknowledgedAlarmSeverityType()
+        {
+            SomeEnum.SeverityType highest = SomeEnum.SeverityType.None;
+            for (int i = 0; i < TableAlarm.Count; i++)
+            {
+                if (TableAlarm[i].IsOn && TableAlarm[i].AcknowledgementTime == ElementAlarm.DateTime0 && TableAlarm[i].SeverityType > highest)
+                {
+                    highest = TableAlarm[i].SeverityType;
+                }
+            }
+            return highest;
+        }
+
+        /// <summary>
         /// The data and description ids shown in the summary of the equipment (web page, mail), and
         /// the data records shown in the dashboard; set by the proxy that fills the tables.
         /// </summary>

@@ -143,6 +143,8 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
         public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
+        public ZalmeMex.Features.Leds.Leds Leds;
+        public ZalmeMex.Features.Buzzer.BuzzerMgr BuzzerMgr;
         /// <summary>
         /// The files that POST requests bring (TrustStoreMgr's certificate upload).
         /// </summary>

@@ -6,6 +6,7 @@ using ZalmeMex.CStr;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Elements;
+using SeverityType = ZalmeMex.Elements.SomeEnum.SeverityType;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Platform;
@@ -58,8 +59,8 @@ namespace ZalmeMex.Features.Buzzer
         {
             EntBuzzerState = new EntStringEnum<BuzzerBehaviour>(BuzzerBehaviour.None, DicoBuzzeStates);
 
-            _buzzerBehaviourMajor = new EntStringEnumCf<BuzzerBehaviour>(BuzzerBehaviour.None, DicoBuzzeStates);
-            _buzzerBehaviourMinor = new EntStringEnumCf<BuzzerBehaviour>(BuzzerBehaviour.None, DicoBuzzeStates);
+            _buzzerBehaviourMajor = new EntStringEnumCf<BuzzerBehaviour>(BuzzerBehaviour.None, DicoBuzzeStates, null);
+            _buzzerBehaviourMinor = new EntStringEnumCf<BuzzerBehaviour>(BuzzerBehaviour.None, DicoBuzzeStates, null);
 
             EnableBuzzer = new EntBoolCf(false);
         }
