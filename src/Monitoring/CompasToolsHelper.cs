@@ -34,7 +34,7 @@ namespace ZalmeMex.Monitoring
                 // Waits 3 s after starting the features before the bootloader command is issued.
                 System.Threading.Thread.Sleep(3000);
 
-                var retv = compasGlobals.CanBootloader.StartBootloadFromString(args[2]);
+                var retv = compasGlobals.CANChannels[0].m_Bootloader.StartBootloadFromString(args[2], compasGlobals.CANChannels[0].m_CANOpens[0]);
                 // Only CommandExecuting counts as accepted; any other code stops the application
                 // and returns -1.
                 if (retv != Elements.SomeEnum.SetValueCode.CommandExecuting)
@@ -45,9 +45,9 @@ namespace ZalmeMex.Monitoring
                 }
 
                 //wait for bootloader task completion
-                while (compasGlobals.CanBootloader.IsActive)
+                while (compasGlobals.CANChannels[0].m_Bootloader.IsActive)
                 {
-                    Console.WriteLine(compasGlobals.CanBootloader.GetProgressInfo());
+                    Console.WriteLine(compasGlobals.CANChannels[0].m_Bootloader.GetProgressInfo());
                     System.Threading.Thread.Sleep(1000);
                 }
 

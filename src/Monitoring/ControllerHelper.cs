@@ -8,11 +8,14 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using ZalmeMex.CanOpen.Nodes;
+using NCrontab;
 using ZalmeMex.Crontab;
 using ZalmeMex.Csv;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
+using ZalmeMex.Features.Platform;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.OperatingSystem;
 using ZalmeMex.Strings;
 using ZalmeMex.WebSrv;
@@ -67,10 +70,10 @@ namespace ZalmeMex.Monitoring
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetAutoSaveDataRecordPeriod(string text)
         {
-            uint periodInHour;
+            uint periodInHour = 0;
             // Accepts 0 to 366 hours. On a parse or range failure the current period is left
             // unchanged and false is returned.
-            if (SomeFunctions.TryParseAndWriteUInt(text, out periodInHour, 0, 366))
+            if (SomeFunctions.TryParseAndWriteUInt(text, ref periodInHour, 0, 366))
             {
                 _compasGlobals.AutoArchivePeriodInHour = (int) periodInHour;
                 return true;
@@ -285,7 +288,7 @@ namespace ZalmeMex.Monitoring
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SaveConfig(bool clean)
         {
-            if (_compasGlobals.XMLGenerator.SaveConfiguration(clean))
+            if (_compasGlobals.XMLGenerator.SaveConfiguration())
             {
                 // The pending-save flag is cleared only when the save succeeded, so a failed save
                 // is retried by whatever checks that flag.
@@ -425,7 +428,7 @@ namespace ZalmeMex.Monitoring
                 }
                 // Queues are cleared in memory before the files are deleted. If the deletion
                 // throws, memory is already empty and the method returns false.
-                _compasGlobals.DeleteDataRecordFiles();
+                _compasGlobals.FileMgr.DeleteDataRecordFiles();
                 return true;
             }
             catch (Exception)
@@ -488,12 +491,12 @@ namespace ZalmeMex.Monitoring
                     {
                         // Bit 0 is set on alternate calls, giving for example 3, 2, 3, 2 for a
                         // major alarm. The call rate therefore sets the blink rate.
-                        _compasGlobals.PhysicalCANChannel0.SetMajorMinorStatus((byte) (val + 1));
+                        _compasGlobals.PhysicalCANChannels[0].SetMajorMinorStatus((byte) (val + 1));
                         _lastValueStatus = false;
                     }
                     else
                     {
-                        _compasGlobals.PhysicalCANChannel0.SetMajorMinorStatus(val);
+                        _compasGlobals.PhysicalCANChannels[0].SetMajorMinorStatus(val);
                         _lastValueStatus = true;
                     }
                 }
@@ -619,7 +622,7 @@ namespace ZalmeMex.Monitoring
 
                 try
                 {
-                    if (this._compasGlobals.NetConnection.MyIp.StartsWith("0"))
+                    if (this._compasGlobals.NetConnection.MyIP.StartsWith("0"))
                     {
                         str.Append("ETHERNET ERROR\r\n");
                     }

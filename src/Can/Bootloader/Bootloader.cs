@@ -333,6 +333,18 @@ namespace ZalmeMex.Can.Bootloader
             return returnStr;
         }
 
+        /// <summary>
+        /// The progress of the bootload as one line of text (the tools' console prints it): the
+        /// node, the lines sent of the file's total, the file and the state.
+        /// </summary>
+        public string GetProgressInfo()
+        {
+            return "Node " + TheNodeId.ToString(CompasStaticVars.TheCultureInfo) + ": line "
+                   + LineToSend.ToString(CompasStaticVars.TheCultureInfo) + "/"
+                   + _theListStrucDataHex.Count.ToString(CompasStaticVars.TheCultureInfo) + " of " + _filename
+                   + ", state " + State.ToString(CompasStaticVars.TheCultureInfo);
+        }
+
         public StringBuilder GetHtmlBootloaderStatusInfoV2()
         {
             var returnStr = new StringBuilder("<table class=\"table table-condensed table-responsive\">");
