@@ -376,6 +376,12 @@ namespace ZalmeMex.Elements {
             Beldatia,
             Premium,
             /// <summary>
+            /// The licences of the newer model (Features.License.LicInfo) that the PMS settings ask for.
+            /// </summary>
+            PowerManagement,
+            EquipmentPackGardera,
+            Syneno,
+            /// <summary>
             /// Older names of Basic, read by the elements: no licence option is needed.
             /// </summary>
             None = Basic,
@@ -445,6 +451,12 @@ namespace ZalmeMex.Elements {
                     return "beldatia";
                 case LicOptions.Premium:
                     return "premium";
+                case LicOptions.PowerManagement:
+                    return "powermanagement";
+                case LicOptions.EquipmentPackGardera:
+                    return "equipment";
+                case LicOptions.Syneno:
+                    return "syneno";
                 default:
                     return "basic";
             }

@@ -98,6 +98,11 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Mqtt.CompasMqttBroker CompasMqttBroker;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
+        /// <summary>
+        /// The second MQTT link of the newer version (the PMS and the Features event poster publish
+        /// on it too); nothing of this version makes one, so it stays null.
+        /// </summary>
+        public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         public List<PhysicalCANChannel> PhysicalCANChannels;

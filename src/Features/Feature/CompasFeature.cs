@@ -52,6 +52,12 @@ namespace ZalmeMex.Features.Feature
         public string ExtensionArguments { get; set; }
 
         /// <summary>
+        /// The licence the feature is sold under (SynenoMgr and GalrotecMgr set it); nothing of this
+        /// version reads it, so it opens or closes nothing.
+        /// </summary>
+        public ZalmeMex.Features.License.LicInfo RequiredLicense { get; protected set; }
+
+        /// <summary>
         /// Until InitLogger is called, the feature logs under its own name with room for 100
         /// entries.
         /// </summary>

@@ -138,11 +138,13 @@ namespace ZalmeMex.Registration
         }
 
         /// <summary>
-        /// The option of the enum is the licence of the same name (SomeEnum.LicOptionsToString).
+        /// The option of the enum is the licence of the same name (SomeEnum.LicOptionsToString); one
+        /// that this version's licences do not know (powermanagement, equipment) is never held.
         /// </summary>
         public bool HasOption(SomeEnum.LicOptions aLicOption)
         {
-            return HasOption(LicInfo.LicInfos[SomeEnum.LicOptionsToString(aLicOption)]);
+            LicInfo lic;
+            return LicInfo.LicInfos.TryGetValue(SomeEnum.LicOptionsToString(aLicOption), out lic) && HasOption(lic);
         }
 
         /// <summary>
