@@ -19,7 +19,7 @@ namespace ZalmeMex.Features.ModbusMaster
 
         public override uint ModbusKey
         {
-            get { return 40000 + RegisterAddress; }
+            get { return 40000u + RegisterAddress; }
         }
 
         public float Value

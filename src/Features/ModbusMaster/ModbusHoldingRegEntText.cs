@@ -18,7 +18,7 @@ namespace ZalmeMex.Features.ModbusMaster
             {
                 // Holding registers are keyed 40000 plus the register address, so address 12 gives
                 // key 40012.
-                return 40000 + RegisterAddress;
+                return 40000u + RegisterAddress;
             }
         }
         /// <summary>

@@ -34,7 +34,7 @@ namespace ZalmeMex.Features.ModbusMaster
         {
             get
             {
-                return 40000 + RegisterAddress;
+                return 40000u + RegisterAddress;
             }
         }
 

@@ -17,7 +17,7 @@ namespace ZalmeMex.Features.ModbusMaster
             get
             {
                 // Input registers are keyed 30000 plus the register address.
-                return 30000 + RegisterAddress;
+                return 30000u + RegisterAddress;
             }
         }
         /// <summary>

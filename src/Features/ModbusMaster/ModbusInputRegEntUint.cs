@@ -16,7 +16,7 @@ namespace ZalmeMex.Features.ModbusMaster
       {
           get
           {
-              return 30000 + RegisterAddress;
+              return 30000u + RegisterAddress;
           }
       }
 
