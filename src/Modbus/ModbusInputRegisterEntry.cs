@@ -92,10 +92,10 @@ public abstract class ModbusInputRegisterEntry : CountObject, IEntry, IRefresh
     /// <summary>
     ///     Get the time in ms since the last update was received.
     /// </summary>
-    public int TimeMsSinceLastUpdate
+    public uint TimeMsSinceLastUpdate
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        get { return CompasStaticVars.CachedTickCount - LastUpdateTime; }
+        get { return (uint)(CompasStaticVars.CachedTickCount - LastUpdateTime); }
     }
 
     /// <summary>
@@ -171,6 +171,11 @@ public abstract class ModbusInputRegisterEntry : CountObject, IEntry, IRefresh
     public string ValueString { [MethodImpl(MethodImplOptions.NoInlining)] get { return GetString; } }
 
     /// <summary>
+    ///     Valid once a read brought the value.
+    /// </summary>
+    public EEntState EntState { get { return Valid ? EEntState.Valid : EEntState.Invalid; } }
+
+    /// <summary>
     ///     Value as object
     /// </summary>
     public object Obj { [MethodImpl(MethodImplOptions.NoInlining)] get { return GetObject; } }
@@ -178,7 +183,7 @@ public abstract class ModbusInputRegisterEntry : CountObject, IEntry, IRefresh
     /// <summary>
     ///     An id given to the entry by the element itself (name). Ex: "HRpm"
     /// </summary>
-    public ZalmeMex.Strings.IStrPtr Key
+    public ZalmeMex.Features.Strings.IStrPtr Key
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
@@ -186,7 +191,7 @@ public abstract class ModbusInputRegisterEntry : CountObject, IEntry, IRefresh
             // With no name given, a key is built from the decimal device and register addresses
             // joined together, e.g. device 1 and register 23 give "123". This can collide with
             // device 12 and register 3. A new string is made on every call.
-            if (_key == ZalmeMex.Strings.CStr.Gen.Empty) return ZalmeMex.Strings.InternalStr.New(Convert.ToString(DeviceAddress) + Convert.ToString(RegisterAddress));
+            if (_key == ZalmeMex.Strings.CStr.Gen.Empty) return ZalmeMex.Features.Strings.InternalStr.New(Convert.ToString(DeviceAddress) + Convert.ToString(RegisterAddress));
             return _key;
         }
     }
@@ -225,7 +230,7 @@ public abstract class ModbusInputRegisterEntry : CountObject, IEntry, IRefresh
     /// <summary>
     ///     Is the value valid?
     /// </summary>
-    public bool Valid;
+    public bool Valid { get; set; }
 
     /// <summary>
     ///     The refresh time for this entry in ms.
@@ -239,7 +244,7 @@ public abstract class ModbusInputRegisterEntry : CountObject, IEntry, IRefresh
     /// <summary>
     ///     An id given to the entry by the element itself (name). Ex: "HRpm"
     /// </summary>
-    private readonly ZalmeMex.Strings.IStrPtr _key;
+    private readonly ZalmeMex.Features.Strings.IStrPtr _key;
     /// <summary>
     ///     A representation of the raw value of the entry. This must be converted to the appropriate user type.
     /// </summary>
