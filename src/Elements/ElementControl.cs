@@ -24,6 +24,13 @@ namespace ZalmeMex.Elements
         /// </summary>
         public delegate SomeEnum.SetValueCode ControlFunction(string value);
 
+        /// <summary>
+        /// Whether the control may run in the low priority thread (the newer managers set it: the
+        /// records' saving, the CAN bootloader, and not the Ethernet firmware upgrade, which takes
+        /// long); this version runs every control where it is asked.
+        /// </summary>
+        public bool RunInLowPriorityThread { get; set; }
+
         public delegate string GetArgument();
 
         public delegate string[] GetArrayOfAvailableArguments();

@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments
 {
@@ -37,6 +38,41 @@ namespace ZalmeMex.Equipments
             }
 
             return GetRelShortName();
+        }
+
+        /// <summary>
+        /// The complete path to this equipment ("/site/1/energy_system/1"), under the newer name.
+        /// </summary>
+        public string GetAbsolutePath()
+        {
+            return GetAbolutePath();
+        }
+
+        /// <summary>
+        /// The short path of this equipment below the site, as the Ethernet and RS485 configuration
+        /// strings name the linked equipment: its parents' short names and ids, then its own, e.g.
+        /// "es1_dc1" (DeviceInventory.ConvertShortPathToFullPath reads it back).
+        /// </summary>
+        public string GetEquShortPathWithoutSite()
+        {
+            string path = StdInfo.TagName == "site" ? "" : StdInfo.Shortname + Id.ToString(CompasStaticVars.TheCultureInfo);
+            for (Equipment parent = ParentEquipment; parent != null; parent = parent.ParentEquipment)
+            {
+                if (parent.StdInfo.TagName != "site")
+                {
+                    path = parent.GetRelShortName() + path;
+                }
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// Asks the equipment to be removed at the next pass over the equipments (a device that
+        /// leaves the inventory takes its equipment with it).
+        /// </summary>
+        public void ForceRemoval()
+        {
+            MustBeRemoved = true;
         }
 
         /// <summary>

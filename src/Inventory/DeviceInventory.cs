@@ -126,6 +126,22 @@ namespace ZalmeMex.Inventory
 			return returnUint;
 		}
 
+		/// <summary>
+		/// Gives a device info with no index yet (0) the next index of its type; a given index is kept
+		/// and the type's counter raised to it.
+		/// </summary>
+		public void AssignDeviceIndex(DeviceInfo deviceInfo)
+		{
+			if (deviceInfo.Index == 0)
+			{
+				deviceInfo.Index = GetTypedUid(deviceInfo.TypePrefix);
+			}
+			else
+			{
+				EnsureIndexIsAtLeast(deviceInfo.TypePrefix, deviceInfo.Index);
+			}
+		}
+
 		public void GetTypedUid(IDevice device)
 		{
 			device.Info.Index = GetTypedUid(device.Info.TypePrefix);

@@ -45,5 +45,16 @@ namespace ZalmeMex.Modbus
         {
             get { return _slaveExceptionResponse != null ? _slaveExceptionResponse.SlaveAddress : (byte)0; }
         }
+
+        /// <summary>
+        /// Whether the connection is worth opening again after this answer: only when a gateway
+        /// reports that it cannot reach its target (exception codes 10, gateway path unavailable,
+        /// and 11, gateway target device failed to respond); any other exception comes from a slave
+        /// that answered, over a link that works.
+        /// </summary>
+        public bool ShouldResetConnectionOnFailure()
+        {
+            return SlaveExceptionCode == 10 || SlaveExceptionCode == 11;
+        }
     }
 }

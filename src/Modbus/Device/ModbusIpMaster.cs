@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using ZalmeMex.Features.Log;
 using ZalmeMex.Modbus.IO;
 
 namespace ZalmeMex.Modbus.Device
@@ -20,6 +21,19 @@ namespace ZalmeMex.Modbus.Device
                 throw new ArgumentNullException("tcpClient");
             }
             return new ModbusIpMaster(new ModbusIpTransport(new TcpClientAdapter(tcpClient)));
+        }
+
+        /// <summary>
+        /// The same, noting the connection in the driver's log.
+        /// </summary>
+        public static ModbusIpMaster CreateIp(TcpClient tcpClient, CircularLog logger)
+        {
+            ModbusIpMaster master = CreateIp(tcpClient);
+            if (logger != null)
+            {
+                logger.Notice("Modbus TCP master on " + tcpClient.Client.RemoteEndPoint);
+            }
+            return master;
         }
 
         /// <summary>
