@@ -1051,6 +1051,40 @@ namespace ZalmeMex.Inventory
         return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
     }
 
+    /// <summary>
+    /// The energy meter a device (an Ethernet or RS485 meter) is bound to: the one its info's
+    /// EquPath names, made under the equipment of that path when absent, else the next free one
+    /// under energy system 1.
+    /// </summary>
+    public EnergyMeterEqu GetEnergyMeterFromDevInfo(DeviceInfo devInfo)
+    {
+        EnergyMeterEqu meter = null;
+        string path = devInfo.EquPath;
+        string tag = "/" + EquStdInfo.InfoEnergyMeter.TagName + "/";
+        int tagIndex = string.IsNullOrEmpty(path) ? -1 : path.LastIndexOf(tag, StringComparison.Ordinal);
+        if (tagIndex != -1)
+        {
+            meter = CompasMonitoringGlobals.Site.GetEquipment(path) as EnergyMeterEqu;
+            uint id = 0;
+            if (meter == null && ZalmeMex.Elements.SomeFunctions.TryParseAndWriteUInt(path.Substring(tagIndex + tag.Length), ref id, 1, uint.MaxValue))
+            {
+                Equipment parent = CompasMonitoringGlobals.Site.GetEquipment(path.Substring(0, tagIndex));
+                if (parent != null)
+                    meter = EnergyMeterEqu.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, parent, id);
+            }
+        }
+        if (meter == null)
+        {
+            EnergySystem energySystem = CompasMonitoringGlobals.Site.EnergySystem1 ??
+                                        EnergySystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, 1, 0);
+            var meters = new Dictionary<uint, EnergyMeterEqu>();
+            energySystem.UpdateDicoOfType(ref meters);
+            meter = EnergyMeterEqu.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem,
+                                                                 Equipment.GetFreeTypedEquipmentIDInCollection<EnergyMeterEqu>(meters));
+        }
+        return meter;
+    }
+
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
     {
         foreach (Rs485ModbusDevice mbDev in DicoRs485ModbusDevice.Values)

@@ -33,6 +33,21 @@ namespace ZalmeMex.Features.ModbusMaster
           return new ModbusHoldingRegEntFloat(this, address, size, delFloat);
       }
 
+      /// <summary>
+      /// An IEEE 754 single of two registers, high word first, as the energy meters hold their
+      /// measures.
+      /// </summary>
+      public ModbusHoldingRegEntFloat RegisterEntryFloat(ushort address, byte size)
+      {
+          return RegisterEntryFloat(address, size, new SomeDelegatesBytesToFloat.FloatDelegate(
+              value => System.BitConverter.ToSingle(new[] { value[3], value[2], value[1], value[0] }, 0),
+              value =>
+              {
+                  byte[] b = System.BitConverter.GetBytes(value);
+                  return new[] { b[3], b[2], b[1], b[0] };
+              }));
+      }
+
       public ModbusHoldingRegEntText RegisterEntryText(ushort address,byte size, Encoding encoding)
       {
           return new ModbusHoldingRegEntText(this, address, size, encoding);
