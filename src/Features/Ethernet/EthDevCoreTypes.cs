@@ -1,4 +1,5 @@
 using ZalmeMex.Devices.Rs485.Schneider;
+using ZalmeMex.Features.Inventory;
 
 namespace ZalmeMex.Features.Ethernet
 {

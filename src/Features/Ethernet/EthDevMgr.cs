@@ -6,6 +6,7 @@ using System.Threading;
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Ethernet.DevSnmp;
@@ -81,7 +82,7 @@ namespace ZalmeMex.Features.Ethernet
         /// </summary>
         protected override void OnAllFeaturesStarted()
         {
-            foreach (var devInfo in CompasGlobals.InventoryMgr.DevicesInfoSaved)
+            foreach (var devInfo in CompasGlobals.Devices.DevicesInfoSaved)
             {
                 var info = devInfo as DeviceInfoEth;
                 if (info != null)
@@ -103,7 +104,7 @@ namespace ZalmeMex.Features.Ethernet
             EthernetDevice device = CreateDeviceIfMatch(deviceInfoEth);
             if (device != null)
             {
-                CompasGlobals.InventoryMgr.ManageNewDevice(device);
+                CompasGlobals.Devices.Manage(device);
                 return true;
             }
             else
@@ -302,7 +303,7 @@ namespace ZalmeMex.Features.Ethernet
                         Logger.Exception(eee);
                     }
 
-                    CompasGlobals.InventoryMgr.RemoveDev(eth, "eth_mgr_updateConfiguration");
+                    CompasGlobals.Devices.Remove(eth);
                 }
 
                 foreach (DeviceInfoEth deviceInfo in configToCreate)

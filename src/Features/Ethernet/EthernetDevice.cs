@@ -7,6 +7,9 @@ using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
+using ZalmeMex.Helpers;
+using ZalmeMex.Inventory;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
@@ -59,7 +62,7 @@ namespace ZalmeMex.Features.Ethernet
         public abstract void RefreshData();
 
         /// <returns>boolean value -> true if success</returns>
-        public abstract bool TryToIntegrateInSite(InventoryMgr inventoryMgr);
+        public abstract bool TryToIntegrateInSite(DeviceInventory inventoryMgr);
 
         public abstract bool ManageRemoval();
 
@@ -72,9 +75,17 @@ namespace ZalmeMex.Features.Ethernet
             get { return _collectionOfLinkable; }
         }
 
-        public virtual CollectionIEntry<IEntryK> Entries
+        public virtual Dictionary<string, IEntry> Entries
         {
-            get { return Datas; }
+            get
+            {
+                var entries = new Dictionary<string, IEntry>();
+                foreach (IEntryK entry in Datas)
+                {
+                    entries[entry.Key.Str] = entry;
+                }
+                return entries;
+            }
         }
 
 
@@ -107,7 +118,7 @@ namespace ZalmeMex.Features.Ethernet
 
             // The inventory assigns the index before the device info is stored; IdForSorting reads
             // that index.
-            ethDevMgr.CompasGlobals.InventoryMgr.AssignDeviceIndex(deviceInfoEth);
+            ethDevMgr.CompasGlobals.Devices.AssignDeviceIndex(deviceInfoEth);
 
             DeviceInfoEth = deviceInfoEth;
             EthDevMgr = ethDevMgr;

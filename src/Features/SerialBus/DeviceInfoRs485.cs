@@ -1,12 +1,13 @@
 using System;
 using System.Globalization;
-using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Devices.Rs485.ABB;
 using ZalmeMex.Devices.Rs485.Schneider;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.ModbusDevice;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.SerialBus
@@ -90,7 +91,7 @@ namespace ZalmeMex.Features.SerialBus
 				if (!string.IsNullOrEmpty(_linkedEquExtraInfo) && string.IsNullOrEmpty(EquPath))
 				{
 					// tmp patch to convert paths like 3:1 to ge:1
-					EquPath = InventoryMgr.ConvertShortPathToFullPath(_linkedEquExtraInfo);
+					EquPath = DeviceInventory.ConvertShortPathToFullPath(_linkedEquExtraInfo);
 				}
 			}
 		}
@@ -116,8 +117,6 @@ namespace ZalmeMex.Features.SerialBus
 			Rs485Address = address;
 			Type = type;
 			SubType = subtype;
-			// The key pads the address to three digits, e.g. address 7 gives "007".
-			_key = InternalStr.New(Prefix + "_" + subtype + "_" + type + "_" + DriverId + "_" + address.ToString("000"));
 		}
 
 		public override string TypePrefix
@@ -176,8 +175,22 @@ namespace ZalmeMex.Features.SerialBus
 			return true;
 		}
 
+		/// <summary>
+		/// The running RS485 meter of this type at this address (ModbusDevicePm9C,
+		/// ModbusDeviceIem3150, read by the Modbus master thread); null for a type they do not
+		/// cover (the inventory then logs it as unsupported).
+		/// </summary>
+		public Rs485ModbusDevice GetCorrespondingDevice(CompasGlobals compasMonitoringGlobals)
+		{
+			if (Type == "PM9C")
+				return new ModbusDevicePm9C(this, compasMonitoringGlobals);
+			if (Type == "IEM3150")
+				return new ModbusDeviceIem3150(this, compasMonitoringGlobals);
+			return null;
+		}
+
 		public SerialDevice GetCorrespondingDevice(CompasGlobals compasMonitoringGlobals,
-			NodeExtensionSam aConode)
+			IModbusDriver aConode)
 		{
 			if (Type == "PM9C")
 			{

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
+using ZalmeMex.Helpers;
+using ZalmeMex.Inventory;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.License;
@@ -32,7 +35,7 @@ namespace ZalmeMex.Features.SerialBus
             CompasMonitoringGlobals = compasMonitoringGlobals;
             // Assigns the device index as soon as the device is created, before it is linked to
             // any equipment.
-            CompasMonitoringGlobals.InventoryMgr.AssignDeviceIndex(InfoRs485);
+            CompasMonitoringGlobals.Devices.AssignDeviceIndex(InfoRs485);
         }
 
         /// <summary>
@@ -66,9 +69,9 @@ namespace ZalmeMex.Features.SerialBus
         /// <summary>
         /// Returns a new empty collection on each read.
         /// </summary>
-        public CollectionIEntry<IEntryK> Entries
+        public Dictionary<string, IEntry> Entries
         {
-			get { return new CollectionIEntry<IEntryK>(); }
+			get { return new Dictionary<string, IEntry>(); }
         }
 
         public List<LinkableElements> CollectionOfLinkable
@@ -134,7 +137,7 @@ namespace ZalmeMex.Features.SerialBus
         /// </summary>
         public uint IdForSorting
         {
-            get { return InfoRs485.DriverId*1000 + InfoRs485.Rs485Address; }
+            get { return InfoRs485.DriverId*1000u + InfoRs485.Rs485Address; }
         }
 
         public virtual void RefreshDataCalledEverySecond()
@@ -161,7 +164,7 @@ namespace ZalmeMex.Features.SerialBus
 
         #region IManageMyIntegration Members
 
-        public abstract bool TryToIntegrateInSite(InventoryMgr inventoryMgr);
+        public abstract bool TryToIntegrateInSite(DeviceInventory inventoryMgr);
         public abstract bool ManageRemoval();
 
         #endregion

@@ -16,6 +16,8 @@ using ZalmeMex.Features.Strings;
 using ZalmeMex.CStr;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
@@ -133,6 +135,21 @@ namespace ZalmeMex.Features.SerialBus
     /// </summary>
     private string _initConfigString;
 
+    /// <summary>
+    /// The manager of RS485 bus id (1: the controller's own port, COM6 as its driver names it;
+    /// from 11: the USB adapters, whose port is configured), polled every 50 ms, at 9600 baud and
+    /// no parity until configured.
+    /// </summary>
+    public SerialMgr(CompasGlobals compasGlobals, uint id)
+      : base(compasGlobals, GetFeatureName(id), null, 50, ThreadPriority.Normal)
+    {
+      _id = id;
+      InitLogger("serial_" + id, 1000);
+      EntComPortNameOrPath = new EntStringCfWithTrigger(id == 1 ? "COM6" : "", OnChangeSerial);
+      EntBaudRate = new EntUintCfWithOnChange(9600, 1200, 1000000, OnChangeSerial);
+      EntParity = new EntStringEnumCf<Parity>(Parity.None, DicoParities, OnChangeSerial);
+    }
+
     public override string FeatureDescription()
     {
       return "Abstraction layer for communication with serial RS485 devices";
@@ -153,7 +170,7 @@ namespace ZalmeMex.Features.SerialBus
 
       if (newSerialDevice != null)
       {
-        CompasGlobals.InventoryMgr.ManageNewDevice(newSerialDevice);
+        CompasGlobals.Devices.Manage(newSerialDevice);
         return true;
       }
 
@@ -190,7 +207,7 @@ namespace ZalmeMex.Features.SerialBus
     protected override void OnAllFeaturesStarted()
     {
       DeviceInfoRs485 devInfoRs485;
-      var listDevInfo = CompasGlobals.InventoryMgr.DevicesInfoSaved;
+      var listDevInfo = CompasGlobals.Devices.DevicesInfoSaved;
       foreach (DeviceInfo devInfo in listDevInfo)
       {
         devInfoRs485 = devInfo as DeviceInfoRs485;
@@ -445,7 +462,7 @@ namespace ZalmeMex.Features.SerialBus
           if (serialDevice.InfoRs485.DriverId == DriverId)
           {
             serialDevice.UnRegisterFromAllDrivers();
-            CompasGlobals.InventoryMgr.RemoveDev(serialDevice, "serial_mgr_updateConfiguration");
+            CompasGlobals.Devices.Remove(serialDevice);
           }
         }
         // True only when every new entry produced a device.
@@ -481,27 +498,27 @@ namespace ZalmeMex.Features.SerialBus
       {
         new ElementConfig(
            bindedEqu, cfStartId + 4,
-           InternalStr.New("Port Path"), CStrGeneric.Inventory, pageName, Unit.NoneString, this.EntComPortNameOrPath,
+           InternalStr.New("Port Path"), CStrGeneric.Inventory, pageName.Str, Unit.NoneString, this.EntComPortNameOrPath,
            "/dev/ttyUSBX on Linux. COMX on windows");
       }
 
       new ElementConfig(bindedEqu, cfStartId + 5,
-        CStrGeneric.BaudRate, CStrGeneric.Inventory, pageName, Unit.NoneNumber, EntBaudRate,
+        CStrGeneric.BaudRate, CStrGeneric.Inventory, pageName.Str, Unit.NoneNumber, EntBaudRate,
         "Baudrate for RS485 : 9600,19200,38400,57600,115200,230400,1000000");
 
       new ElementConfig(bindedEqu, cfStartId + 6,
-        CStrGeneric.Parity, CStrGeneric.Inventory, pageName, Unit.NoneString, EntParity,
+        CStrGeneric.Parity, CStrGeneric.Inventory, pageName.Str, Unit.NoneString, EntParity,
         "Parity for RS485 : None,Odd,Even,Mark,Space");
 
       new ElementConfig(bindedEqu, cfStartId + 10, CStrSite.ExtensionsConfiguration,
-        CStrGeneric.Inventory, pageName, Unit.None,
+        CStrGeneric.Inventory, pageName.Str, Unit.None,
         GetConfigString, eie,
         "The configuration string for RS485 Extensions. For enabling modbus RTU, set MODBUS_RTU_SLAVE. This mode do no allow monitoring and control of other devices.", "IEM3150(1)");
 
       // To have RS485 Connex port alarm
       if ((DriverId >= 10))
       {
-        new ElementAlarm(bindedEqu, cfStartId, CStrGeneric.Failure, CStrGeneric.Inventory, pageName, SomeEnum.SeverityType.Major, 0,
+        new ElementAlarm(bindedEqu, cfStartId, CStrGeneric.Failure, CStrGeneric.Inventory, pageName.Str, SomeEnum.SeverityType.Major, 0,
           PortNotAvailable, // enable the alarm when function return true
           "");
       }
@@ -579,9 +596,9 @@ namespace ZalmeMex.Features.SerialBus
       }
 
       // Node 111 is checked before the cast; any other node type at 111 is skipped.
-      if (CompasGlobals.CanMgr.DicoCanOpenNode.Contains(111))
+      if (CompasGlobals.CANChannels[0].DicoCanOpenNode.ContainsKey(111))
       {
-        ZalmeMex.Devices.CanOpen.Landatra.Dc.NodeExtensionSam ne = CompasGlobals.CanMgr.DicoCanOpenNode[111] as ZalmeMex.Devices.CanOpen.Landatra.Dc.NodeExtensionSam;
+        ZalmeMex.Features.ModbusMaster.IModbusDriver ne = CompasGlobals.CANChannels[0].DicoCanOpenNode[111] as ZalmeMex.Features.ModbusMaster.IModbusDriver;
         if (ne != null)
         {
           builder.Append("#### Modbus Over SAM Serial Entries #####" + "\r\n");

@@ -4,6 +4,7 @@ using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Platform;

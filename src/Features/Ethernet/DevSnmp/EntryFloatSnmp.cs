@@ -62,6 +62,16 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             _onGetSetDelegate = anOnGetSet;
         }
 
+        /// <summary>
+        /// The inventory's SNMP devices show their values with one decimal place.
+        /// </summary>
+        public EntryFloatSnmp(SnmpDevices.SnmpDevice snmpDev, string key, string oid, FloatToIntDelegate anOnGetSet)
+            : base(snmpDev, key, oid)
+        {
+            Format = "F1";
+            _onGetSetDelegate = anOnGetSet;
+        }
+
         #region IEntryFloat Members
 
         public float Value

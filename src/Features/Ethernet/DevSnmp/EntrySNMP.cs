@@ -71,6 +71,25 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             }
         }
 
+        /// <summary>
+        /// An entry of an SNMP device of the inventory (SnmpDevices.SnmpDevice, the CXC devices of
+        /// DeviceInfoSNMP): that device polls it by OID and lists it under its key.
+        /// </summary>
+        public EntrySNMP(SnmpDevices.SnmpDevice snmpDev, string key, string oid)
+        {
+            RefreshTimems = 10000;
+
+            NextTick = TimeMgr.CachedTickCount;
+            LastRequestTime = TimeMgr.CachedTickCount;
+            LastUpdateTime = TimeMgr.CachedTickCount;
+
+            Oid = oid;
+            _key = InternalStr.New(key);
+
+            snmpDev.EntriesSnmp.Add(oid, this);
+            snmpDev.DicoEntries.Add(key, this);
+        }
+
         public void EmulValue(int val)
         {
             ObjSNMPAsString = val.ToString("");

@@ -12,6 +12,11 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         {
         }
 
+        public EntryStringSNMP(SnmpDevices.SnmpDevice snmpDev, string key, string oid)
+            : base(snmpDev, key, oid)
+        {
+        }
+
         public string Value
         {
             get { return (ObjSNMPAsString); }

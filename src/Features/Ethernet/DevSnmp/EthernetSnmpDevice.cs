@@ -4,6 +4,8 @@ using ZalmeMex.Collections;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
+using ZalmeMex.Inventory;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.Strings;
@@ -33,6 +35,32 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         public EntStringDelegate EntType;
         private SnmpDevMgr _snmpDevMgr;
         #endregion
+
+        /// <summary>
+        /// SNMP v2c with the read community "public" and the write community "private", up to ten
+        /// OIDs a request, entries polled every 10 s; the system group's description, object id,
+        /// name and location are read from every device; one request manager per device.
+        /// </summary>
+        protected EthernetSnmpDevice(DeviceInfoEth deviceInfoEth, EthDevMgr ethDevMgr)
+            : base(deviceInfoEth, ethDevMgr)
+        {
+            LinkableElements = new LinkableElements();
+            EntriesSnmp = new Dictionary<string, EntrySNMP>();
+            EntriesSnmpTrap = new Dictionary<string, SNMPTrapOid>();
+            EntReadCommunity = new EntStringCf("public");
+            EntWriteCommunity = new EntStringCf("private");
+            SnmpVersion = ESnmpVersion.V2c;
+            MaxGetInOneRequest = 10;
+            RefSpeedMsDef = 10000;
+            BaseOid = "";
+            EntSysDesc = new EntryStringSNMP(this, "SysDescr", "1.3.6.1.2.1.1.1.0");
+            EntSysObjectId = new EntryStringSNMP(this, "SysObjectId", "1.3.6.1.2.1.1.2.0");
+            EntSysName = new EntryStringSNMP(this, "SysName", "1.3.6.1.2.1.1.5.0");
+            EntSysLocation = new EntryStringSNMP(this, "SysLocation", "1.3.6.1.2.1.1.6.0");
+            EntIpAddress = new EntStringDelegate(() => DeviceInfoEth.IpAddress);
+            EntType = new EntStringDelegate(() => DeviceInfoEth.Type);
+            _snmpDevMgr = new SnmpDevMgrNsoftware(this);
+        }
 
         #region SnmpGet Management
 
@@ -264,7 +292,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         {
         }
 
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             return true;
         }

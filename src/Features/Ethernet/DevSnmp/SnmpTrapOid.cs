@@ -29,6 +29,15 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             Name = name;
         }
 
+        public SNMPTrapOid(SnmpDevices.SnmpDevice snmpDev, string name, string oid)
+        {
+            LastUpdateTime = TimeMgr.CachedTickCount;
+            ObjSNMP = new SNMPObject();
+            Oid = oid;
+            snmpDev.EntriesSnmpTrap.Add(oid, this);
+            Name = name;
+        }
+
         #endregion
 
         public uint TimeSinceLastUpdateMs
