@@ -336,12 +336,12 @@ namespace ZalmeMex.Elements
         {
         }
 
-        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, idata, recordMode, ahelp)
         {
         }
 
-        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
         {
         }
@@ -379,6 +379,19 @@ namespace ZalmeMex.Elements
         public string GetIfLicenceIsOkWithUnit()
         {
             return Equip == null ? GetStringWithUnit() : GetIfLicenceIsOkWithUnit(Equip.CompasMonitoringGlobals.MyLicense);
+        }
+
+        /// <summary>
+        /// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+        /// </summary>
+        public string GroupSubgroupNameConcat
+        {
+            get
+            {
+                string grp = string.IsNullOrEmpty(Group) ? "" : Group + " ";
+                string sub = string.IsNullOrEmpty(Subgroup) ? "" : Subgroup + " ";
+                return grp + sub + Name;
+            }
         }
 
         /// <summary>
