@@ -108,7 +108,7 @@ namespace ZalmeMex.SnmpDevices{
                 // all item have been already setup in the LastOnlineSinceLastCheckCounter
                 foreach (var snmpObject in result) {
                     // The indexer throws if the reply holds an OID that is not in EntriesSnmp.
-                    EntriesSnmp[snmpObject.Oid].NewRefresh(snmpObject);
+                    EntriesSnmp[snmpObject.Oid].NewRefresh(snmpObject.Value);
                 }
             }
             // The list is refilled only after it has been fully drained, so no entry is queued
@@ -128,7 +128,7 @@ namespace ZalmeMex.SnmpDevices{
             // share one trap stream.
             foreach (nsoftware.IPWorksSSNMP.SNMPObject so in objlist)
                 if (EntriesSnmp.ContainsKey(so.Oid))
-                    EntriesSnmp[so.Oid].NewRefresh(so);
+                    EntriesSnmp[so.Oid].NewRefresh(so.Value);
         }
 
         #endregion

@@ -128,7 +128,7 @@ namespace ZalmeMex.SnmpDevices
         // Until the name entry is refreshed, the alarm is named by the entry key, for example
         // "RectAlName1".
         var ea = new ElementAlarm(LinkableElements,
-                                    a + ind, alname.Key,
+                                    a + ind, alname.Key.Str,
                                     "Rectifiers", SomeEnum.SeverityType.Warning, 0,
                                     new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -144,7 +144,7 @@ namespace ZalmeMex.SnmpDevices
         var alactive = new EntryIntSNMP(this, "DigAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.2.2.1.3." + ind);
         EntDigAlarmActive.Add(alactive);
         var ea = new ElementAlarm(LinkableElements, 
-                                    a + ind, alname.Key, 
+                                    a + ind, alname.Key.Str, 
                                     "Digital", SomeEnum.SeverityType.Warning, 0, 
                                     new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -158,7 +158,7 @@ namespace ZalmeMex.SnmpDevices
         EntCurrAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "CurrAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.3.2.1.3." + ind);
         EntCurrAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key, 
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str, 
                                    "Current", SomeEnum.SeverityType.Warning, 0, 
                                    new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -173,7 +173,7 @@ namespace ZalmeMex.SnmpDevices
         EntVoltageAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "VoltAltActive" + ind, "1.3.6.1.4.1.7309.4.1.5.4.2.1.3." + ind);
         EntVoltageAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key, 
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str, 
                                   "Voltage", SomeEnum.SeverityType.Warning, 0,
                                   new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -190,7 +190,7 @@ namespace ZalmeMex.SnmpDevices
         EntVoltageAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "SysBattAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.5.2.1.3." + ind);
         EntVoltageAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key, 
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str, 
                                    "Battery",SomeEnum.SeverityType.Warning, 0, 
                                    new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -204,7 +204,7 @@ namespace ZalmeMex.SnmpDevices
         EntVoltageAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "SysTempAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.6.2.1.3." + ind);
         EntVoltageAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key, "Temperature",
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str, "Temperature",
                                   SomeEnum.SeverityType.Warning, 0, new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
         alname.OnRefreshedUintDelegate = () => ea.Name = alname.ValueString;
@@ -218,7 +218,7 @@ namespace ZalmeMex.SnmpDevices
         EntVoltageAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "SysCustomAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.7.2.1.3." + ind);
         EntVoltageAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key, 
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str, 
                                   "Custom", SomeEnum.SeverityType.Warning, 0, 
                                   new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -232,7 +232,7 @@ namespace ZalmeMex.SnmpDevices
         EntVoltageAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "SysMiscAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.8.2.1.3." + ind);
         EntVoltageAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key,
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str,
                                   "Misc", SomeEnum.SeverityType.Warning, 0,
                                   new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);
@@ -246,7 +246,7 @@ namespace ZalmeMex.SnmpDevices
         EntVoltageAlarmName.Add(alname);
         var alactive = new EntryIntSNMP(this, "SysCtrlAlActive" + ind, "1.3.6.1.4.1.7309.4.1.5.9.2.1.3." + ind);
         EntVoltageAlarmActive.Add(alactive);
-        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key,
+        var ea = new ElementAlarm(LinkableElements, a + ind, alname.Key.Str,
                                    "Ctrl", SomeEnum.SeverityType.Warning, 0,
                                    new ElementAlarm.ActivationRules(() => alactive.Value != 0), "");
         _tableAlarmDevice.Add(ea);

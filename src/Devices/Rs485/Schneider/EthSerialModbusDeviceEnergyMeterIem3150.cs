@@ -7,6 +7,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
@@ -102,7 +103,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
         /// linking, and the proxy is bound first so the equipment already points at this device
         /// when linking happens.
         /// </summary>
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             EnergyMeterEqu equipment = inventoryMgr.GetEnergyMeterFromDevInfo(DeviceInfoEth);
             ProxyEnergyMeterEqu.BindProxy(equipment, this);

@@ -1,5 +1,4 @@
 using ZalmeMex.Entry;
-using ZalmeMex.SnmpDevices;
 using ZalmeMex.Elements;
 
 namespace ZalmeMex.Features.Ethernet.DevSnmp
@@ -30,7 +29,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
 
         public IntToIntDelegate GetSetIntDelegate;
 
-        public EntryIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid, IntToIntDelegate anOnGetSet)
+        public EntryIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid, IntToIntDelegate anOnGetSet)
             : base(ethernetSnmpDev, key, oid)
         {
             GetSetIntDelegate = anOnGetSet;
@@ -39,8 +38,20 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         /// <summary>
         /// Without a conversion the raw value is returned unchanged.
         /// </summary>
-        public EntryIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid)
+        public EntryIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid)
             : base(ethernetSnmpDev, key, oid)
+        {
+            GetSetIntDelegate = IntToIntNoConversion;
+        }
+
+        public EntryIntSNMP(SnmpDevices.SnmpDevice snmpDev, string key, string oid, IntToIntDelegate anOnGetSet)
+            : base(snmpDev, key, oid)
+        {
+            GetSetIntDelegate = anOnGetSet;
+        }
+
+        public EntryIntSNMP(SnmpDevices.SnmpDevice snmpDev, string key, string oid)
+            : base(snmpDev, key, oid)
         {
             GetSetIntDelegate = IntToIntNoConversion;
         }
@@ -53,10 +64,10 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             {
                 // A missing or unparsable value, or a null get conversion, reads as 0, which is
                 // indistinguishable from a real zero.
-                if (!string.IsNullOrEmpty(ObjSNMP.Value))
+                if (!string.IsNullOrEmpty(ObjSNMPAsString))
                 {
                     int value = 0;
-                    if (SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref value, true, int.MinValue, int.MaxValue))
+                    if (SomeFunctions.TryParseAndWriteInt(ObjSNMPAsString, ref value, true, int.MinValue, int.MaxValue))
                     {
                         if (GetSetIntDelegate.GetDelegate != null)
                         {

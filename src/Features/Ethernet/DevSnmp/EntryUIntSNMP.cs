@@ -1,5 +1,4 @@
 using ZalmeMex.Entry;
-using ZalmeMex.SnmpDevices;
 
 namespace ZalmeMex.Features.Ethernet.DevSnmp
 {
@@ -15,10 +14,10 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         {
             get
             {
-                if (!string.IsNullOrEmpty(ObjSNMP.Value))
+                if (!string.IsNullOrEmpty(ObjSNMPAsString))
                 {
                     int intValue = 0;
-                    if (Elements.SomeFunctions.TryParseAndWriteInt(ObjSNMP.Value, ref intValue, true, int.MinValue, int.MaxValue))
+                    if (Elements.SomeFunctions.TryParseAndWriteInt(ObjSNMPAsString, ref intValue, true, int.MinValue, int.MaxValue))
                     {
                         if (GetSetUIntDelegate.GetDelegate != null)
                         {
@@ -43,12 +42,22 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             get { return Value; }
         }
 
-        public EntryUIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid, UintToIntDelegate anOnGetSet) : base(ethernetSnmpDev, key, oid)
+        public EntryUIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid, UintToIntDelegate anOnGetSet) : base(ethernetSnmpDev, key, oid)
         {
             GetSetUIntDelegate = anOnGetSet;
         }
 
-        public EntryUIntSNMP(SnmpDevice ethernetSnmpDev, string key, string oid) : base(ethernetSnmpDev, key, oid)
+        public EntryUIntSNMP(EthernetSnmpDevice ethernetSnmpDev, string key, string oid) : base(ethernetSnmpDev, key, oid)
+        {
+            GetSetUIntDelegate = UIntToIntNoConversion;
+        }
+
+        public EntryUIntSNMP(SnmpDevices.SnmpDevice snmpDev, string key, string oid, UintToIntDelegate anOnGetSet) : base(snmpDev, key, oid)
+        {
+            GetSetUIntDelegate = anOnGetSet;
+        }
+
+        public EntryUIntSNMP(SnmpDevices.SnmpDevice snmpDev, string key, string oid) : base(snmpDev, key, oid)
         {
             GetSetUIntDelegate = UIntToIntNoConversion;
         }
