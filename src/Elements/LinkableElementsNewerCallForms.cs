@@ -33,7 +33,7 @@ namespace ZalmeMex.Elements
         /// Makes a control named by translatable texts and adds it to the collection.
         /// </summary>
         public ElementControl ElementControl(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup,
-            Elements.ElementControl.ControlFunction afunction, string ahelp, Entry.IEntry myGetArg)
+            Elements.ElementControl.ControlFunction afunction, string ahelp, Entry.IEntry myGetArg = null)
         {
             var tp = new Elements.ElementControl(anid, aName, agroup, asubgroup, afunction, ahelp, myGetArg);
             Add(tp);
