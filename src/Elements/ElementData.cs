@@ -276,15 +276,6 @@ namespace ZalmeMex.Elements
         {
         }
 
-        /// <summary>
-        /// The same with the texts given as string pointers and no help (the energy meters' entries,
-        /// EntMeterEntries).
-        /// </summary>
-        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode)
-            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, IsRecordActive(recordMode), "")
-        {
-        }
-
         public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, Elements.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp = "")
             : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
         {
