@@ -410,6 +410,9 @@ namespace ZalmeMex.Monitoring
 		/// </summary>
 		public void ProcessScheduledTasks()
 		{
+			// The cached time that the Features classes read (TimeMgr.CachedTickCount, CachedNow) moves on with each
+			// pass, as the Features scheduler refreshes it before its functions run.
+			Features.Time.TimeMgr.RefreshCachedEnvironment();
 
 			// This condition resets Max values periodically
 			if ((Environment.TickCount - _compasMonitoringGlobals.TickStartMax) > _compasMonitoringGlobals.TickDelayMax)

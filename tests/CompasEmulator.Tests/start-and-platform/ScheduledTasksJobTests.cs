@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
+using ZalmeMex.Features.Time;
 using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
@@ -39,6 +41,17 @@ namespace CompasEmulator.Tests
             Assert.True((DateTime.Now - globals.RecordsLastShiftSeconds).TotalSeconds < 10);
             Assert.False(globals.MustStartNewInventory);
             Assert.Contains("Comp@s Monitoring Started", saved());
+        }
+
+        [Fact]
+        public void TheScheduledTasksKeepTheCachedTimeOfTheFeaturesClassesCurrent()
+        {
+            // The Features classes (the Ethernet SNMP entries' polling periods ...) measure time on TimeMgr's cached tick count.
+            int first = 0;
+            Func<bool> current = () => TimeMgr.CachedTickCount != first && Math.Abs(Environment.TickCount - TimeMgr.CachedTickCount) < 1000;
+            bool wasCurrent = false;
+            StartedProgram.Run(g => { Thread.Sleep(1000); first = TimeMgr.CachedTickCount; }, () => wasCurrent = current());
+            Assert.True(wasCurrent);
         }
     }
 }
