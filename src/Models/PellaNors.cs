@@ -267,6 +267,26 @@ namespace ZalmeMex.Models
             // Also reached when no product accepts a null or empty code.
             return null;
         }
+
+        /// <summary>
+        /// Get rectifier PellaNor by checking its software code
+        /// </summary>
+        /// <param name="code">Software code to check</param>
+        /// <returns>Found rectifier product or null</returns>
+        public static PellaNorRectifier GetRectifierProductFromSoftwareCode(string code)
+        {
+            // Searches rectifiers only, in declaration order, as GetMCUProductFromSoftwareCode does
+            // for the MCUs.
+            foreach (PellaNorRectifier product in ListProductRectifier)
+            {
+                if (product.SoftwareIsMatching(code))
+                {
+                    return product;
+                }
+            }
+
+            return null;
+        }
         #endregion
 
 		/// <summary>
@@ -291,6 +311,30 @@ namespace ZalmeMex.Models
 			// Passed by ref so the helper may replace the builder with a new wrapped one. Use only
 			// the value returned from this method.
 			WebSrv.Content.HtmlGenerator.IncludeInHtmlBlock(ref sb, "Table Entries User Guide", 1, "user_guide");
+
+			return sb;
+		}
+
+		/// <summary>
+		/// The same rows as HmtlListOfTableEntries, for the pages of the second web interface: a
+		/// bootstrap table in a collapsible panel.
+		/// </summary>
+		public static StringBuilder HmtlListOfTableEntriesV2()
+		{
+			StringBuilder sb = new StringBuilder("<table class=\"table table-striped table-condensed table-responsive\"><tbody>");
+
+			foreach (PellaNor pellaNor in ListProduct)
+			{
+				sb.Append("<tr>");
+				sb.Append("<td>" + pellaNor.Name + "</td>");
+				sb.Append("<td>" + pellaNor.ShortDescription + "</td>");
+				sb.Append("<td><a href=\"manual_" + pellaNor.NameWithUnderScore + ".xml\" TARGET=\"_blank\">View Tables</a></td>");
+				sb.Append("</tr>");
+			}
+
+			sb.Append("</tbody></table>");
+
+			WebSrv.Content.HtmlV2.HtmlV2Generic.IncludeInHtmlBlock(ref sb, "Table Entries User Guide", "user_guide");
 
 			return sb;
 		}
@@ -351,6 +395,18 @@ namespace ZalmeMex.Models
         public static readonly PellaNorRectifier RectPMM0824FP02 = new PellaNorRectifier(ListProduct, PellaNor.ProductType.Rectifier, "RectPMM0824FP02", "", "", "", "");
         public static readonly PellaNor SysCdm = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "SysCdm", "", "", "", "");
         public static readonly PellaNor AdioSp0151 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp0151", "", "", "", "");
+        public static readonly PellaNor AdioSp015501 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp015501", "", "", "", "");
+        public static readonly PellaNor AdioSp015502 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioSp015502", "", "", "", "");
+        public static readonly PellaNor Adio12 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "Adio12", "", "", "", "");
+        public static readonly PellaNor Adio13 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "Adio13", "", "", "", "");
+        public static readonly PellaNor AdioDin17 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioDin17", "", "", "", "");
+        public static readonly PellaNor AdioBattSym = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioBattSym", "", "", "", "");
+        public static readonly PellaNor AdioFosc = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioFosc", "", "", "", "");
+        public static readonly PellaNor AdioFoscV0 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioFoscV0", "", "", "", "");
+        public static readonly PellaNor AdioFoscV1 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioFoscV1", "", "", "", "");
+        public static readonly PellaNor AdioFoscV2 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioFoscV2", "", "", "", "");
+        public static readonly PellaNor Dis3001O4Fb1B = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "Dis3001O4Fb1B", "", "", "", "");
+        public static readonly PellaNorMCU MCU0X48 = new PellaNorMCU(ListProduct, "MCU0X48", "", "", "", "");
         #endregion
 
         /// <summary>
