@@ -132,6 +132,10 @@ namespace ZalmeMex.Elements {
             dateYMDHMS,
             DateTimeUnixGrid,
             /// <summary>
+            /// An IP address held in two registers, shown as a dotted address (Unit.ADDR_U).
+            /// </summary>
+            ADDR_U,
+            /// <summary>
             /// Other names of units listed above, read by older code.
             /// </summary>
             V = Volt,
@@ -577,6 +581,17 @@ namespace ZalmeMex.Elements {
                 default:
                     return ntcType.ToString();
             }
+        }
+        /// <summary>
+        /// The unit's short text after a value ("V", "A" ...): the abbreviation of the first
+        /// Elements.Unit of the same quantity, else UnitToString; "" for None.
+        /// </summary>
+        public static string UnitAbreviation(Unit value) {
+            if (value == Unit.None) return "";
+            foreach (Elements.Unit unit in Elements.Unit.AllUnits) {
+                if ((Unit)unit == value) return unit.Abreviation;
+            }
+            return UnitToString(value);
         }
         /// <summary>
         /// <see cref="SomeEnum.Unit"/> to string convertor.
