@@ -270,6 +270,21 @@ namespace ZalmeMex.Elements
             { return false;}
         }
 
+        /// <summary>
+        /// Same as TryParseAndWriteDateTime(astring, ref refToDateTime) for a text in the exact
+        /// format given (ex: "yyyyMMddTHHmmss"), read in the invariant culture.
+        /// </summary>
+        static public bool TryParseAndWriteDateTime(this string astring, ref DateTime refToDateTime, string format)
+        {
+            DateTime temp;
+            if (DateTime.TryParseExact(astring, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out temp))
+            {
+                refToDateTime = temp;
+                return true;
+            }
+            return false;
+        }
+
         static public bool TryParseAndWriteBoolean(this string astring, ref bool refToBool)
         {
             try

@@ -1,6 +1,7 @@
 using System;
 using ZalmeMex.Features.Strings;
 using static ZalmeMex.Elements.SomeEnum;
+using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeFunctions;
 
 namespace ZalmeMex.Features.Csv
@@ -39,14 +40,14 @@ namespace ZalmeMex.Features.Csv
                 return;
             
             // Unparsable fields keep their previous value instead of failing the row.
-            TryParseAndWriteUInt(values[0], ref Id);
-            TryParseAndWriteDateTime(values[1], ref StartTime, "yyyyMMddTHHmmss");
-            TryParseAndWriteDateTime(values[2], ref EndTime, "yyyyMMddTHHmmss");
+            SomeFunctions.TryParseAndWriteUInt(values[0], ref Id);
+            SomeFunctions.TryParseAndWriteDateTime(values[1], ref StartTime, "yyyyMMddTHHmmss");
+            SomeFunctions.TryParseAndWriteDateTime(values[2], ref EndTime, "yyyyMMddTHHmmss");
             FileName = values[3];
             Type = values[4];
             Result = values[5];
-            TryParseAndWriteFloat(values[6], ref DischargedAh);
-            TryParseAndWriteFloat(values[7], ref EndVoltage);
+            SomeFunctions.TryParseAndWriteFloat(values[6], ref DischargedAh);
+            SomeFunctions.TryParseAndWriteFloat(values[7], ref EndVoltage);
         }
 
         public BatteryHistoryEntry()
@@ -61,7 +62,7 @@ namespace ZalmeMex.Features.Csv
             EndTime = endTime;
             FileName = fileName;
             Type = ttype;
-            Result = BatteryTestStateToString(result).Str;
+            Result = BatteryTestStateToString(result);
             DischargedAh = dischargedAh;
             EndVoltage = endVoltage;
         }

@@ -9,6 +9,7 @@ using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Models;
 using ZalmeMex.Products;
 using static ZalmeMex.Elements.SomeFunctions;
 
@@ -228,7 +229,7 @@ namespace ZalmeMex.Features.Csv
 
         static void AddAlphaHardCodedContent(ref StringBuilder html, RequestInfo info)
         {
-            html.Append(CompatibleProducts.GetAllProductInfoCsv());
+            html.Append(PellaNors.GetAllProductInfoCsv());
         }
     }
 }
