@@ -549,6 +549,16 @@ namespace ZalmeMex.Elements
 		}
 
 		/// <summary>
+		/// The same with the licence given as a SomeEnum.LicOptions (a Features licence converts to it).
+		/// </summary>
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp, SomeEnum.LicOptions alic)
+			: this((Equipment)null, anid, aName, agroup, asubgroup, aunit, iconfig, ahelp)
+		{
+			RequLic=alic;
+			LinkWithEquipment(equipment);
+		}
+
+		/// <summary>
 		/// The same in a linkable collection (LinkableMqttAgent), which links it.
 		/// </summary>
 		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp, LicInfo lic)

@@ -381,6 +381,8 @@ namespace ZalmeMex.Elements {
             PowerManagement,
             EquipmentPackGardera,
             Syneno,
+            Record,
+            Emulator,
             /// <summary>
             /// Older names of Basic, read by the elements: no licence option is needed.
             /// </summary>
@@ -457,6 +459,10 @@ namespace ZalmeMex.Elements {
                     return "equipment";
                 case LicOptions.Syneno:
                     return "syneno";
+                case LicOptions.Record:
+                    return "record";
+                case LicOptions.Emulator:
+                    return "emulator";
                 default:
                     return "basic";
             }

@@ -316,5 +316,30 @@ namespace ZalmeMex.Emulation.Site
         /// Only systems held in this list receive RefreshEmulation calls.
         /// </summary>
         public List<EmulatedSystem> ListOfEmulatedSystem;               //!<- mémorisation DES systèmes emulés créés pour pouvoir les mettre à jour
+
+        /// <summary>
+        /// Fills the records given with emulated values (the records manager's control 40), as the
+        /// middle version's ControllerHelper.EmulateRecords does: an energy meter counter grows, a bus
+        /// voltage stays near its value, a total active power is left alone, any other value
+        /// follows a sinus; the queue sizes are checked after each.
+        /// </summary>
+        public static void EmulateRecords(ZalmeMex.Elements.ElementDataRecord[] records)
+        {
+            foreach (ZalmeMex.Elements.ElementDataRecord edr in records)
+            {
+                if (edr.RelatedData == null)
+                    continue;
+                string name = edr.RelatedData.NamePtr.Str;
+                if (name.StartsWith("Energy Meter") && name.EndsWith("Counter Value"))
+                    edr.EmulateEnergyMeterCounter();
+                else if (name.StartsWith("Bus Voltage"))
+                    edr.EmulateBusVoltage();
+                else if (name.StartsWith("Total active Power"))
+                    continue;
+                else
+                    edr.EmulateSinus();
+                edr.CheckQueueSizes();
+            }
+        }
     }
 }

@@ -27,6 +27,22 @@ namespace ZalmeMex.Features.License
         /// This constructor does not register the instance, so it cannot be found by name in
         /// LicInfos.
         /// </summary>
+        /// <summary>
+        /// The licence option of the elements (SomeEnum.LicOptions) of the same name, where a
+        /// Features licence is given to an element; a licence with no option of its name throws, so
+        /// no element loses the licence it asks for. An option that this version's licences do not
+        /// know is never held (MyLicence.HasOption).
+        /// </summary>
+        public static implicit operator ZalmeMex.Elements.SomeEnum.LicOptions(LicInfo lic)
+        {
+            foreach (ZalmeMex.Elements.SomeEnum.LicOptions option in System.Enum.GetValues(typeof(ZalmeMex.Elements.SomeEnum.LicOptions)))
+            {
+                if (ZalmeMex.Elements.SomeEnum.LicOptionsToString(option) == lic.Name)
+                    return option;
+            }
+            throw new System.ArgumentException("No licence option for the licence " + lic.Name);
+        }
+
         public LicInfo(string name, string info, bool hidden)
         {
             Name = name;

@@ -10,7 +10,7 @@ namespace ZalmeMex.Features.Records
   using ZalmeMex.Equipments;
   using ZalmeMex.EquipmentBase;
   using ZalmeMex.Features.Content;
-  using ZalmeMex.Features.Emulation.Site;
+  using ZalmeMex.Emulation.Site;
   using ZalmeMex.Features.Feature;
   using ZalmeMex.Features.License;
   using ZalmeMex.Features.Scheduler;
@@ -128,11 +128,11 @@ namespace ZalmeMex.Features.Records
         // shifter, not here.
         if( ( this.AutoArchivePeriodInHour > 0 ) && ( this._dataRecordsShifter.AutoArchivePeriodInHourCounter >= this.AutoArchivePeriodInHour ) )
         {
-          this.CompasGlobals.XmlGenerator.ArchiveRecords( true, false );
+          this.CompasGlobals.XmlGenerator.ArchiveRecords();
         }
         if( isAlarmPresent && this._entArchiveOnAlarms.Value )
         {
-          this.CompasGlobals.XmlGenerator.ArchiveRecords( true, true );
+          this.CompasGlobals.XmlGenerator.ArchiveRecords();
         }
         if( this._dataRecordsShifter.NeedToSaveRecords )
         {
@@ -141,7 +141,7 @@ namespace ZalmeMex.Features.Records
             // A failed save is logged instead of thrown so that the scheduled task keeps running.
             // NeedToSaveRecords is cleared even after a failure, so no retry happens until the
             // shifter sets it again.
-            this.CompasGlobals.XmlGenerator.SaveRecords( "", true, false );
+            this.CompasGlobals.XmlGenerator.SaveRecords( "", true );
           }
           catch( Exception ex )
           {
@@ -295,7 +295,7 @@ namespace ZalmeMex.Features.Records
     #region ActionFunctions
     private bool SaveRecords()
     {
-      if( this.CompasGlobals.XmlGenerator.SaveRecords( "", false, false ) )
+      if( this.CompasGlobals.XmlGenerator.SaveRecords( "", false ) )
       {
         this.CompasGlobals.Site.AddEvent( ElementEvent.NewInformation( CStrSite.RecordsSaved, CStrGeneric.Controller, null, SomeEnum.SeverityType.None ) );
         return true;
@@ -306,7 +306,7 @@ namespace ZalmeMex.Features.Records
 
     private bool ArchiveRecords()
     {
-      if( this.CompasGlobals.XmlGenerator.ArchiveRecords( false, false ) )
+      if( this.CompasGlobals.XmlGenerator.ArchiveRecords() )
       {
         this.CompasGlobals.Site.AddEvent( ElementEvent.NewInformation( CStrSite.RecordsArchived, CStrGeneric.Controller, null, SomeEnum.SeverityType.None ) );
         return true;
@@ -409,7 +409,7 @@ namespace ZalmeMex.Features.Records
         compStr = info.Hash["path"].ToString();
         if( compStr == "all" )
         {
-          foreach( Equipment equ in this.CompasGlobals.SiteMgr.DicoEquipments.ItemsCopyCached )
+          foreach( Equipment equ in new List<Equipment>( this.CompasGlobals.Devices.DicoEquipments.Values ) )
           {
             equs.Add( equ );
           }

@@ -56,7 +56,7 @@ namespace ZalmeMex.Features.Records
 				_recordsLastShiftSecondsUtc = dtUtc;
 				foreach (var x in elementDataRecords)
 				{
-					x.ShiftSeconds(_recordsLastShiftSecondsUtc);
+					x.ShiftSeconds();
 				}
 				RecordsLastShiftSecondsUtcFinished = _recordsLastShiftSecondsUtc;
 
