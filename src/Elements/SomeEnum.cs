@@ -385,6 +385,8 @@ namespace ZalmeMex.Elements {
             PowerManagement,
             EquipmentPackGardera,
             Syneno,
+            Record,
+            Emulator,
             /// <summary>
             /// Older names of Basic, read by the elements: no licence option is needed.
             /// </summary>
@@ -461,6 +463,10 @@ namespace ZalmeMex.Elements {
                     return "equipment";
                 case LicOptions.Syneno:
                     return "syneno";
+                case LicOptions.Record:
+                    return "record";
+                case LicOptions.Emulator:
+                    return "emulator";
                 default:
                     return "basic";
             }
