@@ -40,6 +40,15 @@ namespace ZalmeMex.EquipmentProxy
             BindedEqu.Present = true;
         }
 
+        /// <summary>
+        /// Makes the proxy of the sensors and actuators equipment (the constructor links both ways);
+        /// the device then links itself to it (LinkWithNode).
+        /// </summary>
+        public static ProxySensorsAndActuators BindWithSensorsAndActuators(SensorsAndActuators saa)
+        {
+            return new ProxySensorsAndActuators(saa);
+        }
+
         public ProxySensorsAndActuators(SensorsAndActuators saa) :base (saa)
         {
 
