@@ -33,7 +33,7 @@ namespace ZalmeMex.Features.Specific.Syneno
                PmsPowerPlanning = new PmsPowerPlanning();
                // Init must come before Start.
                PmsPowerPlanning.Init(CompasGlobals.PmsMgr);
-               EnergySystem energySys = CompasGlobals.InventoryMgr.EnergySystem;
+               EnergySystem energySys = CompasGlobals.Site.EnergySystem1;
 
                PmsPowerPlanning.Start();
                // The energy system is forced to show on the dashboard whatever its own setting is.
