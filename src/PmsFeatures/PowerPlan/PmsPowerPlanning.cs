@@ -21,6 +21,7 @@ using ZalmeMex.Optimization;
 using ZalmeMex.Features.Json;
 using ZalmeMex.Products;
 using ZalmeMex.Inventory;
+using ZalmeMex.WebSrv.Content;
 using ScheduledFunction = ZalmeMex.Features.Scheduler.ScheduledFunction;
 using Unit = ZalmeMex.Elements.Unit;
 using Encoding = System.Text.Encoding;
