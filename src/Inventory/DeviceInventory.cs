@@ -1103,6 +1103,20 @@ namespace ZalmeMex.Inventory
       }
 
     /// <summary>
+    /// The root site and the globals, under the names the newer devices' TryToIntegrateInSite reads them by
+    /// (InventoryMgr.Site, CompasGlobalsLink).
+    /// </summary>
+    public Site Site
+    {
+      get { return CompasMonitoringGlobals.Site; }
+    }
+
+    public CompasGlobals CompasGlobalsLink
+    {
+      get { return CompasMonitoringGlobals; }
+    }
+
+    /// <summary>
     /// The full equipment path of a short one, as the newer device infos give it ("dc1" gives
     /// "/site/energy_system/1/dc_system/1").
     /// </summary>
