@@ -29,7 +29,7 @@ namespace ZalmeMex.Features.Configuration
         {
             CompasGlobals.LogMgr.Logger.NoticeAccurate("Loading Flash Files");
             // Files saved by SaveConfig are read back here when the monitor starts.
-            EquipmentConfig.LoadAllFilesAtStartup(CompasGlobals);
+            StartupFilesLoader.LoadAllFilesAtStartup(CompasGlobals);
         }
         #region Public functions
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using ZalmeMex.Features.Platform;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Xml;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
@@ -90,14 +91,14 @@ namespace ZalmeMex.Features.Configuration
                     // parsed, so events start empty rather than loading an oversized file.
                     if (size < 1024 * 3072)
                     {
-                        using (System.Xml.XmlReader xmlReaderEvents = compasGlobals.XmlGenerator.GetXmlReaderAndGoToXpath(eventFilePathFlat, "")) // NOSONAR : disposing this instance is taken care of
+                        using (System.Xml.XmlReader xmlReaderEvents = compasGlobals.GetXMLReaderAndGoToXpath(eventFilePathFlat, "")) // NOSONAR : disposing this instance is taken care of
                         {
                             // A partial load keeps whatever events were read and flags the flat
                             // file to be rewritten from them.
                             if (!compasGlobals.ConfigurationMgr.SiteConfig.SetEventFromXmlReaderFlat(xmlReaderEvents))
                             {
                                 compasGlobals.ConfigurationMgr.Logger.Error("events_flat.xml partially corrupted, will be rewritten: " + eventFilePathFlat);
-                                compasGlobals.XmlGenerator.MustRecreateEventsFlatFile = true;
+                                compasGlobals.MustRecreateEventsFlatFile = true;
                             }
                             else
                                 compasGlobals.ConfigurationMgr.Logger.Notice("events_flat.xml loaded: " + eventFilePathFlat);
@@ -110,7 +111,7 @@ namespace ZalmeMex.Features.Configuration
                     }
 
                     if (!string.IsNullOrEmpty(eventFilePathOld))
-                        compasGlobals.XmlGenerator.MustDeleteOldFileEvents = true;
+                        compasGlobals.MustDeleteOldFileEvents = true;
                 }
                 else if (!string.IsNullOrEmpty(eventFilePathOld))
                 {
@@ -118,8 +119,8 @@ namespace ZalmeMex.Features.Configuration
                     // flat file is written and the old one removed.
                     using (System.Xml.XmlReader xmlReaderEvents = EquipmentConfig.GetXmlReaderAtSiteLevel(eventFilePathOld)) // NOSONAR : disposing this instance is taken care of
                     {
-                        compasGlobals.XmlGenerator.MustRecreateEventsFlatFile = true;
-                        compasGlobals.XmlGenerator.MustDeleteOldFileEvents = true;
+                        compasGlobals.MustRecreateEventsFlatFile = true;
+                        compasGlobals.MustDeleteOldFileEvents = true;
                         compasGlobals.ConfigurationMgr.SiteConfig.SetFromXmlReaderEquipmentLoop(xmlReaderEvents, true);
                         compasGlobals.ConfigurationMgr.Logger.Notice("events.xml loaded: " + eventFilePathOld);
                     }
@@ -139,7 +140,7 @@ namespace ZalmeMex.Features.Configuration
         {
             try
             {
-                compasGlobals.StoredStates.LoadFromFile();
+                compasGlobals.CompasStoredStates.LoadFromFile();
                 compasGlobals.ConfigurationMgr.Logger.NoticeAccurate("states_flat.xml loaded");
             }
             catch (Exception e)
