@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
-using ZalmeMex.EquLinkables;
+using ZalmeMex.Collections;
+using ZalmeMex.Features.Authentication;
 using ZalmeMex.Elements;
 using ZalmeMex.Strings;
 using ZalmeMex.Registration;
@@ -18,7 +19,7 @@ namespace ZalmeMex.Authentication.Radius
         private ElementConfig _ecPassPhrase;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void InitWithoutIdShifts()
+        protected override void InitWithoutIdShifts()
         {
             _ecServer = new ElementConfig(this, 0, CStr._site.RadiusServer, SomeEnum.Unit.None, _radiusConfig.Server, "Radius Server address. If you have a secondary server, you could use a coma to separate it.", LicInfo.Premium);
             _ecPort = new ElementConfig(this, 1, CStr._site.RadiusPort, SomeEnum.Unit.None, _radiusConfig.Port, "Radius Port. If you have a secondary server, you could use a coma to separate it.", LicInfo.Premium);

@@ -7,6 +7,8 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Helpers;
+using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Usb
@@ -25,7 +27,7 @@ namespace ZalmeMex.Features.Usb
             CompasMonitoringGlobals = compasMonitoringGlobals;
             // The index is assigned here, in the constructor, so every device built from this info
             // already has the index that IdForSorting returns.
-            CompasMonitoringGlobals.InventoryMgr.AssignDeviceIndex(InfoUsb);
+            CompasMonitoringGlobals.Devices.AssignDeviceIndex(InfoUsb);
         }
 
         public void LinkWithEquipment(Equipment equipment)
@@ -41,7 +43,7 @@ namespace ZalmeMex.Features.Usb
         {
         }
 
-        public abstract bool TryToIntegrateInSite(InventoryMgr inventoryMgr);
+        public abstract bool TryToIntegrateInSite(DeviceInventory inventoryMgr);
 
         public abstract bool ManageRemoval();
 
@@ -73,9 +75,9 @@ namespace ZalmeMex.Features.Usb
         /// <summary>
         /// A new empty collection is returned on every read, so entries added to it are never kept.
         /// </summary>
-        public CollectionIEntry<IEntryK> Entries
+        public Dictionary<string, IEntry> Entries
         {
-            get { return new CollectionIEntry<IEntryK>(); }
+            get { return new Dictionary<string, IEntry>(); }
         }
 
         public List<LinkableElements> CollectionOfLinkable
@@ -161,7 +163,7 @@ namespace ZalmeMex.Features.Usb
         /// <summary>
         /// An Alarm is created for a failure in the device setup or in a read action of any signal on this device
         /// </summary>
-        public ElementAlarm AddGenericAlarmCommunicationFailure(Equipment equ, uint alarmId, ActivationRules actRules)
+        public ElementAlarm AddGenericAlarmCommunicationFailure(Equipment equ, uint alarmId, EntryDelegates.ActivationRules actRules)
         {
             // The alarm is always Major severity; only the equipment, id and activation rules
             // change between devices.

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.Collections;
 using ZalmeMex.CStr;
-using ZalmeMex.Devices.Usb;
+using ZalmeMex.OneWire;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
@@ -65,7 +66,7 @@ namespace ZalmeMex.Features.Usb
         protected override void OnAllFeaturesStarted()
         {
             //now create objects from configuration
-            foreach (DeviceInfo deviceInfo in CompasGlobals.InventoryMgr.DevicesInfoSaved)
+            foreach (DeviceInfo deviceInfo in CompasGlobals.Devices.DevicesInfoSaved)
             {
                 DeviceInfoUsb deviceInfoEth = deviceInfo as DeviceInfoUsb;
                 if (deviceInfoEth != null)
@@ -89,7 +90,7 @@ namespace ZalmeMex.Features.Usb
             UsbDevice usbDevice = CreateDeviceIfMatch(deviceInfoEth);
             if (usbDevice != null)
             {
-                CompasGlobals.InventoryMgr.ManageNewDevice(usbDevice);
+                CompasGlobals.Devices.ManageNewDevice(usbDevice);
                 return true;
             }
             // Logged when no registered delegate accepts the info.
@@ -122,13 +123,13 @@ namespace ZalmeMex.Features.Usb
         {
             // Once a controller is set it is kept; a ControllerHardwareComId of 0 means none was
             // found, and the next scheduled run tries again.
-            if (CompasGlobals.InventoryMgr.OneWireController == null)
+            if (CompasGlobals.Devices.OneWireController == null)
             {
                 int res = OneWireController.ControllerHardwareComId;
                 if (res != 0)
                 {
-                    CompasGlobals.InventoryMgr.OneWireController = new OneWireController(res, CompasGlobals);
-                    CompasGlobals.InventoryMgr.ManageNewDevice(CompasGlobals.InventoryMgr.OneWireController);
+                    CompasGlobals.Devices.OneWireController = new OneWireController(res, CompasGlobals);
+                    CompasGlobals.Devices.ManageNewDevice(CompasGlobals.Devices.OneWireController);
                 }
             }
         }
@@ -143,9 +144,9 @@ namespace ZalmeMex.Features.Usb
         /// </summary>
         private void OneWireDevicesProcess()
         {
-            if (CompasGlobals.InventoryMgr.OneWireController != null)
+            if (CompasGlobals.Devices.OneWireController != null)
             {
-                CompasGlobals.InventoryMgr.OneWireController.RefreshData();
+                CompasGlobals.Devices.OneWireController.RefreshData();
             }
         }
 
@@ -266,7 +267,7 @@ namespace ZalmeMex.Features.Usb
                 foreach (UsbDevice usb in removeUsb)
                 {
                     usb.ForceDisconnection();
-                    CompasGlobals.InventoryMgr.RemoveDev(usb, "usb_mgr_updateConfiguration");
+                    CompasGlobals.Devices.RemoveDev(usb, "usb_mgr_updateConfiguration");
                 }
 
                 return SetValueCode.Ok;
