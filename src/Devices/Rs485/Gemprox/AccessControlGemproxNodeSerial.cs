@@ -1,3 +1,5 @@
+using ZalmeMex.Features.ModbusMaster;
+using ZalmeMex.Inventory;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +53,22 @@ namespace ZalmeMex.Devices.Rs485.Gemprox
 		private ElementAlarm _doorHasToBeUnlocked;
 		private int _tickUntilClose;
 		#endregion
+
+		/// <summary>
+		/// A reader at its RS485 address: it registers with the bus's Gemplus block protocol driver,
+		/// which polls it (GetFirstAddressForAll); the file of allowed uids and the two pointers to
+		/// the lock relay and its return state start empty, set by its configuration.
+		/// </summary>
+		public AccessControlGemproxNodeSerial(DeviceInfoRs485 deviceInfo, CompasGlobals compasMonitoringGlobals)
+			: base(deviceInfo, compasMonitoringGlobals)
+		{
+			_allowedUidAccess = new EntStringCf("");
+			_doorConfig = new EntStringCf("");
+			_doorAlarm = new EntStringCf("");
+			_entLastBadgeReadTimeUtc = new EntDateTime();
+			_driver = GemplusBlockProtocolOverSerial.GetGemplusBlockProtocolDriver(compasMonitoringGlobals.SerialMgr);
+			_driver.RegisterMyAccessControl(this);
+		}
 
 		public override bool UnRegisterFromAllDrivers()
 		{
@@ -392,9 +410,9 @@ namespace ZalmeMex.Devices.Rs485.Gemprox
 
 		#region IManageMyIntegration Members
 
-		public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+		public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
 		{
-			uint equipId = Equipment.GetFreeTypedEquipmentIdInCollection<SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
+			uint equipId = Equipment.GetFreeTypedEquipmentIDInCollection<SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
 			// create a device (sensor and actuator)
 			SensorsAndActuators devSa = SensorsAndActuators.CreateOrGetFromDeviceInventory(
 				inventoryMgr.CompasGlobalsLink, inventoryMgr.Site,equipId + 110,0);
