@@ -9,6 +9,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.SerialBus;
@@ -192,7 +193,7 @@ namespace ZalmeMex.Devices.Rs485.Bender
             EntAlarmStatusUn.Value = GetAlarmType(_entUnAlarmInfo);
         }
 
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             // Always uses equipment id 10, so every IsoGen on a site is linked to the same
             // sensors-and-actuators equipment.

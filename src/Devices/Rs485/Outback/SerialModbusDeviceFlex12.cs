@@ -9,6 +9,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.SerialBus;
@@ -155,7 +156,7 @@ namespace ZalmeMex.Devices.Rs485.Outback
 		#endregion methods
 
         #region IManageMyIntegration Members
-		public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+		public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
 		{
 			uint mpNextId = EquipmentBase.Equipment.GetFreeTypedEquipmentIdInCollection<SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
 			// Offsets the free equipment id by 110; the proxy binding links this node to the new

@@ -129,7 +129,7 @@ namespace ZalmeMex.Devices.Rs485.Polarium
             }
         }
 
-        public override bool TryToIntegrateInSite(Features.Inventory.InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(ZalmeMex.Inventory.DeviceInventory inventoryMgr)
         {
             return ProxyBatteryStringNg.HelperTryToIntegrateInSite(this, inventoryMgr);
         }
@@ -165,6 +165,10 @@ namespace ZalmeMex.Devices.Rs485.Polarium
         public IEntryFloatR EntSmartMaxDisChargeCurrent => null;
 
         public IEntryFloatR EntSmartRequestedChargeVoltage => null;
+
+        public IEntryFloatR EntSmartNominalCapacityAh => null;
+
+        public ISmartBatteryBmsAlarms BmsAlarms => null;
 
         #endregion
     }

@@ -7,6 +7,8 @@ using ZalmeMex.Entry;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
+using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.SerialBus;
@@ -178,7 +180,7 @@ namespace ZalmeMex.Devices.Rs485.Umpi
             LastReadTimeOut = DurationSinceLastCommunication > RefreshSpeedMs + 10000;
         }
 
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             // The equipment number is offset by 110 from the free id found in the collection.
             var id = Equipment.GetFreeTypedEquipmentIdInCollection<Equipments.SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
