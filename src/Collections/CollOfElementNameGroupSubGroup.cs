@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.Collections
 {
@@ -12,6 +14,85 @@ namespace ZalmeMex.Collections
 	/// </summary>
 	public class CollOfElementNameGroupSubGroup : List<IElementNameGroupSubGroup>
 	{
+		/// <summary>
+		/// The elements of the equipment's tables that the given tables name, of that group and subgroup (an empty
+		/// group or subgroup picks them all), table after table in the order description, alarm, event, data,
+		/// configuration, control.
+		/// </summary>
+		public static CollOfElementNameGroupSubGroup FilterEquipmentElementBy(Equipment equ, string group, string subgroup, TablesToLookAt tables)
+		{
+			var result = new CollOfElementNameGroupSubGroup();
+			AddEquipmentElementsTo(result, equ, group, subgroup, "", tables);
+			return result;
+		}
+
+		/// <summary>
+		/// As FilterEquipmentElementBy, for the equipment and all the equipment under it (each before its
+		/// sub-equipment); a non-empty elementName keeps only the elements of that kind (IElementNameGroupSubGroup's
+		/// ElementName).
+		/// </summary>
+		public static CollOfElementNameGroupSubGroup FilterEquipmentRecursiveElementBy(Equipment equ, string group, string subgroup, string elementName, TablesToLookAt tables)
+		{
+			var result = new CollOfElementNameGroupSubGroup();
+			var all = new List<Equipment>();
+			AddEquipmentRecursive(equ, all);
+			foreach (Equipment e in all)
+			{
+				AddEquipmentElementsTo(result, e, group, subgroup, elementName, tables);
+			}
+			return result;
+		}
+
+		private static void AddEquipmentElementsTo(CollOfElementNameGroupSubGroup result, Equipment equ, string group, string subgroup, string elementName, TablesToLookAt tables)
+		{
+			var picked = new CollOfElementNameGroupSubGroup();
+			if (tables.Description) picked.AddRange(equ.TableDescription.FilterBy(group, subgroup));
+			if (tables.Alarm) picked.AddRange(equ.TableAlarm.FilterBy(group, subgroup));
+			if (tables.Event) picked.AddRange(equ.TableEvent.FilterBy(group, subgroup));
+			if (tables.Data) picked.AddRange(equ.TableData.FilterBy(group, subgroup));
+			if (tables.Config) picked.AddRange(equ.TableConfig.FilterBy(group, subgroup));
+			if (tables.Control) picked.AddRange(equ.TableControl.FilterBy(group, subgroup));
+			foreach (var elem in picked)
+			{
+				if (string.IsNullOrEmpty(elementName) || elem.ElementName == elementName) result.Add(elem);
+			}
+		}
+
+		/// <summary>
+		/// Adds the equipment and all the equipment under it to the list, each before its sub-equipment.
+		/// </summary>
+		public static void AddEquipmentRecursive(Equipment equ, List<Equipment> list)
+		{
+			list.Add(equ);
+			for (int i = 0; i < equ.ListOfSubEquipment.Count; i++)
+			{
+				AddEquipmentRecursive(equ.ListOfSubEquipment[i], list);
+			}
+		}
+
+		/// <summary>
+		/// Adds to the list the equipment of the tree under equ (equ included, at level 0; its sub-equipment at
+		/// level 1 ...) down to the filter's EquMaxLevel, that pass the filter: of one of its EquTypes (tag names;
+		/// none given: any type) and at or under its EquPath (none given: anywhere).
+		/// </summary>
+		public static void FilterAllEquipmentWithParameters(Equipment equ, InfoFilteringEqu filter, List<Equipment> list)
+		{
+			FilterAllEquipmentWithParameters(equ, filter, list, 0);
+		}
+
+		private static void FilterAllEquipmentWithParameters(Equipment equ, InfoFilteringEqu filter, List<Equipment> list, uint level)
+		{
+			if (level > filter.EquMaxLevel) return;
+			bool typeOk = filter.EquTypes == null || filter.EquTypes.Contains(equ.StdInfo.TagName);
+			string path = equ.GetAbolutePath();
+			bool pathOk = string.IsNullOrEmpty(filter.EquPath) || path == filter.EquPath || path.StartsWith(filter.EquPath.TrimEnd('/') + "/", StringComparison.Ordinal);
+			if (typeOk && pathOk) list.Add(equ);
+			for (int i = 0; i < equ.ListOfSubEquipment.Count; i++)
+			{
+				FilterAllEquipmentWithParameters(equ.ListOfSubEquipment[i], filter, list, level + 1);
+			}
+		}
+
 		/// <summary>
 		/// Groups the elements by group; under each group one empty key, under it the subgroups (the empty
 		/// subgroup included).

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Text;
+using ZalmeMex.Monitoring;
 using ZalmeMex.Optimization;
 
 
@@ -88,6 +91,42 @@ namespace ZalmeMex.Elements
                 DatesAsTick = new List<uint>(sizeInit);
             }
             Values = new SmartFloatList(sizeInit);
+        }
+
+        /// <summary>
+        /// A copy whose dates stay with its values (no 1970-based ticks).
+        /// </summary>
+        public DateValMinMaxOptimisedCopy(int sizeInit, bool hasMinMax) : this(sizeInit, hasMinMax, false)
+        {
+        }
+
+        private static readonly long Ticks1970 = new DateTime(1970, 1, 1, 0, 0, 0).Ticks;
+
+        /// <summary>
+        /// Appends the points of Values as a JSON list of [milliseconds since 1970, average] pairs (comma
+        /// separated, the value written with the given number format); a min or max builder that is given gets
+        /// the [time, min] or [time, max] pairs the same way.
+        /// </summary>
+        public void AppendJson(StringBuilder sb, string format, StringBuilder min, StringBuilder max)
+        {
+            if (Values == null) return;
+            for (int k = 0; k < Values.Count; k++)
+            {
+                DateAvMinMax point = Values[k];
+                string time = ((point.Time.Ticks - Ticks1970) / 10000).ToString(CompasStaticVars.TheCultureInfo);
+                if (k != 0) sb.Append(",");
+                sb.Append("[" + time + "," + point.Average.ToString(format, CompasStaticVars.TheNumberFormat) + "]");
+                if (min != null)
+                {
+                    if (k != 0) min.Append(",");
+                    min.Append("[" + time + "," + point.Min.ToString(format, CompasStaticVars.TheNumberFormat) + "]");
+                }
+                if (max != null)
+                {
+                    if (k != 0) max.Append(",");
+                    max.Append("[" + time + "," + point.Max.ToString(format, CompasStaticVars.TheNumberFormat) + "]");
+                }
+            }
         }
 
         /// <summary>

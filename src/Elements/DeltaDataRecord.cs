@@ -128,6 +128,23 @@ namespace ZalmeMex.Elements
             return copy;
         }
 
+        /// <summary>
+        /// Appends the newest lastMax records (file, then RAM) as the JSON points of a chart ([milliseconds since
+        /// 1970, value], two decimals) and gives their span: first and last dates, smallest and largest values.
+        /// </summary>
+        public ChartInfo AppendToStringBuilderJsonAndGetInfo(StringBuilder strB, uint lastMax)
+        {
+            DateValMinMaxOptimisedCopy copy = AsOptimisedCopy(lastMax);
+            copy.AppendJson(strB, "F2", null, null);
+            ChartInfo info = copy.GetChartInfo();
+            if (copy.Size > 0)
+            {
+                info.MinValue = copy.MinOffAll;
+                info.MaxValue = copy.MaxOffAll;
+            }
+            return info;
+        }
+
         public unsafe void AppendToXml(XmlWriter xmlwriter, DateTime? from, uint max, string format, ETimeZone timeZone)
         {
             // A format of exactly "F" plus one digit sets the decimals, clamped to 0..9. Any other

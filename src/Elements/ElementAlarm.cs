@@ -11,16 +11,15 @@ namespace ZalmeMex.Elements
     /// <summary>
     /// An alarm that can be bind to exact one equipment
     /// </summary>
-    public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IElementNameGroupSubGroup, IElementId
+    public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IElementNameGroupSubGroup, IElementId, IHelp
     {
-        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+        private Features.Strings.IStrPtr _helpPtr;
 
         /// <summary>
-        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// The help text as a translatable text (IHelp).
         /// </summary>
-        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
+
 
         /// <summary>
         /// This class only stores the rule; it never invokes it.

@@ -22,6 +22,15 @@ namespace ZalmeMex.Elements
 		public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
 		public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
 
+		/// <summary>
+		/// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+		/// </summary>
+		public string GroupSubgroupNameConcat
+		{
+			get { return ElementStrPtr.GroupSubgroupName(Group, Subgroup, Name); }
+		}
+
+
 		public uint Id { get; set; }
 		
 		public string ElementName { get { return "config"; } }
@@ -85,7 +94,7 @@ namespace ZalmeMex.Elements
 	/// <summary>
 	/// Description of ElementConfig.
 	/// </summary>
-	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry
+	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry, IHelp
 	{
 		public SomeEnum.Unit Unit;//normally none, but can be set different than the entry
 		
@@ -136,6 +145,13 @@ namespace ZalmeMex.Elements
 		protected string _help;
 		
 		public string HelpRange;
+
+		private Features.Strings.IStrPtr _helpPtr;
+
+		/// <summary>
+		/// The help text as a translatable text (IHelp).
+		/// </summary>
+		Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
 
 		public string Help
 		{

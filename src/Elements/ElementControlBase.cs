@@ -10,6 +10,23 @@ namespace ZalmeMex.Elements
     /// </summary>
     public class ElementControlBase : IElementNameGroupSubGroup, IElementId
     {
+        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+
+        /// <summary>
+        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// </summary>
+        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
+        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+
+        /// <summary>
+        /// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+        /// </summary>
+        public string GroupSubgroupNameConcat
+        {
+            get { return ElementStrPtr.GroupSubgroupName(Group, Subgroup, Name); }
+        }
+
         #region Fields
 
         #region IDescribableElement

@@ -9,16 +9,15 @@ using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry
+    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IHelp
     {
-        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+        private Features.Strings.IStrPtr _helpPtr;
 
         /// <summary>
-        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// The help text as a translatable text (IHelp).
         /// </summary>
-        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
+
 
         public string NameDef { get; set; }
         public string GroupDef { get; set; }
@@ -404,19 +403,6 @@ namespace ZalmeMex.Elements
         public string GetIfLicenceIsOkWithUnit()
         {
             return Equip == null ? GetStringWithUnit() : GetIfLicenceIsOkWithUnit(Equip.CompasMonitoringGlobals.MyLicense);
-        }
-
-        /// <summary>
-        /// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
-        /// </summary>
-        public string GroupSubgroupNameConcat
-        {
-            get
-            {
-                string grp = string.IsNullOrEmpty(Group) ? "" : Group + " ";
-                string sub = string.IsNullOrEmpty(Subgroup) ? "" : Subgroup + " ";
-                return grp + sub + Name;
-            }
         }
 
         /// <summary>

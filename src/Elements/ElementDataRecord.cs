@@ -1432,6 +1432,12 @@ namespace ZalmeMex.Elements
         /// </summary>
         public DeltaDataRecord DeltaDataRecord;
 
+        /// <summary>
+        /// The distribution of the record's values (the site API's "distribution" chart), or null: no record of
+        /// this version keeps one.
+        /// </summary>
+        public DistributionDataRecord DistributionDataRecord;
+
         public class RecordResolutionsToGet
         {
             /// <summary>

@@ -17,16 +17,15 @@ namespace ZalmeMex.Elements
     /// name, group and subgroup can be renamed and later reset to the defaults captured in
     /// InitDescription.
     /// </summary>
-    public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IElementId, IElementNameGroupSubGroup
+    public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IElementId, IElementNameGroupSubGroup, IHelp
     {
-        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+        private Features.Strings.IStrPtr _helpPtr;
 
         /// <summary>
-        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// The help text as a translatable text (IHelp).
         /// </summary>
-        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
+
 
         public delegate string MyGetDelegate();
         public delegate SomeEnum.SetValueCode MySetDelegate(string astring);

@@ -21,6 +21,15 @@ namespace ZalmeMex.Elements
 		public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
 		public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
 
+		/// <summary>
+		/// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+		/// </summary>
+		public string GroupSubgroupNameConcat
+		{
+			get { return ElementStrPtr.GroupSubgroupName(Group, Subgroup, Name); }
+		}
+
+
 		private static int _lastUniqueId;
 
 		/// <summary>

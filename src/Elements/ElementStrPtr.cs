@@ -16,5 +16,15 @@ namespace ZalmeMex.Elements
 			cache = StrPtr.GetUpdatedIfDifferent(text, cache);
 			return cache ?? CStr.CStrApi.Empty;
 		}
+
+		/// <summary>
+		/// Group, subgroup and name joined by spaces; an empty group or subgroup is left out with its space.
+		/// </summary>
+		public static string GroupSubgroupName(string group, string subgroup, string name)
+		{
+			string grp = string.IsNullOrEmpty(group) ? "" : group + " ";
+			string sub = string.IsNullOrEmpty(subgroup) ? "" : subgroup + " ";
+			return grp + sub + name;
+		}
 	}
 }

@@ -14,5 +14,19 @@ namespace ZalmeMex.Elements
 		string Group { get; set; }
 
 		string Subgroup { get; set; }
+
+		/// <summary>
+		/// The name, group and subgroup as translatable texts.
+		/// </summary>
+		Features.Strings.IStrPtr NamePtr { get; }
+
+		Features.Strings.IStrPtr GroupPtr { get; }
+
+		Features.Strings.IStrPtr SubgroupPtr { get; }
+
+		/// <summary>
+		/// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+		/// </summary>
+		string GroupSubgroupNameConcat { get; }
 	}
 }

@@ -17,9 +17,9 @@ namespace ZalmeMex.Elements
 		/// <summary>
 		/// The group and subgroup as translatable texts (a linkable collection sets those of its elements).
 		/// </summary>
-		Features.Strings.IStrPtr GroupPtr { get; set; }
+		new Features.Strings.IStrPtr GroupPtr { get; set; }
 
-		Features.Strings.IStrPtr SubgroupPtr { get; set; }
+		new Features.Strings.IStrPtr SubgroupPtr { get; set; }
 
 		void ResetDefaultName();
 
