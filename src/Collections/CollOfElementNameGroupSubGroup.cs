@@ -138,6 +138,28 @@ namespace ZalmeMex.Collections
 	}
 
 	/// <summary>
+	/// Filters of element lists that are no CollectionOfElements (the last events of an equipment ...).
+	/// </summary>
+	public static class ElementListFilters
+	{
+		/// <summary>
+		/// The elements of that group and subgroup, in their order; an empty (or null) group or subgroup picks
+		/// them all (as CollectionOfElements.FilterBy).
+		/// </summary>
+		public static CollOfElementNameGroupSubGroup FilterBy(this IEnumerable<IElementNameGroupSubGroup> elements, string group, string subgroup)
+		{
+			var result = new CollOfElementNameGroupSubGroup();
+			foreach (var elem in elements)
+			{
+				if (!string.IsNullOrEmpty(group) && elem.Group != group) continue;
+				if (!string.IsNullOrEmpty(subgroup) && elem.Subgroup != subgroup) continue;
+				result.Add(elem);
+			}
+			return result;
+		}
+	}
+
+	/// <summary>
 	/// The keys of the sorted collections: the texts of an element's group and subgroup, and its kind
 	/// (InternalStr.Description, Alarm, Event, Data, Config, Control); kept in the order of their texts.
 	/// </summary>

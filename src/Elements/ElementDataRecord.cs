@@ -1432,12 +1432,6 @@ namespace ZalmeMex.Elements
         /// </summary>
         public DeltaDataRecord DeltaDataRecord;
 
-        /// <summary>
-        /// The distribution of the record's values (the site API's "distribution" chart), or null: no record of
-        /// this version keeps one.
-        /// </summary>
-        public DistributionDataRecord DistributionDataRecord;
-
         public class RecordResolutionsToGet
         {
             /// <summary>
@@ -1468,6 +1462,13 @@ namespace ZalmeMex.Elements
             public DateTime AllRecordsAfterThisDateUtc;
             public List<uint> DataRecordIds;
             public uint Next;
+
+            /// <summary>
+            /// Only the second and minute samples before these dates (UTC): the last shifts the records manager
+            /// finished (DataRecorder.SnapshotLastProcessedDateTime sets them; no reader of this version reads them).
+            /// </summary>
+            public DateTime OnlySecondRecordsBeforeThisDateUtc;
+            public DateTime OnlyMinuteRecordsBeforeThisDateUtc;
         }
     }
 }
