@@ -380,6 +380,14 @@ namespace ZalmeMex.Elements {
             Beldatia,
             Premium,
             /// <summary>
+            /// The licences of the newer model (Features.License.LicInfo) that the PMS settings ask for.
+            /// </summary>
+            PowerManagement,
+            EquipmentPackGardera,
+            Syneno,
+            Record,
+            Emulator,
+            /// <summary>
             /// Older names of Basic, read by the elements: no licence option is needed.
             /// </summary>
             None = Basic,
@@ -449,6 +457,16 @@ namespace ZalmeMex.Elements {
                     return "beldatia";
                 case LicOptions.Premium:
                     return "premium";
+                case LicOptions.PowerManagement:
+                    return "powermanagement";
+                case LicOptions.EquipmentPackGardera:
+                    return "equipment";
+                case LicOptions.Syneno:
+                    return "syneno";
+                case LicOptions.Record:
+                    return "record";
+                case LicOptions.Emulator:
+                    return "emulator";
                 default:
                     return "basic";
             }
