@@ -1462,6 +1462,13 @@ namespace ZalmeMex.Elements
             public DateTime AllRecordsAfterThisDateUtc;
             public List<uint> DataRecordIds;
             public uint Next;
+
+            /// <summary>
+            /// Only the second and minute samples before these dates (UTC): the last shifts the records manager
+            /// finished (DataRecorder.SnapshotLastProcessedDateTime sets them; no reader of this version reads them).
+            /// </summary>
+            public DateTime OnlySecondRecordsBeforeThisDateUtc;
+            public DateTime OnlyMinuteRecordsBeforeThisDateUtc;
         }
     }
 }
