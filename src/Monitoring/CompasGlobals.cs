@@ -147,6 +147,7 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
+        public ZalmeMex.Features.Records.DataRecorder DataRecorder;
         public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
         public ZalmeMex.Features.Leds.Leds Leds;
         public ZalmeMex.Features.Buzzer.BuzzerMgr BuzzerMgr;
