@@ -74,6 +74,11 @@ namespace ZalmeMex.Devices.Ethernet.Outback.DataTypes
       get { return true; }
     }
 
+    public EEntState EntState
+    {
+      get { return Valid ? EEntState.Valid : EEntState.Invalid; }
+    }
+
     /// <summary>
     /// Both timestamps start at construction, so elapsed times count from creation until the first
     /// request or read.
