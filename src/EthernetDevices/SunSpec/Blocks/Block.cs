@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using ZalmeMex.Entry;
 using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
-using ZalmeMex.EquLinkables;
+using ZalmeMex.Collections;
 
 namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
 {

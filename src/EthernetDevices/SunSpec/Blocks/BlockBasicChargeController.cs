@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.EthernetDevices.SunSpec;
 using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
-using ZalmeMex.EquLinkables;
+using ZalmeMex.Collections;
 
 namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
 {
@@ -220,7 +220,7 @@ namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
             private readonly BlockBasicChargeController _bspi = null;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public override void InitWithoutIdShifts()
+            protected override void InitWithoutIdShifts()
             {
                 // Registration order defines the element order. DID, Length and Port_Number are
                 // not exposed. Only the entries with EnableRecords are recorded by default.

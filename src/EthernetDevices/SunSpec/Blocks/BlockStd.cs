@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
 using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
-using ZalmeMex.EquLinkables;
+using ZalmeMex.Collections;
 
 namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
 {

@@ -3,9 +3,8 @@ using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.EquLinkables;
-using ZalmeMex.EthernetDevices.SunSpec.Blocks;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 
 namespace ZalmeMex.EthernetDevices.SunSpec.DataTypes
@@ -62,9 +61,17 @@ namespace ZalmeMex.EthernetDevices.SunSpec.DataTypes
 			get { return CompasStaticVars.CachedTickCount - LastRequestTime; }
 		}
 
-		public int TimeMsSinceLastUpdate
+		public uint TimeMsSinceLastUpdate
 		{
-			get { return CompasStaticVars.CachedTickCount - LastUpdateTime; }
+			get { return (uint)(CompasStaticVars.CachedTickCount - LastUpdateTime); }
+		}
+
+		/// <summary>
+		/// Valid once a read brought the words.
+		/// </summary>
+		public bool Valid
+		{
+			get { return _lastRead != null; }
 		}
 
 		protected SsData(string name, uint position, ushort size, ZalmeMex.Elements.SomeEnum.Unit ssUnits,
@@ -73,7 +80,7 @@ namespace ZalmeMex.EthernetDevices.SunSpec.DataTypes
 			_lastRequestTime = CompasStaticVars.CachedTickCount;
 			_lastUpdateTime = CompasStaticVars.CachedTickCount;
 
-			Name = ZalmeMex.Strings.InternalStr.New(name);
+			Name = InternalStr.New(name);
 			Position = position;
 			Size = size;
 			SsUnits = ssUnits;
@@ -113,6 +120,11 @@ namespace ZalmeMex.EthernetDevices.SunSpec.DataTypes
 		public virtual object Obj
 		{
 			get { return LastRead; }
+		}
+
+		public EEntState EntState
+		{
+			get { return Valid ? EEntState.Valid : EEntState.Invalid; }
 		}
 
 		#endregion
