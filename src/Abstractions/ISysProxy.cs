@@ -5,5 +5,9 @@ namespace ZalmeMex.Abstractions
     /// </summary>
     public interface ISysProxy
     {
+        /// <summary>
+        /// The system the proxy shows (its energy meter, DC system ...), which the site API writes as JSON.
+        /// </summary>
+        ISystem SystemInterface { get; }
     }
 }

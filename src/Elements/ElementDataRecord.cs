@@ -1432,6 +1432,12 @@ namespace ZalmeMex.Elements
         /// </summary>
         public DeltaDataRecord DeltaDataRecord;
 
+        /// <summary>
+        /// The distribution record kept beside this data record (how often the values fell in each band), or
+        /// null: no element of this version keeps one.
+        /// </summary>
+        public DistributionDataRecord DistributionDataRecord;
+
         public class RecordResolutionsToGet
         {
             /// <summary>

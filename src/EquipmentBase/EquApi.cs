@@ -43,6 +43,11 @@ namespace ZalmeMex.EquipmentBase
 			public string Options;
 			public string WantedValue;
 			public RequestOriginator Originator;
+			/// <summary>
+			/// A text about the outcome of the last Execute, for the site API's answer, or null: no element of
+			/// this version gives one.
+			/// </summary>
+			public string Info;
 
 			/// <summary>
 			/// True only when one comma-separated option is exactly "NoEvent"; matching is
