@@ -12,6 +12,27 @@ namespace ZalmeMex.Equipments
         public readonly UInt32 SNMPRelOid;
         public GetEquip GetEquipment;
         public bool MustSaveAndLoadConfig = true;
+        /// <summary>
+        /// Whether the dashboard shows the equipments of this type (as in the newer EquStdInfo: all but the
+        /// energy system, batteries, loads, emulators, converters, inverters and rectifiers).
+        /// </summary>
+        public bool DisplayInDashboard = true;
+        /// <summary>
+        /// The first Modbus id of this type's equipments and how many get one (0: none), as in the newer
+        /// EquStdInfo.
+        /// </summary>
+        public byte ModbusFirstId;
+        public byte ModbusEquMax;
+
+        /// <summary>
+        /// Sets the Modbus id range and returns this, so it can be chained after an initializer.
+        /// </summary>
+        public EquStdInfo WithModbus(byte firstId, byte equMax)
+        {
+            ModbusFirstId = firstId;
+            ModbusEquMax = equMax;
+            return this;
+        }
         
         public delegate Equipment GetEquip(Monitoring.CompasGlobals compasGlobals, Equipment parent, uint id, uint equUid);
         /// <summary>
@@ -89,33 +110,33 @@ namespace ZalmeMex.Equipments
         /// type.
         /// </summary>
         public static EquStdInfo InfoSite =
-            new EquStdInfo(ListOfEquStdInfo, "Site", "site", "s", 0, "s", Site.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Site", "site", "s", 0, "s", Site.CreateOrGetFromDeviceInventory).WithModbus(100, 1);
         public static EquStdInfo InfoEnergySystem =
-            new EquStdInfo(ListOfEquStdInfo, "Energy System", "energy_system", "es", 20, "es", EnergySystem.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Energy System", "energy_system", "es", 20, "es", EnergySystem.CreateOrGetFromDeviceInventory) { DisplayInDashboard = false }.WithModbus(91, 1);
         public static EquStdInfo InfoDCSystem =
-            new EquStdInfo(ListOfEquStdInfo, "DC System", "dc_system", "dc", 20, "dc", DcSystem.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "DC System", "dc_system", "dc", 20, "dc", DcSystem.CreateOrGetFromDeviceInventory).WithModbus(1, 4);
         public static EquStdInfo InfoDCSystemConverter =
-            new EquStdInfo(ListOfEquStdInfo, "DC System Converter", "dc_system_conv", "dcdc", 23, "dcdc", DCSystemConverter.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "DC System Converter", "dc_system_conv", "dcdc", 23, "dcdc", DCSystemConverter.CreateOrGetFromDeviceInventory).WithModbus(21, 4);
         public static EquStdInfo InfoSensorsAndActuators =
-            new EquStdInfo(ListOfEquStdInfo, "Sensors And Actuators", "sensors_actuators", "sa", 21, "sa", SensorsAndActuators.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Sensors And Actuators", "sensors_actuators", "sa", 21, "sa", SensorsAndActuators.CreateOrGetFromDeviceInventory).WithModbus(101, 10);
         public static EquStdInfo InfoRemoteSite =
             new EquStdInfo(ListOfEquStdInfo, "Remote Site", "remote_site", "rs", 21, "rs", RemoteSite.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoBattery =
-            new EquStdInfo(ListOfEquStdInfo, "Battery", "battery", "bat", 21, "bat", BatteryString.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Battery", "battery", "bat", 21, "bat", BatteryString.CreateOrGetFromDeviceInventory) { DisplayInDashboard = false };
         public static EquStdInfo InfoNodeEmulator =
-            new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "ne", 999, "ne", EquipmentNodeEmulator.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "ne", 999, "ne", EquipmentNodeEmulator.CreateOrGetFromDeviceInventory) { DisplayInDashboard = false };
        public static EquStdInfo InfoConverter =
-            new EquStdInfo(ListOfEquStdInfo, "Converter", "converter", "co", 22, "co", Converter.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Converter", "converter", "co", 22, "co", Converter.CreateOrGetFromDeviceInventory) { DisplayInDashboard = false };
         /// <summary>
         /// The object initializer runs after the constructor has already registered the entry, so
         /// the flag is set on the listed instance.
         /// </summary>
         public static EquStdInfo InfoInverter =
-            new EquStdInfo(ListOfEquStdInfo, "Inverter", "inverter", "inv", 20, "inv", Inverter.CreateOrGetFromDeviceInventory) { MustSaveAndLoadConfig = false };
+            new EquStdInfo(ListOfEquStdInfo, "Inverter", "inverter", "inv", 20, "inv", Inverter.CreateOrGetFromDeviceInventory) { MustSaveAndLoadConfig = false, DisplayInDashboard = false };
         public static EquStdInfo InfoRectifier =
-            new EquStdInfo(ListOfEquStdInfo, "Rectifier", "rectifier", "re", 20, "re", Rectifier.CreateOrGetFromDeviceInventory) { MustSaveAndLoadConfig = false };
+            new EquStdInfo(ListOfEquStdInfo, "Rectifier", "rectifier", "re", 20, "re", Rectifier.CreateOrGetFromDeviceInventory) { MustSaveAndLoadConfig = false, DisplayInDashboard = false };
         public static EquStdInfo InfoInverterSystem =
-            new EquStdInfo(ListOfEquStdInfo, "Inverter System", "inverter_system", "invs", 25, "invs", InverterSystem.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Inverter System", "inverter_system", "invs", 25, "invs", InverterSystem.CreateOrGetFromDeviceInventory).WithModbus(11, 4);
 
         public static EquStdInfo InfoRemotePowerFeedingSystem =
             new EquStdInfo(ListOfEquStdInfo, "Remote Power Feeding System", "remote_power_feeding_system", "rem_feed_syst", 28, "rpfs", RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory);
@@ -126,13 +147,13 @@ namespace ZalmeMex.Equipments
         public static EquStdInfo InfoLoggerSystem =
             new EquStdInfo(ListOfEquStdInfo, "Logger System", "logger_system", "log", 2, "log", LoggerSystem.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoLoad =
-            new EquStdInfo(ListOfEquStdInfo, "Load", "load", "Load", 22, "load", Load.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Load", "load", "Load", 22, "load", Load.CreateOrGetFromDeviceInventory) { DisplayInDashboard = false };
         public static EquStdInfo InfoRemoDcSystem =
             new EquStdInfo(ListOfEquStdInfo, "Remote DC System", "remote_dc_system", "RemDcSys", 27, "rdcs", RemoteDcSystem.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoWindPowerSystem =
             new EquStdInfo(ListOfEquStdInfo, "Wind Power System", "wind_power_system", "WindPowSys", 31, "wps", WindPowerSystem.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoSolarPowerSystem =
-            new EquStdInfo(ListOfEquStdInfo, "Solar Power System", "solar_power_system", "SolarPowSys", 32, "sps", SolarPowerSystem.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Solar Power System", "solar_power_system", "SolarPowSys", 32, "sps", SolarPowerSystem.CreateOrGetFromDeviceInventory).WithModbus(41, 4);
         public static EquStdInfo InfoFuelCellSystem =
             new EquStdInfo(ListOfEquStdInfo, "Fuel Cell System", "fuel_cell_system", "FuellCellSys", 33, "fcs", FuelCellSystem.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoEvseSystem =
@@ -142,10 +163,10 @@ namespace ZalmeMex.Equipments
         public static EquStdInfo InfoEvse =
             new EquStdInfo(ListOfEquStdInfo, "EVSE", "evse", "Evse", 37, "evse", EvseEqu.CreateOrGetFromDeviceInventory);
         public static EquStdInfo InfoEnergyMeter =
-            new EquStdInfo(ListOfEquStdInfo, "Energy Meter", "energy_meter", "EnergyMeter", 30, "em", EnergyMeterEqu.CreateOrGetFromDeviceInventory);
+            new EquStdInfo(ListOfEquStdInfo, "Energy Meter", "energy_meter", "EnergyMeter", 30, "em", EnergyMeterEqu.CreateOrGetFromDeviceInventory).WithModbus(51, 4);
 
         public static EquStdInfo InfoEmulator =
-            new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null);
+            new EquStdInfo(ListOfEquStdInfo, "Emulator", "emulator", "emulate", 0, "emul", null) { DisplayInDashboard = false };
 
         /// <summary>
         /// The equipments an energy system holds (EnergySystem: DC systems, DC converter systems, inverter systems).

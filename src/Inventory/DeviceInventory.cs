@@ -1035,6 +1035,37 @@ namespace ZalmeMex.Inventory
         return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
     }
 
+    /// <summary>
+    /// The RS485 serial devices of the inventory (its devices that are serial devices), as the web pages
+    /// list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice> DicoRs485SerialDevice
+    {
+        get
+        {
+            var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var serialDevice = device as ZalmeMex.Serial.SerialDevice;
+                if (serialDevice != null)
+                {
+                    serialDevices.Add(serialDevice);
+                }
+            }
+            return serialDevices;
+        }
+    }
+
+    /// <summary>
+    /// The site, then every equipment under it, in tree order (the dashboard's order).
+    /// </summary>
+    public List<Equipment> GetListOfEquipmentOrderedAsTree()
+    {
+        var list = new List<Equipment>();
+        ZalmeMex.Collections.CollOfElementNameGroupSubGroup.AddEquipmentRecursive(CompasMonitoringGlobals.Site, list);
+        return list;
+    }
+
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
     {
         foreach (Rs485ModbusDevice mbDev in DicoRs485ModbusDevice.Values)
