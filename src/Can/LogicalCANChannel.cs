@@ -43,6 +43,22 @@ namespace ZalmeMex.Can
             get { return m_CANOpens; }
         }
 
+        /// <summary>
+        /// The CANopen bus of the first physical channel of this logical channel, or null when there is none.
+        /// </summary>
+        public CANOpen CanOpenBus0
+        {
+            get { return m_CANOpens.Count > 0 ? m_CANOpens[0] : null; }
+        }
+
+        /// <summary>
+        /// The CANopen bus of the second physical channel of this logical channel, or null when there is none.
+        /// </summary>
+        public CANOpen CanOpenBus1
+        {
+            get { return m_CANOpens.Count > 1 ? m_CANOpens[1] : null; }
+        }
+
         public LogicalCANChannel(CompasGlobals compasMonitoringGlobals, int newChannelID)
         {
             m_CANOpens = new List<CANOpen>();

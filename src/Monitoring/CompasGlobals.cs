@@ -100,6 +100,14 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
+        /// <summary>
+        /// The logical CAN channel (the first of CANChannels, the only one ConfigureLogicalCANChannels makes), or
+        /// null before the channels are made.
+        /// </summary>
+        public LogicalCANChannel CANChannel
+        {
+            get { return CANChannels != null && CANChannels.Count > 0 ? CANChannels[0] : null; }
+        }
         public List<PhysicalCANChannel> PhysicalCANChannels;
         public Authenticator Authenticator;
         public XmlEventPoster XmlEventPoster;
