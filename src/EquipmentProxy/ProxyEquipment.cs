@@ -83,6 +83,30 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
+        /// The AC phase, AC group, DC line and view model of the equipment, read by the site API beside
+        /// the serial number; empty when none is known (no proxy of this version knows them).
+        /// </summary>
+        public virtual string DescriptionPhase()
+        {
+            return "";
+        }
+
+        public virtual string DescriptionAcGroup()
+        {
+            return "";
+        }
+
+        public virtual string DescriptionDcLine()
+        {
+            return "";
+        }
+
+        public virtual string DescriptionViewModel()
+        {
+            return "";
+        }
+
+        /// <summary>
         /// This function returns the short description of the equipment
         /// </summary>
         public virtual string MyShortDescription()

@@ -13,6 +13,11 @@ namespace ZalmeMex.EquipmentProxy
     {
         private readonly UpConverterSystem _myUpConverterSystem;
 
+        /// <summary>
+        /// The kind of shelf of the system: Default unless set (no setting of this version sets it).
+        /// </summary>
+        public UpConvShelfType ShelfType = UpConvShelfType.Default;
+
         public NodeCentral MyCoNodeCentralMaster;
         public NodeCentral MyCoNodeCentralSlave1;
         public NodeCentral MyCoNodeCentralSlave2;
