@@ -95,7 +95,7 @@ namespace ZalmeMex.WebSrv
         /// <param name="httpReq">The HTTP req.</param>
         public void ActivateGet(HttpProcessorWebRequest httpReq)
         {
-            InfoForResponseGeneration infoResponseGeneration = new InfoForResponseGeneration(){AuthID = httpReq.AuthID};
+            InfoForResponseGeneration infoResponseGeneration = new InfoForResponseGeneration(){AuthID = httpReq.AuthID, Login = httpReq.AuthLogin};
 
             byte[] sContent = null;
             byte[] arrayFlash = null;

@@ -133,6 +133,30 @@ namespace ZalmeMex.WebSrv
             get { return _infoFilteringEqu ?? (_infoFilteringEqu = new InfoFilteringEqu(this)); }
         }
 
+        /// <summary>
+        /// The path of the equipment asked by ?equPath=, or "" (as RequestInfo.EquPath of the Features
+        /// version).
+        /// </summary>
+        public string EquPath
+        {
+            get { return Hash.Contains("equPath") ? (string)Hash["equPath"] : ""; }
+        }
+
+        /// <summary>
+        /// True when ?fullscreen is asked, whatever its value (as RequestInfo.FullScreen of the Features
+        /// version).
+        /// </summary>
+        public bool FullScreen
+        {
+            get { return Hash.Contains("fullscreen"); }
+        }
+
+        /// <summary>
+        /// The login of the user the request authenticated, or "" (as RequestInfo.Login of the Features
+        /// version).
+        /// </summary>
+        public string Login = "";
+
         public string AskedFile;
         public string AskedFileWithPath;
         int _authID;

@@ -68,6 +68,26 @@ namespace ZalmeMex.WebSrv
         }
 
         /// <summary>
+        /// The web users' sessions as the controller page's table shows them (IP address, login, count, last
+        /// request, browsing): its header, with no row, since this server keeps none.
+        /// </summary>
+        public StringBuilder GetWebUserInfosHtmlTable(string lang)
+        {
+            var strbResult = new StringBuilder();
+            strbResult.Append("<table class=\"table table-condensed table-responsive\">");
+            strbResult.Append("<thead><tr>");
+            strbResult.Append("<th>" + CStrGeneric.IpAddress.Translate(lang) + "</th>");
+            strbResult.Append("<th>" + CStrGeneric.Login.Translate(lang) + "</th>");
+            strbResult.Append("<th>Count</th>");
+            strbResult.Append("<th>Last Request</th>");
+            strbResult.Append("<th>Is Browsing</th>");
+            strbResult.Append("</tr></thead>");
+            strbResult.Append("<tbody>");
+            strbResult.Append("</tbody></table>");
+            return strbResult;
+        }
+
+        /// <summary>
         /// The server's sockets as the threads report shows them.
         /// </summary>
         public CompasSockets CompasSockets
