@@ -34,6 +34,12 @@ namespace ZalmeMex.Elements
 		public bool Disabled{ get; set; }
 		
 		public string stringValue { get; set; }
+
+		/// <summary>
+		/// The value is a secret (the element's entry says so, ISecret): an export that hides
+		/// secrets leaves it out.
+		/// </summary>
+		public bool IsSecret { get; set; }
 		
 		public string Group { get; set; }
 
@@ -47,6 +53,14 @@ namespace ZalmeMex.Elements
 		
 		//Represents Name Group Subgroup value Control or Config elements
 		public void AddXMLText(XmlWriter xmlWriter)
+		{
+			AddXMLText(xmlWriter, false);
+		}
+
+		/// <summary>
+		/// Same as AddXMLText(xmlWriter); with hideSecret, the value of a secret is left out.
+		/// </summary>
+		public void AddXMLText(XmlWriter xmlWriter, bool hideSecret)
 		{
 			xmlWriter.WriteStartElement("config");
 			
@@ -73,7 +87,8 @@ namespace ZalmeMex.Elements
 				xmlWriter.WriteEndAttribute();
 			}
 
-			xmlWriter.WriteString(stringValue);
+			if (!(hideSecret && IsSecret))
+				xmlWriter.WriteString(stringValue);
 			xmlWriter.WriteEndElement();
 		}
 
@@ -209,6 +224,8 @@ namespace ZalmeMex.Elements
 			eab.Group=Group;
 			eab.Subgroup=Subgroup;
 			eab.stringValue=Get();
+			ISecret secret = EntryConfig as ISecret;
+			eab.IsSecret = secret != null && secret.IsSecret;
 		}
 		
 		public void LoadFromEquConfig(Equipment equ)
@@ -443,7 +460,7 @@ namespace ZalmeMex.Elements
 		{
 		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange = "")
 			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}

@@ -98,6 +98,11 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Mqtt.CompasMqttBroker CompasMqttBroker;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
+        /// <summary>
+        /// The second MQTT link of the newer version (the PMS and the Features event poster publish
+        /// on it too); nothing of this version makes one, so it stays null.
+        /// </summary>
+        public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         /// <summary>
@@ -150,6 +155,13 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
+        public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
+        public ZalmeMex.Features.Leds.Leds Leds;
+        public ZalmeMex.Features.Buzzer.BuzzerMgr BuzzerMgr;
+        /// <summary>
+        /// The files that POST requests bring (TrustStoreMgr's certificate upload).
+        /// </summary>
+        public ZalmeMex.Features.WebSrv.WebPostApi WebPostApi = new ZalmeMex.Features.WebSrv.WebPostApi();
         /// <summary>
         /// Gives the change log that the controller's change log page shows (Features/Html
         /// IndexSubPageControllerChangelog); while null, the page says none is available.
