@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
-using ZalmeMex.Equipments;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.WebSrv;
 
 namespace ZalmeMex.Collections
 {
@@ -54,101 +52,6 @@ namespace ZalmeMex.Collections
 				periods.AddElemUnder(period, elem);
 			}
 			if (periods.Count > 0) result.Add(CStrApi.Empty, periods);
-			return result;
-		}
-
-		/// <summary>
-		/// The elements of the equipment's tables (those TablesToLookAt picks) of that group and subgroup (an empty
-		/// group or subgroup picks them all), table after table: descriptions, alarms, events, datas, configurations,
-		/// controls.
-		/// </summary>
-		public static CollOfElementNameGroupSubGroup FilterEquipmentElementBy(Equipment equ, string group, string subgroup, TablesToLookAt tables)
-		{
-			var result = new CollOfElementNameGroupSubGroup();
-			if (tables.Description) result.AddRange(equ.TableDescription.FilterBy(group, subgroup));
-			if (tables.Alarm) result.AddRange(equ.TableAlarm.FilterBy(group, subgroup));
-			if (tables.Event) result.AddRange(equ.TableEvent.FilterBy(group, subgroup));
-			if (tables.Data) result.AddRange(equ.TableData.FilterBy(group, subgroup));
-			if (tables.Config) result.AddRange(equ.TableConfig.FilterBy(group, subgroup));
-			if (tables.Control) result.AddRange(equ.TableControl.FilterBy(group, subgroup));
-			return result;
-		}
-
-		/// <summary>
-		/// As FilterEquipmentElementBy, for the equipment and all the equipments under it (tree order); a name, when
-		/// not empty, keeps only the elements of that name.
-		/// </summary>
-		public static CollOfElementNameGroupSubGroup FilterEquipmentRecursiveElementBy(Equipment equ, string group, string subgroup, string name, TablesToLookAt tables)
-		{
-			var equipments = new List<Equipment>();
-			AddEquipmentRecursive(equ, equipments);
-			var result = new CollOfElementNameGroupSubGroup();
-			foreach (Equipment e in equipments)
-			{
-				foreach (IElementNameGroupSubGroup elem in FilterEquipmentElementBy(e, group, subgroup, tables))
-				{
-					var withName = elem as IElementId;
-					if (!string.IsNullOrEmpty(name) && (withName == null || withName.Name != name)) continue;
-					result.Add(elem);
-				}
-			}
-			return result;
-		}
-
-		/// <summary>
-		/// Adds the equipment, then every equipment under it, in tree order.
-		/// </summary>
-		public static void AddEquipmentRecursive(Equipment equ, List<Equipment> list)
-		{
-			list.Add(equ);
-			foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
-			{
-				AddEquipmentRecursive(sub, list);
-			}
-		}
-
-		/// <summary>
-		/// Adds the equipments of the site that the request's equipment filter keeps, in tree order: those no deeper
-		/// than EquMaxLevel under the site (the site is level 0), of one of the EquTypes (their tag names) when some
-		/// are given, and whose path starts with EquPath when one is given.
-		/// </summary>
-		public static void FilterAllEquipmentWithParameters(Equipment site, InfoFilteringEqu filter, List<Equipment> list)
-		{
-			AddFilteredEquipmentRecursive(site, filter, 0, list);
-		}
-
-		private static void AddFilteredEquipmentRecursive(Equipment equ, InfoFilteringEqu filter, uint level, List<Equipment> list)
-		{
-			if (level > filter.EquMaxLevel) return;
-			bool typeOk = filter.EquTypes == null || filter.EquTypes.Contains(equ.StdInfo.TagName);
-			bool pathOk = string.IsNullOrEmpty(filter.EquPath) || equ.GetAbolutePath().StartsWith(filter.EquPath);
-			if (typeOk && pathOk) list.Add(equ);
-			foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
-			{
-				AddFilteredEquipmentRecursive(sub, filter, level + 1, list);
-			}
-		}
-	}
-
-	/// <summary>
-	/// The group and subgroup filter of CollectionOfElements, on a list of elements (the last events of an
-	/// equipment).
-	/// </summary>
-	public static class CollOfElementNameGroupSubGroupExtension
-	{
-		/// <summary>
-		/// The elements of that group and subgroup, in the list's order; an empty (or null) group or subgroup picks
-		/// them all.
-		/// </summary>
-		public static CollOfElementNameGroupSubGroup FilterBy(this IEnumerable<IElementNameGroupSubGroup> elements, string group, string subgroup)
-		{
-			var result = new CollOfElementNameGroupSubGroup();
-			foreach (IElementNameGroupSubGroup elem in elements)
-			{
-				if (!string.IsNullOrEmpty(group) && elem.Group != group) continue;
-				if (!string.IsNullOrEmpty(subgroup) && elem.Subgroup != subgroup) continue;
-				result.Add(elem);
-			}
 			return result;
 		}
 	}

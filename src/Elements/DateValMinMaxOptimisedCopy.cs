@@ -91,29 +91,6 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
-        /// Writes the samples as the JSON chart data of the site API ("[local ms since 1970,average]", comma
-        /// separated, the values in the given number format); their minimums and maximums likewise into minSb
-        /// and maxSb when given.
-        /// </summary>
-        public void AppendJson(System.Text.StringBuilder sb, string format, System.Text.StringBuilder minSb, System.Text.StringBuilder maxSb)
-        {
-            if (Values == null) return;
-            for (int i = 0; i < Values.Count; i++)
-            {
-                string date = DateTimeOptimized.ToDateTimeLocalTickJavascript(Values[i].Time);
-                if (i != 0)
-                {
-                    sb.Append(",");
-                    if (minSb != null) minSb.Append(",");
-                    if (maxSb != null) maxSb.Append(",");
-                }
-                sb.Append("[" + date + "," + Values[i].Average.ToString(format, Monitoring.CompasStaticVars.TheNumberFormat) + "]");
-                if (minSb != null) minSb.Append("[" + date + "," + Values[i].Min.ToString(format, Monitoring.CompasStaticVars.TheNumberFormat) + "]");
-                if (maxSb != null) maxSb.Append("[" + date + "," + Values[i].Max.ToString(format, Monitoring.CompasStaticVars.TheNumberFormat) + "]");
-            }
-        }
-
-        /// <summary>
         /// The count comes from Values whenever it is non-null, even if DatesAsTick holds more
         /// entries.
         /// </summary>

@@ -128,28 +128,6 @@ namespace ZalmeMex.Elements
             return copy;
         }
 
-        /// <summary>
-        /// Writes the newest lastMax points of the record (file, then RAM) as the JSON chart data the web's
-        /// records.json gives ("[ms since 1970,value]", comma separated), and returns their date and value range.
-        /// </summary>
-        public ChartInfo AppendToStringBuilderJsonAndGetInfo(StringBuilder strB, uint lastMax)
-        {
-            DateValMinMaxOptimisedCopy copy = AsOptimisedCopy(lastMax);
-            ChartInfo chartInfo = copy.GetChartInfo();
-            for (int i = 0; i < copy.Values.Count; i++)
-            {
-                if (i != 0)
-                    strB.Append(",");
-                strB.Append("[" + DateTimeOptimized.ToDateTimeLocalTickJavascript(copy.Values[i].Time) + "," + copy.Values[i].Average.ToString("F2", Monitoring.CompasStaticVars.TheNumberFormat) + "]");
-            }
-            if (copy.Values.Count > 0)
-            {
-                chartInfo.MinValue = copy.MinOffAll;
-                chartInfo.MaxValue = copy.MaxOffAll;
-            }
-            return chartInfo;
-        }
-
         public unsafe void AppendToXml(XmlWriter xmlwriter, DateTime? from, uint max, string format, ETimeZone timeZone)
         {
             // A format of exactly "F" plus one digit sets the decimals, clamped to 0..9. Any other

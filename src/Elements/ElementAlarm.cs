@@ -11,7 +11,7 @@ namespace ZalmeMex.Elements
     /// <summary>
     /// An alarm that can be bind to exact one equipment
     /// </summary>
-    public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IElementNameGroupSubGroup, IElementId, IHelp
+    public class ElementAlarm : ElementAlarmBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IElementNameGroupSubGroup, IElementId
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -33,12 +33,6 @@ namespace ZalmeMex.Elements
         /// <summary>
         /// Help explaining the alarm
         /// </summary>
-        private Features.Strings.IStrPtr _helpPtr;
-        /// <summary>
-        /// The help text as the web pages translate it.
-        /// </summary>
-        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
-
         public string Help;
 
         /// <summary>

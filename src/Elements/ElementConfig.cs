@@ -100,7 +100,7 @@ namespace ZalmeMex.Elements
 	/// <summary>
 	/// Description of ElementConfig.
 	/// </summary>
-	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry, IHelp
+	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry
 	{
 		public SomeEnum.Unit Unit;//normally none, but can be set different than the entry
 		
@@ -151,12 +151,6 @@ namespace ZalmeMex.Elements
 		protected string _help;
 		
 		public string HelpRange;
-
-		private Features.Strings.IStrPtr _helpPtr;
-		/// <summary>
-		/// The help text as the web pages translate it.
-		/// </summary>
-		Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
 
 		public string Help
 		{

@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IHelp
+    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -68,12 +68,6 @@ namespace ZalmeMex.Elements
         public string SubGroupDef { get; set; }
 
 #region IElementGroupSubGroup Members
-
-        private Features.Strings.IStrPtr _helpPtr;
-        /// <summary>
-        /// The help text as the web pages translate it.
-        /// </summary>
-        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
 
         public string Help
         {

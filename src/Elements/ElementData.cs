@@ -9,7 +9,7 @@ using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IHelp
+    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -40,12 +40,6 @@ namespace ZalmeMex.Elements
         public IEntry TheIdata;
 
         protected string _help;
-
-        private Features.Strings.IStrPtr _helpPtr;
-        /// <summary>
-        /// The help text as the web pages translate it.
-        /// </summary>
-        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
 
         public string Help
         {

@@ -17,7 +17,7 @@ namespace ZalmeMex.Elements
     /// name, group and subgroup can be renamed and later reset to the defaults captured in
     /// InitDescription.
     /// </summary>
-    public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IElementId, IElementNameGroupSubGroup, IHelp
+    public class ElementDescription : ElementDescriptionBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IElementId, IElementNameGroupSubGroup
     {
         private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
 
@@ -54,12 +54,6 @@ namespace ZalmeMex.Elements
         public string NameDef { set => _NameDef = value; get => _NameDef; }
         public string GroupDef { set => _GroupDef = value; get => _GroupDef; }
         public string SubGroupDef { set => _SubGroupDef = value; get => _SubGroupDef; }
-        private Features.Strings.IStrPtr _helpPtr;
-        /// <summary>
-        /// The help text as the web pages translate it.
-        /// </summary>
-        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
-
         public string Help { get => _help != "" ? _help : "No information"; set { _help = value; } }
 
         public SomeEnum.SetValueCode SetIfLicenceIsOk(string astring, MyLicence myLicense)

@@ -295,30 +295,6 @@ namespace ZalmeMex.Models
 			return sb;
 		}
 
-		/// <summary>
-		/// The same list of the products' table entries as HmtlListOfTableEntries, in the table and block of the
-		/// HtmlV2 pages (the controller's user guides).
-		/// </summary>
-		public static StringBuilder HmtlListOfTableEntriesV2()
-		{
-			StringBuilder sb = new StringBuilder("<table class=\"table table-condensed table-responsive\">");
-
-			foreach (PellaNor pellaNor in ListProduct)
-			{
-				sb.Append("<tr>");
-				sb.Append("<td>" + pellaNor.Name + "</td>");
-				sb.Append("<td>" + pellaNor.ShortDescription + "</td>");
-				sb.Append("<td><a href=\"manual_" + pellaNor.NameWithUnderScore + ".xml\" TARGET=\"_blank\">View Tables</a></td>");
-				sb.Append("</tr>");
-			}
-
-			sb.Append("</table>");
-
-			WebSrv.Content.HtmlV2.HtmlV2Generic.IncludeInHtmlBlock(ref sb, "Table Entries User Guide", "user_guide");
-
-			return sb;
-		}
-
 		public static StringBuilder HmtlRectifierEfficiencies()
 		{
 			StringBuilder sb = new StringBuilder("<br/><table class=\"centered-table\">");
