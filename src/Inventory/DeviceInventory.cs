@@ -1112,8 +1112,17 @@ namespace ZalmeMex.Inventory
     public List<Equipment> GetListOfEquipmentOrderedAsTree()
     {
         var list = new List<Equipment>();
-        ZalmeMex.Collections.CollOfElementNameGroupSubGroup.AddEquipmentRecursive(CompasMonitoringGlobals.Site, list);
+        AddEquipmentAndSubEquipmentsTo(CompasMonitoringGlobals.Site, list);
         return list;
+    }
+
+    private static void AddEquipmentAndSubEquipmentsTo(Equipment equ, List<Equipment> list)
+    {
+        list.Add(equ);
+        foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
+        {
+            AddEquipmentAndSubEquipmentsTo(sub, list);
+        }
     }
 
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
