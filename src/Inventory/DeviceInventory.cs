@@ -1107,6 +1107,27 @@ namespace ZalmeMex.Inventory
     }
 
     /// <summary>
+    /// The Modbus TCP devices of the inventory (its devices that are Ethernet Modbus devices), as the web
+    /// pages list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice> DicoModbusEthDevice
+    {
+        get
+        {
+            var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                if (ethDevice != null)
+                {
+                    ethDevices.Add(ethDevice);
+                }
+            }
+            return ethDevices;
+        }
+    }
+
+    /// <summary>
     /// The site, then every equipment under it, in tree order (the dashboard's order).
     /// </summary>
     public List<Equipment> GetListOfEquipmentOrderedAsTree()
