@@ -346,6 +346,21 @@ namespace ZalmeMex.Elements
 			: this(owner, anid, aName, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
 		{
 		}
+
+		/// <summary>
+		/// The same with a licence (a Features.License.LicInfo converts to its SomeEnum.LicOptions by name; an
+		/// option this version's licences don't know is never held, so the setting stays locked).
+		/// </summary>
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp, SomeEnum.LicOptions alic)
+			: this(owner, anid, aName, aunit, iconfig, ahelp)
+		{
+			RequLic = alic;
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Unit aunit, IEntryW iconfig, string ahelp, SomeEnum.LicOptions alic)
+			: this(owner, anid, aName, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp, alic)
+		{
+		}
 		#endregion
 		/// <summary>
 		/// The element's kind and id as the pages show it ("CF12").

@@ -251,6 +251,11 @@ namespace ZalmeMex.Elements
         {
         }
 
+        public ElementDescription(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, IEntry entry, string ahelp)
+            : this((LinkableElements)owner, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), entry, ahelp)
+        {
+        }
+
         public ElementDescription(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, IEntry entry, string ahelp)
             : this((LinkableElements)owner, anid, ElementData.Text(aName), ElementData.Text(owner.Group), ElementData.Text(owner.Subgroup), entry, ahelp)
         {

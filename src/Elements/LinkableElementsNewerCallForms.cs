@@ -19,6 +19,18 @@ namespace ZalmeMex.Elements
             ElementCollection.Clear();
         }
 
+        /// <summary>
+        /// Adds each element of another collection (what a linkable collection's InitAndGetCollection gives), as
+        /// Add does; every element the tree links is one of the running elements.
+        /// </summary>
+        public void AddRange(IEnumerable<ILinkableToEquipment> elements)
+        {
+            foreach (ILinkableToEquipment element in elements)
+            {
+                Add((IElementNameGroupSubGroupWithDefault)element);
+            }
+        }
+
         public IEnumerator<IElementNameGroupSubGroupWithDefault> GetEnumerator()
         {
             return ElementCollection.GetEnumerator();
