@@ -28,6 +28,20 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         /// <summary>
+        /// Links an RS485 device: its elements are made on its own collection (CreateTables), linked with the
+        /// equipment, which is marked present, as a CAN node is.
+        /// </summary>
+        public void LinkWithNode(ZalmeMex.Features.SerialBus.SerialDevice node)
+        {
+            BindedEqu.InitTableAll();
+            MyExtNode = node;
+            node.LinkWithEquipment(BindedEqu);
+            node.CreateTables();
+            BindedEqu.Present = true;
+            BindedEqu.AddEvent(new ElementEvent(BindedEqu.GetUniqueEventId(), "Sensors And Actuators started", SomeEnum.SeverityType.Major, SomeEnum.EventType.ColdStart));
+        }
+
+        /// <summary>
         /// Links the 1-Wire controller: the tables of the modules it has found are made now, those of the modules it
         /// finds later when it finds them (OneWireController.RefreshData).
         /// </summary>

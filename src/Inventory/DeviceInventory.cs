@@ -9,6 +9,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Inventory.Physical;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
@@ -232,7 +233,7 @@ namespace ZalmeMex.Inventory
           while (tableReader.ReadToFollowing(DeviceInfoRs485.Prefix))
 					{
             DeviceInfoRs485 devRs485 = new DeviceInfoRs485();
-						if (devRs485.LoadSpecificInfoFromXMLNode(tableReader))
+						if (devRs485.LoadSpecificInfoFromXmlNode(tableReader))
 						{
 							DevicesInfoSaved.Add(devRs485);
 							EnsureIndexIsAtLeast(devRs485.TypePrefix, devRs485.Index);
@@ -619,12 +620,10 @@ namespace ZalmeMex.Inventory
 							continue;
 
 						bool founded = false;
-						if (dev.InfoRs485.EquIndex != 0)
+						if (!string.IsNullOrEmpty(dev.InfoRs485.EquPath))
 						{
-							if (DicoEquipments.ContainsKey(dev.InfoRs485.EquIndex))
 							{
-                Equipment equEnc;
-                DicoEquipments.TryGetValue(dev.InfoRs485.EquIndex, out equEnc);
+                Equipment equEnc = CompasMonitoringGlobals.Site.GetEquipment(dev.InfoRs485.EquPath);
 								if (equEnc != null)
 								{
 									if (equEnc.NotifyNewIDevice(dev))
@@ -957,7 +956,7 @@ namespace ZalmeMex.Inventory
 			xmlwriter.WriteStartElement("Rs485Table");
 			foreach (Rs485ModbusDevice rs485dev in DicoRs485ModbusDevice.Values)
 			{
-				rs485dev.Info.SaveSpecificInfoToXMLNode(rs485dev, xmlwriter);
+				rs485dev.Info.SaveSpecificInfoToXmlNode(rs485dev, xmlwriter);
 			}
 			xmlwriter.WriteEndElement();
 			#endregion
@@ -1026,7 +1025,7 @@ namespace ZalmeMex.Inventory
             }
 
             // Ajout du nouvel équipement Rs485
-            DeviceInfoRs485 devInfo = new DeviceInfoRs485(devConf.Address, devConf.Type, "");
+            DeviceInfoRs485 devInfo = new DeviceInfoRs485(0, devConf.Address, devConf.Type, "");
 
             Rs485ModbusDevice mbDevice = devInfo.GetCorrespondingDevice( CompasMonitoringGlobals);
             if (mbDevice != null)

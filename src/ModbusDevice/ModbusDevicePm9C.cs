@@ -1,6 +1,7 @@
 using System;
 using ZalmeMex.Elements;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.ModbusDevice

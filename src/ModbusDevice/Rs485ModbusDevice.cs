@@ -7,6 +7,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 
 #endregion

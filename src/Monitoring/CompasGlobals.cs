@@ -144,6 +144,12 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Files.FileMgr FileMgr;
         public ZalmeMex.Features.Configuration.ConfigurationMgr ConfigurationMgr;
         public ZalmeMex.Features.Feature.FeatureMgr FeatureMgr;
+        /// <summary>
+        /// The RS485 bus of the controller's own port and what the buses share (their devices, the
+        /// device creation), when something makes them (nothing of the start does).
+        /// </summary>
+        public ZalmeMex.Features.SerialBus.SerialMgr SerialMgr;
+        public ZalmeMex.Features.SerialBus.SerialMgrShared SerialMgrShared;
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;

@@ -8,6 +8,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Helpers;
 using ZalmeMex.Inventory;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Serial;

@@ -249,6 +249,25 @@ namespace ZalmeMex.Features.SerialBus
             }
         }
 
+        /// <summary>
+        /// Adds an entry to the ones polled (AllEntries, by its register address: the SAM's read
+        /// queue walks them) and hands it back, as EthernetModbusDevice does; an entry with address
+        /// 0 and refresh time 0 is handed back without being polled, and one already there is not
+        /// added twice.
+        /// </summary>
+        public ModbusUShortRegEntry AddModbusRegisterEntryToPoll(ModbusUShortRegEntry registerEntryToAdd)
+        {
+            if (registerEntryToAdd.RegisterAddress == 0 && registerEntryToAdd.RefreshTimeMs == 0)
+            {
+                return registerEntryToAdd;
+            }
+            if (!AllEntries.ContainsKey(registerEntryToAdd.RegisterAddress))
+            {
+                AllEntries.Add(registerEntryToAdd.RegisterAddress, registerEntryToAdd);
+            }
+            return registerEntryToAdd;
+        }
+
         #region IModbusDevice Members
 
         public Dictionary<uint /*ModbusAddress*/, ModbusUShortRegEntry> AllEntries { get; set; }

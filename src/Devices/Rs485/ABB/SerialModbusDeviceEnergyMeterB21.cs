@@ -1,3 +1,4 @@
+using ZalmeMex.Inventory;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.ModbusMaster;
@@ -18,7 +19,7 @@ namespace ZalmeMex.Devices.Rs485.ABB
 
 
 
-		public SerialModbusDeviceEnergyMeterB21(ZalmeMex.Devices.CanOpen.Landatra.Dc.NodeExtensionSam aConode, byte address, CompasGlobals compasMonitoringGlobals) : base(aConode, address, "B21", compasMonitoringGlobals)
+		public SerialModbusDeviceEnergyMeterB21(IModbusDriver aConode, byte address, CompasGlobals compasMonitoringGlobals) : base(aConode, address, "B21", compasMonitoringGlobals)
 		{
 			InitiateRegisteryData();
 		}
@@ -63,7 +64,7 @@ namespace ZalmeMex.Devices.Rs485.ABB
 		/// <summary>
 		/// This is to manage integration with CANopen Energy meter!
 		/// </summary>
-		public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+		public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
 		{
 			// create the new equipment and linked it to the device
 			EnergyMeterEqu equ = inventoryMgr.GetEnergyMeterFromDevInfo(InfoRs485);

@@ -1,3 +1,4 @@
+using ZalmeMex.Inventory;
 using System;
 using System.Globalization;
 using ZalmeMex.CStr;
@@ -44,7 +45,7 @@ namespace ZalmeMex.Devices.Rs485.EnergyMeter
 		/// A meter behind a SAM extension node: its subtype is the node's driver key, so the base
 		/// creates no serial driver, and the node, which is the Modbus driver, polls it.
 		/// </summary>
-		protected SerialModbusDeviceEnergyMeter(CanOpen.Landatra.Dc.NodeExtensionSam aConode, byte address, string type, CompasGlobals compasMonitoringGlobals)
+		protected SerialModbusDeviceEnergyMeter(IModbusDriver aConode, byte address, string type, CompasGlobals compasMonitoringGlobals)
 			: base(new DeviceInfoRs485(0, address, type, aConode.DriverKey()), compasMonitoringGlobals)
 		{
 			MeterEntries = new EntMeterEntries();

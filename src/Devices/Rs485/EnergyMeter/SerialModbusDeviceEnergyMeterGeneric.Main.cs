@@ -1,3 +1,5 @@
+using ZalmeMex.Features.ModbusMaster;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 
@@ -15,7 +17,7 @@ namespace ZalmeMex.Devices.Rs485.EnergyMeter
 			InitiateRegisteryData();
 		}
 
-		public SerialModbusDeviceEnergyMeterGeneric(CanOpen.Landatra.Dc.NodeExtensionSam aConode, byte address, CompasGlobals compasMonitoringGlobals)
+		public SerialModbusDeviceEnergyMeterGeneric(IModbusDriver aConode, byte address, CompasGlobals compasMonitoringGlobals)
 			: base(aConode, address, "Generic", compasMonitoringGlobals)
 		{
 			InitiateRegisteryData();

@@ -1,7 +1,7 @@
+using ZalmeMex.Inventory;
 using System.Windows.Forms;
 
 using ZalmeMex.Abstractions;
-using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Devices.Rs485;
 using ZalmeMex.Devices.Rs485.EnergyMeter;
 using ZalmeMex.Elements;
@@ -39,7 +39,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
 		/// <summary>
 		/// This constructor never sets PowerTagMode, so it always uses the normal layout.
 		/// </summary>
-		public SerialModbusDeviceEnergyMeterIem3150(NodeExtensionSam aConode, byte address, CompasGlobals compasMonitoringGlobals) 
+		public SerialModbusDeviceEnergyMeterIem3150(IModbusDriver aConode, byte address, CompasGlobals compasMonitoringGlobals) 
 			: base(aConode, address, "IEM3150", compasMonitoringGlobals)
 		{
 			InitiateRegisteryData();
@@ -75,7 +75,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
 		/// Binds the meter's equipment proxy before building the tables, then links the equipment.
 		/// It always reports success.
 		/// </summary>
-		public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+		public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
 		{
 			var energyMeterEqu = inventoryMgr.GetEnergyMeterFromDevInfo(InfoRs485);
 			ProxyEnergyMeterEqu.BindProxy(energyMeterEqu, this);

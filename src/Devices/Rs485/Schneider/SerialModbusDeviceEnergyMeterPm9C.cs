@@ -1,3 +1,4 @@
+using ZalmeMex.Inventory;
 using System.Collections.Generic;
 using ZalmeMex.Elements;
 using ZalmeMex.Features.ModbusMaster;
@@ -8,7 +9,6 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CStr;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 
 namespace ZalmeMex.Devices.Rs485.Schneider
 {
@@ -23,7 +23,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
             InitiateRegisteryData();
         }
 
-        public SerialModbusDeviceEnergyMeterPm9C(NodeExtensionSam aConode, byte address, CompasGlobals compasMonitoringGlobals)
+        public SerialModbusDeviceEnergyMeterPm9C(IModbusDriver aConode, byte address, CompasGlobals compasMonitoringGlobals)
             : base(aConode, address, "PM9C", compasMonitoringGlobals) 
         {
             InitiateRegisteryData();
@@ -104,7 +104,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
         /// <summary>
         /// Always reports success. Tables are created before the equipment link is made.
         /// </summary>
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             EnergyMeterEqu equ = inventoryMgr.GetEnergyMeterFromDevInfo(InfoRs485);
             CreateTables();
