@@ -22,6 +22,15 @@ namespace ZalmeMex.Elements
 		public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
 		public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
 
+		/// <summary>
+		/// Group, subgroup and name joined by spaces (an empty group or subgroup is left out).
+		/// </summary>
+		public string GroupSubgroupNameConcat
+		{
+			get { return ElementStrPtr.GroupSubgroupName(Group, Subgroup, Name); }
+		}
+
+
 		public uint Id { get; set; }
 		
 		public string ElementName { get { return "config"; } }
@@ -34,6 +43,12 @@ namespace ZalmeMex.Elements
 		public bool Disabled{ get; set; }
 		
 		public string stringValue { get; set; }
+
+		/// <summary>
+		/// The value is a secret (the element's entry says so, ISecret): an export that hides
+		/// secrets leaves it out.
+		/// </summary>
+		public bool IsSecret { get; set; }
 		
 		public string Group { get; set; }
 
@@ -47,6 +62,14 @@ namespace ZalmeMex.Elements
 		
 		//Represents Name Group Subgroup value Control or Config elements
 		public void AddXMLText(XmlWriter xmlWriter)
+		{
+			AddXMLText(xmlWriter, false);
+		}
+
+		/// <summary>
+		/// Same as AddXMLText(xmlWriter); with hideSecret, the value of a secret is left out.
+		/// </summary>
+		public void AddXMLText(XmlWriter xmlWriter, bool hideSecret)
 		{
 			xmlWriter.WriteStartElement("config");
 			
@@ -73,7 +96,8 @@ namespace ZalmeMex.Elements
 				xmlWriter.WriteEndAttribute();
 			}
 
-			xmlWriter.WriteString(stringValue);
+			if (!(hideSecret && IsSecret))
+				xmlWriter.WriteString(stringValue);
 			xmlWriter.WriteEndElement();
 		}
 
@@ -85,7 +109,7 @@ namespace ZalmeMex.Elements
 	/// <summary>
 	/// Description of ElementConfig.
 	/// </summary>
-	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry
+	public class ElementConfig: ElementConfigBase,  IElementNameGroupSubGroupWithDefault, ILinkableToEquipment,  IEntry, IHelp
 	{
 		public SomeEnum.Unit Unit;//normally none, but can be set different than the entry
 		
@@ -136,6 +160,13 @@ namespace ZalmeMex.Elements
 		protected string _help;
 		
 		public string HelpRange;
+
+		private Features.Strings.IStrPtr _helpPtr;
+
+		/// <summary>
+		/// The help text as a translatable text (IHelp).
+		/// </summary>
+		Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
 
 		public string Help
 		{
@@ -203,6 +234,8 @@ namespace ZalmeMex.Elements
 			eab.Group=Group;
 			eab.Subgroup=Subgroup;
 			eab.stringValue=Get();
+			ISecret secret = EntryConfig as ISecret;
+			eab.IsSecret = secret != null && secret.IsSecret;
 		}
 		
 		public void LoadFromEquConfig(Equipment equ)
@@ -292,6 +325,17 @@ namespace ZalmeMex.Elements
 		{
 		}
 
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp)
+			: this((Equipment)null, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), aunit, iconfig, ahelp)
+		{
+			owner.Add(this);
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Features.Strings.IStrPtr agroup, Features.Strings.IStrPtr asubgroup, Unit aunit, IEntryW iconfig, string ahelp)
+			: this(owner, anid, aName, agroup, asubgroup, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
+		{
+		}
+
 		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp)
 			: this((Equipment)null, anid, ElementData.Text(aName), ElementData.Text(owner.Group), ElementData.Text(owner.Subgroup), aunit, iconfig, ahelp)
 		{
@@ -300,6 +344,21 @@ namespace ZalmeMex.Elements
 
 		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Unit aunit, IEntryW iconfig, string ahelp)
 			: this(owner, anid, aName, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp)
+		{
+		}
+
+		/// <summary>
+		/// The same with a licence (a Features.License.LicInfo converts to its SomeEnum.LicOptions by name; an
+		/// option this version's licences don't know is never held, so the setting stays locked).
+		/// </summary>
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntryW iconfig, string ahelp, SomeEnum.LicOptions alic)
+			: this(owner, anid, aName, aunit, iconfig, ahelp)
+		{
+			RequLic = alic;
+		}
+
+		public ElementConfig (Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Unit aunit, IEntryW iconfig, string ahelp, SomeEnum.LicOptions alic)
+			: this(owner, anid, aName, ElementData.ToSomeEnumUnit(aunit), iconfig, ahelp, alic)
 		{
 		}
 		#endregion
@@ -426,7 +485,7 @@ namespace ZalmeMex.Elements
 		{
 		}
 
-		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange)
+		public ElementConfig (LinkableElements linkableElements,  uint anid,  string aName, string agroup, string asubgroup, Unit aunit,  MyGetDelegate gd, MySetDelegate sd, string ahelp, string ahelpRange = "")
 			: this(linkableElements, anid, ElementData.Text(aName), ElementData.Text(agroup), ElementData.Text(asubgroup), ElementData.ToSomeEnumUnit(aunit), gd, sd, ahelp, ahelpRange)
 		{
 		}
@@ -517,6 +576,16 @@ namespace ZalmeMex.Elements
 			: this((Equipment)null, anid, aName, agroup, asubgroup, aunit, iconfig, ahelp)
 		{
 			RequLic=SomeEnum.LicOptionsOf(lic);
+			LinkWithEquipment(equipment);
+		}
+
+		/// <summary>
+		/// The same with the licence given as a SomeEnum.LicOptions (a Features licence converts to it).
+		/// </summary>
+		public ElementConfig (Equipment equipment,  uint anid,  string aName, string agroup, string asubgroup, SomeEnum.Unit aunit,  IEntryW iconfig, string ahelp, SomeEnum.LicOptions alic)
+			: this((Equipment)null, anid, aName, agroup, asubgroup, aunit, iconfig, ahelp)
+		{
+			RequLic=alic;
 			LinkWithEquipment(equipment);
 		}
 

@@ -6,16 +6,15 @@ using System.Xml;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment
+    public class ElementControl : ElementControlBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IHelp
     {
-        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+        private Features.Strings.IStrPtr _helpPtr;
 
         /// <summary>
-        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// The help text as a translatable text (IHelp).
         /// </summary>
-        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
+
 
         public delegate SomeEnum.SetValueCode AFunction( string value );
 
@@ -23,6 +22,13 @@ namespace ZalmeMex.Elements
         /// The function of a control, under the name the newer callers use.
         /// </summary>
         public delegate SomeEnum.SetValueCode ControlFunction(string value);
+
+        /// <summary>
+        /// Whether the control may run in the low priority thread (the newer managers set it: the
+        /// records' saving, the CAN bootloader, and not the Ethernet firmware upgrade, which takes
+        /// long); this version runs every control where it is asked.
+        /// </summary>
+        public bool RunInLowPriorityThread { get; set; }
 
         public delegate string GetArgument();
 
@@ -38,6 +44,11 @@ namespace ZalmeMex.Elements
         /// Offered to the Modbus slave of the equipment.
         /// </summary>
         public bool AccessibleFromModbus;
+
+        /// <summary>
+        /// How the control's argument is given as a Modbus register.
+        /// </summary>
+        public Features.ModbusAgent.ModbusConversion TheModbusConversion = Features.ModbusAgent.ModbusConversion.NotSupported;
 
         /// <summary>
         /// The page that helps to give the argument, offered beside the control on the web page.

@@ -4,20 +4,20 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Entry;
 using ZalmeMex.Registration;
+using ZalmeMex.Features.ModbusAgent;
 using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.Elements
 {
-    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry
+    public class ElementData : ElementDataBase, IElementNameGroupSubGroupWithDefault, ILinkableToEquipment, IEntry, IHelp
     {
-        private Features.Strings.IStrPtr _namePtr, _groupPtr, _subgroupPtr;
+        private Features.Strings.IStrPtr _helpPtr;
 
         /// <summary>
-        /// The name, group and subgroup as translatable texts; setting one sets the text.
+        /// The help text as a translatable text (IHelp).
         /// </summary>
-        public Features.Strings.IStrPtr NamePtr { get { return ElementStrPtr.Of(Name, ref _namePtr); } set { _namePtr = value; Name = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr GroupPtr { get { return ElementStrPtr.Of(Group, ref _groupPtr); } set { _groupPtr = value; Group = value == null ? null : value.Str; } }
-        public Features.Strings.IStrPtr SubgroupPtr { get { return ElementStrPtr.Of(Subgroup, ref _subgroupPtr); } set { _subgroupPtr = value; Subgroup = value == null ? null : value.Str; } }
+        Features.Strings.IStrPtr IHelp.Help { get { return ElementStrPtr.Of(Help, ref _helpPtr); } }
+
 
         public string NameDef { get; set; }
         public string GroupDef { get; set; }
@@ -301,6 +301,31 @@ namespace ZalmeMex.Elements
         }
 
 
+        #region the forms without help, with translatable texts
+        // A form with eight arguments (no help) is chosen over the built string form with an optional help, so these
+        // take the calls whose texts are IStrPtr without changing the others' meaning.
+
+        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, recordMode, "")
+        {
+        }
+
+        public ElementData(LinkableElements linkableElements, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(linkableElements, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, recordMode, "")
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, Elements.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), ToSomeEnumUnit(aunit), idata, recordMode, "")
+        {
+        }
+
+        public ElementData(Equipment equ, uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode)
+            : this(equ, anid, Text(aName), Text(agroup), Text(asubgroup), aunit, idata, recordMode, "")
+        {
+        }
+        #endregion
+
         #region the forms of the newer linkable collections
         // A collection of Collections/ (LinkableCollection) gives its texts as translatable ones; where no group and
         // subgroup are given, the collection's own apply. The element goes into the collection, which links it.
@@ -335,12 +360,12 @@ namespace ZalmeMex.Elements
         {
         }
 
-        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, SomeEnum.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(owner, anid, aName, owner.Group, owner.Subgroup, aunit, idata, recordMode, ahelp)
         {
         }
 
-        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp)
+        public ElementData(Collections.LinkableCollection owner, uint anid, Features.Strings.IStrPtr aName, Elements.Unit aunit, IEntry idata, RecordMode recordMode, string ahelp = "")
             : this(owner, anid, aName, owner.Group, owner.Subgroup, ToSomeEnumUnit(aunit), idata, recordMode, ahelp)
         {
         }

@@ -43,6 +43,11 @@ namespace ZalmeMex.Elements
         public QueueOfDateAvMinMax LastDays;
 
         /// <summary>
+        /// The record's configuration (its sizes and its configuration text), which the running record holds itself.
+        /// </summary>
+        public ElementDataRecord DataRecordConf { get { return this; } }
+
+        /// <summary>
         /// The number format the records write their values in (two decimals, as FastFloatToString writes them).
         /// </summary>
         public string GetFormat()
@@ -1427,6 +1432,12 @@ namespace ZalmeMex.Elements
         /// </summary>
         public DeltaDataRecord DeltaDataRecord;
 
+        /// <summary>
+        /// The distribution record kept beside this data record (how often the values fell in each band), or
+        /// null: no element of this version keeps one.
+        /// </summary>
+        public DistributionDataRecord DistributionDataRecord;
+
         public class RecordResolutionsToGet
         {
             /// <summary>
@@ -1457,6 +1468,13 @@ namespace ZalmeMex.Elements
             public DateTime AllRecordsAfterThisDateUtc;
             public List<uint> DataRecordIds;
             public uint Next;
+
+            /// <summary>
+            /// Only the second and minute samples before these dates (UTC): the last shifts the records manager
+            /// finished (DataRecorder.SnapshotLastProcessedDateTime sets them; no reader of this version reads them).
+            /// </summary>
+            public DateTime OnlySecondRecordsBeforeThisDateUtc;
+            public DateTime OnlyMinuteRecordsBeforeThisDateUtc;
         }
     }
 }

@@ -19,6 +19,18 @@ namespace ZalmeMex.Elements
             ElementCollection.Clear();
         }
 
+        /// <summary>
+        /// Adds each element of another collection (what a linkable collection's InitAndGetCollection gives), as
+        /// Add does; every element the tree links is one of the running elements.
+        /// </summary>
+        public void AddRange(IEnumerable<ILinkableToEquipment> elements)
+        {
+            foreach (ILinkableToEquipment element in elements)
+            {
+                Add((IElementNameGroupSubGroupWithDefault)element);
+            }
+        }
+
         public IEnumerator<IElementNameGroupSubGroupWithDefault> GetEnumerator()
         {
             return ElementCollection.GetEnumerator();
@@ -33,7 +45,7 @@ namespace ZalmeMex.Elements
         /// Makes a control named by translatable texts and adds it to the collection.
         /// </summary>
         public ElementControl ElementControl(uint anid, IStrPtr aName, IStrPtr agroup, IStrPtr asubgroup,
-            Elements.ElementControl.ControlFunction afunction, string ahelp, Entry.IEntry myGetArg)
+            Elements.ElementControl.ControlFunction afunction, string ahelp, Entry.IEntry myGetArg = null)
         {
             var tp = new Elements.ElementControl(anid, aName, agroup, asubgroup, afunction, ahelp, myGetArg);
             Add(tp);

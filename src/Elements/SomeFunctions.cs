@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Net;
 using System.Globalization;
@@ -172,6 +173,14 @@ namespace ZalmeMex.Elements
         /// and a leading '+', and negative values overflow and return false.
         /// </summary>
         /// <summary>
+        /// The texts joined by semicolons ("a;b;c"); an empty list gives "".
+        /// </summary>
+        static public string ConcatListSemicolon(List<string> list)
+        {
+            return string.Join(";", list);
+        }
+
+        /// <summary>
         /// The forms without bounds: any value of the type is taken (a sign too, for an Int32).
         /// </summary>
         static public bool TryParseAndWriteInt(this string astring, ref Int32 refToInt)
@@ -259,6 +268,21 @@ namespace ZalmeMex.Elements
             }
             catch (System.Exception)
             { return false;}
+        }
+
+        /// <summary>
+        /// Same as TryParseAndWriteDateTime(astring, ref refToDateTime) for a text in the exact
+        /// format given (ex: "yyyyMMddTHHmmss"), read in the invariant culture.
+        /// </summary>
+        static public bool TryParseAndWriteDateTime(this string astring, ref DateTime refToDateTime, string format)
+        {
+            DateTime temp;
+            if (DateTime.TryParseExact(astring, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out temp))
+            {
+                refToDateTime = temp;
+                return true;
+            }
+            return false;
         }
 
         static public bool TryParseAndWriteBoolean(this string astring, ref bool refToBool)

@@ -81,7 +81,7 @@ namespace ZalmeMex.Equipments
         public uint _tableEventMaxLength = 100;
 
         public bool AutoRemoveIfAbsent = false;
-        private readonly Dictionary<string, IEntry> _entries = new Dictionary<string, IEntry>();
+        private Dictionary<string, IEntry> _entries = new Dictionary<string, IEntry>();
         public bool Present = true;
         public int MyLevel;
         private uint _id;
@@ -110,9 +110,10 @@ namespace ZalmeMex.Equipments
         {
             get
             {
-                // Gives "" when the proxy has no short description, otherwise " - " followed by
-                // it, so the result can be appended straight after the display name.
-                string shortDescription = Proxy.MyShortDescription();
+                // Gives "" when there is no proxy (an equipment reloaded from devices.xml before its
+                // device is seen again) or no short description, otherwise " - " followed by it, so
+                // the result can be appended straight after the display name.
+                string shortDescription = Proxy == null ? "" : Proxy.MyShortDescription();
                 if (shortDescription != "")
                 {
                     return " - " + shortDescription;

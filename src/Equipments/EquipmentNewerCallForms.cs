@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments
 {
@@ -11,12 +12,52 @@ namespace ZalmeMex.Equipments
     public abstract partial class Equipment
     {
         /// <summary>
+        /// The severity of this equipment's own active alarms, without its children's (the LEDs'
+        /// and buzzer's site-only view); set with MyAlarmSeverityType by UpdateEquSeverityAndStatus.
+        /// </summary>
+        public SomeEnum.SeverityType MyDeviceSeverity;
+
+        /// <summary>
+        /// MyDeviceSeverity and MyAlarmSeverityType counting only the alarms not acknowledged
+        /// (ElementAlarm.AcknowledgementTime still DateTime0).
+        /// </summary>
+        public SomeEnum.SeverityType MyDeviceSeverityWithoutAcked;
+        public SomeEnum.SeverityType MyAlarmSeverityTypeWithoutAcked;
+
+        private SomeEnum.SeverityType GetHighestNotAcknowledgedAlarmSeverityType()
+        {
+            SomeEnum.SeverityType highest = SomeEnum.SeverityType.None;
+            for (int i = 0; i < TableAlarm.Count; i++)
+            {
+                if (TableAlarm[i].IsOn && TableAlarm[i].AcknowledgementTime == ElementAlarm.DateTime0 && TableAlarm[i].SeverityType > highest)
+                {
+                    highest = TableAlarm[i].SeverityType;
+                }
+            }
+            return highest;
+        }
+
+        /// <summary>
         /// The data and description ids shown in the summary of the equipment (web page, mail), and
         /// the data records shown in the dashboard; set by the proxy that fills the tables.
         /// </summary>
         public ListOfIds DataIdsToDisplayInSummary = new ListOfIds();
         public ListOfIds DescriptionIdsToDisplayInSummary = new ListOfIds();
         public ListOfIds DataRecordIdsToDisplayInDashboard = new ListOfIds();
+
+        /// <summary>
+        /// Whether the dashboard shows this equipment whatever its type says (the PMS features set it on the
+        /// energy system they drive).
+        /// </summary>
+        public EquipmentBase.EDisplayInDashboard DisplayInDashboardOverride;
+
+        /// <summary>
+        /// Links the equipment to the assets connected to it; as in the newer equipment, there is
+        /// nothing to link (ProxyEnergyMeterEqu calls it once a meter is bound).
+        /// </summary>
+        public void AddStandardConnectedAssetLinks()
+        {
+        }
 
         /// <summary>
         /// The complete path to this equipment from the site down ("/site/1/energy_system/1").
@@ -37,6 +78,41 @@ namespace ZalmeMex.Equipments
             }
 
             return GetRelShortName();
+        }
+
+        /// <summary>
+        /// The complete path to this equipment ("/site/1/energy_system/1"), under the newer name.
+        /// </summary>
+        public string GetAbsolutePath()
+        {
+            return GetAbolutePath();
+        }
+
+        /// <summary>
+        /// The short path of this equipment below the site, as the Ethernet and RS485 configuration
+        /// strings name the linked equipment: its parents' short names and ids, then its own, e.g.
+        /// "es1_dc1" (DeviceInventory.ConvertShortPathToFullPath reads it back).
+        /// </summary>
+        public string GetEquShortPathWithoutSite()
+        {
+            string path = StdInfo.TagName == "site" ? "" : StdInfo.Shortname + Id.ToString(CompasStaticVars.TheCultureInfo);
+            for (Equipment parent = ParentEquipment; parent != null; parent = parent.ParentEquipment)
+            {
+                if (parent.StdInfo.TagName != "site")
+                {
+                    path = parent.GetRelShortName() + path;
+                }
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// Asks the equipment to be removed at the next pass over the equipments (a device that
+        /// leaves the inventory takes its equipment with it).
+        /// </summary>
+        public void ForceRemoval()
+        {
+            MustBeRemoved = true;
         }
 
         /// <summary>
@@ -61,6 +137,62 @@ namespace ZalmeMex.Equipments
             if (referenceId != 0 && CustomerReference == "undefined" && defReference != "")
             {
                 CustomerReference = defReference;
+            }
+        }
+
+        /// <summary>
+        /// The active alarms of major or critical severity of this equipment, and of its children when it
+        /// includes their severity (as its own severity does).
+        /// </summary>
+        public uint AlarmCountMajorOrCritical
+        {
+            get { return CountActiveAlarms(SomeEnum.SeverityType.Major, SomeEnum.SeverityType.Critical); }
+        }
+
+        public uint AlarmCountMinor
+        {
+            get { return CountActiveAlarms(SomeEnum.SeverityType.Minor, SomeEnum.SeverityType.Minor); }
+        }
+
+        public uint AlarmCountWarning
+        {
+            get { return CountActiveAlarms(SomeEnum.SeverityType.Warning, SomeEnum.SeverityType.Warning); }
+        }
+
+        private uint CountActiveAlarms(SomeEnum.SeverityType severity, SomeEnum.SeverityType otherSeverity)
+        {
+            uint count = 0;
+            foreach (ElementAlarm alarm in TableAlarm.ItemsCopyCached)
+            {
+                if (alarm.IsOn && (alarm.SeverityType == severity || alarm.SeverityType == otherSeverity))
+                {
+                    count++;
+                }
+            }
+            if (IncludeSeverityOfChilds)
+            {
+                foreach (Equipment equ in ListOfSubEquipment)
+                {
+                    count += equ.CountActiveAlarms(severity, otherSeverity);
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// The relay vector (GetRelayVector) of this equipment and of the equipments below it down to
+        /// maxLevel, or-ed together.
+        /// </summary>
+        public void GetRelayVectorRecursive(uint numberOfRelay, ref uint actualValue, uint maxLevel)
+        {
+            actualValue |= GetRelayVector(numberOfRelay);
+
+            if (maxLevel > MyLevel)
+            {
+                foreach (Equipment equ in ListOfSubEquipment)
+                {
+                    equ.GetRelayVectorRecursive(numberOfRelay, ref actualValue, maxLevel);
+                }
             }
         }
     }

@@ -9,6 +9,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Inventory.Physical;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
@@ -126,6 +127,22 @@ namespace ZalmeMex.Inventory
 			return returnUint;
 		}
 
+		/// <summary>
+		/// Gives a device info with no index yet (0) the next index of its type; a given index is kept
+		/// and the type's counter raised to it.
+		/// </summary>
+		public void AssignDeviceIndex(DeviceInfo deviceInfo)
+		{
+			if (deviceInfo.Index == 0)
+			{
+				deviceInfo.Index = GetTypedUid(deviceInfo.TypePrefix);
+			}
+			else
+			{
+				EnsureIndexIsAtLeast(deviceInfo.TypePrefix, deviceInfo.Index);
+			}
+		}
+
 		public void GetTypedUid(IDevice device)
 		{
 			device.Info.Index = GetTypedUid(device.Info.TypePrefix);
@@ -216,7 +233,7 @@ namespace ZalmeMex.Inventory
           while (tableReader.ReadToFollowing(DeviceInfoRs485.Prefix))
 					{
             DeviceInfoRs485 devRs485 = new DeviceInfoRs485();
-						if (devRs485.LoadSpecificInfoFromXMLNode(tableReader))
+						if (devRs485.LoadSpecificInfoFromXmlNode(tableReader))
 						{
 							DevicesInfoSaved.Add(devRs485);
 							EnsureIndexIsAtLeast(devRs485.TypePrefix, devRs485.Index);
@@ -603,12 +620,10 @@ namespace ZalmeMex.Inventory
 							continue;
 
 						bool founded = false;
-						if (dev.InfoRs485.EquIndex != 0)
+						if (!string.IsNullOrEmpty(dev.InfoRs485.EquPath))
 						{
-							if (DicoEquipments.ContainsKey(dev.InfoRs485.EquIndex))
 							{
-                Equipment equEnc;
-                DicoEquipments.TryGetValue(dev.InfoRs485.EquIndex, out equEnc);
+                Equipment equEnc = CompasMonitoringGlobals.Site.GetEquipment(dev.InfoRs485.EquPath);
 								if (equEnc != null)
 								{
 									if (equEnc.NotifyNewIDevice(dev))
@@ -941,7 +956,7 @@ namespace ZalmeMex.Inventory
 			xmlwriter.WriteStartElement("Rs485Table");
 			foreach (Rs485ModbusDevice rs485dev in DicoRs485ModbusDevice.Values)
 			{
-				rs485dev.Info.SaveSpecificInfoToXMLNode(rs485dev, xmlwriter);
+				rs485dev.Info.SaveSpecificInfoToXmlNode(rs485dev, xmlwriter);
 			}
 			xmlwriter.WriteEndElement();
 			#endregion
@@ -1010,7 +1025,7 @@ namespace ZalmeMex.Inventory
             }
 
             // Ajout du nouvel équipement Rs485
-            DeviceInfoRs485 devInfo = new DeviceInfoRs485(devConf.Address, devConf.Type, "");
+            DeviceInfoRs485 devInfo = new DeviceInfoRs485(0, devConf.Address, devConf.Type, "");
 
             Rs485ModbusDevice mbDevice = devInfo.GetCorrespondingDevice( CompasMonitoringGlobals);
             if (mbDevice != null)
@@ -1033,6 +1048,101 @@ namespace ZalmeMex.Inventory
     {
         uint id = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
         return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
+    }
+
+    /// <summary>
+    /// The energy meter a device (an Ethernet or RS485 meter) is bound to: the one its info's
+    /// EquPath names, made under the equipment of that path when absent, else the next free one
+    /// under energy system 1.
+    /// </summary>
+    public EnergyMeterEqu GetEnergyMeterFromDevInfo(DeviceInfo devInfo)
+    {
+        EnergyMeterEqu meter = null;
+        string path = devInfo.EquPath;
+        string tag = "/" + EquStdInfo.InfoEnergyMeter.TagName + "/";
+        int tagIndex = string.IsNullOrEmpty(path) ? -1 : path.LastIndexOf(tag, StringComparison.Ordinal);
+        if (tagIndex != -1)
+        {
+            meter = CompasMonitoringGlobals.Site.GetEquipment(path) as EnergyMeterEqu;
+            uint id = 0;
+            if (meter == null && ZalmeMex.Elements.SomeFunctions.TryParseAndWriteUInt(path.Substring(tagIndex + tag.Length), ref id, 1, uint.MaxValue))
+            {
+                Equipment parent = CompasMonitoringGlobals.Site.GetEquipment(path.Substring(0, tagIndex));
+                if (parent != null)
+                    meter = EnergyMeterEqu.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, parent, id);
+            }
+        }
+        if (meter == null)
+        {
+            EnergySystem energySystem = CompasMonitoringGlobals.Site.EnergySystem1 ??
+                                        EnergySystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, 1, 0);
+            var meters = new Dictionary<uint, EnergyMeterEqu>();
+            energySystem.UpdateDicoOfType(ref meters);
+            meter = EnergyMeterEqu.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem,
+                                                                 Equipment.GetFreeTypedEquipmentIDInCollection<EnergyMeterEqu>(meters));
+        }
+        return meter;
+    }
+
+    /// <summary>
+    /// The RS485 serial devices of the inventory (its devices that are serial devices), as the web pages
+    /// list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice> DicoRs485SerialDevice
+    {
+        get
+        {
+            var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var serialDevice = device as ZalmeMex.Serial.SerialDevice;
+                if (serialDevice != null)
+                {
+                    serialDevices.Add(serialDevice);
+                }
+            }
+            return serialDevices;
+        }
+    }
+
+    /// <summary>
+    /// The Modbus TCP devices of the inventory (its devices that are Ethernet Modbus devices), as the web
+    /// pages list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice> DicoModbusEthDevice
+    {
+        get
+        {
+            var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                if (ethDevice != null)
+                {
+                    ethDevices.Add(ethDevice);
+                }
+            }
+            return ethDevices;
+        }
+    }
+
+    /// <summary>
+    /// The site, then every equipment under it, in tree order (the dashboard's order).
+    /// </summary>
+    public List<Equipment> GetListOfEquipmentOrderedAsTree()
+    {
+        var list = new List<Equipment>();
+        AddEquipmentAndSubEquipmentsTo(CompasMonitoringGlobals.Site, list);
+        return list;
+    }
+
+    private static void AddEquipmentAndSubEquipmentsTo(Equipment equ, List<Equipment> list)
+    {
+        list.Add(equ);
+        foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
+        {
+            AddEquipmentAndSubEquipmentsTo(sub, list);
+        }
     }
 
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
@@ -1101,6 +1211,20 @@ namespace ZalmeMex.Inventory
               Type = type;
           }
       }
+
+    /// <summary>
+    /// The root site and the globals, under the names the newer devices' TryToIntegrateInSite reads them by
+    /// (InventoryMgr.Site, CompasGlobalsLink).
+    /// </summary>
+    public Site Site
+    {
+      get { return CompasMonitoringGlobals.Site; }
+    }
+
+    public CompasGlobals CompasGlobalsLink
+    {
+      get { return CompasMonitoringGlobals; }
+    }
 
     /// <summary>
     /// The full equipment path of a short one, as the newer device infos give it ("dc1" gives

@@ -98,8 +98,21 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Mqtt.CompasMqttBroker CompasMqttBroker;
         public ZalmeMex.OperatingSystem.NetConnection NetConnection;
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt;
+        /// <summary>
+        /// The second MQTT link of the newer version (the PMS and the Features event poster publish
+        /// on it too); nothing of this version makes one, so it stays null.
+        /// </summary>
+        public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
+        /// <summary>
+        /// The logical CAN channel (the first of CANChannels, the only one ConfigureLogicalCANChannels makes), or
+        /// null before the channels are made.
+        /// </summary>
+        public LogicalCANChannel CANChannel
+        {
+            get { return CANChannels != null && CANChannels.Count > 0 ? CANChannels[0] : null; }
+        }
         public List<PhysicalCANChannel> PhysicalCANChannels;
         public Authenticator Authenticator;
         public XmlEventPoster XmlEventPoster;
@@ -137,6 +150,30 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Cybersecurity.CyberSecurityMgr CyberSecurityMgr;
         public ZalmeMex.Features.Terminal.TerminalMgr TerminalMgr;
         public ZalmeMex.Features.Files.FileMgr FileMgr;
+        public ZalmeMex.Features.Configuration.ConfigurationMgr ConfigurationMgr;
+        public ZalmeMex.Features.Feature.FeatureMgr FeatureMgr;
+        /// <summary>
+        /// The RS485 bus of the controller's own port and what the buses share (their devices, the
+        /// device creation), when something makes them (nothing of the start does).
+        /// </summary>
+        public ZalmeMex.Features.SerialBus.SerialMgr SerialMgr;
+        public ZalmeMex.Features.SerialBus.SerialMgrShared SerialMgrShared;
+        public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
+        public ZalmeMex.Features.Time.TimeMgr TimeMgr;
+        public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
+        public ZalmeMex.Features.Records.DataRecorder DataRecorder;
+        public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
+        public ZalmeMex.Features.Leds.Leds Leds;
+        public ZalmeMex.Features.Buzzer.BuzzerMgr BuzzerMgr;
+        /// <summary>
+        /// The files that POST requests bring (TrustStoreMgr's certificate upload).
+        /// </summary>
+        public ZalmeMex.Features.WebSrv.WebPostApi WebPostApi = new ZalmeMex.Features.WebSrv.WebPostApi();
+        /// <summary>
+        /// Gives the change log that the controller's change log page shows (Features/Html
+        /// IndexSubPageControllerChangelog); while null, the page says none is available.
+        /// </summary>
+        public Func<ZalmeMex.ChangeLog.Changelog> GetChangelogDelegate;
         /// <summary>
         /// The Lua scripts, when something makes them (nothing of the start does).
         /// </summary>
@@ -409,6 +446,19 @@ namespace ZalmeMex.Monitoring
         }
 
         /// <summary>
+        /// The folder of the user's own web files (the custom pages), made when missing.
+        /// </summary>
+        public String FlashPathUserWebsite
+        {
+            get
+            {
+                String path = GetFullPathUser("\\website");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>
         /// The folder of the user's certificates (the HTTPS server's .pem files), made when missing.
         /// </summary>
         public String FlashPathUserCertificate
@@ -416,6 +466,20 @@ namespace ZalmeMex.Monitoring
             get
             {
                 String path = GetFullPathUser("\\certificate");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>
+        /// The system folder of the flash folder (drivers and tools of the controller), made when
+        /// missing.
+        /// </summary>
+        public String FlashPathSystem
+        {
+            get
+            {
+                String path = GetFullPath("\\system");
                 System.IO.Directory.CreateDirectory(path);
                 return path;
             }
