@@ -211,6 +211,17 @@ namespace ZalmeMex.Elements
             return recordMode != RecordMode.DisabledByDefault;
         }
 
+        /// <summary>
+        /// Records this data by default (as RecordMode.EnabledByDefault would), for a data made with recording
+        /// disabled and not yet linked with its equipment: the record is made when the element links. Returns
+        /// the data.
+        /// </summary>
+        public ElementData EnableRecords()
+        {
+            _recordActiveDef = true;
+            return this;
+        }
+
         public ElementData(Equipment equ, uint anid, string aName, string agroup, string asubgroup, SomeEnum.Unit aunit, MyGetStringDelegate getstringd, MyGetObjectDelegate getobjectd, RecordMode recordMode, string ahelp)
             : this(equ, anid, aName, agroup, asubgroup, aunit, getstringd, getobjectd, IsRecordActive(recordMode), ahelp)
         {

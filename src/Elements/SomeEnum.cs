@@ -136,6 +136,10 @@ namespace ZalmeMex.Elements {
             /// </summary>
             ADDR_U,
             /// <summary>
+            /// Kiloampere-hour (Unit.KiloAmpereHour): a lifetime charge count of a SunSpec charge controller.
+            /// </summary>
+            kAh,
+            /// <summary>
             /// Other names of units listed above, read by older code.
             /// </summary>
             V = Volt,

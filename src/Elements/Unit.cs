@@ -39,6 +39,7 @@ namespace ZalmeMex.Elements
             if (unit == KiloJoule) return SomeEnum.Unit.kJ;
             if (unit == AmpereSecond) return SomeEnum.Unit.AmpereSecond;
             if (unit == AmpereHour) return SomeEnum.Unit.AmpereHour;
+            if (unit == KiloAmpereHour) return SomeEnum.Unit.kAh;
             if (unit == KiloByte) return SomeEnum.Unit.kiloOctet;
             if (unit == MilliVoltPerDegreeCelsius) return SomeEnum.Unit.mVbyDegreeC;
             if (unit == KiloWattHour) return SomeEnum.Unit.kWh;

@@ -5,7 +5,9 @@ using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
-using ZalmeMex.Devices.Ethernet.Outback.DataTypes;
+using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
+using ZalmeMex.Devices.Ethernet.Sunspec;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.Devices.Ethernet.Outback
 {
@@ -254,7 +256,7 @@ namespace ZalmeMex.Devices.Ethernet.Outback
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             return true;
         }

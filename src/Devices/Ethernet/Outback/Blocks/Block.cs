@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Collections;
-using ZalmeMex.Devices.Ethernet.Outback.DataTypes;
+using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
@@ -17,7 +17,7 @@ namespace ZalmeMex.Devices.Ethernet.Outback.Blocks
     /// One SunSpec register block: an ordered list of fields, each with a position and a size in
     /// registers, placed at Offset.
     /// </summary>
-    public abstract class Block : CollectionIEntry<IEntryK>
+    public abstract class Block : CollectionIEntry<IEntry>
     {
         public SunSpecTypeInfo Info;
         public List<SubBlock> SubBlocks;
@@ -192,47 +192,47 @@ namespace ZalmeMex.Devices.Ethernet.Outback.Blocks
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlockBasicChargeController(SunSpecTypeInfo info, ushort offset) : base(info, offset)
         {
-            CcSunSpecDid = new SsUint16("SunSpec_DID", 0, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcSunSpecLength = new SsUint16("SunSpec_Length", 1, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcPortNumber = new SsUint16("Port_Number", 2, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcVoltageSf = new SsInt16("Voltage_SF", 3, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcCurrentSf = new SsInt16("Current_SF", 4, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcPowerSf = new SsInt16("Power_SF", 5, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcAhSf = new SsInt16("AH_SF", 6, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcKwhSf = new SsInt16("KWH_SF", 7, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcBattVoltage = new SsUint16("Batt_Voltage", 8, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcSunSpecDid = new SsUint16("SunSpec_DID", 0, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcSunSpecLength = new SsUint16("SunSpec_Length", 1, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcPortNumber = new SsUint16("Port_Number", 2, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcVoltageSf = new SsInt16("Voltage_SF", 3, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcCurrentSf = new SsInt16("Current_SF", 4, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcPowerSf = new SsInt16("Power_SF", 5, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcAhSf = new SsInt16("AH_SF", 6, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcKwhSf = new SsInt16("KWH_SF", 7, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcBattVoltage = new SsUint16("Batt_Voltage", 8, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
-            CcArrayVoltage = new SsUint16("Array_Voltage", 9, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcArrayVoltage = new SsUint16("Array_Voltage", 9, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
-            CcBattCurrent = new SsUint16("Batt_Current", 10, SomeEnum.Unit.Ampere, SsPerm.Ro)
+            CcBattCurrent = new SsUint16("Batt_Current", 10, SomeEnum.Unit.Ampere, SsPerm.RO)
                 { InList = this, ScaleFactor = CcCurrentSf };
-            CcArrayCurrent = new SsUint16("Array_Current", 11, SomeEnum.Unit.Ampere, SsPerm.Ro)
+            CcArrayCurrent = new SsUint16("Array_Current", 11, SomeEnum.Unit.Ampere, SsPerm.RO)
                 { InList = this, ScaleFactor = CcCurrentSf };
-            CcChargerState = new SsUint16("Charger_State", 12, SomeEnum.Unit.None, SsPerm.Ro) { InList = this };
-            CcWatts = new SsUint16("Watts", 13, SomeEnum.Unit.Watt, SsPerm.Ro) { InList = this, ScaleFactor = CcPowerSf };
-            CcTodaysMinBatteryVolts = new SsUint16("Todays_Min_Battery_Volts", 14, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcChargerState = new SsUint16("Charger_State", 12, SomeEnum.Unit.None, SsPerm.RO) { InList = this };
+            CcWatts = new SsUint16("Watts", 13, SomeEnum.Unit.Watt, SsPerm.RO) { InList = this, ScaleFactor = CcPowerSf };
+            CcTodaysMinBatteryVolts = new SsUint16("Todays_Min_Battery_Volts", 14, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
-            CcTodaysMaxBatteryVolts = new SsUint16("Todays_Max_Battery_Volts", 15, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcTodaysMaxBatteryVolts = new SsUint16("Todays_Max_Battery_Volts", 15, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
-            CcVoc = new SsUint16("VOC", 16, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcVoc = new SsUint16("VOC", 16, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
             // Unlike VOC, this field has no scale factor.
-            CcTodaysPeakVoc = new SsUint16("Todays_Peak_VOC", 17, SomeEnum.Unit.Volt, SsPerm.Ro) { InList = this };
-            CcTodaysKWh = new SsUint16("Todays_kWH", 18, SomeEnum.Unit.kWh, SsPerm.Ro)
+            CcTodaysPeakVoc = new SsUint16("Todays_Peak_VOC", 17, SomeEnum.Unit.Volt, SsPerm.RO) { InList = this };
+            CcTodaysKWh = new SsUint16("Todays_kWH", 18, SomeEnum.Unit.kWh, SsPerm.RO)
                 { InList = this, ScaleFactor = CcKwhSf };
-            CcTodaysAh = new SsUint16("Todays_AH", 19, SomeEnum.Unit.AmpereHour, SsPerm.Ro)
+            CcTodaysAh = new SsUint16("Todays_AH", 19, SomeEnum.Unit.AmpereHour, SsPerm.RO)
                 { InList = this, ScaleFactor = CcAhSf };
             // No scale factor is set here, while Lifetime_kAmp_Hours below uses the kWh scale
             // factor and not the Ah one.
-            CcLifetimeKWhHours = new SsUint16("Lifetime_kWH_Hours", 20, SomeEnum.Unit.kWh, SsPerm.Ro)
+            CcLifetimeKWhHours = new SsUint16("Lifetime_kWH_Hours", 20, SomeEnum.Unit.kWh, SsPerm.RO)
                 { InList = this };
-            CcLifetimeKAmpHours = new SsUint16("Lifetime_kAmp_Hours", 21, SomeEnum.Unit.kAh, SsPerm.Ro)
+            CcLifetimeKAmpHours = new SsUint16("Lifetime_kAmp_Hours", 21, SomeEnum.Unit.kAh, SsPerm.RO)
                 { InList = this, ScaleFactor = CcKwhSf };
-            CcLifetimeMaxWatts = new SsUint16("Lifetime_Max_Watts", 22, SomeEnum.Unit.Watt, SsPerm.Ro)
+            CcLifetimeMaxWatts = new SsUint16("Lifetime_Max_Watts", 22, SomeEnum.Unit.Watt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcPowerSf };
-            CcLifetimeMaxBatteryVolts = new SsUint16("Lifetime_Max_Battery_Volts", 23, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcLifetimeMaxBatteryVolts = new SsUint16("Lifetime_Max_Battery_Volts", 23, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
-            CcLifetimeMaxVoc = new SsUint16("Lifetime_Max_VOC", 24, SomeEnum.Unit.Volt, SsPerm.Ro)
+            CcLifetimeMaxVoc = new SsUint16("Lifetime_Max_VOC", 24, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
 
             // Positions 0 to 24 form a single sub-block of 25 registers, provided every field is
