@@ -46,6 +46,19 @@ namespace ZalmeMex.EquLinkables.Ixdefen
             NormallyClosed = new EntBoolCf(true);
         }
 
+        /// <summary>
+        /// The input named by the subgroup its node gives (the RS485 and remote feeding nodes name theirs "D01",
+        /// "D11" ...).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public LinkableDigitalInput(uint id, IStrPtr group, IStrPtr subgroup, IEntryBool dIp)
+            : base(group, subgroup)
+        {
+            Id = id;
+            DiPointer = dIp;
+            NormallyClosed = new EntBoolCf(true);
+        }
+
         ///<summary>
         /// Check if there is an alarm
         ///</summary>

@@ -142,9 +142,9 @@ namespace ZalmeMex.Devices.Rs485.Bender
             new ElementDescription(EquipmentSimpleLink, 21, CStrGeneric.Model, CStrGeneric.Description, null, _entDeviceName);
 
             new ElementData(EquipmentSimpleLink, 11, CStrGeneric.Resistance, CStrGeneric.GroundInsulation, null, Unit.Ohm, _entInsulationResistance, RecordMode.EnabledByDefault);
-            new ElementData(EquipmentSimpleLink, 12, CStrGeneric.State, CStrGeneric.GroundInsulation, null, Unit.NoneString, EntAlarmStatusImpedance);
-            new ElementData(EquipmentSimpleLink, 15, InternalStr.New("R Pre-Alarm Threshold"), CStrGeneric.GroundInsulation, null, Unit.KiloOhm, _entCfPreAlarmValueResistanceR1);
-            new ElementData(EquipmentSimpleLink, 16, InternalStr.New("R Alarm Threshold"), CStrGeneric.GroundInsulation, null, Unit.KiloOhm, _entCfAlarmValueResistanceR2);
+            new ElementData(EquipmentSimpleLink, 12, CStrGeneric.State, CStrGeneric.GroundInsulation, null, Unit.NoneString, EntAlarmStatusImpedance, RecordMode.DisabledByDefault);
+            new ElementData(EquipmentSimpleLink, 15, InternalStr.New("R Pre-Alarm Threshold"), CStrGeneric.GroundInsulation, null, Unit.KiloOhm, _entCfPreAlarmValueResistanceR1, RecordMode.DisabledByDefault);
+            new ElementData(EquipmentSimpleLink, 16, InternalStr.New("R Alarm Threshold"), CStrGeneric.GroundInsulation, null, Unit.KiloOhm, _entCfAlarmValueResistanceR2, RecordMode.DisabledByDefault);
 
             // Major alarm is raised on Alarm and also on DeviceError, so a device fault is
             // reported with the same severity as a failed insulation.
@@ -160,9 +160,9 @@ namespace ZalmeMex.Devices.Rs485.Bender
 
             StrPtr RnomDesc = CStrGeneric.NominalVoltage;
             new ElementData(EquipmentSimpleLink, 21, CStrGeneric.Voltage, RnomDesc, null, Unit.Volt, _entUn, RecordMode.EnabledByDefault);
-            new ElementData(EquipmentSimpleLink, 22, CStrGeneric.State, RnomDesc, null, Unit.NoneString, EntAlarmStatusUn);
-            new ElementData(EquipmentSimpleLink, 31, InternalStr.New("Voltage Ul1n"), RnomDesc, null, Unit.Volt, _entUl1n);
-            new ElementData(EquipmentSimpleLink, 32, InternalStr.New("Voltage Ul2n"), RnomDesc, null, Unit.Volt, _entUl2n);
+            new ElementData(EquipmentSimpleLink, 22, CStrGeneric.State, RnomDesc, null, Unit.NoneString, EntAlarmStatusUn, RecordMode.DisabledByDefault);
+            new ElementData(EquipmentSimpleLink, 31, InternalStr.New("Voltage Ul1n"), RnomDesc, null, Unit.Volt, _entUl1n, RecordMode.DisabledByDefault);
+            new ElementData(EquipmentSimpleLink, 32, InternalStr.New("Voltage Ul2n"), RnomDesc, null, Unit.Volt, _entUl2n, RecordMode.DisabledByDefault);
             #endregion  
 
             AddGenericAlarmCommunicationFailure(EquipmentSimpleLink, 1);

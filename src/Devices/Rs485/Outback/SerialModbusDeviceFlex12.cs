@@ -82,15 +82,15 @@ namespace ZalmeMex.Devices.Rs485.Outback
 		{
 			if (U12 != null)
 			{
-				_edU12 = new ElementData(LinkableElements, 14, CStrEnergyMeter.V12, CStrGeneric.Voltage, null, Unit.Volt, AddModbusRegisterEntryToPoll(U12), RecordMode.EnabledByDefault, "Voltage between line 1 and 2");
+				_edU12 = new ElementData(LinkableElements, 14, CStrEnergyMeter.V12.Str, CStrGeneric.Voltage, null, Unit.Volt, AddModbusRegisterEntryToPoll(U12), RecordMode.EnabledByDefault, "Voltage between line 1 and 2");
 			}
 			if (U23 != null)
 			{
-				_edU23 = new ElementData(LinkableElements, 15, CStrEnergyMeter.V23, CStrGeneric.Voltage, null, Unit.Volt, AddModbusRegisterEntryToPoll(U23), RecordMode.EnabledByDefault, "Voltage between line 2 and 3");
+				_edU23 = new ElementData(LinkableElements, 15, CStrEnergyMeter.V23.Str, CStrGeneric.Voltage, null, Unit.Volt, AddModbusRegisterEntryToPoll(U23), RecordMode.EnabledByDefault, "Voltage between line 2 and 3");
 			}
 			if (U31 != null)
 			{
-				_edU31 = new ElementData(LinkableElements, 16, CStrEnergyMeter.V31, CStrGeneric.Voltage, null, Unit.Volt, AddModbusRegisterEntryToPoll(U31), RecordMode.EnabledByDefault, "Voltage between line 3 and 1");
+				_edU31 = new ElementData(LinkableElements, 16, CStrEnergyMeter.V31.Str, CStrGeneric.Voltage, null, Unit.Volt, AddModbusRegisterEntryToPoll(U31), RecordMode.EnabledByDefault, "Voltage between line 3 and 1");
 			}
 			if (Ptoti != null)
 			{
@@ -158,7 +158,7 @@ namespace ZalmeMex.Devices.Rs485.Outback
         #region IManageMyIntegration Members
 		public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
 		{
-			uint mpNextId = EquipmentBase.Equipment.GetFreeTypedEquipmentIdInCollection<SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
+			uint mpNextId = Equipment.GetFreeTypedEquipmentIDInCollection<SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
 			// Offsets the free equipment id by 110; the proxy binding links this node to the new
 			// equipment.
 			SensorsAndActuators sensorsAndActuators = SensorsAndActuators.CreateOrGetFromDeviceInventory(inventoryMgr.CompasGlobalsLink, inventoryMgr.Site, mpNextId + 110, 0);

@@ -183,7 +183,7 @@ namespace ZalmeMex.Devices.Rs485.Umpi
         public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             // The equipment number is offset by 110 from the free id found in the collection.
-            var id = Equipment.GetFreeTypedEquipmentIdInCollection<Equipments.SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
+            var id = Equipments.Equipment.GetFreeTypedEquipmentIDInCollection<Equipments.SensorsAndActuators>(inventoryMgr.Site.DicoOfSensorsAndActuators);
             var equipment = Equipments.SensorsAndActuators.CreateOrGetFromDeviceInventory(inventoryMgr.CompasGlobalsLink, inventoryMgr.Site, 110 + id, 0);
             ProxySensorsAndActuators.BindWithSensorsAndActuators(equipment).LinkWithNode(this);
             return true;
