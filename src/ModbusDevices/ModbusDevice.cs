@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZalmeMex.Inventory;
+using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Modbus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Serial;
+using DeviceInfoRs485 = ZalmeMex.Features.SerialBus.DeviceInfoRs485;
 
 namespace ZalmeMex.ModbusDevices;
 
@@ -140,6 +141,38 @@ public class ModbusDevice : SerialDevice, IModbusDevice
         int deltaTicks = CompasStaticVars.CachedTickCount - _tickLastRequest;
         return deltaTicks > timeInMs;
     }
+
+    #region IModbusDevice of the Modbus master
+
+    // This device reads through its list of input register entries (DicoModbusReadRegisters):
+    // it has no register tables of the Modbus master.
+    private readonly List<ModbusTable> _registerTables = new List<ModbusTable>();
+    private readonly List<ModbusHoldingRegTable> _holdingRegisterTables = new List<ModbusHoldingRegTable>();
+    private readonly List<ModbusInputRegTable> _inputRegisterTables = new List<ModbusInputRegTable>();
+    private readonly Dictionary<uint, ModbusUShortRegEntry> _allEntries = new Dictionary<uint, ModbusUShortRegEntry>();
+
+    public List<ModbusTable> RegisterTables => _registerTables;
+
+    public List<ModbusHoldingRegTable> HoldingRegisterTables => _holdingRegisterTables;
+
+    public List<ModbusInputRegTable> InputRegisterTables => _inputRegisterTables;
+
+    public Dictionary<uint, ModbusUShortRegEntry> AllEntries => _allEntries;
+
+    /// <summary>
+    /// One line per input register entry read: its address, length, value and the time since
+    /// its last update.
+    /// </summary>
+    public void AppendDebugInfo(System.Text.StringBuilder strb)
+    {
+        foreach (ModbusInputRegisterEntry entry in _dicoModbusReadRegisters)
+        {
+            strb.Append(entry.RegisterAddress).Append(" (").Append(entry.Length).Append("): ")
+                .Append(entry.ValueString).Append(", ").Append(entry.TimeMsSinceLastUpdate).AppendLine(" ms");
+        }
+    }
+
+    #endregion
 
     #region Public Methods Commu
 

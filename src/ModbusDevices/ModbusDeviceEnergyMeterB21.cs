@@ -1,7 +1,8 @@
 using ZalmeMex.Modbus;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Helpers;
+using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Strings;
 using ZalmeMex.CanOpen.Nodes;
 

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using ZalmeMex.Modbus;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Helpers;
+using ZalmeMex.Entry;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Strings;
 using ZalmeMex.CanOpen.Nodes;
 

@@ -4,6 +4,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Modbus;
 using ZalmeMex.Strings;
 using ZalmeMex.Monitoring;
+using DeviceInfoRs485 = ZalmeMex.Features.SerialBus.DeviceInfoRs485;
 
 namespace ZalmeMex.ModbusDevices
 {
@@ -28,6 +29,17 @@ namespace ZalmeMex.ModbusDevices
         ElementData _edU23;
         ElementData _edU31;
         ElementData _edPtoti;
+
+        /// <summary>
+        /// The device at the address its info gives; its entries are made at once, at the
+        /// period of 10 s that the newer version of this device sets.
+        /// </summary>
+        public ModbusDeviceFlex12(DeviceInfoRs485 deviceInfo, CompasGlobals compasMonitoringGlobals)
+            : base(deviceInfo, compasMonitoringGlobals)
+        {
+            RefreshSpeedMs = 10000;
+            InitiateRegisteryData();
+        }
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override void CreateTables()
@@ -62,11 +74,11 @@ namespace ZalmeMex.ModbusDevices
         {
             // RefreshSpeedMs is read here, so it must be set before this runs; a later change does
             // not reach these entries.
-            U12 = new ModbusInputRegisterEntryUint(DeviceAddress, 123, 2, 1, RefreshSpeedMs, ZalmeMex.Helpers.SomeDelegatesBytes.UintNothing);
-            U23 = new ModbusInputRegisterEntryFloat(DeviceAddress, 124, 2, 1, RefreshSpeedMs, ZalmeMex.Helpers.SomeDelegatesBytes.FloatNothing);
-            U31 = new ModbusInputRegisterEntryFloat(DeviceAddress, 125, 2, 1, RefreshSpeedMs, ZalmeMex.Helpers.SomeDelegatesBytes.FloatNothing);
+            U12 = new ModbusInputRegisterEntryUint(DeviceAddress, 123, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.UintNothing);
+            U23 = new ModbusInputRegisterEntryFloat(DeviceAddress, 124, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.FloatNothing);
+            U31 = new ModbusInputRegisterEntryFloat(DeviceAddress, 125, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.FloatNothing);
             // Raw value is scaled by 1/100 when decoded.
-            Ptoti = new ModbusInputRegisterEntryFloat(DeviceAddress, 129, 2, 1, RefreshSpeedMs, ZalmeMex.Helpers.SomeDelegatesBytes.FloatDivideBy100FromUint);
+            Ptoti = new ModbusInputRegisterEntryFloat(DeviceAddress, 129, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.FloatDivideBy100FromUint);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

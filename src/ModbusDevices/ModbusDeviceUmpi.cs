@@ -7,6 +7,7 @@ using ZalmeMex.Modbus;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.EquLinkables;
 using ZalmeMex.Monitoring;
+using DeviceInfoRs485 = ZalmeMex.Features.SerialBus.DeviceInfoRs485;
 
 namespace ZalmeMex.ModbusDevices
 {
@@ -32,6 +33,17 @@ namespace ZalmeMex.ModbusDevices
         private ModbusInputRegisterEntryUint[] _SL4FDI = new ModbusInputRegisterEntryUint[4];
         private ModbusInputRegisterEntryUint[] _SL4FDO = new ModbusInputRegisterEntryUint[5];
 
+        /// <summary>
+        /// The module at the address its info gives; its input and relay entries are made at
+        /// once, at the period of 10 s that the newer version of this device sets.
+        /// </summary>
+        public ModbusDeviceUmpi(DeviceInfoRs485 deviceInfo, CompasGlobals compasMonitoringGlobals)
+            : base(deviceInfo, compasMonitoringGlobals)
+        {
+            RefreshSpeedMs = 10000;
+            InitiateRegisteryData();
+        }
+
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void InitiateRegisteryData()
         {
@@ -41,7 +53,7 @@ namespace ZalmeMex.ModbusDevices
                 // loop variable, which would be 4 after the loop.
                 int index = i;
                 // Input registers sit 4 apart from 16405: input 0 at 16405, input 3 at 16417.
-                _SL4FDI[i] = new ModbusInputRegisterEntryUint(DeviceAddress, (ushort)(16405 + i * 4), 1, 2, 1000u, ZalmeMex.Helpers.SomeDelegatesBytes.UintNothing);
+                _SL4FDI[i] = new ModbusInputRegisterEntryUint(DeviceAddress, (ushort)(16405 + i * 4), 1, 2, 1000, ZalmeMex.Entry.SomeDelegatesBytes.UintNothing);
                 AddModbusInputRegisterEntry(_SL4FDI[i]);
                 // The input reads true when the first raw byte converts to false, so the logic is
                 // inverted relative to the register.
@@ -54,7 +66,7 @@ namespace ZalmeMex.ModbusDevices
             {
                 // Relay status registers sit 2 apart from 18432: relay 0 at 18432, relay 4 at
                 // 18440.
-                _SL4FDO[i] = new ModbusInputRegisterEntryUint(DeviceAddress, (ushort)(18432 + i * 2), 1, 1, 1000u, ZalmeMex.Helpers.SomeDelegatesBytes.UintNothing);
+                _SL4FDO[i] = new ModbusInputRegisterEntryUint(DeviceAddress, (ushort)(18432 + i * 2), 1, 1, 1000, ZalmeMex.Entry.SomeDelegatesBytes.UintNothing);
                 AddModbusInputRegisterEntry(_SL4FDO[i]);
             }
         }
@@ -68,7 +80,7 @@ namespace ZalmeMex.ModbusDevices
                 LinkableDigitalInput ledi = new LinkableDigitalInput(i + 1u, CStr.Sensact.DigitalInputs, _digitalInputsEntries[i+1]);
 
                 // Each input takes a block of 5 ids from 100: input 1 gets 100, input 4 gets 115.
-                IEnumerable<ILinkableToEquipment> li3 = ledi.InitAndGetCollection(this.CollectionOfLinkable, 100 + (5 * i), (100 + (5 * i)), (100 + (5 * i)), (100 + (5 * i)), (100 + (5 * i)), 0u);
+                IEnumerable<ILinkableToEquipment> li3 = ledi.InitAndGetCollection(this.CollectionOfLinkable, 100 + (5 * i), (100 + (5 * i)), (100 + (5 * i)), (100 + (5 * i)), (100 + (5 * i)));
                 LinkableElements.AddRange(li3);
             }
 
@@ -77,7 +89,7 @@ namespace ZalmeMex.ModbusDevices
                 LinkableOutputRelays[j] = new LinkableOutputRelay(EquipmentSimpleLink, j+1, CStr.Sensact.Relays);
                 // Relay ids start at 200 in steps of 5: relay 1 gets 200, relay 5 gets 220.
                 uint i = (200u + (j * 5u));
-                LinkableElements.AddRange(LinkableOutputRelays[j].InitAndGetCollection(this.CollectionOfLinkable, i, i, i, i, i, i));
+                LinkableElements.AddRange(LinkableOutputRelays[j].InitAndGetCollection(this.CollectionOfLinkable, i, i, i, i, i));
             }
         }
 
