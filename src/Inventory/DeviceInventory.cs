@@ -1084,6 +1084,67 @@ namespace ZalmeMex.Inventory
         return meter;
     }
 
+    /// <summary>
+    /// The RS485 serial devices of the inventory (its devices that are serial devices), as the web pages
+    /// list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice> DicoRs485SerialDevice
+    {
+        get
+        {
+            var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var serialDevice = device as ZalmeMex.Serial.SerialDevice;
+                if (serialDevice != null)
+                {
+                    serialDevices.Add(serialDevice);
+                }
+            }
+            return serialDevices;
+        }
+    }
+
+    /// <summary>
+    /// The Modbus TCP devices of the inventory (its devices that are Ethernet Modbus devices), as the web
+    /// pages list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice> DicoModbusEthDevice
+    {
+        get
+        {
+            var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                if (ethDevice != null)
+                {
+                    ethDevices.Add(ethDevice);
+                }
+            }
+            return ethDevices;
+        }
+    }
+
+    /// <summary>
+    /// The site, then every equipment under it, in tree order (the dashboard's order).
+    /// </summary>
+    public List<Equipment> GetListOfEquipmentOrderedAsTree()
+    {
+        var list = new List<Equipment>();
+        AddEquipmentAndSubEquipmentsTo(CompasMonitoringGlobals.Site, list);
+        return list;
+    }
+
+    private static void AddEquipmentAndSubEquipmentsTo(Equipment equ, List<Equipment> list)
+    {
+        list.Add(equ);
+        foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
+        {
+            AddEquipmentAndSubEquipmentsTo(sub, list);
+        }
+    }
+
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
     {
         foreach (Rs485ModbusDevice mbDev in DicoRs485ModbusDevice.Values)

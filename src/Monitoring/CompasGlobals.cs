@@ -105,6 +105,14 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
+        /// <summary>
+        /// The logical CAN channel (the first of CANChannels, the only one ConfigureLogicalCANChannels makes), or
+        /// null before the channels are made.
+        /// </summary>
+        public LogicalCANChannel CANChannel
+        {
+            get { return CANChannels != null && CANChannels.Count > 0 ? CANChannels[0] : null; }
+        }
         public List<PhysicalCANChannel> PhysicalCANChannels;
         public Authenticator Authenticator;
         public XmlEventPoster XmlEventPoster;
@@ -153,6 +161,7 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
+        public ZalmeMex.Features.Records.DataRecorder DataRecorder;
         public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
         public ZalmeMex.Features.Leds.Leds Leds;
         public ZalmeMex.Features.Buzzer.BuzzerMgr BuzzerMgr;
