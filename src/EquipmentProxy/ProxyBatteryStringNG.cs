@@ -9,6 +9,7 @@ using ZalmeMex.Entry;
 using static ZalmeMex.Entry.EntryDelegates;
 using ZalmeMex.Features.Ethernet.DevModbus;
 using ZalmeMex.Features.Inventory;
+using ZalmeMex.Inventory;
 using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Features.Strings;
 
@@ -268,12 +269,12 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         public bool BreakerAlarm()
         {
-            return (EntBreakerOpen != null && EntBreakerOpen.EntState == EnumEntryStatus.Valid && EntBreakerOpen.Value);
+            return (EntBreakerOpen != null && EntBreakerOpen.EntState == EEntState.Valid && EntBreakerOpen.Value);
         }
 
         public bool FuseAlarm()
         {
-            return (EntFuseOpen != null && EntFuseOpen.EntState == EnumEntryStatus.Valid && EntFuseOpen.Value);
+            return (EntFuseOpen != null && EntFuseOpen.EntState == EEntState.Valid && EntFuseOpen.Value);
         }
 
         /// <summary>
@@ -293,8 +294,8 @@ namespace ZalmeMex.EquipmentProxy
             
             // Either reading being invalid suppresses the alarm, including one that was already
             // on.
-            if(EnumEntryStatus.Valid != EntVoltage.EntState || 
-                EnumEntryStatus.Valid != EntVoltageMidpoint.EntState)
+            if(EEntState.Valid != EntVoltage.EntState || 
+                EEntState.Valid != EntVoltageMidpoint.EntState)
             {
                 return false;
             }
@@ -478,7 +479,7 @@ namespace ZalmeMex.EquipmentProxy
         /// returns true once linked. It returns false when the device is neither type, or when no
         /// target is found from the path or extra info.
         /// </summary>
-        public static bool HelperTryToIntegrateInSite(IDevice device, InventoryMgr inventoryMgr)
+        public static bool HelperTryToIntegrateInSite(IDevice device, DeviceInventory inventoryMgr)
         {
             string extraInfo = null;
 
@@ -508,7 +509,7 @@ namespace ZalmeMex.EquipmentProxy
                 {
                     // The full equipment path is tried first, and the short path from extraInfo is
                     // the fallback.
-                    var equ = inventoryMgr.CompasGlobals.Site.GetEquipment(path);
+                    var equ = inventoryMgr.Site.GetEquipment(path);
                     if (equ == null)
                     {
                         equ = inventoryMgr.GetEquipmentFromShortPath(extraInfo);
@@ -600,7 +601,7 @@ namespace ZalmeMex.EquipmentProxy
                     // With neither path nor extra info, the device is placed under a new
                     // sensors-and-actuators equipment with the first free id in the site
                     // collection.
-                    uint id = Equipment.GetFreeTypedEquipmentIdInCollection<SensorsAndActuators>(
+                    uint id = Equipment.GetFreeTypedEquipmentIDInCollection<SensorsAndActuators>(
                         inventoryMgr.Site
                             .DicoOfSensorsAndActuators);
                     var sensorsAndActuators = SensorsAndActuators.CreateOrGetFromDeviceInventory(inventoryMgr.CompasGlobalsLink, inventoryMgr.Site, id, 0);
