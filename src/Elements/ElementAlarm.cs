@@ -228,6 +228,14 @@ namespace ZalmeMex.Elements
         {
             if (element != null && !LinkedElements.Contains(element)) LinkedElements.Add(element);
         }
+
+        /// <summary>
+        /// Whether the element is one of those this alarm was linked with (LinkWithElement).
+        /// </summary>
+        public bool IsLinkedWithElement(IElementNameGroupSubGroup element)
+        {
+            return LinkedElements.Contains(element);
+        }
         #endregion
         /// <summary>
         /// The element's kind and id as the pages show it ("AL12").

@@ -1432,6 +1432,22 @@ namespace ZalmeMex.Elements
         /// </summary>
         public DeltaDataRecord DeltaDataRecord;
 
+        /// <summary>
+        /// Keeps a delta record beside this data record (the values that moved by at least delta, up to flashSize
+        /// of them on flash), or sets the new parameters of the one it keeps.
+        /// </summary>
+        public void EnableDeltaRecord(float delta, int flashSize)
+        {
+            if (DeltaDataRecord == null)
+            {
+                DeltaDataRecord = new DeltaDataRecord(RelatedData, delta, flashSize);
+            }
+            else
+            {
+                DeltaDataRecord.ReInitParams(delta, flashSize);
+            }
+        }
+
         public class RecordResolutionsToGet
         {
             /// <summary>

@@ -44,6 +44,9 @@ namespace ZalmeMex.Models
 
         public bool IsOfMyType(CanOpenNode node)
         {
+            // A device whose LSS identity is not known (vendor 0) matches no node; else every node reading 0
+            // would be taken for it.
+            if (VendorId == 0) return false;
             // The standard device entry path matches only group types (revision 0) and ignores the
             // node's revision.
             if (node.TheObjDictStdDeviceEntry != null)

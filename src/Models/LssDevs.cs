@@ -18,6 +18,12 @@ namespace ZalmeMex.Models
         public static LssDev LssAdioExtensionType = new LssDev("4R8D/8R8D", 0x11B, 0x0000303C, 26);
         public static LssDev LssConverterCordex = new LssDev("CONV CORDEX 48-24V", 0x11B, 0x0000303D);
         public static LssDev LssAdioShuntMuxType = new LssDev("Shunt Mux", 0x11B, 0x0000303A, 6);
+        /// <summary>
+        /// Named by the old-stack nodes (NodeLps36, NodeAdioCordex); no file gives their LSS identity, so their
+        /// ids stay 0 (an LssDev of vendor 0 matches no node) and they are not in List, which the LSS master scans.
+        /// </summary>
+        public static LssDev LssConverterLps36 = new LssDev("LPS36", 0, 0);
+        public static LssDev LssCordexAdio = new LssDev("ADIO CORDEX", 0, 0);
 
         /// <summary>
         /// List holds the devices in the order added here.
