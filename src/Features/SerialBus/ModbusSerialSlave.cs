@@ -32,7 +32,7 @@ namespace ZalmeMex.Features.SerialBus
         public volatile bool MustRun = true;
 
         private ModbusSerialSlave(CompasGlobals compasGlobals, SerialPort port, CircularLog logger)
-            : base(0, new UnusedTransport())
+            : base(0, new UnusedSlaveTransport())
         {
             _compasGlobals = compasGlobals;
             _port = port;
@@ -129,7 +129,7 @@ namespace ZalmeMex.Features.SerialBus
                 return null;
             }
 
-            Equipment equipment = EquipmentOfUnit(request.SlaveAddress);
+            Equipment equipment = ModbusTcpSlave.EquipmentOfUnit(_compasGlobals, request.SlaveAddress);
             if (equipment != null)
             {
                 DataStore = equipment.ModbusDataStore;
@@ -151,80 +151,6 @@ namespace ZalmeMex.Features.SerialBus
             answer[responseFrame.Length] = answerCrc[0];
             answer[responseFrame.Length + 1] = answerCrc[1];
             return answer;
-        }
-
-        /// <summary>
-        /// Units 1 to 4 are the first four DC systems (by id), any other unit the site, as for the
-        /// Modbus TCP slave.
-        /// </summary>
-        private Equipment EquipmentOfUnit(byte unitId)
-        {
-            Site site = _compasGlobals != null ? _compasGlobals.Site : null;
-            DcSystem dcSystem;
-            if (site != null && site.EnergySystem1 != null && unitId <= 4 && site.EnergySystem1.DicoDcSystems.TryGetValue(unitId, out dcSystem))
-            {
-                return dcSystem;
-            }
-            return site;
-        }
-
-        /// <summary>
-        /// The slave reads and writes the serial port itself, not through a transport.
-        /// </summary>
-        private class UnusedTransport : ModbusTransport
-        {
-            public UnusedTransport() : base(new NoStream())
-            {
-            }
-
-            internal override byte[] ReadRequest()
-            {
-                throw new NotSupportedException();
-            }
-
-            internal override IModbusMessage ReadResponse<T>()
-            {
-                throw new NotSupportedException();
-            }
-
-            internal override byte[] BuildMessageFrame(IModbusMessage message)
-            {
-                throw new NotSupportedException();
-            }
-
-            internal override void Write(IModbusMessage message)
-            {
-                throw new NotSupportedException();
-            }
-        }
-
-        private class NoStream : IStreamResource
-        {
-            public int InfiniteTimeout
-            {
-                get { return Timeout.Infinite; }
-            }
-
-            public int ReadTimeout { get; set; }
-
-            public int WriteTimeout { get; set; }
-
-            public void DiscardInBuffer()
-            {
-            }
-
-            public int Read(byte[] buffer, int offset, int count)
-            {
-                return 0;
-            }
-
-            public void Write(byte[] buffer, int offset, int count)
-            {
-            }
-
-            public void Dispose()
-            {
-            }
         }
     }
 }

@@ -22,11 +22,11 @@ namespace ZalmeMex.Modbus.Device
 
         /// <summary>
         /// Units 1 to 4 are the first four DC systems (by id), as the change log of 0.1.0.84 gives
-        /// it; any other unit is the site.
+        /// it; any other unit is the site (the RS485 bus's Modbus RTU slave serves the same).
         /// </summary>
-        private Equipment EquipmentOfUnit(byte unitId)
+        internal static Equipment EquipmentOfUnit(CompasGlobals compasGlobals, byte unitId)
         {
-            Site site = _compasGlobals != null ? _compasGlobals.Site : null;
+            Site site = compasGlobals != null ? compasGlobals.Site : null;
             DcSystem dcSystem;
             if (site != null && site.EnergySystem1 != null && unitId <= 4 && site.EnergySystem1.DicoDcSystems.TryGetValue(unitId, out dcSystem))
             {
@@ -37,7 +37,7 @@ namespace ZalmeMex.Modbus.Device
 
         partial void OnRequestReceived(IModbusMessage request)
         {
-            Equipment equipment = EquipmentOfUnit(request.SlaveAddress);
+            Equipment equipment = EquipmentOfUnit(_compasGlobals, request.SlaveAddress);
             if (equipment == null)
             {
                 return;
@@ -56,7 +56,7 @@ namespace ZalmeMex.Modbus.Device
 
         partial void OnRequestApplied(IModbusMessage request)
         {
-            Equipment equipment = EquipmentOfUnit(request.SlaveAddress);
+            Equipment equipment = EquipmentOfUnit(_compasGlobals, request.SlaveAddress);
             if (equipment != null && (request.FunctionCode == Modbus.WriteSingleCoil || request.FunctionCode == Modbus.WriteMultipleCoils))
             {
                 EquipmentModbusSlave.ExecuteModbusCoil(equipment);

@@ -17,7 +17,7 @@ namespace ZalmeMex.Modbus.Device
         private readonly object _serveLock = new object();
         private TcpListener _server;
 
-        private ModbusTcpSlave(byte unitId, TcpListener tcpListener) : base(unitId, new EmptyTransport())
+        private ModbusTcpSlave(byte unitId, TcpListener tcpListener) : base(unitId, new UnusedSlaveTransport())
         {
             if (tcpListener == null)
             {
@@ -153,65 +153,6 @@ namespace ZalmeMex.Modbus.Device
                 }
             }
             base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// A slave's own transport is never used: each master connection has its own.
-        /// </summary>
-        private class EmptyTransport : ModbusTransport
-        {
-            public EmptyTransport() : base(new NullStream())
-            {
-            }
-
-            internal override byte[] ReadRequest()
-            {
-                throw new NotSupportedException();
-            }
-
-            internal override IModbusMessage ReadResponse<T>()
-            {
-                throw new NotSupportedException();
-            }
-
-            internal override byte[] BuildMessageFrame(IModbusMessage message)
-            {
-                throw new NotSupportedException();
-            }
-
-            internal override void Write(IModbusMessage message)
-            {
-                throw new NotSupportedException();
-            }
-        }
-
-        private class NullStream : IStreamResource
-        {
-            public int InfiniteTimeout
-            {
-                get { return Timeout.Infinite; }
-            }
-
-            public int ReadTimeout { get; set; }
-
-            public int WriteTimeout { get; set; }
-
-            public void DiscardInBuffer()
-            {
-            }
-
-            public int Read(byte[] buffer, int offset, int count)
-            {
-                return 0;
-            }
-
-            public void Write(byte[] buffer, int offset, int count)
-            {
-            }
-
-            public void Dispose()
-            {
-            }
         }
     }
 
