@@ -6,7 +6,7 @@ namespace ZalmeMex.CanOpen
     /// <summary>
     /// Entry read as a boolean: any value other than zero is true.
     /// </summary>
-    public class OdEntBool : OdEnt
+    public class OdEntBool : OdEnt, ZalmeMex.Entry.IEntryBool
     {
         public OdEntBool(CanOpenNode aCONode, string key, ushort anIndex, byte aSubIndex, byte alength,
             int aRefreshTimeMilliseconds)

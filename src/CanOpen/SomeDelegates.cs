@@ -283,6 +283,52 @@ namespace ZalmeMex.CanOpen {
                 return (UInt32)valueUnsigned;
             }
         );
+
+        /// <summary>
+        /// The 32 bits are an IEEE single (a "reel"): 0x42C80000 reads as 100.0, and 100.0 writes
+        /// 0x42C80000. As Features.CanOpen.OdEntries.SomeDelegates.FloatFromReel.
+        /// </summary>
+        public static OdFloatDelegate FloatFromReel = new OdFloatDelegate(
+
+            // Get delegate
+            delegate(UInt32 value) {
+                return BitConverter.ToSingle(BitConverter.GetBytes(value), 0);
+            },
+            // Set delegate
+            delegate(float value) {
+                return BitConverter.ToUInt32(BitConverter.GetBytes(value), 0);
+            }
+        );
+        /// <summary>
+        /// IEEE single divided by 100: the bits of 100.0f read as 1.0; 1.0 writes the bits of
+        /// 100.0f. As Features.CanOpen.OdEntries.SomeDelegates.FloatFromReelDivideBy100.
+        /// </summary>
+        public static OdFloatDelegate FloatFromReelDivideBy100 = new OdFloatDelegate(
+
+            // Get delegate
+            delegate(UInt32 value) {
+                return BitConverter.ToSingle(BitConverter.GetBytes(value), 0) / 100f;
+            },
+            // Set delegate
+            delegate(float value) {
+                return BitConverter.ToUInt32(BitConverter.GetBytes(value * 100), 0);
+            }
+        );
+        /// <summary>
+        /// IEEE single divided by 1000: the bits of 500.0f read as 0.5; 0.5 writes the bits of
+        /// 500.0f. As Features.CanOpen.OdEntries.SomeDelegates.FloatFromReelDivideBy1000.
+        /// </summary>
+        public static OdFloatDelegate FloatFromReelDivideBy1000 = new OdFloatDelegate(
+
+            // Get delegate
+            delegate(UInt32 value) {
+                return BitConverter.ToSingle(BitConverter.GetBytes(value), 0) / 1000f;
+            },
+            // Set delegate
+            delegate(float value) {
+                return BitConverter.ToUInt32(BitConverter.GetBytes(value * 1000), 0);
+            }
+        );
         #endregion
         #region Delegates
         /// <summary>

@@ -116,6 +116,15 @@ namespace ZalmeMex.Equipments
         }
 
         /// <summary>
+        /// Links an element made without an equipment (EfControl's controls ...) with this one, as
+        /// EquipmentBase/Equipment.cs's Add does.
+        /// </summary>
+        public void Add(ILinkableToEquipment elem)
+        {
+            elem.LinkWithEquipment(this);
+        }
+
+        /// <summary>
         /// A control element of this equipment with names given as string pointers; a control
         /// with a getter for its argument takes an argument.
         /// </summary>

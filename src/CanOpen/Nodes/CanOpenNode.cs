@@ -29,6 +29,18 @@ namespace ZalmeMex.CanOpen.Nodes {
             return DicoEntries; 
           }
         }
+        /// <summary>
+        /// The linkable collections the node's BindWithSensorsAndActuators built (their owner list:
+        /// InitAndGetCollection adds each one), as Features.CanOpen.CanOpenNode holds them.
+        /// </summary>
+        public List<ZalmeMex.Elements.LinkableElements> CollectionOfLinkable
+        {
+          get
+          {
+            return _collectionOfLinkable;
+          }
+        }
+        private readonly List<ZalmeMex.Elements.LinkableElements> _collectionOfLinkable = new List<ZalmeMex.Elements.LinkableElements>();
 	    // Used for dynamic association with updated entries
 		public Dictionary<int, OdEnt>		EntriesGlobalDico;
 		public List<TpdoEnt>				EntriesTpdoEnt;

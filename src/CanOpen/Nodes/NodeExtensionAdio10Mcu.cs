@@ -228,11 +228,11 @@ namespace ZalmeMex.CanOpen.Nodes
 
             // This id must stay past the relay block, which ends at startConfigId+33.
             new ElementConfig(linkableElements, startConfigId + 34, "Default Output Relay Binary Vector", group, "", SomeEnum.Unit.None,
-                              () => { return this.GetBinaryVector(this._gpoVectorDefault); },
+                              () => { return GetBinaryVector(this._gpoVectorDefault); },
                               (value) =>
                               {
                                   uint myval = 0;
-                                  if (this.GetBinaryVector(value, ref myval))
+                                  if (GetBinaryVector(value, ref myval))
                                   {
                                       this._gpoVectorDefault = myval;
                                       return SomeEnum.SetValueCode.Ok;
@@ -295,7 +295,7 @@ namespace ZalmeMex.CanOpen.Nodes
         /// The output is always "0b" followed by eight digits. Bits above bit 7 are ignored, so 5
         /// gives "0b00000101" and 256 gives "0b00000000".
         /// </summary>
-        public string GetBinaryVector(uint vector)
+        public static string GetBinaryVector(uint vector)
         {
             string myVector = "0b";
             // IMPORTANT to check the bits from highest to lowest to keep binary order
@@ -316,7 +316,7 @@ namespace ZalmeMex.CanOpen.Nodes
         /// The digits are parsed most significant first, so "0b101" gives 5. Up to 32 digits are
         /// accepted, which always fits in a uint, and the value is not limited to eight relays.
         /// </summary>
-        public bool GetBinaryVector(string str, ref uint val)
+        public static bool GetBinaryVector(string str, ref uint val)
         {
             // On any rejection val stays 0, and a bare "0b" returns true with the value 0.
             val = 0;
@@ -380,11 +380,11 @@ namespace ZalmeMex.CanOpen.Nodes
             new ElementConfig(bindedEqu, 0x0089, "Default Digital Output Binary Vector", "Digital Outputs", "", SomeEnum.Unit.None,
                               () =>
                               {
-                                  return this.GetBinaryVector(this._gpoVectorDefault);
+                                  return GetBinaryVector(this._gpoVectorDefault);
                               }, (value) =>
                               {
                                   uint myval = 0;
-                                  if (this.GetBinaryVector(value, ref myval))
+                                  if (GetBinaryVector(value, ref myval))
                                   {
                                       this._gpoVectorDefault = myval;
                                       return SomeEnum.SetValueCode.Ok;
