@@ -1,5 +1,6 @@
 using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Elements;
@@ -11,6 +12,7 @@ using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
@@ -63,7 +65,7 @@ namespace ZalmeMex.CanOpen.Nodes
             digitalInputsEntries = new Dictionary<uint, EntBoolDelegate>();
             // The revision number from LSS selects how many of each input and output the module
             // has; an unlisted revision leaves every count at zero and every option off.
-            DetectOptionsOfAdio(InfoCo.LssInfo.RevisionNumber, out numberCurrent, out numberVoltageInput, out numberDigitalInput, out numberRelay, out numberTemperatureInput, out numberOfHallSensors, out lvdMappingIsPresent, out lvdOverridedIsPresent, out gfdReadIsPresent);
+            DetectOptionsOfAdio(InfoCO.LssInfo.RevisionNumber, out numberCurrent, out numberVoltageInput, out numberDigitalInput, out numberRelay, out numberTemperatureInput, out numberOfHallSensors, out lvdMappingIsPresent, out lvdOverridedIsPresent, out gfdReadIsPresent);
 
             // Voltage, temperature and current inputs share one analog array, indexed in that
             // order.
@@ -177,7 +179,7 @@ namespace ZalmeMex.CanOpen.Nodes
             {
                // Each digital input i gets ids built from it (70+i and 69+2i), so the ids stay
                // apart per input.
-               new LinkableDigitalInput(i, CStr.Sensact.DigitalInputs, digitalInputsEntries[i]).InitAndGetCollection(CollectionOfLinkable, 0, 70 + i, 0, 69 + (i * 2), 0, 0).LinkWithEquipment(equipment);
+               new LinkableDigitalInput(i, CStr.Sensact.DigitalInputs, digitalInputsEntries[i]).InitAndGetCollection(CollectionOfLinkable, 0, 70 + i, 0, 69 + (i * 2), 0).LinkWithEquipment(equipment);
             }
             
 
@@ -189,7 +191,7 @@ namespace ZalmeMex.CanOpen.Nodes
                     linkableOutputRelays[j] = new LinkableOutputRelay(equipment, j + 1, CStr.Sensact.Relays);
                     // Relay ids step by 2 from 0x79, so relay 1 is 0x79 and relay 2 is 0x7B.
                     var jj = (uint)0x79 + (j * 2);
-                    linkableOutputRelays[j].InitAndGetCollection(CollectionOfLinkable, jj, jj, jj, jj, jj, jj).LinkWithEquipment(equipment);
+                    linkableOutputRelays[j].InitAndGetCollection(CollectionOfLinkable, jj, jj, jj, jj, jj).LinkWithEquipment(equipment);
                 }
             }
            
@@ -211,7 +213,7 @@ namespace ZalmeMex.CanOpen.Nodes
                     // Temperatures are rebuilt on each bind with fixed conversion constants for
                     // this sensor type.
                     linkableAnalogTemparatures[i] = new LinkableAnalogTemperature(100f, 273f, 2.33f, 3.83f, true, (int)i + 1, odAnalogInput[w]);
-                    linkableAnalogTemparatures[i].InitAndGetCollection(CollectionOfLinkable, 0, (ushort)(i + 1), (ushort)(i + 1), 0, 0, 0).LinkWithEquipment(equipment);
+                    linkableAnalogTemparatures[i].InitAndGetCollection(CollectionOfLinkable, 0, (ushort)(i + 1), (ushort)(i + 1), 0, 0).LinkWithEquipment(equipment);
                     w++;
                 }
             }
@@ -221,7 +223,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 for (var i = 0; i < numberCurrent; i++)
                 {
                     linkableShunts[i] = new LinkableShunt((uint)(i + 1), odAnalogInput[w]);
-                   linkableShunts[i].InitAndGetCollection(CollectionOfLinkable, 0, 0, (uint)(0x47 + i), (uint)(0x29 + i), 0, 0).LinkWithEquipment(equipment);
+                   linkableShunts[i].InitAndGetCollection(CollectionOfLinkable, 0, 0, (uint)(0x47 + i), (uint)(0x29 + i), 0).LinkWithEquipment(equipment);
                     w++;
                 }
             }
@@ -231,14 +233,14 @@ namespace ZalmeMex.CanOpen.Nodes
                // The ground fault linkable is created only here, so RefreshSlow relies on binding
                // having run before it reads it.
                linkableGroundFaultDetection = new LinkableGroundFaultDetection(odGfdMinimalResistance, odGfdCurrent);
-               linkableGroundFaultDetection.InitAndGetCollection(CollectionOfLinkable, 0, 160, 160, 160, 0, 0).LinkWithEquipment(equipment);
+               linkableGroundFaultDetection.InitAndGetCollection(CollectionOfLinkable, 0, 160, 160, 160, 0).LinkWithEquipment(equipment);
 
            }
 
             if (lvdMappingIsPresent)
             {
                 lvdMapping= new LinkableLvdMapping(numberRelay, odLvdOverrideIsActive);
-                lvdMapping.InitAndGetCollection(CollectionOfLinkable, 0, 180, 0, 180, 0, 0).LinkWithEquipment(equipment);
+                lvdMapping.InitAndGetCollection(CollectionOfLinkable, 0, 180, 0, 180, 0).LinkWithEquipment(equipment);
             }
 
             new ElementDescription(equipment, 1, CStr.Gen.ProductName, CStr.Gen.ProductInfo, null, GetProductNameString, null,
@@ -359,7 +361,7 @@ namespace ZalmeMex.CanOpen.Nodes
         {
             // Names follow the same revision numbers as DetectOptionsOfAdio; an unknown revision
             // gives an empty string.
-            switch (adio.InfoCo.LssInfo.RevisionNumber)
+            switch (adio.InfoCO.LssInfo.RevisionNumber)
             {
                 case 39:
                     return "6I-ADIO";
@@ -395,13 +397,13 @@ namespace ZalmeMex.CanOpen.Nodes
         {
             // A node without LSS info reports the localized "unknown" text instead of a serial
             // number.
-            return InfoCo.LssInfo == null ? CStr.Gen.Unknown.Str : InfoCo.LssInfo.SerialNumber.ToString();
+            return InfoCO.LssInfo == null ? CStr.Gen.Unknown.Str : InfoCO.LssInfo.SerialNumber.ToString();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetNodeIdString()
         {
-            return InfoCo.NodeId.ToString(CompasStaticVars.TheCultureInfo);
+            return InfoCO.NodeId.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         public override string HwInfo

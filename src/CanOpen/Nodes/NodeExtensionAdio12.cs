@@ -1,5 +1,6 @@
 using System;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 
 using System.Runtime.CompilerServices;
 using ZalmeMex.CanOpen;
@@ -9,6 +10,7 @@ using ZalmeMex.ElementFact;
 using ZalmeMex.Equipments;
 using ZalmeMex.Models;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
 
@@ -171,7 +173,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 LinkableOutputRelays[i] = new LinkableOutputRelay(equipment,i+1,CStr.Sensact.Relays);
                 // Each relay takes ids two apart from 121: relay 1 uses 121, relay 8 uses 135.
                 uint iBase = 121 + i * 2;
-                LinkableOutputRelays[i].InitAndGetCollection(CollectionOfLinkable, iBase, iBase, iBase, iBase, iBase, iBase).LinkWithEquipment(equipment);
+                LinkableOutputRelays[i].InitAndGetCollection(CollectionOfLinkable, iBase, iBase, iBase, iBase, iBase).LinkWithEquipment(equipment);
             }
 
             for (uint i = 0; i < LinkableShunts.Length; i++)
@@ -180,7 +182,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 {
                     // Shunt n gets config id 0x47 + (n - 1) and data id 0x29 + (n - 1); the other
                     // ids are 0.
-                    LinkableShunts[i].InitAndGetCollection(CollectionOfLinkable, 0, 0, 0x47 + i, 0x29 + i, 0, 0).LinkWithEquipment(equipment);
+                    LinkableShunts[i].InitAndGetCollection(CollectionOfLinkable, 0, 0, 0x47 + i, 0x29 + i, 0).LinkWithEquipment(equipment);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 using System.Xml.Serialization;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
@@ -7,6 +8,7 @@ using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.CanOpen.Nodes
@@ -99,15 +101,15 @@ namespace ZalmeMex.CanOpen.Nodes
             // Data indexes are 11 for power, 71 and 72 for the shunts, 91 for voltage, 201..203
             // for the wind sensor, 0x12D for the MPPT set point and 0x136 up for the MPPT values;
             // they must not collide.
-            new ElementData(cnd: bindedEqu,
-                                 idxToDisplayInData: 11,
-                                 seriesName: CStr.Sensact.HybridPower,
-                                 groupName: CStr.Sensact.Hybrid,
-                                 name: null,
-                                 unit: SomeEnum.Unit.Watt,
-                                 vare: OdOutputPower,
-                                 recordModeAtStart: RecordMode.EnabledByDefault,
-                                 commentForThisVar: "The Output Power"
+            new ElementData(bindedEqu,
+                                 11,
+                                 CStr.Sensact.HybridPower,
+                                 CStr.Sensact.Hybrid,
+                                 null,
+                                 SomeEnum.Unit.Watt,
+                                 OdOutputPower,
+                                 RecordMode.EnabledByDefault,
+                                 "The Output Power"
                 );
             for (uint i = 0; i < OdShunt.Length; i++)
             {
@@ -135,30 +137,30 @@ namespace ZalmeMex.CanOpen.Nodes
                 );
             new ElementData(bindedEqu,
                             201,
-                            seriesName: CStr.Sensact.WindDirection,
-                            groupName: CStr.Sensact.WindSensor,
-                            name: null,
-                            unit: SomeEnum.Unit.Degree,
-                            vare: OdWindDirection,
-                            recordModeAtStart: RecordMode.EnabledByDefault,
-                            commentForThisVar: "The wind direction"
+                            CStr.Sensact.WindDirection,
+                            CStr.Sensact.WindSensor,
+                            null,
+                            SomeEnum.Unit.Degree,
+                            OdWindDirection,
+                            RecordMode.EnabledByDefault,
+                            "The wind direction"
                 );
             new ElementData(bindedEqu,
                             202,
-                            seriesName: CStr.Sensact.WindSpeed,
-                            groupName: CStr.Sensact.WindSensor,
-                            name: null,
-                            unit: SomeEnum.Unit.meterSecond,
-                            vare: OdWindSpeed, recordModeAtStart: RecordMode.EnabledByDefault, commentForThisVar: "The wind speed");
+                            CStr.Sensact.WindSpeed,
+                            CStr.Sensact.WindSensor,
+                            null,
+                            Unit.MeterPerSecond,
+                            OdWindSpeed, RecordMode.EnabledByDefault, "The wind speed");
             new ElementData(bindedEqu,
                             203,
-                            seriesName: CStr.Sensact.WindSensorStatus,
-                            groupName: CStr.Sensact.WindSensor,
-                            name: null,
-                            unit: SomeEnum.Unit.NoneNumber,
-                            vare: OdWindStatus,
-                            recordModeAtStart: RecordMode.DisabledByDefault,
-                            commentForThisVar: "The wind sensor status"
+                            CStr.Sensact.WindSensorStatus,
+                            CStr.Sensact.WindSensor,
+                            null,
+                            SomeEnum.Unit.NoneNumber,
+                            OdWindStatus,
+                            RecordMode.DisabledByDefault,
+                            "The wind sensor status"
                 );
             new ElementData(bindedEqu, 0x12D,
                             CStr.Sensact.MpptGlobalSetPoint,

@@ -74,8 +74,8 @@ namespace ZalmeMex.CanOpen.Nodes
             foreach (var idx in _digitalInputsEntries.Keys)
             {
                 var digInputIo = new LinkableDigitalInput(idx, CStr.Sensact.DigitalInputs, _digitalInputsEntries[idx]);
-                digInputIo.InitAndGetCollection(CollectionOfLinkable, isAlarmGeneratorIdx: 0, transitionsPriority: 100 + idx, idxRegisterWhenInAlMode: 100 + idx,
-                    idxRegisterWhenOutOfAlMode: 100 + (idx * 2)).LinkWithEquipment(equipment);
+                digInputIo.InitAndGetCollection(CollectionOfLinkable, 0, 100 + idx, 100 + idx,
+                    100 + (idx * 2), 0).LinkWithEquipment(equipment);
             }
         }
 

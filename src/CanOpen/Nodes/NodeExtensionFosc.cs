@@ -1,11 +1,13 @@
 using ZalmeMex.Elements;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
 using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.EquLinkables.Ixdefen;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.CanOpen.Nodes
 {
@@ -207,7 +209,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 var ldIpn = new LinkableDigitalInput(uindex + 1, CStr.Sensact.DigitalInputs, _digitalInputsEntries[uindex]);
                 // The last three ids come from the input index. Input index 0 gives 71, 71, 71,
                 // and index 3 gives 74, 74, 77.
-                var collection = ldIpn.InitAndGetCollection(CollectionOfLinkable, 0, 71 + uindex, 71 + uindex, 71 + uindex * 2);
+                var collection = ldIpn.InitAndGetCollection(CollectionOfLinkable, 0, 71 + uindex, 71 + uindex, 71 + uindex * 2, 0);
                 // The digital inputs carry no severity and apply no set or clear delay.
                 ldIpn.Ea.SeverityType = SomeEnum.SeverityType.None;
                 ldIpn.Ea.DelayClear = 0;

@@ -1,5 +1,7 @@
 using System.Globalization;
 using CanOpenNodeType = ZalmeMex.Features.CanOpen.CanOpenNodeType;
+using OdEntFloat = ZalmeMex.Features.CanOpen.OdEntries.OdEntFloat;
+using TpdoEnt = ZalmeMex.Features.CanOpen.OdEntries.TpdoEnt;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using ZalmeMex.Elements;
@@ -108,100 +110,100 @@ namespace ZalmeMex.CanOpen.Nodes
             OneMessageAtTheTime = true;
             // 18 * 100 units of 100 ms, i.e. 180 s.
             HeartBeatTime100Ms = 18 * 100;
-            MyCanOpenNodeType = CanOpenNodeType.LPS;
+            MyCanOpenNodeType = CanOpenNodeType.Lps;
             NodeFullyCreated = true;
-            OdShelfId = new OdEntUInt(cnd: this,
-                                           name: "ShelfId",
-                                           indexToRead: 0x6001,
-                                           subIndexToRead: 0,
-                                           lenInByte: 2,
-                                           msBetweenReads: 30000,
-                                           convert: SomeDelegates.OdUIntDelegateNothing
+            OdShelfId = new OdEntUInt(this,
+                                           "ShelfId",
+                                           0x6001,
+                                           0,
+                                           2,
+                                           30000,
+                                           SomeDelegates.OdUIntDelegateNothing
                 );
-            OdSlotId = new OdEntUInt(cnd: this,
-                                          name: "SlotId",
-                                          indexToRead: 0x6002,
-                                          subIndexToRead: 0,
-                                          lenInByte: 2,
-                                          msBetweenReads: 30000,
-                                          convert: SomeDelegates.OdUIntDelegateNothing
+            OdSlotId = new OdEntUInt(this,
+                                          "SlotId",
+                                          0x6002,
+                                          0,
+                                          2,
+                                          30000,
+                                          SomeDelegates.OdUIntDelegateNothing
                 );
-            OdChangeFlags = new OdEntUInt(cnd: this,
-                                               name: "ChangeFlags",
-                                               indexToRead: 0x6003,
-                                               subIndexToRead: 0,
-                                               lenInByte: 2,
-                                               msBetweenReads: 10000,
-                                               convert: SomeDelegates.OdUIntDelegateNothing
+            OdChangeFlags = new OdEntUInt(this,
+                                               "ChangeFlags",
+                                               0x6003,
+                                               0,
+                                               2,
+                                               10000,
+                                               SomeDelegates.OdUIntDelegateNothing
                 );
-            OdFaultGeneral = new OdEntUInt(cnd: this,
-                                                name: "Fault",
-                                                indexToRead: 0x6006,
-                                                subIndexToRead: 0,
-                                                lenInByte: 2,
-                                                msBetweenReads: 10000,
-                                                convert: SomeDelegates.OdUIntDelegateNothing
+            OdFaultGeneral = new OdEntUInt(this,
+                                                "Fault",
+                                                0x6006,
+                                                0,
+                                                2,
+                                                10000,
+                                                SomeDelegates.OdUIntDelegateNothing
                 );
-            InputVoltage = new OdEntFloat(cnd: this,
-                                               name: "InputV",
-                                               indexToRead: 0x62A0,
-                                               subIndexToRead: 0,
-                                               lenInByte: 4,
-                                               msBetweenReads: 1000,
-                                               convert: SomeDelegates.FloatFromReelDivideBy100);
+            InputVoltage = new OdEntFloat(this,
+                                               "InputV",
+                                               0x62A0,
+                                               0,
+                                               4,
+                                               1000,
+                                               SomeDelegates.FloatFromReelDivideBy100);
 
             // Channels are numbered 1..4 in names and sub-indexes while the arrays use 0..3.
             for (byte i = 0; i < 4; i++)
             {
-                OutputVoltages[i] = new OdEntFloat(cnd: this,
-                                                        name: "VOut" + (i + 1).ToString(CultureInfo.InvariantCulture),
-                                                        indexToRead: 0x6200,
-                                                        subIndexToRead: (byte)(1 + i),
-                                                        lenInByte: 4,
-                                                        msBetweenReads: 5000,
-                                                        convert: SomeDelegates.FloatFromReelDivideBy100);
+                OutputVoltages[i] = new OdEntFloat(this,
+                                                        "VOut" + (i + 1).ToString(CultureInfo.InvariantCulture),
+                                                        0x6200,
+                                                        (byte)(1 + i),
+                                                        4,
+                                                        5000,
+                                                        SomeDelegates.FloatFromReelDivideBy100);
                 // Currents use FloatFromReel with no division, unlike the voltages, which are
                 // divided by 100.
-                OutputCurrents[i] = new OdEntFloat(cnd: this,
-                                                        name: "IOut" + (i + 1).ToString(CultureInfo.InvariantCulture),
-                                                        indexToRead: 0x6250,
-                                                        subIndexToRead: (byte)(1 + i),
-                                                        lenInByte: 4,
-                                                        msBetweenReads: 5000,
-                                                        convert: SomeDelegates.FloatFromReel);
-                OdChannelFault[i] = new OdEntUInt(cnd: this,
-                                                         name: "FaultChan" + (i + 1).ToString(CultureInfo.InvariantCulture),
-                                                         indexToRead: 0x6007,
-                                                         subIndexToRead: (byte)(1 + i),
-                                                         lenInByte: 2,
-                                                         msBetweenReads: 5000,
-                                                         convert: SomeDelegates.OdUIntDelegateNothing
+                OutputCurrents[i] = new OdEntFloat(this,
+                                                        "IOut" + (i + 1).ToString(CultureInfo.InvariantCulture),
+                                                        0x6250,
+                                                        (byte)(1 + i),
+                                                        4,
+                                                        5000,
+                                                        SomeDelegates.FloatFromReel);
+                OdChannelFault[i] = new OdEntUInt(this,
+                                                         "FaultChan" + (i + 1).ToString(CultureInfo.InvariantCulture),
+                                                         0x6007,
+                                                         (byte)(1 + i),
+                                                         2,
+                                                         5000,
+                                                         SomeDelegates.OdUIntDelegateNothing
                     );
             }
 
             // Temperatures are signed 16-bit hundredths of a degree, so -250 reads as -2.5.
-            AmbiantTemperature = new OdEntFloat(cnd: this,
-                                                     name: "TempAmb",
-                                                     indexToRead: 0x6000,
-                                                     subIndexToRead: 4,
-                                                     lenInByte: 2,
-                                                     msBetweenReads: 30000,
-                                                     convert: SomeDelegates.FloatFromSint16DivBy100);
-            HeatsinkTemperature = new OdEntFloat(cnd: this,
-                                                      name: "HeatSinkTemp",
-                                                      indexToRead: 0x6000,
-                                                      subIndexToRead: 7, // The heatsink temperature
-                                                      lenInByte: 2,
-                                                      msBetweenReads: 30000,
-                                                      convert: SomeDelegates.FloatFromSint16DivBy100);
+            AmbiantTemperature = new OdEntFloat(this,
+                                                     "TempAmb",
+                                                     0x6000,
+                                                     4,
+                                                     2,
+                                                     30000,
+                                                     SomeDelegates.FloatFromSint16DivBy100);
+            HeatsinkTemperature = new OdEntFloat(this,
+                                                      "HeatSinkTemp",
+                                                      0x6000,
+                                                      7, // The heatsink temperature
+                                                      2,
+                                                      30000,
+                                                      SomeDelegates.FloatFromSint16DivBy100);
             // Read once a day: 24 * 3600 * 1000 ms.
-            Revision = new OdEntInt(cnd: this,
-                                         name: "Rev",
-                                         indexToRead: 0x1018,
-                                         subIndexToRead: 3, // The revision number
-                                         lenInByte: 2,
-                                         msBetweenReads: 24 * 3600 * 1000,
-                                         convert: SomeDelegates.OdIntDelegateIntFromSint16
+            Revision = new OdEntInt(this,
+                                         "Rev",
+                                         0x1018,
+                                         3, // The revision number
+                                         2,
+                                         24 * 3600 * 1000,
+                                         SomeDelegates.OdIntDelegateIntFromSint16
                 );
             // The string objects are read every two hours with offsets of one or two minutes
             // added, e.g. 2 * 3600 * 1000 + 2 * 60 * 1000 = 7 320 000 ms.
@@ -214,41 +216,41 @@ namespace ZalmeMex.CanOpen.Nodes
                                                                     2 * 3600 * 1000 + 2 * 60 * 1000);
             // Limits in object 0x6100 are re-read every minute so that CheckConfig compares
             // against recent device values.
-            OdVinHighCutOff = new OdEntFloat(cnd: this,
-                                                  name: "VinHighCutOff",
-                                                  indexToRead: 0x6100,
-                                                  subIndexToRead: 7,
-                                                  lenInByte: 2,
-                                                  msBetweenReads: 1 * 60 * 1000,
-                                                  convert: SomeDelegates.FloatFromSint16DivBy100);
-            OdVinHighQualified = new OdEntFloat(cnd: this,
-                                                     name: "VinHighQualified",
-                                                     indexToRead: 0x6100,
-                                                     subIndexToRead: 8,
-                                                     lenInByte: 2,
-                                                     msBetweenReads: 1 * 60 * 1000,
-                                                     convert: SomeDelegates.FloatFromSint16DivBy100);
-            OdVinLowCutOff = new OdEntFloat(cnd: this,
-                                                 name: "VinLowCutOff",
-                                                 indexToRead: 0x6100,
-                                                 subIndexToRead: 9,
-                                                 lenInByte: 2,
-                                                 msBetweenReads: 1 * 60 * 1000,
-                                                 convert: SomeDelegates.FloatFromSint16DivBy100);
-            OdVinLowQualified = new OdEntFloat(cnd: this,
-                                                    name: "VinLowQualified",
-                                                    indexToRead: 0x6100,
-                                                    subIndexToRead: 10,
-                                                    lenInByte: 2,
-                                                    msBetweenReads: 1 * 60 * 1000,
-                                                    convert: SomeDelegates.FloatFromSint16DivBy100);
-            OdLowCurrentAlarmThreshold = new OdEntUInt(cnd: this,
-                                                            name: "LowCurrentAlThreshold",
-                                                            indexToRead: 0x6100,
-                                                            subIndexToRead: 12,
-                                                            lenInByte: 2,
-                                                            msBetweenReads: 1 * 60 * 1000,
-                                                            convert: SomeDelegates.OdUIntDelegateNothing
+            OdVinHighCutOff = new OdEntFloat(this,
+                                                  "VinHighCutOff",
+                                                  0x6100,
+                                                  7,
+                                                  2,
+                                                  1 * 60 * 1000,
+                                                  SomeDelegates.FloatFromSint16DivBy100);
+            OdVinHighQualified = new OdEntFloat(this,
+                                                     "VinHighQualified",
+                                                     0x6100,
+                                                     8,
+                                                     2,
+                                                     1 * 60 * 1000,
+                                                     SomeDelegates.FloatFromSint16DivBy100);
+            OdVinLowCutOff = new OdEntFloat(this,
+                                                 "VinLowCutOff",
+                                                 0x6100,
+                                                 9,
+                                                 2,
+                                                 1 * 60 * 1000,
+                                                 SomeDelegates.FloatFromSint16DivBy100);
+            OdVinLowQualified = new OdEntFloat(this,
+                                                    "VinLowQualified",
+                                                    0x6100,
+                                                    10,
+                                                    2,
+                                                    1 * 60 * 1000,
+                                                    SomeDelegates.FloatFromSint16DivBy100);
+            OdLowCurrentAlarmThreshold = new OdEntUInt(this,
+                                                            "LowCurrentAlThreshold",
+                                                            0x6100,
+                                                            12,
+                                                            2,
+                                                            1 * 60 * 1000,
+                                                            SomeDelegates.OdUIntDelegateNothing
                 );
         }
 
