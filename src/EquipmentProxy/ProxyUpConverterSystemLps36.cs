@@ -224,7 +224,7 @@ namespace ZalmeMex.EquipmentProxy
                         RackSiteRelation[slot, index] = tempValues[index];
                     }
 
-                _myUpConverterSystem.MyRemotePowerFeedingSystem.ProxyLps.RefreshRemoteSitesDico();
+                _myUpConverterSystem.MyParentConverterSystem.ProxyLps.RefreshRemoteSitesDico();
 
                 return true;
             }
@@ -347,7 +347,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 if (LpsNodes[slot] != null && LpsNodes[slot].IsAvailable)
                 {
-                    LpsNodes[slot].CheckConfig(_myUpConverterSystem.MyRemotePowerFeedingSystem.ProxyLps.GlConfigLps);
+                    LpsNodes[slot].CheckConfig(_myUpConverterSystem.MyParentConverterSystem.ProxyLps.GlConfigLps);
                     numberOfLpsPresent++;
                 }
                 SyncLinkableElements();

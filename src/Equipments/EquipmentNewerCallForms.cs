@@ -52,6 +52,15 @@ namespace ZalmeMex.Equipments
         public EquipmentBase.EDisplayInDashboard DisplayInDashboardOverride;
 
         /// <summary>
+        /// Asks for the alarms of the equipment to be evaluated again (the LPS shelf proxy calls it
+        /// after its module count changed). This version keeps no alarm cache: every alarm is
+        /// evaluated on each refresh, so there is nothing to drop.
+        /// </summary>
+        public void InvalidateAlarmCache()
+        {
+        }
+
+        /// <summary>
         /// Links the equipment to the assets connected to it; as in the newer equipment, there is
         /// nothing to link (ProxyEnergyMeterEqu calls it once a meter is bound).
         /// </summary>

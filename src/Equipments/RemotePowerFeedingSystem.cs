@@ -59,6 +59,15 @@ namespace ZalmeMex.Equipments
         }
 
         /// <summary>
+        /// Called by the LPS proxy last in each refresh of its remote sites. No version says what
+        /// it binds beyond that: the remote sites read their digital inputs from their own alarm
+        /// vector (ProxyRemoteSite.DiginAlarm), so there is nothing to refresh here.
+        /// </summary>
+        public void RefreshDigitalInputsBindingsForLps()
+        {
+        }
+
+        /// <summary>
         /// Only central nodes are taken, and all other devices return false. ProxyRfs is expected
         /// to be set by the time a central node arrives.
         /// </summary>
