@@ -20,6 +20,11 @@ namespace ZalmeMex.Equipments
 
         public ProxyRemotePowerFeedingSystem ProxyRfs;
 
+        /// <summary>
+        /// The proxy of an LPS feeding system (set by ProxyRemotePowerFeedingSystemLps); null otherwise.
+        /// </summary>
+        public ProxyRemotePowerFeedingSystemLps ProxyLps;
+
         private readonly EnergySystem _myParentEnergySystem;
 
         public Dictionary<uint, RemoteSite> DicoRemoteSite;

@@ -30,6 +30,11 @@ namespace ZalmeMex.Equipments
         public ProxyUpConverterSystem ProxyTyped = null;
 
         /// <summary>
+        /// The proxy of an LPS36 shelf (set by ProxyUpConverterSystemLps36); null for the other shelves.
+        /// </summary>
+        public ProxyUpConverterSystemLps36 ProxyLps36;
+
+        /// <summary>
         /// Reuses the equipment already found in the device inventory for this parent, id and uid.
         /// A new one is built only when none is found.
         /// </summary>

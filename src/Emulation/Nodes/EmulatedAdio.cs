@@ -31,6 +31,15 @@ namespace ZalmeMex.Emulation.Nodes
             : base(compasMonitoringGlobals, localCANOpen, listOfNodes, id, info => new NodeExtensionAdio7(compasMonitoringGlobals, localCANOpen, info), PellaNors.Adio7)
         {
         }
+
+        /// <summary>
+        /// The id combines driver and node (1111 is node 111 on CAN driver 1), as the LPS remote
+        /// feeding system gives it.
+        /// </summary>
+        public EmulatedAdio7(CompasGlobals compasMonitoringGlobals, uint id)
+            : this(compasMonitoringGlobals, compasMonitoringGlobals.CANChannels[0].GetCANOpenChannelByID((int)(id / 1000)), compasMonitoringGlobals.CANChannels[0].EmulationOfNodes.ListOfNodes, id % 1000)
+        {
+        }
     }
 
     public class EmulatedAdio8 : EmulatedAdio<NodeExtensionAdio8>

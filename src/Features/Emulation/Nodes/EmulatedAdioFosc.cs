@@ -3,7 +3,9 @@ using ZalmeMex.Devices.CanOpen.Telletia;
 using ZalmeMex.Features.CanOpen;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Models;
-using ZalmeMex.Models.Archive;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanOpenNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -35,10 +37,10 @@ namespace ZalmeMex.Features.Emulation.Nodes
         {
             // Fixed sample statuses 5 to 8 for the first four entries; this assumes FosOdEntries
             // holds at least four entries.
-            MyNode.FosOdEntries[0].OdFoscStatus.EmulValue(5);
-            MyNode.FosOdEntries[1].OdFoscStatus.EmulValue(6);
-            MyNode.FosOdEntries[2].OdFoscStatus.EmulValue(7);
-            MyNode.FosOdEntries[3].OdFoscStatus.EmulValue(8);
+            MyNode.foscOdEntries[0].OdFoscStatus.EmulValue(5);
+            MyNode.foscOdEntries[1].OdFoscStatus.EmulValue(6);
+            MyNode.foscOdEntries[2].OdFoscStatus.EmulValue(7);
+            MyNode.foscOdEntries[3].OdFoscStatus.EmulValue(8);
         }
     }
 }

@@ -3,6 +3,9 @@ using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Strings;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
+using ZalmeMex.CanOpen.Nodes; // the running nodes
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
+using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -17,7 +20,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
 			// base.CANDriverId.
 			DeviceInfoCanNode deviceInfoCanNode = LssConverterLps36.GetRandomDeviceInfo(0U, base.NodeId, 42U);
 			deviceInfoCanNode.Emulated = true;
-			this.MyNode = new NodeLps36(this.CanOpenMgr, deviceInfoCanNode);
+			this.MyNode = new NodeLps36(this.CompasGlobals, this.CanOpenMgr, deviceInfoCanNode);
 			base.MyCanOpenNode = this.MyNode;
 			this.MyNode.TheObjDictStdDeviceEntry.OdProductCode.EmulValue(deviceInfoCanNode.LssInfo.ProductId);
 			this.MyNode.OdManufacturerSoftwareVersion.EmulValue("9.1222");
