@@ -20,6 +20,11 @@ namespace ZalmeMex.Equipments
 
         public ProxyRemotePowerFeedingSystem ProxyRfs;
 
+        /// <summary>
+        /// The proxy of an LPS feeding system (set by ProxyRemotePowerFeedingSystemLps); null otherwise.
+        /// </summary>
+        public ProxyRemotePowerFeedingSystemLps ProxyLps;
+
         private readonly EnergySystem _myParentEnergySystem;
 
         public Dictionary<uint, RemoteSite> DicoRemoteSite;
@@ -56,6 +61,15 @@ namespace ZalmeMex.Equipments
                 new ProxyRemotePowerFeedingSystem(rfs);
             }
             return rfs;
+        }
+
+        /// <summary>
+        /// Called by the LPS proxy last in each refresh of its remote sites. No version says what
+        /// it binds beyond that: the remote sites read their digital inputs from their own alarm
+        /// vector (ProxyRemoteSite.DiginAlarm), so there is nothing to refresh here.
+        /// </summary>
+        public void RefreshDigitalInputsBindingsForLps()
+        {
         }
 
         /// <summary>
