@@ -12,6 +12,12 @@ namespace ZalmeMex.EquipmentProxy
         public Features.SiteMgr.DescriptionUser TheDescriptionUser;
         public bool RemoteMonitoringAvailable = false;
 
+        /// <summary>
+        /// The site's latitude and longitude descriptions (ids 31 and 32), kept for the pages that
+        /// show them beside the site's settings (the Galrotec dashboard).
+        /// </summary>
+        public ElementDescription CoordinateLatitude, CoordinateLongitude;
+
         // Table Alarm
         private ElementAlarm _ea25DigitalInput1, _ea26DigitalInput2, _ea27DigitalInput3, _ea28DigitalInput4, _ea29DigitalInput5, _ea30DigitalInput6, ea02MoreThanOneUpConverterFailure, ea03OneFanFailure, ea04MultipleFanFailure, ea08OneConverterOVT, ea09Output1Off, ea10Output2Off;
         private bool _detectionTypeDone = false;
@@ -194,7 +200,7 @@ namespace ZalmeMex.EquipmentProxy
             #endregion
             #region TheGpsPosition
 
-            new ElementDescription(BindedEqu, 31, "Latitude", "GPS Position", "",
+            CoordinateLatitude = new ElementDescription(BindedEqu, 31, "Latitude", "GPS Position", "",
                 delegate
                 {
                     return TheDescriptionUser.TheGpsPosition.Latitude.Value.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
@@ -208,7 +214,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 "The latitude of the site", SomeEnum.LicOptions.Asset);
 
-            new ElementDescription(BindedEqu, 32, "Longitude", "GPS Position", "",
+            CoordinateLongitude = new ElementDescription(BindedEqu, 32, "Longitude", "GPS Position", "",
                 delegate
                 {
                     return TheDescriptionUser.TheGpsPosition.Longitude.Value.ToString(Monitoring.CompasStaticVars.TheNumberFormat);
