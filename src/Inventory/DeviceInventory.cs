@@ -45,11 +45,6 @@ namespace ZalmeMex.Inventory
 		public Dictionary<uint, NodeExtension8R8D> DicoNodeAdioExtension = new Dictionary<uint, NodeExtension8R8D>();
 		public SystemDefinition MySystemDefinition;
 		/// <summary>
-		/// The serial (RS485) port master, made on first need and shared by every user of the port
-		/// (LowLevelSerialDriver.CreateOrGetSerialMaster).
-		/// </summary>
-		public ZalmeMex.Serial.LowLevelSerialDriver SerialDriver;
-		/// <summary>
 		/// The 1-Wire controller, made by the slow pass (CxcHpThreads) once its adapter's port is found.
 		/// </summary>
 		public ZalmeMex.OneWire.OneWireController OneWireController;
@@ -1088,14 +1083,14 @@ namespace ZalmeMex.Inventory
     /// The RS485 serial devices of the inventory (its devices that are serial devices), as the web pages
     /// list them.
     /// </summary>
-    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice> DicoRs485SerialDevice
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.SerialBus.SerialDevice> DicoRs485SerialDevice
     {
         get
         {
-            var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice>();
+            var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.SerialBus.SerialDevice>();
             foreach (IDevice device in Devices)
             {
-                var serialDevice = device as ZalmeMex.Serial.SerialDevice;
+                var serialDevice = device as ZalmeMex.Features.SerialBus.SerialDevice;
                 if (serialDevice != null)
                 {
                     serialDevices.Add(serialDevice);

@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using ZalmeMex.Modbus.Utility;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Serial;
+using ZalmeMex.Features.SerialBus;
 
 namespace ZalmeMex.ModbusDevice
 {
@@ -46,11 +46,17 @@ namespace ZalmeMex.ModbusDevice
         }
 
         /// <summary>
-        /// Takes the controller's serial port.
+        /// Takes the controller's serial port: the driver of its own RS485 bus (bus 1, COM6), whose
+        /// manager (CompasGlobals.SerialMgr, as DeviceInfoRs485.GetSerialMgr names it for driver 0)
+        /// holds the port's settings; made on first need and shared by every user of the port.
         /// </summary>
         public void InitPort()
         {
-            _serialDriver = LowLevelSerialDriver.CreateOrGetSerialMaster(_compasGlobals);
+            lock (Masters)
+            {
+                SerialMgr serialMgr = _compasGlobals.SerialMgr ?? (_compasGlobals.SerialMgr = new SerialMgr(_compasGlobals, 1));
+                _serialDriver = LowLevelSerialDriver.CreateOrGetSerialMaster(serialMgr);
+            }
         }
 
         /// <summary>

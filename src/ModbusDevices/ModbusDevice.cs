@@ -3,8 +3,8 @@ using System.Runtime.CompilerServices;
 using ZalmeMex.Features.ModbusMaster;
 using ZalmeMex.Modbus;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Serial;
-using DeviceInfoRs485 = ZalmeMex.Features.SerialBus.DeviceInfoRs485;
+using ZalmeMex.Features.SerialBus;
+using ZalmeMex.Inventory;
 
 namespace ZalmeMex.ModbusDevices;
 
@@ -67,6 +67,21 @@ public class ModbusDevice : SerialDevice, IModbusDevice
             return true;
         }
 
+        return true;
+    }
+
+    /// <summary>
+    /// The serial device base asks each device to take itself into the site: this generation is
+    /// taken in by the equipment that reads it, not by itself, so it takes nothing. Its removal
+    /// asks nothing more, as the newer generation's IsoGen and Flex12 answer.
+    /// </summary>
+    public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
+    {
+        return false;
+    }
+
+    public override bool ManageRemoval()
+    {
         return true;
     }
 

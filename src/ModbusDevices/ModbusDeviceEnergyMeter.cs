@@ -110,7 +110,7 @@ namespace ZalmeMex.ModbusDevices
         /// the Flex12 and Umpi devices of this generation do; the read timeout is flagged 10 s past
         /// the refresh period without communication.
         /// </summary>
-        public override void RefreshData()
+        public override void RefreshDataCalledEverySecond()
         {
             if (_nextModbusRequestRegister != 0 && _nextModbusRequestData != null && ModbusDriver != null)
             {

@@ -82,7 +82,7 @@ namespace ZalmeMex.ModbusDevices
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override void RefreshData()
+		public override void RefreshDataCalledEverySecond()
         {
             if (CompasStaticVars.IsEmulationMode)
             {

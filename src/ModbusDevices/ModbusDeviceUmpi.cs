@@ -94,7 +94,7 @@ namespace ZalmeMex.ModbusDevices
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override void RefreshData()
+		public override void RefreshDataCalledEverySecond()
         {
             // Only relay 1 is written; relays 2..5 are never sent from here.
             int channel = 1;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 
-using ZalmeMex.Serial;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Collections;
 
 namespace ZalmeMex.WebSrv.Content

@@ -7,7 +7,7 @@ using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Serial;
+using ZalmeMex.Features.SerialBus;
 
 namespace CompasEmulator.Tests
 {
@@ -176,8 +176,8 @@ namespace CompasEmulator.Tests
 
                 var monitoring = StartedProgram.Start("0", g =>
                 {
-                    g.Devices.SerialDriver = new LowLevelSerialDriver();
-                    peer.PutInto(g.Devices.SerialDriver);
+                    g.SerialMgr = new SerialMgr(g, 1);
+                    peer.PutInto(LowLevelSerialDriver.CreateOrGetSerialMaster(g.SerialMgr));
                 });
                 try
                 {

@@ -8,7 +8,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.ModbusDevice;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Serial;
+using ZalmeMex.Features.SerialBus;
 
 namespace CompasEmulator.Tests
 {
@@ -138,8 +138,8 @@ namespace CompasEmulator.Tests
 
                 var monitoring = StartedProgram.Start("0", g =>
                 {
-                    g.Devices.SerialDriver = new LowLevelSerialDriver();
-                    peer.PutInto(g.Devices.SerialDriver);
+                    g.SerialMgr = new SerialMgr(g, 1);
+                    peer.PutInto(LowLevelSerialDriver.CreateOrGetSerialMaster(g.SerialMgr));
                 });
                 try
                 {

@@ -7,7 +7,7 @@ using System.IO.Ports;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using ZalmeMex.Serial;
+using ZalmeMex.Features.SerialBus;
 
 namespace CompasEmulator.Tests
 {
@@ -15,7 +15,7 @@ namespace CompasEmulator.Tests
     /// The far end of a serial line for the tests: a pseudo-terminal pair (libc posix_openpt, grantpt, unlockpt, ptsname).
     /// The program's side opens the slave (SlavePath); the test reads and writes the master side, with timeouts, until
     /// disposed. PutInto hands a LowLevelSerialDriver a SerialPort opened on the slave path (under Mono on Linux,
-    /// SerialPort.GetPortNames never lists the "COM6" the driver looks for, so it opens no port by itself).
+    /// no file stands at "COM6", the port the driver of bus 1 (SerialMgr 1) looks for, so it opens no port by itself).
     /// </summary>
     public sealed class SerialPeer : IDisposable
     {
