@@ -1,7 +1,8 @@
 #region using directives
 using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Monitoring;
-using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.EquipmentProxy;
+using ZalmeMex.Features.Emulation.Nodes;
 #endregion
 
 namespace ZalmeMex.Emulation.System
@@ -12,17 +13,27 @@ namespace ZalmeMex.Emulation.System
   /// </summary>
   public class EmulatedSystemRemotePowerFeeding : EmulatedSystem
   {
+    /// <summary>
+    /// The variant of the system, which sets the types of the remote sites the centrals feed
+    /// (Features/Emulation/Nodes/EmulatedCentral).
+    /// </summary>
+    public enum OtherParam
+    {
+      None,
+      TwentyRack80Remote
+    }
+
     #region Constructor
     public EmulatedSystemRemotePowerFeeding(CompasGlobals compasMonitoringGlobals)
       : base(compasMonitoringGlobals)
     {
       // Six centrals, with node ids 100 down to 95.
-      EmulatedCentral central0 = new EmulatedCentral(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 100);
-      EmulatedCentral central1 = new EmulatedCentral(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 99);
-      EmulatedCentral central2 = new EmulatedCentral(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 98);
-      EmulatedCentral central3 = new EmulatedCentral(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 97);
-      EmulatedCentral central4 = new EmulatedCentral(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 96);
-      EmulatedCentral central5 = new EmulatedCentral(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 95);
+      EmulatedCentral central0 = new EmulatedCentral(_compasMonitoringGlobals, 100, UpConvShelfType.Default, OtherParam.None);
+      EmulatedCentral central1 = new EmulatedCentral(_compasMonitoringGlobals, 99, UpConvShelfType.Default, OtherParam.None);
+      EmulatedCentral central2 = new EmulatedCentral(_compasMonitoringGlobals, 98, UpConvShelfType.Default, OtherParam.None);
+      EmulatedCentral central3 = new EmulatedCentral(_compasMonitoringGlobals, 97, UpConvShelfType.Default, OtherParam.None);
+      EmulatedCentral central4 = new EmulatedCentral(_compasMonitoringGlobals, 96, UpConvShelfType.Default, OtherParam.None);
+      EmulatedCentral central5 = new EmulatedCentral(_compasMonitoringGlobals, 95, UpConvShelfType.Default, OtherParam.None);
     }
     #endregion
 

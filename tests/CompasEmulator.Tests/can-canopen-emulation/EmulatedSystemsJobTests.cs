@@ -38,5 +38,21 @@ namespace CompasEmulator.Tests
                 Assert.True(EmulatedSite.Until(() => dc.DicoOfRectifiers.Count == 4 && EmulatedSite.Data(dc.DicoOfRectifiers[4], 3) == "110.0"));
             }
         }
+
+        /// <summary>
+        /// Site 41 (EmulatedSystemRemotePowerFeeding with six first-commit EmulatedCentral, CEM03): each up converter
+        /// shelf shows its central's rack input voltage and temperature.
+        /// </summary>
+        [Fact]
+        public void CentralsGiveTheRackValuesOfTheUpConverterShelves()
+        {
+            using (var site = new EmulatedSite("41"))
+            {
+                RemotePowerFeedingSystem feeding = null;
+                Assert.True(EmulatedSite.Until(() => (feeding = site.Globals.Site.EnergySystem1.MyRemotePowerFeedingSystem) != null
+                    && feeding.DicoUpConverterSystem.Count == 6 && EmulatedSite.Data(feeding.DicoUpConverterSystem[6], 1) == "54.2"));
+                Assert.Equal("42", EmulatedSite.Data(feeding.DicoUpConverterSystem[6], 2));
+            }
+        }
     }
 }
