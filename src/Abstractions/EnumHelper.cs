@@ -46,5 +46,14 @@ namespace ZalmeMex.Abstractions
             { EPortState.Warning, CStrGeneric.Warning },
             { EPortState.SourceMissing, CStrGeneric.SourceMissing }
         };
+
+        public static readonly Dictionary<ERedundancyState, IStrPtr> DicoRedundancyState = new Dictionary<ERedundancyState, IStrPtr>
+        {
+            { ERedundancyState.Unknown, CStrGeneric.Unknown },
+            { ERedundancyState.Ok, CStrGeneric.Ok },
+            { ERedundancyState.LessConvertersThanConfigured, CStrGeneric.LessConvertersThanConfigured },
+            { ERedundancyState.RedundancyLost, CStrGeneric.RedundancyLost },
+            { ERedundancyState.RedundancyPlusOneLost, CStrGeneric.RedundancyPlusOneLost }
+        };
     }
 }

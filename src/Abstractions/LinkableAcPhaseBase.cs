@@ -39,6 +39,16 @@ namespace ZalmeMex.Abstractions
         #endregion
 
         /// <summary>
+        /// The phase of that id in the group: its subgroup follows from the id (see GetSubGroup);
+        /// the derived class sets AcOutput or AcInput before the collection is initialised.
+        /// </summary>
+        protected LinkableAcPhaseBase(IStrPtr group, uint id)
+            : base(group, GetSubGroup(id))
+        {
+            Id = id;
+        }
+
+        /// <summary>
         /// Id 0 stands for the whole device and maps to the global subgroup; any other id gives a
         /// per-phase subgroup built with that number, e.g. 2 gives PhaseX with 2.
         /// </summary>
