@@ -1,6 +1,7 @@
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Strings;
+using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Equipments
 {
@@ -10,6 +11,32 @@ namespace ZalmeMex.Equipments
     /// </summary>
     public abstract partial class Equipment
     {
+        /// <summary>
+        /// The severity of this equipment's own active alarms, without its children's (the LEDs'
+        /// and buzzer's site-only view); set with MyAlarmSeverityType by UpdateEquSeverityAndStatus.
+        /// </summary>
+        public SomeEnum.SeverityType MyDeviceSeverity;
+
+        /// <summary>
+        /// MyDeviceSeverity and MyAlarmSeverityType counting only the alarms not acknowledged
+        /// (ElementAlarm.AcknowledgementTime still DateTime0).
+        /// </summary>
+        public SomeEnum.SeverityType MyDeviceSeverityWithoutAcked;
+        public SomeEnum.SeverityType MyAlarmSeverityTypeWithoutAcked;
+
+        private SomeEnum.SeverityType GetHighestNotAcknowledgedAlarmSeverityType()
+        {
+            SomeEnum.SeverityType highest = SomeEnum.SeverityType.None;
+            for (int i = 0; i < TableAlarm.Count; i++)
+            {
+                if (TableAlarm[i].IsOn && TableAlarm[i].AcknowledgementTime == ElementAlarm.DateTime0 && TableAlarm[i].SeverityType > highest)
+                {
+                    highest = TableAlarm[i].SeverityType;
+                }
+            }
+            return highest;
+        }
+
         /// <summary>
         /// The data and description ids shown in the summary of the equipment (web page, mail), and
         /// the data records shown in the dashboard; set by the proxy that fills the tables.
@@ -51,6 +78,41 @@ namespace ZalmeMex.Equipments
             }
 
             return GetRelShortName();
+        }
+
+        /// <summary>
+        /// The complete path to this equipment ("/site/1/energy_system/1"), under the newer name.
+        /// </summary>
+        public string GetAbsolutePath()
+        {
+            return GetAbolutePath();
+        }
+
+        /// <summary>
+        /// The short path of this equipment below the site, as the Ethernet and RS485 configuration
+        /// strings name the linked equipment: its parents' short names and ids, then its own, e.g.
+        /// "es1_dc1" (DeviceInventory.ConvertShortPathToFullPath reads it back).
+        /// </summary>
+        public string GetEquShortPathWithoutSite()
+        {
+            string path = StdInfo.TagName == "site" ? "" : StdInfo.Shortname + Id.ToString(CompasStaticVars.TheCultureInfo);
+            for (Equipment parent = ParentEquipment; parent != null; parent = parent.ParentEquipment)
+            {
+                if (parent.StdInfo.TagName != "site")
+                {
+                    path = parent.GetRelShortName() + path;
+                }
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// Asks the equipment to be removed at the next pass over the equipments (a device that
+        /// leaves the inventory takes its equipment with it).
+        /// </summary>
+        public void ForceRemoval()
+        {
+            MustBeRemoved = true;
         }
 
         /// <summary>

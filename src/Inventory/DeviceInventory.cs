@@ -126,6 +126,22 @@ namespace ZalmeMex.Inventory
 			return returnUint;
 		}
 
+		/// <summary>
+		/// Gives a device info with no index yet (0) the next index of its type; a given index is kept
+		/// and the type's counter raised to it.
+		/// </summary>
+		public void AssignDeviceIndex(DeviceInfo deviceInfo)
+		{
+			if (deviceInfo.Index == 0)
+			{
+				deviceInfo.Index = GetTypedUid(deviceInfo.TypePrefix);
+			}
+			else
+			{
+				EnsureIndexIsAtLeast(deviceInfo.TypePrefix, deviceInfo.Index);
+			}
+		}
+
 		public void GetTypedUid(IDevice device)
 		{
 			device.Info.Index = GetTypedUid(device.Info.TypePrefix);
@@ -1033,6 +1049,40 @@ namespace ZalmeMex.Inventory
     {
         uint id = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
         return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
+    }
+
+    /// <summary>
+    /// The energy meter a device (an Ethernet or RS485 meter) is bound to: the one its info's
+    /// EquPath names, made under the equipment of that path when absent, else the next free one
+    /// under energy system 1.
+    /// </summary>
+    public EnergyMeterEqu GetEnergyMeterFromDevInfo(DeviceInfo devInfo)
+    {
+        EnergyMeterEqu meter = null;
+        string path = devInfo.EquPath;
+        string tag = "/" + EquStdInfo.InfoEnergyMeter.TagName + "/";
+        int tagIndex = string.IsNullOrEmpty(path) ? -1 : path.LastIndexOf(tag, StringComparison.Ordinal);
+        if (tagIndex != -1)
+        {
+            meter = CompasMonitoringGlobals.Site.GetEquipment(path) as EnergyMeterEqu;
+            uint id = 0;
+            if (meter == null && ZalmeMex.Elements.SomeFunctions.TryParseAndWriteUInt(path.Substring(tagIndex + tag.Length), ref id, 1, uint.MaxValue))
+            {
+                Equipment parent = CompasMonitoringGlobals.Site.GetEquipment(path.Substring(0, tagIndex));
+                if (parent != null)
+                    meter = EnergyMeterEqu.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, parent, id);
+            }
+        }
+        if (meter == null)
+        {
+            EnergySystem energySystem = CompasMonitoringGlobals.Site.EnergySystem1 ??
+                                        EnergySystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, 1, 0);
+            var meters = new Dictionary<uint, EnergyMeterEqu>();
+            energySystem.UpdateDicoOfType(ref meters);
+            meter = EnergyMeterEqu.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem,
+                                                                 Equipment.GetFreeTypedEquipmentIDInCollection<EnergyMeterEqu>(meters));
+        }
+        return meter;
     }
 
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)
