@@ -9,6 +9,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Equipments;
 using ZalmeMex.Equipments.Parts;
 using ZalmeMex.Inventory.Physical;
+using ZalmeMex.Features.SerialBus;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.ModbusDevice;
@@ -232,7 +233,7 @@ namespace ZalmeMex.Inventory
           while (tableReader.ReadToFollowing(DeviceInfoRs485.Prefix))
 					{
             DeviceInfoRs485 devRs485 = new DeviceInfoRs485();
-						if (devRs485.LoadSpecificInfoFromXMLNode(tableReader))
+						if (devRs485.LoadSpecificInfoFromXmlNode(tableReader))
 						{
 							DevicesInfoSaved.Add(devRs485);
 							EnsureIndexIsAtLeast(devRs485.TypePrefix, devRs485.Index);
@@ -619,12 +620,10 @@ namespace ZalmeMex.Inventory
 							continue;
 
 						bool founded = false;
-						if (dev.InfoRs485.EquIndex != 0)
+						if (!string.IsNullOrEmpty(dev.InfoRs485.EquPath))
 						{
-							if (DicoEquipments.ContainsKey(dev.InfoRs485.EquIndex))
 							{
-                Equipment equEnc;
-                DicoEquipments.TryGetValue(dev.InfoRs485.EquIndex, out equEnc);
+                Equipment equEnc = CompasMonitoringGlobals.Site.GetEquipment(dev.InfoRs485.EquPath);
 								if (equEnc != null)
 								{
 									if (equEnc.NotifyNewIDevice(dev))
@@ -957,7 +956,7 @@ namespace ZalmeMex.Inventory
 			xmlwriter.WriteStartElement("Rs485Table");
 			foreach (Rs485ModbusDevice rs485dev in DicoRs485ModbusDevice.Values)
 			{
-				rs485dev.Info.SaveSpecificInfoToXMLNode(rs485dev, xmlwriter);
+				rs485dev.Info.SaveSpecificInfoToXmlNode(rs485dev, xmlwriter);
 			}
 			xmlwriter.WriteEndElement();
 			#endregion
@@ -1026,7 +1025,7 @@ namespace ZalmeMex.Inventory
             }
 
             // Ajout du nouvel équipement Rs485
-            DeviceInfoRs485 devInfo = new DeviceInfoRs485(devConf.Address, devConf.Type, "");
+            DeviceInfoRs485 devInfo = new DeviceInfoRs485(0, devConf.Address, devConf.Type, "");
 
             Rs485ModbusDevice mbDevice = devInfo.GetCorrespondingDevice( CompasMonitoringGlobals);
             if (mbDevice != null)
@@ -1083,6 +1082,67 @@ namespace ZalmeMex.Inventory
                                                                  Equipment.GetFreeTypedEquipmentIDInCollection<EnergyMeterEqu>(meters));
         }
         return meter;
+    }
+
+    /// <summary>
+    /// The RS485 serial devices of the inventory (its devices that are serial devices), as the web pages
+    /// list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice> DicoRs485SerialDevice
+    {
+        get
+        {
+            var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var serialDevice = device as ZalmeMex.Serial.SerialDevice;
+                if (serialDevice != null)
+                {
+                    serialDevices.Add(serialDevice);
+                }
+            }
+            return serialDevices;
+        }
+    }
+
+    /// <summary>
+    /// The Modbus TCP devices of the inventory (its devices that are Ethernet Modbus devices), as the web
+    /// pages list them.
+    /// </summary>
+    public ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice> DicoModbusEthDevice
+    {
+        get
+        {
+            var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
+            foreach (IDevice device in Devices)
+            {
+                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                if (ethDevice != null)
+                {
+                    ethDevices.Add(ethDevice);
+                }
+            }
+            return ethDevices;
+        }
+    }
+
+    /// <summary>
+    /// The site, then every equipment under it, in tree order (the dashboard's order).
+    /// </summary>
+    public List<Equipment> GetListOfEquipmentOrderedAsTree()
+    {
+        var list = new List<Equipment>();
+        AddEquipmentAndSubEquipmentsTo(CompasMonitoringGlobals.Site, list);
+        return list;
+    }
+
+    private static void AddEquipmentAndSubEquipmentsTo(Equipment equ, List<Equipment> list)
+    {
+        list.Add(equ);
+        foreach (Equipment sub in equ.ListOfSubEquipment.ToArray())
+        {
+            AddEquipmentAndSubEquipmentsTo(sub, list);
+        }
     }
 
     public Rs485ModbusDevice GetRs485ModbusDevice(byte address)

@@ -105,6 +105,14 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
+        /// <summary>
+        /// The logical CAN channel (the first of CANChannels, the only one ConfigureLogicalCANChannels makes), or
+        /// null before the channels are made.
+        /// </summary>
+        public LogicalCANChannel CANChannel
+        {
+            get { return CANChannels != null && CANChannels.Count > 0 ? CANChannels[0] : null; }
+        }
         public List<PhysicalCANChannel> PhysicalCANChannels;
         public Authenticator Authenticator;
         public XmlEventPoster XmlEventPoster;
@@ -144,9 +152,16 @@ namespace ZalmeMex.Monitoring
         public ZalmeMex.Features.Files.FileMgr FileMgr;
         public ZalmeMex.Features.Configuration.ConfigurationMgr ConfigurationMgr;
         public ZalmeMex.Features.Feature.FeatureMgr FeatureMgr;
+        /// <summary>
+        /// The RS485 bus of the controller's own port and what the buses share (their devices, the
+        /// device creation), when something makes them (nothing of the start does).
+        /// </summary>
+        public ZalmeMex.Features.SerialBus.SerialMgr SerialMgr;
+        public ZalmeMex.Features.SerialBus.SerialMgrShared SerialMgrShared;
         public ZalmeMex.Features.Platform.PlatformMgr PlatformMgr;
         public ZalmeMex.Features.Time.TimeMgr TimeMgr;
         public ZalmeMex.Features.Reboot.RebootMgr RebootMgr;
+        public ZalmeMex.Features.Records.DataRecorder DataRecorder;
         public ZalmeMex.Features.TrustStore.TrustStoreMgr TrustStoreMgr;
         public ZalmeMex.Features.Leds.Leds Leds;
         public ZalmeMex.Features.Buzzer.BuzzerMgr BuzzerMgr;
