@@ -103,6 +103,11 @@ namespace ZalmeMex.Monitoring
         /// on it too); nothing of this version makes one, so it stays null.
         /// </summary>
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
+        /// <summary>
+        /// The power management system's manager (its features and plugins) that the PMS features (the Syneno
+        /// power planning) register with; nothing of this version makes one, so it stays null.
+        /// </summary>
+        public ZalmeMex.Features.Pms.PmsMgr PmsMgr;
         public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         /// <summary>
