@@ -129,17 +129,18 @@ namespace ZalmeMex.Equipments {
         /// Data, description and config keys share one dictionary, so a key repeated across these
         /// tables makes Add throw. A new dictionary is made on every read of Entries, so that two
         /// threads reading them at once (two requests of /entries.txt, for one) never fill or walk
-        /// the same one.
+        /// the same one; the tables are walked on their cached copies, as a proxy may add elements
+        /// to them meanwhile.
         /// </summary>
         public void UpdateEntries() {
             var entries = new Dictionary<string, IEntry>();
-            foreach(ElementData data in TableData) {
+            foreach(ElementData data in TableData.ItemsCopyCached) {
                 entries.Add(data.Key, data);
             }
-            foreach(ElementDescription desc in this.TableDescription) {
+            foreach(ElementDescription desc in this.TableDescription.ItemsCopyCached) {
                 entries.Add(desc.Key, desc);
             }
-            foreach(ElementConfig conf in this.TableConfig) {
+            foreach(ElementConfig conf in this.TableConfig.ItemsCopyCached) {
                 entries.Add(conf.Key, conf);
             }
             this._entries = entries;
