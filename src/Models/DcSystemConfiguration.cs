@@ -46,7 +46,7 @@ namespace ZalmeMex.Models
     /// <summary>
     /// DC System configuration 
     /// </summary>
-    public class DcSystemConfiguration
+    public partial class DcSystemConfiguration
     {
         public readonly EntFloatCf NominalAmps = new EntFloatCf(100, 2, 1000000, "F1");
         public readonly EntFloatCf NominalVoltage = new EntFloatCf(48, 1, 400, "F1");
@@ -63,7 +63,7 @@ namespace ZalmeMex.Models
 
         public BatteryPredefinedConfigurations TheBatteryPredefinedConfigurations = new BatteryPredefinedConfigurations();
 
-        public ConfigBattery.BatteryType MyBatteryType;
+        public DcSystemModel.BatteryType MyBatteryType;
 
         public DcSystemConfiguration(float nomVoltage, float nomCurrent, float nomVoltageMax, float nomVoltageMin)
         {
