@@ -60,6 +60,14 @@ namespace ZalmeMex.Elements
         public bool IsOn;
 
         /// <summary>
+        /// The state of the alarm (IsOn), as the newer DC system proxies read it.
+        /// </summary>
+        public bool ActualState
+        {
+            get { return IsOn; }
+        }
+
+        /// <summary>
         /// The alarm keeps its state from its last refresh (IsOn) in any case; set by the callers
         /// that ask for it.
         /// </summary>

@@ -133,6 +133,21 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// The same for a C10 battery (nInCn 10, what the first commit's DC system proxies pass).
+        /// </summary>
+        public ElementBatteryCurrentAnalyser(ElementDataRecord currentRecord) : this(currentRecord, 10)
+        {
+        }
+
+        /// <summary>
+        /// The state of charge (%) from the last computation: the remaining capacity.
+        /// </summary>
+        public float CalculatedSoc
+        {
+            get { return RemainingCapacity; }
+        }
+
+        /// <summary>
         /// Computes again from the current record since startTime (on or before 1900: the whole
         /// history) with the battery given now. lastSlotMinutes is the part of a minute (0..1) the
         /// seconds recorded since the last minute slot stand for: that partly filled minute counts

@@ -227,9 +227,22 @@ namespace ZalmeMex.Elements {
             /// </summary>
             FailedLVDOpened,
             /// <summary>
-            /// Older name of FailedCanceled: the user canceled the test.
+            /// The battery test has failed because the user canceled it (the newer DC system proxies
+            /// tell it from FailedCanceled and show each with its own text).
             /// </summary>
-            FailedCanceledUser = FailedCanceled,
+            FailedCanceledUser = FailedLVDOpened + 1,
+            /// <summary>
+            /// The battery test has failed because there is no battery.
+            /// </summary>
+            FailedNoBattery,
+            /// <summary>
+            /// The battery test has failed because of an alarm.
+            /// </summary>
+            FailedAlarm,
+            /// <summary>
+            /// The newer callers' name of FailedLVDOpened.
+            /// </summary>
+            FailedLvdOpened = FailedLVDOpened,
         }
         /// <summary>
         /// What the front panel leds show: an error, the alarms of the site only, or of every
@@ -730,6 +743,12 @@ namespace ZalmeMex.Elements {
                     return "Failed : Canceled";
                 case BatteryTestState.FailedLVDOpened:
                     return "Failed : LVD Opened";
+                case BatteryTestState.FailedCanceledUser:
+                    return "Failed : Canceled User";
+                case BatteryTestState.FailedNoBattery:
+                    return "Failed : No Battery";
+                case BatteryTestState.FailedAlarm:
+                    return "Failed : Alarm";
                 default:
                     return "Never Tested";
             }

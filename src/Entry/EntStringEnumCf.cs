@@ -26,6 +26,14 @@ namespace ZalmeMex.Entry
             OnChange = onchange;
         }
 
+        /// <summary>
+        /// A setting with no change callback.
+        /// </summary>
+        public EntStringEnumCf(T value,
+                               Dictionary<T, IStrPtr> mappingDictionary) : this(value, mappingDictionary, null)
+        {
+        }
+
         public bool Convert(string value,
                             ref T converted)
         {
