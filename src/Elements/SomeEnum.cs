@@ -240,6 +240,10 @@ namespace ZalmeMex.Elements {
             /// </summary>
             FailedAlarm,
             /// <summary>
+            /// No battery test ran since the controller last powered up (no failure).
+            /// </summary>
+            NotTestedSinceLastPowerUp,
+            /// <summary>
             /// The newer callers' name of FailedLVDOpened.
             /// </summary>
             FailedLvdOpened = FailedLVDOpened,
@@ -749,6 +753,8 @@ namespace ZalmeMex.Elements {
                     return "Failed : No Battery";
                 case BatteryTestState.FailedAlarm:
                     return "Failed : Alarm";
+                case BatteryTestState.NotTestedSinceLastPowerUp:
+                    return "Not Tested Since Last Power Up";
                 default:
                     return "Never Tested";
             }
