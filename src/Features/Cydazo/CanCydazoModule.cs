@@ -6,6 +6,8 @@ using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Inventory;
 using ZalmeMex.Features.License;
+using ZalmeMex.Inventory;
+using ZalmeMex.Equipments;
 
 namespace ZalmeMex.Features.Cydazo
 {
@@ -22,7 +24,7 @@ namespace ZalmeMex.Features.Cydazo
         public EntFloatR EntOutputTemperature;
 
         DeviceInfoGeneric _info;
-        private CollectionIEntry<IEntryK> _entries;
+        private Dictionary<string, IEntry> _entries;
 
         /// <summary>
         /// The id becomes Info.Index, which is used both as the CAN address in the login reply and
@@ -30,7 +32,7 @@ namespace ZalmeMex.Features.Cydazo
         /// </summary>
         public CanCydazoModule(CydazoMgr cydazoMgr, ulong serial, uint id, byte[] serialBytes)
         {
-            _entries = new CollectionIEntry<IEntryK>();
+            _entries = new Dictionary<string, IEntry>();
             
             _cydazoMgr = cydazoMgr;
             Serial = serial;
@@ -96,7 +98,7 @@ namespace ZalmeMex.Features.Cydazo
             get { return _info; }
         }
 
-        public CollectionIEntry<IEntryK> Entries
+        public Dictionary<string, IEntry> Entries
         {
             get { return _entries; }
         }
@@ -136,7 +138,7 @@ namespace ZalmeMex.Features.Cydazo
         /// Creates DC system 1 if none exists, then gives the module to the first DC system whose
         /// Cydazo proxy accepts it; proxies of another type are skipped.
         /// </summary>
-        public bool TryToIntegrateInSite(Inventory.InventoryMgr inventoryMgr)
+        public bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             if (inventoryMgr.Site.EnergySystem1.DicoDcSystems.Count == 0)
                 Equipments.DcSystem.CreateOrGetFromDeviceInventory(inventoryMgr.CompasGlobalsLink, inventoryMgr.Site.EnergySystem1, 1, 0);

@@ -7,6 +7,7 @@ using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Equipments;
 using ZalmeMex.Devices.CanOpen.Telletia;
+using ZalmeMex.CanOpen.Nodes;
 
 namespace ZalmeMex.Features.Cydazo
 {
@@ -17,9 +18,9 @@ namespace ZalmeMex.Features.Cydazo
         private Rectifier _myRectifier;
 
 
-        private ProxyDcSystemRectCordex ProxyDcCor
+        private ProxyDcSystemCordex ProxyDcCor
         {
-            get { return _myRectifier.MyDcSystem.Proxy as ProxyDcSystemRectCordex; }
+            get { return _myRectifier.MyDcSystem.Proxy as ProxyDcSystemCordex; }
         }
 
         private ProxyRectifierCydazo(Rectifier rect, CanCydazoModule module)
