@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Abstractions;
 using System.Text;
@@ -79,6 +80,48 @@ namespace ZalmeMex.Lua
         public string GetFileNameWithPath()
         {
             return _scriptingDirectory + @"\" + CleanName + (_enabled ? "_active" : "") + ".lua";
+        }
+
+        /// <summary>
+        /// The file name as it is now, without the folder.
+        /// </summary>
+        public string GetFileName()
+        {
+            return CleanName + (_enabled ? "_active" : "") + ".lua";
+        }
+
+        /// <summary>
+        /// Stopped while disabled, Running during a run, Error after a failed run, else Idle.
+        /// </summary>
+        public string ScriptStateToString()
+        {
+            if (!_enabled)
+                return "Stopped";
+            if (_running)
+                return "Running";
+            return _lastTimeFail ? "Error" : "Idle";
+        }
+
+        /// <summary>
+        /// Milliseconds from the start of the last run to currentTicks.
+        /// </summary>
+        public int LastTimeExecutedSince(int currentTicks)
+        {
+            return currentTicks - LastTimeExecutionStarted;
+        }
+
+        /// <summary>
+        /// What the scripts printed, each under its name.
+        /// </summary>
+        public static void AppendOutput(StringBuilder strB, IEnumerable<CompasLuaScript> scripts)
+        {
+            foreach (var script in scripts)
+            {
+                lock (script.Output)
+                {
+                    strB.Append(script.CleanName + ":\r\n" + script.Output + "\r\n");
+                }
+            }
         }
 
         /// <summary>

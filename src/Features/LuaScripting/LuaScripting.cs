@@ -20,6 +20,9 @@ using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using System.IO.Abstractions;
+using ZalmeMex.Equipments;
+using ZalmeMex.Lua;
 
 namespace ZalmeMex.Features.LuaScripting
 {
@@ -29,7 +32,7 @@ namespace ZalmeMex.Features.LuaScripting
         private readonly List<DelPreCheck<string>> _preChecks;
         private int _errorsNumber;
 
-        public Dictionary<string, LuaScript> Scripts;
+        public Dictionary<string, CompasLuaScript> Scripts;
         private readonly IFileSystem _fileSystem;
         public EntBoolCfWithOnChange EntEnabled;
         private InternalStr StrLua;
@@ -54,7 +57,7 @@ namespace ZalmeMex.Features.LuaScripting
             // With the default of 5, the alarm fires at the 6th counted error.
             ErrorsNumberBeforeAlarm = 5;
             _errorsNumber = 0;
-            Scripts = new Dictionary<string, LuaScript>();
+            Scripts = new Dictionary<string, CompasLuaScript>();
             AvailableScripts = string.Empty;
             EnabledScripts = string.Empty;
         }
@@ -88,7 +91,7 @@ namespace ZalmeMex.Features.LuaScripting
                 Disable();
             }
             Scripts = null;
-            Scripts = new Dictionary<string, LuaScript>();
+            Scripts = new Dictionary<string, CompasLuaScript>();
             _scriptingDirectory = flashPath;
             RefreshScriptsList();
             if (previousStatus)
@@ -123,7 +126,7 @@ namespace ZalmeMex.Features.LuaScripting
             var currenttime = TimeMgr.CachedTickCount;
             try
             {
-                LuaScript scriptToStop = null;
+                CompasLuaScript scriptToStop = null;
                 // Only the first timed-out script is handled per call; any other one is found on a
                 // later scheduled call. ExitWithError is called before the thread restart.
                 foreach (var script in Scripts)
@@ -138,7 +141,7 @@ namespace ZalmeMex.Features.LuaScripting
                 {
                     Logger.Notice("Restarting " + scriptToStop.CleanName + " cause: Timeout");
                     scriptToStop.ExitWithError();
-                    CompasGlobals.LuaScripting.CompasThread.ForceRestart();
+                    CompasThread.ForceRestart();
                 }
             }
             catch (Exception e)
@@ -665,11 +668,11 @@ namespace ZalmeMex.Features.LuaScripting
                 {
                     if (!Scripts.ContainsKey(script.Key))
                     {
-                        Scripts.Add(script.Key, new LuaScript(_scriptingDirectory, script.Key, script.Value, CompasGlobals));
+                        Scripts.Add(script.Key, new CompasLuaScript(_scriptingDirectory, script.Key, script.Value, CompasGlobals, _fileSystem));
                     }
                     else
                     {
-                        // Existing entries keep their LuaScript object; only the enabled flag is
+                        // Existing entries keep their CompasLuaScript object; only the enabled flag is
                         // updated from the file name.
                         Scripts[script.Key].SetEnabledStatus(script.Value);
                     }
@@ -764,7 +767,7 @@ namespace ZalmeMex.Features.LuaScripting
             });
 
             const string name = "scripts_output.txt";
-            ContentMgr.StringBuilderFromInfoDelegate del = (ref StringBuilder strB, RequestInfo info) => CustLibs.Lua.Lua.AppendOutput(strB);
+            ContentMgr.StringBuilderFromInfoDelegate del = (ref StringBuilder strB, RequestInfo info) => CompasLuaScript.AppendOutput(strB, Scripts.Values);
             AddVirtualFileWithInfo(name, del);
 
             // The JSON summary requires admin authentication.
@@ -788,7 +791,7 @@ namespace ZalmeMex.Features.LuaScripting
                     obj.Add("state", pair.Value.ScriptStateToString());
                     obj.Add("count_error", pair.Value.NumberOfErrors);
                     // Timing fields appear only for enabled scripts while scripting is on.
-                    if (pair.Value.IsEnabled() && CompasGlobals.LuaScripting.EntEnabled.Value)
+                    if (pair.Value.IsEnabled() && EntEnabled.Value)
                     {
                         // Integer division truncates: 1500 ms is reported as 1 s.
                         obj.Add("refresh_period_s", pair.Value.TimeRefresh / 1000);
