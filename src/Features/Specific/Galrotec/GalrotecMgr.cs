@@ -1,9 +1,13 @@
+using System.Text;
 using System.Windows.Forms;
 using ZalmeMex.Devices;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.License;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using ZalmeMex.WebSrv;
+using ZalmeMex.WebSrv.Content.HtmlV2;
 
 namespace ZalmeMex.Features.Specific.Galrotec
 {
@@ -29,7 +33,7 @@ namespace ZalmeMex.Features.Specific.Galrotec
         protected override void InitFeature()
         {
             // dashboard
-            CompasGlobals.ContentMgr.Dashboard = HtmlV2DashboardGalrotec.AppendDashboardGalrotec;
+            CompasGlobals.ContentMgr.Dashboard = (ref StringBuilder html, RequestInfo requestInfo, CompasGlobals compasGlobals) => HtmlV2DashboardGalrotec.AppendDashboardGalrotec(ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile }, compasGlobals);
             // Replaces the dashboard, application name and footer styling for this customer mode.
             CompasGlobals.ContentMgr.ApplicationName = "UCC";
             CompasGlobals.ContentMgr.RemoveFooterLogo = true;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.Authentication;
@@ -9,6 +10,8 @@ using ZalmeMex.Features.License;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 using ZalmeMex.PmsFeatures.PowerPlan;
+using ZalmeMex.WebSrv;
+using ZalmeMex.WebSrv.Content.HtmlV2;
 
 namespace ZalmeMex.Features.Specific.Syneno
 {
@@ -38,7 +41,7 @@ namespace ZalmeMex.Features.Specific.Syneno
                PmsPowerPlanning.Start();
                // The energy system is forced to show on the dashboard whatever its own setting is.
                energySys.DisplayInDashboardOverride = EDisplayInDashboard.OverrideTrue;
-               CompasGlobals.ContentMgr.Dashboard = new ContentMgr.SpecificDashboard(HtmlV2DashboardSyneno.AppendDashboardSyneno);
+               CompasGlobals.ContentMgr.Dashboard = new ContentMgr.SpecificDashboard((ref StringBuilder html, RequestInfo requestInfo, CompasGlobals compasGlobals) => HtmlV2DashboardSyneno.AppendDashboardSyneno(ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile }, compasGlobals));
 
                Logger.Notice("Started Syneno Feature");
           }
