@@ -209,6 +209,11 @@ namespace ZalmeMex.Inventory
 
 		#region Inventory Saving
 		#region Inventory Loading
+		/// <summary>
+		/// True once devices.xml was found at load (InventoryMgr's name, read by the newer DC system proxies).
+		/// </summary>
+		public bool XmlInventoryLoaded { get; private set; }
+
 		public bool LoadInventory()
 		{
 			string file = CompasStaticVars.FlashPath + @"\User\devices.xml";
@@ -219,6 +224,8 @@ namespace ZalmeMex.Inventory
 				//en premier, les equipements
 				if (File.Exists(file))
 				{
+					// Set before parsing: a file that exists counts as loaded even if it fails to parse.
+					XmlInventoryLoaded = true;
 					XmlReaderSettings xSettings = new XmlReaderSettings();
 					// Fragment conformance lets the reader accept the file even without a single
 					// document root.
@@ -1048,6 +1055,135 @@ namespace ZalmeMex.Inventory
     {
         uint id = Equipment.GetFreeTypedEquipmentIDInCollection<Site>(CompasMonitoringGlobals.Site.DicoMonitoredSites);
         return Site.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, id, 0);
+    }
+
+    /// <summary>
+    /// Energy system 1 of the site, made on first read (InventoryMgr's EnergySystem, read by the newer
+    /// devices' TryToIntegrateInSite).
+    /// </summary>
+    public EnergySystem EnergySystem
+    {
+        get
+        {
+            return CompasMonitoringGlobals.Site.EnergySystem1 ??
+                   EnergySystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site, 1, 0);
+        }
+    }
+
+    public DCSystemConverter GetNewDCSystemConverter()
+    {
+        EnergySystem energySystem = EnergySystem;
+        uint id = Equipment.GetFreeTypedEquipmentIDInCollection<DCSystemConverter>(energySystem.DicoConverterSystems);
+        return DCSystemConverter.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem, id, 0);
+    }
+
+    public DcSystem GetNewDCSystem()
+    {
+        EnergySystem energySystem = EnergySystem;
+        uint id = Equipment.GetFreeTypedEquipmentIDInCollection<DcSystem>(energySystem.DicoDcSystems);
+        return DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem, id, 0);
+    }
+
+    public InverterSystem GetNewInverterSystem()
+    {
+        EnergySystem energySystem = EnergySystem;
+        uint id = Equipment.GetFreeTypedEquipmentIDInCollection<InverterSystem>(energySystem.DicoInverterSystems);
+        return InverterSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem, id, 0);
+    }
+
+    public SolarPowerSystem GetNewSolarPowerSystem()
+    {
+        EnergySystem energySystem = EnergySystem;
+        var solarPowerSystems = new Dictionary<uint, SolarPowerSystem>();
+        energySystem.UpdateDicoOfType(ref solarPowerSystems);
+        uint id = Equipment.GetFreeTypedEquipmentIDInCollection<SolarPowerSystem>(solarPowerSystems);
+        return SolarPowerSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, energySystem, id, 0);
+    }
+
+    /// <summary>
+    /// The remote DC system of this id under energy system 1, made when absent.
+    /// </summary>
+    public RemoteDcSystem GetRemoteDcSystem(uint id)
+    {
+        return RemoteDcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, EnergySystem, id, 0);
+    }
+
+    /// <summary>
+    /// The equipment of a full path ("/site/energy_system/1/dc_system/2"), made under the equipment of
+    /// its parent path when absent; null when the path, its parent or its type is unknown.
+    /// </summary>
+    public Equipment GetNewOrExistingEquipmentByPath(string path)
+    {
+        if (String.IsNullOrEmpty(path)) return null;
+        Equipment equ = CompasMonitoringGlobals.Site.GetEquipment(path);
+        if (equ != null) return equ;
+        string[] parts = path.TrimEnd('/').Split('/');
+        uint id = 0;
+        if (parts.Length < 3 || !ZalmeMex.Elements.SomeFunctions.TryParseAndWriteUInt(parts[parts.Length - 1], ref id, 0, uint.MaxValue))
+            return null;
+        string tag = parts[parts.Length - 2];
+        Equipment parent = CompasMonitoringGlobals.Site.GetEquipment(String.Join("/", parts, 0, parts.Length - 2));
+        EquStdInfo equInfo = EquStdInfo.GetEquStdInfoOfType(tag);
+        if (parent == null || equInfo == null) return null;
+        return Equipment.CreateOrGetEqu(CompasMonitoringGlobals, parent, equInfo, id, 0);
+    }
+
+    /// <summary>
+    /// The equipment of a short path as the newer device infos store it ("dc1", "invs1" under energy
+    /// system 1, "sa1", "es1" under the site, "s2" a sub-site), or null.
+    /// </summary>
+    public Equipment GetEquipmentFromShortPath(string shortPath)
+    {
+        Equipment equ = null;
+        if (shortPath == null)
+        {
+            return null;
+        }
+        Site site = CompasMonitoringGlobals.Site;
+        // "dc" and "invs" paths live under energy system 1 and get its "es1_" prefix.
+        if (shortPath.StartsWith("dc") || shortPath.StartsWith("invs"))
+        {
+            if (site.EnergySystem1 != null)
+                equ = site.EnergySystem1.GetSubEquipmentByShort("es1_" + shortPath);
+        }
+        else if (shortPath.StartsWith("sa") || shortPath.StartsWith("es"))
+        {
+            equ = site.GetSubEquipmentByShort("s" + site.Id.ToString(System.Globalization.CultureInfo.InvariantCulture) + "_" + shortPath);
+        }
+        else if (shortPath.StartsWith("s"))
+        {
+            equ = site.GetSubEquipmentByShort(shortPath);
+        }
+        return equ;
+    }
+
+    /// <summary>
+    /// A copy of the devices, taken under the lock they are added and removed under.
+    /// </summary>
+    public IDevice[] AllDevicesCopy
+    {
+        get
+        {
+            lock (Devices)
+            {
+                var copy = new IDevice[Devices.Count];
+                Devices.CopyTo(copy, 0);
+                return copy;
+            }
+        }
+    }
+
+    /// <summary>
+    /// InventoryMgr's names of Manage and Remove, as the newer devices and nodes call them.
+    /// </summary>
+    public void ManageNewDevice(IDevice device)
+    {
+        Manage(device);
+    }
+
+    public void RemoveDev(IDevice removedDevice, string reason)
+    {
+        Remove(removedDevice);
     }
 
     /// <summary>
