@@ -48,6 +48,15 @@ namespace ZalmeMex.CanOpen
 			Valid = true;
 		}
 
+		/// <summary>
+		/// The emulated nodes' name (Features.Emulation.Nodes): as EmulValue, the value is stored locally,
+		/// nothing is sent.
+		/// </summary>
+		public void Update(uint val)
+		{
+			EmulValue(val);
+		}
+
 		public override string GetString => Value.ToString(CompasStaticVars.TheNumberFormat);
 
 		public override object GetObject => Value;

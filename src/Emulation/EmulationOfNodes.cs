@@ -4,6 +4,7 @@ using System.Timers;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Modbus.Utility;

@@ -1,6 +1,6 @@
 using System;
 using ZalmeMex.Emulation;
-using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Elements;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Equipments;

@@ -73,7 +73,7 @@ namespace ZalmeMex.Inventory
 		/// The information of an emulated node: a static CANopen node (no LSS) on the emulated
 		/// node's CAN driver and node id.
 		/// </summary>
-		public static DeviceInfoCanOpenNode IxdefenDefaultEmulated(ZalmeMex.Emulation.Nodes.EmulatedNode en)
+		public static DeviceInfoCanOpenNode IxdefenDefaultEmulated(ZalmeMex.Features.Emulation.Nodes.EmulatedNode en)
 		{
 			return new DeviceInfoCanOpenNode()
 			{

@@ -24,6 +24,11 @@ namespace ZalmeMex.Models
         /// </summary>
         public static LssDev LssConverterLps36 = new LssDev("LPS36", 0, 0);
         public static LssDev LssCordexAdio = new LssDev("ADIO CORDEX", 0, 0);
+        /// <summary>
+        /// Named by the emulated 1000 W rectifier made with LSS (Features/Emulation/Nodes/EmulatedNode.cs); same as above:
+        /// no file gives its LSS identity.
+        /// </summary>
+        public static LssDev LssLandatraRectifier = new LssDev("LANDATRA RECTIFIER", 0, 0);
 
         /// <summary>
         /// List holds the devices in the order added here.

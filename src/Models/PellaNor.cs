@@ -296,7 +296,7 @@ namespace ZalmeMex.Models
 
                 // The central starts with an empty node dictionary. Its node is made the proxy's
                 // central master before the table definitions are built.
-                Features.Emulation.Nodes.EmulatedCentral pmmdevice = new Features.Emulation.Nodes.EmulatedCentral(compasGlobals, null, new Dictionary<Emulation.ListOfNodesKey, Emulation.Nodes.EmulatedNode>(), 100);
+                Features.Emulation.Nodes.EmulatedCentral pmmdevice = new Features.Emulation.Nodes.EmulatedCentral(compasGlobals, null, new Dictionary<Emulation.ListOfNodesKey, Features.Emulation.Nodes.EmulatedNode>(), 100);
                 fakeUPConverterSystem.ProxyTyped.MyCoNodeCentralMaster = pmmdevice.MyNode;
 
                 fakeUPConverterSystem.InitTableAll();

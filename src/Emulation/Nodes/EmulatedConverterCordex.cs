@@ -6,6 +6,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Emulation.Nodes;
 
 #endregion
 

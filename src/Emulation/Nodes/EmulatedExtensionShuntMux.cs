@@ -4,6 +4,7 @@ using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using System;
 using System.Collections.Generic;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {

@@ -6,6 +6,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.Equipments;
 using ZalmeMex.Inventory;
 using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {

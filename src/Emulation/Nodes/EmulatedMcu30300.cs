@@ -2,6 +2,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {

@@ -4,6 +4,7 @@ using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
 using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {

@@ -1,4 +1,5 @@
 using Compas = ZalmeMex;
+using ZalmeMex.Features.Emulation.Nodes;
 namespace ZalmeMex.Emulation.Nodes
 {
     using Compas.CanOpen.Nodes;

@@ -2,6 +2,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {
@@ -26,19 +27,7 @@ namespace ZalmeMex.Emulation.Nodes
             MyNode.OdVout.EmulValue(24);
         }
 
-        /// <summary>
-        /// For the rectifiers built on this one: they make their node and set its first values.
-        /// </summary>
-        protected EmulatedPmm0824Fp02(CompasGlobals compasMonitoringGlobals, uint id, int outputVoltage)
-            : base(compasMonitoringGlobals, id)
-        {
-            Dcload = 50;
-            OutputVoltage = outputVoltage;
-            MyNode = new NodeRectifierCar(CompasMonitoringGlobals, _CANOpen, DeviceInfoCanOpenNode.IxdefenDefaultEmulated(this));
-            MyCanOpenNode = MyNode;
-        }
-
-        public virtual void RefreshValues()
+        public void RefreshValues()
         {
             // A disabled node keeps its last emulated values.
             if (!Enabled)

@@ -4,6 +4,7 @@ using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
 using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {

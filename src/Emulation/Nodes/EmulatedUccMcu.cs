@@ -6,6 +6,7 @@ using ZalmeMex.CanOpen;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Inventory;
 using ZalmeMex.Models;
+using ZalmeMex.Features.Emulation.Nodes;
 
 namespace ZalmeMex.Emulation.Nodes
 {

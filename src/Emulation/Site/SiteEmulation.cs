@@ -12,6 +12,7 @@ using ZalmeMex.Monitoring;
 using ZalmeMex.SnmpDevices;
 using ZalmeMex.Emulation.System;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Can;
 using ZalmeMex.CanOpen;
 using ZalmeMex.Equipments;
@@ -182,10 +183,10 @@ namespace ZalmeMex.Emulation.Site
                       delegate()
                       {
                           // Within one site the last value differs for each node, here 111 to 114.
-                          new EmulatedAdio7(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 111);
-                          new EmulatedAdio8(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 112);
-                          new EmulatedAdio9(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 113);
-                          new EmulatedAdio10(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 114);
+                          new EmulatedAdio7(this.CompasMonitoringGlobals, 111);
+                          new EmulatedAdio8(this.CompasMonitoringGlobals, 112);
+                          new EmulatedAdio9(this.CompasMonitoringGlobals, 113);
+                          new EmulatedAdio10(this.CompasMonitoringGlobals, 114);
                       });
             new SiteEmulationInfo(this.SiteEmulationInfos, 52, "Adio Extension 8R8D, Shunt Mux", "",
                       delegate()
@@ -196,10 +197,10 @@ namespace ZalmeMex.Emulation.Site
             new SiteEmulationInfo(this.SiteEmulationInfos, 53, "Extension Adio 3x7 - 1x10", "",
                       delegate()
                       {
-                          new EmulatedAdio7(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 111);
-                          new EmulatedAdio7(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 112);
-                          new EmulatedAdio7(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 113);
-                          new EmulatedAdio10(this.CompasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, 114);
+                          new EmulatedAdio7(this.CompasMonitoringGlobals, 111);
+                          new EmulatedAdio7(this.CompasMonitoringGlobals, 112);
+                          new EmulatedAdio7(this.CompasMonitoringGlobals, 113);
+                          new EmulatedAdio10(this.CompasMonitoringGlobals, 114);
                       });
 
 

@@ -1,5 +1,6 @@
 using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 using System.Runtime.CompilerServices;
 

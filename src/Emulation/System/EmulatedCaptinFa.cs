@@ -5,6 +5,7 @@ namespace ZalmeMex.Emulation.System
     using global::System;
 
     using ZalmeMex.Emulation.Nodes;
+    using ZalmeMex.Features.Emulation.Nodes;
     using EmulatedExtensionSam = ZalmeMex.Features.Emulation.Nodes.EmulatedExtensionSam;
     using EmulatedMcu0948 = ZalmeMex.Features.Emulation.Nodes.EmulatedMcu0948;
     using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
@@ -118,7 +119,7 @@ namespace ZalmeMex.Emulation.System
                 for (uint i = 0; i < rectQt; i++)
                 {
                     rect1000W[i] = new Emulated1000W(CompasMonitoringGlobals,
-                        hundred + 1 + additionnalOneMsIDs + i + (dcId - 1) * 5);
+                        hundred + 1 + additionnalOneMsIDs + i + (dcId - 1) * 5, productRectifier, false);
                 }
             }
             else if ((ReferenceEquals(productRectifier, PellaNors.RectECOR1048TN)))
@@ -127,7 +128,7 @@ namespace ZalmeMex.Emulation.System
                 for (uint i = 0; i < rectQt; i++)
                 {
                     rect1000W[i] = new Emulated1000W(CompasMonitoringGlobals,
-                        hundred + 1 + additionnalOneMsIDs + i + (dcId - 1) * 5);
+                        hundred + 1 + additionnalOneMsIDs + i + (dcId - 1) * 5, productRectifier, false);
                 }
             }
             else

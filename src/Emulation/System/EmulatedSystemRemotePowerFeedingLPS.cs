@@ -1,5 +1,6 @@
 using EmulatedSystem = ZalmeMex.Features.Emulation.System.EmulatedSystem;
 using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using EmulatedLps36 = ZalmeMex.Features.Emulation.Nodes.EmulatedLps36;
 using ZalmeMex.Monitoring;
 using System;

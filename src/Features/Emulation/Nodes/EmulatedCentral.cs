@@ -6,7 +6,6 @@ using ZalmeMex.Emulation.System;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Inventory;
 using ZalmeMex.Monitoring;
-using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {

@@ -5,7 +5,6 @@ using ZalmeMex.Products;
 using ZalmeMex.Models;
 using ZalmeMex.CanOpen.Nodes; // the running nodes
 using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
-using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {

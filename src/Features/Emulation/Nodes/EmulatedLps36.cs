@@ -5,7 +5,6 @@ using static ZalmeMex.Models.LssDevs;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes; // the running nodes
 using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
-using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {

@@ -7,7 +7,6 @@ using ZalmeMex.Models;
 using ZalmeMex.CanOpen.Nodes; // the running nodes
 using CanOpenMgr = ZalmeMex.CanOpen.CANOpen; // the node's bus
 using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
-using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {

@@ -7,7 +7,6 @@ using ZalmeMex.Models;
 using ZalmeMex.CanOpen.Nodes; // the running nodes
 using ZalmeMex.Emulation.Nodes; // the running emulated rectifiers (Emulated3000W110V)
 using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
-using EmulatedNode = ZalmeMex.Emulation.Nodes.EmulatedNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {

@@ -1,7 +1,13 @@
 using System.Collections.Generic;
+using ZalmeMex.CanOpen;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Emulation;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
+using ZalmeMex.Models;
 using ZalmeMex.Monitoring;
+using CanOpenMgr = ZalmeMex.CanOpen.CANOpen;
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -11,12 +17,12 @@ namespace ZalmeMex.Features.Emulation.Nodes
     /// </summary>
     public class EmulatedNode
     {
-        public readonly byte CANDriverId;
+        public readonly uint CANDriverId;
 
         public bool Enabled;
         //globals
 
-        public readonly byte NodeId;
+        public readonly uint NodeId;
 
         //globals readonly
 
@@ -26,9 +32,38 @@ namespace ZalmeMex.Features.Emulation.Nodes
         protected readonly CompasGlobals CompasGlobals;
         //methods
 
-        private Dictionary<uint, EmulatedNode> EmulatedCanOpenNodes
+        private Dictionary<ListOfNodesKey, EmulatedNode> EmulatedCanOpenNodes
         {
-            get { return CompasGlobals.EmulationOfNodes.EmulatedNodes; }
+            get { return CompasGlobals.CANChannels[0].EmulationOfNodes.ListOfNodes; }
+        }
+
+        /// <summary>
+        /// The names the emulated nodes of the running CANopen stack (Emulation/Nodes) and EmulationOfNodes
+        /// read: the globals, the node's bus, node and driver id.
+        /// </summary>
+        public CompasGlobals CompasMonitoringGlobals
+        {
+            get { return CompasGlobals; }
+        }
+
+        protected CanOpenMgr _CANOpen
+        {
+            get { return CanOpenMgr; }
+        }
+
+        public uint nodeID
+        {
+            get { return NodeId; }
+        }
+
+        public uint NodeID
+        {
+            get { return NodeId; }
+        }
+
+        public uint CANDriverID
+        {
+            get { return CANDriverId; }
         }
 
         //methods write
@@ -37,7 +72,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
         {
             Enabled = true;
             CompasGlobals = compasGlobals;
-            CanOpenMgr = compasGlobals.CanOpenMgr;
+            CanOpenMgr = compasGlobals.CANChannels[0].GetCANOpenChannelByID((int) (newNodeId/1000));
             // The combined id 2005 gives node id 5 and driver id 2. Both are cast to byte, so a
             // driver id above 255 wraps.
             NodeId = (byte) (newNodeId%1000);
@@ -46,7 +81,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             // so it receives no heartbeats or SDO traffic.
             if (CANDriverId == 0)
             {
-                CanOpenMgr = CompasGlobals.CanOpenMgr;
+                CanOpenMgr = CompasGlobals.CANChannels[0].GetCANOpenChannelByID(0);
             }
             else if (CANDriverId == 10)
             {
@@ -57,8 +92,22 @@ namespace ZalmeMex.Features.Emulation.Nodes
             {
                 // A second node with the same combined id makes Dictionary.Add throw, and the
                 // duplicate is not registered.
-                EmulatedCanOpenNodes.Add(newNodeId, this);
+                EmulatedCanOpenNodes.Add(new ListOfNodesKey(CANDriverId, NodeId), this);
             }
+        }
+
+        /// <summary>
+        /// The node goes on the given bus and into the given list, under its node id. The manual
+        /// pages' fake equipment (PellaNor.GetFakeEquipment) makes its node on no bus (driver 0).
+        /// </summary>
+        protected EmulatedNode(CompasGlobals compasMonitoringGlobals, CanOpenMgr localCANOpen, Dictionary<ListOfNodesKey, EmulatedNode> listOfNodes, uint id)
+        {
+            Enabled = true;
+            CompasGlobals = compasMonitoringGlobals;
+            CanOpenMgr = localCANOpen;
+            NodeId = (byte) id;
+            CANDriverId = (byte) (localCANOpen != null ? localCANOpen.CANDriverID : 0);
+            listOfNodes.Add(new ListOfNodesKey(CANDriverId, NodeId), this);
         }
 
         /// <summary>
@@ -72,12 +121,12 @@ namespace ZalmeMex.Features.Emulation.Nodes
                 return;
             if (coMsg.MsgType == CanOpenMsg.CanOpenMsgType.RxSdo)
             {
-                MyCanOpenNode.ProcessSdoRequest(coMsg);
+                CompasGlobals.CANChannels[0].EmulationOfNodes.Decode(coMsg.CanMsg, CANDriverId);
                 return;
             }
             if (coMsg.MsgType == CanOpenMsg.CanOpenMsgType.TxSdo)
             { 
-                MyCanOpenNode.ProcessSdoResponse(coMsg);
+                MyCanOpenNode.CANOpen.AddSimulatedReceivedMsg(coMsg.CanMsg);
             }
         }
 
@@ -86,12 +135,53 @@ namespace ZalmeMex.Features.Emulation.Nodes
         /// </summary>
         public virtual void EmulateValues(){}
 
-    
+        private static int IndexSubIndex(int index, int subIndex)
+        {
+            // The key of the node's entries: 0x2002 sub 6 gives 0x200206.
+            return (index << 8) + subIndex;
+        }
+
+        public bool RequestIsForSegmentedData(int index, int subIndex)
+        {
+            return MyCanOpenNode.IsSegementedEntry(IndexSubIndex(index, subIndex));
+        }
+
+        /// <summary>
+        /// Read request of an entry (EmulationOfNodes.Decode): the node answers with its value.
+        /// </summary>
+        public void NewSdoDownloadRequest(int index, int subIndex)
+        {
+            MyCanOpenNode.EmulSdoDownloadResponse(IndexSubIndex(index, subIndex));
+        }
+
+        /// <summary>
+        /// Write request of an entry: the node takes the value.
+        /// </summary>
+        public void NewSdoUploadRequest(int index, int subIndex, uint value)
+        {
+            MyCanOpenNode.EmulSdoUploadResponse(IndexSubIndex(index, subIndex), value);
+        }
+
+        /// <summary>
+        /// Read request of a segmented entry: the node answers with its first segment.
+        /// </summary>
+        public void EmulInitiateSegmentedSdoDownloadRequest(CanMsg aCanMsg)
+        {
+            MyCanOpenNode.EmulSegmentedSdoDownloadResponse(aCanMsg);
+        }
+
+        /// <summary>
+        /// Request of the next segment of the segmented entry being read.
+        /// </summary>
+        public void EmulSegmentedSdoDownloadRequest(CanMsg aCanMsg)
+        {
+            MyCanOpenNode.EmulNextSegmentedSdoDownloadResponse(aCanMsg);
+        }
     }
 
     public class Emulated850W : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Dc.NodeRectifierCar MyNode;
+        public NodeRectifierCar MyNode;
         public int Dcload ;
         public int OutputVoltage;
 
@@ -103,9 +193,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
             OutputVoltage = 54;
             // The device info is built from this instance, so NodeId and CANDriverId must already
             // be set, which the base constructor guarantees.
-            MyNode = new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeRectifierCar(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.RectCar0948Tn);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.RectCAR0948TN);
             // The current is set to 8 before RefreshValues is first called.
             MyNode.OdIout.Update(8);
         }
@@ -133,7 +223,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
     }
     public class Emulated300W : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Dc.NodeRectifierCar MyNode;
+        public NodeRectifierCar MyNode;
         public int Dcload;
         public int OutputVoltage;
 
@@ -143,9 +233,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
         {
             Dcload = 50;
             OutputVoltage = 54;
-            MyNode = new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeRectifierCar(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.RectEcor0348);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.RectECOR0348);
             MyNode.OdIout.Update(8);
         }
 
@@ -170,12 +260,12 @@ namespace ZalmeMex.Features.Emulation.Nodes
     }
     public class Emulated1000W : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Dc.NodeRectifierCar MyNode;
+        public NodeRectifierCar MyNode;
         public int Dcload;
         public int OutputVoltage;
 
 
-        public Emulated1000W(CompasGlobals compasGlobals, uint id, Products.CompatibleProduct pellaNor, bool withLss)
+        public Emulated1000W(CompasGlobals compasGlobals, uint id, PellaNor pellaNor, bool withLss)
             : base(compasGlobals, id)
         {
             Dcload = 50;
@@ -185,27 +275,27 @@ namespace ZalmeMex.Features.Emulation.Nodes
             if (withLss)
             {
                 MyNode =
-                    new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr,
+                    new NodeRectifierCar(CompasGlobals, CanOpenMgr,
                                                                  Models.LssDevs.LssLandatraRectifier.GetRandomDeviceInfo(
                                                                      CANDriverId, NodeId, 0x1548));
             }
             else
             {
                 MyNode =
-                    new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr,
+                    new NodeRectifierCar(CompasGlobals, CanOpenMgr,
                                                                  DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             }
             MyCanOpenNode = MyNode;
             MyNode.TheObjDictStdLandatraEntry.EmulateInfo(pellaNor);
             // Only this product gets the jump and firmware objects at 0x1F51 and 0x1F50, which
             // allow firmware download to be exercised.
-            if (pellaNor == Products.CompatibleProducts.RectEcor1048Tn)
+            if (pellaNor == PellaNors.RectECOR1048TN)
             {
                 MyNode.OdJumpObject =
-                    new OdEntries.OdEntUInt(MyNode, "JumpObject", 0x1F51, 1, 1, 0,
-                                            OdEntries.SomeDelegates.OdUIntDelegateNothing);
+                    new OdEntUInt(MyNode, "JumpObject", 0x1F51, 1, 1, 0,
+                                            SomeDelegates.OdUIntDelegateNothing);
                 MyNode.OdNewFirmwareObject =
-                    new OdEntries.OdEntSegmented(MyNode, "Firmware", 0x1F50, 2, 60000, 0, 300000);
+                    new OdEntSegmented(MyNode, 0x1F50, 2, 60000, 0, 300000);
             }
 
             MyNode.OdIout.Update(8); //produces also an overcurrent error
@@ -242,7 +332,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
     }
     public class Emulated2600W : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Dc.NodeRectifierCar MyNode;
+        public NodeRectifierCar MyNode;
         public int Dcload;
         public int OutputVoltage;
 
@@ -252,9 +342,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
         {
             Dcload = 50;
             OutputVoltage = 54;
-            MyNode = new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeRectifierCar(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.RectCar2648Tn);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.RectCAR2648TN);
             MyNode.OdIout.Update(8);
         }
 
@@ -281,7 +371,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
     }
     public class Emulated3000W300V : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Dc.NodeRectifierCar MyNode;
+        public NodeRectifierCar MyNode;
         public int Dcload;
         public int OutputVoltage;
 
@@ -291,9 +381,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
         {
             Dcload = 50;
             OutputVoltage = 300;
-            MyNode = new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeRectifierCar(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.RectCar30300Tp);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.RectCAR30300TP);
             MyNode.OdIout.Update(8); //produces also an overcurrent error
         }
 
@@ -330,7 +420,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
 
     public class Emulated3000W110V : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Dc.NodeRectifierCar MyNode;
+        public NodeRectifierCar MyNode;
         public int Dcload;
         public int OutputVoltage;
 
@@ -340,9 +430,9 @@ namespace ZalmeMex.Features.Emulation.Nodes
             // A load of 200 at 110 gives power 8.5 × 200 = 1700 and current 1700 / 110 ≈ 15.5.
             Dcload = 200;
             OutputVoltage = 110;
-            MyNode = new Devices.CanOpen.Landatra.Dc.NodeRectifierCar(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeRectifierCar(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.RectCar30110Tp);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.RectCAR30110TP);
             MyNode.OdIout.Update(8); //produces also an overcurrent error
             // Values are filled in at construction, unlike the other rectifiers, which wait for an
             // outside refresh.
@@ -381,122 +471,122 @@ namespace ZalmeMex.Features.Emulation.Nodes
 
     public class EmulatedAdio10 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio10Mcu MyNode;
+        public NodeExtensionAdio10Mcu MyNode;
 
         public EmulatedAdio10(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio10Mcu(CanOpenMgr,
+            MyNode = new NodeExtensionAdio10Mcu(CompasGlobals, CanOpenMgr,
                                                                           DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.Adio10);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Adio10);
             // These are fixed starting readings; this node has no refresh.
-            MyNode.Voltages[0].Update(54);
-            MyNode.Voltages[1].Update(48);
-            MyNode.Voltages[2].Update(46);
-            MyNode.Voltages[3].Update(43);
-            MyNode.Temperatures[1].Update(-40);
-            MyNode.Currents[1].Update(-104);
+            MyNode.OdVoltageX[0].Update(54);
+            MyNode.OdVoltageX[1].Update(48);
+            MyNode.OdVoltageX[2].Update(46);
+            MyNode.OdVoltageX[3].Update(43);
+            MyNode.OdTemp2.Update(-40);
+            MyNode.OdShunt2.Update(-104);
         }
     }
 
     public class EmulatedAdio9 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio9LordaDor MyNode;
+        public NodeExtensionAdio9LordaDor MyNode;
 
         public EmulatedAdio9(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio9LordaDor(CanOpenMgr,
+            MyNode = new NodeExtensionAdio9LordaDor(CompasGlobals, CanOpenMgr,
                                                                               DeviceInfoCanNode.IxdefenDefaultEmulated(
                                                                                   this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.Adio9Lordador);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Adio9Lordador);
         }
     }
 
     public class EmulatedAdio8 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio8 MyNode;
+        public NodeExtensionAdio8 MyNode;
 
         public EmulatedAdio8(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio8(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeExtensionAdio8(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.Adio8);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Adio8);
         }
     }
 
     public class EmulatedAdio7 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio7 MyNode;
+        public NodeExtensionAdio7 MyNode;
 
         public EmulatedAdio7(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio7(CanOpenMgr,
+            MyNode = new NodeExtensionAdio7(CompasGlobals, CanOpenMgr,
                                                                       DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.Adio7);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Adio7);
         }
     }
 
     public class EmulatedAdioDin17 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio7 MyNode;
+        public NodeExtensionAdio7 MyNode;
 
         public EmulatedAdioDin17(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio7(CanOpenMgr,
+            MyNode = new NodeExtensionAdio7(CompasGlobals, CanOpenMgr,
                                                                       DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.AdioDin17);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.AdioDin17);
         }
     }
 
     public class EmulatedAdio13 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio13 MyNode;
+        public NodeExtensionAdio13 MyNode;
 
         public EmulatedAdio13(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio13(CanOpenMgr,
+            MyNode = new NodeExtensionAdio13(CompasGlobals, CanOpenMgr,
                                                                        DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.Adio13);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Adio13);
         }
     }
     public class EmulatedAdio12 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdio12 MyNode;
+        public NodeExtensionAdio12 MyNode;
 
         public EmulatedAdio12(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdio12(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeExtensionAdio12(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.Adio12);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.Adio12);
         }
     }
 
     public class EmulatedAdioSp0151 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdioSp0151 MyNode;
+        public NodeExtensionAdioSp0151 MyNode;
 
-        private readonly System.Random _rand;
+        private readonly global::System.Random _rand;
 
         private uint _emulCounter ;
         public EmulatedAdioSp0151(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            _rand = new System.Random();
+            _rand = new global::System.Random();
             _emulCounter = 0;
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdioSp0151(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeExtensionAdioSp0151(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.AdioSp0151);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.AdioSp0151);
             MyNode.OdGpi.EmulValue((uint)0xFF);
         }
 
@@ -555,28 +645,28 @@ namespace ZalmeMex.Features.Emulation.Nodes
 
     public class EmulatedAdioSp015501 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdioSp015501 MyNode;
+        public NodeExtensionAdioSp015501 MyNode;
 
         public EmulatedAdioSp015501(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdioSp015501(CanOpenMgr,DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeExtensionAdioSp015501(CompasGlobals, CanOpenMgr,DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.AdioSp015501);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.AdioSp015501);
         }
     }
     public class EmulatedAdioSp015502 : EmulatedNode
     {
-        public Devices.CanOpen.Landatra.Adio.NodeExtensionAdioSp015501 MyNode;
+        public NodeExtensionAdioSp015501 MyNode;
 
         public EmulatedAdioSp015502(CompasGlobals compasGlobals, uint id)
             : base(compasGlobals, id)
         {
             // This uses the same node class as Sp015501; only the product info that is emulated
             // differs.
-            MyNode = new Devices.CanOpen.Landatra.Adio.NodeExtensionAdioSp015501(CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            MyNode = new NodeExtensionAdioSp015501(CompasGlobals, CanOpenMgr, DeviceInfoCanNode.IxdefenDefaultEmulated(this));
             MyCanOpenNode = MyNode;
-            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(Products.CompatibleProducts.AdioSp015502);
+            MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.AdioSp015502);
         }
     }
 }

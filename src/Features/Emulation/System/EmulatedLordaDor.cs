@@ -1,4 +1,5 @@
 using ZalmeMex.Features.Emulation.Nodes;
+using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Emulation.System

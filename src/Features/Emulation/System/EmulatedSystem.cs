@@ -28,7 +28,7 @@ namespace ZalmeMex.Features.Emulation.System
             get { return CompasGlobals.CANChannels[0].CANOpenChannels; }
         }
 
-        protected global::System.Collections.Generic.Dictionary<ZalmeMex.Emulation.ListOfNodesKey, ZalmeMex.Emulation.Nodes.EmulatedNode> ListOfCanOpenNodes
+        protected global::System.Collections.Generic.Dictionary<ZalmeMex.Emulation.ListOfNodesKey, ZalmeMex.Features.Emulation.Nodes.EmulatedNode> ListOfCanOpenNodes
         {
             get { return CompasGlobals.CANChannels[0].EmulationOfNodes.ListOfNodes; }
         }

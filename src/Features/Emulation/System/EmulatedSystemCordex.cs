@@ -1,5 +1,4 @@
 using ZalmeMex.Features.Emulation.Nodes;
-using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
 

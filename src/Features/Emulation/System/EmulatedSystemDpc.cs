@@ -1,5 +1,4 @@
 using ZalmeMex.Features.Emulation.Nodes;
-using ZalmeMex.Emulation.Nodes; // the running emulated ADIO 10 (the one of Features/Emulation/Nodes/EmulatedNode.cs is out)
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
 

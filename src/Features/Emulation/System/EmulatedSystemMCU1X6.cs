@@ -1,5 +1,6 @@
 using System;
 
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
@@ -54,7 +55,7 @@ namespace ZalmeMex.Features.Emulation.System
             {
                 _rect2600W = new Emulated2600W[_rectQt];
                 for (uint ii = 0; ii < _rectQt; ii++)
-                    _rect2600W[ii] = new Emulated2600W(CompasGlobals, CanOpenList[0], ListOfCanOpenNodes,
+                    _rect2600W[ii] = new Emulated2600W(CompasGlobals,
                         1u + ii + ((dcId - 1) * 6));
                 return;
             }

@@ -1,7 +1,6 @@
 using System;
 
 using ZalmeMex.Features.Emulation.Nodes;
-using ZalmeMex.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Products;
 using ZalmeMex.Models;
@@ -34,7 +33,7 @@ namespace ZalmeMex.Features.Emulation.System
                 _rect2600W = new Emulated2600W[_rectQt];
                 // Rectifier ids start at 1 + (dcId-1)*6, e.g. dcId 4 starts at 19.
                 for (uint ii = 0; ii < _rectQt; ii++)
-                    _rect2600W[ii] = new Emulated2600W(CompasGlobals, CanOpenList[0], ListOfCanOpenNodes,
+                    _rect2600W[ii] = new Emulated2600W(CompasGlobals,
                         1u + ii + ((dcId - 1) * 6));
                 return;
             }
