@@ -35,11 +35,49 @@ namespace ZalmeMex.CanOpen.Nodes
         public OutputRelay[] OutputRelays = new OutputRelay[8];
         public uint DCAlarmRelay;
         /// <summary>
+        /// The DC system settings an ADIO 10 MCU keeps for a DPC system (the DPC proxies read and write
+        /// them); null until InitDpcFeatures.
+        /// </summary>
+        public DpcFeaturesEntries DpcFeatures;
+        /// <summary>
         /// 255 sets all eight relay bits, giving 0b11111111.
         /// </summary>
         private uint _gpoVectorDefault = 255;
         private float _shuntRatingAt60mV1 = 100f;
         private float _shuntRatingAt60mV2 = 100f;
+        /// <summary>
+        /// The six entries of the DPC system settings, at the addresses and with the conversions of the
+        /// MCU's dictionary (NodeMcu: 0x2021/1, 0x2022/1-3, 0x2023/1, 0x2040/5).
+        /// </summary>
+        public class DpcFeaturesEntries
+        {
+            public readonly OdEntFloat CoConfVbusFloat25;
+            public readonly OdEntInt CoConfTempCompensationSlope;
+            public readonly OdEntFloat CoConfTempCompensationMaxPositiveTempCompensation;
+            public readonly OdEntFloat CoConfTempCompensationMaxNegativeTempCompensation;
+            public readonly OdEntFloat CoConfBatIChargeLim;
+            public readonly OdEntUInt CoSaveConfig;
+
+            public DpcFeaturesEntries(CanOpenNode node)
+            {
+                CoConfVbusFloat25 = new OdEntFloat(node, "CfVbusFloat", 0x2021, 0x01, 2, 20000, SomeDelegates.FloatDivideBy100FromUint16);
+                CoConfTempCompensationSlope = new OdEntInt(node, "CfTempCompSlope", 0x2022, 1, 2, 20000, SomeDelegates.OdIntDelegateIntFromSint16);
+                CoConfTempCompensationMaxPositiveTempCompensation = new OdEntFloat(node, "CfTempCompMax", 0x2022, 2, 2, 20000, SomeDelegates.FloatDivideBy100FromUint16);
+                CoConfTempCompensationMaxNegativeTempCompensation = new OdEntFloat(node, "CfTempCompMin", 0x2022, 3, 2, 20000, SomeDelegates.FloatDivideBy100FromSint16);
+                CoConfBatIChargeLim = new OdEntFloat(node, "CfgBatChargeLim", 0x2023, 1, 2, 20000, SomeDelegates.FloatDivideBy10FromUint16);
+                CoSaveConfig = new OdEntUInt(node, "FctSaveCfg", 0x2040, 5, 1, 0, SomeDelegates.OdUIntDelegateNothing);
+            }
+        }
+
+        /// <summary>
+        /// Called by the DPC proxies on the measure node of a DPC system: the node gets its DPC entries.
+        /// </summary>
+        public void InitDpcFeatures()
+        {
+            if (DpcFeatures == null)
+                DpcFeatures = new DpcFeaturesEntries(this);
+        }
+
         public static bool NodeIsOfMyType(CanOpenNode anode)
         {
             return anode.IsMatchingSoftwareOfProduct(PellaNors.Adio10);
