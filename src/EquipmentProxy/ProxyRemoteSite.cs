@@ -18,6 +18,13 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         public ElementDescription CoordinateLatitude, CoordinateLongitude;
 
+        /// <summary>
+        /// The site's five grouping descriptions (ids 34 to 38: customer network, line, station,
+        /// cabinet, frame), on the user description's Group1..Group5, for the pages that show them
+        /// (the Galrotec dashboard's configuration table).
+        /// </summary>
+        public ElementDescription EdGroup1, EdGroup2, EdGroup3, EdGroup4, EdGroup5;
+
         // Table Alarm
         private ElementAlarm _ea25DigitalInput1, _ea26DigitalInput2, _ea27DigitalInput3, _ea28DigitalInput4, _ea29DigitalInput5, _ea30DigitalInput6, ea02MoreThanOneUpConverterFailure, ea03OneFanFailure, ea04MultipleFanFailure, ea08OneConverterOVT, ea09Output1Off, ea10Output2Off;
         private bool _detectionTypeDone = false;
@@ -235,6 +242,69 @@ namespace ZalmeMex.EquipmentProxy
                     return TrySet(TheDescriptionUser.TheGpsPosition.Altitude.SetValue(value, -6000, 10000) == SomeEnum.SetValueCode.Ok);
                 },
                 "The altitude of the site", SomeEnum.LicOptions.Asset);
+
+            #endregion
+            #region TheGroups
+
+            EdGroup1 = new ElementDescription(BindedEqu, 34, "Customer Network", "Site", "",
+                delegate
+                {
+                    return TheDescriptionUser.Group1.Value;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Group1.Value = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "The customer network the site belongs to");
+
+            EdGroup2 = new ElementDescription(BindedEqu, 35, "Line", "Site", "",
+                delegate
+                {
+                    return TheDescriptionUser.Group2.Value;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Group2.Value = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "The line the site belongs to");
+
+            EdGroup3 = new ElementDescription(BindedEqu, 36, "Station", "Site", "",
+                delegate
+                {
+                    return TheDescriptionUser.Group3.Value;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Group3.Value = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "The station the site belongs to");
+
+            EdGroup4 = new ElementDescription(BindedEqu, 37, "Cabinet", "Site", "",
+                delegate
+                {
+                    return TheDescriptionUser.Group4.Value;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Group4.Value = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "The cabinet of the site");
+
+            EdGroup5 = new ElementDescription(BindedEqu, 38, "Frame", "Site", "",
+                delegate
+                {
+                    return TheDescriptionUser.Group5.Value;
+                },
+                delegate(string value)
+                {
+                    TheDescriptionUser.Group5.Value = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                "The frame of the site");
 
             #endregion
         }
