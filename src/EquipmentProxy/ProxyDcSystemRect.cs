@@ -22,6 +22,8 @@ namespace ZalmeMex.EquipmentProxy {
 	using ZalmeMex.Entry; 
 	using ZalmeMex.Equipments;
 	using ZalmeMex.Features.Strings;
+	using ZalmeMex.WebSrv.Content.HtmlV2;
+	using WizardInfo = ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2Wizards.WizardInfo;
 
 	public class ProxyDcSystemRect : ProxyDcSystem, IDcSystem {
     #region DICOS
@@ -267,7 +269,7 @@ namespace ZalmeMex.EquipmentProxy {
     protected List<VodEntry> ListVodDcSystem {
       get {
         // Null until the proxy is bound to equipment. Callers must handle null.
-        return BindedEqu != null ? this.MyDcSystem.ListVodDcSystem : null;
+        return BindedEqu != null ? this.MyDcSystem.ListVodDCSystem : null;
       }
     }
 
@@ -696,7 +698,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region a01 DC       BUS  VOLTAGE VERY LOW
     protected void BindEa01DcBusExtraLow(EntryDelegates.ActivationRules activationRule) {
       Ea01DcBusExtraLow = new ElementAlarm(this.BindedEqu, 1, CStrGeneric.VeryTooLow, CStrGeneric.DCBus, CStrGeneric.Voltage, 
-        SeverityType.Major, 1, activationRule, "The bus voltage is extra low. The alarm is set when the bus voltage is lower than the configuration parameter 'DC Bus Voltage Extra Low'. There is an hysteresis on the alarm : 'DC Bus Voltage Extra Low Hysteresis'. The alarm is not activated when DC mode is 'Battery Test'") {Fixing = ""};
+        SeverityType.Major, 1, new ElementAlarm.ActivationRules(activationRule), "The bus voltage is extra low. The alarm is set when the bus voltage is lower than the configuration parameter 'DC Bus Voltage Extra Low'. There is an hysteresis on the alarm : 'DC Bus Voltage Extra Low Hysteresis'. The alarm is not activated when DC mode is 'Battery Test'") {Fixing = ""};
     }
     /// <summary>
     /// Low alarms use hysteresis. Once on, the alarm stays set until the voltage rises above
@@ -716,7 +718,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region a02 DC BUS VOLTAGE LOW
     protected void BindEa02DcBusLow(EntryDelegates.ActivationRules activationRule) {
       Ea02DcBusLow = new ElementAlarm(this.BindedEqu, 2, CStrGeneric.TooLow, CStrGeneric.DCBus, CStrGeneric.Voltage, 
-        SeverityType.Minor, 2, activationRule, "The bus voltage is low. The alarm is set when the bus voltage is lower than the configuration parameter 'DC Bus Voltage Low'. There is an hysteresis on the alarm : 'DC Bus Voltage Low Hysteresis'") {Fixing = ""};
+        SeverityType.Minor, 2, new ElementAlarm.ActivationRules(activationRule), "The bus voltage is low. The alarm is set when the bus voltage is lower than the configuration parameter 'DC Bus Voltage Low'. There is an hysteresis on the alarm : 'DC Bus Voltage Low Hysteresis'") {Fixing = ""};
     }
 
     /// <summary>
@@ -735,7 +737,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region a03 DC BUS VOLTAGE  HIGH
     protected void BindEa03DcBusHigh(EntryDelegates.ActivationRules activationRule) {
       Ea03DcBusHigh = new ElementAlarm(this.BindedEqu, 3, CStrGeneric.TooHigh, CStrGeneric.DCBus, CStrGeneric.Voltage, SeverityType.Minor, 2, 
-        activationRule, "The bus voltage is high. The alarm is set when the bus voltage is higher than the configuration parameter 'DC Bus Voltage High'. There is an hysteresis on the alarm : 'DC Bus Voltage High Hysteresis'") {Fixing = "Check rectifiers configuration, check if batteries are present"};
+        new ElementAlarm.ActivationRules(activationRule), "The bus voltage is high. The alarm is set when the bus voltage is higher than the configuration parameter 'DC Bus Voltage High'. There is an hysteresis on the alarm : 'DC Bus Voltage High Hysteresis'") {Fixing = "Check rectifiers configuration, check if batteries are present"};
     }
     /// <summary>
     /// High alarms subtract the hysteresis while on. Example: High 57 V and hysteresis 1 V set
@@ -754,7 +756,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region a04 DC BUS VOLTAGE  (VERY) HIGH
     protected void BindEa04DcBusExtraHigh(EntryDelegates.ActivationRules activationRule) {
       Ea04DcBusExtraHigh = new ElementAlarm(this.BindedEqu, 4, CStrGeneric.VeryTooHigh, CStrGeneric.DCBus, CStrGeneric.Voltage, SeverityType.Major, 1, 
-        activationRule, "The bus voltage is extra high. The alarm is set when the bus voltage is higher than the configuration parameter 'DC Bus Voltage Extra High'. There is an hysteresis on the alarm : 'DC Bus Voltage Extra High Hysteresis'") {Fixing = "Check rectifiers configuration, check if batteries are present"};
+        new ElementAlarm.ActivationRules(activationRule), "The bus voltage is extra high. The alarm is set when the bus voltage is higher than the configuration parameter 'DC Bus Voltage Extra High'. There is an hysteresis on the alarm : 'DC Bus Voltage Extra High Hysteresis'") {Fixing = "Check rectifiers configuration, check if batteries are present"};
     }
     /// <summary>
     /// Same rule as the high alarm, with ExtraHigh and ExtraHighHyst. The comparison is strict, so
@@ -774,7 +776,7 @@ namespace ZalmeMex.EquipmentProxy {
     protected void BindEa05DcBusVoltageSenseFailure(EntryDelegates.ActivationRules activationRule) {
       // The final argument 5 is passed as with the other alarms that take one.
       Ea05BusVoltageSenseFailure = new ElementAlarm(BindedEqu, 5, CStrGeneric.SensorFailure, CStrGeneric.DCBus, CStrGeneric.Voltage, 
-        SeverityType.Major, 1, activationRule, "The DC bus voltage sense is defective. The DC bus voltage is unconnected or misconfigured.", 5) { Fixing="Check MCU or ADIO managing the measurement connected to DC bus"};
+        SeverityType.Major, 1, new ElementAlarm.ActivationRules(activationRule), "The DC bus voltage sense is defective. The DC bus voltage is unconnected or misconfigured.", 5) { Fixing="Check MCU or ADIO managing the measurement connected to DC bus"};
 
     }
     #endregion
@@ -782,13 +784,13 @@ namespace ZalmeMex.EquipmentProxy {
     #region a06 AC Mains failure
     protected void BindEa06MainsFailure(EntryDelegates.ActivationRules activationRule) {
       // Minor severity with level 4, the same as the other AC input alarms.
-      Ea06MainsFailure = new ElementAlarm(BindedEqu, 6, CStrGeneric.SourceFailure, CStrGeneric.ACInputs, SeverityType.Minor, 4, activationRule, "The number of active rectifiers is equal to 0 - All the phases are down") {Fixing = "Check AC IN connections" };
+      Ea06MainsFailure = new ElementAlarm(BindedEqu, 6, CStrGeneric.SourceFailure, CStrGeneric.ACInputs, SeverityType.Minor, 4, new ElementAlarm.ActivationRules(activationRule), "The number of active rectifiers is equal to 0 - All the phases are down") {Fixing = "Check AC IN connections" };
     }
     #endregion
     #region A07 PARTIAL AC MAINS FAILURE
     protected void BindE07MainsPartialFailure(EntryDelegates.ActivationRules activationRule) {
       Ea07PartialMainsFailure = new ElementAlarm(BindedEqu, 7, CStrGeneric.PartialSourceFailure, CStrGeneric.ACInputs, null, 
-        SeverityType.Minor, 4, activationRule, 
+        SeverityType.Minor, 4, new ElementAlarm.ActivationRules(activationRule), 
         "The number of active rectifiers is greater than 0 and the number of rectifiers in AC failure is greater than 0.  Some rectifiers are in AC Failure. It may be caused by an open breaker, a real phase failure, or by a rectifier failure.", 10) { Fixing = "Check AC IN power feeding, AC IN breaker or the rectifier" };
     }
     #endregion
@@ -796,13 +798,13 @@ namespace ZalmeMex.EquipmentProxy {
     #region a08 AC phases volatge below AC low limit
     protected void BindE08MainsLow(EntryDelegates.ActivationRules activationRule) {
       Ea08MainsLow = new ElementAlarm(BindedEqu, 8, CStrGeneric.VoltageTooLow, CStrGeneric.ACInputs, null, 
-        SeverityType.Warning, 4, activationRule, "The main voltage is low on one or more phases.  No rectifier is in AC failure.  If MCU master type is 30110, 3096 or 3048M6, an hysteresis _phase123Hysteresis is added to the voltage lower limit", 10) { Fixing = "Check AC IN" };
+        SeverityType.Warning, 4, new ElementAlarm.ActivationRules(activationRule), "The main voltage is low on one or more phases.  No rectifier is in AC failure.  If MCU master type is 30110, 3096 or 3048M6, an hysteresis _phase123Hysteresis is added to the voltage lower limit", 10) { Fixing = "Check AC IN" };
     }
     #endregion
     #region a09 AC phases volatge above AC high limit
     protected void BindE09MainsHigh(EntryDelegates.ActivationRules activationRule) {
       Ea09MainsHigh = new ElementAlarm(BindedEqu, 9, CStrGeneric.VoltageTooHigh, CStrGeneric.ACInputs, null, 
-        SeverityType.Warning, 4, activationRule, "The main voltage is low on one or more phases.  No rectifier is in AC failure.  The alarm is only active if MCU master type is 30110, 3096 or 3048M6.  Therefore, an hysteresis _phase123Hysteresis is subtracted to the voltage lower limit.", 10) { Fixing = "Check AC IN"};
+        SeverityType.Warning, 4, new ElementAlarm.ActivationRules(activationRule), "The main voltage is low on one or more phases.  No rectifier is in AC failure.  The alarm is only active if MCU master type is 30110, 3096 or 3048M6.  Therefore, an hysteresis _phase123Hysteresis is subtracted to the voltage lower limit.", 10) { Fixing = "Check AC IN"};
     }
     #endregion
 
@@ -845,7 +847,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region a14 battery on discharge
     public void BindEa14BatteryOnDischargeGeneric(EntryDelegates.ActivationRules activationRule) {
       Ea14BatteryOnDischarge = new ElementAlarm(BindedEqu, 14, CStrGeneric.Discharging, CStrGeneric.Battery, CStrGeneric.State, SeverityType.Minor, 3, 
-        activationRule, "The battery is discharging", 5);
+        new ElementAlarm.ActivationRules(activationRule), "The battery is discharging", 5);
     }
 
     #endregion
@@ -853,7 +855,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region 17 lvd opened
     public void BindEa17LvdOpenedGeneric(EntryDelegates.ActivationRules activationRule) {
       Ea17LvdOpened = new ElementAlarm(BindedEqu, 17, CStrDcSys.BatteryLvdRelayOpen, CStrGeneric.LowVoltageDisconnect, 
-        SeverityType.Major, 3, activationRule, "The battery Low Voltage Disconnector is open");
+        SeverityType.Major, 3, new ElementAlarm.ActivationRules(activationRule), "The battery Low Voltage Disconnector is open");
     }
 
     #endregion
@@ -900,7 +902,7 @@ namespace ZalmeMex.EquipmentProxy {
     #region a20 Battery Temperature sensor failure
     public void BindEa20BatteryTemperetureSensorFailureGeneric(EntryDelegates.ActivationRules activationRule) {
       Ea20BatteryTemperatureSensorFailure = new ElementAlarm(BindedEqu, 20, CStrGeneric.SensorFailure, CStrGeneric.Battery, CStrGeneric.Temperature, 
-        SeverityType.Minor, 3, activationRule, "The battery temperature sensor is not reporting possible value.") { Fixing = "Check battery sensor" };
+        SeverityType.Minor, 3, new ElementAlarm.ActivationRules(activationRule), "The battery temperature sensor is not reporting possible value.") { Fixing = "Check battery sensor" };
     }
     /// <summary>
     /// A reading at or below -38 °C counts as a failed sensor, as does an invalid measurement. Both

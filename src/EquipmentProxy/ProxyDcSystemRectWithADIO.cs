@@ -141,8 +141,11 @@ namespace ZalmeMex.EquipmentProxy
             if (DcSystemMeasures.ContainsKey(adio10Number))
             {
                 var strPtrWithParams = StrPtrWithParams.New(CStrDcSys.AdioX, adio10Number + 1);                
-                return NodeExtensionAdio10Mcu.GetLinkableElementsForDcSystem(DcSystemMeasures[adio10Number],
-                    MyDcSystem, adio10Number + 1, strPtrWithParams, 30 + (10 * adio10Number), (adio10Number * 50) + 201, (adio10Number * 50) + 201);
+                // The built ADIO10 node makes its DC system elements itself (ProxyDcSystemCordex's
+                // call form); its control ids follow its config ids, as there.
+                var nodeAdio10 = DcSystemMeasures[adio10Number] as NodeExtensionAdio10Mcu;
+                return nodeAdio10 == null ? null : nodeAdio10.GetLinkableElementsForDcSystem(
+                    MyDcSystem, adio10Number + 1, strPtrWithParams, 30 + (10 * adio10Number), (adio10Number * 50) + 201, (adio10Number * 50) + 201, (adio10Number * 50) + 201);
             }
             else
             {
@@ -259,7 +262,7 @@ namespace ZalmeMex.EquipmentProxy
                 // TimeLastModeChange is read as it stands after any mode change above. When
                 // decideToChangeOfMode is true, it already holds the moment Test was left.
                 var ebdr = new ElementBatteryDischargingRecord(EdBatteryCurrent.TheElementDataRecord,
-                    EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastModeChange, CompasGlobals.CsvMgr.Logger);
+                    EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastModeChange);
 
                 // Shift the last results into the Previous slots before overwriting them.
                 // LastBatTestDischargedCapacity and its Ah value are not written here;
@@ -269,7 +272,7 @@ namespace ZalmeMex.EquipmentProxy
                 PreviousBatTestFinalVoltage.Value = LastBatTestFinalVoltage.Value;
 
                 LastBatTestFinalVoltage.Value = MyDcOutput.Voltage.Value;
-                ebdr.SaveAsCsv(MyDcSystem.Id, BindedEqu.CompasMonitoringGlobals);
+                ebdr.SaveAsCSV(MyDcSystem.Id);
             }
             catch (Exception ex)
             {
@@ -554,7 +557,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 if (DicoOfRectifiers.ContainsKey(rectId))
                 {
-                    var TelletiaRect = DicoOfRectifiers[rectId].Proxy as Devices.CanOpen.Telletia.ProxyRectifierCordex;
+                    var TelletiaRect = DicoOfRectifiers[rectId].Proxy as ProxyRectifierCordex;
                     if (TelletiaRect != null)
                     {
                         return TelletiaRect.OutputCurrent;

@@ -284,6 +284,14 @@ namespace ZalmeMex.EquipmentProxy
             }
         }
 
+        /// <summary>
+        /// The globals under the name the newer proxies use (CompasGlobals.LogMgr, .NetworkConfig ...).
+        /// </summary>
+        public Monitoring.CompasGlobals CompasGlobals
+        {
+            get { return monitoringGlobals; }
+        }
+
 
 
 

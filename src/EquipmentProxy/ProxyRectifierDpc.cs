@@ -210,7 +210,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 // Requires Rect to belong to a DC system with a DPC proxy; otherwise every control
                 // command fails.
-                return Rect.MyDcSystem.ProxyDcSystemDpc;
+                return Rect.MyDCSystem.ProxyDcSystemDpc;
             }
         }
 

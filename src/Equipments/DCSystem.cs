@@ -31,6 +31,58 @@ namespace ZalmeMex.Equipments
         public Dictionary<uint, BatteryString> DicoOfBattery;
         public List<VodEntry> ListVodDCSystem;
 
+        /// <summary>
+        /// The capacity (Ah) of all the battery strings, summed: each string's own, on its
+        /// ProxyBatteryStringV1 (Capacity) or its older ProxyBatteryString.
+        /// </summary>
+        public float GetTotalBatteryCapacity()
+        {
+            float res = 0;
+            foreach (BatteryString batteryString in DicoOfBattery.Values)
+            {
+                var proxyV1 = batteryString.ProxyBat as ProxyBatteryStringV1;
+                if (proxyV1 != null)
+                {
+                    res += proxyV1.Capacity.Value;
+                }
+                else if (batteryString.ProxyBs != null)
+                {
+                    res += batteryString.ProxyBs.Capacity;
+                }
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// Writes the capacity only when there is exactly one string (string 1), so a total is
+        /// never split across several; false otherwise or on any error.
+        /// </summary>
+        public bool SetTotalBatteryCapacityIfOnlyOne(float capacity)
+        {
+            try
+            {
+                if (DicoOfBattery.Count == 1)
+                {
+                    var batteryString = DicoOfBattery[1];
+                    var proxyV1 = batteryString.ProxyBat as ProxyBatteryStringV1;
+                    if (proxyV1 != null)
+                    {
+                        proxyV1.Capacity.Value = capacity;
+                    }
+                    else
+                    {
+                        batteryString.ProxyBs.Capacity = (uint)capacity;
+                    }
+                    return true;
+                }
+                return false;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         private ProxyDcSystemCar _proxyDCSystemCar;
         private ProxyDcSystemCordex _proxyDCSystemCor;
         private ProxyDcSystemCxc _proxyDcSystemCxc;
