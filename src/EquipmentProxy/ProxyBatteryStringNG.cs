@@ -244,23 +244,23 @@ namespace ZalmeMex.EquipmentProxy
 
             // Kept in a field so the voltage element can be reached after the tables are built.
             EdBatVoltage = new ElementData(BindedEqu, 5, CStrGeneric.Voltage, CStrGeneric.Measurements, null,
-                Unit.Volt, EntVoltage);
-            new ElementData(BindedEqu, 6, CStrGeneric.Current, CStrGeneric.Measurements, null, Unit.Ampere, EntCurrent);
+                Unit.Volt, EntVoltage, RecordMode.EnabledByDefault);
+            new ElementData(BindedEqu, 6, CStrGeneric.Current, CStrGeneric.Measurements, null, Unit.Ampere, EntCurrent, RecordMode.EnabledByDefault);
             new ElementData(BindedEqu, 11, CStrGeneric.Temperature, CStrGeneric.Measurements, null, Unit.DegreeCelsius,
-                EntTemperature);
+                EntTemperature, RecordMode.EnabledByDefault);
             new ElementData(BindedEqu, 21, CStrGeneric.MidpointVoltage, CStrGeneric.Measurements, null, Unit.Volt,
-                EntVoltageMidpoint);
+                EntVoltageMidpoint, RecordMode.EnabledByDefault);
         }
 
         public override void InitTableAlarm()
         {
-            new ElementAlarm(BindedEqu, 1, CStrGeneric.Breaker, CStrGeneric.Protection, null, SomeEnum.SeverityType.Minor, 0, BreakerAlarm);
-            new ElementAlarm(BindedEqu, 2, CStrGeneric.Fuse, CStrGeneric.Protection, null, SomeEnum.SeverityType.Minor, 0, FuseAlarm);
+            new ElementAlarm(BindedEqu, 1, CStrGeneric.Breaker, CStrGeneric.Protection, null, SomeEnum.SeverityType.Minor, 0, BreakerAlarm, "");
+            new ElementAlarm(BindedEqu, 2, CStrGeneric.Fuse, CStrGeneric.Protection, null, SomeEnum.SeverityType.Minor, 0, FuseAlarm, "");
 
             // Must be assigned before MidpointUnbalanceAlarm is first evaluated, because that
             // method reads IsOn from this field.
             EaBatteryMidpointUnbalance = new ElementAlarm(BindedEqu, 21, CStrGeneric.MidpointUnbalance, CStrGeneric.Measurements, null,
-                SomeEnum.SeverityType.Minor, 0, MidpointUnbalanceAlarm);
+                SomeEnum.SeverityType.Minor, 0, MidpointUnbalanceAlarm, "");
         }
 
         /// <summary>
@@ -338,13 +338,13 @@ namespace ZalmeMex.EquipmentProxy
             if (smartBat.EntSmartBatVoltage != null)
             {
                 var ed = new ElementData(equ, 35, CStrGeneric.Voltage, CStrGeneric.BMS, CStrGeneric.Measurements,
-                    Unit.Volt, smartBat.EntSmartBatVoltage);
+                    Unit.Volt, smartBat.EntSmartBatVoltage, RecordMode.EnabledByDefault);
                 ed.InDashboardDefault = true;
             }
             if (smartBat.EntSmartCurrent != null)
             {
                 var ed = new ElementData(equ, 36, CStrGeneric.Current, CStrGeneric.BMS, CStrGeneric.Measurements,
-                    Unit.Ampere, smartBat.EntSmartCurrent);
+                    Unit.Ampere, smartBat.EntSmartCurrent, RecordMode.EnabledByDefault);
                 ed.InDashboardDefault = true;
             }
 
@@ -362,7 +362,7 @@ namespace ZalmeMex.EquipmentProxy
             if (smartBat.EntSmartSoc != null)
             {
                 var ed = new ElementData(equ, 52, CStrGeneric.StateOfCharge, CStrGeneric.BMS, CStrGeneric.Capacity,
-                    Unit.Percent, smartBat.EntSmartSoc);
+                    Unit.Percent, smartBat.EntSmartSoc, RecordMode.EnabledByDefault);
                 ed.InDashboardDefault = true;
             }
             if (smartBat.EntSmartRemainingCapacityAh != null)
@@ -390,51 +390,51 @@ namespace ZalmeMex.EquipmentProxy
                 var alarms = smartBat.BmsAlarms;
                 if (alarms.EntGlobalCommunicationFailure != null)
                     new ElementAlarm(equ, 100, CStrGeneric.CommunicationFailure, CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Major, 
-                        () => alarms.EntGlobalCommunicationFailure.Value, help:"");
+                        () => alarms.EntGlobalCommunicationFailure.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntGlobalTrippedBreaker != null)
                     new ElementAlarm(equ, 101, CStrGeneric.TrippedBreaker, CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Major,
-                        () => alarms.EntGlobalTrippedBreaker.Value, help:"");
+                        () => alarms.EntGlobalTrippedBreaker.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntGlobalShortCircuit != null)
                     new ElementAlarm(equ, 102, CStrGeneric.ShortCircuit, CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Major,
-                        () => alarms.EntGlobalShortCircuit.Value, help:"");
+                        () => alarms.EntGlobalShortCircuit.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntGlobalChargeBlocked != null)
                     new ElementAlarm(equ, 103, CStrGeneric.ChargingBlocked, CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Major,
-                        () => alarms.EntGlobalChargeBlocked.Value, help:"");
+                        () => alarms.EntGlobalChargeBlocked.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntGlobalDischargeBlocked != null)
                     new ElementAlarm(equ, 104, CStrGeneric.DischargingBlocked, CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Major,
-                        () => alarms.EntGlobalDischargeBlocked.Value, help:"");
+                        () => alarms.EntGlobalDischargeBlocked.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntGlobalAntiTheftDeviceTriggered != null)
                     new ElementAlarm(equ, 105, InternalStr.New("Anti Theft Device Triggered"), CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Warning,
-                        () => alarms.EntGlobalAntiTheftDeviceTriggered.Value, help:"");
+                        () => alarms.EntGlobalAntiTheftDeviceTriggered.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntChargeStopped != null)
                     new ElementAlarm(equ, 106, InternalStr.New("Charge Stopped"), CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Info,
-                        () => alarms.EntChargeStopped.Value, help:"");
+                        () => alarms.EntChargeStopped.Value, ahelp: CStrGeneral.Empty);
                 if (alarms.EntContactorOpen != null)
                     new ElementAlarm(equ, 107, InternalStr.New("Contactor Open"), CStrGeneric.BMS, CStrGeneric.Global, SomeEnum.SeverityType.Warning,
-                        () => alarms.EntContactorOpen.Value, help:"");
+                        () => alarms.EntContactorOpen.Value, ahelp: CStrGeneral.Empty);
 
                     // Voltage alarms use 110 and 111, temperature alarms 115 and 116, and
                     // overcurrent alarms 120 and 121. The gaps leave room inside each group.
                     if (alarms.EntVoltageTooLow != null)
                         new ElementAlarm(equ, 110, CStrGeneric.TooLow, CStrGeneric.BMS, CStrGeneric.Voltage, SomeEnum.SeverityType.Major,
-                            () => alarms.EntVoltageTooLow.Value, help:"");
+                            () => alarms.EntVoltageTooLow.Value, ahelp: CStrGeneral.Empty);
                     if (alarms.EntVoltageTooHigh != null)
                         new ElementAlarm(equ, 111, CStrGeneric.TooHigh, CStrGeneric.BMS, CStrGeneric.Voltage, SomeEnum.SeverityType.Major,
-                            () => alarms.EntVoltageTooHigh.Value, help:"");
+                            () => alarms.EntVoltageTooHigh.Value, ahelp: CStrGeneral.Empty);
 
                     if (alarms.EntTemperatureTooLow != null)
                         new ElementAlarm(equ, 115, CStrGeneric.TooLow, CStrGeneric.BMS, CStrGeneric.Temperature, SomeEnum.SeverityType.Major,
-                            () => alarms.EntTemperatureTooLow.Value, help:"");
+                            () => alarms.EntTemperatureTooLow.Value, ahelp: CStrGeneral.Empty);
                     if (alarms.EntTemperatureTooHigh != null)
                         new ElementAlarm(equ, 116, CStrGeneric.TooHigh, CStrGeneric.BMS, CStrGeneric.Temperature, SomeEnum.SeverityType.Major,
-                            () => alarms.EntTemperatureTooHigh.Value, help:"");
+                            () => alarms.EntTemperatureTooHigh.Value, ahelp: CStrGeneral.Empty);
 
                     if (alarms.EntOverCurrentCharge != null)
                         new ElementAlarm(equ, 120, CStrGeneric.Charge, CStrGeneric.BMS, CStrGeneric.Overcurrent, SomeEnum.SeverityType.Major,
-                            () => alarms.EntOverCurrentCharge.Value, help:"");
+                            () => alarms.EntOverCurrentCharge.Value, ahelp: CStrGeneral.Empty);
                     if (alarms.EntOverCurrentDischarge != null)
                         new ElementAlarm(equ, 121, CStrGeneric.Discharge, CStrGeneric.BMS, CStrGeneric.Overcurrent, SomeEnum.SeverityType.Warning,
-                            () => alarms.EntOverCurrentDischarge.Value, help:"");
+                            () => alarms.EntOverCurrentDischarge.Value, ahelp: CStrGeneral.Empty);
             }
         }
 
