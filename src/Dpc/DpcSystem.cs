@@ -12,6 +12,7 @@ namespace ZalmeMex.Dpc
     using EquipmentProxy;
     using EquLinkables;
     using Inventory;
+    using Features.Inventory;
     using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 
     /// <summary>

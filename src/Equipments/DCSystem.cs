@@ -87,6 +87,11 @@ namespace ZalmeMex.Equipments
         private ProxyDcSystemCordex _proxyDCSystemCor;
         private ProxyDcSystemCxc _proxyDcSystemCxc;
 
+        /// <summary>
+        /// The DPC DC system proxy bound to this system, null when it has none.
+        /// </summary>
+        public ProxyDcSystemDpc ProxyDcSystemDpc { get { return Proxy as ProxyDcSystemDpc; } }
+
         #region ProxyDCSystemCar Automatic handling
 
         public uint TableEventMaxLengthByRectifier;

@@ -21,6 +21,11 @@ namespace ZalmeMex.Equipments
         ProxyRectifierCordex _proxyRectifierCordex = null;
         public ProxyRectifierCar ProxyRectifierCar { get { return _proxyRectifierCar; } }
         public ProxyRectifierCordex ProxyRectifierCordex { get { return _proxyRectifierCordex; } }
+
+        /// <summary>
+        /// The DPC rectifier proxy bound to this rectifier, null when it has none.
+        /// </summary>
+        public ProxyRectifierDpc ProxyRectifierDpc { get { return Proxy as ProxyRectifierDpc; } }
         
         /// <summary>
         /// Returns the existing inventory entry if there is one. Otherwise it creates a rectifier

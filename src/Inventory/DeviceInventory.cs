@@ -53,6 +53,11 @@ namespace ZalmeMex.Inventory
 		/// The 1-Wire controller, made by the slow pass (CxcHpThreads) once its adapter's port is found.
 		/// </summary>
 		public ZalmeMex.OneWire.OneWireController OneWireController;
+		/// <summary>
+		/// The DPC system of the CAN bus (its rectifiers and MPPTs, listed by the CAN devices page); nothing of
+		/// this version makes one, so it stays null.
+		/// </summary>
+		public ZalmeMex.Dpc.DpcSystem dpcSystem;
 
 		public string Rs485ExtensionsConfig = "";
 		Dictionary<byte, Rs485DevConf> _listRs485Devs = new Dictionary<byte, Rs485DevConf>();
