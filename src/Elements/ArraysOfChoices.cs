@@ -32,6 +32,15 @@ namespace ZalmeMex.Elements
             return Enum.GetNames(typeof(SomeEnum.LedBehaviour));
         }
 
+        /// <summary>
+        /// The Ethernet modes as the network setting (Features.Network.NetworkConfig.NetworkModeDelegates)
+        /// reads and takes them.
+        /// </summary>
+        public static string[] EthernetMode()
+        {
+            return new string[] { "auto", "full_100M", "half_100M", "full_10M", "half_10M" };
+        }
+
         public static string[] Severity()
         {
             return Enum.GetNames(typeof(SomeEnum.SeverityType));

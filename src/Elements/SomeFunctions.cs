@@ -104,6 +104,39 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
+        /// The newer network settings' check (Features.Network.NetworkConfig): a dotted IPv4 address
+        /// of four decimal parts from 0 to 255. Unlike CheckIP, an empty text and the short forms are
+        /// refused.
+        /// </summary>
+        static public bool CheckIp(string anIp)
+        {
+            if (anIp == null) return false;
+            string[] parts = anIp.Split('.');
+            if (parts.Length != 4) return false;
+            foreach (string part in parts)
+            {
+                byte b;
+                if (!byte.TryParse(part, NumberStyles.None, CultureInfo.InvariantCulture, out b)) return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// An IPv4 network mask (CheckIp), whose set bits are contiguous from the highest one.
+        /// </summary>
+        static public bool CheckNetmask(string aMask)
+        {
+            if (!CheckIp(aMask)) return false;
+            uint mask = 0;
+            foreach (string part in aMask.Split('.'))
+            {
+                mask = (mask << 8) | byte.Parse(part, CultureInfo.InvariantCulture);
+            }
+            uint inverted = ~mask;
+            return (inverted & (inverted + 1)) == 0;
+        }
+
+        /// <summary>
         /// Only digits and '-' pass the first check, so '+', spaces and decimal points are refused.
         /// Empty, null or overflowing input is caught and returns false. refToInt is written only
         /// on success.

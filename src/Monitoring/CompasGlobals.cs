@@ -103,7 +103,7 @@ namespace ZalmeMex.Monitoring
         /// on it too); nothing of this version makes one, so it stays null.
         /// </summary>
         public ZalmeMex.Features.Mqtt.CompasMqtt CompasMqtt2;
-        public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
+        public ZalmeMex.Features.Network.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         /// <summary>
         /// The logical CAN channel (the first of CANChannels, the only one ConfigureLogicalCANChannels makes), or
@@ -315,7 +315,7 @@ namespace ZalmeMex.Monitoring
             MailerInfo = new ZalmeMex.Mailer.MailerInfo(this);
             MyLicense = new ZalmeMex.Registration.MyLicence(this);
             Webserver = new ZalmeMex.WebSrv.WebServer(this);
-            NetworkConfig = new ZalmeMex.OperatingSystem.NetworkConfig(this);
+            NetworkConfig = new ZalmeMex.Features.Network.NetworkConfig(this);
             WaitTicks = new WaitTicks();
             CompasStoredStates = new CompasStoredStates(this);
             ElementDataRecords = new List<ElementDataRecord>();

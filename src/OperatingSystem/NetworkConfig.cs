@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using Microsoft.Win32;
-using ZalmeMex.Features.Network;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Monitoring;
 using ZalmeMex.TimeLib;
@@ -37,44 +36,14 @@ namespace ZalmeMex.OperatingSystem
         }
 
 
-        /// <summary>
-        /// The Ethernet interface of the monitoring, as NetConnection reads it (RefreshInfoIfNecessary).
-        /// </summary>
-        public readonly NetworkInterfaceInfo NetworkInterfaceInfoPrimary;
-
-        /// <summary>
-        /// The name of that interface, as the platform's firewall takes it.
-        /// </summary>
-        public string NetworkInterfaceEthPrimaryName
-        {
-            get { return NetworkInterfaceInfoPrimary.Name; }
-        }
-
         public NetworkConfig(CompasGlobals compasMonitoringGlobals)
         {
-            NetworkInterfaceInfoPrimary = new NetworkInterfaceInfo(this, "Ethernet");
             WantedIpAddress = "192.168.45.2";
             WantedSubNetMask = "255.255.255.0";
             WantedDefaultGateway = "192.168.45.1";
             WantedDns = "192.168.45.1";
             _myNetworkMode = NetworkMode.Auto;
             _compasMonitoringGlobals = compasMonitoringGlobals;
-        }
-
-        /// <summary>
-        /// Copies the address, mask and MAC address that NetConnection reads from the Ethernet
-        /// adapter into NetworkInterfaceInfoPrimary.
-        /// </summary>
-        public void RefreshInfoIfNecessary()
-        {
-            NetConnection netConnection = _compasMonitoringGlobals.NetConnection;
-            if (netConnection == null)
-            {
-                return;
-            }
-            NetworkInterfaceInfoPrimary.Ipv4Address = netConnection.MyIP;
-            NetworkInterfaceInfoPrimary.Ipv4Mask = netConnection.MyMask;
-            NetworkInterfaceInfoPrimary.MacBytes = netConnection.MyMACBytes;
         }
 
         public void SetStaticIp()

@@ -80,6 +80,14 @@ namespace ZalmeMex.OsPlatform
 
         bool NtpSetTimeRefreshRecovery(uint timeRefreshInMs);
 
+        void EthernetRefreshInfos(ZalmeMex.Features.Network.NetworkConfig networkConfig);
+
+        void EthernetRefreshStatistics(ZalmeMex.Features.Network.NetworkConfig networkConfig);
+
+        void ApplyNetworkConfig(ZalmeMex.Features.Network.NetworkConfig networkConfig);
+
+        void UpdateSpeedDuplexConfig(ZalmeMex.Features.Network.NetworkConfig.NetworkMode networkMode);
+
         void AppendInternalSystemConfiguration(StringBuilder strB);
 
         float GetCpuUsage();

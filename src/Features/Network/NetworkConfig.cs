@@ -5,6 +5,7 @@ using System.Net.NetworkInformation;
 using System.Text;
 using ZalmeMex.Elements;
 using ZalmeMex.EquipmentBase;
+using ZalmeMex.Equipments;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.Content;
 using ZalmeMex.Features.Feature;
@@ -12,6 +13,7 @@ using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Scheduler;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
+using ZalmeMex.TimeLib;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 using System.Threading;
@@ -250,7 +252,7 @@ namespace ZalmeMex.Features.Network
             return _mtuValue == -1 ? "auto" : _mtuValue.ToString(CultureInfo.InvariantCulture);
         }
 
-        public bool SupportNetworkModeConfiguration => ZalmeMex.Features.Platform.PlatformMgr.TheSomBoard != OsPlatform.SomBoard.Vf50;
+        public bool SupportNetworkModeConfiguration => ZalmeMex.Features.Platform.PlatformMgr.TheSomBoard != SomBoard.Vf50;
 
         /// <summary>
         /// Each access builds a new delegate pair. The getter and setter strings must stay in step
@@ -496,39 +498,39 @@ namespace ZalmeMex.Features.Network
         public void BindCf1T5(Equipment bindedEqu)
         {
             // Static Dhcp Enabled
-            DhcpEnabled = new ElementConfig(bindedEqu, index: 1, // Index 1
-                    strName: CStrSite.DhcpEnabled, // DhcpEnabled
-                    strRange: CStrSite.Network, // Network
-                    strUnit: null, // None
-                    iNurv: WantedDhcpEnabled, // 0 -> False_1 -> True
-                    strHelp:
+            DhcpEnabled = new ElementConfig(bindedEqu, anid: 1, // Index 1
+                    aName: CStrSite.DhcpEnabled, // DhcpEnabled
+                    agroup: CStrSite.Network, // Network
+                    asubgroup: null, aunit: Unit.None, // None
+                    iconfig: WantedDhcpEnabled, // 0 -> False_1 -> True
+                    ahelp:
                     "The monitoring will try to get an IP with the DHCP protocol if this parameter is set to True. By default, this parameter is set to False."
                 ); // Help
-            IpAddress = new ElementConfig(bindedEqu, index: 2, // Index 2
-                strName: CStrSite.IpAddressIfStatic, // IpAddressIfStatic
-                strRange: CStrSite.Network, // Network
-                strUnit: null, // None
-                iNurv: EntWantedIpAddress, // StaticIpAddress
-                strHelp: "The static IP address of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default IP is " + StrDefaultIpAddress +
+            IpAddress = new ElementConfig(bindedEqu, anid: 2, // Index 2
+                aName: CStrSite.IpAddressIfStatic, // IpAddressIfStatic
+                agroup: CStrSite.Network, // Network
+                asubgroup: null, aunit: Unit.None, // None
+                iconfig: EntWantedIpAddress, // StaticIpAddress
+                ahelp: "The static IP address of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default IP is " + StrDefaultIpAddress +
                 ".") // Help
             {
                 HelpRange = StrDefaultIpAddress
             }; // Help Range
-            SubnetMask = new ElementConfig(bindedEqu, index: 3, // Index 3
-                    strName: CStrSite.SubnetMaskIfStatic, // SubnetMaskIfStatic
-                    strRange: CStrSite.Network, // Network
-                    strUnit: null, // None
-                    iNurv: EntWantedSubNetMask, // StaticSubnetMask
-                    strHelp: "The static Subnet Mask of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default mask is " + StrDefaultSubnetMask + ".")
+            SubnetMask = new ElementConfig(bindedEqu, anid: 3, // Index 3
+                    aName: CStrSite.SubnetMaskIfStatic, // SubnetMaskIfStatic
+                    agroup: CStrSite.Network, // Network
+                    asubgroup: null, aunit: Unit.None, // None
+                    iconfig: EntWantedSubNetMask, // StaticSubnetMask
+                    ahelp: "The static Subnet Mask of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default mask is " + StrDefaultSubnetMask + ".")
             {
                 HelpRange = StrDefaultSubnetMask
             }; // Help Range
-            DefaultGateway = new ElementConfig(bindedEqu, index: 4, // Index 4
-                    strName: CStrSite.DefaultGatewayIfStatic, // DefaultGatewayIfStatic
-                    strRange: CStrSite.Network, // Network
-                    strUnit: null, // None
-                    iNurv: EntWantedGateway, // StaticDefaultGateway
-                    strHelp:
+            DefaultGateway = new ElementConfig(bindedEqu, anid: 4, // Index 4
+                    aName: CStrSite.DefaultGatewayIfStatic, // DefaultGatewayIfStatic
+                    agroup: CStrSite.Network, // Network
+                    asubgroup: null, aunit: Unit.None, // None
+                    iconfig: EntWantedGateway, // StaticDefaultGateway
+                    ahelp:
                     "The static Default Gateway of the monitoring. This configuration parameter is not used if DHCP is enabled. This is only useful if the monitoring have to use a gateway, this is generally not necessary.")
             {
                 HelpRange = StrDefaultGateway
@@ -670,12 +672,12 @@ namespace ZalmeMex.Features.Network
             if (SecondaryIpSupported == false) { return; }
 
             // Static Secondary Dhcp Enabled
-            SecondIpEnabled = new ElementConfig(bindedEqu, index: 215, // Index 215
-                strName: CStrSite.SecondaryIpAddressEnabled, // StaticSecondIp
-                strRange: CStrSite.Network, // Network
-                strUnit: null, // None
-                iNurv: EnableSecondIp, // 0 -> False_1 -> True
-                strHelp: "The monitoring will try to get an IP with the DHCP protocol if this parameter is set to True. By default, this parameter is set to False.") // Help
+            SecondIpEnabled = new ElementConfig(bindedEqu, anid: 215, // Index 215
+                aName: CStrSite.SecondaryIpAddressEnabled, // StaticSecondIp
+                agroup: CStrSite.Network, // Network
+                asubgroup: null, aunit: Unit.None, // None
+                iconfig: EnableSecondIp, // 0 -> False_1 -> True
+                ahelp: "The monitoring will try to get an IP with the DHCP protocol if this parameter is set to True. By default, this parameter is set to False.") // Help
             { ImpactOtherElements = true }; // Will catch config change
 
             // OnChange Handler. Set all static ConfigurationTable to disable.
@@ -695,12 +697,12 @@ namespace ZalmeMex.Features.Network
                 }
             };
 
-            SecondIpAddress = new ElementConfig(bindedEqu, index: 216, // Index 216
-                strName: CStrSite.SecondaryIpAddress, // SecondaryIpIfStatic
-                strRange: CStrSite.Network, // Network
-                strUnit: null, // None
-                entryDelegate: delegate { return SecondWantedIpAddress; },
-                entrySetter: delegate (string value)
+            SecondIpAddress = new ElementConfig(bindedEqu, anid: 216, // Index 216
+                aName: CStrSite.SecondaryIpAddress, // SecondaryIpIfStatic
+                agroup: CStrSite.Network, // Network
+                asubgroup: null, aunit: Unit.None, // None
+                gd: delegate { return SecondWantedIpAddress; },
+                sd: delegate (string value)
                 {
                     // Only a valid IPv4 address is stored. A rejected value leaves the previous
                     // address in place.
@@ -711,16 +713,16 @@ namespace ZalmeMex.Features.Network
                     }
                     return SomeEnum.SetValueCode.BadArgument;
                 },
-                strHelp: "The second static IP address of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default IP is 10.200.200.100",
-                defaultValue: "10.200.200.100")
+                ahelp: "The second static IP address of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default IP is 10.200.200.100",
+                ahelpRange: "10.200.200.100")
 
             { Disabled = true }; // Config Table
-            SecondSubnetMask = new ElementConfig(bindedEqu, index: 217, // Index 217
-                strName: CStrSite.SecondarySubnetMask, // SecondarySubnetMask
-                strRange: CStrSite.Network, // Network
-                strUnit: null, // None
-                entryDelegate: delegate { return SecondWantedSubNetMask; },
-                entrySetter: delegate (string value)
+            SecondSubnetMask = new ElementConfig(bindedEqu, anid: 217, // Index 217
+                aName: CStrSite.SecondarySubnetMask, // SecondarySubnetMask
+                agroup: CStrSite.Network, // Network
+                asubgroup: null, aunit: Unit.None, // None
+                gd: delegate { return SecondWantedSubNetMask; },
+                sd: delegate (string value)
                 {
                     if (ZalmeMex.Elements.SomeFunctions.CheckNetmask(value))
                     {
@@ -729,8 +731,8 @@ namespace ZalmeMex.Features.Network
                     }
                     return SomeEnum.SetValueCode.BadArgument;
                 },
-                strHelp: "The static Subnet Mask of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default mask is 255.255.255.0.",
-                defaultValue: "255.255.255.0")
+                ahelp: "The static Subnet Mask of the monitoring. This configuration parameter is not used if the DHCP is enabled. The default mask is 255.255.255.0.",
+                ahelpRange: "255.255.255.0")
 
             { Disabled = true }; // Config Table
 

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 
 namespace ZalmeMex.Features.Network{
-    using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
     public class NetworkInterfaceInfo
     {
         public class Ipv4Stats
@@ -34,7 +33,7 @@ namespace ZalmeMex.Features.Network{
         public string Ipv6LinkLocalAddress;
         public byte[] MacBytes;
 
-        private ZalmeMex.OperatingSystem.NetworkConfig _networkConfig;
+        private NetworkConfig _networkConfig;
 
         public long Speed { get; set; }
         public string Description { get; set; }
@@ -48,7 +47,7 @@ namespace ZalmeMex.Features.Network{
 
         public string Name { get; private set; }
 
-        public NetworkInterfaceInfo(ZalmeMex.OperatingSystem.NetworkConfig networkConfig, string name)
+        public NetworkInterfaceInfo(NetworkConfig networkConfig, string name)
         {
             Chipset = "Unknown";
             Ipv4Address = "0.0.0.0";

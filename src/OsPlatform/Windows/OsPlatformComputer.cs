@@ -10,7 +10,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Files;
 using ZalmeMex.Features.Log;
-using NetworkConfig = ZalmeMex.OperatingSystem.NetworkConfig;
+using ZalmeMex.Features.Network;
 using ZalmeMex.Features.OsAccount;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;

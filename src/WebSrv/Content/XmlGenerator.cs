@@ -115,7 +115,7 @@ namespace ZalmeMex.WebSrv.Content
                 xmlwr.WriteProcessingInstruction("xml-stylesheet", "href=\"http://127.0.0.1/ES202336_ToXLS.xslt\" type=\"text/xsl\"");
                 xmlwr.WriteProcessingInstruction("xml-stylesheet", "href=\"http://127.0.0.1:8080/ES202336_ToXLS.xslt\" type=\"text/xsl\"");
                 xmlwr.WriteProcessingInstruction("xml-stylesheet", "href=\"http://127.0.0.1:82/ES202336_ToXLS.xslt\" type=\"text/xsl\"");
-                xmlwr.WriteProcessingInstruction("xml-stylesheet", "href=\"http://" + _compasMonitoringGlobals.NetworkConfig.WantedIpAddress + "/ES202336_ToXLS.xslt\" type=\"text/xsl\"");
+                xmlwr.WriteProcessingInstruction("xml-stylesheet", "href=\"http://" + _compasMonitoringGlobals.NetworkConfig.EntWantedIpAddress.Value + "/ES202336_ToXLS.xslt\" type=\"text/xsl\"");
             }
             _compasMonitoringGlobals.Site.XmlWriterAddNodeInfo(path, xmlwr, level, getDescription, getAlarm, getEvent, getData, getDataRecord, getConfig,
             getControl, getUnactiveAlarm, getOnlyEventToPost, theAutid, help, fix, getLic, true, resolutions);
