@@ -6,7 +6,7 @@ using ZalmeMex.Can;
 using ZalmeMex.Can.Bootloader;
 using CanMsg = ZalmeMex.Features.CanBus.CanMsg;
 using IPhysicalCANChannel = ZalmeMex.Features.CanBus.IPhysicalCANChannel;
-using NodeCompas = ZalmeMex.CanOpen.Nodes.NodeCompas;
+using NodeCompas = ZalmeMex.Monitoring.NodeCompas;
 using ZalmeMex.Monitoring;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.Emulation;
@@ -44,6 +44,22 @@ namespace ZalmeMex.CanOpen
         public static readonly uint BroadcastID = 127;
         ZalmeMex.Can.PhysicalCANChannel physicalCANChannel;
         NodeCompas _NodeCompas;
+        /// <summary>
+        /// The physical channel this bus sends on (the controller's own node sends its SDO answers and its
+        /// probe for another controller through it).
+        /// </summary>
+        public ZalmeMex.Can.PhysicalCANChannel PhysicalCANChannel
+        {
+            get { return physicalCANChannel; }
+        }
+        /// <summary>
+        /// The controller's own node on this bus (node 127): it answers the SDO requests addressed to it and
+        /// probes for another controller (the self-test of Monitoring/ControllerHelper).
+        /// </summary>
+        public NodeCompas NodeCompas
+        {
+            get { return _NodeCompas; }
+        }
         public Bootloader _Bootloader;
         private LssMaster _LSSMaster;
         public readonly Dictionary<uint, CanOpenNode> DicoCanOpenNode;
@@ -736,6 +752,8 @@ namespace ZalmeMex.CanOpen
 
                         if (DicoCanOpenNode.ContainsKey(nodeId))
                             DicoCanOpenNode[nodeId].OnSdoUploadResponse(index, data);
+                        else if (nodeId == BroadcastID)
+                            _NodeCompas.NewSdoResponse(index, data);
 
                     }
                 }

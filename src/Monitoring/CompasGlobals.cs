@@ -108,6 +108,16 @@ namespace ZalmeMex.Monitoring
         /// power planning) register with; nothing of this version makes one, so it stays null.
         /// </summary>
         public ZalmeMex.Features.Pms.PmsMgr PmsMgr;
+        /// <summary>
+        /// The middle version's controller helper (Monitoring/ControllerHelper: firmware flash, saves, LED output,
+        /// self-test); nothing of this version makes one, so it stays null.
+        /// </summary>
+        public ControllerHelper ControllerHelper;
+        /// <summary>
+        /// The middle version's LED setting that ControllerHelper.SetLedAndStatus reads; nothing of this version
+        /// sets it, so it stays Error, which shows the overall alarm severity as Global does.
+        /// </summary>
+        public SomeEnum.LedBehaviour LedBehaviour;
         public ZalmeMex.Features.Network.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         /// <summary>

@@ -1,7 +1,7 @@
 #region Using directives
 
+using ZalmeMex.CanOpen;
 using ZalmeMex.Collections;
-using ZalmeMex.Com;
 using ZalmeMex.CStr;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
@@ -9,16 +9,9 @@ using ZalmeMex.EquipmentBase;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.CanOpen;
-using ZalmeMex.Features.CanOpen.Odv;
-using ZalmeMex.Features.Expr;
-using ZalmeMex.Features.HardInfo;
-using ZalmeMex.Features.MyDates;
+using ZalmeMex.Features.CanOpen.OdEntries;
 using ZalmeMex.Features.Network;
 using ZalmeMex.Features.Strings;
-using ZalmeMex.GuiMonitoring;
-using ZalmeMex.Language;
-using ZalmeMex.Monitoring.Snmp;
-using ZalmeMex.Sys;
 
 #endregion
 
@@ -27,11 +20,11 @@ namespace ZalmeMex.Monitoring
     public class NodeCompas
     {
         private CompasGlobals _compasMonitoringGlobals;
-        private CanOpenMgr canOpenMgr;
+        private CANOpen canOpenMgr;
         public bool OtherNodeCompasDetected = false;
 
 
-        public NodeCompas(CompasGlobals compasMonitoringGlobals, CanOpenMgr newCanOpenMgr)
+        public NodeCompas(CompasGlobals compasMonitoringGlobals, CANOpen newCanOpenMgr)
         {
             _compasMonitoringGlobals = compasMonitoringGlobals;
             canOpenMgr = newCanOpenMgr;
@@ -52,7 +45,7 @@ namespace ZalmeMex.Monitoring
             // Node 127 reads object 0xFEFE subindex 1. A node that answers sets
             // OtherNodeCompasDetected through NewSdoResponse.
             CanMsg msg = CanOpenMsg.SdoRequestRead(127, 0xFEFE, 0x01);
-            canOpenMgr.PhysicalCANChannel.AddToSendMessageQueue(msg);
+            canOpenMgr.PhysicalCANChannel.AddToSendMessageQueueIfNotExist(msg, false);
         }
 
         public void ReplySdoUploadRequest(uint anIndexSubIndex)
@@ -72,9 +65,9 @@ namespace ZalmeMex.Monitoring
                     DcSystem curDcSys = _compasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems[1];
                     if (curDcSys != null)
                     {
-                        for (int j = 0; j < curDcSys.ListVodDcSystem.Count; j++)
+                        for (int j = 0; j < curDcSys.ListVodDCSystem.Count; j++)
                         {
-                            Odv aVod = curDcSys.ListVodDcSystem[j];
+                            VodEntry aVod = curDcSys.ListVodDCSystem[j];
                             if (aVod.IndexSubIndex == anIndexSubIndex && aVod.MyGetValue != null)
                             {
                                 uint val = aVod.MyGetValue();
@@ -96,9 +89,9 @@ namespace ZalmeMex.Monitoring
 
                     // The first entry that matches and has a writer takes the data. Only after the
                     // write is the acknowledgement sent.
-                    for (int j = 0; j < curDcSys.ListVodDcSystem.Count; j++)
+                    for (int j = 0; j < curDcSys.ListVodDCSystem.Count; j++)
                     {
-                        Odv aVod = curDcSys.ListVodDcSystem[j];
+                        VodEntry aVod = curDcSys.ListVodDCSystem[j];
                         if (aVod.IndexSubIndex == anIndexSubIndex && aVod.MyWriteValue != null)
                         {
                             aVod.MyWriteValue(data);
@@ -115,7 +108,7 @@ namespace ZalmeMex.Monitoring
         /// </summary>
         private void SdoDownloadResponse(uint nodeId, ushort index, byte subIndex)
         {
-            CanMsg msg = CanMsg.CreateFactory(nodeId + (uint)(CanOpenFunctionCodeEn.Sdo2FromSlaveToMaster),
+            CanMsg msg = CanMsg.CreateFactory(nodeId + (uint)(CanOpenMsg.CanOpenMsgType.TxSdo),
                                               (byte)4);
             // 0x60 is the CANopen download acknowledgement. Bytes 1 and 2 hold the index, low byte
             // first, and byte 3 the subindex.
@@ -124,7 +117,7 @@ namespace ZalmeMex.Monitoring
             msg.Data[2] = (byte)(index >> 8);
             msg.Data[3] = subIndex;
 
-            canOpenMgr.PhysicalCANChannel.AddToSendMessageQueue(msg);
+            canOpenMgr.PhysicalCANChannel.AddToSendMessageQueueIfNotExist(msg, false);
         }
 
         public void SdoUploadResponse(uint nodeId, ushort index, byte subIndex, byte size, uint data)
@@ -132,7 +125,7 @@ namespace ZalmeMex.Monitoring
             // Only expedited transfers of up to 4 bytes are sent. A larger size sends nothing.
             if (size <= 4)
             {
-                CanMsg msg = CanMsg.CreateFactory(nodeId + (uint)(CanOpenFunctionCodeEn.Sdo2FromSlaveToMaster),
+                CanMsg msg = CanMsg.CreateFactory(nodeId + (uint)(CanOpenMsg.CanOpenMsgType.TxSdo),
                                                   (byte)(4 + size));
                 // 0x43 marks an expedited upload with size given. Bits 2 and 3 hold the count of
                 // unused bytes. For example, size 2 gives 0x43 | 2 << 2 = 0x4B.
@@ -151,7 +144,7 @@ namespace ZalmeMex.Monitoring
                 if (size > 3)
                     msg.Data[7] = (byte)((data & 0xFF000000) >> 24);
 
-                canOpenMgr.PhysicalCANChannel.AddToSendMessageQueue(msg, true);
+                canOpenMgr.PhysicalCANChannel.AddToSendMessageQueueIfNotExist(msg, true);
             }
         }
     }
