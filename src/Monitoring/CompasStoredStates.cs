@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using ZalmeMex.Collections;
 using ZalmeMex.Elements;
+using ZalmeMex.Features.StoredState;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.WebSrv.Content;
 
