@@ -13,6 +13,7 @@ using ZalmeMex.Entry;
 using ZalmeMex.CStr;
 
 using ZalmeMex.Features.Inventory;
+using DeviceInventory = ZalmeMex.Inventory.DeviceInventory;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.Devices.Ethernet.Outback.Blocks;
 
@@ -293,7 +294,7 @@ namespace ZalmeMex.Devices.Ethernet.Outback
 		#endregion
 		#region IManageMyIntegration implementation
 
-		public override bool TryToIntegrateInSite( InventoryMgr inventoryMgr )
+		public override bool TryToIntegrateInSite( DeviceInventory inventoryMgr )
 		{
 			// Integration always succeeds: each call creates a new inverter system in the
 			// inventory and binds this device to it.

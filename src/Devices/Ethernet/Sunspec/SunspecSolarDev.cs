@@ -4,7 +4,10 @@ using ZalmeMex.CStr;
 using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.EquipmentBase;
 using ZalmeMex.Features.Inventory;
+using DeviceInventory = ZalmeMex.Inventory.DeviceInventory;
 using ZalmeMex.Devices.Ethernet.Outback;
+using ZalmeMex.Devices.Ethernet.Outback.Blocks;
+using ZalmeMex.Equipments;
 using ZalmeMex.Features.Ethernet;
 using ZalmeMex.Elements;
 using ZalmeMex.Abstractions;
@@ -135,7 +138,7 @@ namespace ZalmeMex.Devices.Ethernet.Sunspec
         // -------------------------------
         // -------------------------------
 
-        public override bool TryToIntegrateInSite(InventoryMgr inventoryMgr)
+        public override bool TryToIntegrateInSite(DeviceInventory inventoryMgr)
         {
             // Blocks are linked here as well because integration can happen before any slow
             // refresh has run.
