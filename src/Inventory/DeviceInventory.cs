@@ -1093,12 +1093,15 @@ namespace ZalmeMex.Inventory
         get
         {
             var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Serial.SerialDevice>();
-            foreach (IDevice device in Devices)
+            lock (Devices)
             {
-                var serialDevice = device as ZalmeMex.Serial.SerialDevice;
-                if (serialDevice != null)
+                foreach (IDevice device in Devices)
                 {
-                    serialDevices.Add(serialDevice);
+                    var serialDevice = device as ZalmeMex.Serial.SerialDevice;
+                    if (serialDevice != null)
+                    {
+                        serialDevices.Add(serialDevice);
+                    }
                 }
             }
             return serialDevices;
@@ -1114,12 +1117,15 @@ namespace ZalmeMex.Inventory
         get
         {
             var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
-            foreach (IDevice device in Devices)
+            lock (Devices)
             {
-                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
-                if (ethDevice != null)
+                foreach (IDevice device in Devices)
                 {
-                    ethDevices.Add(ethDevice);
+                    var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                    if (ethDevice != null)
+                    {
+                        ethDevices.Add(ethDevice);
+                    }
                 }
             }
             return ethDevices;

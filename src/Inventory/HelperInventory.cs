@@ -5,10 +5,22 @@ namespace ZalmeMex.Inventory {
 
     public static class HelperInventory {
 
+        /// <summary>
+        /// The inventory's devices, copied under the lock the inventory adds and removes them under: a web
+        /// request reading them while a device comes in would otherwise fail ("collection was modified").
+        /// </summary>
+        private static Features.Inventory.IDevice[] DevicesCopy(DeviceInventory devices) {
+            lock (devices.Devices) {
+                var copy = new Features.Inventory.IDevice[devices.Devices.Count];
+                devices.Devices.CopyTo(copy, 0);
+                return copy;
+            }
+        }
+
         public static StringBuilder GenerateTxtInfoForInventory(DeviceInventory devices) {
 
             var s=new StringBuilder();
-            foreach (var idev in devices.Devices) {
+            foreach (var idev in DevicesCopy(devices)) {
                 // One line per device, as TypePrefix_Index followed by CRLF.
                 s.Append(idev.Info.TypePrefix + "_" + idev.Info.Index);
                 s.Append("\r\n");
@@ -19,7 +31,7 @@ namespace ZalmeMex.Inventory {
         public static StringBuilder GenerateTxtInfoForInventoryEntries(DeviceInventory devices) {
 
             var s = new StringBuilder();
-            foreach (var idev in devices.Devices) {
+            foreach (var idev in DevicesCopy(devices)) {
 
 
                 foreach (var entry in idev.Entries) {
