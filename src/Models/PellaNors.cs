@@ -407,6 +407,7 @@ namespace ZalmeMex.Models
         public static readonly PellaNor AdioFoscV2 = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "AdioFoscV2", "", "", "", "");
         public static readonly PellaNor Dis3001O4Fb1B = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "Dis3001O4Fb1B", "", "", "", "");
         public static readonly PellaNorMCU MCU0X48 = new PellaNorMCU(ListProduct, "MCU0X48", "", "", "", "");
+        public static readonly PellaNor DIS3001O4FB1B = new PellaNor(ListProduct, PellaNor.ProductType.Sys, "DIS3001O4FB1B", "", "", "", "");
         #endregion
 
         /// <summary>
