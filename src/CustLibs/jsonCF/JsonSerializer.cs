@@ -176,8 +176,7 @@ namespace ZalmeMex.CustLibs.jsonCF
         }
 
         /// <summary>
-        /// Both SerializeIncludingBaseAttribute classes of the program (here and in
-        /// WebSrv/Content/json) mark the same thing.
+        /// The SerializeIncludingBaseAttribute is recognised by its name.
         /// </summary>
         private static bool IncludesBase(Type type)
         {
