@@ -1229,12 +1229,15 @@ namespace ZalmeMex.Inventory
         get
         {
             var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.SerialBus.SerialDevice>();
-            foreach (IDevice device in Devices)
+            lock (Devices)
             {
-                var serialDevice = device as ZalmeMex.Features.SerialBus.SerialDevice;
-                if (serialDevice != null)
+                foreach (IDevice device in Devices)
                 {
-                    serialDevices.Add(serialDevice);
+                    var serialDevice = device as ZalmeMex.Features.SerialBus.SerialDevice;
+                    if (serialDevice != null)
+                    {
+                        serialDevices.Add(serialDevice);
+                    }
                 }
             }
             return serialDevices;
@@ -1250,12 +1253,15 @@ namespace ZalmeMex.Inventory
         get
         {
             var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
-            foreach (IDevice device in Devices)
+            lock (Devices)
             {
-                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
-                if (ethDevice != null)
+                foreach (IDevice device in Devices)
                 {
-                    ethDevices.Add(ethDevice);
+                    var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                    if (ethDevice != null)
+                    {
+                        ethDevices.Add(ethDevice);
+                    }
                 }
             }
             return ethDevices;
