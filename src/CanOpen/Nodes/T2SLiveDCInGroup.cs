@@ -19,6 +19,12 @@ namespace ZalmeMex.CanOpen.Nodes
 		private readonly ushort _id;  // group num 1, 2...8
 		public OdEntUInt OdLiveDCGroup01LPinDC;
 		public OdEntFloat OdLiveDCGroup01WIinDC;
+		/// <summary>
+		/// The group's DC input voltage, as the emulated T2S (Features.Emulation.Nodes.EmulatedT2S) sets it.
+		/// No file gives its place in the group's record, so it stays off the node's dictionary: it is not
+		/// added to the group, never linked, and holds only the value set locally.
+		/// </summary>
+		public OdEntFloat OdLiveDCGroup01WVinDC;
 		private ElementData EdInputCurrent, EdInputPower;
 
 		public T2SLiveDCInGroup(NodeT2S nodeT2S, ushort id)
@@ -36,6 +42,7 @@ namespace ZalmeMex.CanOpen.Nodes
 			Add(OdLiveDCGroup01LPinDC);
 			OdLiveDCGroup01WIinDC = new OdEntFloat(null, "DcWIIn" + idStr, _index, 5, 2, 10000, SomeDelegates.FloatDivideBy10FromUint16);
 			Add(OdLiveDCGroup01WIinDC);
+			OdLiveDCGroup01WVinDC = new OdEntFloat(null, "DcWVIn" + idStr, _index, 0, 2, 0, SomeDelegates.FloatDivideBy10FromUint16);
 		}
 
 		public void SetDisableAttributesOnDataTableEntries(bool dis)

@@ -1,17 +1,13 @@
 using System;
 
-using ZalmeMex.Communication.Emulator;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Devices.CanOpen.Landatra.Hmi;
 using ZalmeMex.Features.Emulation.Site;
 using static ZalmeMex.Models.LssDevs;
-using ZalmeMex.Devices.CanOpen;
-using ZalmeMex.Models.Products;
-using ZalmeMex.Features.Path.Fact;
 using System.Security.Cryptography;
 using ZalmeMex.Features.Emulation;
-using ZalmeMex.Devices.CanOpen.Gardera;
+using ZalmeMex.CanOpen.Nodes;
+using DeviceInfoCanNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -53,7 +49,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
             ((DeviceInfoCanNode)dic).Emulated = true;
             // The node is built from the emulated device info so it does not try to reach real
             // hardware.
-            this._myT2S = new NodeT2S(this.CanOpenMgr, (DeviceInfoCanNode)dic);
+            this._myT2S = new NodeT2S(this.CompasGlobals, this.CanOpenMgr, (DeviceInfoCanNode)dic);
 
             this.MyCanOpenNode = this._myT2S;
 
@@ -88,32 +84,32 @@ namespace ZalmeMex.Features.Emulation.Nodes
             this._myT2S.OdMiscWSoftMainRevision.EmulValue(2);
             this._myT2S.OdMiscWSoftSubRevision.EmulValue(0x5b);
 
-            this._myT2S.T2SOutputPhaseInfo[0].OdWVout.EmulValue(EmuAcOutVoltage);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1WVout.EmulValue(EmuAcOutVoltage);
             // EmuAcOutVoltage must not be 0 because it divides the output power.
-            this._myT2S.T2SOutputPhaseInfo[0].OdWIout.EmulValue(EmuAcOutPower / EmuAcOutVoltage);
-            this._myT2S.T2SOutputPhaseInfo[0].OdIPinAcw.EmulValue((uint)EmuAcOutPower);
-            this._myT2S.T2SOutputPhaseInfo[0].OdIPinAcva.EmulValue((uint)EmuAcOutPower);
-            this._myT2S.T2SOutputPhaseInfo[0].OdWacOutFreq.EmulValue(50);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBRatioAvailableW.EmulValue(1);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBRatioAvailableVa.EmulValue(7);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBRatioInstalledW.EmulValue(1);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBRatioInstalledVa.EmulValue(7);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBNbOndCfg.EmulValue((uint)_numberOfModule);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBRedundancy.EmulValue(0);
-            this._myT2S.T2SOutputPhaseInfo[0].OdIPinDc.EmulValue(0);
-            this._myT2S.T2SOutputPhaseInfo[0].OdICurrentPowerInVa.EmulValue((uint)EmuAcOutPower);
-            this._myT2S.T2SOutputPhaseInfo[0].OdICurrentPowerInW.EmulValue((uint)EmuAcOutPower);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1WIout.EmulValue(EmuAcOutPower / EmuAcOutVoltage);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IPinAcw.EmulValue((uint)EmuAcOutPower);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IPinAcva.EmulValue((uint)EmuAcOutPower);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1WacOutFreq.EmulValue(50);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BRatioAvailableW.EmulValue(1);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BRatioAvailableVa.EmulValue(7);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BRatioInstalledW.EmulValue(1);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BRatioInstalledVa.EmulValue(7);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BNbOndCfg.EmulValue((uint)_numberOfModule);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BRedundancy.EmulValue(0);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IPinDC.EmulValue(0);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1ICurrentPowerInVa.EmulValue((uint)EmuAcOutPower);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1ICurrentPowerInW.EmulValue((uint)EmuAcOutPower);
             // Installed and available power scale with the module count, for example 3 modules
             // give 3000 W and 3150 VA.
-            this._myT2S.T2SOutputPhaseInfo[0].OdIInstalledPowerInW.EmulValue((uint)(EmuModNominalPowerW * _numberOfModule));
-            this._myT2S.T2SOutputPhaseInfo[0].OdIInstalledPowerInVa.EmulValue((uint)(EmuModNominalPowerVA * _numberOfModule));
-            this._myT2S.T2SOutputPhaseInfo[0].OdIAvailablePowerInW.EmulValue((uint)(EmuModNominalPowerW * _numberOfModule));
-            this._myT2S.T2SOutputPhaseInfo[0].OdIAvailablePowerInVa.EmulValue((uint)(EmuModNominalPowerVA * _numberOfModule));
-            this._myT2S.T2SOutputPhaseInfo[0].OdBNbInvSeen.EmulValue((uint)_numberOfModule);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBNbInvOk.EmulValue((uint)_numberOfModule);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBNbInvMo.EmulValue(0);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBNbInvKo.EmulValue(0);
-            this._myT2S.T2SOutputPhaseInfo[0].OdBNbInvNt.EmulValue(0);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IInstalledPowerInW.EmulValue((uint)(EmuModNominalPowerW * _numberOfModule));
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IInstalledPowerInVa.EmulValue((uint)(EmuModNominalPowerVA * _numberOfModule));
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IAvailablePowerInW.EmulValue((uint)(EmuModNominalPowerW * _numberOfModule));
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1IAvailablePowerInVa.EmulValue((uint)(EmuModNominalPowerVA * _numberOfModule));
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BNbInvSeen.EmulValue((uint)_numberOfModule);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BNbInvOk.EmulValue((uint)_numberOfModule);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BNbInvMo.EmulValue(0);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BNbInvKo.EmulValue(0);
+            this._myT2S.T2SOutputPhaseInfo[0].OdPhase1BNbInvNt.EmulValue(0);
 
             this._myT2S.T2SPhaseGroup[0].OdLiveACGroup01WVinAC.Update(EmuAcOutVoltage);
             // The AC input carries the share not taken from DC: (1 - 0.4) * 2000 = 1200 W, about
@@ -157,7 +153,7 @@ namespace ZalmeMex.Features.Emulation.Nodes
                 mod.OdLiveModule01ISerialNumber.EmulValue((uint)(0x9e + i * 3));
                 mod.OdLiveModule01WSoftVersion.EmulValue(0xaa);
                 mod.OdLiveModule01BPhaseNumber.EmulValue(1);
-                mod.OdLiveModule01BGroupAc.EmulValue(1);
+                mod.OdLiveModule01BGroupAC.EmulValue(1);
                 mod.OdLiveModule01BGroupDC.EmulValue(1);
                 mod.OdLiveModule01BStatusMod.EmulValue(0);
                 mod.OdLiveModule01EStatusACOut.EmulValue(0x00);

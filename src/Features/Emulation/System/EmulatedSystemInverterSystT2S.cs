@@ -1,4 +1,4 @@
-using ZalmeMex.Emulation.Nodes;
+using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.Monitoring;
 
 namespace ZalmeMex.Features.Emulation.System
