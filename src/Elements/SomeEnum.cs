@@ -77,7 +77,17 @@ namespace ZalmeMex.Elements {
             /// Older name of Warning: the running DC system's mains low/high alarms, which the other
             /// DC system proxies (ProxyDcSystemCordex, ProxyDcSystemRect) raise as Warning.
             /// </summary>
-            Auxiliary = Warning
+            Auxiliary = Warning,
+            /// <summary>
+            /// An information alarm (a BMS's "Charge Stopped"), below the ranking: it never counts as
+            /// the highest severity of an equipment.
+            /// </summary>
+            Info = -2,
+            /// <summary>
+            /// An alarm whose severity is not known, below the ranking as Info; the newer DC system
+            /// proxies leave such alarms out of the bit field they report.
+            /// </summary>
+            Indeterminate = -3
         }
 
         /// <summary>
@@ -243,6 +253,10 @@ namespace ZalmeMex.Elements {
             /// No battery test ran since the controller last powered up (no failure).
             /// </summary>
             NotTestedSinceLastPowerUp,
+            /// <summary>
+            /// No test state read yet.
+            /// </summary>
+            Unknown,
             /// <summary>
             /// The newer callers' name of FailedLVDOpened.
             /// </summary>
@@ -555,6 +569,10 @@ namespace ZalmeMex.Elements {
                     return "warning";
                 case SeverityType.Disabled:
                     return "disabled";
+                case SeverityType.Info:
+                    return "info";
+                case SeverityType.Indeterminate:
+                    return "indeterminate";
                 default:
                     return "none";
             }
@@ -582,6 +600,12 @@ namespace ZalmeMex.Elements {
             }
             if (value == "critical") {
                 return SeverityType.Critical;
+            }
+            if (value == "info") {
+                return SeverityType.Info;
+            }
+            if (value == "indeterminate") {
+                return SeverityType.Indeterminate;
             }
             // Unrecognised text maps to None instead of throwing; a null argument throws in
             // ToLower before reaching this point.
@@ -755,6 +779,8 @@ namespace ZalmeMex.Elements {
                     return "Failed : Alarm";
                 case BatteryTestState.NotTestedSinceLastPowerUp:
                     return "Not Tested Since Last Power Up";
+                case BatteryTestState.Unknown:
+                    return "Unknown";
                 default:
                     return "Never Tested";
             }
