@@ -76,6 +76,17 @@ namespace ZalmeMex.Features.Files
             return html.ToString();
         }
 
+        /// <summary>
+        /// The controller's upgrade page (the steps, the free flash space and the upload form of the upgrade
+        /// file), as the Features index's upgrade subpage writes it.
+        /// </summary>
+        public static StringBuilder GetUpgradeController(CompasGlobals compasMonitoringGlobals)
+        {
+            var html = new StringBuilder();
+            new Html.IndexSubPageControllerUpgrade().Process(ref html, null, compasMonitoringGlobals);
+            return html;
+        }
+
         public static MemoryStream GetXmlFiles(CompasGlobals compasMonitoringGlobals)
         {
             var ms = new MemoryStream();

@@ -328,8 +328,8 @@ namespace ZalmeMex.Features.Html
 
             var dictOfGroup = recursive? equ.UiGroupsAndSubGroupsForComboboxStringsRecursivePtr(true):equ.UiGroupsAndSubGroupsForComboboxStringsPtr(true);
 
-            string classButtonIfNoFilter = CompasGlobals.WebContentHtml.BootstrapFilterButtonClass;
-		    string classSubButtonIfNoFilter = CompasGlobals.WebContentHtml.BootstrapFilterButtonClass;
+            string classButtonIfNoFilter = HtmlV2Generic.GetBtnStyleForSeverityType(SomeEnum.SeverityType.Warning);
+		    string classSubButtonIfNoFilter = HtmlV2Generic.GetBtnStyleForSeverityType(SomeEnum.SeverityType.Warning);
 
 			string selectName     = "No Group Filter";
 		    string selectSubGroup = "No SubGroup Filter";
@@ -549,7 +549,7 @@ namespace ZalmeMex.Features.Html
             }
             else
             {
-                divContainer.Append("<a href='javascript:ShowHelp()' class='btn " + CompasGlobals.WebContentHtml.BootstrapHelpButtonClass + "'><span class='glyphicon glyphicon-question-sign'></span></a>");
+                divContainer.Append("<a href='javascript:ShowHelp()' class='btn btn-info'><span class='glyphicon glyphicon-question-sign'></span></a>");
             }
 
             // ReverseDisplay collapses the body by this id, so divId must be unique on the page.
@@ -578,13 +578,30 @@ namespace ZalmeMex.Features.Html
         /// </summary>
         private void AppendSiteHtml(ref StringBuilder html, RequestInfo info)
         {
-            CompasGlobals.WebContentHtml.PageSite.FindEquipmentAndAppendHtml(CompasGlobals.Site, ref html, info);
+            HtmlV2.FindEquipmentAndAppendHTML(CompasGlobals.Site, ref html, ToResponseInfo(info));
         }
 
 
         private void AppendSiteView(ref StringBuilder html, RequestInfo info)
         {
-            CompasGlobals.WebContentHtml.PageSite.FindEquipmentAndAppendView(CompasGlobals.Site, ref html, info);
+            HtmlV2.FindEquipmentAndAppendView(CompasGlobals.Site, ref html, ToResponseInfo(info));
+        }
+
+        /// <summary>
+        /// The request as the built site page reads it: its parameters, file, login and user id (0, full
+        /// access, where the request carries no user, as the running server when web security is off).
+        /// </summary>
+        private static InfoForResponseGeneration ToResponseInfo(RequestInfo info)
+        {
+            return new InfoForResponseGeneration
+            {
+                Hash = info.Hash,
+                AskedFile = info.AskedFile,
+                AskedFileWithPath = info.AskedFileWithPath,
+                formatIsXls = info.FormatIsXls,
+                Login = info.Login ?? "",
+                AuthID = info.User != null ? info.User.Id : 0
+            };
         }
 
 

@@ -3,6 +3,7 @@ using System.Text;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
+using HtmlV2 = ZalmeMex.WebSrv.Content.HtmlV2.HtmlV2;
 namespace ZalmeMex.Features.Html
 {
 
@@ -16,6 +17,14 @@ namespace ZalmeMex.Features.Html
         public IStrPtr DisplayName { get; private set; }
         public string InternalId { get; private set; }
         public string Glyphicon { get; private set; }
+
+        /// <summary>
+        /// The form the sub-pages call (they pass nothing): enabled, with no name, id or glyphicon.
+        /// </summary>
+        protected IndexSubPage()
+        {
+            Enabled = true;
+        }
 
         public IndexSubPage(IStrPtr displayName, string internalId, string glyphicon)
         {
@@ -32,7 +41,7 @@ namespace ZalmeMex.Features.Html
         {
             // The item is marked active when the request's subpage equals InternalId. The language
             // is URL-encoded in the link.
-            html.Append("<li" + HtmlV2.ClassEqualActiveIfMatch(requestInfo.SubPage, InternalId) + "><a href='index.html?page=" + indexInternalId + "&lang=" + WebUtility.UrlEncode(requestInfo.Lang) + "&amp;subpage=" + InternalId + "'><span class='glyphicon " + Glyphicon + "'></span> " + DisplayName.Translate(requestInfo.Lang) + "</a></li>");
+            html.Append("<li" + HtmlV2.ActiveIfMatch(requestInfo.SubPage, InternalId) + "><a href='index.html?page=" + indexInternalId + "&lang=" + WebUtility.UrlEncode(requestInfo.Lang) + "&amp;subpage=" + InternalId + "'><span class='glyphicon " + Glyphicon + "'></span> " + DisplayName.Translate(requestInfo.Lang) + "</a></li>");
         }
     }
 

@@ -1,3 +1,5 @@
+using ZalmeMex.WebSrv.Content.HtmlV2;
+
 namespace ZalmeMex.Features.Html
 {
 	/// <summary>

@@ -6,7 +6,7 @@ namespace ZalmeMex.Features.Html
 		{
 				// Wraps the compatible products' guide entries in one container row.
 				html.Append("<div class ='container'><div class = 'row'>");
-				html.Append(ZalmeMex.Products.CompatibleProducts.HmtlListOfTableEntriesV2());
+				html.Append(ZalmeMex.Models.PellaNors.HmtlListOfTableEntriesV2());
 				html.Append("</div></div>");
 
 		}

@@ -159,9 +159,9 @@ namespace ZalmeMex.Features.Json
                     line.Add("key", setElem.key);
                     line.Add("status", SomeEnum.SetValueCodeToString(setStatus));
 
-                    if (setStatus.Info != null)
+                    if (setApi.Info != null)
                     {
-                        line.Add("info", setStatus.Info);
+                        line.Add("info", setApi.Info);
                     }
 
                     jsonlist.Add(line);
@@ -268,7 +268,7 @@ namespace ZalmeMex.Features.Json
                 var getObjInfo = JsonDeserializer.Deserialize<GetObjectsInfo>(reader);
 
                 var equ = CompasGlobals.Site.GetEquipment(getObjInfo.parent_path);
-                var equsCopy = equ.ListOfSubEquipment.ItemsCopyCached;
+                var equsCopy = equ.ListOfSubEquipment.ToArray();
                 var types = new TypeIdTxt[getObjInfo.rel_paths.Length];
 
                 for (var i = 0; i < getObjInfo.rel_paths.Length; i++)
@@ -514,7 +514,7 @@ namespace ZalmeMex.Features.Json
                             {
                                 if (elem.MyGetArgument != null)
                                 {
-                                    return elem.MyGetArgument.ValueString;
+                                    return elem.MyGetArgument();
                                 }
                             }
 
@@ -600,7 +600,7 @@ namespace ZalmeMex.Features.Json
         {
             var json = new JsonSimple();
             var equPath = httpReq.GetRequestInfo().EquPath;
-            var equ = CompasGlobals.InventoryMgr.Site.GetEquipmentByExactPath(equPath);
+            var equ = CompasGlobals.Site.GetEquipmentByExactPath(equPath);
 
             if (equ != null && equ.Proxy is ISysProxy sysProxy)
             {

@@ -26,28 +26,28 @@ namespace ZalmeMex.WebSrv.Content
       //CANOPEN NODES
       if (compasMonitoringGlobals.CANChannel.CanOpenBus0 != null)
       {
-        html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Strings.InternalStr.IntStrViews.CanOpenNodes0, Strings.CStr.Gen.CanOpenNodesCAN0, info, "CanOpenNodes0").GetHtmlBlock());
+        html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Features.Strings.InternalStr.IntStrViews.CanOpenNodes0, Strings.CStr.Gen.CanOpenNodesCAN0, info, "CanOpenNodes0").GetHtmlBlock());
       }
       if (compasMonitoringGlobals.CANChannel.CanOpenBus1 != null)
       {
-        html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Strings.InternalStr.IntStrViews.CanOpenNodes1, Strings.CStr.Gen.CanOpenNodesCAN1, info, "CanOpenNodes1").GetHtmlBlock());
+        html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Features.Strings.InternalStr.IntStrViews.CanOpenNodes1, Strings.CStr.Gen.CanOpenNodesCAN1, info, "CanOpenNodes1").GetHtmlBlock());
       }
       html.Append("</div>");
       //CAN BUS INFORMATION
       html.Append("<div class = 'col-md-4'>");
-      html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Strings.InternalStr.IntStrViews.CanBusInformation, Strings.CStr.Gen.CanBusInformation, info, "CanBusInformation").GetHtmlBlock());
+      html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Features.Strings.InternalStr.IntStrViews.CanBusInformation, Strings.CStr.Gen.CanBusInformation, info, "CanBusInformation").GetHtmlBlock());
       html.Append("</div>");
       html.Append("</div>");
 
       html.Append("<div class = 'row'>");
       html.Append("<div class = 'col-md-8'>");
       //Available upgrades
-      html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Strings.InternalStr.IntStrViews.CanAvailableUpgrades, Strings.CStr.Gen.AvailableUpgrades, info, "AvailableUpgrades").GetHtmlBlock());
+      html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Features.Strings.InternalStr.IntStrViews.CanAvailableUpgrades, Strings.CStr.Gen.AvailableUpgrades, info, "AvailableUpgrades").GetHtmlBlock());
       html.Append("</div>");
 
       //Bootloader status
       html.Append("<div class = 'col-md-4'>");
-      html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Strings.InternalStr.IntStrViews.BootloaderStatus, Strings.CStr.Gen.CanBusInformation, info, "BootloaderStatus").GetHtmlBlock());
+      html.Append(SmartPanel.ControllerView(compasMonitoringGlobals, Features.Strings.InternalStr.IntStrViews.BootloaderStatus, Strings.CStr.Gen.CanBusInformation, info, "BootloaderStatus").GetHtmlBlock());
       html.Append("</div>");
       html.Append("</div>");
 
@@ -184,7 +184,7 @@ namespace ZalmeMex.WebSrv.Content
       // collection cannot change while it is being enumerated.
       lock (canOpen.DicoCanOpenNode)
       {
-        foreach (CanOpen.Nodes.CanOpenNode c in canOpen.DicoCanOpenNode)
+        foreach (CanOpen.Nodes.CanOpenNode c in canOpen.DicoCanOpenNode.Values)
         {
           html.Append("<tr>");
           html.Append("<td>" + c.MyNodeId.ToString(Monitoring.CompasStaticVars.TheCultureInfo) + "</td>");

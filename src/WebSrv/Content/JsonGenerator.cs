@@ -16,6 +16,7 @@ using ZalmeMex.Features.Files;
 using ZalmeMex.CustLibs.jsonCF;
 using ZalmeMex.WebSrv.Content.json;
 using ZalmeMex.WebSrv.Content.json.Vars;
+using JsonActiveAlarm = ZalmeMex.Features.Json.JsonActiveAlarm;
 using ZalmeMex.WebSrv.Content.HtmlV2;
 
 
@@ -537,8 +538,7 @@ namespace ZalmeMex.WebSrv.Content
 						DateTime rounded = CompasStaticVars.CachedNow;
 						for (int k = 0; k < array.Length; k++)
 						{
-							copy.Dates.Add(rounded.AddSeconds(-array.Length + k));
-							copy.Values.AddS(array[k]);
+							copy.Values.AddS(new DateAvMinMax { Time = rounded.AddSeconds(-array.Length + k), Average = array[k] });
 						}
 					}
 					else if (period == "minute")
@@ -561,20 +561,20 @@ namespace ZalmeMex.WebSrv.Content
 								if (k != 0)
 									strB.Append(",");
 
-								strB.Append("[" + ToDateTimeTickJavascript(copy.Dates[k]) + "," + copy.Values[k].ToString("F2", CompasStaticVars.TheNumberFormat) + "]");
-								if (copy.ValuesMin != null)
+								strB.Append("[" + ToDateTimeTickJavascript(copy.Values[k].Time) + "," + copy.Values[k].Average.ToString("F2", CompasStaticVars.TheNumberFormat) + "]");
+								if (copy.HasMinMax)
 								{
 									strBRecordMin.EnsureCapacity(count * 20);
 									if (k != 0)
 										strBRecordMin.Append(",");
-									strBRecordMin.Append("[" + ToDateTimeTickJavascript(copy.Dates[k]) + "," + copy.ValuesMin[k].ToString("F2", CompasStaticVars.TheNumberFormat) + "]");
+									strBRecordMin.Append("[" + ToDateTimeTickJavascript(copy.Values[k].Time) + "," + copy.Values[k].Min.ToString("F2", CompasStaticVars.TheNumberFormat) + "]");
 								}
-								if (copy.ValuesMax != null)
+								if (copy.HasMinMax)
 								{
 									strBRecordMax.EnsureCapacity(count * 20);
 									if (k != 0)
 										strBRecordMax.Append(",");
-									strBRecordMax.Append("[" + ToDateTimeTickJavascript(copy.Dates[k]) + "," + copy.ValuesMax[k].ToString("F2", CompasStaticVars.TheNumberFormat) + "]");
+									strBRecordMax.Append("[" + ToDateTimeTickJavascript(copy.Values[k].Time) + "," + copy.Values[k].Max.ToString("F2", CompasStaticVars.TheNumberFormat) + "]");
 								}
 							}
 							UpdateUnitsWithSpecialRules(units, copy.MinOffAll, copy.MaxOffAll, elemData);
@@ -586,9 +586,9 @@ namespace ZalmeMex.WebSrv.Content
 				strB.Append("],\"yaxis\":" + unitIdYaxis + "}");
 				if (isTheFirst)
 				{
-					if (copy != null && copy.ValuesMin != null)
+					if (copy != null && copy.HasMinMax)
 						strB.Append(",{\"label\":\"" + elemData.NamePtr.Str + " (Min)\", \"data\":[" + strBRecordMin + "],\"yaxis\":" + unitIdYaxis + "}");
-					if (copy != null && copy.ValuesMax != null)
+					if (copy != null && copy.HasMinMax)
 						strB.Append(",{\"label\":\"" + elemData.NamePtr.Str + " (Max)\", \"data\":[" + strBRecordMax + "],\"yaxis\":" + unitIdYaxis + "}");
 				}
 			}

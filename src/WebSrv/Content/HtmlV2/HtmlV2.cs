@@ -5,7 +5,8 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
     using ZalmeMex.Collections;
     using ZalmeMex.Devices;
     using ZalmeMex.Elements;
-    using ZalmeMex.EthernetDevices;
+    using ZalmeMex.Features.Ethernet.DevModbus;
+    using ZalmeMex.Devices.Ethernet.Outback;
     using ZalmeMex.EthernetDevices.SunSpec.DataTypes;
     using ZalmeMex.EthernetDevices.SunSpec;
     using ZalmeMex.Equipments;
@@ -13,7 +14,6 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
     using ZalmeMex.Monitoring;
     using ZalmeMex.OperatingSystem;
     using ZalmeMex.Registration;
-    using ZalmeMex.Serial;
     using ZalmeMex.Strings;
     using ZalmeMex.WebSrv;
     using System;
@@ -27,6 +27,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
     using System.Text.RegularExpressions;
     using System.Linq;
     using ZalmeMex.Features.Strings;
+    using ZalmeMex.Features.Files;
 
     internal static class HtmlV2 {
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -83,7 +84,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static void AppendEquipmentView(Equipment equ, ref StringBuilder html, InfoForResponseGeneration info) {
-            if (!equ.IsReadAllowed(info.AuthId)) {
+            if (!equ.IsReadAllowed(info.AuthID)) {
                 html.Append(CStr.Gen.AccessDenied.Translate(info.Lang));
                 return;
             }
@@ -213,7 +214,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static void AppendComboFiltersForAllElements(ref StringBuilder html, Equipment equ, InfoForResponseGeneration info, bool recursive) {
-            Dictionary<IStrPtr, List<IStrPtr>> Dico = recursive ? equ.UiGroupsAndSubGroupsForComboboxStringsRecursivePtr : equ.UiGroupsAndSubGroupsForComboboxStringsPtr;
+            Dictionary<IStrPtr, List<IStrPtr>> Dico = recursive ? equ.UiGroupsAndSubGroupsForComboboxStringsRecursivePtr(true) : equ.UiGroupsAndSubGroupsForComboboxStringsPtr(true);
             string btnTypeGroup = HtmlV2Generic.GetBtnStyleForSeverityType(SomeEnum.SeverityType.Warning);
 
             string btnTypeSubGroup = HtmlV2Generic.GetBtnStyleForSeverityType(SomeEnum.SeverityType.Warning);
@@ -285,7 +286,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static void AppendComboFilterByGroup(ref StringBuilder html, Equipment equ, InfoForResponseGeneration info, bool recursive) {
-            Dictionary<IStrPtr, List<IStrPtr>> Dico = recursive ? equ.UiGroupsAndSubGroupsForComboboxStringsRecursivePtr : equ.UiGroupsAndSubGroupsForComboboxStringsPtr;
+            Dictionary<IStrPtr, List<IStrPtr>> Dico = recursive ? equ.UiGroupsAndSubGroupsForComboboxStringsRecursivePtr(true) : equ.UiGroupsAndSubGroupsForComboboxStringsPtr(true);
             string btnTypeGroup = HtmlV2Generic.GetBtnStyleForSeverityType(SomeEnum.SeverityType.Warning);
             string btnTypeSubGroup = HtmlV2Generic.GetBtnStyleForSeverityType(SomeEnum.SeverityType.Warning);
             string GroupFILTER = "No Group Filter";
@@ -480,7 +481,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
         static void AppendHtmlMyTreeView(Equipment equ, ref StringBuilder html, bool javascript, string lang) {
             string uri = equ.ParentPath + equ.GetRelPath();
             html.Append("<div><div>");
-            string dispName = equ.StdInfo.DisplayName.Translate(lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ);
+            string dispName = StrPtr.Translate(equ.StdInfo.DisplayName, lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ);
             string LinkClass = HtmlV2Generic.GetBtnStyleForSeverityType(equ.MyAlarmSeverityType);
             if (equ.Present)
                 html.Append("<a class='btn btn-sm btn-tree " + LinkClass + "' href=\"Javascript:ChangeEquPath('" + uri + "')\">" + dispName + "</a>");
@@ -556,7 +557,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             if (!equ.Present) descanker = " style='text-decoration:line-through;'";
             string AnkerToSite = "<a class='btn btn-sm btn-tree " + HtmlV2Generic.GetBtnStyleForSeverityType(equ.MyAlarmSeverityType) + "' " + descanker +
                 " href=\"index.html?page=site&amp;equPath=" + uri + "&lang=" + WebUtility.UrlEncode(lang) + "\">" +
-                equ.StdInfo.DisplayName.Translate(lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
+                StrPtr.Translate(equ.StdInfo.DisplayName, lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
 
             html.Append(AnkerToSite);
             html.Append("</div>");
@@ -587,7 +588,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static string ActiveIfMatch(string str, string pattern) {
+        internal static string ActiveIfMatch(string str, string pattern) {
             if (str == pattern)
                 return " class='active'";
             else
@@ -663,9 +664,9 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                                     "                                    <span class='icon-bar'></span>\r\n" +
                                 "                                </button>\r\n" +
                                 "                                <a class='navbar-brand' href='javascript:window.location.reload(true)'>");
-                html.Append(compasMonitoringGlobals.Webserver.ApplicationName);
+                html.Append(compasMonitoringGlobals.ContentMgr.ApplicationName);
                 html.Append("</a></div><div class='collapse navbar-collapse'>");
-                string googleMapUrl = compasMonitoringGlobals.UrlForGoogleMap;
+                string googleMapUrl = compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheGpsPosition.UrlForGoogleMap;
                 string langParam = WebUtility.UrlEncode(info.Lang);
                 html.Append("<ul class='nav navbar-nav'>\r\n" +
                                   "                                      <li" + ActiveIfMatch(page, "dashboard") + "><a href='index.html?page=dashboard&lang=" + langParam + "'><span class='glyphicon glyphicon-home'></span> " + CStr.Gen.Dashboard.Translate(info.Lang) + "</a></li>\r\n" +
@@ -725,7 +726,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                     html.Append("\r\n" +
                                           "                                          <li class='divider'></li>\r\n" +
                                           "                                          <li class='dropdown-header'>Site Location</li>\r\n" +
-                                          "                                          <li><a href='" + compasMonitoringGlobals.UrlForGoogleMap + "'><span class='glyphicon glyphicon-globe'></span>&nbsp;" + CStr.Gen.ViewSiteOnGoogleMap.Translate(info.Lang) + "</a></li>");
+                                          "                                          <li><a href='" + compasMonitoringGlobals.Site.ProxyS.TheDescriptionUser.TheGpsPosition.UrlForGoogleMap + "'><span class='glyphicon glyphicon-globe'></span>&nbsp;" + CStr.Gen.ViewSiteOnGoogleMap.Translate(info.Lang) + "</a></li>");
                 html.Append(       "\r\n" +
                                     "                                        </ul>\r\n" +
                                   "                                      </li>\r\n" +
@@ -758,7 +759,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                     AppendInventory(ref html, info, compasMonitoringGlobals);
                     break;
                 case "files":
-                    html.Append(RemoteFileManager.GetHtmlV2(compasMonitoringGlobals, info));
+                    html.Append(RemoteFileManager.GetHtml(compasMonitoringGlobals));
                     break;
                 case "controller":
                     HtmlV2Controller.AppendController(ref html, info, compasMonitoringGlobals);
@@ -774,7 +775,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             AppendModals(ref html);
 
             if (!info.FullScreen) {
-                html.Append("<div id='footer' class='hidden-xs " + compasMonitoringGlobals.Webserver.FooterClass + "'>");
+                html.Append("<div id='footer' class='hidden-xs " + compasMonitoringGlobals.ContentMgr.FooterClass + "'>");
                 AppendFooterContent(ref html, info, compasMonitoringGlobals);
                 html.Append("</div>");
             }
@@ -863,7 +864,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             html.Append("<table class = 'tFWC table-no-margin'><tbody>");
 
             html.Append("<tr>");
-            if (!compasMonitoringGlobals.Webserver.RemoveFooterLogo) {
+            if (!compasMonitoringGlobals.ContentMgr.RemoveFooterLogo) {
                 html.Append("<td class='hidden-xs'>");
                 html.Append("<a href='http://www.vendor.example/' id='logo-alpha'></a>");
                 html.Append("</td>");
@@ -871,11 +872,11 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             html.Append("<td>");
             int lastVer = 0;
             AssemblyFunctions.AssemblyVersion.Split('.')[3].TryParseAndWriteInt(ref lastVer, false, 0, 500);
-            html.Append(compasMonitoringGlobals.Webserver.ApplicationName + " " + AssemblyFunctions.AssemblyVersion + "<br />");
+            html.Append(compasMonitoringGlobals.ContentMgr.ApplicationName + " " + AssemblyFunctions.AssemblyVersion + "<br />");
             if (lastVer < 3)
                 html.Append(" <span class='hidden-xs badge' style='background-color: #d43f3a;'>! BETA VERSION !</span>");
             else
-                html.Append((compasMonitoringGlobals.Webserver.RemoveFooterLogo ? "<span class='glyphicon glyphicon-copyright-mark'></span> 2016" :
+                html.Append((compasMonitoringGlobals.ContentMgr.RemoveFooterLogo ? "<span class='glyphicon glyphicon-copyright-mark'></span> 2016" :
                     "<span class='glyphicon glyphicon-copyright-mark'></span> 2016 <a class=\"hidden-xs visible-sm-inline visible-md-inline visible-lg-inline footer-inline\" href=\"http://www.vendor.example/\">Example Vendor</a>"));
             html.Append("</td>");
             html.Append("<td>");
@@ -898,7 +899,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             html.Append("<td>");
             // Only shown when web security is on. The logout handler sends a synchronous request
             // with throwaway credentials and then reloads the page.
-            if (compasMonitoringGlobals.WebSecurityEnabled.Value) {
+            if (compasMonitoringGlobals.WebSecurityEnabled) {
                 html.Append("<span class='glyphicon glyphicon-user'></span> " + info.Login+" <a href='#' id='ForceLougOut'>(Logout)</a><script>$('#ForceLougOut').click(function() { jQuery.ajax({\r\n            type: 'GET',\r\n            url: '',\r\n            async: false,\r\n            username: 'logmeout',\r\n            password: '123456',\r\n            headers: { 'Authorization': 'Basic xxx' }});\r\n            location.reload(true);\r\n            });</script>");
             }
             html.Append("<br/>Language: ");
@@ -957,7 +958,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                             "<div class = 'row'>" +
                                 "<div class ='col-md-3'>" +
                                     "<div  id = 'lefttree' class='fixme'>");
-            AppendLeftMenu(compasMonitoringGlobals, ref html, info.AuthId, true, info.Lang);
+            AppendLeftMenu(compasMonitoringGlobals, ref html, info.AuthID, true, info.Lang);
             html.Append("</div>");
             html.Append("</div>");
             html.Append("<div  id = 'content' class ='col-md-9' role = 'main'>");
@@ -988,14 +989,14 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                     foreach (EthernetModbusDevice dev in compasMonitoringGlobals.Devices.DicoModbusEthDevice) {
                         // SunSpec devices render their own blocks. Other Modbus devices list raw
                         // entries with their age in milliseconds.
-                        ModbusSunSpecDevice dev2 = dev as ModbusSunSpecDevice;
+                        SunSpecDevice dev2 = dev as SunSpecDevice;
                         if (dev2 != null) {
                             dev2.AppendHtmlBlocks(html);
                         }
                         else {
                             EthernetModbusDevice dev3 = dev as EthernetModbusDevice;
                             if (dev3 != null) {
-                                foreach (SsData item in dev3.Entries) {
+                                foreach (SsData item in dev3.Datas) {
                                     html.Append(item.Key.Str + " - " + item.ValueString + " - " + item.TimeMsSinceLastUpdate.ToString(CultureInfo.InvariantCulture) + "ms<br/>");
                                 }
                             }

@@ -243,7 +243,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             html.Append("<div class ='row'>");
             if (string.IsNullOrEmpty(info.SubPage) ||  ("general" == info.SubPage)) //General
             {
-                Dictionary<IStrPtr, List<IStrPtr>> groupsAndSubGroups = compasMonitoringGlobals.Site.UiGroupsAndSubGroupsForComboboxStringsPtr;
+                Dictionary<IStrPtr, List<IStrPtr>> groupsAndSubGroups = compasMonitoringGlobals.Site.UiGroupsAndSubGroupsForComboboxStringsPtr(true);
                 string siteNamePath = compasMonitoringGlobals.Site.GetAbolutePath();
                 var sb = new StringBuilder();
                 foreach (IStrPtr mainGroup in groupsAndSubGroups.Keys)

@@ -12,6 +12,7 @@ using ZalmeMex.Elements;
 using static ZalmeMex.Elements.SomeEnum;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 namespace ZalmeMex.WebSrv.Content.HtmlV2
 {
@@ -76,7 +77,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
 
             var tabsGeneral = new List<StringBuilder>();
             var advancedConfigurationTable = GetAdvancedConfigurationTable(ainfo, info, compasMonitoringGlobals);
-            var panelAdvancedConfiguration = new SmartPanel(new StrPtr(generalInfos), advancedConfigurationTable, "gi", info, true)
+            var panelAdvancedConfiguration = new SmartPanel((IStrPtr)InternalStr.New(generalInfos), advancedConfigurationTable, "gi", info, true)
                 {
                     BaseLink = baseLink
                 };
@@ -117,7 +118,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 const string generalInfos = "General Information";
                 var baseLink = "index.html?page=dashboard&amp;subpage=" + Subpages.Configuration + "&lang=" + LangParam(info.Lang);
                 var lineInformationTable = GetLineInformationTable(ainfo, info);
-                var panelGeneral = new SmartPanel(new StrPtr(generalInfos), lineInformationTable, "gi", info, true)
+                var panelGeneral = new SmartPanel((IStrPtr)InternalStr.New(generalInfos), lineInformationTable, "gi", info, true)
                     {
                         BaseLink = baseLink
                     };
@@ -125,13 +126,13 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
 
 
                 var cvDescInformationTable = GetCvDescInformationTable(ainfo, info);
-                var panelCvDescInf = new SmartPanel(CStr.Specific.TrackCircuitIDConfiguration, cvDescInformationTable, "cvinf", info, true)
+                var panelCvDescInf = new SmartPanel((Features.Strings.IStrPtr)CStr.Specific.TrackCircuitIDConfiguration, cvDescInformationTable, "cvinf", info, true)
                 {
                     BaseLink = baseLink
                 };
                 tabsGeneral.Add(panelCvDescInf.GetHtmlBlock());
                 var cvInformationTable = GetCvInformationTable(ainfo, info);
-                var panelCvInf = new SmartPanel(CStr.Specific.TrackCircuitsConfiguration, cvInformationTable, "cvi", info, true)
+                var panelCvInf = new SmartPanel((Features.Strings.IStrPtr)CStr.Specific.TrackCircuitsConfiguration, cvInformationTable, "cvi", info, true)
                 {
                     BaseLink = baseLink
                 };
@@ -142,7 +143,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 if ((info.SubPage == Subpages.Configuration) && ainfo.Sp151 != null)
                 {
                     var cvAlarmConfigTable = GetCvAlarmConfigTable(ainfo, info);
-                    var panelCvAlarmConfigTable = new SmartPanel(CStr.Specific.TrackCircuitsAlarmConfiguration, cvAlarmConfigTable, "cvac", info, true)
+                    var panelCvAlarmConfigTable = new SmartPanel((Features.Strings.IStrPtr)CStr.Specific.TrackCircuitsAlarmConfiguration, cvAlarmConfigTable, "cvac", info, true)
                     {
                         BaseLink = baseLink
                     };
@@ -388,14 +389,14 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     var addToTx = "";
                     if (listArf[k] <= 5 && ainfo.Sp151 != null)
                     {
-                        if (ainfo.Sp151.CvsGalrotec[all].Mode == LinkableTcGalrotec.TcMode.Both || ainfo.Sp151.CvsGalrotec[all].Mode == LinkableTcGalrotec.TcMode.Tx)
+                        if (ainfo.Sp151.CvsGalrotec[all].Mode == LinkableTcGalrotec.TcMode.TxRx || ainfo.Sp151.CvsGalrotec[all].Mode == LinkableTcGalrotec.TcMode.Tx)
                         {
                             addToTx = "tempArrayTx.push('" + pathTempDataTx[k] + "');";
                         }
                     }
                     else if (listArf[k] > 5 && ainfo.Sp1512 != null)
                     {
-                        if (ainfo.Sp1512.CvsGalrotec[all - 6].Mode == LinkableTcGalrotec.TcMode.Both || ainfo.Sp1512.CvsGalrotec[all - 6].Mode == LinkableTcGalrotec.TcMode.Tx)
+                        if (ainfo.Sp1512.CvsGalrotec[all - 6].Mode == LinkableTcGalrotec.TcMode.TxRx || ainfo.Sp1512.CvsGalrotec[all - 6].Mode == LinkableTcGalrotec.TcMode.Tx)
                         {
                             addToTx = "tempArrayTx.push('" + pathTempDataTx[k] + "');";
                         }
@@ -802,15 +803,15 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 AppendTr(
                     new List<string>
                     {
-                        proxySite.DHCPEnabled.NamePtr.Str,
-                        HtmlV2Site.AppendConfigValueArea(proxySite.DHCPEnabled, info.Lang, info.ConfigMode)
+                        compasMonitoringGlobals.NetworkConfig.DhcpEnabled.NamePtr.Str,
+                        HtmlV2Site.AppendConfigValueArea(compasMonitoringGlobals.NetworkConfig.DhcpEnabled, info.Lang, info.ConfigMode)
                     },
                     ref strConfig);
                 AppendTr(
                     new List<string>
                     {
-                        proxySite.IpAddress.NamePtr.Str,
-                        HtmlV2Site.AppendConfigValueArea(proxySite.IpAddress, info.Lang, info.ConfigMode)
+                        compasMonitoringGlobals.NetworkConfig.IpAddress.NamePtr.Str,
+                        HtmlV2Site.AppendConfigValueArea(compasMonitoringGlobals.NetworkConfig.IpAddress, info.Lang, info.ConfigMode)
                     },
                     ref strConfig);
               
@@ -818,22 +819,22 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 AppendTr(
                     new List<string>
                     {
-                        proxySite.SubnetMask.NamePtr.Str,
-                        HtmlV2Site.AppendConfigValueArea(proxySite.SubnetMask, info.Lang, info.ConfigMode)
+                        compasMonitoringGlobals.NetworkConfig.SubnetMask.NamePtr.Str,
+                        HtmlV2Site.AppendConfigValueArea(compasMonitoringGlobals.NetworkConfig.SubnetMask, info.Lang, info.ConfigMode)
                     },
                     ref strConfig);
                 AppendTr(
                     new List<string>
                     {
-                        proxySite.defaultGateway.NamePtr.Str,
-                        HtmlV2Site.AppendConfigValueArea(proxySite.defaultGateway, info.Lang, info.ConfigMode)
+                        compasMonitoringGlobals.NetworkConfig.DefaultGateway.NamePtr.Str,
+                        HtmlV2Site.AppendConfigValueArea(compasMonitoringGlobals.NetworkConfig.DefaultGateway, info.Lang, info.ConfigMode)
                     },
                     ref strConfig);
                 AppendTr(
                     new List<string>
                     {
-                        proxySite.DNS.NamePtr.Str,
-                        HtmlV2Site.AppendConfigValueArea(proxySite.DNS, info.Lang, info.ConfigMode)
+                        compasMonitoringGlobals.NetworkConfig.Dns1.NamePtr.Str,
+                        HtmlV2Site.AppendConfigValueArea(compasMonitoringGlobals.NetworkConfig.Dns1, info.Lang, info.ConfigMode)
                     },
                     ref strConfig);
                 // Apply is rendered as a control, not as a config value, unlike the network fields
@@ -841,8 +842,8 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 AppendTr(
                     new List<string>
                     {
-                        proxySite.ApplyNetwork.NamePtr.Str,
-                        HtmlV2Site.AppendControlValueArea(proxySite.ApplyNetwork, info.Lang)
+                        compasMonitoringGlobals.NetworkConfig.ApplyNetwork.NamePtr.Str,
+                        HtmlV2Site.AppendControlValueArea(compasMonitoringGlobals.NetworkConfig.ApplyNetwork, info.Lang)
                     },
                     ref strConfig);
 

@@ -11,6 +11,7 @@ using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Registration;
 using ZalmeMex.Strings;
+using ZalmeMex.Features.Strings;
 
 #endregion
 
@@ -140,7 +141,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                         var uidContent = GetUidDashBoard();
                         var strb = new StringBuilder();
                         HtmlV2Site.AppendChartForElementData(elementDataList, strb, "second",
-                                                             uidContent + "ChartDashboard");
+                                                             uidContent + "ChartDashboard", false, 5000, true);
 
                         var smartPanel = new SmartPanel(ButtonForEqu(equ, info), strb, uidContent, info, false)
                         {WithPopupFeature = true};
@@ -200,7 +201,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             var button = "<a class='btn btn-sm btn-tree " + HtmlV2Generic.GetBtnStyleForSeverityType(equ.MyAlarmSeverityType) + "' " +
                               textDecorationLineThrought + " href=\"index.html?page=site&amp;equPath=" + equ.GetAbolutePath() +
                               "&lang=" + WebUtility.UrlEncode(Convert.ToString(info.Lang, CultureInfo.InvariantCulture)) + "\">" +
-                              equ.StdInfo.DisplayName.Translate(info.Lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
+                              StrPtr.Translate(equ.StdInfo.DisplayName, info.Lang) + " (" + equ.Id.ToString(CompasStaticVars.TheCultureInfo) + ")" + EquHtmlHelper.ShortDescriptionIfExist(equ) + "</a>";
             
             return button;
         }

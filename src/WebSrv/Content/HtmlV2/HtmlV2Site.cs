@@ -861,7 +861,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 AppendHtmlMyDataRecordsCsvListDelta(eds.Count > 0, equ, ref html, info.Hash, info.Lang);
                 if (equ.StdInfo.TagName == "dc_system")
                 { 
-                     StringBuilder strEvent = ElementBatteryDischargingRecord.GetHTMLRecords(equ.Id, info.Lang, equ.CompasMonitoringGlobals);
+                     StringBuilder strEvent = ElementBatteryDischargingRecord.GetHTMLRecords(equ.Id, info.Lang);
                      HtmlV2Generic.IncludeInHtmlBlock(ref strEvent, CStr.DcSyst.ListoftheAvailableRecordedBatteryTest.Translate(info.Lang), "downloadBattTest");
                      html.Append(strEvent); 
                 }
@@ -1214,7 +1214,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                             str.Append("<tr class='active'><th colspan='8'><a href = 'javascript:ViewFilteredElements(\"" + elementName + "\",\"" + key2.Str + "\")'>" + HtmlText(key2.Translate(info.Lang)) + "</a></th></tr>");
                     }
                     CollOfElementNameGroupSubGroup col3 = col2[key2];
-                    foreach (ElementNameGroupSubgroup ene in col3)
+                    foreach (IElementNameGroupSubGroup ene in col3)
                     {
                         if (ene is ElementDescription)
                         {

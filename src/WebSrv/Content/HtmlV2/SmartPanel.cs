@@ -56,6 +56,14 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             WithEdit = withEdit;
         }
 
+        /// <summary>
+        /// A panel of that title and content div, with no edit button (the Galrotec dashboard's real-time panels).
+        /// </summary>
+        public SmartPanel(Features.Strings.IStrPtr namePtr, StringBuilder content, string divid, InfoForResponseGeneration info)
+            : this(namePtr, content, divid, info, false)
+        {
+        }
+
         public SmartPanel(string head, StringBuilder content, string divid, InfoForResponseGeneration info, bool withEdit)
         {
             ManualHead = head;
