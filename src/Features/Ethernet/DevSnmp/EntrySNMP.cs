@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalmeMex.Entry;
 using ZalmeMex.Features.CanOpen.OdEntries;
+using SomeDelegates = ZalmeMex.CanOpen.SomeDelegates;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;

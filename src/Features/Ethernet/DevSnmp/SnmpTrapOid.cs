@@ -1,5 +1,6 @@
 using System;
 using ZalmeMex.Features.CanOpen.OdEntries;
+using SomeDelegates = ZalmeMex.CanOpen.SomeDelegates;
 using ZalmeMex.Features.Time;
 using nsoftware.IPWorksSSNMP;
 
