@@ -9,7 +9,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Elements;
 using ZalmeMex.EthernetDevices;
 using ZalmeMex.Modbus.Device;
-using ZalmeMex.Serial;
+using ZalmeMex.Devices.Rs485.Gemprox;
 using System.Diagnostics;
 
 namespace ZalmeMex.Monitoring
