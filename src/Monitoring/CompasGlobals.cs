@@ -108,7 +108,17 @@ namespace ZalmeMex.Monitoring
         /// power planning) register with; nothing of this version makes one, so it stays null.
         /// </summary>
         public ZalmeMex.Features.Pms.PmsMgr PmsMgr;
-        public ZalmeMex.OperatingSystem.NetworkConfig NetworkConfig;
+        /// <summary>
+        /// The middle version's controller helper (Monitoring/ControllerHelper: firmware flash, saves, LED output,
+        /// self-test); nothing of this version makes one, so it stays null.
+        /// </summary>
+        public ControllerHelper ControllerHelper;
+        /// <summary>
+        /// The middle version's LED setting that ControllerHelper.SetLedAndStatus reads; nothing of this version
+        /// sets it, so it stays Error, which shows the overall alarm severity as Global does.
+        /// </summary>
+        public SomeEnum.LedBehaviour LedBehaviour;
+        public ZalmeMex.Features.Network.NetworkConfig NetworkConfig;
         public List<LogicalCANChannel> CANChannels;
         /// <summary>
         /// The logical CAN channel (the first of CANChannels, the only one ConfigureLogicalCANChannels makes), or
@@ -320,7 +330,7 @@ namespace ZalmeMex.Monitoring
             MailerInfo = new ZalmeMex.Mailer.MailerInfo(this);
             MyLicense = new ZalmeMex.Registration.MyLicence(this);
             Webserver = new ZalmeMex.WebSrv.WebServer(this);
-            NetworkConfig = new ZalmeMex.OperatingSystem.NetworkConfig(this);
+            NetworkConfig = new ZalmeMex.Features.Network.NetworkConfig(this);
             WaitTicks = new WaitTicks();
             CompasStoredStates = new CompasStoredStates(this);
             ElementDataRecords = new List<ElementDataRecord>();
