@@ -107,7 +107,7 @@ namespace ZalmeMex.Features.Cydazo
                         // because integration reads DicoIdModule.
                         DicoIdModule.Add(rect.Info.Index, rect);
 
-                        CompasGlobals.InventoryMgr.ManageNewDevice(rect);
+                        CompasGlobals.Devices.ManageNewDevice(rect);
                         
                         
                     }

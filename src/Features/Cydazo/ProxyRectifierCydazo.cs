@@ -20,7 +20,7 @@ namespace ZalmeMex.Features.Cydazo
 
         private ProxyDcSystemCordex ProxyDcCor
         {
-            get { return _myRectifier.MyDcSystem.Proxy as ProxyDcSystemCordex; }
+            get { return _myRectifier.MyDCSystem.Proxy as ProxyDcSystemCordex; }
         }
 
         private ProxyRectifierCydazo(Rectifier rect, CanCydazoModule module)
