@@ -48,6 +48,11 @@ namespace ZalmeMex.Inventory
 		/// The 1-Wire controller, made by the slow pass (CxcHpThreads) once its adapter's port is found.
 		/// </summary>
 		public ZalmeMex.OneWire.OneWireController OneWireController;
+		/// <summary>
+		/// The DPC system of the CAN bus (its rectifiers and MPPTs, listed by the CAN devices page); nothing of
+		/// this version makes one, so it stays null.
+		/// </summary>
+		public ZalmeMex.Dpc.DpcSystem dpcSystem;
 
 		public string Rs485ExtensionsConfig = "";
 		Dictionary<byte, Rs485DevConf> _listRs485Devs = new Dictionary<byte, Rs485DevConf>();
@@ -1224,12 +1229,15 @@ namespace ZalmeMex.Inventory
         get
         {
             var serialDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.SerialBus.SerialDevice>();
-            foreach (IDevice device in Devices)
+            lock (Devices)
             {
-                var serialDevice = device as ZalmeMex.Features.SerialBus.SerialDevice;
-                if (serialDevice != null)
+                foreach (IDevice device in Devices)
                 {
-                    serialDevices.Add(serialDevice);
+                    var serialDevice = device as ZalmeMex.Features.SerialBus.SerialDevice;
+                    if (serialDevice != null)
+                    {
+                        serialDevices.Add(serialDevice);
+                    }
                 }
             }
             return serialDevices;
@@ -1245,12 +1253,15 @@ namespace ZalmeMex.Inventory
         get
         {
             var ethDevices = new ZalmeMex.Collections.DeviceCollection<ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice>();
-            foreach (IDevice device in Devices)
+            lock (Devices)
             {
-                var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
-                if (ethDevice != null)
+                foreach (IDevice device in Devices)
                 {
-                    ethDevices.Add(ethDevice);
+                    var ethDevice = device as ZalmeMex.Features.Ethernet.DevModbus.EthernetModbusDevice;
+                    if (ethDevice != null)
+                    {
+                        ethDevices.Add(ethDevice);
+                    }
                 }
             }
             return ethDevices;
