@@ -246,67 +246,32 @@ namespace ZalmeMex.EquipmentProxy
             #endregion
             #region TheGroups
 
-            EdGroup1 = new ElementDescription(BindedEqu, 34, "Customer Network", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Group1.Value;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Group1.Value = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "The customer network the site belongs to");
-
-            EdGroup2 = new ElementDescription(BindedEqu, 35, "Line", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Group2.Value;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Group2.Value = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "The line the site belongs to");
-
-            EdGroup3 = new ElementDescription(BindedEqu, 36, "Station", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Group3.Value;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Group3.Value = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "The station the site belongs to");
-
-            EdGroup4 = new ElementDescription(BindedEqu, 37, "Cabinet", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Group4.Value;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Group4.Value = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "The cabinet of the site");
-
-            EdGroup5 = new ElementDescription(BindedEqu, 38, "Frame", "Site", "",
-                delegate
-                {
-                    return TheDescriptionUser.Group5.Value;
-                },
-                delegate(string value)
-                {
-                    TheDescriptionUser.Group5.Value = value;
-                    return SomeEnum.SetValueCode.Ok;
-                },
-                "The frame of the site");
+            EdGroup1 = NewGroupDescription(34, "Customer Network", TheDescriptionUser.Group1, "The customer network the site belongs to");
+            EdGroup2 = NewGroupDescription(35, "Line", TheDescriptionUser.Group2, "The line the site belongs to");
+            EdGroup3 = NewGroupDescription(36, "Station", TheDescriptionUser.Group3, "The station the site belongs to");
+            EdGroup4 = NewGroupDescription(37, "Cabinet", TheDescriptionUser.Group4, "The cabinet of the site");
+            EdGroup5 = NewGroupDescription(38, "Frame", TheDescriptionUser.Group5, "The frame of the site");
 
             #endregion
+        }
+
+        /// <summary>
+        /// One of the site's grouping descriptions (group "Site"), read and written on its entry of
+        /// the user description.
+        /// </summary>
+        private ElementDescription NewGroupDescription(uint id, string name, Entry.EntStringCf entry, string help)
+        {
+            return new ElementDescription(BindedEqu, id, name, "Site", "",
+                delegate
+                {
+                    return entry.Value;
+                },
+                delegate(string value)
+                {
+                    entry.Value = value;
+                    return SomeEnum.SetValueCode.Ok;
+                },
+                help);
         }
 
         private bool OneDownConverterOVT
