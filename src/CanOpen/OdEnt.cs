@@ -79,7 +79,9 @@ namespace ZalmeMex.CanOpen
             }
             // Entries created before the node is fully created go only into the index map, not the
             // key map.
+            // Under the map's lock: /entries.txt copies it under that lock from the web server's threads.
             if (TheCanOpenNode.NodeFullyCreated)
+            lock (TheCanOpenNode.DicoEntries)
             {
                 if (TheCanOpenNode.DicoEntries.ContainsKey(Key))
                 {
@@ -99,6 +101,7 @@ namespace ZalmeMex.CanOpen
             {
                 TheCanOpenNode.EntriesGlobalDico.Remove(IndexSubIndex);
             }
+            lock (TheCanOpenNode.DicoEntries)
             if (TheCanOpenNode.DicoEntries.ContainsKey(Key))
             {
                 TheCanOpenNode.DicoEntries.Remove(Key);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace ZalmeMex.Inventory {
@@ -34,7 +36,12 @@ namespace ZalmeMex.Inventory {
             foreach (var idev in DevicesCopy(devices)) {
 
 
-                foreach (var entry in idev.Entries) {
+                // A copy taken under the entries' lock: a node or SNMP device adds entries to its map
+                // under that lock while it comes in.
+                var entries = idev.Entries;
+                KeyValuePair<string, ZalmeMex.Entry.IEntry>[] copy;
+                lock (entries) copy = entries.ToArray();
+                foreach (var entry in copy) {
                     // The columns are fixed width at 10, 40 and 40 characters. PadRight never
                     // truncates, so longer values push the following columns right.
                     s.Append(idev.Info.Key.PadRight(10));

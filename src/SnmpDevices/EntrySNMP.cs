@@ -32,7 +32,7 @@ namespace ZalmeMex.SnmpDevices
             Oid = oid;
             this._key = key;
             snmpDev.EntriesSnmp.Add(oid, this);
-            snmpDev.DicoEntries.Add(Key, this);
+            lock (snmpDev.DicoEntries) snmpDev.DicoEntries.Add(Key, this);
 
         }
 
