@@ -37,6 +37,15 @@ namespace ZalmeMex.CanOpen
 		/// Stores the converted value locally without sending it to the node. A set converter must
 		/// be present or the call throws.
 		/// </summary>
+		/// <summary>
+		/// The newer callers' instance form of CanOpenNode.CheckAndUpdateIfNecessary(int, OdEntInt): writes the
+		/// source when it differs from a valid value, and says whether it wrote.
+		/// </summary>
+		public bool CheckAndUpdateIfNecessary(int source)
+		{
+			return CanOpenNode.CheckAndUpdateIfNecessary(source, this);
+		}
+
 		public void EmulValue(int avalue) {
 			CoEntValue = GetSetIntDelegate.SetDelegate(avalue);
 		}

@@ -31,6 +31,10 @@ namespace ZalmeMex.Dpc
         private List<DpcOpDataType> EntriesToUpdateRect;
         private List<DpcOpDataType> EntriesToUpdateMppt;
         public ProxyDcSystemDpc ProxyDcSystemDpc;
+        /// <summary>
+        /// The DPC proxy of the newer generation (Devices.Can.Dpc.ProxyDcSystemRectDpc) sets itself here when it binds.
+        /// </summary>
+        public Devices.Can.Dpc.ProxyDcSystemRectDpc ProxyDcSystemRectDpc;
 
         #endregion
 

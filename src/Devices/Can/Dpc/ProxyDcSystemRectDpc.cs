@@ -13,10 +13,11 @@ namespace ZalmeMex.Devices.Can.Dpc
     using static ZalmeMex.Elements.SomeEnum;
     using ZalmeMex.Features.Log;
     using ZalmeMex.Features.Time;
-    using ZalmeMex.Features.IO;
     using ZalmeMex.Features.CanOpen;
     using ZalmeMex.Models;
-    using ZalmeMex.Devices.CanOpen.Landatra.Adio;
+    using ZalmeMex.CanOpen.Nodes;
+    using DpcSystem = ZalmeMex.Dpc.DpcSystem;
+    using Unit = ZalmeMex.Elements.SomeEnum.Unit;
     using ZalmeMex.Features.License;
 
     /// <summary>
@@ -139,17 +140,17 @@ namespace ZalmeMex.Devices.Can.Dpc
 
             this.BindDa21RectifiersOutputPower();
             this.BindaDa22RectifiersOutputCurrent();
-            new ElementData(this.BindedEqu, 23u, CStrGeneric.InstalledPower, CStrGeneric.Converters, CStrGeneric.Output, Unit.Watt, this.MyDcOutput.PowerMaxNominal, RecordMode.DisabledByDefault, "The sum of the deliverable rectifier nominal power.");
+            new ElementData(this.BindedEqu, 23u, CStrGeneric.InstalledPower.Str, CStrGeneric.Converters.Str, CStrGeneric.Output.Str, Unit.Watt, this.MyDcOutput.PowerMaxNominal, RecordMode.DisabledByDefault, "The sum of the deliverable rectifier nominal power.");
 
-            new ElementData(this.BindedEqu, 24u, CStrGeneric.InstalledCurrent, CStrGeneric.Converters, CStrGeneric.Output, Unit.Ampere, this.MyDcOutput.CurrentMaxNominal, RecordMode.DisabledByDefault, "The sum of the deliverable nominal rectifier current.");
+            new ElementData(this.BindedEqu, 24u, CStrGeneric.InstalledCurrent.Str, CStrGeneric.Converters.Str, CStrGeneric.Output.Str, Unit.Ampere, this.MyDcOutput.CurrentMaxNominal, RecordMode.DisabledByDefault, "The sum of the deliverable nominal rectifier current.");
 
-            new ElementData(this.BindedEqu, 25u, CStrGeneric.PowerMax, CStrGeneric.Converters, CStrGeneric.Output, Unit.Watt, this.MyDcOutput.PowerMax, RecordMode.DisabledByDefault, "The sum of the deliverable rectifier power, taking into account any rectifier power limitation due to temperature, manual defined limitation, etc.");
+            new ElementData(this.BindedEqu, 25u, CStrGeneric.PowerMax.Str, CStrGeneric.Converters.Str, CStrGeneric.Output.Str, Unit.Watt, this.MyDcOutput.PowerMax, RecordMode.DisabledByDefault, "The sum of the deliverable rectifier power, taking into account any rectifier power limitation due to temperature, manual defined limitation, etc.");
 
-            new ElementData(this.BindedEqu, 26u, CStrGeneric.CurrentMax, CStrGeneric.Converters, CStrGeneric.Output, Unit.Ampere, this.MyDcOutput.CurrentMax, RecordMode.DisabledByDefault, "The sum of the deliverable rectifier current. If the system is in battery test, in battery current limitation or in temperature de-rating, that value will be lower that the nominal.");
+            new ElementData(this.BindedEqu, 26u, CStrGeneric.CurrentMax.Str, CStrGeneric.Converters.Str, CStrGeneric.Output.Str, Unit.Ampere, this.MyDcOutput.CurrentMax, RecordMode.DisabledByDefault, "The sum of the deliverable rectifier current. If the system is in battery test, in battery current limitation or in temperature de-rating, that value will be lower that the nominal.");
 
             ElementData elemTmp;
 
-            elemTmp = new ElementData(this.BindedEqu, 27u, CStrDcSys.AverageOutputVoltage, CStrGeneric.Converters, CStrGeneric.Output, Unit.Volt, this.AverageOutputVoltage, RecordMode.DisabledByDefault, CStrHelp.AverageOutputVoltageHelp.Str);
+            elemTmp = new ElementData(this.BindedEqu, 27u, CStrDcSys.AverageOutputVoltage.Str, CStrGeneric.Converters.Str, CStrGeneric.Output.Str, Unit.Volt, this.AverageOutputVoltage, RecordMode.DisabledByDefault, CStrHelp.AverageOutputVoltageHelp.Str);
             elemTmp.DataType = InternalDataTypes.Voltage60;
 
             this.BindaDa32NumberOfPresentRectifier();
@@ -211,7 +212,7 @@ namespace ZalmeMex.Devices.Can.Dpc
             this.Ec21TemperatureCompensationSlope();
             this.Ec22MaximumPositiveTemperatureCompensation();
             this.Ec23MaximumNegativeTemperatureCompensation();
-            new ElementConfig(this.BindedEqu, 24u, CStrDcSys.EnableTemperatureCompensationInFloatMode, CStrGeneric.TemperatureCompensation, null, Unit.NoneBool, this.DcSysConfiguration.TempCompensation.EnableInFloatMode, "", LicInfo.Battery);
+            new ElementConfig(this.BindedEqu, 24u, CStrDcSys.EnableTemperatureCompensationInFloatMode.Str, CStrGeneric.TemperatureCompensation.Str, null, Unit.NoneBool, this.DcSysConfiguration.TempCompensation.EnableInFloatMode, "", LicInfo.Battery);
 
             this.Ec30NumberOfBatteryString();
             this.Ec31BatteryChargeCurrentLimit();
