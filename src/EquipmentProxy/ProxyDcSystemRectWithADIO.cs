@@ -7,7 +7,7 @@ using ZalmeMex.Devices.CanOpen.Landatra.Dc;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanOpen.OdEntries;
-using static ZalmeMex.Features.CanOpen.OdEntries.SomeDelegates;
+using static ZalmeMex.CanOpen.SomeDelegates;
 using ZalmeMex.Features.Log;
 using ZalmeMex.Features.Strings;
 using ZalmeMex.Features.Time;
