@@ -33,7 +33,7 @@ namespace ZalmeMex.Features.Specific.Galrotec
         protected override void InitFeature()
         {
             // dashboard
-            CompasGlobals.ContentMgr.Dashboard = (ref StringBuilder html, RequestInfo requestInfo, CompasGlobals compasGlobals) => HtmlV2DashboardGalrotec.AppendDashboardGalrotec(ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile }, compasGlobals);
+            CompasGlobals.ContentMgr.Dashboard = (ref StringBuilder html, RequestInfo requestInfo, CompasGlobals compasGlobals) => HtmlV2DashboardGalrotec.AppendDashboardGalrotec(ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile, AskedFileWithPath = requestInfo.AskedFileWithPath, formatIsXls = requestInfo.FormatIsXls, Login = requestInfo.Login ?? "", AuthID = requestInfo.User != null ? requestInfo.User.Id : 0 }, compasGlobals);
             // Replaces the dashboard, application name and footer styling for this customer mode.
             CompasGlobals.ContentMgr.ApplicationName = "UCC";
             CompasGlobals.ContentMgr.RemoveFooterLogo = true;

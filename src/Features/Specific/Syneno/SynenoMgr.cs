@@ -41,7 +41,7 @@ namespace ZalmeMex.Features.Specific.Syneno
                PmsPowerPlanning.Start();
                // The energy system is forced to show on the dashboard whatever its own setting is.
                energySys.DisplayInDashboardOverride = EDisplayInDashboard.OverrideTrue;
-               CompasGlobals.ContentMgr.Dashboard = new ContentMgr.SpecificDashboard((ref StringBuilder html, RequestInfo requestInfo, CompasGlobals compasGlobals) => HtmlV2DashboardSyneno.AppendDashboardSyneno(ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile }, compasGlobals));
+               CompasGlobals.ContentMgr.Dashboard = new ContentMgr.SpecificDashboard((ref StringBuilder html, RequestInfo requestInfo, CompasGlobals compasGlobals) => HtmlV2DashboardSyneno.AppendDashboardSyneno(ref html, new InfoForResponseGeneration { Hash = requestInfo.Hash, AskedFile = requestInfo.AskedFile, AskedFileWithPath = requestInfo.AskedFileWithPath, formatIsXls = requestInfo.FormatIsXls, Login = requestInfo.Login ?? "", AuthID = requestInfo.User != null ? requestInfo.User.Id : 0 }, compasGlobals));
 
                Logger.Notice("Started Syneno Feature");
           }
