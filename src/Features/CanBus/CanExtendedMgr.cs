@@ -42,7 +42,7 @@ namespace ZalmeMex.Features.CanBus
 		public void DecodeCanExtMsg(CanMsg msg)
 		{
 			//Log the message in a device if it matches
-			_compasMonitoringGlobals.InventoryMgr.MyDpcSystem.DecodeCanExtMsg(msg);
+			_compasMonitoringGlobals.Devices.dpcSystem.DecodeCanOpenMsg(msg);
 
 			// Processors run while the lock is held, so a processor that registers or unregisters
 			// from another thread blocks until dispatch finishes.
