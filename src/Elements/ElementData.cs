@@ -84,6 +84,7 @@ namespace ZalmeMex.Elements
         public bool InDashboard
         {
             get { return InDashboardDefault; }
+            set { InDashboardDefault = value; }
         }
         public SomeEnum.LicOptions RequLic;
         private bool _recordActiveDef;

@@ -43,6 +43,7 @@ namespace ZalmeMex.Elements
         public bool InDashboard
         {
             get { return InDashboardDefault; }
+            set { InDashboardDefault = value; }
         }
         protected string _help;
         
