@@ -40,6 +40,15 @@ namespace ZalmeMex.Collections
             Subgroup = subgroup;
         }
 
+        /// <summary>
+        /// For a collection that gives its group and subgroup later (LinkableSynenoMgr declares no
+        /// constructor of its own): both stay null until set.
+        /// </summary>
+        protected LinkableCollectionWithSameStartId()
+            : base(null, null)
+        {
+        }
+
         private void ShiftIds(uint commonStartId)
         {
             foreach (Elements.ILinkableToEquipment linkableItem in this)
