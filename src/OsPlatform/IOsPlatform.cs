@@ -30,6 +30,8 @@ namespace ZalmeMex.OsPlatform
 
         CircularLog Logger { get; }
 
+        void SetCircularDebug(CircularLog circularLog);
+
         ZalmeMex.Features.Files.FileVersionInfo GetVersionInfo(string file);
 
         string BaseFlashPath { get; }

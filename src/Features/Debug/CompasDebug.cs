@@ -3,14 +3,11 @@ using ZalmeMex.Features.Feature;
 using ZalmeMex.Features.Platform;
 using ZalmeMex.Features.Time;
 using ZalmeMex.Features.WebSrv;
-using ZalmeMex.Interfaces.Cf.Alarm;
-using ZalmeMex.Interfaces.Cf.Const;
 using ZalmeMex.Monitoring;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
-using ZalmeMex.Models.Archive;
 
 namespace ZalmeMex.Features.Debug
 {
@@ -46,7 +43,7 @@ namespace ZalmeMex.Features.Debug
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void InitFeature()
         {
-            PlatformMgr.OsPlatformInterface.SetCircularDebug(DebugStrings);
+            PlatformMgr.OsPlatformInterface.SetCircularDebug(Logger);
             DebugStrings.AddString("Starting Compas Application", true);
         }
 
