@@ -3,7 +3,7 @@ using ZalmeMex.Collections;
 using ZalmeMex.Features.Authentication;
 using ZalmeMex.Elements;
 using ZalmeMex.Strings;
-using ZalmeMex.Registration;
+using ZalmeMex.Features.License;
 
 namespace ZalmeMex.Authentication.Radius
 {

@@ -15,5 +15,15 @@ namespace ZalmeMex.Features.Authentication
 		public int ServerPortSecondary = 1812;
 		public string PassPhrase = "";
 		public CircularLog Log;
+
+		/// <summary>
+		/// The settings of Authentication/Radius/LinkableRadiusInfo (Radius Server, Radius Port and
+		/// Radius Secret): the servers and the ports as one comma-separated text each, and the
+		/// secret kept encrypted. Nothing of this version makes them (they stay null): the running
+		/// client reads the fields above, and no file gives the encryption of PassPhraseEnctrypted.
+		/// </summary>
+		public ZalmeMex.Entry.EntStringCf Server;
+		public ZalmeMex.Entry.EntStringCf Port;
+		public ZalmeMex.Entry.EntStringCf PassPhraseEnctrypted;
 	}
 }
