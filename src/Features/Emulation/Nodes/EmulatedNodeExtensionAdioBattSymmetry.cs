@@ -1,20 +1,14 @@
 using System;
 
-using ZalmeMex.Communication.Emulator;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Features.CanBus;
-using ZalmeMex.Devices.CanOpen.Landatra.Hmi;
 using ZalmeMex.Features.Emulation.Site;
 using static ZalmeMex.Models.LssDevs;
-using ZalmeMex.Devices.CanOpen;
-using ZalmeMex.Models.Products;
-using ZalmeMex.Features.Path.Fact;
 using System.Security.Cryptography;
 using ZalmeMex.Features.Emulation;
-using ZalmeMex.Devices.CanOpen.Landatra.Adio;
-using ZalmeMex.Devices.CanOpen.Landatra.Dc;
-using ZalmeMex.Devices.CanOpen.Landatra.Remote;
-using ZalmeMex.Products;
+using ZalmeMex.Models;
+using ZalmeMex.CanOpen.Nodes;
+using DeviceInfoCanOpenNode = ZalmeMex.Inventory.DeviceInfoCanOpenNode;
 
 namespace ZalmeMex.Features.Emulation.Nodes
 {
@@ -44,11 +38,11 @@ namespace ZalmeMex.Features.Emulation.Nodes
 
             // The node must exist before its object dictionary can be filled with product
             // information below.
-            this.MyNode = new NodeExtensionAdioBattSymmetry(this.CanOpenMgr, CanBus.DeviceInfoCanNode.IxdefenDefaultEmulated(this));
+            this.MyNode = new NodeExtensionAdioBattSymmetry(this.CompasGlobals, this.CanOpenMgr, DeviceInfoCanOpenNode.IxdefenDefaultEmulated(this));
             this.MyCanOpenNode = this.MyNode;
 
             // Identity data is set once here; this class has no periodic value emulation.
-            this.MyNode.TheObjDictStdLandatraEntry.EmulateInfo(CompatibleProducts.AdioBattSym);
+            this.MyNode.TheObjDictStdLandatraEntry.EmulateInfo(PellaNors.AdioBattSym);
         }
 #endregion
 
