@@ -109,6 +109,16 @@ namespace ZalmeMex.Monitoring
         /// </summary>
         public ZalmeMex.Features.Pms.PmsMgr PmsMgr;
         /// <summary>
+        /// The Cydazo rectifier manager (CoreFeaturesOptions.CydazoMgr); nothing of this version makes one, so it
+        /// stays null.
+        /// </summary>
+        public ZalmeMex.Features.Cydazo.CydazoMgr CydazoMgr;
+        /// <summary>
+        /// The dispatchers of extended (non CANopen) CAN frames, one per physical channel in the newer CAN
+        /// manager; nothing of this version makes one, so the list stays empty.
+        /// </summary>
+        public readonly List<ZalmeMex.Features.CanBus.CanExtendedMgr> CanExtendedMgr = new List<ZalmeMex.Features.CanBus.CanExtendedMgr>();
+        /// <summary>
         /// The middle version's controller helper (Monitoring/ControllerHelper: firmware flash, saves, LED output,
         /// self-test); nothing of this version makes one, so it stays null.
         /// </summary>

@@ -30,12 +30,12 @@ namespace ZalmeMex.Features.Cydazo
         {
             // The processor registers only on the last extended CAN manager, and does nothing if
             // there is none.
-            if (CompasGlobals.CanMgr.CanExtendedMgr.Count == 0)
+            if (CompasGlobals.CanExtendedMgr.Count == 0)
                 return;
 
-            int i = CompasGlobals.CanMgr.CanExtendedMgr.Count - 1;
+            int i = CompasGlobals.CanExtendedMgr.Count - 1;
 
-            CompasGlobals.CanMgr.CanExtendedMgr[i].RegisterProcessor(this);
+            CompasGlobals.CanExtendedMgr[i].RegisterProcessor(this);
         }
 
         public void Test()
@@ -54,7 +54,7 @@ namespace ZalmeMex.Features.Cydazo
 
         public void SendCanMsg(CanMsg msg)
         {
-            CompasGlobals.CanMgr.PhysicalCANChannel0.AddToSendMessageQueue(msg, false);
+            CompasGlobals.PhysicalCANChannels[0].AddToSendMessageQueueIfNotExist(msg, false);
         }
 
         /// <summary>
