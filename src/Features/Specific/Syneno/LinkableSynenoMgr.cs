@@ -129,18 +129,18 @@ namespace ZalmeMex.Features.Specific.Syneno
         [MethodImpl(MethodImplOptions.NoInlining)]  protected override void InitWithoutIdShifts()
         {
             // **** Description ****
-            EdEan = new ElementDescription(this, 0, CStrSpecSyneno.Ean, CStrSpecSyneno.PowerGenerators, CStrGeneral.General, GetEan, SetEan, "The EAN related to the power generator") { InDashboardDefault = true };
+            EdEan = new ElementDescription(this, 0, CStrSpecSyneno.Ean, CStrSpecSyneno.PowerGenerators, CStrGeneral.General, GetEan, SetEan, "The EAN related to the power generator") { InDashboard = true };
             // The subgroup pointer is reassigned before each unit's block, so every element below
             // it is grouped under the unit named here.
             StrPtrWithParams strPtrWithParams = StrPtrWithParams.New(CStrSpecSyneno.PowerGeneratorX, 1);
 
             // **** Data ****
             
-            EdRequestedPower1 = new ElementData(this, 10, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXRequestedPower, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower1, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPower1 = new ElementData(this, 11, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXPower, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _power1, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPlanInUse1 = new ElementData(this, 12, StrPtrWithParams.New(CStrSpecSyneno.GeneratorPlanInUseX, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.None, _planInUse1, RecordMode.DisabledByDefault, "") { InDashboardDefault = true };
+            EdRequestedPower1 = new ElementData(this, 10, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXRequestedPower, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower1, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPower1 = new ElementData(this, 11, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXPower, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _power1, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPlanInUse1 = new ElementData(this, 12, StrPtrWithParams.New(CStrSpecSyneno.GeneratorPlanInUseX, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.None, _planInUse1, RecordMode.DisabledByDefault, "") { InDashboard = true };
 
-            EdUnitName1 = new ElementDescription(this, 10, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, GetUnitName1, SetUnitName1, "The Unit Name related to the power generator 1") { InDashboardDefault = true };
+            EdUnitName1 = new ElementDescription(this, 10, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 1), CStrSpecSyneno.PowerGenerators, strPtrWithParams, GetUnitName1, SetUnitName1, "The Unit Name related to the power generator 1") { InDashboard = true };
 
             // **** Configuration ****
             EcDefPower1 = new ElementConfig(this, 10, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXDefaultPower, 1), SomeEnum.Unit.kW, _power1Default, "", LicInfo.Syneno)
@@ -155,11 +155,11 @@ namespace ZalmeMex.Features.Specific.Syneno
 
             strPtrWithParams = StrPtrWithParams.New(CStrSpecSyneno.PowerGeneratorX, 2);
 
-            EdRequestedPower2 = new ElementData(this, 20, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXRequestedPower, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower2, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPower2 = new ElementData(this, 21, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXPower, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _power2, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPlanInUse2 = new ElementData(this, 22, StrPtrWithParams.New(CStrSpecSyneno.GeneratorPlanInUseX, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.None, _planInUse2, RecordMode.DisabledByDefault, "") { InDashboardDefault = true };
+            EdRequestedPower2 = new ElementData(this, 20, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXRequestedPower, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower2, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPower2 = new ElementData(this, 21, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXPower, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.kW, _power2, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPlanInUse2 = new ElementData(this, 22, StrPtrWithParams.New(CStrSpecSyneno.GeneratorPlanInUseX, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, SomeEnum.Unit.None, _planInUse2, RecordMode.DisabledByDefault, "") { InDashboard = true };
 
-            EdUnitName2 = new ElementDescription(this, 20, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, GetUnitName2, SetUnitName2, "The Unit Name related to the power generator 2") { InDashboardDefault = true };
+            EdUnitName2 = new ElementDescription(this, 20, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 2), CStrSpecSyneno.PowerGenerators, strPtrWithParams, GetUnitName2, SetUnitName2, "The Unit Name related to the power generator 2") { InDashboard = true };
 
             // **** Configuration ****
             EcDefPower2 = new ElementConfig(this, 20, StrPtrWithParams.New(CStrSpecSyneno.GeneratorXDefaultPower, 2), SomeEnum.Unit.kW, _power2Default, "", LicInfo.Syneno)
@@ -173,16 +173,16 @@ namespace ZalmeMex.Features.Specific.Syneno
 
 
             // **** Description ****
-            EdEan2 = new ElementDescription(this, 50, CStrSpecSyneno.EanConsumer, CStrSpecSyneno.PowerLoads, CStrGeneral.General, GetEan2, SetEan2, "The EAN related to the power consumer (loads)") { InDashboardDefault = true };
+            EdEan2 = new ElementDescription(this, 50, CStrSpecSyneno.EanConsumer, CStrSpecSyneno.PowerLoads, CStrGeneral.General, GetEan2, SetEan2, "The EAN related to the power consumer (loads)") { InDashboard = true };
             strPtrWithParams = StrPtrWithParams.New(CStrSpecSyneno.PowerLoadX, 1);
 
             // **** Data ****
 
-            EdRequestedPower3 = new ElementData(this, 60, StrPtrWithParams.New(CStrSpecSyneno.LoadXRequestedPower, 1), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower3, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPower3 = new ElementData(this, 61, StrPtrWithParams.New(CStrSpecSyneno.LoadXPower, 1), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _power3, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPlanInUse3 = new ElementData(this, 62, StrPtrWithParams.New(CStrSpecSyneno.LoadPlanInUseX, 1), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.None, _planInUse3, RecordMode.DisabledByDefault, "") { InDashboardDefault = true };
+            EdRequestedPower3 = new ElementData(this, 60, StrPtrWithParams.New(CStrSpecSyneno.LoadXRequestedPower, 1), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower3, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPower3 = new ElementData(this, 61, StrPtrWithParams.New(CStrSpecSyneno.LoadXPower, 1), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _power3, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPlanInUse3 = new ElementData(this, 62, StrPtrWithParams.New(CStrSpecSyneno.LoadPlanInUseX, 1), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.None, _planInUse3, RecordMode.DisabledByDefault, "") { InDashboard = true };
 
-            EdUnitName3 = new ElementDescription(this, 63, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 3), CStrSpecSyneno.PowerLoads, strPtrWithParams, GetUnitName3, SetUnitName3, "The Unit Name related to the power load 1") { InDashboardDefault = true };
+            EdUnitName3 = new ElementDescription(this, 63, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 3), CStrSpecSyneno.PowerLoads, strPtrWithParams, GetUnitName3, SetUnitName3, "The Unit Name related to the power load 1") { InDashboard = true };
 
             // **** Configuration ****
             EcDefPower3 = new ElementConfig(this, 60, StrPtrWithParams.New(CStrSpecSyneno.LoadXDefaultPower, 1), SomeEnum.Unit.kW, _power3Default, "", LicInfo.Syneno)
@@ -200,11 +200,11 @@ namespace ZalmeMex.Features.Specific.Syneno
 
             // **** Data ****
 
-            EdRequestedPower4 = new ElementData(this, 70, StrPtrWithParams.New(CStrSpecSyneno.LoadXRequestedPower, 2), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower4, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPower4 = new ElementData(this, 71, StrPtrWithParams.New(CStrSpecSyneno.LoadXPower, 2), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _power4, RecordMode.EnabledByDefault, "") { InDashboardDefault = true };
-            EdPlanInUse4 = new ElementData(this, 72, StrPtrWithParams.New(CStrSpecSyneno.LoadPlanInUseX, 2), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.None, _planInUse4, RecordMode.DisabledByDefault, "") { InDashboardDefault = true };
+            EdRequestedPower4 = new ElementData(this, 70, StrPtrWithParams.New(CStrSpecSyneno.LoadXRequestedPower, 2), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _requiredPower4, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPower4 = new ElementData(this, 71, StrPtrWithParams.New(CStrSpecSyneno.LoadXPower, 2), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.kW, _power4, RecordMode.EnabledByDefault, "") { InDashboard = true };
+            EdPlanInUse4 = new ElementData(this, 72, StrPtrWithParams.New(CStrSpecSyneno.LoadPlanInUseX, 2), CStrSpecSyneno.PowerLoads, strPtrWithParams, SomeEnum.Unit.None, _planInUse4, RecordMode.DisabledByDefault, "") { InDashboard = true };
 
-            EdUnitName4 = new ElementDescription(this, 73, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 4), CStrSpecSyneno.PowerLoads, strPtrWithParams, GetUnitName4, SetUnitName4, "The Unit Name related to the power load 2") { InDashboardDefault = true };
+            EdUnitName4 = new ElementDescription(this, 73, StrPtrWithParams.New(CStrSpecSyneno.UnitXStrPtr, 4), CStrSpecSyneno.PowerLoads, strPtrWithParams, GetUnitName4, SetUnitName4, "The Unit Name related to the power load 2") { InDashboard = true };
 
             // **** Configuration ****
             EcDefPower4 = new ElementConfig(this, 70, StrPtrWithParams.New(CStrSpecSyneno.LoadXDefaultPower, 2), SomeEnum.Unit.kW, _power4Default, "", LicInfo.Syneno)
