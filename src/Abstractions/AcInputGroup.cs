@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ZalmeMex.Abstractions
 {
@@ -13,19 +14,7 @@ namespace ZalmeMex.Abstractions
         /// </summary>
         public static List<IAcInputGroup> GetGenericList<T>(IEnumerable<T> groups) where T : IAcInputGroup
         {
-            var list = new List<IAcInputGroup>();
-            if (groups == null)
-            {
-                return list;
-            }
-            foreach (T group in groups)
-            {
-                if (group != null)
-                {
-                    list.Add(group);
-                }
-            }
-            return list;
+            return GroupList.Of<IAcInputGroup, T>(groups);
         }
 
         /// <summary>
@@ -34,19 +23,7 @@ namespace ZalmeMex.Abstractions
         /// </summary>
         public static List<IAcInputGroup> GetGenericList<T>(IList<T> groups, int count) where T : IAcInputGroup
         {
-            var list = new List<IAcInputGroup>();
-            if (groups == null)
-            {
-                return list;
-            }
-            for (int i = 0; i < count && i < groups.Count; i++)
-            {
-                if (groups[i] != null)
-                {
-                    list.Add(groups[i]);
-                }
-            }
-            return list;
+            return GroupList.Of<IAcInputGroup, T>(groups == null ? null : groups.Take(count));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ZalmeMex.Entry;
 
 namespace ZalmeMex.Abstractions
@@ -28,19 +29,7 @@ namespace ZalmeMex.Abstractions
         /// </summary>
         public static List<IAcOutputGroup> GetGenericList<T>(IEnumerable<T> groups) where T : IAcOutputGroup
         {
-            var list = new List<IAcOutputGroup>();
-            if (groups == null)
-            {
-                return list;
-            }
-            foreach (T group in groups)
-            {
-                if (group != null)
-                {
-                    list.Add(group);
-                }
-            }
-            return list;
+            return GroupList.Of<IAcOutputGroup, T>(groups);
         }
 
         /// <summary>
@@ -49,19 +38,7 @@ namespace ZalmeMex.Abstractions
         /// </summary>
         public static List<IAcOutputGroup> GetGenericList<T>(IList<T> groups, int count) where T : IAcOutputGroup
         {
-            var list = new List<IAcOutputGroup>();
-            if (groups == null)
-            {
-                return list;
-            }
-            for (int i = 0; i < count && i < groups.Count; i++)
-            {
-                if (groups[i] != null)
-                {
-                    list.Add(groups[i]);
-                }
-            }
-            return list;
+            return GroupList.Of<IAcOutputGroup, T>(groups == null ? null : groups.Take(count));
         }
 
         /// <summary>

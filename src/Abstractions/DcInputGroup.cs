@@ -20,19 +20,7 @@ namespace ZalmeMex.Abstractions
         /// </summary>
         public static List<IDcInputGroup> GetGenericList<T>(IEnumerable<T> groups) where T : IDcInputGroup
         {
-            var list = new List<IDcInputGroup>();
-            if (groups == null)
-            {
-                return list;
-            }
-            foreach (T group in groups)
-            {
-                if (group != null)
-                {
-                    list.Add(group);
-                }
-            }
-            return list;
+            return GroupList.Of<IDcInputGroup, T>(groups);
         }
     }
 }
