@@ -16,9 +16,9 @@ namespace ZalmeMex.Authentication.Radius
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Byte[] GeneratePapPw(String clearTextPw, String sharedSecret, Byte[] requestAuthenticator)
         {
-            String toCrypt = sharedSecret + Encoding.Default.GetString(requestAuthenticator, 0, requestAuthenticator.Length);
+            Byte[] toCrypt = SecretWith(sharedSecret, requestAuthenticator);
             MD5 md5 = new MD5CryptoServiceProvider();
-            Byte[] crypted = md5.ComputeHash(Encoding.Default.GetBytes(toCrypt));
+            Byte[] crypted = md5.ComputeHash(toCrypt);
             // The hash is kept as a hex string and read back two digits per byte.
             String hexStr = Utils.ToHexString(crypted);
             Int32 iterations = clearTextPw.Length / 16;
@@ -52,12 +52,21 @@ namespace ZalmeMex.Authentication.Radius
                 Array.Copy(hexReadyPw, i * 16, temp, 0, 16);
                 // The next block's key comes from this block's result, so blocks must be processed
                 // in order.
-                toCrypt = sharedSecret + Encoding.Default.GetString(temp, 0, temp.Length);
+                toCrypt = SecretWith(sharedSecret, temp);
                 md5 = new MD5CryptoServiceProvider();
-                crypted = md5.ComputeHash(Encoding.Default.GetBytes(toCrypt));
+                crypted = md5.ComputeHash(toCrypt);
                 hexStr = Utils.ToHexString(crypted);
             }
             return hexReadyPw;
+        }
+
+        private static Byte[] SecretWith(String sharedSecret, Byte[] data)
+        {
+            Byte[] secret = Encoding.Default.GetBytes(sharedSecret);
+            Byte[] result = new Byte[secret.Length + data.Length];
+            Array.Copy(secret, 0, result, 0, secret.Length);
+            Array.Copy(data, 0, result, secret.Length, data.Length);
+            return result;
         }
     }
 }
