@@ -137,6 +137,8 @@ namespace ZalmeMex.Can.Bootloader
                 _canOpen = null;
                 IsActive = false;
                 State = 99;
+                TheNodeId = 0;
+                _typoOfCurrentBootload = TypeOfBootload.Unknown;
             }
         }
 
@@ -1053,7 +1055,10 @@ namespace ZalmeMex.Can.Bootloader
             while (_bootloadTasksQueue.Count > 0)
             {
                 var bootloadTask = _bootloadTasksQueue.Dequeue();
-                StartBootload(bootloadTask.BootloadCanId, bootloadTask.BootloadFile);
+                if (!StartBootload(bootloadTask.BootloadCanId, bootloadTask.BootloadFile))
+                {
+                    TheNodeId = 0;
+                }
                 while (IsActive || WaitBeforeBeingDetectedByLss || TheNodeId != 0 || WaitBeforeTryingToLaunchNextBootload)
                 {
                     Thread.Sleep(5000);
