@@ -193,7 +193,11 @@ namespace ZalmeMex.CanOpen
                 bool resParseEndId = SomeFunctions.TryParseAndWriteUInt(range[1], ref endId, 1, 100);
 
                 if ((resParseStartId == true) && (resParseEndId == true))
+                {
+                    LSSMaster.StartID = (byte)startId;
+                    LSSMaster.EndID = (byte)endId;
                     return true;
+                }
                 return false;
             }
             return false;
