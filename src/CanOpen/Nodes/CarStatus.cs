@@ -60,11 +60,12 @@ namespace ZalmeMex.CanOpen.Nodes
             if(DeratingError) ret += 64;
             if(AcDerating) ret += 128;
             if(ThermalDerating) ret += 256;
-            // BatteryTest (512), CANOff (1024) and ModeRescue (16384) are not added, so those
-            // flags do not round-trip through the emulated word.
+            if(BatteryTest) ret += 512;
+            if(CANOff) ret += 1024;
             if(RemoteOff) ret += 2048;
             if(ModeDcDc) ret += 4096;
             if(ModeDetected) ret += 8192;
+            if(ModeRescue) ret += 16384;
             return ret;
         }
     }
