@@ -95,7 +95,7 @@ namespace ZalmeMex.CanOpen.Nodes
                                                     uint authorisedUid = 0;
                                                     try
                                                     { authorisedUid = uint.Parse(allowedUidAccess1[i]); }
-                                                    catch(Exception) {}
+                                                    catch(Exception) { continue; }
                                                     if (authorisedUid == OdUid1.Value)
                                                     {
                                                         UnlockAccess1();
@@ -117,7 +117,7 @@ namespace ZalmeMex.CanOpen.Nodes
                                                     try
                                                     { authorisedUid = uint.Parse(allowedUidAccess2[i]); }
                                                     catch (Exception)
-                                                    { }
+                                                    { continue; }
                                                     if (authorisedUid == OdUid1.Value)
                                                     {
                                                         UnlockAccess2();

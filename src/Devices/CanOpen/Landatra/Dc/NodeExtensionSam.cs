@@ -186,6 +186,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 					}
 					catch (Exception)
 					{
+						continue;
 					}
 					if (uid == OdUid1.Value)
 					{
@@ -211,6 +212,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
                     }
                     catch (Exception)
                     {
+                        continue;
                     }
                     if (uid == OdUid1.Value)
                     {
