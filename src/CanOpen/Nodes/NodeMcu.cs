@@ -920,6 +920,7 @@ namespace ZalmeMex.CanOpen.Nodes
             Par002Line(str,CoRelAl08MainsLow);
             Par002Line(str,CoRelAl09MainsHigh);
             Par002Line(str,CoRelAl10OneRectifierFailure);
+            Par002Line(str,CoRelAl11MoreThanOneRectifierFailure);
             Par002Line(str,CoRelAl12MissingRectifiers);
             Par002Line(str,CoRelAl13LastBatTestFailed);
             Par002Line(str,CoRelAl14BatteryOnDischarge);
