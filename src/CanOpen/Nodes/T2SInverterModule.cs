@@ -444,7 +444,7 @@ namespace ZalmeMex.CanOpen.Nodes
 				delegate(string value)
 				{
 					uint valueUint = 0;
-					if (SomeFunctions.TryParseAndWriteUInt(value, ref valueUint, 0, 8))
+					if (SomeFunctions.TryParseAndWriteUInt(value, ref valueUint, 0, 32))
 					{
 						this._nodeT2S.OdLiveModule01WActionsTable[this._inverterAddress - 1, 0].Value = valueUint;
 						return SomeEnum.SetValueCode.CommandExecuting;

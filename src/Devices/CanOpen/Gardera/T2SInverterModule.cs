@@ -506,7 +506,7 @@ namespace ZalmeMex.Devices.CanOpen.Gardera
                                                                               return SetValueCode.CommandExecuting;
                                                                           }
                                , "Reset the Fan Life Elapsed alarm.");
-            // Every setting control accepts only 0 to 8, whatever the setting.
+            // The group and phase controls accept only 0 to 8, the id control 0 to 32.
             equ.ElementControl(0x15, CStrGeneric.SetConverterAcGroup, CStrGeneric.Converter, null, value =>
                                                {
                                                    uint val = 0;
@@ -544,7 +544,7 @@ namespace ZalmeMex.Devices.CanOpen.Gardera
             equ.ElementControl(0x1F, CStrGeneric.SetId, CStrGeneric.Converter, null, value =>
                                                {
                                                    uint val = 0;
-                                                   if (!SomeFunctions.TryParseAndWriteUInt(value, ref val, 0, 8))
+                                                   if (!SomeFunctions.TryParseAndWriteUInt(value, ref val, 0, 32))
                                                        return SetValueCode.BadArgument;
                                                    // Column 0 of the actions row is the new module
                                                    // address.
