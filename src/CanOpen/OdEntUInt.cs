@@ -33,9 +33,10 @@ namespace ZalmeMex.CanOpen
 			}
 			set
 			{
-				// Unlike the int entry, this setter does not check for a set converter before
-				// writing.
-				Write(value);
+				// Like the int entry, this setter writes through the set converter when one is
+				// present.
+				if (OnGetSetUIntDelegate.SetDelegate != null) { Write(OnGetSetUIntDelegate.SetDelegate(value)); }
+				else { Write(value); }
 			}
 		}
 
