@@ -186,7 +186,7 @@ namespace ZalmeMex.CanOpen {
             delegate(float value) {
                 // Going through UInt16 keeps a negative result in 16 bits; -1.00 gives -100,
                 // stored as 65436, not a 32-bit pattern.
-                UInt32 valueUnsigned = (UInt32)(UInt16)(value * 100);
+                UInt32 valueUnsigned = (UInt32)(UInt16)(Int16)(value * 100);
                 return (UInt32)valueUnsigned;
             }
         );
