@@ -331,14 +331,14 @@ namespace ZalmeMex.Csv
                 }
                 if (lastLineInFile != "")
                 {
-                    // The last timestamp is parsed only if the row contains "Z;". On a parse
+                    // The last timestamp is parsed only if the row contains ";". On a parse
                     // failure the exception is logged and lastDateTime stays at tick 0, which
                     // means all rows are written.
-                    if (lastLineInFile.IndexOf("Z;", StringComparison.Ordinal) != -1)
+                    if (lastLineInFile.IndexOf(';') != -1)
                     {
                         try
                         {
-                            lastDateTime = DateTime.Parse(lastLineInFile.Substring(0, lastLineInFile.IndexOf('Z')));
+                            lastDateTime = DateTime.Parse(lastLineInFile.Substring(0, lastLineInFile.IndexOf(';')));
                         }
                         catch (Exception ex)
                         {
@@ -437,6 +437,7 @@ namespace ZalmeMex.Csv
                 {
                     if (line1 != firstLine)
                     {
+                        count = 1;
                         sw.WriteLine(line1);
                     }
 
@@ -480,9 +481,9 @@ namespace ZalmeMex.Csv
                             line.Append(dateTime.ToString("s", CompasStaticVars.TheCultureInfo));
                             for (int i = 0; i < fLists.Count; i++)
                             {
-                                // Each array is indexed from its start, and j never exceeds the
-                                // shortest length.
-                                line.Append(";" + fLists[i][j].ToString("F2", CompasStaticVars.TheNumberFormat));
+                                // Each array is read from its last max entries, so every column
+                                // aligns with the most recent timestamps.
+                                line.Append(";" + fLists[i][fLists[i].Length - max + j].ToString("F2", CompasStaticVars.TheNumberFormat));
                             }
                             count++;
                             sw.WriteLine(line);
