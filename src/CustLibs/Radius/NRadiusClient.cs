@@ -257,7 +257,10 @@ namespace ZalmeMex.CustLibs.Radius
             // Echoes the State from the last challenge so the server can link this answer to it.
             if (this._lastChallengeAttributeList.ContainsKey(Enum.AttributeTypes.State))
             {
-                list.SetAttribute(Enum.AttributeTypes.State, this._lastChallengeAttributeList[Enum.AttributeTypes.State].Packet);
+                var statePacket = this._lastChallengeAttributeList[Enum.AttributeTypes.State].Packet;
+                var stateValue = new byte[statePacket.Length - 2];
+                Array.Copy(statePacket, 2, stateValue, 0, stateValue.Length);
+                list.SetAttribute(Enum.AttributeTypes.State, stateValue);
             }
 
             return this.GenerateRadiusPackage(list, ra);
@@ -403,9 +406,8 @@ namespace ZalmeMex.CustLibs.Radius
                                 Array.Copy(receivedBytes, (int)i + 2, tmpAttrCotent, 0, tmpAttrCotent.Length);
 
                                 var currentAttr = new RadiusAttribute((Enum.AttributeTypes)receivedBytes[i], tmpAttrCotent);
-                                // Add throws on a repeated attribute type; the outer catch then
-                                // reports the attempt as failed.
-                                this._lastChallengeAttributeList.Add(currentAttr.Index, currentAttr);
+                                // A repeated attribute type keeps its last occurrence.
+                                this._lastChallengeAttributeList[currentAttr.Index] = currentAttr;
                                 i += attributeLength;
                             }
                         }
