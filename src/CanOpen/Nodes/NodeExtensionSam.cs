@@ -87,7 +87,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
                                             _lastBrRequest = DateTime.Now;
 
-                                            string[] allowedUidAccess1 = _allowedUidAccess1.Value.Split(new[] { ';' });
+                                            string[] allowedUidAccess1 = _allowedUidAccess1.Value.Split(new[] { ';', ',' });
 
                                             if (_allowedUidAccess1.Value != "" && allowedUidAccess1.Length > 0)
                                                 for (int i = 0; i < allowedUidAccess1.Length; i++)
@@ -108,7 +108,7 @@ namespace ZalmeMex.CanOpen.Nodes
                                             }
 
 
-                                            string[] allowedUidAccess2 = _allowedUidAccess2.Value.Split(new[] { ';' });
+                                            string[] allowedUidAccess2 = _allowedUidAccess2.Value.Split(new[] { ';', ',' });
 
                                             if (_allowedUidAccess2.Value != "" && allowedUidAccess2.Length > 0)
                                                 for (int i = 0; i < allowedUidAccess2.Length; i++)

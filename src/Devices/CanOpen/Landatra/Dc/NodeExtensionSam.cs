@@ -174,7 +174,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
                 EquipmentSimpleLink.AddEvent(ElementEvent.NewInformation(new StrPtrEventName(CStrSensAct.AccessRequestBadgeReader1, InternalStr.New(OdUid1.Value.ToString(StringMgr.TheCultureInfo))), CStrSensAct.BadgeReader, null, SeverityType.Major));
             }
             _entLastBrRequestUtc.Value = TimeMgr.CachedNow;
-			string[] uids = _allowedUidAccess1.Value.Split(';');
+			string[] uids = _allowedUidAccess1.Value.Split(';', ',');
 			if (_allowedUidAccess1.Value != "" && uids.Length > 0)
 			{
 				for (int i = 0; i < uids.Length; i++)
@@ -200,7 +200,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 				UnlockAccess1();
 			}
 
-            uids = _allowedUidAccess2.Value.Split(';');
+            uids = _allowedUidAccess2.Value.Split(';', ',');
             if (_allowedUidAccess2.Value != "" && uids.Length > 0)
             {
                 for (int i = 0; i < uids.Length; i++)
