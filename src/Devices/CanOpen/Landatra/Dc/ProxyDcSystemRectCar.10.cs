@@ -14,20 +14,18 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 
 												void BodySet_BoostActivationLowVoltage(uint val) { _ecBoostActivationLowVoltage.Set(FloatDivideBy100FromUint16.GetDelegate(val).ToString(StringMgr.TheCultureInfo)); }
 							/// <summary>
-							/// This getter reads EqualizeVoltage, while its setter writes
+							/// This getter reads ArmingLowVoltage, which its setter writes through
 							/// _ecBoostActivationLowVoltage. The divide-by-100 delegate pair turns
 							/// the raw uint into a float string for Set and turns the configured
 							/// value back into a uint for the object dictionary.
 							/// </summary>
-							uint BodyGet_BoostActivationLowVoltage() { return FloatDivideBy100FromUint16.SetDelegate(DcSysConfiguration.MyConfigBoost.EqualizeVoltage.Value); }
+							uint BodyGet_BoostActivationLowVoltage() { return FloatDivideBy100FromUint16.SetDelegate(DcSysConfiguration.MyConfigBoost.ArmingLowVoltage.Value); }
 							void BodySet_BoostTerminationVoltage(uint val) { _ecBoostTerminationVoltage.Set(FloatDivideBy100FromUint16.GetDelegate(val).ToString(StringMgr.TheCultureInfo)); }
 							/// <summary>
-							/// This getter reads TerminationCurrentThreshold with the divide-by-10
-							/// delegate, although its setter writes _ecBoostTerminationVoltage with
-							/// the divide-by-100 delegate. The read and the write go to different
-							/// settings.
+							/// This getter reads EqualizeVoltage, and its setter writes
+							/// _ecBoostTerminationVoltage, both with the divide-by-100 delegate.
 							/// </summary>
-							uint BodyGet_BoostTerminationVoltage() { return FloatDivideBy10FromUint16.SetDelegate(DcSysConfiguration.MyConfigBoost.TerminationCurrentThreshold.Value); }
+							uint BodyGet_BoostTerminationVoltage() { return FloatDivideBy100FromUint16.SetDelegate(DcSysConfiguration.MyConfigBoost.EqualizeVoltage.Value); }
 							/// <summary>
 							/// The divide-by-10 delegate gives one decimal of resolution, so a raw
 							/// value of 125 is passed to Set as 12.5, formatted with
@@ -35,12 +33,10 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 							/// </summary>
 							void BodySet_BoostTerminationCurrentThreshold(uint val) { _ecBoostTerminationCurrent.Set(FloatDivideBy10FromUint16.GetDelegate(val).ToString(StringMgr.TheCultureInfo)); }
 							/// <summary>
-							/// This getter reads TerminationTime, while its setter writes
-							/// _ecBoostTerminationCurrent with the divide-by-10 delegate. Each
-							/// getter in this block returns the value the setter on the next line
-							/// writes.
+							/// This getter reads TerminationCurrentThreshold, and its setter writes
+							/// _ecBoostTerminationCurrent, both with the divide-by-10 delegate.
 							/// </summary>
-							uint BodyGet_BoostTerminationCurrentThreshold() { return OdUIntDelegateNothing.SetDelegate(DcSysConfiguration.MyConfigBoost.TerminationTime.Value); }
+							uint BodyGet_BoostTerminationCurrentThreshold() { return FloatDivideBy10FromUint16.SetDelegate(DcSysConfiguration.MyConfigBoost.TerminationCurrentThreshold.Value); }
 							void BodySet_BoostTerminationTime(uint val) { _ecBoostTerminationTime.Set(OdUIntDelegateNothing.GetDelegate(val).ToString(StringMgr.TheCultureInfo)); }
 							/// <summary>
 							/// OdUIntDelegateNothing passes the value through with no scaling, so
