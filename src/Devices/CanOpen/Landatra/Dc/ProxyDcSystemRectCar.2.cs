@@ -539,7 +539,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 						else
 						{
 							DicoOfRectifiers[rectId].Present = false;
-							break;
+							continue;
 						}
 					}
 					else
@@ -552,7 +552,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 					if (aNode.RectIsPresent(anIdInRack) == false)
 					{
 						DicoOfRectifiers[rectId].Present = false;
-						break;
+						continue;
 					}
 					else
 					{
@@ -759,8 +759,9 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 			string computedString = "";
 			foreach (uint id in list)
 			{
-				if (TableData.Contains(id) && computedString != "") computedString += ",";
+				if (TableData.Contains(id))
 				{
+					if (computedString != "") computedString += ",";
 					computedString += ExtraInfo(TableData[id]);
 				}
 			}
