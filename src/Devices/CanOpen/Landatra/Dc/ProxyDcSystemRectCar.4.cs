@@ -38,7 +38,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
             if (MyNodeMcuMaster.NeedSupportedFeatureUpdate)
             {
                 // just disable the command OD if not supported
-                if ((MyNodeMcuMaster.CoConfigBatTestDischargeCurrentMinTimeout.SdoAbortErrorCode != 0) && (EcBatteryTestMinimalDischargeCurrentTimeout != null))
+                if ((MyNodeMcuMaster.CoConfigBatTestDischargeCurrentMinTimeout != null) && (MyNodeMcuMaster.CoConfigBatTestDischargeCurrentMinTimeout.SdoAbortErrorCode != 0) && (EcBatteryTestMinimalDischargeCurrentTimeout != null))
                 {
                     EcBatteryTestMinimalDischargeCurrentTimeout.Disabled = true;
                 }
