@@ -605,7 +605,7 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.NumberOfRelays >= 2)
             {
                 new ElementConfig(BindedEqu, 112, CStr.DcSyst.DryAlarm2AlternativeBooleanCondition, CStr.Sensact.Relays, CStr.Sensact.Relay2,
-                                                                        SomeEnum.Unit.NoneBool,
+                                                                        SomeEnum.Unit.NoneString,
                                                                         EvalDryAlarm2, "Another Boolean condition to activate the dry alarm relay 2. The way to define boolean condition is detailed in the PLC chapter.") { RequLic = LicInfo.Plc };
             }
 

@@ -347,7 +347,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 
 			if (this._proxyOptions.NumberOfRelays >= 2)
 			{
-				new ElementConfig(this.BindedEqu, 112, CStrGeneric.AlternativeBooleanCondition, CStrGeneric.Relay, CStrSensAct.Relay2, Unit.NoneBool,
+				new ElementConfig(this.BindedEqu, 112, CStrGeneric.AlternativeBooleanCondition, CStrGeneric.Relay, CStrSensAct.Relay2, Unit.NoneString,
 					this.EvalDryAlarm2, "Another Boolean condition to activate the dry alarm relay 2. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
 			}
 
