@@ -987,9 +987,9 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 				{
 					NumberRectMaxByRack = 6;
 					// Ranges follow from the DC system id. For example, id 3 gives FirstRectNodeId
-					// = 2 * 6 + 1 = 13 and LastRectNodeId = 13 + 6 = 19.
+					// = 2 * 6 + 1 = 13 and LastRectNodeId = 13 + 6 - 1 = 18.
 					MyDcSystem.FirstRectNodeId = ((DCsyst.Id - 1) * NumberRectMaxByRack + 1);
-					MyDcSystem.LastRectNodeId = (MyDcSystem.FirstRectNodeId + NumberRectMaxByRack);
+					MyDcSystem.LastRectNodeId = (MyDcSystem.FirstRectNodeId + NumberRectMaxByRack - 1);
 				}
 				#endregion
 			}
