@@ -65,17 +65,19 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                             enabled = (MyLvdInfo.MustBeInOpenState == false);
                             break;
                         case LvdInfo.LvdType.LatchOpen:
-                            // A latched LVD sets no enabled state of its own. When it turns on, it
+                            // A latched LVD sets no enabled state of its own. When it must open, it
                             // starts a 5-cycle inverted pulse and clears the change flag so the
                             // pulse starts only once.
-                            if (MyLvdInfo.MustBeInOpenState == false && MyLvdInfo.MustBeEnabledHasChanged == true)
+                            if (MyLvdInfo.MustBeInOpenState == true && MyLvdInfo.MustBeEnabledHasChanged == true)
                             {
                                 MyLvdInfo.MustBeEnabledHasChanged = false;
                                 CounterPulse = 5;
                             }
                             break;
                         case LvdInfo.LvdType.LatchClose:
-                            if (MyLvdInfo.MustBeInOpenState == false && MyLvdInfo.MustBeEnabledHasChanged == true)
+                            // LinkableLvd drives a latch close contact inverted: it is in the open state when
+                            // the LVD must close, so the close coil pulses then.
+                            if (MyLvdInfo.MustBeInOpenState == true && MyLvdInfo.MustBeEnabledHasChanged == true)
                             {
                                 MyLvdInfo.MustBeEnabledHasChanged = false;
                                 CounterPulse = 5;
