@@ -47,8 +47,8 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         }
 
         /// <summary>
-        /// The input named by the subgroup its node gives (the RS485 and remote feeding nodes name theirs "D01",
-        /// "D11" ...).
+        /// The input named by the subgroup its node gives (the RS485 and remote feeding nodes name theirs "D1",
+        /// "D2" ...).
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public LinkableDigitalInput(uint id, IStrPtr group, IStrPtr subgroup, IEntryBool dIp)

@@ -308,9 +308,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 
 			for (uint num2 = 0u; num2 < _digitalInputsEntries.Length; num2++)
 			{
-				// The label concatenates the number and 1 as strings, giving "D01", "D11" and so
-				// on, while the numeric index passed is num2 + 1.
-				LinkableDigitalInput linkableDigitalInput = new LinkableDigitalInput(num2 + 1, CStrGeneric.DigitalInput, InternalStr.New("D" + num2 + 1), _digitalInputsEntries[num2]);
+				LinkableDigitalInput linkableDigitalInput = new LinkableDigitalInput(num2 + 1, CStrGeneric.DigitalInput, InternalStr.New("D" + (num2 + 1)), _digitalInputsEntries[num2]);
 				// Ids start at 571, and the third id steps by two per input, so input 3 gets 577.
 				LinkableElements linkableElements = linkableDigitalInput.InitAndGetCollection(CollectionOfLinkable, 0u, 571 + num2, 571 + num2, 571 + num2 * 2, 0u);
 				linkableDigitalInput.Ea.SeverityType = SomeEnum.SeverityType.None;

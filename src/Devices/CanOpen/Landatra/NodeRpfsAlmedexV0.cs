@@ -245,7 +245,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
             for (uint lIdx = 0; lIdx < _digitalInputsEntries.Length; lIdx++)
             {
                 LinkableDigitalInput lTmp2 = new LinkableDigitalInput((lIdx + 1), CStrGeneric.DigitalInput,
-                                                                      InternalStr.New("D" + lIdx + 1),
+                                                                      InternalStr.New("D" + (lIdx + 1)),
                                                                       _digitalInputsEntries[lIdx]);
 
                 // The ids 571 + lIdx and 571 + lIdx*2 depend on the input index, so adding inputs

@@ -119,7 +119,7 @@ namespace ZalmeMex.Devices.Rs485.Umpi
             {
                 // Dictionary keys start at 1, so index i + 1 must match those added in
                 // InitiateRegisteryData.
-                var linkableDi = new LinkableDigitalInput(i + 1, CStrGeneric.DigitalInput, InternalStr.New(string.Format("D{0}{1}", i, 1)), _digitalInputsEntries[i + 1]);
+                var linkableDi = new LinkableDigitalInput(i + 1, CStrGeneric.DigitalInput, InternalStr.New(string.Format("D{0}", i + 1)), _digitalInputsEntries[i + 1]);
                 // Each input gets its own id block of 5 starting at 100 (100, 105, 110, 115).
                 var collection = linkableDi.InitAndGetCollection(CollectionOfLinkable, 100 + 5 * i, 100 + 5 * i, 100 + 5 * i, 100 + 5 * i, 100 + 5 * i);
                 LinkableElements.AddRange(collection);
