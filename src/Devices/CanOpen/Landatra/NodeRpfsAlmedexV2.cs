@@ -523,13 +523,17 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
             {
                 var requestedVbusInputVoltage = float.NaN;
 
-                // Any finite float is accepted; only unparsable text is rejected.
+                // Any finite float is accepted; unparsable text is rejected.
                 if (SomeFunctions.TryParseAndWriteFloat(value, ref requestedVbusInputVoltage, float.MinValue, float.MaxValue))
                 {
                     // Scales the bus coefficient by target over measured. Example: coefficient
-                    // 1.0, measured 47.5 V, target 48 V gives about 1.0105. A measured value of 0
-                    // produces infinity or NaN.
-                    _node.OdEntCalibs.V_BUS_coeff.Value = _node.OdEntCalibs.V_BUS_coeff.Value * requestedVbusInputVoltage / _node.FosOdEntries[0].OdVbusInputVoltage.Value;
+                    // 1.0, measured 47.5 V, target 48 V gives about 1.0105. A result that is not
+                    // finite is not written.
+                    var newCoeff = _node.OdEntCalibs.V_BUS_coeff.Value * requestedVbusInputVoltage / _node.FosOdEntries[0].OdVbusInputVoltage.Value;
+                    if (float.IsNaN(newCoeff) || float.IsInfinity(newCoeff))
+                        return SetValueCode.InvalidData;
+
+                    _node.OdEntCalibs.V_BUS_coeff.Value = newCoeff;
 
                     return SetValueCode.CommandExecuting;
                 }
