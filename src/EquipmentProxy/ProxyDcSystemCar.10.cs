@@ -775,7 +775,6 @@ namespace ZalmeMex.EquipmentProxy
           RectifierModel, unknown_Obj, //GET
           false,
           "The rectifier model used", LicInfo.Asset);
-        _EdSystemLossWithOptimisation =
         new ElementData(BindedEqu,      //Category
           125,                          //ElementId
           CStr.DcSyst.SmartEnergySavings,     //Name

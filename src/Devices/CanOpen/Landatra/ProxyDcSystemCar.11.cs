@@ -274,7 +274,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                 new ElementData(this.BindedEqu, 124u, CStrDcSys.RectifierModelUsedForCalculation, CStrDcSys.SmartEnergy, null, SomeEnum.Unit.NoneNumber, new ZalmeMex.Entry.EntryDelegates.MyGetDelegate(this.GetDataMustBeInternal111), new ZalmeMex.Entry.EntryDelegates.MyGetObjectDelegate(this.GetDataMustBeInternal112), RecordMode.DisabledByDefault, "The rectifier model used", LicInfo.Asset);
                 #endregion
                 
-                this._edSystemLossWithOptimisation = new ElementData(this.BindedEqu, 125u, CStrDcSys.SmartEnergySavings, CStrDcSys.SmartEnergy, null, SomeEnum.Unit.Watt, new ZalmeMex.Entry.EntryDelegates.MyGetDelegate(this.GetDataMustBeInternal113), new ZalmeMex.Entry.EntryDelegates.MyGetObjectDelegate(this.GetDataMustBeInternal114), RecordMode.DisabledByDefault, "Estimation of the losses with optimisation", LicInfo.Asset);
+                new ElementData(this.BindedEqu, 125u, CStrDcSys.SmartEnergySavings, CStrDcSys.SmartEnergy, null, SomeEnum.Unit.Watt, new ZalmeMex.Entry.EntryDelegates.MyGetDelegate(this.GetDataMustBeInternal113), new ZalmeMex.Entry.EntryDelegates.MyGetObjectDelegate(this.GetDataMustBeInternal114), RecordMode.DisabledByDefault, "Estimation of the losses with optimisation", LicInfo.Asset);
 
             }
             #endregion
