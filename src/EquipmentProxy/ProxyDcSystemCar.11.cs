@@ -86,6 +86,8 @@ namespace ZalmeMex.EquipmentProxy
         {
           if (TheRectifierModel == null)
             { return 0.0f; }
+            if (_numberRectActive + _numberRectRemoteOff < _numberRectEfficiencyOptimised)
+            { return 0.0f; }
           
             // This call's result is discarded; the figure returned comes only from the two loss
             // methods below.

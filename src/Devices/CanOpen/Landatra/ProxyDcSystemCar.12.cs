@@ -64,8 +64,11 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 			if (TheRectifierModel == null)
 				return 0;
 
-			// Savings are the baseline loss minus the optimised loss. If the optimised case
-			// returned 0 because too few rectifiers exist, this equals the whole baseline loss.
+			if (NumberRectActive + NumberRectRemoteOff < _numberRectEfficiencyOptimised)
+				return 0;
+
+			// Savings are the baseline loss minus the optimised loss. When too few rectifiers
+			// exist for the optimised case, no savings are reported.
 			float loss    = SystemLossWithoutOptimization() - SystemLossWithOptimization ();
 
 			return loss;
