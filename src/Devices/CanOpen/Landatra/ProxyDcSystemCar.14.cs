@@ -559,7 +559,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
         private String GetMultipleStringMgmt()
         {
             // Only the raw value 255 reads as "True"; any other status reads as "False".
-            return (MyNodeMcuMaster.CoOpNetMultipleStringManagementStatus.Value == 255) ? "True" : "False";
+            return ((MyNodeMcuMaster != null) && (MyNodeMcuMaster.CoOpNetMultipleStringManagementStatus.Value == 255)) ? "True" : "False";
         }
 
         // Surtension système
