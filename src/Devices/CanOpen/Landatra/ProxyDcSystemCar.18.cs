@@ -23,7 +23,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra {
 
         void FillFullStateForObjectReal() {
             
-            FillStateForObject("{i_fail}", delegate(NodeMcu theSlave) {
+            FillStateForObject("{tc}", delegate(NodeMcu theSlave) {
                 return theSlave.CoTempAmb.Value.ToString("F1", StringMgr.TheNumberFormat);
             });
 
