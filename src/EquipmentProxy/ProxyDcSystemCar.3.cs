@@ -110,10 +110,9 @@ namespace ZalmeMex.EquipmentProxy
                         else
                         {
                             // An undeclared rectifier that lost CAN is marked absent, and the
-                            // break stops the whole loop, so rectifiers later in the enumeration
-                            // are not updated on this pass.
+                            // loop goes on to the next one.
                             DicoOfRectifiers[rectId].Present = false;
-                            break;
+                            continue;
                         }
                     }
                 }
@@ -122,12 +121,12 @@ namespace ZalmeMex.EquipmentProxy
 
                     #region McuModel is PellaNors.Mcu3048M6
 
-                    // Absence reported by the MCU also ends the loop with break; the analog fields
-                    // of this and later rectifiers are left unchanged until the next pass.
+                    // Absence reported by the MCU goes on to the next rectifier; the analog fields
+                    // of this one are left unchanged.
                     if (!myNodeMcu.RectIsPresent(rectIdInRack))
                     {
                         DicoOfRectifiers[rectId].Present = false;
-                        break;
+                        continue;
                     }
 
                     if (myNodeMcu.RectIsPresent(rectIdInRack)) // Item 1738 dcSyst declared rect it present when analog of MCu is ok

@@ -576,7 +576,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                                 continue;
                             }
                             DicoOfRectifiers[rectId].Present = false;
-                            break;
+                            continue;
                         }
                         DicoOfRectifiers[rectId].Present = true;
                     }
@@ -585,7 +585,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                         if (!mcuNode.RectIsPresent(dataIndexInRack))
                         {
                             DicoOfRectifiers[rectId].Present = false;
-                            break;
+                            continue;
                         }
                         if (mcuNode.RectIsPresent(dataIndexInRack))
                         {
