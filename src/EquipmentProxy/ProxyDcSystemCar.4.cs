@@ -196,15 +196,16 @@ namespace ZalmeMex.EquipmentProxy {
                 return;
             }
 
-            // Any polled entry outside the excluded indexes whose abort code is zero or below
-            // makes the check fail this cycle, and it is retried on the next.
+            // Any polled entry outside the excluded indexes whose abort code is zero or below and
+            // that is not valid or not written makes the check fail this cycle, and it is retried
+            // on the next.
             foreach (OdEnt ent in this.MyNodeMcuMaster.EntriesGlobalDico.Values) {
                 if (ent.RefreshTimeMs != 0) {
                     if (ent.IndexSubIndex != 0x20000A && ent.IndexSubIndex != 0x200111) {
                         if (ent.IndexSubIndex < 0x200401 || ent.IndexSubIndex > 0x200406) {
                             if (ent.IndexSubIndex < 0x202401 || ent.IndexSubIndex > 0x202406) {
                                 if (ent.IndexSubIndex < 0x202401 || ent.IndexSubIndex > 0x202406) {
-                                    if (ent.SdoAbortErrorCode <= 0) {
+                                    if (ent.SdoAbortErrorCode <= 0 && (!ent.Valid || !ent.WriteSuccess)) {
                                         CompasMonitoringGlobals.Debug.DebugStrings.AddString("Internal Not OK :" + ent.IndexSubIndex.ToString("X6")+"\t (valid:"+ent.Valid +", WriteSucess:" +ent.WriteSuccess + ")"  );
                                         return;
                                     }

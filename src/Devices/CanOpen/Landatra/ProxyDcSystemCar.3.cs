@@ -622,7 +622,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra {
 					continue;
 				}
 
-				if (ent.SdoAbortErrorCode == (uint)AbortCode.None) {
+				if (ent.SdoAbortErrorCode == (uint)AbortCode.None && (!ent.Valid || !ent.WriteSuccess)) {
 					CompasGlobals.Debug.DebugStrings.AddString("Internal Not OK :" + ent.IndexSubIndex.ToString("X6") + "\t (valid:" + ent.Valid
 						+ ", WriteSucess:" + ent.WriteSuccess + ")");
 					return;
