@@ -451,6 +451,7 @@ namespace ZalmeMex.EquipmentProxy {
                     MyDcSystem.AddEvent(new ElementEvent(0, CStr.DcSyst.ScheduledBatteryTestIsStarting, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SeverityType.None, EventType.Information));
                     CompasMonitoringGlobals.Debug.DebugStrings.AddString("Scheduled Battery Test is starting");
                     this.CmdForceBattTest(BatTestOptions.BatAll);
+                    CronManaged = true;
                 } else {
                     CronManaged = false;
                 }

@@ -84,6 +84,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                     MyDcSystem.AddEvent(new ElementEvent(0, CStrDcSys.ScheduledBatteryTestIsStarting, CStrEquipments.Battery, CStrDcSys.BatteryTest, Elements.SomeEnum.SeverityType.None, Elements.SomeEnum.EventType.Information));
                     CompasGlobals.Debug.DebugStrings.AddString("Scheduled Battery Test is starting");
                     this.CmdForceBattTest(ProxyDcSystemCar.BatTestOptions.BatAll);
+                    _cronManaged = true;
                 }
                 else
                 {
