@@ -902,7 +902,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                     BindedEqu, 112,
                     StrPtrWithParams.New(CStr.CStrDcSys.DryAlarmXAlternativeBooleanCondition, 2),
                     CStr.CStrSensAct.Relays,
-                    CStr.CStrSensAct.Relay2, SomeEnum.Unit.NoneBool, EvalDryAlarm2, "Another Boolean condition to activate the dry alarm relay 2. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
+                    CStr.CStrSensAct.Relay2, SomeEnum.Unit.NoneString, EvalDryAlarm2, "Another Boolean condition to activate the dry alarm relay 2. The way to define boolean condition is detailed in the PLC chapter.", LicInfo.Plc);
             }
 
             if (ProxyOptions.NumberOfRelays >= 3)
