@@ -64,21 +64,18 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 
             if (val == "1")
             {
-                // Unlike StartBatTest, this branch returns CommandExecuted whatever
-                // CmdForceBattTest reports.
-                CmdForceBattTest(BatTestOptions.BatAll);
-                return Elements.SomeEnum.SetValueCode.CommandExecuted;
+                // As in StartBatTest, the result of CmdForceBattTest decides between
+                // CommandExecuted and CommandCanceled.
+                return CmdForceBattTest(BatTestOptions.BatAll) ? Elements.SomeEnum.SetValueCode.CommandExecuted : Elements.SomeEnum.SetValueCode.CommandCanceled;
 
             }
             else if (val == "String 1")
             {
-                CmdForceBattTest(BatTestOptions.Bat1);
-                return Elements.SomeEnum.SetValueCode.CommandExecuted;
+                return CmdForceBattTest(BatTestOptions.Bat1) ? Elements.SomeEnum.SetValueCode.CommandExecuted : Elements.SomeEnum.SetValueCode.CommandCanceled;
             }
             else if (val == "String 2")
             {
-                CmdForceBattTest(BatTestOptions.Bat2);
-                return Elements.SomeEnum.SetValueCode.CommandExecuted;
+                return CmdForceBattTest(BatTestOptions.Bat2) ? Elements.SomeEnum.SetValueCode.CommandExecuted : Elements.SomeEnum.SetValueCode.CommandCanceled;
             }
             else
             {

@@ -64,8 +64,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
         }
 
         /// <summary>
-        /// Unlike StartBatTest, the result of CmdForceBattTest is ignored here, so an accepted
-        /// argument always reports CommandExecuted.
+        /// As in StartBatTest, the result of CmdForceBattTest decides between CommandExecuted
+        /// and CommandCanceled.
         /// </summary>
         private SetValueCode ForceBattTest(string val)
         {
@@ -75,18 +75,21 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
             }
             if (val == "1")
             {
-                CmdForceBattTest(BatTestOptions.BatAll);
-                return SetValueCode.CommandExecuted;
+                if (CmdForceBattTest(BatTestOptions.BatAll))
+                    return SetValueCode.CommandExecuted;
+                return SetValueCode.CommandCanceled;
             }
             if (val == "String 1")
             {
-                CmdForceBattTest(BatTestOptions.Bat1);
-                return SetValueCode.CommandExecuted;
+                if (CmdForceBattTest(BatTestOptions.Bat1))
+                    return SetValueCode.CommandExecuted;
+                return SetValueCode.CommandCanceled;
             }
             if (val == "String 2")
             {
-                CmdForceBattTest(BatTestOptions.Bat2);
-                return SetValueCode.CommandExecuted;
+                if (CmdForceBattTest(BatTestOptions.Bat2))
+                    return SetValueCode.CommandExecuted;
+                return SetValueCode.CommandCanceled;
             }
             return SetValueCode.InvalidData;
         }
