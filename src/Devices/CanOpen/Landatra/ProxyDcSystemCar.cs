@@ -380,10 +380,10 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 				{
 					NumberRectMaxByRack = 6u;
 					// Any other model with a system Id above 1 gets consecutive blocks of node
-					// ids. For example, Id 2 gives first 7 and last 13, and Id 3 gives first 13
-					// and last 19. Id 0 or 1 keeps the defaults of 1 to 6.
+					// ids. For example, Id 2 gives first 7 and last 12, and Id 3 gives first 13
+					// and last 18. Id 0 or 1 keeps the defaults of 1 to 6.
 					MyDcSystem.FirstRectNodeId = (((DCsyst.Id - 1u) * NumberRectMaxByRack) + 1u);
-					MyDcSystem.LastRectNodeId = (MyDcSystem.FirstRectNodeId + NumberRectMaxByRack);
+					MyDcSystem.LastRectNodeId = (MyDcSystem.FirstRectNodeId + NumberRectMaxByRack - 1u);
 				}
 			}
 			// The battery and LVD state is reset after the node range is fixed and before the
