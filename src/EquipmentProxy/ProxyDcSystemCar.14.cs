@@ -361,10 +361,9 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private SomeEnum.SetValueCode aoh(string value)
         {
-            // The parse result is not passed to TrySet; text that fails or falls outside 5..100
-            // leaves the high limit unchanged but still answers Ok.
-            value.TryParseAndWriteFloat(ref _temperatureAmbientConfHigh, 5, 100);
-            return SomeEnum.SetValueCode.Ok;
+            // Text that fails or falls outside 5..100 leaves the high limit unchanged and is
+            // reported through TrySet.
+            return TrySet(value.TryParseAndWriteFloat(ref _temperatureAmbientConfHigh, 5, 100));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -376,8 +375,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImpl(MethodImplOptions.NoInlining)]
         private SomeEnum.SetValueCode aoj(string value)
         {
-            // Hysteresis accepted in 0..10; a failed parse is reported through TrySet, unlike the
-            // high limit.
+            // Hysteresis accepted in 0..10; a failed parse is reported through TrySet.
             return TrySet(value.TryParseAndWriteFloat(ref _temperatureAmbientConfHysteresis, 0, 10)); 
         }
 

@@ -572,8 +572,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
         private SetValueCode SetAmbientTemperatureHigh(string value)
         {
             // The valid range for the high threshold is 5 to 100 degrees.
-            SomeFunctions.TryParseAndWriteFloat(value, ref _temperatureAmbientConfHigh, 5.0f, 100.0f);
-            return SetValueCode.Ok;
+            return ProxyEquipment.TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref _temperatureAmbientConfHigh, 5.0f, 100.0f));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
