@@ -265,6 +265,9 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 
             List<uint> phyIds = new List<uint>();
 
+            if (_nodeAlmedex == null)
+                return SomeEnum.SetValueCode.CommandCanceled;
+
             // The ids are copied under the dictionary lock so that sorting and building the layout
             // do not hold it while the dictionary changes.
             lock (NodeAlmedex.FoscOdEntriesByPhysicalId)
@@ -413,7 +416,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 
                 // The element arrays are filled by InitTableConfig; before that these checks skip
                 // the UI updates.
-                if (remoteSiteConfigTrunkString[i] != null)
+                if (remoteSiteConfigTrunkString != null && remoteSiteConfigTrunkString[i] != null)
                     remoteSiteConfigTrunkString[i].Disabled = disable;
 
                 // A disabled site's trunk is reset to "U,U" so that it cannot keep pointing at
@@ -424,7 +427,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
 
 
 
-                if (remoteSiteConfigNode[i] != null)
+                if (remoteSiteConfigNode != null && remoteSiteConfigNode[i] != null)
                     remoteSiteConfigNode[i].Disabled = disable;
 
 
@@ -565,7 +568,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
         {
             bool available = true;
 
-            _nodeAlmedex.FoscOdEntriesByPhysicalIdClean();
+            if (_nodeAlmedex != null)
+                _nodeAlmedex.FoscOdEntriesByPhysicalIdClean();
 
             if (LinkableFoscs != null && LinkableFoscs.Length > 0 && LinkableFoscs[0] != null)
             {
