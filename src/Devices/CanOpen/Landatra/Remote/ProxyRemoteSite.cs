@@ -551,12 +551,12 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Remote
 
 		public bool IconicMajorAlarm()
 		{
-			return ((AlarmVector >> 17) == 1);
+			return (((AlarmVector >> 17) & 1) == 1);
 		}
 
 		public bool IconicMinorAlarm()
 		{
-			return ((AlarmVector >> 16) == 1);
+			return (((AlarmVector >> 16) & 1) == 1);
 		}
 
 
@@ -828,7 +828,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Remote
 					}
 
 					// Module and all-in-one types have no fan or output-relay alarms.
-					if (NewRemoteType == (uint)AlarmType.CuModule60W || NewRemoteType == (uint)AlarmType.CuModule120W || NewRemoteType == (uint)AlarmType.CuModuleIp68W120W || NewRemoteType == (uint)AlarmType.CuModule60W190V || NewRemoteType == (uint)AlarmType.Cu140W54VCU || NewRemoteType == (uint)AlarmType.CuAllInOneVer01 || NewRemoteType == (uint)AlarmType.CuAllInOne250W || NewRemoteType == (uint)AlarmType.CuAllInOne300W || NewRemoteType == (uint)AlarmType.CuModuleIp68W120W2WirePairs || NewRemoteType == (uint)AlarmType.CuAllInOneC24Pairs210V || NewRemoteType == (uint)AlarmType.CuAllInOneC20Pairs140V || NewRemoteType == (uint)AlarmType.IconicC8Pairs350V)
+					if (NewRemoteType == (uint)AlarmType.CuModule60W || NewRemoteType == (uint)AlarmType.CuModule120W || NewRemoteType == (uint)AlarmType.CuModuleIp68W120W || NewRemoteType == (uint)AlarmType.CuModule60W190V || NewRemoteType == (uint)AlarmType.Cu140W54VCU || NewRemoteType == (uint)AlarmType.CuAllInOneVer01 || NewRemoteType == (uint)AlarmType.CuAllInOne250W || NewRemoteType == (uint)AlarmType.CuAllInOne300W || NewRemoteType == (uint)AlarmType.CuModuleIp68W120W2WirePairs || NewRemoteType == (uint)AlarmType.CuAllInOneC24Pairs210V || NewRemoteType == (uint)AlarmType.CuAllInOneC20Pairs140V || NewRemoteType == (uint)AlarmType.IconicC8Pairs350V || NewRemoteType == (uint)AlarmType.IconicC16Pairs210V)
 					{
 						_ea03OneFanFailure.Disabled = true;
 						_ea04MultipleFanFailure.Disabled = true;
