@@ -363,10 +363,10 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
                     if (pextCanConv.MyCANConverter.InInputVoltageFailAlarm == true) inputVoltageFailCounter++;
                 }
             }
-            // With no present converter the average is set to 0 rather than dividing by zero.
-            if (iConv > 0)
+            // With no active converter the average is set to 0 rather than dividing by zero.
+            if (_numberOfActiveConverters > 0)
             {
-                _groupLiveData.AverageOutputVoltage = avgOutputVoltage_V / iConv;
+                _groupLiveData.AverageOutputVoltage = avgOutputVoltage_V / _numberOfActiveConverters;
             }
             else
             {
