@@ -676,7 +676,7 @@ namespace ZalmeMex.EquipmentProxy
         public void ChangeMode(SomeEnum.DCMode dcmode)
         {
             var msg = new byte[] { 62, 0, 0, 0, 0, 0, 0, 0 };
-            // Float and BatteryTest both send 0; any mode not listed here sends nothing.
+            // Any mode not listed here sends nothing.
             if (dcmode == SomeEnum.DCMode.Float)
             {
                 msg[1] = 0;
@@ -687,7 +687,7 @@ namespace ZalmeMex.EquipmentProxy
             }
             else if (dcmode == SomeEnum.DCMode.BatteryTest)
             {
-                msg[1] = 0;
+                msg[1] = 2;
             }
             else if (dcmode == SomeEnum.DCMode.Safe)
             {

@@ -140,7 +140,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
             }
             else if (dcmode == EDcOperatingMode.Test)
             {
-                datas[1] = 0;
+                datas[1] = 2;
             }
             else if (dcmode == EDcOperatingMode.Safe)
             {
