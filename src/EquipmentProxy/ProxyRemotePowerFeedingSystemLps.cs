@@ -46,9 +46,9 @@ namespace ZalmeMex.EquipmentProxy
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void RefreshRemoteSitesDico()
     {
-      // Keys left at zero by an earlier reset are dropped before counting; existing counts are
-      // kept, so later counts add on top of them.
-      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfAllSites);
+      // Counts are zeroed, not cleared, before counting; keys still at zero after the scan
+      // are removed below.
+      ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfAllSites);
       
       foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
       {

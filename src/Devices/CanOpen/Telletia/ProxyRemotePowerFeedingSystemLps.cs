@@ -72,9 +72,9 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
         }
         public void RefreshRemoteSitesDico()
         {
-            // Drop entries already at zero before counting, so counts carry over only for sites
-            // still listed.
-            ProxyUpConverterSystemLandatra.CleanDicoIfZero(ref ListOfAllSites);
+            // Counts are zeroed, not cleared, before counting; keys still at zero after the scan
+            // are removed below.
+            ProxyUpConverterSystemLandatra.ResetDicoValues(ref ListOfAllSites);
             
             foreach (UpConverterSystem uc in _remotePowerFeeding.DicoUpConverterSystem.Values)
             {
