@@ -679,11 +679,11 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
 
                 MyDcOutput.PowerMax += dci.InstalledPowerInW;
                 MyDcOutput.PowerMaxNominal += dci.InstalledPowerInW;
-                // This adds the combined maximum current, after the second system's power has
-                // already been added, not the second system's share alone.
-                MyDcOutput.CurrentMax += MyDcOutput.PowerMax / MyDcOutput.Voltage;
-                MyDcOutput.CurrentMaxNominal += MyDcOutput.CurrentMax;
-                MyDcOutput.CurrentMaxNominalOnlyActive += MyDcOutput.CurrentMax;
+                // This recomputes the combined maximum current from the summed installed power of
+                // both systems.
+                MyDcOutput.CurrentMax = MyDcOutput.PowerMax / MyDcOutput.Voltage;
+                MyDcOutput.CurrentMaxNominal = MyDcOutput.CurrentMax;
+                MyDcOutput.CurrentMaxNominalOnlyActive = MyDcOutput.CurrentMax;
                 MyDcOutput.Current += -dci.IinDc;
                 MyDcOutput.Power += -dci.PinDc;
                 NumberRectPresent += _ethInviewGwInvSys2.DcInOutGroups[0].DcIn.CountSeen;
