@@ -63,7 +63,7 @@ namespace ZalmeMex.Devices.Rs485.Gemprox
                 }
                 // For the way the now drivers are born and die (Singleton)
                 // we need this ugly hack, full of hacks.
-                if (_remoteAddressToRead.Count == 2)
+                if (_remoteAddressToRead.Count == 0)
                 {
                     _myDriver = null;
                 }
