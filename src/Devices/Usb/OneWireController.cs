@@ -341,13 +341,14 @@ namespace ZalmeMex.Devices.Usb
         /// </summary>
         public void RequestStartConversionRespectTiming()
         {
-            _adapter.BeginExclusive(true);
+            PortAdapter adapter = _adapter;
+            adapter.BeginExclusive(true);
 
             InitTemperaturesConversion();
             Thread.Sleep(100);
             InitVoltageConversion();
             Thread.Sleep(100);
-            _adapter.EndExclusive();
+            adapter.EndExclusive();
         }
 
         public void Test()
@@ -420,7 +421,10 @@ namespace ZalmeMex.Devices.Usb
             if (_comId != -1)
             {
                 RequestStartConversionRespectTiming();
-                ReadDatas();
+                if (AdapterIsOk)
+                {
+                    ReadDatas();
+                }
             }
             else
             {
