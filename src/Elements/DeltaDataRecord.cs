@@ -221,6 +221,7 @@ namespace ZalmeMex.Elements
                         foreach (DateVal record in _lastRecordsRam)
                         {
                             if (count >= max) break;
+                            if (from.HasValue && !(record.Time > from)) continue;
 
                             if (!first)
                             {
