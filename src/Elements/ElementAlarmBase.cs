@@ -129,7 +129,7 @@ namespace ZalmeMex.Elements
             else if (asev == SomeEnum.SeverityTypeToString(SomeEnum.SeverityType.Warning)) SeverityType = SomeEnum.SeverityType.Warning;
             else if (asev == SomeEnum.SeverityTypeToString(SomeEnum.SeverityType.None)) SeverityType = SomeEnum.SeverityType.None;
             else if (asev == SomeEnum.SeverityTypeToString(SomeEnum.SeverityType.Disabled)) SeverityType = SomeEnum.SeverityType.Disabled;
-            else return SomeEnum.SetValueCode.Ok;
+            else return SomeEnum.SetValueCode.BadArgument;
             return SomeEnum.SetValueCode.Ok;
         }
         public SomeEnum.SetValueCode SetSeverityLevel(string asev)
