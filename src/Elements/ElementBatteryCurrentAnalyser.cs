@@ -221,6 +221,7 @@ namespace ZalmeMex.Elements
                 if ((nbChargedMinutes > TimeRequiredForBatteryCharged))
                 {
                     avgMinutes = 0;
+                    dischargedAminutes = 0;
                 }
                 else
                 {
@@ -241,10 +242,10 @@ namespace ZalmeMex.Elements
                 }
             }
 
-            // The total is never reset by the full-battery state; only avgMinutes is.
+            // The full-battery state resets both the total and avgMinutes.
             DischargedAminutes = dischargedAminutes;
-            // If no minute was counted, this divides by zero and gives NaN or Infinity.
-            AverageAmps = dischargedAminutes/avgMinutes;
+            // If no minute was counted, the average is zero.
+            AverageAmps = avgMinutes > 0 ? dischargedAminutes/avgMinutes : 0;
 
 
             if (DischargedAminutes >= 0)
