@@ -15,6 +15,7 @@ namespace ZalmeMex.Emulation.System
         private EmulatedMcu30300 _monitoring;
         private Emulated3000W300V[] rect3000;
         private int _rect3000Qt;
+        private int _dcload1;
 
         private EmulatedPmm0824Fp02[] rect850s;
 
@@ -52,9 +53,11 @@ namespace ZalmeMex.Emulation.System
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateDcload1(int load)
         {
+            _dcload1 = load;
+
             if (_monitoring != null)
             {
-                _monitoring.Dcload = 0;
+                _monitoring.Dcload = load;
             }
 
             for (int i = 0; i < rect3000.Length; i++)
@@ -83,9 +86,9 @@ namespace ZalmeMex.Emulation.System
             {
                 if (rect3000[i] != null)
                 {
-                    // Each refresh sets the load back to 50, replacing any value passed to
+                    // Each refresh reapplies the load last passed to
                     // UpdateDcload1.
-                    rect3000[i].Dcload = 50;
+                    rect3000[i].Dcload = _dcload1;
                     rect3000[i].RefreshValues();
                 }
             }

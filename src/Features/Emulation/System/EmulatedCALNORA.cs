@@ -11,6 +11,7 @@ namespace ZalmeMex.Features.Emulation.System
         private EmulatedMcu30300 _monitoring;
 
         private Emulated3000W300V[] rect3000;
+        private int _dcload1;
 
         private EmulatedPmm0824Fp02[] rect850s;
 
@@ -42,14 +43,15 @@ namespace ZalmeMex.Features.Emulation.System
         }
 
         /// <summary>
-        /// The controller load is set to 0 whatever the argument. Only the 3000 W units are
+        /// The controller gets the same load. Only the 3000 W units are
         /// refreshed here; the other units only have their load set.
         /// </summary>
         public void UpdateDcload1(int load)
         {
+            _dcload1 = load;
             if (_monitoring != null)
             {
-                _monitoring.Dcload = 0;
+                _monitoring.Dcload = load;
             }
             for (int i = 0; i < rect3000.Length; i++)
             {
@@ -69,7 +71,7 @@ namespace ZalmeMex.Features.Emulation.System
         }
 
         /// <summary>
-        /// Each refresh puts the 3000 W units back to 50, replacing any value set through
+        /// Each refresh reapplies to the 3000 W units the load last set through
         /// UpdateDcload1.
         /// </summary>
         public override void RefreshEmulation()
@@ -79,7 +81,7 @@ namespace ZalmeMex.Features.Emulation.System
             {
                 if (rect3000[i] != null)
                 {
-                    rect3000[i].Dcload = 50;
+                    rect3000[i].Dcload = _dcload1;
                     rect3000[i].RefreshValues();
                 }
             }
