@@ -39,9 +39,8 @@ namespace ZalmeMex.Entry
         {
             foreach (KeyValuePair<T, IStrPtr> pair in MappingDictionary)
             {
-                // The cast through object only works when the key type is int; for other key types
-                // it throws, and SetFromString turns that into a bad argument.
-                if (pair.Value.Str == value || ((int) (object) pair.Key).ToString() == value)
+                // The numeric id is the key converted to an integer, as EntStringEnum gives it.
+                if (pair.Value.Str == value || System.Convert.ToInt32(pair.Key).ToString() == value)
                 {
                     converted = pair.Key;
                     return true;
