@@ -276,7 +276,7 @@ namespace ZalmeMex.Entry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static byte[] SetFloatDivideBy10FromUint(float value)
         {
-            return BitConverter.GetBytes(value * 10f);
+            return BitConverter.GetBytes((ushort)Math.Round(value * 10f));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -345,7 +345,7 @@ namespace ZalmeMex.Entry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static byte[] SetFloatFromInt(float value)
         {
-            return BitConverter.GetBytes(value);
+            return BitConverter.GetBytes((short)Math.Round(value));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
