@@ -63,8 +63,8 @@ namespace ZalmeMex.EquLinkables.Ixdefen
 
         /// <summary>
         /// Relay numbers are 1-based: relay n sets bit n-1. For the list 1,2,3 and 5 the mask is
-        /// 1+2+4+16 = 23. Bits are added rather than OR-ed, so a number listed twice adds its bit
-        /// again and corrupts the mask. The shift count for uint uses only its low five bits, so
+        /// 1+2+4+16 = 23. Bits are OR-ed, so a number listed twice sets its bit
+        /// only once. The shift count for uint uses only its low five bits, so
         /// relay 0 or numbers above 32 wrap onto other bits.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -73,7 +73,7 @@ namespace ZalmeMex.EquLinkables.Ixdefen
             UInt32 calculatedVal = 0;
             foreach (int item in listOfMappedRelay)
             {
-                calculatedVal += 1u << (item - 1);
+                calculatedVal |= 1u << (item - 1);
             }
 
             mapping = calculatedVal;

@@ -24,11 +24,11 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
         {
             uint numRelayMapping = 0;
 
-            // Relay n sets bit n-1. For example, relays 1, 2 and 5 give 1+2+16 = 19. Addition is
-            // used, so a repeated relay number would carry into a higher bit instead of setting
-            // its own bit once. The shift is a 32-bit int shift, so relay 33 lands back on bit 0.
+            // Relay n sets bit n-1. For example, relays 1, 2 and 5 give 1+2+16 = 19. Bits are
+            // OR-ed, so a repeated relay number sets its own bit once. The shift is a 32-bit int
+            // shift, so relay 33 lands back on bit 0.
             foreach (int relay in listOfMappedRelay)
-                numRelayMapping += (uint)(1 << (relay - 1));
+                numRelayMapping |= (uint)(1 << (relay - 1));
 
             this._mapping = numRelayMapping;
         }
