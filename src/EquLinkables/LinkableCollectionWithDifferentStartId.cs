@@ -58,6 +58,8 @@ namespace ZalmeMex.EquLinkables
                 { elem.Id += startConf; }
                 else if (elem is ElementControl)
                 { elem.Id += startControl; }
+                else if (elem is ElementCustomize)
+                { elem.Id += startCustomize; }
             }
         }
 
