@@ -177,7 +177,7 @@ namespace ZalmeMex.EquipmentBase
             _getEquipment = getEquip;
             // Self-registration is what makes an instance visible to the tag and short-name
             // lookups.
-            listOfEquStdInfo.Add(this);
+            lock (listOfEquStdInfo) listOfEquStdInfo.Add(this);
         }
 
         public static List<string> TagNames
@@ -189,6 +189,7 @@ namespace ZalmeMex.EquipmentBase
                 if (_tagNames == null)
                 {
                     _tagNames = new List<string>();
+                    lock (ListOfEquStdInfo)
                     foreach (EquStdInfo equInfo in ListOfEquStdInfo)
                     {
                         _tagNames.Add(equInfo.TagName);
@@ -205,6 +206,7 @@ namespace ZalmeMex.EquipmentBase
         public static Equipment GetTypedEquipmentOfType(CompasGlobals compasGlobals,
                                                          string tag, Equipment parent, uint id, uint equUid)
         {
+            lock (ListOfEquStdInfo)
             foreach (EquStdInfo equInfo in ListOfEquStdInfo)
             {
                 if (equInfo.TagName == tag)
@@ -226,6 +228,7 @@ namespace ZalmeMex.EquipmentBase
         /// </summary>
         public static EquStdInfo GetEquStdInfoOfType(string tag)
         {
+            lock (ListOfEquStdInfo)
             foreach (EquStdInfo equInfo in ListOfEquStdInfo)
             {
                 if (equInfo.TagName == tag)
@@ -241,6 +244,7 @@ namespace ZalmeMex.EquipmentBase
         /// </summary>
         public static EquStdInfo GetEquStdInfoOfShortName(string shortName)
         {
+            lock (ListOfEquStdInfo)
             foreach (EquStdInfo equInfo in ListOfEquStdInfo)
             {
                 if (equInfo.Shortname == shortName)
@@ -308,6 +312,7 @@ namespace ZalmeMex.EquipmentBase
         public static IDictionary<string, string> GetDictionnaryOfShortName()
         {
             var dicoOfShortNames = new Dictionary<string, string>();
+            lock (ListOfEquStdInfo)
             foreach (var equStdInfo in ListOfEquStdInfo)
             {
                 // When several entries share a tag, the short name of the first registered entry
