@@ -246,9 +246,9 @@ namespace ZalmeMex.EquipmentBase
 				}
 				if (lastline != "")
 				{
-					// Only a row with a "Z;" marker is parsed; the part before the first 'Z' is
-					// read as the last date written. On a parse failure the date stays at zero and
-					// every row is written.
+					// A row with a "Z;" marker is parsed up to the first 'Z', any other row up to
+					// the first ';', as the last date written. On a parse failure the date stays at
+					// zero and every row is written.
 					if(lastline.IndexOf("Z;",StringComparison.Ordinal )!= -1)
 					{
 						try
@@ -258,6 +258,17 @@ namespace ZalmeMex.EquipmentBase
 						catch (Exception ex)
 						{
 					  		equ.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(ex);
+						}
+					}
+					else if (lastline.IndexOf(';') != -1)
+					{
+						try
+						{
+							lastDateTimeDataInFile = DateTime.Parse(lastline.Substring(0, lastline.IndexOf(';')), StringMgr.TheCultureInfo);
+						}
+						catch (Exception ex)
+						{
+							equ.CompasMonitoringGlobals.LogMgr.LogStringsExceptions.Exception(ex);
 						}
 					}
 				}
@@ -353,6 +364,7 @@ namespace ZalmeMex.EquipmentBase
 				{
 					if (headerString != line)
 					{
+						lineTotalOfFiles = 1;
 						file.WriteLine(headerString);
 					}
 					for (int j = 0; j < smallestArray; j++)
@@ -394,7 +406,7 @@ namespace ZalmeMex.EquipmentBase
 							fileline.Append(currDate.ToString("s", StringMgr.TheCultureInfo));
 							for (int i = 0; i < myArrayFloat.Count; i++)
 							{
-								fileline.Append(";" + myArrayFloat[i][j].ToString(myFormat[i], StringMgr.TheNumberFormat));
+								fileline.Append(";" + myArrayFloat[i][myArrayFloat[i].Length - smallestArray + j].ToString(myFormat[i], StringMgr.TheNumberFormat));
 							}
 							lineTotalOfFiles++;
 							file.WriteLine(fileline);
