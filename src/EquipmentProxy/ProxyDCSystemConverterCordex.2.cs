@@ -663,11 +663,11 @@ namespace ZalmeMex.EquipmentProxy
                 }
             }
 
-            // The voltage sum covers active converters only, but the divisor is every acquired
-            // converter. Example: 3 acquired, 2 active at 54 V each gives 108 / 3 = 36 V. With
-            // none acquired the average is forced to 0 rather than dividing by zero.
-            if (TotalConvertersAcquired > 0)
-                this.GroupLiveData.AverageOutputVoltage = TotalOutputVoltage / TotalConvertersAcquired;
+            // The voltage sum and the divisor both cover active converters only. Example: 3
+            // acquired, 2 active at 54 V each gives 108 / 2 = 54 V. With
+            // none active the average is forced to 0 rather than dividing by zero.
+            if (m_NumberOfActiveConverters > 0)
+                this.GroupLiveData.AverageOutputVoltage = TotalOutputVoltage / m_NumberOfActiveConverters;
             else
                 this.GroupLiveData.AverageOutputVoltage = 0;
 
@@ -729,7 +729,7 @@ namespace ZalmeMex.EquipmentProxy
         {
             byte[] terminal = new byte[8];
             terminal[0] = 4;
-            terminal[1] = (byte)value;
+            terminal[1] = (byte)(sbyte)value;
 
             this.CompasMonitoringGlobals.CANChannels[0].RpdoSendBroacast(3, terminal);
 

@@ -807,9 +807,9 @@ namespace ZalmeMex.EquipmentProxy
 		{
             byte[] pdo = new byte[8]; // last PDO of Cordex.
             pdo[0] = 0x04; // voltage reference command.
-            // The float is cast straight to a byte, so any fractional part is dropped. For
-            // example, 37.9 is sent as 37.
-            pdo[1] =  (byte)(value); // from 0 to 100%
+            // The float is cast to a signed byte, so any fractional part is dropped and a
+            // negative step is sent as its two's complement. For example, 37.9 is sent as 37.
+            pdo[1] =  (byte)(sbyte)(value); // from -100 to 100
             CompasMonitoringGlobals.CANChannels[0].RpdoSendBroadcast(pdo, CANChannelMask.CANChannel0);
             // The broadcast byte is logged as signed, so byte values from 128 to 255 appear
             // negative in the debug string.

@@ -425,7 +425,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
             Byte[] data = new Byte[8];
             data[0] = 0x04; // broadcast reference
             // The cast drops the fractional part before the value goes into the frame.
-            data[1] = (Byte)value;
+            data[1] = (Byte)(SByte)value;
             CompasGlobals.CanOpenMgr.RpdoSendBroacast(3, data, CANChannelMask.CANChannel0);
 
             string debugString = "VOLTAGE_REF - Target: " + value.ToString("F2") + " - Error:" + value.ToString("F2") + " - Broadcast "
