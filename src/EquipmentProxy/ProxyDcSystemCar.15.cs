@@ -152,9 +152,9 @@ namespace ZalmeMex.EquipmentProxy
         private string GetEsa16OptionMultiplesStrings()
         {
             // The multiple-string option reads as enabled only when the status byte is exactly
-            // 255; any other value, including zero, reports "False". MyNodeMcuMaster is
-            // dereferenced without a null check here, unlike the setter.
-            if (MyNodeMcuMaster.CoOpNetMultipleStringManagementStatus.Value != 255)
+            // 255; any other value, including zero, reports "False". Without a master node it
+            // also reports "False".
+            if (MyNodeMcuMaster == null || MyNodeMcuMaster.CoOpNetMultipleStringManagementStatus.Value != 255)
             {
                 return "False";
             }
