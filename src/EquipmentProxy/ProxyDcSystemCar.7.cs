@@ -80,23 +80,32 @@ namespace ZalmeMex.EquipmentProxy
 
             if (val == "1")
             {
-                // The result of CmdForceBattTest is not checked here, so this method reports
-                // CommandExecuted for every accepted value, unlike ForceBatTest1 and
+                // The result of CmdForceBattTest is checked here, so this method reports
+                // CommandCanceled when the test is not started, like ForceBatTest1 and
                 // ForceBatTest2.
-                CmdForceBattTest(BatTestOptions.BatAll);
-                return SomeEnum.SetValueCode.CommandExecuted;
+                if (CmdForceBattTest(BatTestOptions.BatAll))
+                {
+                    return SomeEnum.SetValueCode.CommandExecuted;
+                }
+                return SomeEnum.SetValueCode.CommandCanceled;
             }
 
             if (val == "String 1")
             {
-                CmdForceBattTest(BatTestOptions.Bat1);
-                return SomeEnum.SetValueCode.CommandExecuted;
+                if (CmdForceBattTest(BatTestOptions.Bat1))
+                {
+                    return SomeEnum.SetValueCode.CommandExecuted;
+                }
+                return SomeEnum.SetValueCode.CommandCanceled;
             }
 
             if (val == "String 2")
             {
-                CmdForceBattTest(BatTestOptions.Bat2);
-                return SomeEnum.SetValueCode.CommandExecuted;
+                if (CmdForceBattTest(BatTestOptions.Bat2))
+                {
+                    return SomeEnum.SetValueCode.CommandExecuted;
+                }
+                return SomeEnum.SetValueCode.CommandCanceled;
             }
 
             return SomeEnum.SetValueCode.InvalidData;
