@@ -19,9 +19,8 @@ namespace ZalmeMex.EquipmentProxy
 	    [MethodImpl(MethodImplOptions.NoInlining)]
 		public override void InitTableControl()
 		{
-            // Without MCU battery management no remote commands are created here, and
-            // AddStandardEquipmentControl at the end is skipped too.
-            if (!ProxyOptions.McuManageBattery) return;
+            // Without MCU battery management the remote commands in this block are not created.
+            if (ProxyOptions.McuManageBattery)
             
             {
                 /// backtofloat

@@ -17,12 +17,10 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void InitTableControl()
         {
-            // Without MCU battery management, none of these controls are created, and
-            // AddStandardEquipmentControl at the end is skipped too.
-            if (!ProxyOptions.McuManageBattery)
+            // Without MCU battery management the controls of this block (1 to 114) are not
+            // created; the MCU-specific and standard controls below are.
+            if (ProxyOptions.McuManageBattery)
             {
-                return;
-            }
 
             // The numbers 1, 2, 3 and so on are the control identifiers passed to ElementControl.
             // They must stay unique within this equipment.
@@ -249,6 +247,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                                                              return (int)McuData.GeneratePulseOnRelay4Duration;
                                                          })
             { AccessibleFromModbus = false };
+            }
 
             // Unlike the IsIn check above, this compares against a single MCU model and selects
             // which specific controls are added. It also copes with a null model.
