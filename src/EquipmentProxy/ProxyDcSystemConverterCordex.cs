@@ -748,10 +748,10 @@ namespace ZalmeMex.EquipmentProxy
                     }
                 }
 
-            // This guard keeps the average at 0 instead of dividing by zero when nothing is
-            // present.
-            if (totalAcquired > 0)
-                GroupLiveData.AverageOutputVoltage = averageVoltage / totalAcquired;
+            // This guard keeps the average at 0 instead of dividing by zero when no converter is
+            // active.
+            if (m_NumberOfActiveConverters > 0)
+                GroupLiveData.AverageOutputVoltage = averageVoltage / m_NumberOfActiveConverters;
             else
                 GroupLiveData.AverageOutputVoltage = 0;
 
