@@ -130,7 +130,7 @@ namespace ZalmeMex.EquipmentProxy
                             {
                                 DebugMsg("system power was already too low");
                                 DebugMsg("cccOffset = -100 - " + AccumulatedOffsetCcc + " + " + _rectifierMaxOfMinCurrentRatio);
-                                cccOffset = -100 - AccumulatedOffsetCcc + cccOffset + _rectifierMaxOfMinCurrentRatio;
+                                cccOffset = -100 - AccumulatedOffsetCcc + _rectifierMaxOfMinCurrentRatio;
                                 DebugMsg("maximum offset reached\taccoffset\t" + AccumulatedOffsetCcc + "\tcccoffset\t" + cccOffset + "\nSetting offset to cccoffset");
                                 AccumulatedOffsetCcc += cccOffset;
                             }
@@ -237,7 +237,7 @@ namespace ZalmeMex.EquipmentProxy
 				}
 				else
 				{
-					d[1] = (byte)Math.Round(diff * 100, 0);
+					d[1] = (byte)(sbyte)Math.Round(diff * 100, 0);
 				}
 				// The counter only advances outside the deadband, and only every second such pass
 				// broadcasts. This halves the voltage command rate.
