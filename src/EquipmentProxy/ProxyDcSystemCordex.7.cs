@@ -225,7 +225,7 @@ namespace ZalmeMex.EquipmentProxy
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         string GetBatteryStringCountString() => MyDcSystem.DicoOfBattery.Count.ToString(CompasStaticVars.TheCultureInfo); // PP
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        SomeEnum.SetValueCode SetBatteryStringCount(string value) { uint intValue = 0; if (SomeFunctions.TryParseAndWriteUInt(value, ref intValue, 0, 4)) { while (intValue > MyDcSystem.DicoOfBattery.Count) BatteryString.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, MyDcSystem, (uint)(MyDcSystem.DicoOfBattery.Count + 1), 0, true); return SomeEnum.SetValueCode.Ok; } return SomeEnum.SetValueCode.BadArgument; } // PD
+        SomeEnum.SetValueCode SetBatteryStringCount(string value) { uint intValue = 0; if (SomeFunctions.TryParseAndWriteUInt(value, ref intValue, 0, 4)) { while (intValue > MyDcSystem.DicoOfBattery.Count) BatteryString.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, MyDcSystem, (uint)(MyDcSystem.DicoOfBattery.Count + 1), 0, true); return intValue < MyDcSystem.DicoOfBattery.Count ? SomeEnum.SetValueCode.BadArgument : SomeEnum.SetValueCode.Ok; } return SomeEnum.SetValueCode.BadArgument; } // PD
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         string GetBatteryChargeLimitString() => SysModel.MyConfigBattery.ChLim1.ToString("F2", CompasStaticVars.TheNumberFormat); // PP
         [MethodImplAttribute(MethodImplOptions.NoInlining)]

@@ -1045,8 +1045,8 @@ namespace ZalmeMex.EquipmentProxy {
         // This shows the number of strings actually present, not the last value written.
         return this.MyDcSystem.DicoOfBattery.Count.ToString(StringMgr.TheCultureInfo); }
 
-      // Accepts 0 to 4. The setter only adds strings, numbered from Count + 1. A value at or below
-      // the current count creates nothing and still returns Ok.
+      // Accepts 0 to 4. The setter only adds strings, numbered from Count + 1. A value below the
+      // current count creates nothing and returns BadArgument.
       SetValueCode SetConfig(string value) {
         uint t = 0;
         if (SomeFunctions.TryParseAndWriteUInt(value, ref t, 0, 4)) {
@@ -1057,7 +1057,7 @@ namespace ZalmeMex.EquipmentProxy {
             var b = BatteryString.CreateOrGetFromDeviceInventory(CompasGlobals, this.MyDcSystem, (uint)this.MyDcSystem.DicoOfBattery.Count + 1, 0);
             ProxyBatteryStringV1.BindWithBatteryString(b, false, true);
           }
-          return SetValueCode.Ok;
+          return t < this.MyDcSystem.DicoOfBattery.Count ? SetValueCode.BadArgument : SetValueCode.Ok;
         }
         return SetValueCode.BadArgument;
       }

@@ -1701,7 +1701,7 @@ namespace ZalmeMex.EquipmentProxy
                 {
                     BatteryString bs = BatteryString.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, MyDcSystem, (uint)(MyDcSystem.DicoOfBattery.Count + 1), 0, false);
                 }
-                return SomeEnum.SetValueCode.Ok;
+                return arg < MyDcSystem.DicoOfBattery.Count ? SomeEnum.SetValueCode.BadArgument : SomeEnum.SetValueCode.Ok;
             }
             return SomeEnum.SetValueCode.BadArgument;
         }
