@@ -337,18 +337,16 @@ namespace ZalmeMex.EquipmentProxy
                     {
                         if (TableAlarm[i].Id < 25)
                         {
-                            // Bits are combined with addition, not a bitwise OR. If the table
-                            // holds two active entries with the same Id, or two Ids that map to
-                            // the same bit, the sum carries into the next bit instead of leaving
-                            // one bit set.
-                            al += (1 << (int)(TableAlarm[i].Id - 1));
+                            // Bits are combined with a bitwise OR, so two Ids that map to the
+                            // same bit leave that one bit set.
+                            al |= (1 << (int)(TableAlarm[i].Id - 1));
                         }
                         else if (TableAlarm[i].Id >= 25 && TableAlarm[i].Id <= 37)
                         {
                             // Ids 25 to 37 are shifted down by five more positions, so Id 25 lands
                             // on bit 19 and Id 37 on bit 31. These positions overlap the bits of
                             // Ids 20 to 24, so two alarms can map to the same bit.
-                            al += (1 << (int)(TableAlarm[i].Id - 1 - 5));
+                            al |= (1 << (int)(TableAlarm[i].Id - 1 - 5));
                         }
                     }
                 }

@@ -1080,11 +1080,11 @@ namespace ZalmeMex.EquipmentProxy
                     {
                         if (alarms[i].Id < 25)
                         {
-                            s += 1 << (int)(alarms[i].Id - 1);
+                            s |= 1 << (int)(alarms[i].Id - 1);
                         }
                         else if (alarms[i].Id >= 25 && alarms[i].Id <= 37)
                         {
-                            s += 1 << (int)(alarms[i].Id - 1 - 5);
+                            s |= 1 << (int)(alarms[i].Id - 1 - 5);
                         }
                     }
                 }

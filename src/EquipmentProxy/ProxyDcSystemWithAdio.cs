@@ -613,9 +613,9 @@ namespace ZalmeMex.EquipmentProxy
                             // 23. Alarms with severity None never set a bit, even when they are
                             // on.
                             if (alarm.Id < 25)
-                                alarmVector += 1 << ((int)alarm.Id - 1);
+                                alarmVector |= 1 << ((int)alarm.Id - 1);
                             else if (alarm.Id >= 25 && alarm.Id <= 37)
-                                alarmVector += 1 << ((int)alarm.Id - 1 - 5);
+                                alarmVector |= 1 << ((int)alarm.Id - 1 - 5);
                         }
                     }
                 }
