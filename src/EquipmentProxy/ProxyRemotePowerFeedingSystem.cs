@@ -193,9 +193,9 @@ namespace ZalmeMex.EquipmentProxy
             uint nbOfPowerLine = 0;
             foreach (UpConverterSystem up in this._remotePowerFeeding.DicoUpConverterSystem.Values)
             {
-                // Unlike the other loops, this one does not check ProxyTyped for null. An
-                // up-converter without a proxy throws here.
-                nbOfPowerLine += up.ProxyTyped.GetNumberOfPowerLineConnectedToSiteID(anid);              
+                // Like the other loops, an up-converter without a proxy is skipped.
+                if (up.ProxyTyped != null)
+                    nbOfPowerLine += up.ProxyTyped.GetNumberOfPowerLineConnectedToSiteID(anid);              
             }
             return nbOfPowerLine;
         }
@@ -247,6 +247,7 @@ namespace ZalmeMex.EquipmentProxy
 
             foreach (UpConverterSystem upConv in this._remotePowerFeeding.DicoUpConverterSystem.Values)
             {
+                if (upConv.ProxyTyped == null) continue;
                 // A site fed or monitored by several up-converters is counted once in each list.
                 foreach (uint site in upConv.ProxyTyped.ListOfPoweredSiteId)
                 {

@@ -207,7 +207,8 @@ namespace ZalmeMex.EquipmentProxy
       ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfPoweredSiteIdWithPossibleFeedProblem);
       foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
       {
-        // Unlike the other loops, this one does not skip a shelf whose ProxyLps36 is null.
+        // Like the other loops, a shelf whose ProxyLps36 is null is skipped.
+        if (converterSystem.ProxyLps36 == null) continue;
         foreach (uint sitID in converterSystem.ProxyLps36.ListOfPoweredSiteId.Keys)
         {
           if (!ListOfPoweredSiteId.ContainsKey(sitID))
@@ -266,6 +267,7 @@ namespace ZalmeMex.EquipmentProxy
         ProxyUpConverterSystemLps36.RemInfo data;
         foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
         {
+          if (converterSystem.ProxyLps36 == null) continue;
           data = converterSystem.ProxyLps36.GetNumberOfPowerLineConnectedToSiteId(rs.Id);
           numberOfLine += data.NumberOfLine;
           powerToRs += data.Power;

@@ -265,6 +265,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
 
             foreach (UpConverterSystem uc in _remotePowerFeeding.DicoUpConverterSystem.Values)
             {
+                if (uc.ProxyLps36 == null) continue;
                 foreach (uint siteId in uc.ProxyLps36.ListOfPoweredSiteId.Keys)
                 {
                     if (ListOfPoweredSiteId.ContainsKey(siteId) == false)
@@ -329,6 +330,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia
                 // them.
                 foreach (UpConverterSystem uc in this._remotePowerFeeding.DicoUpConverterSystem.Values)
                 {
+                    if (uc.ProxyLps36 == null) continue;
                     ProxyUpConverterSystemLps36.RemInfo rInfo=uc.ProxyLps36.GetNumberOfPowerLineConnectedToSiteId(site.Id);
                     powerLine += rInfo.NumberOfLine;
                     inputPower += rInfo.Power;
