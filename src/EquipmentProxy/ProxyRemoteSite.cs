@@ -423,6 +423,7 @@ namespace ZalmeMex.EquipmentProxy
         public override void InitTableAlarm()
         {
             TableAlarm.Clear();
+            _detectionTypeDone = false;
             if (RemoteMonitoringAvailable)
             {
                 new ElementAlarm(BindedEqu, 1, "One Down Converter Failure", "Converters", SomeEnum.SeverityType.Major, 0,
@@ -576,6 +577,15 @@ namespace ZalmeMex.EquipmentProxy
                         ea03OneFanFailure.Disabled = false;
                         ea04MultipleFanFailure.Disabled = false;
                         ea09Output1Off.Disabled = false;
+                        ea02MoreThanOneUpConverterFailure.Disabled = false;
+                        _ea25DigitalInput1.Disabled = false;
+                        _ea26DigitalInput2.Disabled = false;
+                        _ea27DigitalInput3.Disabled = false;
+                        _ea28DigitalInput4.Disabled = false;
+                        _ea29DigitalInput5.Disabled = false;
+                        _ea30DigitalInput6.Disabled = false;
+                        _ed12InputVoltage.Disabled = false;
+                        _ed13InputCommonModeVoltage.Disabled = false;
                         if (value == 1) ea10Output2Off.Disabled = true;
                         else ea10Output2Off.Disabled = false;
                     } //Xtra1200

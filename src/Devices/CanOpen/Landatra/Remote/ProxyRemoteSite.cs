@@ -347,6 +347,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Remote
 		public override void InitTableAlarm()
 		{
 			TableAlarm.Clear();
+			_detectionTypeDone = false;
 
 			// Types below CsmDCPowerSupplyMonitoring decode their alarms from AlarmVector. CSM
 			// types get only the two alarms in the else branch. Without monitoring, the table
@@ -803,9 +804,9 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Remote
 				}
 			}
 
-			// A type reported by the device is applied only through RefreshElements, which also
-			// rebuilds which elements are enabled.
-			if (NewRemoteType != RemoteType)
+			// A type reported by the device, or the type again after the tables are rebuilt, is
+			// applied only through RefreshElements, which also rebuilds which elements are enabled.
+			if (NewRemoteType != RemoteType || !_detectionTypeDone)
 			{
 				RefreshElements();
 			}
@@ -814,7 +815,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Remote
 		public void RefreshElements()
 		{
 			// This runs when the reported type differs from the applied one, or when
-			// HasMultipleMonitoring cleared the detection flag.
+			// HasMultipleMonitoring or a rebuild of the tables cleared the detection flag.
 			if (RemoteType != NewRemoteType || !_detectionTypeDone)
 			{
 				_detectionTypeDone = false;
@@ -900,6 +901,18 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Remote
 						{
 							_ea09Output1Off.Disabled = false;
 						}
+						if (_ea02MoreThanOneUpConverterFailure != null)
+						{
+							_ea02MoreThanOneUpConverterFailure.Disabled = false;
+						}
+						Ea25DigitalInput1.Disabled = false;
+						Ea26DigitalInput2.Disabled = false;
+						_ea27DigitalInput3.Disabled = false;
+						_ea28DigitalInput4.Disabled = false;
+						_ea29DigitalInput5.Disabled = false;
+						_ea30DigitalInput6.Disabled = false;
+						_ed12InputVoltage.Disabled = false;
+						_ed13InputCommonModeVoltage.Disabled = false;
 
 						// CuSR3x120W has only one output relay, so output 2 stays disabled.
 						if (NewRemoteType == (uint)AlarmType.CuSR3x120W)
