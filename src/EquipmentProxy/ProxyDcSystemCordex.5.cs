@@ -766,7 +766,7 @@ namespace ZalmeMex.EquipmentProxy
 			try // to record
 			{
 				var ex = new ElementBatteryDischargingRecord(_edBatteryCurrent.TheElementDataRecord, _edBusVoltage.TheElementDataRecord,
-					_edTempBat.TheElementDataRecord, _timeLastModeChange);
+					_edTempBat.TheElementDataRecord, _timeLastBatTestStart);
 
 				// Last values move to previous before the last final voltage is overwritten. Of
 				// the discharged capacities, only the previous ones are updated here.

@@ -259,10 +259,9 @@ namespace ZalmeMex.EquipmentProxy
 
             try
             {
-                // TimeLastModeChange is read as it stands after any mode change above. When
-                // decideToChangeOfMode is true, it already holds the moment Test was left.
+                // The record runs from the start of the test.
                 var ebdr = new ElementBatteryDischargingRecord(EdBatteryCurrent.TheElementDataRecord,
-                    EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastModeChange);
+                    EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastBatTestStart);
 
                 // Shift the last results into the Previous slots before overwriting them.
                 // LastBatTestDischargedCapacity and its Ah value are not written here;

@@ -229,16 +229,15 @@ namespace ZalmeMex.EquipmentProxy
             MyBatteryTestState = btstate;
             if (decideToChangeOfMode)
                 ChangeDcMode(SomeEnum.DCMode.Float);
-            // TimeLastModeChange is read after any switch to Float, so with decideToChangeOfMode
-            // true it holds the end time of the test. Errors in building or saving the record are
-            // logged and swallowed, so the mode change stands either way.
+            // The record runs from the start of the test. Errors in building or saving the record
+            // are logged and swallowed, so the mode change stands either way.
             try
             {
                 ElementBatteryDischargingRecord record = new ElementBatteryDischargingRecord(
                     EdBatteryCurrent.TheElementDataRecord,
                     EdBusVoltage.TheElementDataRecord,
                     EdTempBat.TheElementDataRecord,
-                    TimeLastModeChange);
+                    TimeLastBatTestStart);
                 // These lines copy the reference, not the value, assuming the capacity types are
                 // reference types, as the use of .Value suggests. Previous and Last then share one
                 // object unless Last is replaced elsewhere.

@@ -2183,7 +2183,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 ElementBatteryDischargingRecord eb;
                 eb = new ElementBatteryDischargingRecord(_edBatteryCurrent.TheElementDataRecord, _edBusVoltage.TheElementDataRecord,
-                    _edTempBat.TheElementDataRecord, _timeLastModeChange);
+                    _edTempBat.TheElementDataRecord, _timeLastBatTestStart);
 
                 // Results are shifted so the previous test's values stay readable after the new
                 // ones are stored.
