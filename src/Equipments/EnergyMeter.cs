@@ -78,6 +78,7 @@ namespace ZalmeMex.Equipments
 			                   	return _edPointerString;
 			                   }, delegate(string value) {
 			                   	_edPointerString = value;
+			                   	_edPointer = null;
 			                   	return SomeEnum.SetValueCode.Ok;
 
 			                   },
@@ -166,7 +167,7 @@ namespace ZalmeMex.Equipments
 		
 		public void ReFresh()
 		{
-			// The pointer is resolved only while it is null. Once found, it is kept.
+			// The pointer is resolved only while it is null. Once found, it is kept until the pointer config changes.
 			if(_edPointer==null)
 				_edPointer=_es.GetElementDataFromEvalExpression(_edPointerString);
 			
