@@ -306,6 +306,7 @@ using ZalmeMex.Features.Inventory;
 				child.ReduceEventListToMinAndAddToListToAppendRecursive();
 			}
 
+			lock (TableEvent)
 			{
 				// Oldest entries are removed first, e.g. 4010 events with a limit of 4000 drop the
 				// first 10.
