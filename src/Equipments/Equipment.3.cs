@@ -623,9 +623,8 @@ namespace ZalmeMex.Equipments
 
 		public void UpdateDataFromBase(EquipmentConfig equipmentConfig)
 		{
-			// This reads the equipment's own EquipmentConfig rather than the argument, unlike the
-			// other Update...FromBase methods.
-			foreach(ElementDataBase ed in this.EquipmentConfig.TableDataBase)
+			// This reads the argument, like the other Update...FromBase methods.
+			foreach(ElementDataBase ed in equipmentConfig.TableDataBase)
 			{
 				if(this.TableData.Contains(ed.Id))
 				{
