@@ -279,7 +279,7 @@ namespace ZalmeMex.EquipmentBase
 				Equipment[] subs = equ.ListOfSubEquipment.ItemsCopyCached;
 				foreach (Equipment eq in subs)
 				{
-							XmlWriterAddNodeInfo(ei, eq, xmlWriter, writeEndElement, level - 1);
+							XmlWriterAddNodeInfo(ei, eq, xmlWriter, true, level - 1);
 
 				}
 				xmlWriter.WriteEndElement();

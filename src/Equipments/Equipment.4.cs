@@ -197,7 +197,7 @@ namespace ZalmeMex.Equipments
 							help,
 							fix,
 							getLicInfo,
-							writeEndElement,
+							true,
 							resolutions);
 					}
 				}
@@ -436,10 +436,9 @@ namespace ZalmeMex.Equipments
 
 												if (theData.TheElementDataRecord != null)
 												{
-													// The record is loaded from a subtree of the outer
-													// reader, which is positioned on the same node as
-													// subReader.
-													theData.TheElementDataRecord.LoadFromXml(xmlReader.ReadSubtree());
+													// The record is loaded from a subtree of subReader,
+													// which is positioned on the data_record node.
+													theData.TheElementDataRecord.LoadFromXml(subReader.ReadSubtree());
 												}
 											}
 										}
@@ -655,7 +654,7 @@ namespace ZalmeMex.Equipments
 			}
 
 			// countLine starts out as the number of existing lines, header included. The last
-			// line's timestamp is recovered only when it contains "Z;", and rows are skipped only
+			// line's timestamp is recovered from its first field, and rows are skipped only
 			// once that timestamp has been read.
 			if (File.Exists(path + filename))
 			{
@@ -684,6 +683,10 @@ namespace ZalmeMex.Equipments
 						{
 							CompasMonitoringGlobals.Debug.AddToListExceptions(ex);
 						}
+					}
+					else if (lastLine.IndexOf(';') != -1)
+					{
+						DateTime.TryParse(lastLine.Substring(0, lastLine.IndexOf(';')), out tempDate);
 					}
 				}
 			}
@@ -816,8 +819,7 @@ namespace ZalmeMex.Equipments
 					}
 
 					// Rows no later than one second past the last stored timestamp are skipped, to
-					// avoid duplicates on re-export. Because recordTime is written without a "Z",
-					// tempDate is rarely recovered, so this filter seldom takes effect.
+					// avoid duplicates on re-export.
 					if (tempDate == new DateTime(0) || tempDate.AddSeconds(1) < recordTime)
 					{
 
@@ -826,7 +828,7 @@ namespace ZalmeMex.Equipments
 
 						for (int i = 0; i < dataArray.Count; i++)
 						{
-							strb.Append(";" + dataArray[i][j].ToString("F2", CompasStaticVars.TheNumberFormat));
+							strb.Append(";" + dataArray[i][j + dataArray[i].Length - maxArrayLength].ToString("F2", CompasStaticVars.TheNumberFormat));
 						}
 						countLine++;
 						sw.WriteLine(strb);

@@ -301,7 +301,7 @@ namespace ZalmeMex.Xml
                 {
                     lock (equ.ListOfSubEquipment)
                     {
-                        XmlWriterAddNodeInfo(ei, equ.ListOfSubEquipment[i], xmlWriter, writeEndElement, level - 1);
+                        XmlWriterAddNodeInfo(ei, equ.ListOfSubEquipment[i], xmlWriter, true, level - 1);
                     }
                 }
 
