@@ -543,9 +543,9 @@ namespace ZalmeMex.Equipments
                     }
                 }
             }
-            // Null means this method found no successor. The caller still prepends SNMPRelOid to
-            // it.
-            return null;
+            // No successor inside this table: the walk goes on at the next table's count, or null
+            // after the last table.
+            return nextbaseOid != 0 ? nextbaseOid + ".1.0" : null;
         }
 
 

@@ -1028,8 +1028,9 @@ namespace ZalmeMex.Features.Snmp
                         return nextbaseOid.ToString(StringMgr.TheCultureInfo) + ".1.0";
                 }
             }
-            // Null is returned when arc 2 is none of 1, 2 or 3.
-            return null;
+            // No successor inside this table: the walk goes on at the next table's count, or null
+            // after the last table.
+            return nextbaseOid != 0 ? nextbaseOid.ToString(StringMgr.TheCultureInfo) + ".1.0" : null;
         }
 
         /// <summary>
