@@ -190,7 +190,7 @@ namespace ZalmeMex.Equipments {
             try {
                 if(!CompasMonitoringGlobals.CANChannels[0].IsDiscoveringDevices()) {
                     foreach(Equipment eqpt in ListOfSubEquipment) {
-                        eqpt.UpdateAlarmTableAndStatus();
+                        eqpt.RecursiveUpdateAlarmTableAndStatus();
                         if(eqpt.NeedRefreshSub)
                             eqpt.RefreshSubElements(false);
                     }
