@@ -143,11 +143,11 @@ namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
                 ScaleFactor = CC_Voltage_SF,
             };
 
-            // Unlike the other voltage fields, this one has no scale factor assigned, so its raw
-            // value is shown unscaled.
+            // Like the other voltage fields, this one uses the voltage scale factor.
             CC_Todays_Peak_VOC = new SsUint16("Todays_Peak_VOC", 17, SomeEnum.Unit.Volt, SsPerm.RO)
             {
                 InList = this,
+                ScaleFactor = CC_Voltage_SF,
             };
 
             CC_Todays_kWH = new SsUint16("Todays_kWH", 18, SomeEnum.Unit.kWh, SsPerm.RO)
@@ -162,10 +162,11 @@ namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
                 ScaleFactor = CC_AH_SF,
             };
 
-            // No scale factor is assigned here, so the lifetime energy is shown as the raw count.
+            // The lifetime energy uses the same kWh scale factor as today's energy.
             CC_Lifetime_kWH_Hours = new SsUint16("Lifetime_kWH_Hours", 20, SomeEnum.Unit.kWh, SsPerm.RO)
             {
                 InList = this,
+                ScaleFactor = CC_KWH_SF,
             };
 
             // This kAh field takes the kWh scale factor, not the AH one.

@@ -216,16 +216,15 @@ namespace ZalmeMex.Devices.Ethernet.Outback.Blocks
                 { InList = this, ScaleFactor = CcVoltageSf };
             CcVoc = new SsUint16("VOC", 16, SomeEnum.Unit.Volt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcVoltageSf };
-            // Unlike VOC, this field has no scale factor.
-            CcTodaysPeakVoc = new SsUint16("Todays_Peak_VOC", 17, SomeEnum.Unit.Volt, SsPerm.RO) { InList = this };
+            CcTodaysPeakVoc = new SsUint16("Todays_Peak_VOC", 17, SomeEnum.Unit.Volt, SsPerm.RO)
+                { InList = this, ScaleFactor = CcVoltageSf };
             CcTodaysKWh = new SsUint16("Todays_kWH", 18, SomeEnum.Unit.kWh, SsPerm.RO)
                 { InList = this, ScaleFactor = CcKwhSf };
             CcTodaysAh = new SsUint16("Todays_AH", 19, SomeEnum.Unit.AmpereHour, SsPerm.RO)
                 { InList = this, ScaleFactor = CcAhSf };
-            // No scale factor is set here, while Lifetime_kAmp_Hours below uses the kWh scale
-            // factor and not the Ah one.
+            // Lifetime_kAmp_Hours below uses the kWh scale factor and not the Ah one.
             CcLifetimeKWhHours = new SsUint16("Lifetime_kWH_Hours", 20, SomeEnum.Unit.kWh, SsPerm.RO)
-                { InList = this };
+                { InList = this, ScaleFactor = CcKwhSf };
             CcLifetimeKAmpHours = new SsUint16("Lifetime_kAmp_Hours", 21, SomeEnum.Unit.kAh, SsPerm.RO)
                 { InList = this, ScaleFactor = CcKwhSf };
             CcLifetimeMaxWatts = new SsUint16("Lifetime_Max_Watts", 22, SomeEnum.Unit.Watt, SsPerm.RO)
