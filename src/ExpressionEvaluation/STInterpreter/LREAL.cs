@@ -44,7 +44,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 return stFunctionBlock.DicoInputVariables[name] as LREAL;
             if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
                 return stFunctionBlock.DicoOutputVariables[name] as LREAL;
-			if (sense == STEnum.VariableSense.None && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+			if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
                 return stFunctionBlock.DicoInternalVariables[name] as LREAL;
 			return new LREAL(stFunctionBlock, name, STDataType.TypeLreal, sense, STEnum.VariableAccessLevel.Local);
 		}
