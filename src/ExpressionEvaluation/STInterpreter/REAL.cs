@@ -36,7 +36,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 return stFunctionBlock.DicoOutputVariables[name] as REAL;
             }
 
-            if (sense == STEnum.VariableSense.None && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+            if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
             {
                 return stFunctionBlock.DicoInternalVariables[name] as REAL;
             }
