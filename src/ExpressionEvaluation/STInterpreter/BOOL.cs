@@ -22,7 +22,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 return stFunctionBlock.DicoInputVariables[name] as BOOL;
             if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
                 return stFunctionBlock.DicoOutputVariables[name] as BOOL;
-            return sense == STEnum.VariableSense.Undefined && stFunctionBlock.DicoInternalVariables.ContainsKey(name) ? stFunctionBlock.DicoInternalVariables[name] as BOOL : new BOOL(stFunctionBlock, name, STDataType.TypeBool, sense, STEnum.VariableAccessLevel.Local);
+            return (sense == STEnum.VariableSense.Undefined || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name) ? stFunctionBlock.DicoInternalVariables[name] as BOOL : new BOOL(stFunctionBlock, name, STDataType.TypeBool, sense, STEnum.VariableAccessLevel.Local);
         }
         /// <summary>
         /// When the text does not parse, Value is left unchanged and BadArgument is returned.

@@ -33,7 +33,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
           return stFunctionBlock.DicoInputVariables[name] as DATE;
         if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
           return stFunctionBlock.DicoOutputVariables[name] as DATE;
-        if (sense == STEnum.VariableSense.Internal && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+        if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
           return stFunctionBlock.DicoInternalVariables[name] as DATE;
 
         return new DATE(stFunctionBlock, name, STDataType.TypeDate, sense,

@@ -52,7 +52,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 else
                     throw new Exception("Variable already declared");
             }
-            else if (variable.Sense == STEnum.VariableSense.Undefined)
+            else if (variable.Sense == STEnum.VariableSense.Undefined || variable.Sense == STEnum.VariableSense.None)
             {
                 if (!DicoInternalVariables.ContainsKey(variable.Name))
                     DicoInternalVariables.Add(variable.Name, variable);

@@ -32,7 +32,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 return stFunctionBlock.DicoInputVariables[name] as WORD;
             else if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
                 return stFunctionBlock.DicoOutputVariables[name] as WORD;
-            else if (sense == STEnum.VariableSense.Internal && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+            else if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
                 return stFunctionBlock.DicoInternalVariables[name] as WORD;
             return new WORD(stFunctionBlock, name, STDataType.TypeWord, sense, STEnum.VariableAccessLevel.Local);
         }
@@ -96,7 +96,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 return stFunctionBlock.DicoInputVariables[name] as SINT;
             else if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
                 return stFunctionBlock.DicoOutputVariables[name] as SINT;
-            else if (sense == STEnum.VariableSense.Internal && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+            else if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
                 return stFunctionBlock.DicoInternalVariables[name] as SINT;
             return new SINT(stFunctionBlock, name, STDataType.TypeSint, sense, STEnum.VariableAccessLevel.Local);
         }
@@ -162,7 +162,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                 return stFunctionBlock.DicoInputVariables[name] as LWORD;
             else if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
                 return stFunctionBlock.DicoOutputVariables[name] as LWORD;
-            else if (sense == STEnum.VariableSense.Internal && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+            else if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
                 return stFunctionBlock.DicoInternalVariables[name] as LWORD;
             return new LWORD(stFunctionBlock, name, STDataType.TypeLword, sense, STEnum.VariableAccessLevel.Local);
         }

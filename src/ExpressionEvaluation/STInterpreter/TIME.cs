@@ -33,7 +33,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
             {
                 return (stFunctionBlock.DicoOutputVariables[name] as TIME);
             }
-            if (sense == STEnum.VariableSense.Internal && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+            if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
             {
                 return (stFunctionBlock.DicoInternalVariables[name] as TIME);
             }

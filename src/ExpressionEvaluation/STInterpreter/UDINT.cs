@@ -34,7 +34,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
       {
         return stFunctionBlock.DicoOutputVariables[name] as UDINT;
       }
-      else if ((sense == STEnum.VariableSense.Internal) && (stFunctionBlock.DicoInternalVariables.ContainsKey(name)))
+      else if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && (stFunctionBlock.DicoInternalVariables.ContainsKey(name)))
       {
         return stFunctionBlock.DicoInternalVariables[name] as UDINT;
       }

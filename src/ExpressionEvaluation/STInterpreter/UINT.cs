@@ -34,7 +34,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
         return stFunctionBlock.DicoInputVariables[name] as UINT;
       if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
         return stFunctionBlock.DicoOutputVariables[name] as UINT;
-      if (sense == STEnum.VariableSense.Internal && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+      if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
         return stFunctionBlock.DicoInternalVariables[name] as UINT;
 
       return new UINT(stFunctionBlock, name, STDataType.TypeUint, sense,
