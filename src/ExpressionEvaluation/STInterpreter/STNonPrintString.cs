@@ -56,7 +56,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
         }
 
         /// <summary>
-        /// Accepts only "\n" or "\n\r", in that order. A lone "\r" or "\r\n" is rejected.
+        /// Accepts only "\n", "\n\r" or "\r\n". A lone "\r" is rejected.
         /// </summary>
         private static bool IsEndOfLine(string tag)
         {
@@ -67,8 +67,10 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                         return false;
                     break;
                 case 2:
-                    if (STNonPrintChar.GetNonPrintCharOfType(tag.Substring(0, 1)) != STNonPrintChar.LineFeed ||
-                        STNonPrintChar.GetNonPrintCharOfType(tag.Substring(1, 1)) != STNonPrintChar.CarriageReturn)
+                    STNonPrintChar firstChar = STNonPrintChar.GetNonPrintCharOfType(tag.Substring(0, 1));
+                    STNonPrintChar secondChar = STNonPrintChar.GetNonPrintCharOfType(tag.Substring(1, 1));
+                    if (!((firstChar == STNonPrintChar.LineFeed && secondChar == STNonPrintChar.CarriageReturn) ||
+                          (firstChar == STNonPrintChar.CarriageReturn && secondChar == STNonPrintChar.LineFeed)))
                         return false;
                     break;
                 default:
