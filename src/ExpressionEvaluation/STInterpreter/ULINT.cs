@@ -44,7 +44,7 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
 			    return stFunctionBlock.DicoInputVariables[name] as ULINT;
 			if (sense == STEnum.VariableSense.Output && stFunctionBlock.DicoOutputVariables.ContainsKey(name))
                 return stFunctionBlock.DicoOutputVariables[name] as ULINT;
-			if (sense == STEnum.VariableSense.None && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
+			if ((sense == STEnum.VariableSense.Internal || sense == STEnum.VariableSense.None) && stFunctionBlock.DicoInternalVariables.ContainsKey(name))
                 return stFunctionBlock.DicoInternalVariables[name] as ULINT;
 			return new ULINT(stFunctionBlock, name, STDataType.TypeUlint, sense, STEnum.VariableAccessLevel.Local);
 		}
