@@ -181,11 +181,12 @@ namespace ZalmeMex.Features.CanBus.Bootloader
                     // Emulation mode accepts any answer so the flow can run without a device.
                     if ((result.Valid && result.Error == 0) || PlatformMgr.IsEmulationMode)
                     {
-                        // lengthOnTransfer is still 0 here, so the first SendNextBlockIfAny leaves
+                        // lengthOnTransfer is reset to 0 here, so the first SendNextBlockIfAny leaves
                         // offset at 0 and sends the first block.
                         size = (int) _header.size;
                         offset = 0;
                         progress = 0;
+                        lengthOnTransfer = 0;
 
                         _logger.Debug("Starting SENDING");
                         SendNextBlockIfAny();
