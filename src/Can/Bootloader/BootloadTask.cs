@@ -180,8 +180,8 @@ namespace ZalmeMex.Can.Bootloader
 			if (string.IsNullOrEmpty(swRevString))
 				return true;
 
-			// Leading non-digits are skipped only while nothing has been parsed yet.
-			if ((swRevString[0] < 48 || swRevString[0] > 57) && (revMajNumber == 0U && revMinNumber == 0U) && string.IsNullOrEmpty(revLetter))
+			// Leading non-digits other than '.' are skipped only while nothing has been parsed yet.
+			if ((swRevString[0] < 48 || swRevString[0] > 57) && swRevString[0] != '.' && (revMajNumber == 0U && revMinNumber == 0U) && string.IsNullOrEmpty(revLetter))
 			{
 				swRevString = swRevString.Substring(1);
 

@@ -246,7 +246,7 @@ namespace ZalmeMex.Features.CanBus.Bootloader
             {
                 return true;
             }
-            if ((swRevString[0] < '0' || swRevString[0] > '9') &&
+            if ((swRevString[0] < '0' || swRevString[0] > '9') && swRevString[0] != '.' &&
                 ((revMajNumber == 0 && revMinNumber == 0 && String.IsNullOrEmpty(revLetter))))
             {
                 swRevString = swRevString.Substring(1);
