@@ -987,7 +987,10 @@ public class CanBootloader : CompasFeature
 			BootloadTask nextnode = _bootloadTasksQueue.Dequeue();
 
 			//start the bootload
-			StartBootload(nextnode.BootloadCanId, nextnode.BootloadFile);
+			if (!StartBootload(nextnode.BootloadCanId, nextnode.BootloadFile))
+			{
+				TheNodeIdMulti = 0;
+			}
 
 			// wait for termination
 			while (IsActive || WaitBeforeBeingDetectedByLss || TheNodeIdMulti != 0 || WaitBeforeTryingToLaunchNextBootload == true)
