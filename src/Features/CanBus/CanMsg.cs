@@ -40,6 +40,7 @@ namespace ZalmeMex.Features.CanBus
         #region private method
         public void FreeRessource()
         {
+            OnSentDelegate = null;
             StaticObjectPool.Push<CanMsg>(this);
         }
 
@@ -74,9 +75,9 @@ namespace ZalmeMex.Features.CanBus
         {
             CanMsg msg = StaticObjectPool.PopOrNew<CanMsg>();
             msg.Id = id;
-            // Clears the existing buffer in place; this relies on the pooled or new message
-            // already having an 8-byte Data array.
-            System.Array.Clear(msg.Data, 0, 8);
+            // Allocates a new 8-byte array so that no data shared by a previously pooled message
+            // carries over.
+            msg.Data = new byte[8];
             msg.Length = length;
             msg.MsgType = MsgtypeStandard;
             return msg;
