@@ -72,13 +72,13 @@ namespace ZalmeMex.Features.CanOpen
 
         public int SdoLength
         {
-            // Returns -1 when bit 0 of the command byte is clear; otherwise 4 minus the 2-bit
+            // Returns -1 when bit 1 of the command byte is clear; otherwise 4 minus the 2-bit
             // count in bits 2-3, so 0x4B gives 4 - 2 = 2.
             get
             {
                 byte cmd = CanMsg.Data[0];
 
-                bool expedited = (cmd & 0x1) == 0x1;
+                bool expedited = (cmd & 0x2) == 0x2;
                 if (!expedited)
                     return -1;
 
@@ -145,7 +145,7 @@ namespace ZalmeMex.Features.CanOpen
         {
             // Identifier minus the type's base identifier, e.g. 0x585 - 0x580 = node 5; the result
             // is truncated to a byte.
-            get { return (byte) (CanMsg.Id - (int) MsgType); }
+            get { return (byte) (CanMsg.Id - (MsgType == CanOpenMsgType.Emergency ? 0x80 : (int) MsgType)); }
         }
 
         public int SdoIndex
