@@ -139,8 +139,8 @@ namespace ZalmeMex.CanOpen.Nodes {
 				{
 					return false;
 				}
-				// Two devices are equal only for non-LSS nodes with the same node id.
-				if (NodeIsNotLss && ( aCon.MyNodeId == MyNodeId))return true;			
+				// Two devices are equal only for non-LSS nodes with the same bus and node id.
+				if (NodeIsNotLss && ( aCon.MyNodeIdMulti == MyNodeIdMulti))return true;			
 				return false;
 			}		
 

@@ -168,8 +168,8 @@ namespace ZalmeMex.Features.CanOpen
 		{
 			var node = idev as CanOpenNode;
 			if (node == null) return false;
-			// Only the node id is compared, not the bus. An LSS node never equals another node.
-			if (NodeIsNotLss && node.MyNodeId == MyNodeId) return true;
+			// Both bus and node id are compared. An LSS node never equals another node.
+			if (NodeIsNotLss && node.MyNodeIdMulti == MyNodeIdMulti) return true;
 			return false;
 		}
 
@@ -976,9 +976,9 @@ namespace ZalmeMex.Features.CanOpen
 						}
 					}
 
-					if (CanOpenMgr.CANBootloader.TheNodeIdMulti == msg.NodeId &&
+					if (CanOpenMgr.CANBootloader.TheNodeIdMulti == MyNodeIdMulti &&
 					    CanOpenMgr.CANBootloader.IsActive &&
-					    msg.SdoValue == 0x08000021)
+					    value == 0x08000021)
 					{
 						/* 0x08000021 means : "transfer refused by device, abort"  */
 						CanOpenMgr.CANBootloader.EndTheBootload();
