@@ -167,14 +167,21 @@ namespace ZalmeMex.Features.CanOpen
                     DCSystemId = systemid;
                     string innersubstring = config.Substring(config.IndexOf('(') + 1);
 
-                    //inverters
-                    if (innersubstring.StartsWith("es1_inv") && innersubstring.EndsWith(")"))
+                    //inverters or DC-DC
+                    if ((innersubstring.StartsWith("es1_inv") || innersubstring.StartsWith("es1_dcdc")) && innersubstring.EndsWith(")"))
                     {
                         //bind inv1,...SAids                        
                         string[] sp1 = (innersubstring.Substring(0, innersubstring.Length - 1)).Split(new char[] { ',' });
 
-                        string sInv1 = sp1[0].Substring("es1_inv".Length);
-                        BindedInverterSystem1 = uint.Parse(sInv1);
+                        if (sp1[0].StartsWith("es1_dcdc"))
+                        {
+                            BindedDcDcSystem1 = uint.Parse(sp1[0].Substring("es1_dcdc".Length));
+                        }
+                        else
+                        {
+                            string sInv1 = sp1[0].Substring("es1_inv".Length);
+                            BindedInverterSystem1 = uint.Parse(sInv1);
+                        }
 
                         if (sp1.Length > 1)
                         {
