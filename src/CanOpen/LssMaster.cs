@@ -652,15 +652,13 @@ namespace ZalmeMex.CanOpen
             }
 
             // Saved devices are placed back at their saved node IDs. This lets GetLssNodeId skip
-            // those IDs, and lets a rediscovered device get its old ID again. Dictionary.Add
-            // throws on a duplicate NodeId, so the saved list must not hold two devices with the
-            // same ID. In PcEmulator mode the dictionary is not cleared first, so any saved ID
-            // that is already present also throws.
+            // those IDs, and lets a rediscovered device get its old ID again. In PcEmulator mode
+            // the dictionary is not cleared first; a saved device replaces any entry already held
+            // under its NodeId.
             for (int deviceId = 0; deviceId < this.ListOfSavedLssDevices.Count; deviceId++)
             {
-                this.DicoLssDevices.Add(
-                    this.ListOfSavedLssDevices[deviceId].NodeId,
-                    new DeviceInfoCanOpenNode(this.ListOfSavedLssDevices[deviceId]));
+                this.DicoLssDevices[this.ListOfSavedLssDevices[deviceId].NodeId] =
+                    new DeviceInfoCanOpenNode(this.ListOfSavedLssDevices[deviceId]);
             }
 
             // Reset the timeout

@@ -549,8 +549,8 @@ namespace ZalmeMex.Features.CanOpen.Lss
          _ackLssIdentifyNonConfiguredSlaveProtocol = 0;
          _ackBootUpMessage = 0;
 
-         // In emulation mode the current entries are kept. Dictionary.Add below throws if a saved
-         // NodeId is already a key, or if the saved list holds one twice.
+         // In emulation mode the current entries are kept. A saved device replaces any entry
+         // already held under its NodeId.
          if (!PlatformMgr.IsEmulationMode)
          {
             DicoLssDevices.Clear();
@@ -558,7 +558,7 @@ namespace ZalmeMex.Features.CanOpen.Lss
 
          foreach (LssDeviceInfo device in _listOfSavedLssDevices)
          {
-            DicoLssDevices.Add(device.NodeId, new DeviceInfoCanNode(device));
+            DicoLssDevices[device.NodeId] = new DeviceInfoCanNode(device);
          }
 
          // All slaves go to waiting mode (0), then to configuration mode (1), then every slave
@@ -957,7 +957,8 @@ namespace ZalmeMex.Features.CanOpen.Lss
                      }
                      // Needed in the non-standard mode, where no inquire is sent and nothing else
                      // would arm the timer.
-                     _waitTimeOut = new WaitForTicks(TimeSpan.FromMilliseconds(0));
+                     if (NonStandardModeForCordex3kw)
+                        _waitTimeOut = new WaitForTicks(TimeSpan.FromMilliseconds(0));
 
                   }
                }
