@@ -53,7 +53,7 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
 
 		/// <summary>
 		/// Only the validity is copied when the source is invalid. A valid source converts its
-		/// value but does not set Valid here.
+		/// value and marks it valid.
 		/// </summary>
 		public void UpdateFrom(IEntryFloat f)
 		{
@@ -63,6 +63,7 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
 				return;
 			}
 			base.CoEntValue = this.OnGetSetDelegate.SetDelegate(f.Value);
+			this.Valid = true;
 		}
 
 		public override string GetString
