@@ -368,7 +368,9 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
             if (TheCanOpenNode.EntriesToWrite.Count >= 100) return false;
 
             // The buffer is set and IsWriting raised before queuing, so the transfer uses it when
-            // WriteStart runs. A second Write before then replaces the data.
+            // WriteStart runs. A second Write before then replaces the data; once segments are
+            // moving in either direction, Write is refused.
+            if (IsReading || (IsWriting && IndexTempByteArray > 0)) return false;
             TempByteArray = newValue;
             IndexTempByteArray = 0;
             IsWriting = true;
