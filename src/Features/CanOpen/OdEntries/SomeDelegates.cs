@@ -402,9 +402,9 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
 
         static uint Uint16(float value)
         {
-            // The setter truncates to UInt16. A negative input such as -1 gives 0xFFFF only if the
-            // float-to-integer conversion wraps, which C# does not guarantee.
-            return (UInt16) value;
+            // The setter truncates through Int16 to UInt16, so a negative input such as -1 gives
+            // 0xFFFF.
+            return (UInt16)((Int16) value);
         }
 
         static float FromU16Div1000(uint value)
@@ -438,8 +438,8 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
 
         static uint ToU16Times100(float value)
         {
-            // The product is truncated to UInt16, so it keeps only the low 16 bits.
-            return (UInt16)(value * 100);
+            // The product goes through Int16 first so that negatives are stored in two's complement.
+            return (UInt16)(((Int16)(value * 100)));
         }
 
         static float FromU16Div1000Sign(uint value)
@@ -449,7 +449,7 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
 
         static uint ToU16Times1000Sign(float value)
         {
-            return (UInt16)(value * 1000);
+            return (UInt16)(((Int16)(value * 1000)));
         }
 
         static float FromU16Div10(uint value)
