@@ -47,6 +47,8 @@ namespace ZalmeMex.Inventory
         {
             foreach (DCSystemCANManualConfig mydcSystconfig in DCSystCordex)
             {
+                if (mydcSystconfig.SaIds == null)
+                    continue;
                 for (int i = 0; i < mydcSystconfig.SaIds.Count; i++)
                 {
                     if (mydcSystconfig.SaIds[i] == nodeid)
@@ -189,10 +191,9 @@ namespace ZalmeMex.Inventory
                     // Get the sa in the site (typically that means SA101, with ID AIT Id=84)
                     if (levels[0].StartsWith("sa"))
                     {
-                        // uint.Parse throws on a non-numeric suffix, and nothing in this method
-                        // catches it.
-                        uint SaId = uint.Parse(levels[0].Substring(("sa").Length));
-                        if (
+                        // A non-numeric suffix keeps the defaults.
+                        uint SaId;
+                        if (uint.TryParse(levels[0].Substring(("sa").Length), out SaId) &&
                             !CompasMonitoringGlobals.Site.DicoOfSensorsAndActuators.ContainsKey(SaId)
                             )
                         {
@@ -205,8 +206,8 @@ namespace ZalmeMex.Inventory
                     {
                         if (levels[1].StartsWith("sa"))
                         {
-                            uint SaId = uint.Parse(levels[1].Substring(("sa").Length));
-                            if (
+                            uint SaId;
+                            if (uint.TryParse(levels[1].Substring(("sa").Length), out SaId) &&
                                 !CompasMonitoringGlobals.Site.EnergySystem1.DicoOfSensorsAndActuators.ContainsKey(SaId)
                                 )
                             {
@@ -221,7 +222,8 @@ namespace ZalmeMex.Inventory
 
                             if (levels[2].StartsWith("sa"))
                             {
-                                uint SaId = uint.Parse(levels[2].Substring(("sa").Length));
+                                uint SaId;
+                                bool saParsed = uint.TryParse(levels[2].Substring(("sa").Length), out SaId);
 
                                 // DC system M must exist before the dictionary indexer below reads
                                 // it; this call is relied on to create it.
@@ -229,7 +231,7 @@ namespace ZalmeMex.Inventory
                                 {
                                     Equipments.DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, DCid, 0);
                                 }
-                                if (
+                                if (saParsed &&
                                     !CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems[DCid].DicoOfSensorsAndActuators.ContainsKey(SaId))
                                 {
                                     newParent = CompasMonitoringGlobals.Site.EnergySystem1.DicoDCSystems[DCid];

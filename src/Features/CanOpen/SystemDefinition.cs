@@ -37,10 +37,10 @@ namespace ZalmeMex.Features.CanOpen
             // never reached.
             foreach (DCSystemCANManualConfig dccfg in DcSystManualConfigs)
             {
-                // A config with no SaIds list ends the whole search, so later DC systems are never
-                // checked for this node id.
+                // A config with no SaIds list is skipped, and later DC systems are still checked
+                // for this node id.
                 if (dccfg.SaIds == null)
-                    break;
+                    continue;
 
                 for (int i = 0; i < dccfg.SaIds.Count; i++)
                 {
@@ -220,12 +220,13 @@ namespace ZalmeMex.Features.CanOpen
                 {
                     if ((splitparentstring[0]).StartsWith("sa"))
                     {
-                        // A non-numeric suffix throws FormatException here, and it is not caught
-                        // in this method.
-                        uint saeqnumber = uint.Parse((splitparentstring[0]).Substring("sa".Length));
+                        // A non-numeric suffix keeps the default nodeid-110 number and the site
+                        // parent.
+                        uint saeqnumber;
+                        bool saparsed = uint.TryParse((splitparentstring[0]).Substring("sa".Length), out saeqnumber);
                         // When that number is already taken on the site, the default nodeid-110
                         // number and the site parent are kept.
-                        if (CompasMonitoringGlobals.Site.DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
+                        if (saparsed && CompasMonitoringGlobals.Site.DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
                         {
                             computedparent = CompasMonitoringGlobals.Site;
                             eqnumber = saeqnumber;
@@ -237,8 +238,9 @@ namespace ZalmeMex.Features.CanOpen
                         {
                             if ((splitparentstring[1]).StartsWith("sa"))
                             {
-                                uint saeqnumber = uint.Parse((splitparentstring[1]).Substring("sa".Length));
-                                if (CompasMonitoringGlobals.Site.EnergySystem1.DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
+                                uint saeqnumber;
+                                bool saparsed = uint.TryParse((splitparentstring[1]).Substring("sa".Length), out saeqnumber);
+                                if (saparsed && CompasMonitoringGlobals.Site.EnergySystem1.DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
                                 {
                                     computedparent = CompasMonitoringGlobals.Site.EnergySystem1;
                                     eqnumber = saeqnumber;
@@ -251,14 +253,15 @@ namespace ZalmeMex.Features.CanOpen
                                     uint dceqnumber = uint.Parse((splitparentstring[1]).Substring("dc".Length));
                                     if ((splitparentstring[2]).StartsWith("sa"))
                                     {
-                                        uint saeqnumber = uint.Parse((splitparentstring[2]).Substring("sa".Length));
+                                        uint saeqnumber;
+                                        bool saparsed = uint.TryParse((splitparentstring[2]).Substring("sa".Length), out saeqnumber);
                                         // The DC system is created first so the indexer on the
                                         // next check cannot miss the key.
                                         if (CompasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems.ContainsKey(dceqnumber) == false)
                                         {
                                             DcSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, dceqnumber);
                                         }
-                                        if (CompasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems[dceqnumber].DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
+                                        if (saparsed && CompasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems[dceqnumber].DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
                                         {
                                             computedparent = CompasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems[dceqnumber];
                                             eqnumber = saeqnumber;
@@ -276,13 +279,14 @@ namespace ZalmeMex.Features.CanOpen
                                     uint dceqnumber = uint.Parse((splitparentstring[1]).Substring("rpfs".Length));
                                     if ((splitparentstring[2]).StartsWith("sa"))
                                     {
-                                        uint saeqnumber = uint.Parse((splitparentstring[2]).Substring("sa".Length));
+                                        uint saeqnumber;
+                                        bool saparsed = uint.TryParse((splitparentstring[2]).Substring("sa".Length), out saeqnumber);
 
                                         if (CompasMonitoringGlobals.Site.EnergySystem1.DicoRemotePowerFeedingSystem.ContainsKey(1) == false)// Else, it would not need to create
                                         {
                                             RemotePowerFeedingSystem.CreateOrGetFromDeviceInventory(CompasMonitoringGlobals, CompasMonitoringGlobals.Site.EnergySystem1, 1);
                                         }
-                                        if (CompasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem1.DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
+                                        if (saparsed && CompasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem1.DicoOfSensorsAndActuators.ContainsKey(saeqnumber) == false) // Else, it would not need to create
                                         {
                                             computedparent = CompasMonitoringGlobals.Site.EnergySystem1.MyRemotePowerFeedingSystem1;
                                             eqnumber = saeqnumber;
