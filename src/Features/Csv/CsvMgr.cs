@@ -42,10 +42,13 @@ namespace ZalmeMex.Features.Csv
 
         public void AddNewBatteryHistoryEntry(BatteryHistoryEntry batteryHistoryEntry)
         {
-            // Id 0 means unassigned; the new id is the last entry's id plus one, e.g. last id 7
-            // gives 8, or 1 for an empty list.
+            // Id 0 means unassigned; the new id is the last history file entry's id plus one, e.g. last id 7
+            // gives 8, or 1 for an empty file.
             if (batteryHistoryEntry.Id == 0)
-                batteryHistoryEntry.Id = (ListBatteryHistoryEntry.Count == 0) ? 1 : ListBatteryHistoryEntry[ListBatteryHistoryEntry.Count-1].Id +1;
+            {
+                var allHistoryEntries = LoadCsvFileToList<BatteryHistoryEntry>(RecordFileForBatLogHistory);
+                batteryHistoryEntry.Id = (allHistoryEntries.Count == 0) ? 1 : allHistoryEntries[allHistoryEntries.Count-1].Id +1;
+            }
 
             ListBatteryHistoryEntry.Add(batteryHistoryEntry);
 
