@@ -109,7 +109,7 @@ namespace ZalmeMex.Features.Emulation
 
         /// <summary>
         /// Only SDO traffic reaches emulated nodes; all other messages are ignored. The CanOpen
-        /// message is freed on every path except the early returns for unknown or disabled nodes.
+        /// message is freed on every path, including the early returns for unknown or disabled nodes.
         /// </summary>
         public void Decode(CanMsg aCaNmsg, uint canDriverId)
         {
@@ -119,9 +119,13 @@ namespace ZalmeMex.Features.Emulation
                 //private key is canDriverId*1000+nodeid
                 var nodeId = canDriverId*1000 + (uint) coMsg.NodeId;
                 if (!EmulatedNodes.ContainsKey(nodeId))
+                {
+                    coMsg.FreeRessource();
                     return;
+                }
                 if (!EmulatedNodes[nodeId].Enabled)
                 {
+                    coMsg.FreeRessource();
                     return;
                 }
                 EmulatedNodes[nodeId].ProcessSdoMsg(coMsg);
