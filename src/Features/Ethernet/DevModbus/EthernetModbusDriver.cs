@@ -306,8 +306,10 @@ namespace ZalmeMex.Features.Ethernet.DevModbus
                 IPAddress ipAddress = IPAddress.Parse(IpAddress);
 
                 _tcpClient = new TcpClient();
+                _tcpClient.ReceiveTimeout = _readTimeOutMs;
+                _tcpClient.SendTimeout = _writeTimeOutMs;
                 // Connect blocks the calling thread until the OS connect timeout; the read and
-                // write timeouts set here are not applied.
+                // write timeouts set here apply only to reads and writes after connecting.
                 _tcpClient.Connect(ipAddress, (int)Port);
 
                 ModbusMaster = ModbusIpMaster.CreateIp(_tcpClient, Logger);
