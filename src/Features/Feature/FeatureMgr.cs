@@ -112,6 +112,8 @@ namespace ZalmeMex.Features.Feature
         {
             //to avoid returning true on featureAdded
             _isLoadingFeatures = true;
+            try
+            {
 
             // Every feature is initialised before any AfterAllFeaturesStarted call, so a feature
             // can rely on the others being initialised during that second pass. Features already
@@ -132,9 +134,13 @@ namespace ZalmeMex.Features.Feature
                     feature.AfterAllFeaturesStarted();
                 }
             }
-            // The flag stays set if a feature throws during either pass, and RefreshFeatures then
-            // keeps returning early until it is cleared.
-            _isLoadingFeatures = false;
+            }
+            finally
+            {
+                // The flag is cleared even if a feature throws during either pass, so RefreshFeatures
+                // keeps running.
+                _isLoadingFeatures = false;
+            }
             CounterStartRegisteredFeatures++;
         }
 
@@ -210,7 +216,7 @@ namespace ZalmeMex.Features.Feature
 
         /// <summary>
         /// Parses "A;B(x);C" into A→null, B→"x", C→null. Empty items such as a trailing ';' are
-        /// skipped. A repeated key throws from Dictionary.Add, and the whole call then fails.
+        /// skipped. A repeated key keeps the value of its last occurrence.
         /// </summary>
         Dictionary<string, string> ParseToDicoExtensionArgument(string csvString)
         {
@@ -236,7 +242,7 @@ namespace ZalmeMex.Features.Feature
                         vale = singleExtAndOptions.Substring(startFirstParenthesis + 1, singleExtAndOptions.Length - startFirstParenthesis - 2);
                     }
                 }
-                toreturn.Add(key, vale);
+                toreturn[key] = vale;
             }
             return toreturn;
         }
