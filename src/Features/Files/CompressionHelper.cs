@@ -56,8 +56,8 @@ namespace ZalmeMex.Features.Files
                     {
                         if (files[i] == zipEntry.FileName)
                         {
-                            destinationName = filesNames[i];
-                            destinationFolder = folders[i];
+                            if (i < filesNames.Count) destinationName = filesNames[i];
+                            if (i < folders.Count) destinationFolder = folders[i];
                         }
                     }
 
