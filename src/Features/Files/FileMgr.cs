@@ -261,7 +261,7 @@ namespace ZalmeMex.Features.Files
          get
          {
             String codeBase = System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase;
-            string path = Path.GetDirectoryName(codeBase);
+            string path = Path.GetDirectoryName(new Uri(codeBase).LocalPath);
             return path;
          }
       }
