@@ -69,6 +69,7 @@ namespace ZalmeMex.Features.Files
             var ms = new MemoryStream();
             _zip.Save(ms);
             Free();
+            ms.Seek(0, SeekOrigin.Begin);
             return ms;
         }
     }
