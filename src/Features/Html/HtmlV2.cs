@@ -476,10 +476,10 @@ namespace ZalmeMex.Features.Html
                 html.Append(panel.GetHtmlBlock());
                 html.Append("</div>");
 
-                if (i % 2 == 1)
+                if (i % columns == columns - 1)
                     html.Append("</div>");
             }
-            if (i % 2 == 1)
+            if (i % columns != 0)
                 html.Append("</div>");
         }
 
