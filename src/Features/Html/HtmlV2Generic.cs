@@ -182,7 +182,7 @@ namespace ZalmeMex.Features.Html
             actualValue = actualValue.Replace("\"", "&quot;");
             string div = "<div class = 'wizardPopup' style = 'display: none;' id = \"conf_wiz_" + id + "\"> <iframe id=\"" + id + "_iframe\" width = '98%' height='95%' src=''></iframe> " + ActionButton("Close", "document.getElementById('conf_wiz_" + id + "').style.display = 'none'; ModeConfig();", "Close") + "</div>";
 
-            string wizHtml = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang) +"','" + wizardInfo.GetLink() + "')";
+            string wizHtml = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang).Replace("\\", "\\\\").Replace("'", "\\'") +"','" + wizardInfo.GetLink() + "')";
 
             string buttonName = wizardInfo.BaseInfo.ButtonTitle == null ? "Wizard" : wizardInfo.BaseInfo.ButtonTitle.Translate(lang);
 
@@ -205,7 +205,7 @@ namespace ZalmeMex.Features.Html
             string div = "<div class = 'wizardPopup' style = 'display: none;' id = \"conf_wiz_" + id + "\"> <iframe id=\"" + id + "_iframe\" width = '98%' height='95%' src=''></iframe> " +
                             ActionButton("Close", "document.getElementById('conf_wiz_" + id + "').style.display = 'none';", "Close") + "</div>";
 
-            string wizHtml = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang) + "','" + wizardInfo.GetLink() + "')";
+            string wizHtml = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang).Replace("\\", "\\\\").Replace("'", "\\'") + "','" + wizardInfo.GetLink() + "')";
 
             string buttonName = wizardInfo.BaseInfo.ButtonTitle == null ? "Wizard" : wizardInfo.BaseInfo.ButtonTitle.Translate(lang);
 

@@ -191,7 +191,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         {
             actualValue = actualValue.Replace("\"", "&quot;");
             string link = "<div class = 'wizardPopup' style = 'display: none;' id = \"conf_wiz_" + id + "\"> <iframe id=\"" + id + "_iframe\" width = '98%' height='95%' src=''></iframe> " + ActionButton("Close", "document.getElementById('conf_wiz_" + id + "').style.display = 'none'; ModeConfig();", "Close") + "</div>";
-            string onclickWizard = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang) + "','" + wizardInfo.GetLink() + "')";
+            string onclickWizard = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang).Replace("\\", "\\\\").Replace("'", "\\'") + "','" + wizardInfo.GetLink() + "')";
             string button = wizardInfo.BaseInfo.ButtonTitle == null ? "Wizard" : wizardInfo.BaseInfo.ButtonTitle.Translate(lang);
             return link + "<div class='input-group input-group-sm'><input type='text' class='form-control'  onchange=\"$(this).addClass('btn-warning')\" id = '" + id + "' value = \"" + actualValue + "\"><span class='input-group-btn'><button class='btn btn-default btn-sm' type='button' onclick=\"" + onclickWizard + "\" >" + button + "</button><button class='btn btn-default btn-sm' type='button' onclick=\"" + onclick + "\" ><span class='glyphicon glyphicon-ok'></span></button></span></div>";
         }
@@ -202,7 +202,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
         public static string WizardButton(string id, WizardInfo wizardInfo, string lang)
         {
             string link = "<div class = 'wizardPopup' style = 'display: none;' id = \"conf_wiz_" + id + "\"> <iframe id=\"" + id + "_iframe\" width = '98%' height='95%' src=''></iframe> " + ActionButton("Close", "document.getElementById('conf_wiz_" + id + "').style.display = 'none';", "Close") + "</div>";
-            string onclickWizard = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang) + "','" + wizardInfo.GetLink() + "')";
+            string onclickWizard = "ShowModal('" + wizardInfo.BaseInfo.Title.Translate(lang).Replace("\\", "\\\\").Replace("'", "\\'") + "','" + wizardInfo.GetLink() + "')";
             string button = wizardInfo.BaseInfo.ButtonTitle == null ? "Wizard" : wizardInfo.BaseInfo.ButtonTitle.Translate(lang);
             return link + "<div class='input-group input-group-sm'><span class='input-group-btn'><button class='btn btn-default btn-sm' type='button' onclick=\"" + onclickWizard + "\" >" + button + "</button></span></div>";
         }
