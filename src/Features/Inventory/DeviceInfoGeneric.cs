@@ -54,8 +54,7 @@ namespace ZalmeMex.Features.Inventory
             // cannot tell which element failed.
             try
             {
-                this.LoadStdElements(xmlReader);
-                return true;
+                return this.LoadStdElements(xmlReader);
             }
             catch
             {
