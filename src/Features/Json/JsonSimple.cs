@@ -97,7 +97,7 @@ namespace ZalmeMex.Features.Json
                      || value is double
                      || value is decimal)
             {
-                // A NaN float becomes JSON null. Double NaN is not special-cased. Floats and
+                // A NaN float, or a NaN or infinite double, becomes JSON null. Floats and
                 // doubles are written with two decimals in invariant culture, e.g. 3.14159 becomes
                 // "3.14".
                 if (value is float)
@@ -110,11 +110,15 @@ namespace ZalmeMex.Features.Json
                 }
                 else if (value is double)
                 {
-                    writer.WriteRaw(((double) value).ToString("F2", CultureInfo.InvariantCulture));
+                    var tempDouble = (double) value;
+                    if (double.IsNaN(tempDouble) || double.IsInfinity(tempDouble))
+                        writer.WriteRaw("null");
+                    else
+                        writer.WriteRaw(tempDouble.ToString("F2", CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    writer.WriteRaw(value.ToString());
+                    writer.WriteRaw(Convert.ToString(value, CultureInfo.InvariantCulture));
                 }
             }
             else if (value is Enum)
