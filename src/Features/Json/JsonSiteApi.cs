@@ -1591,7 +1591,7 @@ namespace ZalmeMex.Features.Json
                             yAxes.Add(theElementData.Unit, new AxisMinMax(yAxes.Count + 1));
                         }
 
-                        if (j > 0)
+                        if (sb.Length > 2)
                         {
                             sb.Append(",");
                         }
