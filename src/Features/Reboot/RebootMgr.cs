@@ -129,7 +129,7 @@ namespace ZalmeMex.Features.Reboot
         }
 
         /// <summary>
-        /// An empty or null rule disables automatic reboot. A rule ending in "*" is refused without
+        /// An empty or null rule disables automatic reboot. A rule starting with "*" is refused without
         /// changing the current rule. A parse error returns InvalidData and keeps the previous
         /// rule.
         /// </summary>
@@ -141,7 +141,7 @@ namespace ZalmeMex.Features.Reboot
                 _rebootCronSchedule = null;
                 return SetValueCode.Ok; //stop automatic reboot is authorized
             }
-            if (rule.TrimEnd().EndsWith("*"))
+            if (rule.TrimStart().StartsWith("*"))
             {
                 // this is a user error..always start cron rule with *..
                 return SetValueCode.CommandCanceled;
