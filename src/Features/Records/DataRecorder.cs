@@ -425,7 +425,7 @@ namespace ZalmeMex.Features.Records
       }
       // When no path is given, DC system 1 of EnergySystem1 is the default. A path that matches
       // nothing gives an empty response instead.
-      if( ( compStr == null ) && ( equs.Count == 0 ) && ( this.CompasGlobals.Site.EnergySystem1.DicoDcSystems[1] != null ) )
+      if( ( compStr == null ) && ( equs.Count == 0 ) && ( this.CompasGlobals.Site.EnergySystem1 != null ) && this.CompasGlobals.Site.EnergySystem1.DicoDcSystems.ContainsKey( 1 ) && ( this.CompasGlobals.Site.EnergySystem1.DicoDcSystems[1] != null ) )
       {
         equs.Add( this.CompasGlobals.Site.EnergySystem1.DicoDcSystems[1] );
       }

@@ -41,7 +41,7 @@ namespace ZalmeMex.WebSrv.Content
                     equipment = _compasMonitoringGlobals.Site.GetEquipment(info.Hash["path"].ToString());
                 if (equipment == null)
                 {
-                    if (_compasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems[1] != null)
+                    if (_compasMonitoringGlobals.Site.EnergySystem1 != null && _compasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems.ContainsKey(1))
                         equipment = _compasMonitoringGlobals.Site.EnergySystem1.DicoDcSystems[1];
                 }
 
