@@ -25,6 +25,7 @@ namespace ZalmeMex.Features.SerialBus
 		private SerialPort _port;
 
 		private bool _isAvailable;
+		private readonly object _accessLock = new object();
 
 		private string _comNameOrPath = "COM2";
 		private int _baudRate = 9600;
@@ -214,27 +215,41 @@ namespace ZalmeMex.Features.SerialBus
 		{
 			// Holds the port busy during the write, and raises the thread priority to keep the
 			// send contiguous.
+			var wasAvailable = _isAvailable;
 			_isAvailable = false;
 			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Highest;
-			_port.DiscardOutBuffer();
-			_port.Write(str);
-			// Input is discarded right after writing, so bytes that arrived before or during the
-			// send are dropped.
-			_port.DiscardInBuffer();
-			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.BelowNormal;
-			_isAvailable = true;
+			try
+			{
+				_port.DiscardOutBuffer();
+				_port.Write(str);
+				// Input is discarded right after writing, so bytes that arrived before or during the
+				// send are dropped.
+				_port.DiscardInBuffer();
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.BelowNormal;
+				_isAvailable = wasAvailable;
+			}
 		}
 
 
 		public void Write(byte[] bytes)
 		{
+			var wasAvailable = _isAvailable;
 			_isAvailable = false;
 			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Highest;
-			_port.DiscardOutBuffer();
-			_port.Write(bytes, 0, bytes.Length);
-			_port.DiscardInBuffer();
-			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.BelowNormal;
-			_isAvailable = true;
+			try
+			{
+				_port.DiscardOutBuffer();
+				_port.Write(bytes, 0, bytes.Length);
+				_port.DiscardInBuffer();
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.BelowNormal;
+				_isAvailable = wasAvailable;
+			}
 		}
 
 		public int BytesToRead
@@ -320,10 +335,10 @@ namespace ZalmeMex.Features.SerialBus
 		{
 			byte[] tabToRead = new byte[number];
 			int byteRead = 0;
-			// Waits up to 100 rounds of 2 ms; it reads only once the whole count is buffered.
+			// Waits up to 100 rounds of 2 ms; it reads only once the rest of the count is buffered.
 			for (int i = 100; byteRead != number && i > 0; i--) // si pas en 200ms c'est mort
 			{
-				if (_port.BytesToRead >= number)
+				if (_port.BytesToRead >= number - byteRead)
 				{
 					byteRead += _port.Read(tabToRead, byteRead, number - byteRead);
 				}
@@ -367,6 +382,7 @@ namespace ZalmeMex.Features.SerialBus
 
 		public bool GetExclusiveAccess()
 		{
+			lock (_accessLock)
 			if (_isAvailable)
 			{
 				_isAvailable = false;
@@ -380,6 +396,7 @@ namespace ZalmeMex.Features.SerialBus
 
 		public bool GetExclusiveAccess(int minimalNumberOfMsSinceLastAccess)
 		{
+			lock (_accessLock)
 			if (_isAvailable)
 			{
 				// Sleeps so that at least the given ms have passed since the last release before
