@@ -337,7 +337,7 @@ namespace ZalmeMex.Features.SerialBus
       // way.
       newconfig = newconfig.Replace(" ", "");
       // ** Destroy Modbus Slave if configuration is changed before recreating ***
-      if ((newconfig != "MODBUS_RTU_SLAVE") && (ModbusSerialSlave != null))
+      if (ModbusSerialSlave != null)
       {
         ModbusSerialSlave.MustRun = false;
         ModbusSerialSlave = null;
