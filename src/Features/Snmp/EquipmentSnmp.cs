@@ -175,13 +175,16 @@ namespace ZalmeMex.Features.Snmp
                 };                
 
                 // As on the Get path, a numeric value is sent as Integer32 and anything else as
-                // text.
-                if (value.HasValue)
+                // text; NaN, which the Get path answers as null, is sent as text too.
+                if (value.HasValue && !Single.IsNaN(value.Value))
                 {
-                    // Convert.ToInt32 rounds halves to even, as on the Get path, but there is no
-                    // clamp here. NaN or a value outside the Int32 range throws OverflowException,
-                    // which leaves SendEventTrap before the trap is sent.
-                    vbs.Value = Convert.ToInt32(value.Value).ToString(StringMgr.TheCultureInfo); // must be int32
+                    // Convert.ToInt32 rounds halves to even, as on the Get path, and values outside
+                    // the Int32 range are clamped to it.
+                    float val = value.Value;
+                    int fixedval = val >= Int32.MaxValue ? Int32.MaxValue
+                                 : val <= Int32.MinValue ? Int32.MinValue
+                                 : Convert.ToInt32(val);
+                    vbs.Value = fixedval.ToString(StringMgr.TheCultureInfo); // must be int32
                     vbs.ObjectType = SNMPObjectTypes.otInteger;
                 }
                 else
@@ -1694,9 +1697,9 @@ namespace ZalmeMex.Features.Snmp
         }
 
         /// <summary>
-        /// Builds the alarm summary as one octet string. Alarm Id n maps to byte (n-1)/9 and to bit
-        /// 7-((n-1)%9), counted from the high bit. Example: alarms with Ids 1 to 5 where only Id 3
-        /// is on give count = 5/9+1 = 1 byte, ind = 2 and bit 5, so the byte is 0x20. Ids must
+        /// Builds the alarm summary as one octet string. Alarm Id n maps to byte (n-1)/8 and to bit
+        /// 7-((n-1)%8), counted from the high bit. Example: alarms with Ids 1 to 5 where only Id 3
+        /// is on give count = (5+7)/8 = 1 byte, ind = 2 and bit 5, so the byte is 0x20. Ids must
         /// start at 1, and the last table entry must carry the largest Id, because the array size
         /// comes from it.
         /// </summary>
@@ -1713,8 +1716,8 @@ namespace ZalmeMex.Features.Snmp
             else
             {
                 // The size comes from the Id of the last entry, not from Count, so gaps in the Ids
-                // still get room. Example: a last Id of 20 gives 20/9+1 = 3 bytes.
-                count = (int)(equ.TableAlarm[equ.TableAlarm.Count - 1].Id / 9) + 1;
+                // still get room. Example: a last Id of 20 gives (20+7)/8 = 3 bytes.
+                count = (int)((equ.TableAlarm[equ.TableAlarm.Count - 1].Id + 7) / 8);
             }
             var answBytes = new byte[count];
 
@@ -1726,7 +1729,7 @@ namespace ZalmeMex.Features.Snmp
                     // Alarms that are off leave their bit at 0. The += acts as a bitwise OR only
                     // while each Id appears once; a duplicate Id would add the same mask twice and
                     // carry into another bit.
-                    answBytes[ind / 9] += (byte)(1 << (7 - (ind % 9)));
+                    answBytes[ind / 8] += (byte)(1 << (7 - (ind % 8)));
                 }
             }
             // Encoding.Default is the machine's ANSI code page, so the characters produced for
