@@ -231,7 +231,7 @@ namespace ZalmeMex.Features.Specific.Galrotec
                         lstCheckbox.Add(i);
                         // The header shows each enabled circuit's name, in the same order as the
                         // checkbox row below.
-                        string si = cv.EdName.ValueString;
+                        string si = WebUtility.HtmlEncode(cv.EdName.ValueString);
                         strSummary2.Append("<th class='text-center'>" + si + "</th>");
                     }
                 }
@@ -255,8 +255,8 @@ namespace ZalmeMex.Features.Specific.Galrotec
                 strSummary2.Append("</tbody></table>");
 
                 //Rx Voltage Chart
-                HtmlV2Site.AppendChartForElementData(lstElements.GetRange(0, 1), strSummary2, "second", uidRxChart, false);
-                var tempListElements = lstElementsTx.GetRange(0, 1);
+                HtmlV2Site.AppendChartForElementData(lstElements.GetRange(0, Math.Min(1, lstElements.Count)), strSummary2, "second", uidRxChart, false);
+                var tempListElements = lstElementsTx.GetRange(0, Math.Min(1, lstElementsTx.Count));
                 //Tx Level Chart
                 HtmlV2Site.AppendChartForElementData(tempListElements, strSummary2, "second", uidTxChart, false);
 
