@@ -404,7 +404,7 @@ namespace ZalmeMex.Features.Specific.Galrotec
                     () => RefRxVoltage, 
                     RecordMode.DisabledByDefault, 
                     "The reference measured voltage, at a certain date, by an operator")
-                    { FctInitState = value => SomeFunctions.TryParseAndWriteInt(value, ref RefRxVoltage, true, -1, 3000)
+                    { FctInitState = value => SomeFunctions.TryParseAndWriteInt(value, ref RefRxVoltage, true, -1, 30000)
                                                         ? SetValueCode.Ok
                                                         : SetValueCode.InvalidData };
 
