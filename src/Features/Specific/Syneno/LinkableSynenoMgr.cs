@@ -470,7 +470,10 @@ namespace ZalmeMex.Features.Specific.Syneno
             // The writer is closed only after the flush, so all buffered output reaches the stream
             // before the method returns it.
             xmlTextWriter.Close();
-            return memoryStream;
+            byte[] bytes = memoryStream.ToArray();
+            MemoryStream result = new MemoryStream();
+            result.Write(bytes, 0, bytes.Length);
+            return result;
         }
 
         /// <summary>
@@ -494,7 +497,7 @@ namespace ZalmeMex.Features.Specific.Syneno
             // Intra-day plans take precedence: the day plan for unit 1 is consulted only when no
             // intra-day entry covers now. With neither, the configured default power applies,
             // EntryMotor1 is set to null and the plan in use reads "Default".
-            SynenoCommandDetail ecd = IntraDayCommand1.GetPlanAt(now);
+            SynenoCommandDetail ecd = IntraDayCommand1 != null ? IntraDayCommand1.GetPlanAt(now) : null;
             if (ecd != null)
             {
                 _requiredPower1.Value = ecd.Power;
@@ -519,7 +522,7 @@ namespace ZalmeMex.Features.Specific.Syneno
             }
             // Unit 2 follows the same precedence as unit 1: intra-day first, then day, then the
             // default power.
-            SynenoCommandDetail ecd3 = IntraDayCommand2.GetPlanAt(now);
+            SynenoCommandDetail ecd3 = IntraDayCommand2 != null ? IntraDayCommand2.GetPlanAt(now) : null;
             if (ecd3 != null)
             {
                 _requiredPower2.Value = ecd3.Power;
@@ -544,7 +547,7 @@ namespace ZalmeMex.Features.Specific.Syneno
             }
             // Load 1 (unit 3) follows the same intra-day, day, default precedence, and its chosen
             // entry is kept in EntryLoad1.
-            SynenoCommandDetail ecd5 = IntraDayCommand3.GetPlanAt(now);
+            SynenoCommandDetail ecd5 = IntraDayCommand3 != null ? IntraDayCommand3.GetPlanAt(now) : null;
             if (ecd5 != null)
             {
                 _requiredPower3.Value = ecd5.Power;
@@ -569,7 +572,7 @@ namespace ZalmeMex.Features.Specific.Syneno
             }
             // Load 2 (unit 4) follows the same precedence, and its chosen entry is kept in
             // EntryLoad2.
-            SynenoCommandDetail ecd7 = IntraDayCommand4.GetPlanAt(now);
+            SynenoCommandDetail ecd7 = IntraDayCommand4 != null ? IntraDayCommand4.GetPlanAt(now) : null;
             if (ecd7 != null)
             {
                 _requiredPower4.Value = ecd7.Power;
@@ -670,16 +673,16 @@ namespace ZalmeMex.Features.Specific.Syneno
             try
             {
                 DayCommand1.Clear();
-                IntraDayCommand1.Clear();
+                if (IntraDayCommand1 != null) IntraDayCommand1.Clear();
 
                 DayCommand2.Clear();
-                IntraDayCommand2.Clear();
+                if (IntraDayCommand2 != null) IntraDayCommand2.Clear();
 
                 DayCommand3.Clear();
-                IntraDayCommand3.Clear();
+                if (IntraDayCommand3 != null) IntraDayCommand3.Clear();
 
                 DayCommand4.Clear();
-                IntraDayCommand4.Clear();
+                if (IntraDayCommand4 != null) IntraDayCommand4.Clear();
             }
             catch (Exception e)
             {
