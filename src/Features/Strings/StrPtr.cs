@@ -98,7 +98,7 @@ namespace ZalmeMex.Features.Strings
         public static void UpdateWebStringIfExistAndUndefined(string i18, string str, int langId)
         {
             // Language ids past the loaded languages are ignored.
-            if (langId >= LangArray.Length)
+            if (LangArray == null || langId >= LangArray.Length)
                 return;
             
             if (AllWebStringsWithTranslation.Contains(i18))
@@ -405,7 +405,7 @@ namespace ZalmeMex.Features.Strings
                 return _str;
 
             int langId = GetLangId(lang);
-            if (langId == -1 || _translations == null)
+            if (langId == -1 || _translations == null || langId >= _translations.Length)
                 return _str;
 
             // An empty or single-space translation counts as untranslated and falls back to the
