@@ -75,7 +75,7 @@ namespace ZalmeMex.Features.Strings
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            return ToString();
+            return Str;
         }
 
         /// <summary>
