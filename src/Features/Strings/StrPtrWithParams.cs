@@ -67,7 +67,7 @@ namespace ZalmeMex.Features.Strings
                         bool isOk = true;
                         for (int i = 0; i < strPtrWithParams._parameters.Length; i++)
                         {
-                            if (strPtrWithParams._parameters[i].ToString() != parameters[i].ToString())
+                            if ((strPtrWithParams._parameters[i] ?? string.Empty).ToString() != (parameters[i] ?? string.Empty).ToString())
                             {
                                 isOk = false;
                             }
