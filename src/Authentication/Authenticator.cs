@@ -192,7 +192,7 @@ namespace ZalmeMex.Authentication
 
         public static int AuthenticateSNMPLogPass(string logpass)
         {
-            string[] togo = logpass.Split(new[] { ':' });
+            string[] togo = logpass.Split(new[] { ':' }, 2);
             if (togo.Length != 2)
             {
                 return -1;

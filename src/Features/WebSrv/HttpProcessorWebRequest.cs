@@ -94,7 +94,7 @@ namespace ZalmeMex.Features.WebSrv
 					{
 						// The password is in Base64, we have to decode it
 						byte[] Credints = Convert.FromBase64String(credentials);
-						string[] credentialString = Encoding.UTF8.GetString(Credints, 0, Credints.Length).Split(':');
+						string[] credentialString = Encoding.UTF8.GetString(Credints, 0, Credints.Length).Split(new[] { ':' }, 2);
 						if (credentialString.Length > 0)
 							_authLogin = credentialString[0];
 						if (credentialString.Length > 1)

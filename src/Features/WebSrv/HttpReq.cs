@@ -366,7 +366,7 @@ namespace ZalmeMex.Features.WebSrv
                     if (basic != "xxx")
                     {
                         var result = Convert.FromBase64String(basic);
-                        var decoded = Encoding.UTF8.GetString(result, 0, result.Length).Split(':');
+                        var decoded = Encoding.UTF8.GetString(result, 0, result.Length).Split(new[] { ':' }, 2);
                         if (decoded.Length > 0)
                             _authLogin = decoded[0];
                         if (decoded.Length > 1)
