@@ -55,14 +55,15 @@ namespace ZalmeMex.Features.WebSrv
 			try
 			{
 				var certpath = GetCustomCertPath();
-				PlatformMgr.OsPlatformInterface.OsFirewall.ConfigureTcpPort("HTTPS", WebHttpsPort.Value, true);
+				var port = forceStop ? 0 : WebHttpsPort.Value;
+				PlatformMgr.OsPlatformInterface.OsFirewall.ConfigureTcpPort("HTTPS", WebHttpsPort.Value, !forceStop);
 
-				_isStarted = PlatformMgr.OsPlatformInterface.SetHttps(WebHttpsPort.Value, _compasGlobals.WebServer.HttpPortOr80If0, certpath, EntTlsMinVersion.Value);
+				_isStarted = PlatformMgr.OsPlatformInterface.SetHttps(port, _compasGlobals.WebServer.HttpPortOr80If0, certpath, EntTlsMinVersion.Value) && !forceStop;
 				if (_isStarted)
 				{
 					Logger.Notice($"Https Configuration Success - port:{WebHttpsPort.Value} cert:{certpath}");
 				}
-				else
+				else if (!forceStop)
 				{
 					Logger.Error($"Https Configuration Failure (2)");
 				}
