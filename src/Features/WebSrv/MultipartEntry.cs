@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using ZalmeMex.Collections;
@@ -52,15 +53,26 @@ namespace ZalmeMex.Features.WebSrv
             {
                 return;
             }
-            int index = data.GetIndexOf(HttpReq.EndHeaderPattern, start);
-            if (index < 0)
+            int index = data.GetIndexOf(HttpReq.EndHeaderPattern, start, count);
+            if (index < 0 || _headerBuffer.Length > 0)
             {
-                //no end of HEADER, append and wait for more infos
+                int previousLength = _headerBuffer.Length;
                 _headerBuffer += Encoding.ASCII.GetString(data, start, count);
-                return;
+                int end = _headerBuffer.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+                if (end < 0)
+                {
+                    //no end of HEADER, append and wait for more infos
+                    return;
+                }
+                //end of HEADER spans previous data and this chunk
+                _headerBuffer = _headerBuffer.Substring(0, end);
+                index = start + end - previousLength;
             }
-            //concat with previous data
-            _headerBuffer += Encoding.ASCII.GetString(data, start, index - start);
+            else
+            {
+                //concat with previous data
+                _headerBuffer += Encoding.ASCII.GetString(data, start, index - start);
+            }
             //now parse the header buffer
             string[] lines = _headerBuffer.Split('\r');
             foreach (string headerLine in lines)
@@ -124,7 +136,7 @@ namespace ZalmeMex.Features.WebSrv
             }
             else
             {
-                Value += Encoding.ASCII.GetString(data, start, count);
+                Value += Encoding.UTF8.GetString(data, start, count);
             }
         }
 
