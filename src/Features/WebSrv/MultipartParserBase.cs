@@ -40,6 +40,11 @@ namespace ZalmeMex.Features.WebSrv
                 _actualEntry.Write(data, start, count);
                 return;
             }
+            if (boundaryIndex < 0)
+            {
+                //no boundary and no open entry, nothing to collect
+                return;
+            }
             if (_actualEntry != null)
             {
                 _actualEntry.Write(data, start, boundaryIndex - start - 2);
