@@ -396,7 +396,7 @@ namespace ZalmeMex.Features.WebSrv
                     Hash.Add("hide_secret", value);
                     return;
                 }
-                if (hs)
+                if (!value && hs)
                     Hash.Remove("hide_secret");
             }
         }
