@@ -120,9 +120,9 @@ namespace ZalmeMex.Features.WebSrv
                         while (patIdx < pattern.Length && pattern[patIdx] != ']')
                         {
                             // Add the character to the character list for matching later.
-                            charList.Add(pattern[patIdx]);
-                            // The characters listed one by one are kept as written, not
-                            // upper-cased, so a lower-case letter in "[xyz]" never matches.
+                            charList.Add(Char.ToUpper(pattern[patIdx]));
+                            // The characters listed one by one are stored in upper case,
+                            // so "[xyz]" matches either case of the input.
                             patIdx++;
                         }
                         
