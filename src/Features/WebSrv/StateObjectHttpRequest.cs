@@ -183,6 +183,7 @@ namespace ZalmeMex.Features.WebSrv
                             {
                                 _parser.Write(Buffer,indexEndHeader,IndexContent);    
                             }
+                            if (ReceivedComplete && _parser != null) _parser.Complete();
                         }
                         else
                         {
