@@ -219,9 +219,9 @@ namespace ZalmeMex.Features.Debug
 
                 // The file name is built from the log name in lower case with spaces turned into
                 // underscores, plus the cached time; for example "XML Post" becomes
-                // "\xml_post_2024-01-31_03-04-05.txt". The hh in the stamp is a 12-hour hour.
+                // "\xml_post_2024-01-31_03-04-05.txt".
                 string xFile = compasGlobals.FileMgr.GetFullPathUser(@"\" + Name.Replace(" ", "_").ToLower() + "_" +
-                                                                    TimeMgr.CachedNow.ToString("yyyy-MM-dd_hh-mm-ss") + ".txt");
+                                                                    TimeMgr.CachedNow.ToString("yyyy-MM-dd_HH-mm-ss") + ".txt");
 
                 using (StreamWriter streamWriter = new StreamWriter(xFile))
                 {

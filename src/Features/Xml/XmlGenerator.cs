@@ -265,7 +265,7 @@ namespace ZalmeMex.Features.Xml
                 {
                     StringBuilder flatOneEventText = new StringBuilder();
                     flatOneEventText.Append("<event");
-                    flatOneEventText.Append(" path=\"" + eventToAppend.Path + "\"");
+                    flatOneEventText.Append(" path=\"" + ReplaceWithXmlEscapeCharacters(eventToAppend.Path) + "\"");
                     flatOneEventText.Append(" id=\"" + eventToAppend.ElementEvent.Id.ToString(StringMgr.TheCultureInfo) + "\"");
                     flatOneEventText.Append(" datetime=\"" + DateTimeOptimized.ToStringKindUtcToIso(eventToAppend.ElementEvent.Time, ETimeZone.Utc) + "\"");
                     flatOneEventText.Append(" severity_type=\"" + SomeEnum.SeverityTypeToString(eventToAppend.ElementEvent.TheEventSeverityType) + "\"");
@@ -280,16 +280,16 @@ namespace ZalmeMex.Features.Xml
 
                     if (eventToAppend.ElementEvent.GroupPtr != CStrApi.Empty)
                     {
-                        flatOneEventText.Append(" group=\"" + eventToAppend.ElementEvent.GroupPtr.Str + "\"");
+                        flatOneEventText.Append(" group=\"" + ReplaceWithXmlEscapeCharacters(eventToAppend.ElementEvent.GroupPtr.Str) + "\"");
                     }
 
                     if (eventToAppend.ElementEvent.SubgroupPtr != CStrApi.Empty)
                     {
-                        flatOneEventText.Append(" subgroup=\"" + eventToAppend.ElementEvent.SubgroupPtr.Str + "\"");
+                        flatOneEventText.Append(" subgroup=\"" + ReplaceWithXmlEscapeCharacters(eventToAppend.ElementEvent.SubgroupPtr.Str) + "\"");
                     }
 
                     // Newlines in the name become spaces, so each event takes exactly one line of
-                    // the flat file. Only the name text is escaped here.
+                    // the flat file.
                     flatOneEventText.Append(">" + ReplaceWithXmlEscapeCharacters(eventToAppend.ElementEvent.NamePtr.Str).Replace("\n", " "));
                     flatOneEventText.Append("</event>");
                     swFile.WriteLine(flatOneEventText.ToString());
@@ -577,6 +577,7 @@ namespace ZalmeMex.Features.Xml
                             // segment that is not found returns null.
                             if (!reader.ReadToFollowing(nodeName))
                             {
+                                reader.Close();
                                 return null; //not found
                             }
 
@@ -608,6 +609,10 @@ namespace ZalmeMex.Features.Xml
             }
             catch (Exception e)
             {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
                 CompasGlobals.LogMgr.LogStringsExceptions.Exception(e);
                 return null;
             }
@@ -730,7 +735,7 @@ namespace ZalmeMex.Features.Xml
                 CompasGlobals.DataRecorder.ResetAutoArchiveCounter();
                 // True means a save was requested. SaveRecords returns false without saving while
                 // a previous save is still running.
-                SaveRecords("_" + TimeMgr.CachedNow.ToString("yyyy-MM-dd_hh-mm-ss"), inNewThread, onAlarms);
+                SaveRecords("_" + TimeMgr.CachedNow.ToString("yyyy-MM-dd_HH-mm-ss"), inNewThread, onAlarms);
                 return true;
             }
             catch (Exception)
@@ -769,6 +774,7 @@ namespace ZalmeMex.Features.Xml
                 {
                     SaveRecordsThread(onAlarms);
                 }, ThreadPriority.BelowNormal, "SaveRecordsThread");
+                _isSavingRecords = true;
                 thread.Start();
 
                 // In thread mode the result is known only later, through _savedSuccesful and
@@ -795,8 +801,7 @@ namespace ZalmeMex.Features.Xml
         /// <param name="onAlarms">If responding to Alarms, we limit the number of records stored in data_records for instance</param>
         private void SaveRecordsThread(bool onAlarms)
         {
-            // Both flags are reset at the start because a caller in thread mode does not set them
-            // itself.
+            // Both flags are reset at the start.
             _savedSuccesful = false;
             _isSavingRecords = true;
 

@@ -184,7 +184,7 @@ namespace ZalmeMex.WebSrv.Content
             {
                 var builder = new StringBuilder();
                 builder.Append("<event ");
-                builder.Append("path=\"" + e._path + "\" ");
+                builder.Append("path=\"" + ReplaceWithXmlEscapeCharacters(e._path) + "\" ");
                 builder.Append("id=\"" + e._elementEvent.Id.ToString(CompasStaticVars.TheCultureInfo) + "\" ");
                 builder.Append("datetime=\"" + e._elementEvent.Time.ToString("s") + "\" ");
 
@@ -202,8 +202,6 @@ namespace ZalmeMex.WebSrv.Content
                     builder.Append("severity_level=\"" + e._elementEvent.TheEventSeverityLevel.ToString(CompasStaticVars.TheCultureInfo) + "\" ");
                     builder.Append("type=\"" + SomeEnum.EventTypeToString(e._elementEvent.EventType) + "\"");
                 }
-                // Only the event name is escaped. The path, id and alarm id are placed inside
-                // attribute quotes as they are.
                 builder.Append(">" + ReplaceWithXmlEscapeCharacters(e._elementEvent.Name));
                 builder.Append("</event>");
 
@@ -408,10 +406,8 @@ namespace ZalmeMex.WebSrv.Content
 
                 _compasMonitoringGlobals.AutoArchivePeriodInHourCounter = 0;
 
-                // The timestamp suffix gives each archive its own file name. It uses the 12-hour
-                // "hh" format with no AM/PM marker, so 01:00 and 13:00 on the same day give the
-                // same name.
-                SaveRecords("_" + DateTime.Now.ToString("yyyy-MM-dd_hh-mm-ss"), true);
+                // The timestamp suffix gives each archive its own file name.
+                SaveRecords("_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"), true);
 
                 return true;
             }
@@ -436,6 +432,7 @@ namespace ZalmeMex.WebSrv.Content
                 // A thread started here returns true at once. That only means the save was
                 // started, not that it succeeded. The result is left in _savedSuccesful.
                 var thread = new Thread(SaveRecordsThread) {Priority = ThreadPriority.BelowNormal};
+                _isSavingRecords = true;
                 thread.Start();
                 return true;
             }
