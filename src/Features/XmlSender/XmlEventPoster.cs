@@ -435,9 +435,9 @@ namespace ZalmeMex.Features.XmlSender
         /// <summary>
         /// Sends the request over a BouncyCastle TLS connection to the URI host and port, using a
         /// hand-written HTTP/1.1 header with Connection: close. The server certificate is handled
-        /// by ManagedTlsClient. The result is Ok whenever the exchange finishes without an
-        /// exception; the response text is only logged, and the timeout argument is not applied
-        /// here.
+        /// by ManagedTlsClient. The result is Ok only when the exchange finishes without an
+        /// exception and the reply status is 2xx; the response text is logged, and the timeout
+        /// argument is not applied here.
         /// </summary>
         private PostStatus PostMsgHttps(WebRequest webRequest, byte[] content, uint timeout)
         {
@@ -453,6 +453,9 @@ namespace ZalmeMex.Features.XmlSender
                         // Write http header
                         sb.Append("POST " + webRequest.RequestUri.AbsolutePath + " HTTP/1.1\r\n");
                         sb.Append("Host: " + webRequest.RequestUri.Host + "\r\n");
+                        string authorization = webRequest.Headers["Authorization"];
+                        if (!string.IsNullOrEmpty(authorization))
+                            sb.Append("Authorization: " + authorization + "\r\n");
                         sb.Append("Content-Type: text/xml; charset=utf-8\r\n");
                         // Content-Length must equal the body bytes exactly, since the body is
                         // written raw right after the header.
@@ -476,6 +479,9 @@ namespace ZalmeMex.Features.XmlSender
                             responseString += System.Text.Encoding.ASCII.GetString(tmpBuffer, 0, bytesRead);
                         } while (bytesRead == tmpBuffer.Length);
                         Logger.Notice("Http Post Result: " + responseString);
+                        string[] statusParts = responseString.Split(' ');
+                        if (statusParts.Length < 2 || !statusParts[1].StartsWith("2", StringComparison.Ordinal))
+                            return PostStatus.Error;
                         return PostStatus.Ok;
                     }
                 }
