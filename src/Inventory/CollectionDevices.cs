@@ -69,7 +69,7 @@ namespace ZalmeMex.Inventory
         /// </summary>
         public IDevice FindIDeviceAs(IDevice dev)
         {
-            foreach (IDevice devi in this.Dictionary.Values)
+            foreach (IDevice devi in this.Items)
             {
                 if (devi.EqualTo(dev))
                 {
@@ -84,7 +84,7 @@ namespace ZalmeMex.Inventory
         /// </summary>
         public IDevice FindeIDevice(string prefix, uint Index)
         {
-            foreach (IDevice dev in this.Dictionary.Values)
+            foreach (IDevice dev in this.Items)
             {
                 if (dev.Info.TypePrefix == prefix && dev.Info.Index == Index)
                 {
