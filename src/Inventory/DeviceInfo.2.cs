@@ -162,7 +162,7 @@ namespace ZalmeMex.Inventory
 					uint SerialNbr  = 0;
 					SomeFunctions.TryParseAndWriteUInt(strSerialNbr, ref SerialNbr, 0, uint.MaxValue);
 					this.IsLss = true;
-					this.LssInfo = new LssDeviceInfo(VendorId, ProductCode, RevNbr, SerialNbr, (byte) NodeId, Phase);
+					this.LssInfo = new LssDeviceInfo((byte) DriverId, VendorId, ProductCode, RevNbr, SerialNbr, (byte) NodeId, Phase);
 				}
 				else if (adressing == COInfoParam.STATIC)
 				{
