@@ -277,7 +277,10 @@ namespace ZalmeMex.Monitoring
                         }
                         // _lineCounter is not reset here, so every later save takes this rewrite
                         // path again.
-                        _compasGlobals.ListOfStatesToAppend.Clear();
+                        lock (_compasGlobals.ListOfStatesToAppend)
+                        {
+                            _compasGlobals.ListOfStatesToAppend.Clear();
+                        }
                     }
 
                     foreach (var state in tempList)
