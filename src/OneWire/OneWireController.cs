@@ -335,12 +335,13 @@ namespace ZalmeMex.OneWire
         /// </summary>
         public void RequestStartConversionRespectTiming()
         {
-            _adapter.BeginExclusive(true);  // No INS on LAN with TINI
+            var adapter = _adapter;
+            adapter.BeginExclusive(true);  // No INS on LAN with TINI
             InitTemperaturesConversion();       //send request
             Thread.Sleep(100);
             InitVoltageConversion();            //send request
             Thread.Sleep(100);
-            _adapter.EndExclusive();
+            adapter.EndExclusive();
         }
         public void Test()
         {
@@ -383,7 +384,8 @@ namespace ZalmeMex.OneWire
             if (_comId != -1)
             {
                 RequestStartConversionRespectTiming();
-                ReadDatas();
+                if (AdapterIsOk)
+                    ReadDatas();
             }
             else
             {
@@ -407,8 +409,8 @@ namespace ZalmeMex.OneWire
                     owd.UpdateOrCreateData(OneWireDevice.H, hum);
                 }
             }
-            // Every device, old and new, is linked again, so the summary ids are added again each
-            // time a new sensor appears.
+            // Only devices not linked before are linked, so the summary ids are added once per
+            // sensor.
             if(NewDevicesDetected == true)
             {
                 AutoCreateSensorsAndActuatorsTables(EquipmentSimpleLink);
@@ -430,7 +432,10 @@ namespace ZalmeMex.OneWire
             foreach (OneWireDevice owd in OneWireDevices.Values)
             {
                 i++;
+                if (Collections.ContainsKey(owd.IdentifierString))
+                    continue;
                 LinkableOneWireModule ixdefen = new LinkableOneWireModule(i, owd);
+                Collections.Add(owd.IdentifierString, ixdefen);
                 ixdefen.InitAndGetCollection(CollectionOfLinkable, i * 10).LinkWithEquipment(equipment);
                 foreach (IElementNameGroupSubGroupWithDefault linked in ixdefen.ElementCollection)
                 {

@@ -479,7 +479,7 @@ namespace ZalmeMex.Devices.Usb
 
         /// <summary>
         /// Modules are numbered from 1 in dictionary order, with element bases at 10, 20, 30 and so
-        /// on. Each call builds tables for every known device, not only new ones.
+        /// on. Only devices not linked before get their tables.
         /// </summary>
         public void AutoCreateSensorsAndActuatorsTables(Equipment equipment)
         {
@@ -487,7 +487,10 @@ namespace ZalmeMex.Devices.Usb
             foreach (OneWireDevice oneWireDevice in OneWireDevices.Values)
             {
                 nbrOfFoundModule++;
+                if (Collections.ContainsKey(oneWireDevice.IdentifierString))
+                    continue;
                 LinkableOneWireModule collect = new LinkableOneWireModule(nbrOfFoundModule, oneWireDevice);
+                Collections.Add(oneWireDevice.IdentifierString, collect);
                 collect.InitAndGetCollection(CollectionOfLinkable, nbrOfFoundModule * 10).LinkWithEquipment(equipment);
 
 
