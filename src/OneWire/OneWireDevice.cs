@@ -73,12 +73,16 @@ namespace ZalmeMex.OneWire
                 adapter.GetBlock(buffer, 9);
 
                 // DS18B20 scratchpad bytes 0 and 1 are a signed value in 1/16 °C steps. For
-                // example 0x0191 = 401 gives 25.0625, rounded to 25.06. This path does not check
-                // the CRC.
-                Int16 raw = (Int16)((buffer[1] << 8) + buffer[0]);
-                double celsius = raw * 0.0625;
-                celsius = Math.Round(celsius, 2);
-                UpdateOrCreateData(T, Convert.ToSingle(celsius));
+                // example 0x0191 = 401 gives 25.0625, rounded to 25.06. A scratchpad whose CRC
+                // does not check out is skipped quietly.
+                uint crc = CRC8.Compute(buffer, 0, 9);
+                if (crc == 0)
+                {
+                    Int16 raw = (Int16)((buffer[1] << 8) + buffer[0]);
+                    double celsius = raw * 0.0625;
+                    celsius = Math.Round(celsius, 2);
+                    UpdateOrCreateData(T, Convert.ToSingle(celsius));
+                }
             }
             else if (Address[0] == 0x26)
             {
