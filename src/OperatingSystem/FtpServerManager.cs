@@ -61,6 +61,8 @@ namespace ZalmeMex.OperatingSystem {
                         return SomeEnum.SetValueCode.BadArgument;
                     }
 
+                    UpdateUserList(minenorGlobal);
+
                     if (!AddUser(commandSplitted)) {
                         return SomeEnum.SetValueCode.BadArgument;
                     }
