@@ -33,6 +33,7 @@ namespace ZalmeMex.Monitoring
         public bool MustReboot;
         private string _fileOsToUdpate;
         private string _filenameOsToUpdate;
+        private int _osUpgradeBusy;
         /// <summary>
         /// Set once a reboot thread is started and never cleared here, because the controller is
         /// expected to restart. Later reboot requests, and the automatic checks, are ignored from
@@ -87,7 +88,10 @@ namespace ZalmeMex.Monitoring
             // The file was checked in UpdateOs, but it may have been removed before this thread
             // ran. In that case nothing is logged.
             if (!File.Exists(_fileOsToUdpate))
+            {
+                Interlocked.Exchange(ref _osUpgradeBusy, 0);
                 return;
+            }
 
             var site = _compasGlobals.Site;
 
@@ -156,6 +160,7 @@ namespace ZalmeMex.Monitoring
                                                                       StrPtr.New(_filenameOsToUpdate)),
                                                CStr._site.Controller));
             }
+            Interlocked.Exchange(ref _osUpgradeBusy, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -213,13 +218,15 @@ namespace ZalmeMex.Monitoring
             }
 
             var fullname = _compasGlobals.GetFullPath(@"\user\firmware\" + filename);
-            // These fields are written before the existence check, so a failed call still
-            // overwrites the values of an earlier request.
-            _fileOsToUdpate = fullname;
-            _filenameOsToUpdate = filename;
-
             if (!File.Exists(fullname))
                 return SomeEnum.SetValueCode.BadArgument;
+
+            // These fields are read later by the flash thread. A second request is refused until
+            // that thread has finished.
+            if (Interlocked.CompareExchange(ref _osUpgradeBusy, 1, 0) != 0)
+                return SomeEnum.SetValueCode.CommandCanceled;
+            _fileOsToUdpate = fullname;
+            _filenameOsToUpdate = filename;
 
             // Flashing blocks on WaitForExit, so it runs on its own thread and the caller gets Ok
             // right away. Ok means the flash has started, not that it succeeded.

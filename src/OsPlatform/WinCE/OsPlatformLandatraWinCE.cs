@@ -88,6 +88,8 @@ namespace ZalmeMex.OsPlatform.WinCE
 /// </summary>
         private string _filenameOsToUpdate;
 
+        private int _osUpgradeBusy;
+
         private WinStunnel _winStunnel;
 
         /// <summary>
@@ -1003,13 +1005,19 @@ namespace ZalmeMex.OsPlatform.WinCE
                 return SetValueCode.BadArgument.WithInfo("File Does Not Exist");
             }
 
-            // These fields are read later by the background thread. A second call before that
-            // thread reads them replaces the file it will flash.
+            // These fields are read later by the background thread. A second call is refused
+            // until that thread has finished.
+            if (Interlocked.CompareExchange(ref _osUpgradeBusy, 1, 0) != 0)
+            {
+                Logger.Error("Os Upgrade Already In Progress");
+                return SetValueCode.BadArgument.WithInfo("Os Upgrade Already In Progress");
+            }
             _fileOsToUdpate = osImagePath;
 
             _filenameOsToUpdate = Path.GetFileName(_fileOsToUdpate);
             if (_filenameOsToUpdate == null)
             {
+                Interlocked.Exchange(ref _osUpgradeBusy, 0);
                 return SetValueCode.BadArgument.WithInfo("File Does Not Exist");
             }
 
@@ -1019,6 +1027,7 @@ namespace ZalmeMex.OsPlatform.WinCE
             if (!isCorrectBinary)
             {
                 Logger.Error("Os File Upgrade Invalid Extension: " + _filenameOsToUpdate);
+                Interlocked.Exchange(ref _osUpgradeBusy, 0);
                 return SetValueCode.BadArgument.WithInfo("Os File Upgrade Invalid Extension: " + _filenameOsToUpdate);
 
             }
@@ -1031,6 +1040,7 @@ namespace ZalmeMex.OsPlatform.WinCE
             if (!isCorrectPlatform)
             {
                 Logger.Error("Os File Upgrade Invalid Platform: " + _filenameOsToUpdate);
+                Interlocked.Exchange(ref _osUpgradeBusy, 0);
                 return SetValueCode.BadArgument.WithInfo("Os File Upgrade Invalid Platform: " + _filenameOsToUpdate);
             }
 
@@ -1043,7 +1053,10 @@ namespace ZalmeMex.OsPlatform.WinCE
         private void ThreadUpdateOs()
         {
             if (File.Exists(_fileOsToUdpate) == false)
+            {
+                Interlocked.Exchange(ref _osUpgradeBusy, 0);
                 return;
+            }
 
             Site site = MinenorGlobals.Site;
             var process = new Process();
@@ -1079,11 +1092,11 @@ namespace ZalmeMex.OsPlatform.WinCE
                 var argumentForOsUpdate = "/u " + _fileOsToUdpateInTemp;
                 if (CpuInfoString.StartsWith("VF5") && PlatformMgr.BspVersion != "VF1.2.1" && PlatformMgr.BspVersion != "VF1.3")
                 {
-                    if (_fileOsToUdpate.EndsWith(".bin"))
+                    if (_fileOsToUdpate.EndsWith(".bin", StringComparison.InvariantCultureIgnoreCase))
                     {
                         argumentForOsUpdate = "/u os,bin," + _fileOsToUdpateInTemp;
                     }
-                    else if (_fileOsToUdpate.EndsWith(".img"))
+                    else if (_fileOsToUdpate.EndsWith(".img", StringComparison.InvariantCultureIgnoreCase))
                     {
                         argumentForOsUpdate = "/u bootloader,raw,"+ _fileOsToUdpateInTemp;
                     }
@@ -1093,6 +1106,8 @@ namespace ZalmeMex.OsPlatform.WinCE
                                ElementEvent.NewInformation(new StrPtrEventName(CStr.CStrSite.BinaryFlashError,
                                                                                     InternalStr.New(_filenameOsToUpdate)),
                                                                 CStr.CStrGeneric.Controller, null, SeverityType.None));
+                        MinenorGlobals.FileMgr.DisableFlashUsageForNow = false;
+                        Interlocked.Exchange(ref _osUpgradeBusy, 0);
                         return;
                     }
                 }
@@ -1171,6 +1186,7 @@ namespace ZalmeMex.OsPlatform.WinCE
             }
             MinenorGlobals.FileMgr.DisableFlashUsageForNow = false;
             Logger.Notice("Enable Flash Usage");
+            Interlocked.Exchange(ref _osUpgradeBusy, 0);
         }
 
 
