@@ -28,7 +28,7 @@ namespace ZalmeMex.OsPlatform.Windows.PeakCan
 
         public void Stop()
         {
-
+            PCANBasic.Uninitialize((int)TPCANHandle.PCAN_USBBUS1);
         }
 
         bool InitPeakUsb()
