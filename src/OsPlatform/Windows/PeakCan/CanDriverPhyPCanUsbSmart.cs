@@ -38,7 +38,11 @@ namespace ZalmeMex.OsPlatform.Windows.PeakCan
 
         public void Stop()
         {
-
+            if (success)
+            {
+                PCANBasic.Uninitialize((int) TPCANHandle.PCAN_USBBUS1);
+                success = false;
+            }
         }
 
         bool InitPeakUsb()
