@@ -157,6 +157,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
             {
                 xmlReader.Read();
             }
+            xmlReader.MoveToContent();
             // Any other root is ignored, but Valid is still set true below.
             if ((xmlReader.NodeType == XmlNodeType.Element) && (xmlReader.Name == "CommandRequest"))
             {

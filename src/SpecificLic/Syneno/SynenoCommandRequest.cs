@@ -150,7 +150,7 @@ namespace ZalmeMex.SpecificLic.Syneno
                 //read to main config
                 xmlReader.Read();
             }
-
+            xmlReader.MoveToContent();
 
             if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "CommandRequest")
             {

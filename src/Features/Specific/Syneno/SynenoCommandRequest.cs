@@ -168,6 +168,7 @@ namespace ZalmeMex.Features.Specific.Syneno
             {
                 xmlReader.Read();
             }
+            xmlReader.MoveToContent();
 
             if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "CommandRequest")
             {
