@@ -73,7 +73,7 @@ namespace ZalmeMex.Serial
 
                 // Clearing _myDriver makes the next GetGemplusBlockProtocolDriver call build a
                 // fresh instance; this instance keeps its list.
-                if (_remoteAddressToRead.Count == 2)
+                if (_remoteAddressToRead.Count == 0)
                 {
                     _myDriver = null;
                 }
