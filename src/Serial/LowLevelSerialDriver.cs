@@ -14,6 +14,7 @@ namespace ZalmeMex.Serial
         private SerialPort _port;
         private bool _isAvailable;
         private string _comName;
+        private readonly object _accessLock = new object();
         /// <summary>
         /// Tick count at last release; GetExclusiveAccess uses it to space accesses apart.
         /// </summary>
@@ -37,10 +38,10 @@ namespace ZalmeMex.Serial
         {
             _comName = "COM2";
             _isAvailable = false;
-            // If the port name is not listed or Open fails, the driver is still marked available;
-            // writes later fail on a null or closed port.
+            // If the port name is not listed, the driver stays unavailable. If Open fails, the
+            // driver is still marked available; writes later fail on a closed port.
             InitPort();
-            _isAvailable = true;
+            _isAvailable = _port != null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -102,41 +103,54 @@ namespace ZalmeMex.Serial
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ClosePort()
         {
-            _port.Close();
+            if (_port != null)
+                _port.Close();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Write(string str)
         {
+            var wasAvailable = _isAvailable;
             _isAvailable = false;
 
             Thread.CurrentThread.Priority = ThreadPriority.Highest;
-            _port.DiscardOutBuffer();
+            try
+            {
+                _port.DiscardOutBuffer();
 
-            _port.Write(str);
-            // Drops any input already received before the write completes, so only bytes arriving
-            // afterwards are read as the reply.
-            _port.DiscardInBuffer();
-
-            // Leaves the thread at below normal priority whatever it was before.
-            Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
-            _isAvailable = true;
+                _port.Write(str);
+                // Drops any input already received before the write completes, so only bytes arriving
+                // afterwards are read as the reply.
+                _port.DiscardInBuffer();
+            }
+            finally
+            {
+                // Leaves the thread at below normal priority whatever it was before.
+                Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
+                _isAvailable = wasAvailable;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Write(byte[] bytes)
         {
-            // Sets the port free again at the end, even if the caller holds exclusive access.
+            // Restores the previous availability at the end, so exclusive access is kept.
+            var wasAvailable = _isAvailable;
             _isAvailable = false;
 
             Thread.CurrentThread.Priority = ThreadPriority.Highest;            
-            _port.DiscardOutBuffer();
+            try
+            {
+                _port.DiscardOutBuffer();
 
-            _port.Write(bytes, 0, bytes.Length);
-            _port.DiscardInBuffer();
-
-            Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
-            _isAvailable = true;
+                _port.Write(bytes, 0, bytes.Length);
+                _port.DiscardInBuffer();
+            }
+            finally
+            {
+                Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
+                _isAvailable = wasAvailable;
+            }
         }
 
         public int BytesToRead
@@ -161,7 +175,7 @@ namespace ZalmeMex.Serial
             // the full count is buffered; a shortfall returns null.
             for(var i = 100; offset != number && i > 0; i--)
             {
-                if (_port.BytesToRead >= number)
+                if (_port.BytesToRead >= number - offset)
                     offset += _port.Read(inBuffer, offset, number - offset);
                 else
                     System.Threading.Thread.Sleep( 2 );
@@ -185,20 +199,24 @@ namespace ZalmeMex.Serial
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetExclusiveAccess()
         {
-            // Check then set with no lock, so two threads can both gain access.
-            if (_isAvailable)
+            // Check then set under a lock, so only one thread gains access.
+            lock (_accessLock)
             {
-                _isAvailable = false;
+                if (_isAvailable)
+                {
+                    _isAvailable = false;
 
-                return true;
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetExclusiveAccess( int minimalNumberOfMsSinceLastAccess )
         {
 
+            lock (_accessLock)
             if ( _isAvailable )
             {
                 // Example: with a 200 ms minimum and 50 ms since release, sleeps 150 ms. Tick
