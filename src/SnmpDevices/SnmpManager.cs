@@ -3,14 +3,15 @@ using System.Collections.Generic;
 using nsoftware.IPWorksSSNMP;
 using ZalmeMex.Monitoring;
 using System.Threading;
+using System.Runtime.CompilerServices;
 
 namespace ZalmeMex.SnmpDevices
 {
     public class SnmpManager
     {
         /// <summary>
-        /// One manager instance is shared by every request, so concurrent calls on the same
-        /// instance overwrite each other's target and object list.
+        /// One manager instance is shared by every request, so the request methods are
+        /// synchronized to keep concurrent calls from overwriting each other's target and object list.
         /// </summary>
         private readonly Snmpmgr _snmpmgr1;
 
@@ -36,6 +37,7 @@ namespace ZalmeMex.SnmpDevices
         /// <summary>
         /// meant to be done on a task
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool SnmpRequestSet(string ip, string community, int port, int timeout, string oid, string value, SNMPObjectTypes type, CircularDebug debugger)
         {
             _snmpmgr1.RemotePort = port;
@@ -65,6 +67,7 @@ namespace ZalmeMex.SnmpDevices
         /// <summary>
         /// meant to be done on a task
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public List<SNMPObject> MakeSnmpRequest(string ip, string community, int port, int timeout, List<string> oids, CircularDebug debugger)
         {
             _snmpmgr1.RemotePort = port;

@@ -31,6 +31,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             Console.WriteLine("Created 2");
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public bool SnmpRequestSet(string ip, string community, int port, int timeout,string oid, string value, nsoftware.IPWorksSSNMP.SNMPObjectTypes type, CircularLog debugger)
         {
             _snmpmgr1.RemotePort = port;
@@ -56,6 +57,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
             }
 
         }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public List<nsoftware.IPWorksSSNMP.SNMPObject> MakeSnmpRequest(string ip, string community, int port, int timeout, List<string> oids, CircularLog debugger)
         {
             _snmpmgr1.RemotePort = port;
