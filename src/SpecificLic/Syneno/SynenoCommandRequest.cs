@@ -203,10 +203,10 @@ namespace ZalmeMex.SpecificLic.Syneno
 
                         int iri = 0;
                         ZalmeMex.Elements.SomeFunctions.TryParseAndWriteInt(suri, ref iri, true, int.MinValue, int.MaxValue);
-                        // Start is parsed with the shared culture, but End uses the current thread
-                        // culture. A parse failure throws out of the constructor.
+                        // Start and End are parsed with the shared culture. A parse failure throws
+                        // out of the constructor.
                         DateTime dten = DateTime.Parse(suen, CompasStaticVars.TheCultureInfo);
-                        DateTime dtse = DateTime.Parse(suse);
+                        DateTime dtse = DateTime.Parse(suse, CompasStaticVars.TheCultureInfo);
                         // Slots whose start is not before their end are silently skipped.
                         if (dten < dtse)
                         {

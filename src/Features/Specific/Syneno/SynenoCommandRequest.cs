@@ -217,10 +217,9 @@ namespace ZalmeMex.Features.Specific.Syneno
                         // Do not use DateTimeStyles.AdjustToUniversal, because tested, messing with the time where DST has changed
                         //http://stackoverflow.com/questions/8732972/why-cant-datetime-tryparse-recognize-a-valid-utc-datetime-string-in-shortdatefor
                         DateTime startInt = DateTime.Parse(start, StringMgr.TheCultureInfo);
-                        // Unlike Start, End is parsed with the current culture. A missing or
-                        // malformed Start or End throws FormatException and aborts the whole
-                        // request.
-                        DateTime endInt = DateTime.Parse(end);
+                        // A missing or malformed Start or End throws FormatException and aborts
+                        // the whole request.
+                        DateTime endInt = DateTime.Parse(end, StringMgr.TheCultureInfo);
                         // Empty or reversed intervals are dropped without an error.
                         if (startInt < endInt)
                         {
