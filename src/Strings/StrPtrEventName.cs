@@ -104,7 +104,7 @@ namespace ZalmeMex.Strings
                     _head.Translate(lang) + " : " + _content.Translate(lang) + " " + _extraInfo.Translate(lang);
             }
             // no head, content only
-            return _content.Str;
+            return _content.Translate(lang);
         }
     }
 }
