@@ -68,6 +68,10 @@ namespace ZalmeMex.WebClient
                 //Copy response stream to file
                 HttpWebRequest theInitialRequest = (HttpWebRequest)WebRequest.Create(this.Url);
                 theInitialRequest.Method = "GET";
+                if (this.Username != "")
+                {
+                    theInitialRequest.Credentials = new NetworkCredential(this.Username, this.Password);
+                }
                 theInitialRequest.Timeout = 100000;
                 response = theInitialRequest.GetResponse();
                 st       = response.GetResponseStream();
@@ -126,7 +130,7 @@ namespace ZalmeMex.WebClient
             }
             // On any failure the partial or empty file is deleted, so a failed download never
             // leaves a file behind.
-            if (!this.Success)
+            if (!this.Success && so != null)
             {
                 string destinationFile = GetDestinationFilePath();
                 if (destinationFile != null && File.Exists(destinationFile))
