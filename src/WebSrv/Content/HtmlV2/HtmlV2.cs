@@ -933,21 +933,20 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             int i;
             for (i = 0; i < list.Count; i++) {
                 SmartPanel panel = list[i];
-                // Rows are opened every 'columns' panels but closed with a fixed modulus of 2. The
-                // div tags stay balanced only when columns is 2.
+                // Rows are opened and closed every 'columns' panels.
                 if (i % columns == 0) {
                     html.Append("<div class='row'>");
                 }
                 html.Append("<div class='" + colClass + "'>");
                 html.Append(panel.GetHtmlBlock());
                 html.Append("</div>");
-                if (i % 2 == 1) {
+                if (i % columns == columns - 1) {
                     html.Append("</div>");
                 }
             }
-            // After the loop i equals list.Count. An odd count leaves the last row open, so it is
-            // closed here. An empty list appends nothing.
-            if (i % 2 == 1) {
+            // After the loop i equals list.Count. A count that is not a multiple of columns leaves
+            // the last row open, so it is closed here. An empty list appends nothing.
+            if (i % columns != 0) {
                 html.Append("</div>");
             }
         }
