@@ -359,15 +359,14 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 base840.Append("</tbody></table>");
                 
                 // Only the first enabled circuit is charted at load, which is why only its
-                // checkbox starts checked. GetRange(0, 1) throws ArgumentException when the list
-                // is empty, which happens when every circuit is disabled.
-                HtmlV2Site.AppendChartForElementData(listOfRx.GetRange(0,1),
+                // checkbox starts checked. The range is empty when every circuit is disabled.
+                HtmlV2Site.AppendChartForElementData(listOfRx.GetRange(0, Math.Min(1, listOfRx.Count)),
                     base840, "second", uidChartRx,
                     false, 5000, true);
 
                 // Tx follows the same rule as Rx: only the first enabled circuit's level is
                 // charted until boxes change.
-                var listOfTxToDisplay = listOftx.GetRange(0, 1);
+                var listOfTxToDisplay = listOftx.GetRange(0, Math.Min(1, listOftx.Count));
                 HtmlV2Site.AppendChartForElementData(listOfTxToDisplay,
                     base840, "second", uidChartTx,
                     false, 5000, true);
@@ -971,7 +970,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             {
                 // The Status header and the per-row Status cell test the same free/occupied source
                 // condition, so columns stay aligned. The two must be changed together.
-                if (NodeExtensionAdioSp0151.AdvTcConfig.TheFreeOccupiedSource != LinkableTcGalrotecAdvancedConfig.FreeOccupiedSource.None)
+                if (NodeExtensionAdioSp0151.AdvTcConfig != null && NodeExtensionAdioSp0151.AdvTcConfig.TheFreeOccupiedSource != LinkableTcGalrotecAdvancedConfig.FreeOccupiedSource.None)
                 {
                     str.Append("<th>Status</th>");
                 }
@@ -1042,7 +1041,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                     if (info.SubPage != Subpages.Configuration)
                     {
                         // CV STATUS
-                        if (NodeExtensionAdioSp0151.AdvTcConfig.TheFreeOccupiedSource != LinkableTcGalrotecAdvancedConfig.FreeOccupiedSource.None)
+                        if (NodeExtensionAdioSp0151.AdvTcConfig != null && NodeExtensionAdioSp0151.AdvTcConfig.TheFreeOccupiedSource != LinkableTcGalrotecAdvancedConfig.FreeOccupiedSource.None)
                         {
                             str.Append("<td>");
                             str.Append(HtmlV2Site.GetDataValueArea(cv.EdTcStatus, info.Lang));
