@@ -133,7 +133,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             {
                 var attr = (string)svgText.GetAttribute(SvgAttribute._SvgAttribute.attrAlphaTextBuilder).Value;
                 if (String.IsNullOrEmpty(attr))
-                    return;
+                    continue;
                 svgText.Value = GetStringFor(compasGlobals, attr);
             }
         }
