@@ -122,7 +122,7 @@ namespace ZalmeMex.Features.Html
             foreach (var group in list.Keys)
             {
                 if (group != CStrApi.Empty)
-                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + group.Str + "\",null)'> -> " + group.Translate(requestInfo.Lang) + "</a></li>");
+                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + IndexPageSite.JsString(group.Str) + "\",null)'> -> " + group.Translate(requestInfo.Lang) + "</a></li>");
             }
             html.Append("</ul>");
             html.Append("</div>");
@@ -132,14 +132,14 @@ namespace ZalmeMex.Features.Html
             {
                 // Clicking the main subgroup button keeps the current group and clears only the
                 // subgroup.
-                html.Append("\r\n            <div class='btn-group btn-group-sm' id='dropSubGroup'>\r\n              <a class='btn " + subGroupBtnStyle + "' href='Javascript:FilterWithGroupSubgroup(\"" + filterGrouPtr.Str + "\",null)'>" + subDefaultLabelDropbox + "</a>");
+                html.Append("\r\n            <div class='btn-group btn-group-sm' id='dropSubGroup'>\r\n              <a class='btn " + subGroupBtnStyle + "' href='Javascript:FilterWithGroupSubgroup(\"" + IndexPageSite.JsString(filterGrouPtr.Str) + "\",null)'>" + subDefaultLabelDropbox + "</a>");
                 html.Append("<button type='button' class='btn " + subGroupBtnStyle + " dropdown-toggle' data-toggle='dropdown'>\r\n                <span class='caret'></span>\r\n              </button>");
                 html.Append("<ul id='select_subgroup'  class='dropdown-menu' role='menu'>");
-                html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + filterGrouPtr.Str + "\",null)'>No Subgroup Filter</a></li>");
+                html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + IndexPageSite.JsString(filterGrouPtr.Str) + "\",null)'>No Subgroup Filter</a></li>");
                 foreach (var subGroup in list[filterGrouPtr])
                 {
                     if (subGroup != CStrApi.Empty)
-                        html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + filterGrouPtr.Str + "\",\"" + subGroup + "\")'> -> " + subGroup.Translate(requestInfo.Lang) + "</a></li>");
+                        html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + IndexPageSite.JsString(filterGrouPtr.Str) + "\",\"" + IndexPageSite.JsString(subGroup.Str) + "\")'> -> " + subGroup.Translate(requestInfo.Lang) + "</a></li>");
                 }
                 html.Append("</ul>");
                 html.Append("</div>");

@@ -380,7 +380,7 @@ namespace ZalmeMex.Features.Html
                 // The empty group is not offered as a filter entry.
                 if (groupPtr != CStrApi.Empty)
                 {
-                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + groupPtr.Str + "\",null)'> -> " + groupPtr.Translate(requestInfo.Lang) + "</a></li>");
+                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + JsString(groupPtr.Str) + "\",null)'> -> " + groupPtr.Translate(requestInfo.Lang) + "</a></li>");
                 }
 		    }
 
@@ -406,7 +406,7 @@ namespace ZalmeMex.Features.Html
 			    {
 			        if (subGroupPtr != CStrApi.Empty)
 			        {
-			            html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + JsString(requestInfo.Group) + "\",\"" + subGroupPtr.Str + "\")'> -> " + subGroupPtr.Translate(requestInfo.Lang) + "</a></li>");
+			            html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + JsString(requestInfo.Group) + "\",\"" + JsString(subGroupPtr.Str) + "\")'> -> " + subGroupPtr.Translate(requestInfo.Lang) + "</a></li>");
 			        }
 			    }
 
@@ -415,7 +415,7 @@ namespace ZalmeMex.Features.Html
 			}
 
 		}
-        private static string JsString(string value)
+        internal static string JsString(string value)
         {
             if (value == null)
             {
@@ -513,7 +513,7 @@ namespace ZalmeMex.Features.Html
             divContainer.Append("<div class = \"panel-heading\">");
 
 
-			divContainer.Append("<h4 class='panel-title'><a href = 'javascript:ViewFilteredElements(\"" + titlePtr.Str + "\",null)'>");
+			divContainer.Append("<h4 class='panel-title'><a href = 'javascript:ViewFilteredElements(\"" + JsString(titlePtr.Str) + "\",null)'>");
             divContainer.Append(titlePtr.Translate(requestInfo.Lang));
 			divContainer.Append(@"</a><div class='btn-group btn-group-xs pull-right'>");
 
