@@ -446,6 +446,7 @@ namespace ZalmeMex.Features.Json {
       // Min and max companion series are only emitted when a single path is requested, so
       // multi-path charts carry one line per element.
       bool bIsFirstElement = paths.Length <= 1;
+      bool firstSeries = true;
 
       Dictionary<Unit, AxisMinMax> axis = new Dictionary<Unit, AxisMinMax>();
       List<ChartInfo> chartInfos = new List<ChartInfo>();
@@ -474,10 +475,11 @@ namespace ZalmeMex.Features.Json {
         if (!axis.ContainsKey(theElementData.Unit))
           axis.Add(theElementData.Unit, new AxisMinMax(axis.Count + 1));
 
-        // The comma depends on j, not on how many series were written, so a skipped first path
-        // (null element or record) leaves a leading comma in the array.
-        if (j > 0)
+        // The comma goes before every series written but the first, so a skipped path (null
+        // element or record) leaves none.
+        if (!firstSeries)
           strB.Append(",");
+        firstSeries = false;
 
         string unit = "";
         if (!theElementData.HasNoUnit) {
@@ -591,10 +593,9 @@ namespace ZalmeMex.Features.Json {
       strB.Append("\"yaxis\": {\"zoomRange\": false, \"panRange\": false},\"yaxes\":[");
       foreach (Unit unit in axis.Keys) {
         // An axis whose unit received no UpdateWith call still holds Single.MaxValue/MinValue
-        // here; casting those to int is not meaningful, so every unit added to the dictionary is
-        // expected to get at least one update.
-        int min = (int)Math.Floor(axis[unit].Min);
-        int max = (int)Math.Ceiling(axis[unit].Max);
+        // here, and is written around 0.
+        int min = axis[unit].Min <= axis[unit].Max ? (int)Math.Floor(axis[unit].Min) : 0;
+        int max = axis[unit].Min <= axis[unit].Max ? (int)Math.Ceiling(axis[unit].Max) : 0;
         // Pads each y axis by a tenth of its integer span plus one. Example: min 0, max 25 gives
         // plusminus 3, so the axis runs -3..28. The +1 keeps a flat series (min == max) from
         // getting a zero-height axis.

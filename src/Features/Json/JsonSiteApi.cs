@@ -1708,8 +1708,8 @@ namespace ZalmeMex.Features.Json
 
             foreach (var key in yAxes.Keys)
             {
-                var minInt = (int)Math.Floor(yAxes[key].Min);
-                var maxInt = (int)Math.Ceiling(yAxes[key].Max);
+                var minInt = yAxes[key].Min <= yAxes[key].Max ? (int)Math.Floor(yAxes[key].Min) : 0;
+                var maxInt = yAxes[key].Min <= yAxes[key].Max ? (int)Math.Ceiling(yAxes[key].Max) : 0;
 
                 var margin = (maxInt - minInt) / 10 + 1;
 

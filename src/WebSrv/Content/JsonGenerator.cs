@@ -471,6 +471,7 @@ namespace ZalmeMex.WebSrv.Content
 			// True only when a single path was requested. The extra Min and Max series are then
 			// added next to the main series.
 			bool isTheFirst = pathArray.Length <= 1;
+			bool firstSeries = true;
 
 
 			Dictionary<SomeEnum.Unit, AxisMinMax> units = new Dictionary<SomeEnum.Unit, AxisMinMax>();
@@ -498,8 +499,9 @@ namespace ZalmeMex.WebSrv.Content
 
 
 
-				if (i > 0)
+				if (!firstSeries)
 					strB.Append(",");
+				firstSeries = false;
 
 				string unitString = "";
 				if (!elemData.HasNoUnit)
@@ -611,8 +613,8 @@ namespace ZalmeMex.WebSrv.Content
 
 			foreach (SomeEnum.Unit unit in units.Keys)
 			{
-				int min = (int)Math.Floor(units[unit].Min);
-				int max = (int)Math.Ceiling(units[unit].Max);
+				int min = units[unit].Min <= units[unit].Max ? (int)Math.Floor(units[unit].Min) : 0;
+				int max = units[unit].Min <= units[unit].Max ? (int)Math.Ceiling(units[unit].Max) : 0;
 				// Integer padding of a tenth of the span plus one. Example: Min 0 and Max 25 give
 				// margin 3, so the axis runs from -3 to 28.
 				int margin = (max - min) / 10 + 1;
