@@ -31,6 +31,7 @@ namespace ZalmeMex.WebSrv.Content
         private bool _isSavingRecords;
         private bool _savedSuccesful;
         private string _saverecordsTextToAdd;
+        private readonly List<EventToAppend> _eventsNotWritten = new List<EventToAppend>();
 
         /// <summary>
         /// The settings of the XML written for the Features files (PmsPowerPlanning's health check),
@@ -168,7 +169,8 @@ namespace ZalmeMex.WebSrv.Content
 
             var writer = new StreamWriter(ms, System.Text.Encoding.UTF8);
 
-            var toAppendCopy = new List<EventToAppend>();
+            // Events taken earlier whose write did not complete are written again first.
+            var toAppendCopy = new List<EventToAppend>(_eventsNotWritten);
             // The pending events are copied and cleared under the same lock that producers use.
             // Each event is then written exactly once, and new events that arrive during the file
             // write wait for the next save.
@@ -180,6 +182,8 @@ namespace ZalmeMex.WebSrv.Content
                 }
                 _compasMonitoringGlobals.ListEventsToAppend.Clear();
             }
+            _eventsNotWritten.Clear();
+            _eventsNotWritten.AddRange(toAppendCopy);
             foreach (var e in toAppendCopy)
             {
                 var builder = new StringBuilder();
@@ -379,6 +383,9 @@ namespace ZalmeMex.WebSrv.Content
                     // recreate mode set and the next save tries the full rewrite again.
                     _compasMonitoringGlobals.MustRecreateEventsFlatFile = false;
                 }
+
+                // The taken events are now on flash, so they are no longer kept for another try.
+                _eventsNotWritten.Clear();
 
                 // The older events file is removed only once, when requested, and only if it
                 // exists.
