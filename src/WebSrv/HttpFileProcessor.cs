@@ -519,7 +519,7 @@ namespace ZalmeMex.WebSrv
 
             if (httpReq.MyRequest.UrlDir == "custom")
             {
-                if (nIndex != -1)
+                if (nIndex != -1 && httpReq.MyRequest.DataUtf8.LastIndexOf("Content-Type: text/") != -1)
                 {
                     string myString = httpReq.MyRequest.DataUtf8;
                     int indexContent = myString.LastIndexOf("Content-Type: text/");
