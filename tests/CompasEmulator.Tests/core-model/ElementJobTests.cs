@@ -191,6 +191,30 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void BatteryBackInTheChargedBandAfterADischargeCountsAsFull()
+        {
+            float current = -20;
+            var record = new ElementData(_energySystem, 12, "Battery Current", "Battery", "", SomeEnum.Unit.Ampere,
+                () => current.ToString(), () => current, RecordMode.EnabledByDefault, "help").TheElementDataRecord;
+            // 30 minutes discharging at 20 A, then 10 minutes within the charged band (more than its 5 minutes).
+            var time = new DateTime(2026, 1, 1);
+            for (var minute = 0; minute < 40; minute++)
+            {
+                if (minute == 30) current = 0;
+                for (var second = 0; second < 60; second++) record.ShiftSeconds();
+                time = time.AddMinutes(1);
+                record.ShiftMinutes(time);
+            }
+
+            var analyser = new ElementBatteryCurrentAnalyser(record, 10);
+            analyser.Refresh(new DateTime(1), 100, 1.2f, 100, 0);
+
+            Assert.Equal(0f, analyser.DischargedAminutes);
+            Assert.Equal(0f, analyser.AverageAmps);
+            Assert.Equal(100f, analyser.RemainingCapacity);
+        }
+
+        [Fact]
         public void RecordReadByItsPathLoadsBackWithItsMinutesHoursAndItsOneDay()
         {
             float busVoltage = 0;
