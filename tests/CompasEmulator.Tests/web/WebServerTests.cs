@@ -4,6 +4,8 @@ using System.Net;
 using System.Text;
 using System.Xml;
 using Xunit;
+using ZalmeMex.Elements;
+using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
 {
@@ -270,11 +272,49 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void CustomPostOfAFileThatIsNotTextAnswers()
+        {
+            // The form of custom/upload.html posts the chosen file; a picture (no text part) threw and the
+            // connection closed with no answer.
+            const string boundary = "----compasweb";
+            string body = "--" + boundary + "\r\n" +
+                          "Content-Disposition: form-data; name=\"uploadedfile\"; filename=\"picture.png\"\r\n" +
+                          "Content-Type: image/png\r\n\r\n" +
+                          "picture" +
+                          "\r\n--" + boundary + "--\r\n";
+            Assert.Equal(HttpStatusCode.OK, _web.Post("/custom/toto.html", body, "multipart/form-data; boundary=" + boundary).Status);
+        }
+
+        [Fact]
         public void UploadNeedsTheAdmin()
         {
             var request = _web.Request("/upload.cgi", "POST", "user1");
             request.ContentType = "multipart/form-data; boundary=x";
             Assert.Equal("ACCESS_DENIED", WebServerFixture.Send(request, Encoding.UTF8.GetBytes("--x\r\n\r\n--x--\r\n")).Text);
+        }
+    }
+
+    /// <summary>
+    /// The events are saved to events_flat.xml by the program's own XmlGenerator.
+    /// </summary>
+    [Collection("CompasStaticVars")]
+    public class WebEventsSaveTests : FlashFolderTest
+    {
+        [Fact]
+        public void EventsOfASaveThatFailedAreWrittenByTheNextSave()
+        {
+            var globals = StartFilesAndInventory();
+            string eventsFile = CompasStaticVars.FlashPath + @"\User\events_flat.xml";
+            globals.Site.AddEvent(new ElementEvent(globals.Site.GetUniqueEventId(), "Door opened", SomeEnum.SeverityType.Major, SomeEnum.EventType.Information));
+            // The file is locked while the first save runs, so that save fails.
+            using (new FileStream(eventsFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+            {
+                globals.XMLGenerator.ForceEventsSaveAsync();
+                globals.XMLGenerator.SaveFilesIfNecessary();
+            }
+            globals.XMLGenerator.ForceEventsSaveAsync();
+            globals.XMLGenerator.SaveFilesIfNecessary();
+            Assert.Contains(">Door opened</event>", File.ReadAllText(eventsFile));
         }
     }
 }
