@@ -89,6 +89,61 @@ namespace CompasEmulator.Tests
             }
         }
 
+        /// <summary>
+        /// A two-request RADIUS server on 127.0.0.1: it answers the first request with an Access-Challenge carrying
+        /// a State and two Reply-Messages, and accepts the second only if it echoes the State's value.
+        /// </summary>
+        sealed class ChallengingRadiusServer : IDisposable
+        {
+            readonly UdpClient _udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            readonly Thread _thread;
+            public int Port => ((IPEndPoint)_udp.Client.LocalEndPoint).Port;
+
+            public ChallengingRadiusServer(string secret)
+            {
+                _udp.Client.ReceiveTimeout = 5000;
+                _thread = new Thread(() => Serve(secret)) { IsBackground = true };
+                _thread.Start();
+            }
+
+            void Serve(string secret)
+            {
+                try
+                {
+                    var remote = new IPEndPoint(IPAddress.Any, 0);
+                    var request = _udp.Receive(ref remote);
+                    Reply(request, 11, "\u0018\u0005ST1\u0012\u0010Enter the code\u0012\u000Dsent by SMS", secret, remote);
+                    request = _udp.Receive(ref remote);
+                    string state = null;
+                    for (int i = 20; i + 1 < request.Length; i += request[i + 1])
+                        if (request[i] == 24) state = Latin1.GetString(request, i + 2, request[i + 1] - 2);
+                    Reply(request, (byte)(state == "ST1" ? 2 : 3), "", secret, remote);
+                }
+                catch (SocketException)
+                {
+                }
+            }
+
+            void Reply(byte[] request, byte code, string attributes, string secret, IPEndPoint remote)
+            {
+                var reply = new byte[20 + attributes.Length];
+                reply[0] = code;
+                reply[1] = request[1];
+                reply[3] = (byte)reply.Length;
+                Array.Copy(request, 4, reply, 4, 16);
+                Array.Copy(Latin1.GetBytes(attributes), 0, reply, 20, attributes.Length);
+                var signed = Latin1.GetBytes(Latin1.GetString(reply) + secret);
+                Array.Copy(MD5.Create().ComputeHash(signed), 0, reply, 4, 16);
+                _udp.Send(reply, reply.Length, remote);
+            }
+
+            public void Dispose()
+            {
+                _udp.Close();
+                _thread.Join(6000);
+            }
+        }
+
         static RadiusResults Login(string password, string signingSecret)
         {
             using (var server = new OneShotRadiusServer("testing123", signingSecret))
@@ -109,6 +164,18 @@ namespace CompasEmulator.Tests
         public void AReplyNotSignedWithTheSharedSecretIsNotTakenAsAnAccept()
         {
             Assert.NotEqual(RadiusResults.AuthenticationSuccessful, Login("compas", "another secret"));
+        }
+
+        [Fact]
+        public void AChallengeWithTwoReplyMessagesIsAnsweredWithItsState()
+        {
+            using (var server = new ChallengingRadiusServer("testing123"))
+            {
+                var config = new RadiusConfig { ServerMaster = "127.0.0.1", ServerPortMaster = server.Port, PassPhrase = "testing123" };
+                var client = new NRadiusClient(config, "admin");
+                Assert.Equal(RadiusResults.Challenged, client.Authenticate("compas"));
+                Assert.Equal(RadiusResults.AuthenticationSuccessful, client.Challenge("123456"));
+            }
         }
 
         [Fact]
