@@ -86,6 +86,16 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void AmbientTemperatureHighOutsideItsRangeIsRefused()
+        {
+            // Setting 132 takes 5..100: 150 is refused and the limit keeps its value.
+            ElementConfig high = _dc.TableConfig.GetByKeyNullIfNotFound(132);
+            string before = high.ValueString;
+            Assert.NotEqual(SomeEnum.SetValueCode.Ok, high.SetIfLicenceIsOkAndLog("150", _dc, _site.Globals.MyLicense));
+            Assert.Equal(before, high.ValueString);
+        }
+
+        [Fact]
         public void DcBusHighRaisesAndClearsWithItsHysteresis()
         {
             // With an MCU the alarm is the MCU's own (its alarm vector); the proxy compares the bus voltage with the
