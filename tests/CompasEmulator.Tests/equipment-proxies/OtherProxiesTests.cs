@@ -65,6 +65,26 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void RemoteSiteAlarmsComeBackWhenItsRemoteTypeChangesFromModuleToSubRack()
+        {
+            using (var site = new EmulatedSite("41"))
+            {
+                RemotePowerFeedingSystem feeding = null;
+                RemoteSite remote = null;
+                Assert.True(EmulatedSite.Until(() => (feeding = site.Globals.Site.EnergySystem1.MyRemotePowerFeedingSystem) != null
+                    && (remote = feeding.DicoRemoteSite.Values.FirstOrDefault(r => r.ProxyRS.RemoteType == 1 && r.TableAlarm.Contains(25))) != null));
+                ElementAlarm digitalInput1 = remote.TableAlarm.GetByKeyNullIfNotFound(25);
+                Assert.False(digitalInput1.Disabled);
+
+                // A module 120 W (type 4) has no digital inputs; the shelf's next pass gives the sub-rack type (1) again.
+                remote.ProxyRS.RemoteType = 4;
+                Assert.True(EmulatedSite.Until(() => remote.ProxyRS.RemoteType == 1));
+                Assert.False(digitalInput1.Disabled);
+                Assert.False(remote.TableAlarm.GetByKeyNullIfNotFound(2).Disabled);   // more than one down converter failure
+            }
+        }
+
+        [Fact]
         public void ConverterProxiesFillTheConverterSystemOfSite22()
         {
             using (var site = new EmulatedSite("22"))                          // 10 Cordex converters CXDF 48-24
@@ -81,6 +101,23 @@ namespace CompasEmulator.Tests
                 Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 61) != "0"));
                 float sum = system.DicoOfConverters.Values.Sum(c => float.Parse(EmulatedSite.Data(c, 1), System.Globalization.CultureInfo.InvariantCulture));
                 Assert.Equal(sum, float.Parse(EmulatedSite.Data(system, 61), System.Globalization.CultureInfo.InvariantCulture), 0);
+            }
+        }
+
+        [Fact]
+        public void ConverterWithLostCommsIsLeftOutOfTheAverageVoltageOfSite22()
+        {
+            using (var site = new EmulatedSite("22"))
+            {
+                DCSystemConverter system = site.Equipment<DCSystemConverter>();
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 70) == "10" && EmulatedSite.Data(system, 60) == "27.00"));
+
+                // One emulated converter stops answering: present still, comms lost after 10 s.
+                var emulation = site.Globals.CANChannels[0].EmulationOfNodes;
+                emulation.SetEnableTo(emulation.ListOfNodes.First(n => n.Value.MyCanOpenNode is ZalmeMex.CanOpen.Nodes.NodeConverterCordex).Key, false);
+                Assert.True(EmulatedSite.Until(() => EmulatedSite.Data(system, 74) == "1"));
+                Assert.Equal("10", EmulatedSite.Data(system, 70));
+                Assert.Equal("27.00", EmulatedSite.Data(system, 60));         // the 9 answering, not 9 x 27 V / 10
             }
         }
 
