@@ -145,6 +145,27 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void StandardControlsStandWithoutBatteryManagement()
+        {
+            // Without an MCU the battery is not managed: no battery controls, but the equipment's standard ones.
+            ProxyDcSystemCar car = _dc.ProxyDCSystemCar;
+            car.ProxyOptions.McuManageBattery = false;
+            try
+            {
+                _dc.TableControl.Clear();
+                car.InitTableControl();
+                Assert.Null(_dc.TableControl.GetByKeyNullIfNotFound(3));          // Force Battery Test
+                Assert.NotNull(_dc.TableControl.GetByKeyNullIfNotFound(501));     // Clear My Events
+            }
+            finally
+            {
+                car.ProxyOptions.McuManageBattery = true;
+                _dc.TableControl.Clear();
+                car.InitTableControl();
+            }
+        }
+
+        [Fact]
         public void LvdOpensAndClosesByControl()
         {
             ZalmeMex.CanOpen.Nodes.NodeMcu mcu = _dc.ProxyDCSystemCar.MyNodeMcuMaster;
