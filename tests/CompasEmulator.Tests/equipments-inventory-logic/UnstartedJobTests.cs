@@ -38,6 +38,16 @@ namespace CompasEmulator.Tests
             Assert.Equal(4, interpreter.DicoParsedTextLines[9].Count); // y := TRUE ;
         }
 
+        // Job: a plain VAR block declares the block's internal variables, with their initial values.
+        [Fact]
+        public void StructuredTextVarBlockDeclaresInternalVariablesWithTheirInitialValues()
+        {
+            var block = new STFunctionBlock(new STInterpreter(null, ""), null, "PRG", 1);
+            block.ParseDeclaration(new STExtractor("VAR\n  n : UINT := 7;\n  r : REAL := 2;\nEND_VAR\nn := 1;\n"));
+            Assert.Equal("7", STDataType.TypeUint.Get(block, "n", STEnum.VariableSense.Internal));
+            Assert.Equal("2", STDataType.TypeReal.Get(block, "r", STEnum.VariableSense.Internal));
+        }
+
         // Job: Lua scripts run (MoonSharp); a failing one counts an error.
         [Fact]
         public void LuaScriptRunsAndAFailingOneCountsAnError()
