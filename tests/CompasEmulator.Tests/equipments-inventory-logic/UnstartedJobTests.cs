@@ -106,6 +106,15 @@ namespace CompasEmulator.Tests
             Assert.Equal(1500, plan.GetPlanAt(t.AddMinutes(-20)).Power);
         }
 
+        // Job: the power plan reads a CommandRequest whose root follows its XML declaration on the next line.
+        [Fact]
+        public void PowerPlanXmlWithTheRootOnTheLineAfterTheDeclarationIsParsed()
+        {
+            string xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<CommandRequest><EAN>871</EAN><unitName>Gen1</unitName></CommandRequest>";
+            var plan = new PowerPlanning(XmlReader.Create(new StringReader(xml)));
+            Assert.Equal("Gen1", plan.UnitName);
+        }
+
         // Job: generic commands (Features/SiteMgr): a command line is split and the DELAY command runs.
         [Fact]
         public void GenericDelayCommandRunsWithinItsRangeAndRefusesOthers()
