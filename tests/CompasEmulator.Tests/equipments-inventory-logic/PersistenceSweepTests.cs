@@ -70,5 +70,18 @@ namespace CompasEmulator.Tests
             Assert.NotEqual(globals.Site.Info.Index, sa.Info.Index);
             Assert.NotEqual(globals.Site.EquNodeEmulator.Info.Index, sa.Info.Index);
         }
+
+        // An LSS node of the second CAN driver keeps its driver id through a reload and a save of devices.xml.
+        [Fact]
+        public void AnLssNodesDriverIdIsKeptThroughAReloadAndASaveOfDevicesXml()
+        {
+            File.WriteAllText(CompasStaticVars.FlashPath + @"\User\devices.xml",
+                "<Devices><CanTable><Can Index=\"1\" EquIndex=\"\" Adressing=\"LSS\" DriverId=\"1\" NodeId=\"51\" VendorId=\"283\" " +
+                "ProductCode=\"12346\" RevNbr=\"6\" SerialNbr=\"2\" /></CanTable></Devices>");
+
+            var globals = StartFilesAndInventory();
+            Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, globals.Site.SetValue("site/control_table/control/60", "1", 0));
+            Assert.Contains("DriverId=\"1\" NodeId=\"51\"", File.ReadAllText(CompasStaticVars.FlashPath + @"\User\devices.xml"));
+        }
     }
 }
