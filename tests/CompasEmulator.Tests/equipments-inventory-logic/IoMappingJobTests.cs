@@ -77,5 +77,15 @@ namespace CompasEmulator.Tests
                 Assert.Equal(0u, ((NodeMcu)module.MyCanOpenNode).CoVectorRelays.Value);
             }
         }
+
+        // The ADIO's LVD mapping: a relay named twice, through overlapping ranges, is mapped once.
+        [Fact]
+        public void AnLvdMappingWithOverlappingRangesMapsEachRelayOnce()
+        {
+            var lvd = new ZalmeMex.EquLinkables.Ixdefen.LinkableLvdMapping(8, null);
+            lvd.InitAndGetCollection(null, 0, 180, 0, 180, 0);
+            Assert.Equal(SomeEnum.SetValueCode.Ok, lvd.OfType<ElementConfig>().Single().Set("1-3,2"));
+            Assert.Equal(7u, lvd.MappingValue);
+        }
     }
 }
