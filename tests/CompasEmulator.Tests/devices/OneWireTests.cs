@@ -24,9 +24,9 @@ namespace CompasEmulator.Tests
         public void ADs18b20OnTheAdapterGetsItsTemperatureInSensorsAndActuators101()
         {
             var adapter = new PortAdapter();
-            // DS18B20 (family 0x28); scratchpad: 0x0191 = 401 x 1/16 degree = 25.0625.
+            // DS18B20 (family 0x28); scratchpad: 0x0191 = 401 x 1/16 degree = 25.0625, then its CRC8.
             var address = new byte[] { 0x28, 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07 };
-            adapter.Devices.Add(new BusDevice(address, new byte[] { 0x91, 0x01, 0x4B, 0x46, 0x7F, 0xFF, 0x0F, 0x10, 0x00 }));
+            adapter.Devices.Add(new BusDevice(address, new byte[] { 0x91, 0x01, 0x4B, 0x46, 0x7F, 0xFF, 0x0F, 0x10, 0x25 }));
             OneWireController controller = null;
             ElementData temperature = null;
             StartedProgram.Run(g =>
