@@ -46,6 +46,13 @@ namespace CompasEmulator.Tests
                 Assert.False(hasEvent("Electronic Lock 1 Disabled"), Events(sam));
                 Assert.True(lock1Asserted());
 
+                // The list ending with its separator: its empty entry allows no badge, not a badge reading 0.
+                Assert.Equal(SomeEnum.SetValueCode.Ok, sam.TableConfig[42].Set("1234;5678;"));
+                emulated.EmulateAccessRequest(0);
+                Assert.True(EmulatedSite.Until(() => hasEvent("Access Request Badge Reader 1 : 0")), Events(sam));
+                Assert.False(hasEvent("Electronic Lock 1 Disabled"), Events(sam));
+                Assert.True(lock1Asserted());
+
                 // An allowed badge: recorded, and the node releases the lock 1.
                 emulated.EmulateAccessRequest(5678);
                 Assert.True(EmulatedSite.Until(() => hasEvent("Access Request Badge Reader 1 : 5678")), Events(sam));

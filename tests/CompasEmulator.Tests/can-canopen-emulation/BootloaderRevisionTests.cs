@@ -42,6 +42,13 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void AZeroMajorRevisionKeepsItsMinor()
+        {
+            // 0.5 is older than 1.2 (not read as 5.0).
+            Assert.Equal(-1, CompareNodeSoftwareWithFile("v0.5", "module_1.2.acan"));
+        }
+
+        [Fact]
         public void AHexLineIsValidOnlyWithItsChecksum()
         {
             Assert.True(BootloaderHelper.LineIsValid(":0300300002337A1E"));

@@ -58,7 +58,8 @@ namespace CompasEmulator.Tests
 
     /// <summary>
     /// The DS2438 (temperature and humidity module) read of OneWireDevice.RefreshDatas, the path of the 1-Wire job's
-    /// humidity: page 0 checked by its CRC8, temperature in 1/32 degree, humidity from the voltage.
+    /// humidity: page 0 checked by its CRC8, temperature in 1/32 degree, humidity from the voltage. A DS18B20's
+    /// scratchpad is checked by its CRC8 too.
     /// </summary>
     public class OneWireDs2438Tests
     {
@@ -93,6 +94,18 @@ namespace CompasEmulator.Tests
             device.RefreshDatas(AdapterWithPage0(false), null);
             Assert.True(float.IsNaN(device.Datas[OneWireDevice.T].Value));
             Assert.True(float.IsNaN(device.Datas[OneWireDevice.H].Value));
+        }
+
+        [Fact]
+        public void ADisconnectedDs18b20GivesNoTemperature()
+        {
+            // A sensor that no longer answers reads as all ones (0xFFFF would be -0.06 degree).
+            var address = new byte[] { 0x28, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17 };
+            var adapter = new PortAdapter();
+            adapter.Devices.Add(new BusDevice(address, new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF }));
+            var device = new OneWireDevice(address);
+            device.RefreshDatas(adapter, null);
+            Assert.True(float.IsNaN(device.Datas[OneWireDevice.T].Value));
         }
     }
 }
