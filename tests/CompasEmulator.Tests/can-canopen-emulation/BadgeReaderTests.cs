@@ -53,7 +53,8 @@ namespace CompasEmulator.Tests
                 Assert.False(hasEvent("Electronic Lock 1 Disabled"), Events(sam));
                 Assert.True(lock1Asserted());
 
-                // An allowed badge: recorded, and the node releases the lock 1.
+                // An allowed badge, the list comma separated as its setting asks: recorded, and the node releases the lock 1.
+                Assert.Equal(SomeEnum.SetValueCode.Ok, sam.TableConfig[42].Set("1234,5678"));
                 emulated.EmulateAccessRequest(5678);
                 Assert.True(EmulatedSite.Until(() => hasEvent("Access Request Badge Reader 1 : 5678")), Events(sam));
                 Assert.True(EmulatedSite.Until(() => hasEvent("Electronic Lock 1 Disabled")), Events(sam));
