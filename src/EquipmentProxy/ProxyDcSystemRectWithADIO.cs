@@ -259,10 +259,9 @@ namespace ZalmeMex.EquipmentProxy
 
             try
             {
-                // TimeLastModeChange is read as it stands after any mode change above. When
-                // decideToChangeOfMode is true, it already holds the moment Test was left.
+                // The record runs from the start of the test.
                 var ebdr = new ElementBatteryDischargingRecord(EdBatteryCurrent.TheElementDataRecord,
-                    EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastModeChange);
+                    EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastBatTestStart);
 
                 // Shift the last results into the Previous slots before overwriting them.
                 // LastBatTestDischargedCapacity and its Ah value are not written here;
@@ -1080,11 +1079,11 @@ namespace ZalmeMex.EquipmentProxy
                     {
                         if (alarms[i].Id < 25)
                         {
-                            s += 1 << (int)(alarms[i].Id - 1);
+                            s |= 1 << (int)(alarms[i].Id - 1);
                         }
                         else if (alarms[i].Id >= 25 && alarms[i].Id <= 37)
                         {
-                            s += 1 << (int)(alarms[i].Id - 1 - 5);
+                            s |= 1 << (int)(alarms[i].Id - 1 - 5);
                         }
                     }
                 }

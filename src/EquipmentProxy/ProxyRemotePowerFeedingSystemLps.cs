@@ -46,9 +46,9 @@ namespace ZalmeMex.EquipmentProxy
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void RefreshRemoteSitesDico()
     {
-      // Keys left at zero by an earlier reset are dropped before counting; existing counts are
-      // kept, so later counts add on top of them.
-      ProxyUpConverterSystemLps36.CleanDicoIfZero(ref ListOfAllSites);
+      // Counts are zeroed, not cleared, before counting; keys still at zero after the scan
+      // are removed below.
+      ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfAllSites);
       
       foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
       {
@@ -207,7 +207,8 @@ namespace ZalmeMex.EquipmentProxy
       ProxyUpConverterSystemLps36.ResetDicoValues(ref ListOfPoweredSiteIdWithPossibleFeedProblem);
       foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
       {
-        // Unlike the other loops, this one does not skip a shelf whose ProxyLps36 is null.
+        // Like the other loops, a shelf whose ProxyLps36 is null is skipped.
+        if (converterSystem.ProxyLps36 == null) continue;
         foreach (uint sitID in converterSystem.ProxyLps36.ListOfPoweredSiteId.Keys)
         {
           if (!ListOfPoweredSiteId.ContainsKey(sitID))
@@ -266,6 +267,7 @@ namespace ZalmeMex.EquipmentProxy
         ProxyUpConverterSystemLps36.RemInfo data;
         foreach (UpConverterSystem converterSystem in _remotePowerFeeding.DicoUpConverterSystem.Values)
         {
+          if (converterSystem.ProxyLps36 == null) continue;
           data = converterSystem.ProxyLps36.GetNumberOfPowerLineConnectedToSiteId(rs.Id);
           numberOfLine += data.NumberOfLine;
           powerToRs += data.Power;

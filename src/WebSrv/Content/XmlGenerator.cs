@@ -31,6 +31,7 @@ namespace ZalmeMex.WebSrv.Content
         private bool _isSavingRecords;
         private bool _savedSuccesful;
         private string _saverecordsTextToAdd;
+        private readonly List<EventToAppend> _eventsNotWritten = new List<EventToAppend>();
 
         /// <summary>
         /// The settings of the XML written for the Features files (PmsPowerPlanning's health check),
@@ -168,7 +169,8 @@ namespace ZalmeMex.WebSrv.Content
 
             var writer = new StreamWriter(ms, System.Text.Encoding.UTF8);
 
-            var toAppendCopy = new List<EventToAppend>();
+            // Events taken earlier whose write did not complete are written again first.
+            var toAppendCopy = new List<EventToAppend>(_eventsNotWritten);
             // The pending events are copied and cleared under the same lock that producers use.
             // Each event is then written exactly once, and new events that arrive during the file
             // write wait for the next save.
@@ -180,11 +182,13 @@ namespace ZalmeMex.WebSrv.Content
                 }
                 _compasMonitoringGlobals.ListEventsToAppend.Clear();
             }
+            _eventsNotWritten.Clear();
+            _eventsNotWritten.AddRange(toAppendCopy);
             foreach (var e in toAppendCopy)
             {
                 var builder = new StringBuilder();
                 builder.Append("<event ");
-                builder.Append("path=\"" + e._path + "\" ");
+                builder.Append("path=\"" + ReplaceWithXmlEscapeCharacters(e._path) + "\" ");
                 builder.Append("id=\"" + e._elementEvent.Id.ToString(CompasStaticVars.TheCultureInfo) + "\" ");
                 builder.Append("datetime=\"" + e._elementEvent.Time.ToString("s") + "\" ");
 
@@ -202,8 +206,6 @@ namespace ZalmeMex.WebSrv.Content
                     builder.Append("severity_level=\"" + e._elementEvent.TheEventSeverityLevel.ToString(CompasStaticVars.TheCultureInfo) + "\" ");
                     builder.Append("type=\"" + SomeEnum.EventTypeToString(e._elementEvent.EventType) + "\"");
                 }
-                // Only the event name is escaped. The path, id and alarm id are placed inside
-                // attribute quotes as they are.
                 builder.Append(">" + ReplaceWithXmlEscapeCharacters(e._elementEvent.Name));
                 builder.Append("</event>");
 
@@ -382,6 +384,9 @@ namespace ZalmeMex.WebSrv.Content
                     _compasMonitoringGlobals.MustRecreateEventsFlatFile = false;
                 }
 
+                // The taken events are now on flash, so they are no longer kept for another try.
+                _eventsNotWritten.Clear();
+
                 // The older events file is removed only once, when requested, and only if it
                 // exists.
                 if (_compasMonitoringGlobals.MustDeleteOldFileEvents == true && File.Exists(CompasStaticVars.FlashPath + @"\User\events.xml"))
@@ -408,10 +413,8 @@ namespace ZalmeMex.WebSrv.Content
 
                 _compasMonitoringGlobals.AutoArchivePeriodInHourCounter = 0;
 
-                // The timestamp suffix gives each archive its own file name. It uses the 12-hour
-                // "hh" format with no AM/PM marker, so 01:00 and 13:00 on the same day give the
-                // same name.
-                SaveRecords("_" + DateTime.Now.ToString("yyyy-MM-dd_hh-mm-ss"), true);
+                // The timestamp suffix gives each archive its own file name.
+                SaveRecords("_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"), true);
 
                 return true;
             }
@@ -436,6 +439,7 @@ namespace ZalmeMex.WebSrv.Content
                 // A thread started here returns true at once. That only means the save was
                 // started, not that it succeeded. The result is left in _savedSuccesful.
                 var thread = new Thread(SaveRecordsThread) {Priority = ThreadPriority.BelowNormal};
+                _isSavingRecords = true;
                 thread.Start();
                 return true;
             }

@@ -86,6 +86,16 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void AmbientTemperatureHighOutsideItsRangeIsRefused()
+        {
+            // Setting 132 takes 5..100: 150 is refused and the limit keeps its value.
+            ElementConfig high = _dc.TableConfig.GetByKeyNullIfNotFound(132);
+            string before = high.ValueString;
+            Assert.NotEqual(SomeEnum.SetValueCode.Ok, high.SetIfLicenceIsOkAndLog("150", _dc, _site.Globals.MyLicense));
+            Assert.Equal(before, high.ValueString);
+        }
+
+        [Fact]
         public void DcBusHighRaisesAndClearsWithItsHysteresis()
         {
             // With an MCU the alarm is the MCU's own (its alarm vector); the proxy compares the bus voltage with the
@@ -131,6 +141,27 @@ namespace CompasEmulator.Tests
             lock (_dc.TableEvent)
             {
                 Assert.Contains(_dc.TableEvent, e => e.Name == "Battery Test Requested");
+            }
+        }
+
+        [Fact]
+        public void StandardControlsStandWithoutBatteryManagement()
+        {
+            // Without an MCU the battery is not managed: no battery controls, but the equipment's standard ones.
+            ProxyDcSystemCar car = _dc.ProxyDCSystemCar;
+            car.ProxyOptions.McuManageBattery = false;
+            try
+            {
+                _dc.TableControl.Clear();
+                car.InitTableControl();
+                Assert.Null(_dc.TableControl.GetByKeyNullIfNotFound(3));          // Force Battery Test
+                Assert.NotNull(_dc.TableControl.GetByKeyNullIfNotFound(501));     // Clear My Events
+            }
+            finally
+            {
+                car.ProxyOptions.McuManageBattery = true;
+                _dc.TableControl.Clear();
+                car.InitTableControl();
             }
         }
 

@@ -38,6 +38,16 @@ namespace CompasEmulator.Tests
             Assert.Equal(4, interpreter.DicoParsedTextLines[9].Count); // y := TRUE ;
         }
 
+        // Job: a plain VAR block declares the block's internal variables, with their initial values.
+        [Fact]
+        public void StructuredTextVarBlockDeclaresInternalVariablesWithTheirInitialValues()
+        {
+            var block = new STFunctionBlock(new STInterpreter(null, ""), null, "PRG", 1);
+            block.ParseDeclaration(new STExtractor("VAR\n  n : UINT := 7;\n  r : REAL := 2;\nEND_VAR\nn := 1;\n"));
+            Assert.Equal("7", STDataType.TypeUint.Get(block, "n", STEnum.VariableSense.Internal));
+            Assert.Equal("2", STDataType.TypeReal.Get(block, "r", STEnum.VariableSense.Internal));
+        }
+
         // Job: Lua scripts run (MoonSharp); a failing one counts an error.
         [Fact]
         public void LuaScriptRunsAndAFailingOneCountsAnError()
@@ -94,6 +104,15 @@ namespace CompasEmulator.Tests
             plan.MergeWith(later);
             Assert.Equal(200, plan.GetPlanAt(t).Power);
             Assert.Equal(1500, plan.GetPlanAt(t.AddMinutes(-20)).Power);
+        }
+
+        // Job: the power plan reads a CommandRequest whose root follows its XML declaration on the next line.
+        [Fact]
+        public void PowerPlanXmlWithTheRootOnTheLineAfterTheDeclarationIsParsed()
+        {
+            string xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<CommandRequest><EAN>871</EAN><unitName>Gen1</unitName></CommandRequest>";
+            var plan = new PowerPlanning(XmlReader.Create(new StringReader(xml)));
+            Assert.Equal("Gen1", plan.UnitName);
         }
 
         // Job: generic commands (Features/SiteMgr): a command line is split and the DELAY command runs.
