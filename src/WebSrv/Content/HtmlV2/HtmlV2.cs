@@ -250,7 +250,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                 // The empty group is not offered as a filter entry. The same rule applies to empty
                 // subgroups below.
                 if (group != CStr.Gen.Empty)
-                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(group.Str) + "\",null)'> -> " + group.Translate(info.Lang) + "</a></li>");
+                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(group.Str) + "\",null)'> -> " + group.Translate(info.Lang) + "</a></li>");
             }
             html.Append("</ul>");
             html.Append("</div>");
@@ -259,15 +259,15 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             {
                 html.Append("\r\n" +
                             "            <div class='btn-group btn-group-sm' id='dropSubGroup'>\r\n" +
-                            "              <a class='btn " + btnTypeSubGroup + "' href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(filteredGroup.Str) + "\",null)'>" + SubGroupFILTER + "</a>");
+                            "              <a class='btn " + btnTypeSubGroup + "' href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(filteredGroup.Str) + "\",null)'>" + SubGroupFILTER + "</a>");
                 html.Append("<button type='button' class='btn " + btnTypeSubGroup + " dropdown-toggle' data-toggle='dropdown'>\r\n" +
                 "                <span class='caret'></span>\r\n" +
                 "              </button>");
                 html.Append("<ul id='select_subgroup'  class='dropdown-menu' role='menu'>");
-                html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(filteredGroup.Str) + "\",null)'>No Subgroup Filter</a></li>");
+                html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(filteredGroup.Str) + "\",null)'>No Subgroup Filter</a></li>");
                 foreach (IStrPtr subgroup in Dico[filteredGroup]) {
                     if (subgroup != CStr.Gen.Empty)
-                        html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(filteredGroup.Str) + "\",\"" + HtmlV2Site.JsStringInAttr(subgroup.Str) + "\")'> -> " + subgroup.Translate(info.Lang) + "</a></li>");
+                        html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(filteredGroup.Str) + "\",\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(subgroup.Str) + "\")'> -> " + subgroup.Translate(info.Lang) + "</a></li>");
                 }
                 html.Append("</ul>");
 
@@ -318,7 +318,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(null,null)'>View All - No Filter</a></li>");
             foreach (IStrPtr group in Dico.Keys) {
                 if (group != CStr.Gen.Empty)
-                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(group.Str) + "\",null)'> -> " + group.Translate(info.Lang) + "</a></li>");
+                    html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(group.Str) + "\",null)'> -> " + group.Translate(info.Lang) + "</a></li>");
 
             }
             html.Append("</ul>");
@@ -328,16 +328,16 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
             {
                 html.Append("\r\n" +
                             "            <div class='btn-group btn-group-sm' id='dropSubGroup'>\r\n" +
-                            "              <a class='btn " + btnTypeSubGroup + "' href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(info.Group) + "\",null)'>" + SubGroupFILTER + "</a>");
+                            "              <a class='btn " + btnTypeSubGroup + "' href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(info.Group) + "\",null)'>" + SubGroupFILTER + "</a>");
                 html.Append("<button type='button' class='btn " + btnTypeSubGroup + " dropdown-toggle' data-toggle='dropdown'>\r\n" +
                 "                <span class='caret'></span>\r\n" +
                 "              </button>");
                 html.Append("<ul class='dropdown-menu' role='menu'>");
 
-                html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(info.Group) + "\",null)'>No Subgroup Filter</a></li>");
+                html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(info.Group) + "\",null)'>No Subgroup Filter</a></li>");
                 foreach (IStrPtr subgroup in Dico[filteredGroup]) {
                     if (subgroup != CStr.Gen.Empty)
-                        html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + HtmlV2Site.JsStringInAttr(info.Group) + "\",\"" + HtmlV2Site.JsStringInAttr(subgroup.Str) + "\")'> -> " + subgroup.Translate(info.Lang) + "</a></li>");
+                        html.Append("<li><a href='Javascript:FilterWithGroupSubgroup(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(info.Group) + "\",\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(subgroup.Str) + "\")'> -> " + subgroup.Translate(info.Lang) + "</a></li>");
                 }
                 html.Append("</ul>");
                 html.Append("</div>");

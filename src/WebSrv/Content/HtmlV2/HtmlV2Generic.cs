@@ -79,7 +79,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             StringBuilder h = new StringBuilder("");
             h.Append("<div class = 'panel panel-default'>");
             h.Append("<div class = \"panel-heading\">");
-            h.Append("<h4 class='panel-title'><a href = 'javascript:ViewFilteredElements(\"" + HtmlV2Site.JsStringInAttr(titlePtr.Str) + "\",null)'>");
+            h.Append("<h4 class='panel-title'><a href = 'javascript:ViewFilteredElements(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(titlePtr.Str) + "\",null)'>");
             h.Append(System.Net.WebUtility.HtmlEncode(titlePtr.Translate(info.Lang)));
             h.Append("</a><div class='btn-group btn-group-xs pull-right'>");
 

@@ -53,19 +53,6 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             return System.Net.WebUtility.HtmlEncode(text);
         }
 
-        internal static string JsStringInAttr(string text)
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (char c in text ?? "")
-            {
-                if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '_')
-                    sb.Append(c);
-                else
-                    sb.Append("\\u" + ((int)c).ToString("x4", System.Globalization.CultureInfo.InvariantCulture));
-            }
-            return sb.ToString();
-        }
-
         #region Summary
         /*-------------------------Summary------------------------------------*/
         public static void AppendDataSummaryForEqu(Equipment equ, ref StringBuilder html, string lang)
@@ -1215,7 +1202,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
             {
                 SortedK1CollOfElementNameGroupSubGroup col2 = col[key1];
                 if (key1 != CStr.Gen.Empty)
-                    str.Append("<tr class='warning'><th colspan='8'><a href = 'javascript:ViewFilteredElements(\"" + JsStringInAttr(key1.Str) + "\",null)'>" + HtmlText(key1.Translate(info.Lang)) + "</a></th></tr>");
+                    str.Append("<tr class='warning'><th colspan='8'><a href = 'javascript:ViewFilteredElements(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(key1.Str) + "\",null)'>" + HtmlText(key1.Translate(info.Lang)) + "</a></th></tr>");
                 foreach (IStrPtr key2 in col2.Keys)//key2 = G name
                 {
                     if (key2 != CStr.Gen.Empty)
@@ -1224,7 +1211,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                         if (info.EquView == IntStrViews.EventTable)
                             str.Append("<tr class='active'><th colspan='8'>" + HtmlText(key2.Translate(info.Lang)) + "</th></tr>");
                         else
-                            str.Append("<tr class='active'><th colspan='8'><a href = 'javascript:ViewFilteredElements(\"" + JsStringInAttr(elementName) + "\",\"" + JsStringInAttr(key2.Str) + "\")'>" + HtmlText(key2.Translate(info.Lang)) + "</a></th></tr>");
+                            str.Append("<tr class='active'><th colspan='8'><a href = 'javascript:ViewFilteredElements(\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(elementName) + "\",\"" + ZalmeMex.Features.Html.IndexPageSite.JsString(key2.Str) + "\")'>" + HtmlText(key2.Translate(info.Lang)) + "</a></th></tr>");
                     }
                     CollOfElementNameGroupSubGroup col3 = col2[key2];
                     foreach (IElementNameGroupSubGroup ene in col3)
