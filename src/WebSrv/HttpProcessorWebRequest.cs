@@ -32,6 +32,8 @@ namespace ZalmeMex.WebSrv
 
         private Request bvs;
 
+        private static readonly System.Collections.Generic.Dictionary<string, long> UsedDigests = new System.Collections.Generic.Dictionary<string, long>();
+
         public string AuthLogin
         {
             get { return _authLogin; }
@@ -181,7 +183,7 @@ namespace ZalmeMex.WebSrv
                             var elapsedTime = now - timestamp;
                             // 30 s Validity
                             DigestOk = true;
-                            if (elapsedTime < 30 * 10000000L)
+                            if (elapsedTime >= 0 && elapsedTime < 30 * 10000000L && RegisterDigestUse(DigestNonce + ":" + DigestNc + ":" + DigestCnonce, timestamp, now))
                             {
                                 _authID = Authenticator.GetUserNameId(DigestUsername);
                                 return;
@@ -199,6 +201,23 @@ namespace ZalmeMex.WebSrv
                 return;
             }
 
+        }
+
+        internal static bool RegisterDigestUse(string key, long timestamp, long now)
+        {
+            lock (UsedDigests)
+            {
+                var expired = new System.Collections.Generic.List<string>();
+                foreach (var entry in UsedDigests)
+                    if (now - entry.Value >= 30 * 10000000L)
+                        expired.Add(entry.Key);
+                foreach (var k in expired)
+                    UsedDigests.Remove(k);
+                if (UsedDigests.ContainsKey(key))
+                    return false;
+                UsedDigests.Add(key, timestamp);
+                return true;
+            }
         }
 
         private string GetComaValueInDigest(string text, string aname)

@@ -163,7 +163,7 @@ namespace ZalmeMex.Features.WebSrv
 							Int64 dt = TimeMgr.CachedNow.Ticks - value;
 
 							DigestOk = true;
-							if (dt < 300000000)
+							if (dt >= 0 && dt < 300000000 && ZalmeMex.WebSrv.HttpProcessorWebRequest.RegisterDigestUse(DigestNonce + ":" + DigestNc + ":" + DigestCnonce, value, TimeMgr.CachedNow.Ticks))
 							{
 								_authId = compasMonitoringGlobals.AuthenticationMgr.GetUserNameId(DigestUsername);
 								return;

@@ -428,7 +428,7 @@ namespace ZalmeMex.Features.WebSrv
                         var currentTicks = TimeMgr.CachedNow.Ticks;
                         var diff = currentTicks - digestTicks;
                         DigestOk = true;
-                        if (diff < 30 * TimeSpan.TicksPerSecond)
+                        if (diff >= 0 && diff < 30 * TimeSpan.TicksPerSecond && ZalmeMex.WebSrv.HttpProcessorWebRequest.RegisterDigestUse(DigestNonce + ":" + DigestNc + ":" + DigestCnonce, digestTicks, currentTicks))
                         {
                             _user = _webServer.WebAuthentication.GetUserNameId(DigestUsername);
                             return;
