@@ -35,8 +35,8 @@ namespace ZalmeMex.OsPlatform
         }
 
         /// <summary>
-        /// A zero HTTPS port means stop. The first non-zero call starts the worker thread; later
-        /// calls rewrite the settings and kill the process so the loop restarts it with them.
+        /// A zero HTTPS port means stop. A non-zero call starts the worker thread when none runs;
+        /// otherwise it rewrites the settings and kills the process so the loop restarts it with them.
         /// </summary>
         public void CheckState(uint httpsPort, uint httpPort, string certPath, TlsVersion minTlsVersion)
         {
@@ -46,7 +46,7 @@ namespace ZalmeMex.OsPlatform
             _minTlsVersion = minTlsVersion;
             if (_httpsPort != 0)
             {
-                if (ThreadHttps == null)
+                if (ThreadHttps == null || !ThreadHttps.IsAlive)
                 {
                     ThreadHttps = new Thread(Https) { Priority = ThreadPriority.BelowNormal, Name = "Https" };
                     ThreadHttps.Start();
@@ -95,8 +95,8 @@ namespace ZalmeMex.OsPlatform
                         Directory.CreateDirectory(_runningFolder);
                     if (CompasStaticVars.CompasMode == CompasMode.Pc)
                         CompressionHelper.ExtractFilesToFolder("ZalmeMex.EmbeddedResources.BinariesZipped.zip", new List<string> {"libeay32.dll", "ssleay32.dll", "compas_https.exe", "compas.pem"}, _runningFolder, true);
-                    WriteConfigFileAndCertif();
                 }
+                WriteConfigFileAndCertif();
             }
             catch (Exception ex)
             {
@@ -134,9 +134,7 @@ namespace ZalmeMex.OsPlatform
                 catch(Exception ex)
                 {
                     _compasGlobals.Debug.AddToListExceptions(ex);
-                    // Recursion restarts setup and the loop after a failure; each new failure adds
-                    // a stack frame.
-                    Https();
+                    Thread.Sleep(500);
                 }
             }
         }

@@ -41,17 +41,30 @@ namespace ZalmeMex.WebSrv
         }
 
         /// <summary>
-        /// A non-zero port starts the worker thread only while none exists. Port 0 kills the
-        /// running process, and the worker loop then reads 0 and stops instead of restarting it.
+        /// A non-zero port starts the worker thread when none runs, else kills the process so that
+        /// the worker loop restarts it on the new port. Port 0 kills the running process, and the
+        /// worker loop then reads 0 and stops instead of restarting it.
         /// </summary>
         public void CheckState()
         {
             if (WebHttpsPort.Value != 0)
             {
-                if (ThreadHttps == null)
+                if (ThreadHttps == null || !ThreadHttps.IsAlive)
                 {
                     ThreadHttps = new Thread(Https) { Priority = ThreadPriority.BelowNormal };
                     ThreadHttps.Start();
+                }
+                else if (_procHttps != null)
+                {
+                    try
+                    {
+                        // The worker loop restarts the process with a freshly written config.
+                        _procHttps.Kill();
+                    }
+                    catch
+                    {
+                        //ignored
+                    }
                 }
             }
             else
@@ -141,8 +154,8 @@ namespace ZalmeMex.WebSrv
         }
 
         /// <summary>
-        /// Setup runs only when the executable is not already in RunningFolder. Otherwise the
-        /// existing config file is used as it is.
+        /// Setup runs only when the executable is not already in RunningFolder. The config file
+        /// is rewritten before each start so that it follows the current ports.
         /// </summary>
         public void Https()
         {
@@ -180,8 +193,6 @@ namespace ZalmeMex.WebSrv
                 {
                     File.Copy(pems[0],RunningFolder + "\\compas.pem",true);
                 }
-
-                WriteConfigFile();
             }
 
             // Built after setup so that it uses the final RunningFolder.
@@ -197,6 +208,7 @@ namespace ZalmeMex.WebSrv
                 {
 
                     _compasGlobals.Debug.DebugStrings.AddString("Starting Https Server");
+                    WriteConfigFile();
                     _procHttps = Process.Start(startInfo);
 
                     _procHttps.WaitForExit();
@@ -218,7 +230,7 @@ namespace ZalmeMex.WebSrv
                 catch (Exception ex)
                 {
                     _compasGlobals.Debug.DebugStringsExceptions.AddException(ex); 
-                    Https();
+                    Thread.Sleep(500);
                 }
             }
         }
