@@ -152,6 +152,11 @@ namespace ZalmeMex.WebSrv
             {
                 if (uriString.IndexOf(".") < 1)
                 {
+                    string[] splitPath = uriString.Split(new char[] { '?' });
+                    if (splitPath.Length == 2)
+                        _urlParameters = splitPath[1];
+                    uriString = splitPath[0];
+                    _urlAbsolutePathNoparam = splitPath[0];
                     if(!uriString.EndsWith("/"))
                         uriString += "/";
                 }

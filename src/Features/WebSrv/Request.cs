@@ -220,6 +220,14 @@ namespace ZalmeMex.Features.WebSrv
             if (uriString.Length <= 0) return;
 
             var re = new string[2];
+            if (uriString.IndexOf(".", StringComparison.Ordinal) < 1)
+            {
+                //Remove any parameters in the url of a directory
+                re = uriString.Split('?');
+                _urlParameters = re.Length == 2 ? re[1] : "";
+                uriString = re[0];
+                _urlAbsolutePathNoparam = re[0];
+            }
             // A path with no dot past position 0 is treated as a directory and given a trailing
             // "/".
             if (uriString.IndexOf(".", StringComparison.Ordinal) < 1 && !uriString.EndsWith("/"))

@@ -25,6 +25,7 @@ namespace CompasEmulator.Tests
 
         [Theory]
         [InlineData("/", "text/html", "url=./index.html")]
+        [InlineData("/?page=site", "text/html", "url=./index.html")]
         [InlineData("/index.html", "text/html", "lefttree")]
         [InlineData("/head.html", "text/html", "header1")]
         [InlineData("/content.html", "text/html", "</html>")]
