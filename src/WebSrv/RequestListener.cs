@@ -97,6 +97,7 @@ namespace ZalmeMex.WebSrv
         public void StartListening(int port)
         {
             _port = port;
+        bindAgain:
             IPEndPoint localEndPoint = new IPEndPoint(IPAddress.Any, _port);
 
             _listenerWeb = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
@@ -136,7 +137,7 @@ namespace ZalmeMex.WebSrv
                 Thread.Sleep(500);
                 if (_active)
                 {
-                    StartListening(_port);
+                    goto bindAgain;
                 }
             }
         }
