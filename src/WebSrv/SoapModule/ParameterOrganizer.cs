@@ -75,10 +75,10 @@ namespace ZalmeMex.WebSrv.SoapModule
 
                 ((ArrayList)enumerator.Value).CopyTo(paramValues, 0);
 
-                // A requested name missing from actualParameterNames yields null here, and the
-                // cast then throws. A non-array parameter keeps only its first value: "a","b"
+                // A requested name missing from actualParameterNames yields null here and is
+                // treated as non-array. A non-array parameter keeps only its first value: "a","b"
                 // gives "a".
-                if (((ClassExtractor.ClassType)classTypesCol[paramList.paramName[i]]).Equals(ClassExtractor.ClassType.Array) == true)
+                if (classTypesCol[paramList.paramName[i]] is ClassExtractor.ClassType && ((ClassExtractor.ClassType)classTypesCol[paramList.paramName[i]]).Equals(ClassExtractor.ClassType.Array) == true)
                 {
                     paramList.paramValue[i] = paramValues;
                 }
