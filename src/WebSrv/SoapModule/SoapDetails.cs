@@ -77,9 +77,8 @@ namespace ZalmeMex.WebSrv.SoapModule
 		{
 			int index = sentRequest.IndexOf("<soap");
 
-			// An index of 0, meaning the text starts with "<soap", is treated the same as not
-			// found and returns an empty string.
-			if (index > 0)
+			// An index of 0, meaning the text starts with "<soap", returns the whole text.
+			if (index >= 0)
 			{
 				String result = sentRequest.Substring (index);
 
@@ -164,7 +163,7 @@ namespace ZalmeMex.WebSrv.SoapModule
 
 			// LastIndexOf returns -1 when there is no "/", which makes startTrans 0.
 			int startTrans = requestedUrl.LastIndexOf("/") + 1;
-			int lengthWanted = requestedUrl.LastIndexOf(".");
+			int lengthWanted = requestedUrl.Substring(0, atIndex).LastIndexOf(".");
 
 			string result = "";
 			// A "." after the last "/" (for example "x.asmx?wsdl") sends the request down the WSDL
