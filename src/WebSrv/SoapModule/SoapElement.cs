@@ -116,7 +116,7 @@ namespace ZalmeMex.WebSrv.SoapModule
                 {
                     if (namespaceVal != "")
                     {
-                        if (namespaceVal == ((SoapElement)ienum.Current).namespaceName)
+                        if (namespaceVal == ((SoapAttribute)ienum.Current).namespaceName)
                         {
                             return ((SoapAttribute)ienum.Current);
                         }
