@@ -28,7 +28,7 @@ namespace ZalmeMex.WebSrv.SoapModule
 			sReq = sp.GetPacketBody(sReq, sReq.NamespaceName);
 
 
-			MethodAndParameterContent methodParam = ExtractWebServiceDetails(sReq);
+			MethodAndParameterContent methodParam = sReq == null ? new MethodAndParameterContent() : ExtractWebServiceDetails(sReq);
 			method = methodParam.methodName;
 			parameterNames = methodParam.parameterName;
 			parameterValues = methodParam.parameterValue;
