@@ -33,6 +33,7 @@ namespace ZalmeMex.WebSrv.SoapModule
 			int wCurrentPos = 0;
 			bool wRetVal = false;
 			string wNamespace = "";
+			isRootElement = true;
 			wRetVal = DecodeMessage(soapMessage, ref wCurrentPos, ref aSoapElement);
 			wRetVal = ValidateVersion(ref aSoapElement, out wNamespace);
 			return wRetVal;
@@ -91,6 +92,13 @@ namespace ZalmeMex.WebSrv.SoapModule
 			while (currentPos < soapMessage.Length && currentPos >= 0)
 			{
 				int wtagAt = soapMessage.IndexOf("<", currentPos);
+				if (wtagAt >= 0 && wtagAt + 1 < soapMessage.Length && (soapMessage[wtagAt + 1] == '?' || soapMessage[wtagAt + 1] == '!'))
+				{
+					string wSkipTo = soapMessage.IndexOf("<!--", wtagAt) == wtagAt ? "-->" : soapMessage.IndexOf("<![CDATA[", wtagAt) == wtagAt ? "]]>" : ">";
+					int wSkipAt = soapMessage.IndexOf(wSkipTo, wtagAt);
+					currentPos = wSkipAt < 0 ? soapMessage.Length : wSkipAt + wSkipTo.Length;
+					continue;
+				}
 				if (wtagAt >= 0)
 				{
 					currentPos = wtagAt + 1;
@@ -110,7 +118,10 @@ namespace ZalmeMex.WebSrv.SoapModule
 						SoapElement wChildElement = new SoapElement(wBeginTag.tagAccessor, wBeginTag.tagNS, wBeginTag.tagValue);
 						ExtractAttributes(ref wChildElement, wBeginTag.tagAttributeString);
 						aSoapElement.AddChildElement(wChildElement);
-						wRetVal = DecodeMessage(soapMessage, ref currentPos, ref wChildElement);
+						if (!wIsEmptyTag)
+						{
+							wRetVal = DecodeMessage(soapMessage, ref currentPos, ref wChildElement);
+						}
 					}
 					else
 					{
@@ -173,11 +184,8 @@ namespace ZalmeMex.WebSrv.SoapModule
 			}
 			if (wIndexOfGreater > currentPos)
 			{
-				if (soapMessage[wIndexOfGreater - 1] == '/')
-				{
-					isEmptyTag = true;
-				}
-				bt.tagAttributeString = soapMessage.Substring(currentPos, wIndexOfGreater - currentPos);
+				isEmptyTag = soapMessage[wIndexOfGreater - 1] == '/';
+				bt.tagAttributeString = soapMessage.Substring(currentPos, wIndexOfGreater - currentPos - (isEmptyTag ? 1 : 0)).TrimEnd();
 				SplitNSFromMessage(bt.tagAttributeString, out bt.tagNS, out bt.tagAccessor);
 				currentPos = wIndexOfGreater + 1;
 				char wNextChar = GetNextChar(soapMessage, ref currentPos);

@@ -25,5 +25,24 @@ namespace CompasEmulator.Tests
             Assert.Equal(new[] { "path", "value" }, names);
             Assert.Equal(new[] { "site/config/3", "12" }, values);
         }
+
+        [Fact]
+        public void EnvelopeAfterAnXmlDeclarationKeepsAnEmptyParameter()
+        {
+            const string envelope =
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n" +
+                "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<SetValue xmlns=\"http://tempuri.org/\"><path /><value>12</value></SetValue>" +
+                "</soap:Body></soap:Envelope>";
+
+            string method;
+            string[] names;
+            string[] values;
+            new SoapPacketExtractor().ProcessSoapPacket(envelope, out method, out names, out values);
+
+            Assert.Equal("SetValue", method);
+            Assert.Equal(new[] { "path", "value" }, names);
+            Assert.Equal(new[] { "", "12" }, values);
+        }
     }
 }
