@@ -163,9 +163,8 @@ namespace ZalmeMex.WebSrv
             catch (Exception e)
             {
                 this.CompasMonitoringGlobals.Debug.AddToListExceptions(e);
-                // A failed start is retried by recursion with no limit or delay, so a port that
-                // stays busy keeps retrying.
-                Activate();
+                // A failed start is logged only: the Web Server thread of CxcHpThreads calls
+                // Activate again after its 100 ms period.
             }
         }
 

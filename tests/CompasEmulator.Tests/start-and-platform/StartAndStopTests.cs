@@ -1,3 +1,4 @@
+using System.Threading;
 using Xunit;
 
 namespace CompasEmulator.Tests
@@ -23,6 +24,18 @@ namespace CompasEmulator.Tests
             var text = ProgramProcess.Run(StartedProgram.FreePort() + " " + StartedProgram.FreePort() + " LIST", "not-a-number");
             Assert.Contains("Please enter your choice : ", text);
             Assert.Contains("Wrong Argument, Invalid System Number - starting default system", text);
+        }
+
+        [Fact]
+        public void AWebPortOutOfRangeLeavesTheProgramRunningTillEnter()
+        {
+            using (var program = new ProgramProcess("70000 " + StartedProgram.FreePort() + " 1"))
+            {
+                Assert.True(program.WaitFor("Press Enter To Stop Application"), program.Output);
+                Thread.Sleep(10000); // the web server's start fails over and over meanwhile
+                program.Stop();
+                Assert.Contains("Stopping Application...", program.Output);
+            }
         }
     }
 }
