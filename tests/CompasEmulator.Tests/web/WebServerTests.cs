@@ -210,6 +210,21 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void SoapHelloWorldAnswersAnEnvelopeWithoutDeclarationAndAnUnusedParameter()
+        {
+            Assert.Contains("Hello World !", _web.Get("/MonitoringWs.asmx/HelloWorld?_=1.5").Text);
+
+            var request = _web.Request("/MonitoringWs.asmx", "POST");
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"http://tempuri.org/HelloWorld\"";
+            var post = WebServerFixture.Send(request, Encoding.UTF8.GetBytes(
+                "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<HelloWorld xmlns=\"http://tempuri.org/\" /></soap:Body></soap:Envelope>"));
+            Assert.Equal(HttpStatusCode.OK, post.Status);
+            Assert.Contains("<HelloWorldResult>Hello World !</HelloWorldResult>", post.Text);
+        }
+
+        [Fact]
         public void DataRecordCsvAnswersAgain()
         {
             // Without a path it shows DC system 1, which the emulated CAN nodes bring in soon
