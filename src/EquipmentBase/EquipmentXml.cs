@@ -293,7 +293,7 @@ namespace ZalmeMex.EquipmentBase
 					ei.Path = ei.Path.Remove(0, equ.GetRelPath().Length);
 					for (int e = 0; e < equ.ListOfSubEquipment.Count; e++)
 					{
-						if (ei.Path.StartsWith(equ.ListOfSubEquipment[e].GetRelPath()))
+						if (SomeFunctions.CheckIfPathStartsWith(ei.Path, equ.ListOfSubEquipment[e].GetRelPath()))
 						{
 							XmlWriterAddNodeInfo(ei, equ.ListOfSubEquipment[e], xmlWriter, writeEndElement, level - 1);
 							return;
