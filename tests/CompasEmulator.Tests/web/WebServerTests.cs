@@ -25,6 +25,7 @@ namespace CompasEmulator.Tests
 
         [Theory]
         [InlineData("/", "text/html", "url=./index.html")]
+        [InlineData("/?page=site", "text/html", "url=./index.html")]
         [InlineData("/index.html", "text/html", "lefttree")]
         [InlineData("/head.html", "text/html", "header1")]
         [InlineData("/content.html", "text/html", "</html>")]
@@ -206,6 +207,21 @@ namespace CompasEmulator.Tests
 
             var wsdl = _web.Get("/MonitoringWs.asmx?wsdl");
             Assert.Contains("<wsdl:operation name=\"HelloWorld\">", wsdl.Text);
+        }
+
+        [Fact]
+        public void SoapHelloWorldAnswersAnEnvelopeWithoutDeclarationAndAnUnusedParameter()
+        {
+            Assert.Contains("Hello World !", _web.Get("/MonitoringWs.asmx/HelloWorld?_=1.5").Text);
+
+            var request = _web.Request("/MonitoringWs.asmx", "POST");
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"http://tempuri.org/HelloWorld\"";
+            var post = WebServerFixture.Send(request, Encoding.UTF8.GetBytes(
+                "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<HelloWorld xmlns=\"http://tempuri.org/\" /></soap:Body></soap:Envelope>"));
+            Assert.Equal(HttpStatusCode.OK, post.Status);
+            Assert.Contains("<HelloWorldResult>Hello World !</HelloWorldResult>", post.Text);
         }
 
         [Fact]
