@@ -320,8 +320,7 @@ namespace ZalmeMex.Xml
                 // the first match wins and the search stops.
                 for (i = 0; i < equ.ListOfSubEquipment.Count; i++)
                 {
-                    if (ei.Path != equ.ListOfSubEquipment[i].GetRelPath() &&
-                        !ei.Path.StartsWith(equ.ListOfSubEquipment[i].GetRelPath() + "/"))
+                    if (!SomeFunctions.CheckIfPathStartsWith(ei.Path, equ.ListOfSubEquipment[i].GetRelPath()))
                     {
                         continue;
                     }
