@@ -133,7 +133,7 @@ namespace ZalmeMex.Elements
         }
 
         /// <summary>
-        /// The same for a C10 battery (nInCn 10, what the first commit's DC system proxies pass).
+        /// The same for a C10 battery (nInCn 10, what the DC system proxies pass).
         /// </summary>
         public ElementBatteryCurrentAnalyser(ElementDataRecord currentRecord) : this(currentRecord, 10)
         {

@@ -3,7 +3,7 @@ using System;
 namespace ZalmeMex.Strings
 {
     /// <summary>
-    /// Texts the callers of the running version name in the groups of CStr and that the groups lacked. A
+    /// Texts the callers of the running version name in the groups of CStr and that CStr.cs does not hold. A
     /// text that a group of ZalmeMex.CStr holds under the same name is taken from there; the others are
     /// the field name in words, an X standing for a "{0}" slot.
     /// </summary>
