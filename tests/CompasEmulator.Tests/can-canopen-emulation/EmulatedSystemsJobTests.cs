@@ -4,7 +4,7 @@ using ZalmeMex.Equipments;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The first-commit emulated systems and MCUs of Features.Emulation that the catalogue creates (on the running
+    /// The emulated systems and MCUs of Features.Emulation that the catalogue creates (on the running
     /// CANopen stack), seen through the DC system they make.
     /// </summary>
     [Collection("Program")]
@@ -40,7 +40,7 @@ namespace CompasEmulator.Tests
         }
 
         /// <summary>
-        /// Site 41 (EmulatedSystemRemotePowerFeeding with six first-commit EmulatedCentral, CEM03): each up converter
+        /// Site 41 (EmulatedSystemRemotePowerFeeding with six EmulatedCentral, CEM03): each up converter
         /// shelf shows its central's rack input voltage and temperature.
         /// </summary>
         [Fact]

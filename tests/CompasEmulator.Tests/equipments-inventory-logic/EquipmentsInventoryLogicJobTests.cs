@@ -184,7 +184,7 @@ namespace CompasEmulator.Tests
             Assert.Equal(new[] { 50f, 50f }, reloaded.TheElementDataRecord.GetArrayLastMinutesMin());
         }
 
-        // Job (issue 8, the inventory's part): an RS485 energy meter configured as Rs485EnergyMeterTests does is saved in
+        // Job: an RS485 energy meter configured as Rs485EnergyMeterTests does is saved in
         // devices.xml and comes back after a restart, linked into the energy system by the slow refresh.
         [Fact]
         public void AnRs485MeterSavedInDevicesXmlComesBackAfterARestart()

@@ -10,7 +10,7 @@ using ZalmeMex.Equipments;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// The I/O mapping of the running version (issue 6): Features/IoMgr stays out (nothing of any version in the tree makes
+    /// The I/O mapping of the running version: Features/IoMgr stays out (nothing of any version in the tree makes
     /// its entries), the running one is the ADIO extensions' own: each digital input a named alarm (LinkableObject.DigitalInput),
     /// each output relay driven by a boolean condition of the equipment (LinkableObject.OutputRelay, written to the module's
     /// outputs by NodeExtensionAdio10Mcu.RefreshSlow), and on the MCU each alarm's relay number naming the relay it drives

@@ -10,7 +10,7 @@ namespace CompasEmulator.Tests
 {
     /// <summary>
     /// A CXC site of devices.xml (an SNMP device of type CXC_SITE, linked to no equipment) is made by
-    /// DeviceInfoSNMP.GetCorrespondingDevice as the first-commit SnmpDeviceCxcForSite (Devices/Ethernet/Telletia),
+    /// DeviceInfoSNMP.GetCorrespondingDevice as SnmpDeviceCxcForSite (Devices/Ethernet/Telletia),
     /// handed to a new monitored site by the inventory's slow refresh, polled over SNMP, and its identity read from the
     /// controller's 1.3.6.1.4.1.7309.4.1.2 subtree is the monitored site's description (ProxySiteCXC). The agent is
     /// the test's, on 127.0.0.1.

@@ -12,7 +12,7 @@ namespace CompasEmulator.Tests
 {
     /// <summary>
     /// The MQTT link (CompasMqtt, thread "MQTT") of the started program, set through the site's settings 171..177 and its
-    /// "Apply" control 171, connects to a broker of the test (the team's CustLibs MqttBroker on 127.0.0.1) and answers an HTTP
+    /// "Apply" control 171, connects to a broker of the test (the program's own CustLibs MqttBroker on 127.0.0.1) and answers an HTTP
     /// request published on its topic with the page of the program's web server.
     /// </summary>
     [Collection("Program")]
