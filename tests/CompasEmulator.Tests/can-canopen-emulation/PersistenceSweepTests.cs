@@ -11,7 +11,7 @@ using ZalmeMex.Monitoring;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// A fault of site 41's emulation found by the persistence sweep (saved, stopped and started again), through the
+    /// A fault of site 41's emulation found by a persistence sweep (saved, stopped and started again), through the
     /// program's own classes on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]

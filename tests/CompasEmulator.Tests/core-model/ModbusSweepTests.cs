@@ -10,7 +10,7 @@ using ZalmeMex.Monitoring;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults found by the sweep of the Modbus TCP slave, on the site the program builds (a CompasGlobals whose device
+    /// Faults found by a sweep of the Modbus TCP slave, on the site the program builds (a CompasGlobals whose device
     /// inventory makes site 1) served by the program's slave on 127.0.0.1.
     /// </summary>
     public class ModbusSweepTests

@@ -11,7 +11,7 @@ using ZalmeMex.Monitoring;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// A fault of configuration.xml's reload found by the persistence sweep (site 11 saved, stopped and started again),
+    /// A fault of configuration.xml's reload found by a persistence sweep (site 11 saved, stopped and started again),
     /// through the start chain's steps on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]

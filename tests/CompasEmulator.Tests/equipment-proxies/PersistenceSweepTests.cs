@@ -11,7 +11,7 @@ using ZalmeMex.Monitoring;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults of devices.xml's reload found by the persistence sweep (sites 1 and 21 saved, stopped and started again):
+    /// Faults of devices.xml's reload found by a persistence sweep (sites 1 and 21 saved, stopped and started again):
     /// equipments loaded absent that no proxy marked present again,
     /// through the start chain's steps on a flash folder of the test's own.
     /// </summary>

@@ -7,7 +7,7 @@ using ZalmeMex.Equipments;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults found by the sweep of the alarms of equipments nested under the site (sites 4, 33, 42).
+    /// Faults found by a sweep of the alarms of equipments nested under the site (sites 4, 33, 42).
     /// </summary>
     [Collection("Program")]
     public class AlarmsNestedSweepTests

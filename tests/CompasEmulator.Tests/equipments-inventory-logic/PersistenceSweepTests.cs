@@ -12,7 +12,7 @@ using ZalmeMex.Monitoring;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults of devices.xml's reload found by the persistence sweep (sites 11 and 41 saved, stopped and started again),
+    /// Faults of devices.xml's reload found by a persistence sweep (sites 11 and 41 saved, stopped and started again),
     /// through the start chain's steps on a flash folder of the test's own.
     /// </summary>
     [Collection("CompasStaticVars")]

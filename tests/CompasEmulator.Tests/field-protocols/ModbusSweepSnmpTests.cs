@@ -4,7 +4,7 @@ using ZalmeMex.SnmpLib;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults found by the sweep of the SNMP agent against the MIB, on the program started as FieldProtocolsProgramFixture
+    /// Faults found by a sweep of the SNMP agent against the MIB, on the program started as FieldProtocolsProgramFixture
     /// starts it (site 1), through the agent's own ProcessRequest.
     /// </summary>
     [Collection("Program")]

@@ -4,7 +4,7 @@ using ZalmeMex.SnmpLib;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults found by the sweep of the SNMP agent on nested equipments, on the program started as
+    /// Faults found by a sweep of the SNMP agent on nested equipments, on the program started as
     /// FieldProtocolsProgramFixture starts it (site 1: site, energy system 20.1, DC system 20.1.20.1, its rectifiers
     /// 20.1.20.1.20.N), through the agent's own ProcessRequest.
     /// </summary>

@@ -5,7 +5,7 @@ using ZalmeMex.SnmpLib;
 namespace CompasEmulator.Tests
 {
     /// <summary>
-    /// Faults found by the sweep of the SNMP agent's v1/v2c answers and the users' rights, on the program started as
+    /// Faults found by a sweep of the SNMP agent's v1/v2c answers and the users' rights, on the program started as
     /// FieldProtocolsProgramFixture starts it (site 1), through the agent's own ProcessRequest.
     /// </summary>
     [Collection("Program")]

@@ -26,7 +26,7 @@ namespace CompasEmulator.Tests
         public void WebServerThreadEndsWhenStopped()
         {
             // The program's "Web Server" thread (a foreground thread) listens in StartListening until Terminate calls
-            // StopListening; one run of the site sweep never ended on Enter.
+            // StopListening; a thread still listening kept the program from ending on Enter.
             for (int i = 0; i < 50; i++)
             {
                 var listener = new RequestListener(new CompasDebug(null));
