@@ -191,7 +191,7 @@ namespace ZalmeMex.Elements
 
 		/// <summary>
 		/// The value kept in the element itself, for the settings whose get/set delegates store their
-		/// value here (the PLC names and expressions of Equipment.3); not the delegates' value, which
+		/// value here (the PLC names and expressions of Equipment.Expressions); not the delegates' value, which
 		/// they read and write through it.
 		/// </summary>
 		public object ValueReadWrite;
