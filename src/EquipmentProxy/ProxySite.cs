@@ -224,7 +224,7 @@ namespace ZalmeMex.EquipmentProxy
                 },
                 SomeEnum.ECType.WebAuthentification, "The web access security can be managed with 2 authentication methods: Basic Access or Digest Access. Digest Access needs every user's password kept in clear (not as an MD5 hash).", "(Basic access)");
 
-            // The site's own settings of Equipment.10 (event table length, SNMP traps, XML event posting, PLC).
+            // The site's own settings of Equipment.Init (event table length, SNMP traps, XML event posting, PLC).
             BindedEqu.AddStandardEquipmentConfig();
         }
 
