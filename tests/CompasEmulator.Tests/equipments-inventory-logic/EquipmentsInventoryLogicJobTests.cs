@@ -122,7 +122,7 @@ namespace CompasEmulator.Tests
             Assert.Equal(SomeEnum.SetValueCode.BadArgument, condition.SetFromString("@(data999)*2"));
         }
 
-        // Job: threshold alarms turn into events (Equipment.11: set and clear, each an event).
+        // Job: threshold alarms turn into events (Equipment.Paths: set and clear, each an event).
         [Fact]
         public void ThresholdAlarmSetsAndClearsWithAnEventEach()
         {
