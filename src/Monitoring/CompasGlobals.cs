@@ -405,7 +405,7 @@ namespace ZalmeMex.Monitoring
                     for (int i = 0; i < xpathTab.Length;i++ )
                     {
                         Int32 id = -1;
-                        String tmp = xpathTab[i];
+                        String elementName = xpathTab[i];
                         // A segment may carry an id filter in the form name[@id=N]. For
                         // "dino[@id=12]", Pos is 4, the text after "[@id=" is "12]", the last
                         // character is cut to leave "12", and the element name becomes "dino".
@@ -415,7 +415,7 @@ namespace ZalmeMex.Monitoring
                             String idFound = xpathTab[i].Substring(Pos + "[@id=".Length);
                             idFound = idFound.Substring(0, idFound.Length - 1);
                             SomeFunctions.TryParseAndWriteInt(idFound, ref id, false, 0,Int32.MaxValue);
-                            tmp = xpathTab[i].Substring(0, Pos);
+                            elementName = xpathTab[i].Substring(0, Pos);
                         }
 
                         bool found = false;
@@ -424,7 +424,7 @@ namespace ZalmeMex.Monitoring
                             // ReadToFollowing searches forward in document order, not only among
                             // the children of the previous match. A later segment can therefore
                             // match an element outside the one found before it.
-                            if (xreader.ReadToFollowing(tmp) == false)
+                            if (xreader.ReadToFollowing(elementName) == false)
                             {
                                 xreader.Close();
                                 return null;
@@ -441,7 +441,7 @@ namespace ZalmeMex.Monitoring
                                     found = true;
                                 // A "site" segment with an id filter is taken at its first
                                 // occurrence, whatever its id attribute holds.
-                                if (tmp == "site") // always OK because site is very friable !!!!
+                                if (elementName == "site") // always OK because site is very friable !!!!
                                     found = true;
                             }
                             else

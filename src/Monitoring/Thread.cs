@@ -51,31 +51,31 @@ namespace ZalmeMex.Monitoring
         {
             get
             {
-                var tmp = new CompasThreadStatistics();
+                var stats = new CompasThreadStatistics();
                 // With no samples yet all statistics stay 0 instead of Min being int.MaxValue.
                 if(_methodRuntimes.Count == 0)
                 {
-                    return tmp;
+                    return stats;
                 }
 
-                tmp.Min = int.MaxValue;
-                tmp.Max = 0;
-                tmp.Average = 0;
+                stats.Min = int.MaxValue;
+                stats.Max = 0;
+                stats.Average = 0;
                 int sum = 0;
 
                 lock (_methodRuntimes)
                 {
                     foreach (int runtime in _methodRuntimes)
                     {
-                        if (runtime > tmp.Max) tmp.Max = runtime;
-                        if (runtime < tmp.Min) tmp.Min = runtime;
+                        if (runtime > stats.Max) stats.Max = runtime;
+                        if (runtime < stats.Min) stats.Min = runtime;
                         sum += runtime;
                     }
                     // Integer division, so for runtimes 1, 2 and 2 the average shown is 1.
-                    tmp.Average = sum / _methodRuntimes.Count;
+                    stats.Average = sum / _methodRuntimes.Count;
                 }
 
-                return tmp;
+                return stats;
             }
         }
 

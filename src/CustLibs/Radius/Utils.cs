@@ -45,10 +45,10 @@ namespace ZalmeMex.CustLibs.Radius
         {
             // BitConverter follows machine byte order, little-endian on the platforms this
             // targets, so the two bytes are swapped.
-            var tmp = BitConverter.GetBytes((short)value);
+            var bytes = BitConverter.GetBytes((short)value);
             var toReturn = new byte[2];
-            toReturn[1] = tmp[0];
-            toReturn[0] = tmp[1];
+            toReturn[1] = bytes[0];
+            toReturn[0] = bytes[1];
 
             return toReturn;
         }

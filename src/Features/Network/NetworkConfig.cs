@@ -330,11 +330,11 @@ namespace ZalmeMex.Features.Network
         }
 
         // Append to the Page
-        private void AppendTabular(StringBuilder strb, string val1, string value2)
+        private void AppendTabular(StringBuilder strb, string label, string value)
         {
             // Labels are padded to 20 characters so that values line up in a column. Longer labels
             // push their value to the right.
-            strb.Append(val1.PadRight(20) + value2 + "\r\n");
+            strb.Append(label.PadRight(20) + value + "\r\n");
         }
 
         // Interface Getters
