@@ -17,13 +17,11 @@ namespace ZalmeMex.Mailer
 		{
 			// Null or empty throws; any other string, even whitespace, goes to the parser and may
 			// add nothing.
-			bool flag = addresses == null;
-			if (flag)
+			if (addresses == null)
 			{
                 throw new ArgumentNullException("addresses");
 			}
-			bool flag2 = addresses == string.Empty;
-			if (flag2)
+			if (addresses == string.Empty)
 			{
 				throw new ArgumentException(SR.GetString("net_emptystringcall", new object[]
 				{
@@ -36,8 +34,7 @@ namespace ZalmeMex.Mailer
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void InsertItem(int index, MailAddress item)
 		{
-			bool flag = item == null;
-			if (flag)
+			if (item == null)
 			{
                 throw new ArgumentNullException("item");
 			}
@@ -53,19 +50,16 @@ namespace ZalmeMex.Mailer
 			while (i < addresses.Length)
 			{
 				MailAddress mailAddress = MailBnfHelper.ReadMailAddress(addresses, ref i);
-				bool flag = mailAddress == null;
-				if (flag)
+				if (mailAddress == null)
 				{
 					break;
 				}
 				base.Add(mailAddress);
-				bool flag2 = !MailBnfHelper.SkipCFWS(addresses, ref i);
-				if (flag2)
+				if (!MailBnfHelper.SkipCFWS(addresses, ref i))
 				{
 					break;
 				}
-				bool flag3 = addresses[i] != ',';
-				if (flag3)
+				if (addresses[i] != ',')
 				{
 					break;
 				}
@@ -76,8 +70,7 @@ namespace ZalmeMex.Mailer
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void SetItem(int index, MailAddress item)
 		{
-			bool flag = item == null;
-			if (flag)
+			if (item == null)
 			{
                 throw new ArgumentNullException("item");
             }
@@ -89,17 +82,16 @@ namespace ZalmeMex.Mailer
 		{
 			// Items are joined with ", ", so two items give "x, y"; an empty collection gives an
 			// empty string.
-			bool flag = true;
+			bool first = true;
 			StringBuilder stringBuilder = new StringBuilder();
 			foreach (MailAddress current in this.Items)
 			{
-				bool flag2 = !flag;
-				if (flag2)
+				if (!first)
 				{
 					stringBuilder.Append(", ");
 				}
 				stringBuilder.Append(current.ToEncodedString());
-				flag = false;
+				first = false;
 			}
 			return stringBuilder.ToString();
 		}
@@ -107,17 +99,16 @@ namespace ZalmeMex.Mailer
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string ToString()
 		{
-			bool flag = true;
+			bool first = true;
 			StringBuilder stringBuilder = new StringBuilder();
 			foreach (MailAddress current in this.Items)
 			{
-				bool flag2 = !flag;
-				if (flag2)
+				if (!first)
 				{
 					stringBuilder.Append(", ");
 				}
 				stringBuilder.Append(current.ToString());
-				flag = false;
+				first = false;
 			}
 			return stringBuilder.ToString();
 		}
