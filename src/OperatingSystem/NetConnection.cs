@@ -173,7 +173,7 @@ namespace ZalmeMex.OperatingSystem
 
         if (errorCode == 0 && (aBuffer != IntPtr.Zero))
         {
-          MyAdapter1 = new IPAdapterInfo((IntPtr)aBuffer);
+          MyAdapter1 = new IPAdapterInfo(aBuffer);
           // Only adapters with these two names count as Ethernet. If both match, the second one
           // wins.
           if (MyAdapter1.AdapterName == "DM90001" || MyAdapter1.AdapterName == "AX887961")
@@ -184,7 +184,7 @@ namespace ZalmeMex.OperatingSystem
           // Only the first two adapters in the list are read.
           if (MyAdapter1.Next != IntPtr.Zero)
           {
-            MyAdapter2 = new IPAdapterInfo((IntPtr)MyAdapter1.Next);
+            MyAdapter2 = new IPAdapterInfo(MyAdapter1.Next);
             if (MyAdapter2.AdapterName == "DM90001" || MyAdapter2.AdapterName == "AX887961")
             {
               MyEthernet = MyAdapter2;

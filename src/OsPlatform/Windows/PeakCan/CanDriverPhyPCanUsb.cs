@@ -186,9 +186,9 @@ namespace ZalmeMex.OsPlatform.Windows.PeakCan
                 if ((pcanmsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_EXTENDED) || (pcanmsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_STANDARD) || (pcanmsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_RTR))
                 {
                     canMsg = CanMsg.CreateFactory();
-                    canMsg.Id = (UInt32)pcanmsg.ID;
+                    canMsg.Id = pcanmsg.ID;
                     canMsg.MsgType = (Byte)pcanmsg.MSGTYPE;
-                    canMsg.Length = (Byte)pcanmsg.LEN;
+                    canMsg.Length = pcanmsg.LEN;
                     // Copies only Length bytes into the buffer from CreateFactory, which must hold
                     // at least that many.
                     for (int i = 0; i < canMsg.Length; i++)
