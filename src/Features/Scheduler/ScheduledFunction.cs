@@ -152,7 +152,7 @@ namespace ZalmeMex.Features.Scheduler
 				}
 
 				// Min starts at int.MaxValue so the first sample always replaces it.
-				stats.Min = 2147483647;
+				stats.Min = int.MaxValue;
 				stats.Max = 0;
 				stats.Average = 0;
 

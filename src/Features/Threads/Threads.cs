@@ -103,7 +103,7 @@ namespace ZalmeMex.Features.Threads
                 }
 
                 // Starting value for the minimum, so any real sample replaces it.
-                st.Min = 2147483647;
+                st.Min = int.MaxValue;
                 st.Max = 0;
                 st.Average = 0;
 
