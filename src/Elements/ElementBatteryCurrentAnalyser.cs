@@ -193,8 +193,7 @@ namespace ZalmeMex.Elements
 
         public string GetSummary()
         {
-            string retval = string.Format("Battery: Remaining Capacity: {0}% - DischargedCap:  {1}Am", RemainingCapacity, DischargedAminutes);
-            return retval;
+            return string.Format("Battery: Remaining Capacity: {0}% - DischargedCap:  {1}Am", RemainingCapacity, DischargedAminutes);
         }
 
         /// <summary>
@@ -283,8 +282,7 @@ namespace ZalmeMex.Elements
         {
             // Capacity shrinks at loads above the rated current: 100 Ah, 10 h, exponent 1.2 at 20
             // A gives 100*0.5^0.2, about 87 Ah.
-            float retval = (float) (_batCapacity*System.Math.Pow(((_batCapacity/_nInCn)/loadCurrent), (_peukert - 1)));
-            return retval;
+            return (float) (_batCapacity*System.Math.Pow(((_batCapacity/_nInCn)/loadCurrent), (_peukert - 1)));
         }
 
         public float GetFinalVoltage()

@@ -877,8 +877,7 @@ namespace ZalmeMex.Elements
         private string FastDateTimeToStringYYYYMMdd(DateTime adatetime)
         {
             // Date only. Reloaded day entries come back at midnight.
-            string result = adatetime.Year + "-" + adatetime.Month.ToString("00") + "-" + adatetime.Day.ToString("00");
-            return result;
+            return adatetime.Year + "-" + adatetime.Month.ToString("00") + "-" + adatetime.Day.ToString("00");
         }
 
         // internal use, that function are faster than that of the library
@@ -901,10 +900,9 @@ namespace ZalmeMex.Elements
             int i = 0;
             foreach (var afloat in floatarray)
             {
-                float tempfloat = (float)afloat;
                 // BitConverter uses the machine's byte order, so the bytes are only read correctly
                 // on a machine with the same order.
-                byte[] bytes = BitConverter.GetBytes(tempfloat);
+                byte[] bytes = BitConverter.GetBytes(afloat);
                 for (int offset = 0; offset < 4; offset++)
                 {
                     resultbyte[offset+i] = bytes[offset];

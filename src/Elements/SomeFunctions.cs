@@ -375,8 +375,7 @@ namespace ZalmeMex.Elements
         /// </summary>
         static public int Convert4Chars(char a, char b, char c, char d)
         {
-            int result = d * 256 * 256 * 256 + c * 256 * 256 + b * 256 + a;
-            return result;
+            return d * 256 * 256 * 256 + c * 256 * 256 + b * 256 + a;
         }
 
         /// <summary>
