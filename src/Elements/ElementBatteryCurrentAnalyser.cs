@@ -253,10 +253,10 @@ namespace ZalmeMex.Elements
             {
                 // Ampere-minutes divided by 60 gives ampere-hours. For example, 100 Ah with -1800
                 // A·min gives 70 Ah, which is 70%; the result is clamped at 0.
-                if (_batCapacity + ((float) DischargedAminutes/60) <= 0)
+                if (_batCapacity + (DischargedAminutes/60) <= 0)
                     RemainingCapacity = 0;
                 else
-                    RemainingCapacity = 100*(_batCapacity + ((float) DischargedAminutes/60))/_batCapacity;
+                    RemainingCapacity = 100*(_batCapacity + (DischargedAminutes/60))/_batCapacity;
             }
             
         }
