@@ -43,8 +43,8 @@ namespace ZalmeMex.EquipmentBase
             Equip = equip;
             // Both count entries are created with 0, 0 and 30. The change callback resizes the
             // matching list, so the list is empty until a count is set.
-            EntPlcDataNum = new Entry.EntUintCfWithOnChange(0, 0, 30, OnchangePlcData);
-            EntPlcAlarmNum = new Entry.EntUintCfWithOnChange(0, 0, 30, OnchangePlcAlarm);
+            EntPlcDataNum = new Entry.EntUintCfWithOnChange(0, 0, LinkablePlcData.MaxPlcByEqu, OnchangePlcData);
+            EntPlcAlarmNum = new Entry.EntUintCfWithOnChange(0, 0, LinkablePlcAlarm.MaxPlcByEqu, OnchangePlcAlarm);
         }
 
         private void OnchangePlcData()
