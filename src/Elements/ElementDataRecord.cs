@@ -282,7 +282,7 @@ namespace ZalmeMex.Elements
             }
             int queueLength = aQueue.Length;
 
-            float temp = 0.0f;
+            float sum = 0.0f;
             int i = 0;
             // The lock is taken on the array passed in. Callers pass fresh arrays from ToArray or
             // AverageArray, so no other code holds this lock.
@@ -294,7 +294,7 @@ namespace ZalmeMex.Elements
                     foreach (float record in aQueue)
                     {
                         float f = (float)record;
-                        temp += f;
+                        sum += f;
                         i++;
                         if (f > statistic.Maximum)
                         { statistic.Maximum = f; }
@@ -305,20 +305,20 @@ namespace ZalmeMex.Elements
                     }
                     // Example: for {1, 3} the average is 2, the squared deviations sum to 2, and
                     // EcartType is sqrt(2 / 2) = 1.
-                    statistic.Average = temp / i;
+                    statistic.Average = sum / i;
                     statistic.QueueLength = i;
 
-                    temp = 0.0f;
+                    sum = 0.0f;
                     foreach (float record in aQueue)
                     {
                         float f = (float)record;
-                        temp += (f - statistic.Average) * (f - statistic.Average);
+                        sum += (f - statistic.Average) * (f - statistic.Average);
                         i--;
                         if (i < 0)
                         { break; }
                     }
 
-                    statistic.EcartType = (float)Math.Sqrt(temp / statistic.QueueLength);
+                    statistic.EcartType = (float)Math.Sqrt(sum / statistic.QueueLength);
                 }
             }
             return statistic;
@@ -1135,20 +1135,20 @@ namespace ZalmeMex.Elements
         }
        
         // string to float optimized
-        public float FastParseFloat(string temp)
+        public float FastParseFloat(string text)
         {
             // Parses plain digits with an optional '.'. Example: "12.5" gives 12 + 5/10 = 12.5.
             // Only fractions of one to three digits are scaled.
-            int dotPos = temp.IndexOf('.');
+            int dotPos = text.IndexOf('.');
             if (dotPos == -1)
             {
                 // Without a '.', the whole text must be an integer, or int.Parse throws.
-                return int.Parse(temp);
+                return int.Parse(text);
             }
             else
             {
-                float f1 = int.Parse(temp.Substring(0, dotPos));
-                string partd = temp.Substring(dotPos + 1);
+                float f1 = int.Parse(text.Substring(0, dotPos));
+                string partd = text.Substring(dotPos + 1);
                 float f2 = int.Parse(partd);
                 if (partd.Length == 1) { f2 /= 10; }
                 else if (partd.Length == 2) { f2 /= 100; }

@@ -61,30 +61,30 @@ namespace ZalmeMex.Elements
         /// Reads a 16-bit two's complement value, so 65535 gives -1 and 32768 gives -32768. Input
         /// is expected within 0..65535.
         /// </summary>
-        static public int ConvertUint16ToInt(uint temp)
+        static public int ConvertUint16ToInt(uint value)
         {
-            if (temp > 32767)
+            if (value > 32767)
             {
-                return (int)temp - 65536;
+                return (int)value - 65536;
             }
             else
             {
-                return (int)temp;
+                return (int)value;
             }
         }
 
         /// <summary>
         /// Any non-zero value is true.
         /// </summary>
-        static public bool ByteToBool(this int temp)
+        static public bool ByteToBool(this int value)
         {
-            if (temp == 0) return false;
+            if (value == 0) return false;
             return true;
         }
 
-        static public bool ByteToBool(this uint temp)
+        static public bool ByteToBool(this uint value)
         {
-            if (temp == 0) return false;
+            if (value == 0) return false;
             return true;
         }
 
@@ -145,23 +145,22 @@ namespace ZalmeMex.Elements
         {
             try
             {
-                char[] test = astring.ToCharArray();
-                foreach (char ch in test)
+                foreach (char ch in astring.ToCharArray())
                 {
                     if (!(ch >= '0' && ch <= '9') && ch != '-')
                         return false;
                 }
 
-                Int32 temp = 0;
+                Int32 parsed = 0;
 
                 if (allowSign)
-                    temp = Int32.Parse(astring, System.Globalization.NumberStyles.AllowLeadingSign, CompasStaticVars.TheNumberFormat);
+                    parsed = Int32.Parse(astring, System.Globalization.NumberStyles.AllowLeadingSign, CompasStaticVars.TheNumberFormat);
                 else
-                    temp = Int32.Parse(astring, CompasStaticVars.TheNumberFormat);
+                    parsed = Int32.Parse(astring, CompasStaticVars.TheNumberFormat);
 
-                if (temp >= minvalue && temp <= maxvalue)
+                if (parsed >= minvalue && parsed <= maxvalue)
                 {
-                    refToInt = temp;
+                    refToInt = parsed;
                     return true;
                 }
                 else
@@ -181,15 +180,14 @@ namespace ZalmeMex.Elements
         {
             try
             {
-                char[] test = astring.ToCharArray();
-                foreach (char ch in test)
+                foreach (char ch in astring.ToCharArray())
                 {
                     if (!(ch >= '0' && ch <= '9')) return false;
                 }
-                UInt32 temp = UInt32.Parse(astring);
-                if (temp >= minvalue && temp <= maxvalue)
+                UInt32 parsed = UInt32.Parse(astring);
+                if (parsed >= minvalue && parsed <= maxvalue)
                 {
-                    refToUInt = temp;
+                    refToUInt = parsed;
                     return true;
                 }
                 else
@@ -235,10 +233,10 @@ namespace ZalmeMex.Elements
         {
             try
             {
-                UInt16 temp = UInt16.Parse(astring);
-                if (temp >= minvalue && temp <= maxvalue)
+                UInt16 parsed = UInt16.Parse(astring);
+                if (parsed >= minvalue && parsed <= maxvalue)
                 {
-                    refToUInt = temp;
+                    refToUInt = parsed;
                     return true;
                 }
                 else
@@ -254,10 +252,10 @@ namespace ZalmeMex.Elements
         {
             try
             {
-                Byte temp = Byte.Parse(astring);
-                if (temp >= minvalue && temp <= maxvalue)
+                Byte parsed = Byte.Parse(astring);
+                if (parsed >= minvalue && parsed <= maxvalue)
                 {
-                    refToByte = temp;
+                    refToByte = parsed;
                     return true;
                 }
                 else
@@ -273,12 +271,12 @@ namespace ZalmeMex.Elements
         {
             try
             {
-                float temp = 0;
+                float parsed = 0;
                 // A parsed NaN fails both bound comparisons and is refused.
-                temp = float.Parse(astring, CompasStaticVars.TheNumberFormat);
-                if (temp >= minvalue && temp <= maxvalue)
+                parsed = float.Parse(astring, CompasStaticVars.TheNumberFormat);
+                if (parsed >= minvalue && parsed <= maxvalue)
                 {
-                    refToFloat = temp;
+                    refToFloat = parsed;
                     return true;
                 }
                 else
@@ -295,8 +293,8 @@ namespace ZalmeMex.Elements
             try
             {
                 // The value is written only when the whole text reads as a date and time.
-                DateTime temp = DateTime.Parse(astring, CompasStaticVars.TheCultureInfo);
-                refToDateTime = temp;
+                DateTime parsed = DateTime.Parse(astring, CompasStaticVars.TheCultureInfo);
+                refToDateTime = parsed;
                 return true;
             }
             catch (System.Exception)
@@ -309,10 +307,10 @@ namespace ZalmeMex.Elements
         /// </summary>
         static public bool TryParseAndWriteDateTime(this string astring, ref DateTime refToDateTime, string format)
         {
-            DateTime temp;
-            if (DateTime.TryParseExact(astring, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out temp))
+            DateTime parsed;
+            if (DateTime.TryParseExact(astring, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsed))
             {
-                refToDateTime = temp;
+                refToDateTime = parsed;
                 return true;
             }
             return false;
@@ -394,8 +392,8 @@ namespace ZalmeMex.Elements
                 }
                 else if (searchedPathString.Length > stringToSearch.Length)
                 {
-                    char test = searchedPathString[stringToSearch.Length];
-                    if (test < '0' || test > '9') return true;
+                    char nextChar = searchedPathString[stringToSearch.Length];
+                    if (nextChar < '0' || nextChar > '9') return true;
                 }
             }
             return false;
