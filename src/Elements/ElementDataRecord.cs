@@ -293,7 +293,7 @@ namespace ZalmeMex.Elements
                 {
                     foreach (float record in aQueue)
                     {
-                        float f = (float)record;
+                        float f = record;
                         sum += f;
                         i++;
                         if (f > statistic.Maximum)
@@ -311,7 +311,7 @@ namespace ZalmeMex.Elements
                     sum = 0.0f;
                     foreach (float record in aQueue)
                     {
-                        float f = (float)record;
+                        float f = record;
                         sum += (f - statistic.Average) * (f - statistic.Average);
                         i--;
                         if (i < 0)

@@ -52,8 +52,7 @@ namespace ZalmeMex.Entry
                 float avg = 0.0f;
                 foreach (float item in array)
                 {
-                    var v = (float) item;
-                    avg += v;
+                    avg += item;
                 }
 
                 // With no readings yet the array is empty and the division yields NaN. Example:
