@@ -562,28 +562,28 @@ namespace ZalmeMex.WebSrv
                             throw new Exception("File Upload - No End seperator found");
                         }
 
-                        string test = System.Text.Encoding.ASCII.GetString(httpReq.MyRequest.GetPartOfRequestDataBytesFrom(nIndex, (nEndHeader - nIndex)), 0, (nEndHeader - nIndex));
+                        string sPartHeader = System.Text.Encoding.ASCII.GetString(httpReq.MyRequest.GetPartOfRequestDataBytesFrom(nIndex, (nEndHeader - nIndex)), 0, (nEndHeader - nIndex));
 
                         //lenght of the file
                         int fileEnd = nEndHeadBoundary - nEndHeader;
 
                         // Get file attributes
-                        int nStart = test.IndexOf("name=\"", StringComparison.Ordinal);
+                        int nStart = sPartHeader.IndexOf("name=\"", StringComparison.Ordinal);
                         int nEnd;
                         if (nStart != -1)
                         {
-                            nEnd = test.IndexOf("\";", nStart, StringComparison.Ordinal);
+                            nEnd = sPartHeader.IndexOf("\";", nStart, StringComparison.Ordinal);
                         }
 
                         // Determine filename
                         string sFilename = "";
-                        nStart = test.IndexOf("filename=\"", StringComparison.Ordinal);
+                        nStart = sPartHeader.IndexOf("filename=\"", StringComparison.Ordinal);
                         if (nStart != -1)
                         {
-                            nEnd = test.IndexOf("\"\r\n", nStart, StringComparison.Ordinal);
+                            nEnd = sPartHeader.IndexOf("\"\r\n", nStart, StringComparison.Ordinal);
                             if (nEnd != -1)
                             {
-                                sFilename = test.Substring(nStart + 10, nEnd - nStart - 10);
+                                sFilename = sPartHeader.Substring(nStart + 10, nEnd - nStart - 10);
                             }
                         }
 

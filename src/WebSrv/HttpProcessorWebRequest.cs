@@ -224,21 +224,21 @@ namespace ZalmeMex.WebSrv
         {
             try
             {
-                var usenameIndex = text.IndexOf(aname + "=");
-                if (usenameIndex != -1)
+                var index = text.IndexOf(aname + "=");
+                if (index != -1)
                 {
-                    int tmpIndex, tmpIndex2;
+                    int beginIndex, endIndex;
                     if (text.IndexOf('"') == -1)
                     {
-                        tmpIndex = usenameIndex + (aname + "=").Length;
-                        tmpIndex2 = text.Length;
+                        beginIndex = index + (aname + "=").Length;
+                        endIndex = text.Length;
                     }
                     else
                     {
-                        tmpIndex = usenameIndex + (aname + "=\"").Length;
-                        tmpIndex2 = text.LastIndexOf('"');
+                        beginIndex = index + (aname + "=\"").Length;
+                        endIndex = text.LastIndexOf('"');
                     }
-                    var usename = text.Substring(tmpIndex, tmpIndex2 - tmpIndex);
+                    var usename = text.Substring(beginIndex, endIndex - beginIndex);
                     return usename;
                 }
                 return "";

@@ -76,30 +76,30 @@ namespace ZalmeMex.Features.Html
 
         public static void IncludeInHtmlBlock(ref StringBuilder html, String title, String divId, string panelType)
         {
-            StringBuilder tmp = new StringBuilder("");
+            StringBuilder h = new StringBuilder("");
 
-            tmp.Append("<div class = 'panel panel-" + panelType + "'>");
+            h.Append("<div class = 'panel panel-" + panelType + "'>");
             if (divId != "")
             {
                 if (title != "")
                 {
-                    tmp.Append("<div class = \"panel-heading\"><a href=\"javascript:ReverseDisplay('" + divId + "')\">" + title + "</a></div>");
+                    h.Append("<div class = \"panel-heading\"><a href=\"javascript:ReverseDisplay('" + divId + "')\">" + title + "</a></div>");
                 }
-                tmp.Append("<div class ='panel-body' id=\"" + divId + "\">");
+                h.Append("<div class ='panel-body' id=\"" + divId + "\">");
             }
             else
             {
                 if (title != "")
                 {
-                    tmp.Append("<div class = \"panel-heading\">" + title + "</div>");
+                    h.Append("<div class = \"panel-heading\">" + title + "</div>");
                 }
-                tmp.Append("<div class ='panel-body'>");
+                h.Append("<div class ='panel-body'>");
             }
-            tmp.Append(html);
-            tmp.Append("</div>");
-            tmp.Append("</div>");
+            h.Append(html);
+            h.Append("</div>");
+            h.Append("</div>");
 
-            html = tmp;
+            html = h;
 
         }
 

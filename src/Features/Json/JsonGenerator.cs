@@ -342,12 +342,12 @@ namespace ZalmeMex.Features.Json {
       // "all_equ_notable" lists every equipment in the site but gives group detail only to those
       // passing the equipment filter.
       if (requestInfo.Hash.ContainsKey("all_equ_notable")) {
-        var lll = new List<Equipment>();
-        CollOfElementNameGroupSubGroup.AddEquipmentRecursive(CompasGlobals.Site, lll);
-        for (int i = 0; i < lll.Count; i++) {
+        var all = new List<Equipment>();
+        CollOfElementNameGroupSubGroup.AddEquipmentRecursive(CompasGlobals.Site, all);
+        for (int i = 0; i < all.Count; i++) {
           strB.Append("{");
-          AppendJsonBaseEqu(strB, lll[i], requestInfo, equs.Contains(lll[i]), order);
-          if (i < lll.Count - 1)
+          AppendJsonBaseEqu(strB, all[i], requestInfo, equs.Contains(all[i]), order);
+          if (i < all.Count - 1)
             strB.Append("},");
           else
             strB.Append("}");

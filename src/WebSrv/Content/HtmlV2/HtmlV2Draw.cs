@@ -178,8 +178,8 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2
                 html.Append(@"<ul class='dropdown-menu' role='menu'>");
                 foreach (var eq in equ.ListOfSubEquipment)
                 {
-                    var tmp = eq.ParentPath + eq.GetRelPath();
-                    html.Append(@"<li><a href='drawing.html?equPath=" + tmp + @"'>" + eq.StdInfo.DisplayName + @" (" + eq.Id + @")</a></li>");
+                    var subPath = eq.ParentPath + eq.GetRelPath();
+                    html.Append(@"<li><a href='drawing.html?equPath=" + subPath + @"'>" + eq.StdInfo.DisplayName + @" (" + eq.Id + @")</a></li>");
                 }
                 html.Append(@"</ul>");
             }
