@@ -238,8 +238,7 @@ namespace ZalmeMex.WebSrv
                         beginIndex = index + (aname + "=\"").Length;
                         endIndex = text.LastIndexOf('"');
                     }
-                    var usename = text.Substring(beginIndex, endIndex - beginIndex);
-                    return usename;
+                    return text.Substring(beginIndex, endIndex - beginIndex);
                 }
                 return "";
             }

@@ -379,8 +379,7 @@ namespace ZalmeMex.Features.Html
             }
 
             // Nous créons le contenu des graphiques
-            StringBuilder sb2 = HtmlV2Site.GetChartsArea(dl, "summaryRecords", requestInfo, true);
-            html.Append(sb2);
+            html.Append(HtmlV2Site.GetChartsArea(dl, "summaryRecords", requestInfo, true));
         }
         #endregion
 

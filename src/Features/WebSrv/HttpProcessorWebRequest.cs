@@ -204,8 +204,7 @@ namespace ZalmeMex.Features.WebSrv
 						EndQuote = text.LastIndexOf('\"');
 					}
 
-					string toto = text.Substring(StartQuote, (EndQuote - StartQuote));
-					return toto;
+					return text.Substring(StartQuote, (EndQuote - StartQuote));
 				}
 				return "";
 			}

@@ -482,8 +482,7 @@ namespace ZalmeMex.Features.WebSrv
                         beginIndex = i + (aname + "=\"").Length;
                         endIndex = text.LastIndexOf('"');
                     }
-                    var value = text.Substring(beginIndex, endIndex - beginIndex);
-                    return value;
+                    return text.Substring(beginIndex, endIndex - beginIndex);
                 }
                 return "";
             }

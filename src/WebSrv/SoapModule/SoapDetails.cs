@@ -132,8 +132,7 @@ namespace ZalmeMex.WebSrv.SoapModule
 			object[] parameters;
 			System.Reflection.MethodInfo method = RetrieveMethod(resultObject, extractedClass, clientParameters, out parameters, methodName);
 			// If no web method matches, method is null and this line throws.
-			object retResult = method.Invoke(resultObject, parameters);
-			return retResult;
+			return method.Invoke(resultObject, parameters);
 		}
 
 		private System.Reflection.MethodInfo RetrieveMethod(object anObject, ClassExtractor extractedClass, RequestedParam clientParameters, out object[] parameters, string methodName)
@@ -239,8 +238,7 @@ namespace ZalmeMex.WebSrv.SoapModule
 		private string GetWSDL(object anObject, HttpProcessorWebRequest HttpReq)
 		{
 			WSDLGenerator wd = new WSDLGenerator(anObject, HttpReq);
-			string result = wd.PrepareData();
-			return result;
+			return wd.PrepareData();
 		}
 	}
 }

@@ -540,8 +540,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                     GC.KeepAlive(record);
                 }
             }
-            StringBuilder az = HtmlV2Site.GetChartsArea(stdDataList, "summaryRecords", info, compasGlobals );
-            html.Append(az);
+            html.Append(HtmlV2Site.GetChartsArea(stdDataList, "summaryRecords", info, compasGlobals ));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
