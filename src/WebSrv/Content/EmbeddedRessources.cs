@@ -93,7 +93,7 @@ namespace ZalmeMex.WebSrv.Content
             // continues with the rest.
             try
             {
-              TheRessources.Add(resName, (byte[])byteArray);
+              TheRessources.Add(resName, byteArray);
             }
             catch (Exception)
             {

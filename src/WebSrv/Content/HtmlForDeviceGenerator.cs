@@ -26,7 +26,7 @@ namespace ZalmeMex.WebSrv.Content
             {
                 // The loop variable is already a SerialDevice, so this check only skips null
                 // entries.
-                SerialDevice rs485 = dev as SerialDevice;
+                SerialDevice rs485 = dev;
                 if (rs485 != null)
                 {
                     // Cell order must match the header row: SubType under Bus, Rs485Address under

@@ -150,7 +150,7 @@ namespace ZalmeMex.WebSrv.Content
 				                    {
 
 
-					                    StringBuilder sevTypeSelect = HtmlPostSelectList("value", sevtypelist, ((SomeEnum.SeverityType) TableAlarm[i].SeverityType).ToString());
+					                    StringBuilder sevTypeSelect = HtmlPostSelectList("value", sevtypelist, TableAlarm[i].SeverityType.ToString());
 					                    StringBuilder sevLevelSelect = HtmlPostSelectList("value", sevlevellist, TableAlarm[i].SeverityLevel.ToString(CompasStaticVars.TheCultureInfo));
 					                    StringBuilder relaySelect = HtmlPostSelectList("value", relaylist, TableAlarm[i].RelayNumber.ToString(CompasStaticVars.TheCultureInfo));
 					

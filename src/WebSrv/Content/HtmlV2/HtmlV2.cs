@@ -992,7 +992,7 @@ namespace ZalmeMex.WebSrv.Content.HtmlV2 {
                             dev2.AppendHtmlBlocks(html);
                         }
                         else {
-                            EthernetModbusDevice dev3 = dev as EthernetModbusDevice;
+                            EthernetModbusDevice dev3 = dev;
                             if (dev3 != null) {
                                 foreach (SsData item in dev3.Datas) {
                                     html.Append(item.Key.Str + " - " + item.ValueString + " - " + item.TimeMsSinceLastUpdate.ToString(CultureInfo.InvariantCulture) + "ms<br/>");
