@@ -57,10 +57,10 @@ namespace ZalmeMex.ModbusDevices
                 AddModbusInputRegisterEntry(_SL4FDI[i]);
                 // The input reads true when the first raw byte converts to false, so the logic is
                 // inverted relative to the register.
-                EntBoolDelegate b3 = new EntBoolDelegate(this, "DI" + i, new EntBoolDelegate.ReadBooleanDelegate(() => { return ( !SomeFunctions.ByteToBool(_SL4FDI[index].RawValue[0]) ); } ), null );
+                EntBoolDelegate entBool = new EntBoolDelegate(this, "DI" + i, new EntBoolDelegate.ReadBooleanDelegate(() => { return ( !SomeFunctions.ByteToBool(_SL4FDI[index].RawValue[0]) ); } ), null );
                 // Keys are 1-based (1..4) to match the input numbers used in EquipmentIsBinded;
                 // adding the same key twice throws.
-                _digitalInputsEntries.Add((uint)(i+1), b3);
+                _digitalInputsEntries.Add((uint)(i+1), entBool);
             }
             for (int i = 0; i < 5; i++)
             {

@@ -332,8 +332,8 @@ namespace ZalmeMex.Serial
 		private void CheckDoorRelayConfig()
 		{
 			if (_doorControlConfig == null) return;
-			string test = "@(sa" + EquipmentSimpleLink.Id + "_alarm" + _doorHasToBeUnlocked.Id + ")";
-			if (_doorControlConfig.ValueString != test)_doorControlConfig.Set(test);
+			string target = "@(sa" + EquipmentSimpleLink.Id + "_alarm" + _doorHasToBeUnlocked.Id + ")";
+			if (_doorControlConfig.ValueString != target)_doorControlConfig.Set(target);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

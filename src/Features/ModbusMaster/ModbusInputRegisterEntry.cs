@@ -161,9 +161,9 @@ namespace ZalmeMex.Features.ModbusMaster
 							aStr += value[i].ToString("X2");
 						}
 
-						string sss = "ERROR - read at registry 0x" + RegisterAddress.ToString("X4") + " : " + f.ToString() + "  0x" + aStr;
-						cg.Debug.DebugStringsExceptions.AddStringWithMs(sss);
-						cg.Debug.DebugRd.AddStringWithMs(sss);
+						string message = "ERROR - read at registry 0x" + RegisterAddress.ToString("X4") + " : " + f.ToString() + "  0x" + aStr;
+						cg.Debug.DebugStringsExceptions.AddStringWithMs(message);
+						cg.Debug.DebugRd.AddStringWithMs(message);
 						cg.Debug.DebugRd.SaveToUserFlashWithDelay(cg, 5);
 					}
 				}

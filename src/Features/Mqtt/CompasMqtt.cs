@@ -236,25 +236,25 @@ namespace ZalmeMex.Features.Mqtt
 		{
 			HMac hMac = new HMac(new Sha256Digest());
 			hMac.Init(new KeyParameter(Convert.FromBase64String(key)));
-			byte[] array = new byte[hMac.GetMacSize()];
+			byte[] hash = new byte[hMac.GetMacSize()];
 			byte[] bytes = Encoding.UTF8.GetBytes(text);
 			hMac.BlockUpdate(bytes, 0, bytes.Length);
-			hMac.DoFinal(array, 0);
-			return array;
+			hMac.DoFinal(hash, 0);
+			return hash;
 		}
 
 		public static string GenerateSasToken(string resourceUri, string key, string policyName, int expiryInSeconds)
 		{
 			TimeSpan timeSpan = DateTime.UtcNow - new DateTime(1970, 1, 1);
-			string text = Convert.ToString((int)timeSpan.TotalSeconds + expiryInSeconds);
-			string text2 = HttpUtility.UrlEncode(resourceUri) + "\n" + text;
-			string text3 = Convert.ToBase64String(HashHmacSha256(text2, key));
-			string text4 = string.Format(CultureInfo.InvariantCulture, "SharedAccessSignature sr={0}&sig={1}&se={2}", HttpUtility.UrlEncode(resourceUri), HttpUtility.UrlEncode(text3), text);
+			string expiry = Convert.ToString((int)timeSpan.TotalSeconds + expiryInSeconds);
+			string stringToSign = HttpUtility.UrlEncode(resourceUri) + "\n" + expiry;
+			string signature = Convert.ToBase64String(HashHmacSha256(stringToSign, key));
+			string token = string.Format(CultureInfo.InvariantCulture, "SharedAccessSignature sr={0}&sig={1}&se={2}", HttpUtility.UrlEncode(resourceUri), HttpUtility.UrlEncode(signature), expiry);
 			if (!string.IsNullOrEmpty(policyName))
 			{
-				text4 = text4 + "&skn=" + policyName;
+				token = token + "&skn=" + policyName;
 			}
-			return text4;
+			return token;
 		}
 
 		private bool Connect()
@@ -263,16 +263,16 @@ namespace ZalmeMex.Features.Mqtt
 			mac = base.CompasGlobals.NetConnection.MacAddressString;
 			try
 			{
-				int num;
+				int returnCode;
 				if ((_server.IndexOf("azure-devices", StringComparison.Ordinal) != -1))
 				{
 					_brokerMode = BrokerMode.Azure;
 					_clientId = _cluster + "#" + mac;
-					string text = _server + "/" + _clientId + "/?api-version=2021-04-12";
+					string userName = _server + "/" + _clientId + "/?api-version=2021-04-12";
 					string password = GenerateSasToken(_server + "/devices/" + _clientId, _password, null, 60);
 					_topicRequest = "$iothub/methods/POST/";
-					num = _client.Connect(_clientId, text, password);
-					if (num == 0)
+					returnCode = _client.Connect(_clientId, userName, password);
+					if (returnCode == 0)
 					{
 						Console.WriteLine(DateTimeOptimized.ToStringKindUtcToIso(CompasStaticVars.CachedNow, ETimeZone.Local) + " Connected on Azure");
 					}
@@ -281,18 +281,18 @@ namespace ZalmeMex.Features.Mqtt
 				{
 					if (CompasStaticVars.CompasMode == CompasMode.PcEmulator)
 					{
-						string strA = AppDomain.CurrentDomain.FriendlyName.ToLower();
-						string text2 = "compas";
-						if (strA.IndexOf("inview") != -1)
+						string appName = AppDomain.CurrentDomain.FriendlyName.ToLower();
+						string clientIdPrefix = "compas";
+						if (appName.IndexOf("inview") != -1)
 						{
-							text2 += ".inview";
+							clientIdPrefix += ".inview";
 						}
-						else if (strA.IndexOf("ng") != -1)
+						else if (appName.IndexOf("ng") != -1)
 						{
-							text2 += ".ng";
+							clientIdPrefix += ".ng";
 						}
 
-						_clientId = text2 + ":c:" + _cluster + ":m:" + mac;
+						_clientId = clientIdPrefix + ":c:" + _cluster + ":m:" + mac;
 					}
 					else
 					{
@@ -300,9 +300,9 @@ namespace ZalmeMex.Features.Mqtt
 					}
 					_topicRequest = _cluster + "/compas/" + mac + "/http_request/";
 					_topicRequestTunnel = _cluster + "/compas/" + mac + "/tcp_up/";
-					num = _client.Connect(_clientId, _cluster + "|" + _login, _password);
+					returnCode = _client.Connect(_clientId, _cluster + "|" + _login, _password);
 				}
-				base.Logger.Notice("Connected to Mqtt Server: " + _server + " (" + num + ")");
+				base.Logger.Notice("Connected to Mqtt Server: " + _server + " (" + returnCode + ")");
 				string[] topics = new string[2]
 				{
 					_topicRequest + "#",
@@ -539,10 +539,10 @@ namespace ZalmeMex.Features.Mqtt
 					else if (e.Topic.IndexOf("/POST/Echo/", StringComparison.Ordinal) != -1)
 					{
 						string @string = Encoding.UTF8.GetString(e.Message, 1, e.Message.Length - 2);
-						string text = e.Topic.Replace("/POST/Echo/", "/res/200/");
+						string responseTopic = e.Topic.Replace("/POST/Echo/", "/res/200/");
 						string payload = @string;
 						string s = "{\"status\":200, \"payload\":\"" + payload + "\"}";
-						_client.Publish(text, Encoding.UTF8.GetBytes(s));
+						_client.Publish(responseTopic, Encoding.UTF8.GetBytes(s));
 					}
 				}
 				else
@@ -584,8 +584,8 @@ namespace ZalmeMex.Features.Mqtt
 
 		private SetValueCode Password_Delegate_Set(string value)
 		{
-			string[] array = value.Split(':');
-			if (array.Length > 2 || (string.IsNullOrEmpty(value)))
+			string[] parts = value.Split(':');
+			if (parts.Length > 2 || (string.IsNullOrEmpty(value)))
 			{
 				return SetValueCode.BadArgument;
 			}
