@@ -519,8 +519,7 @@ namespace ZalmeMex.Features.Mqtt
 				{
 					if (e.Topic.IndexOf("/POST/HttpRequest/", StringComparison.Ordinal) != -1)
 					{
-						string @string = Encoding.UTF8.GetString(e.Message, 0, e.Message.Length);
-						using (JsonReader reader = new JsonReader(@string))
+						using (JsonReader reader = new JsonReader(Encoding.UTF8.GetString(e.Message, 0, e.Message.Length)))
 						{
 							MqttHttpRequest mqttHttpRequest = JsonDeserializer.Deserialize<MqttHttpRequest>(reader);
 							Request httpReq = new Request(new List<byte>(mqttHttpRequest.HttpRequest), base.CompasGlobals);
@@ -538,9 +537,8 @@ namespace ZalmeMex.Features.Mqtt
 					}
 					else if (e.Topic.IndexOf("/POST/Echo/", StringComparison.Ordinal) != -1)
 					{
-						string @string = Encoding.UTF8.GetString(e.Message, 1, e.Message.Length - 2);
+						string payload = Encoding.UTF8.GetString(e.Message, 1, e.Message.Length - 2);
 						string responseTopic = e.Topic.Replace("/POST/Echo/", "/res/200/");
-						string payload = @string;
 						string s = "{\"status\":200, \"payload\":\"" + payload + "\"}";
 						_client.Publish(responseTopic, Encoding.UTF8.GetBytes(s));
 					}
