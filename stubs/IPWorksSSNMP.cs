@@ -374,7 +374,7 @@ namespace nsoftware.IPWorksSSNMP
                 }
                 lock (_lock)
                 {
-                    if (_lastErrorStatus != 0)
+                    if (_lastErrorStatus != SnmpPacket.NoError)
                     {
                         throw new IPWorksSSNMPException(_lastErrorStatus, "SNMP error status " + _lastErrorStatus + " at index " + _lastErrorIndex + ".");
                     }
@@ -439,7 +439,7 @@ namespace nsoftware.IPWorksSSNMP
                 }
                 Objects.ReplaceWith(objects);
 
-                if (packet.ErrorStatus != 0)
+                if (packet.ErrorStatus != SnmpPacket.NoError)
                 {
                     EventHandler<SnmpmgrErrorEventArgs> error = OnError;
                     if (error != null)
@@ -455,7 +455,7 @@ namespace nsoftware.IPWorksSSNMP
                         RequestId = packet.RequestId,
                         ErrorStatus = packet.ErrorStatus,
                         ErrorIndex = packet.ErrorIndex,
-                        ErrorDescription = packet.ErrorStatus == 0 ? string.Empty : "SNMP error status " + packet.ErrorStatus + ".",
+                        ErrorDescription = packet.ErrorStatus == SnmpPacket.NoError ? string.Empty : "SNMP error status " + packet.ErrorStatus + ".",
                         SourceAddress = remote.Address.ToString(),
                         SourcePort = remote.Port
                     });
