@@ -19,23 +19,23 @@ namespace ZalmeMex.Entry
         public uint Min;
         public uint Max;
 
-        private IStrPtr cts; public IStrPtr Key
+        private IStrPtr key; public IStrPtr Key
         {
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return cts; }
+            get { return key; }
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { cts = value; }
+            set { key = value; }
         }
-        private UInt32 ctt; public UInt32 Value
+        private UInt32 val; public UInt32 Value
         {
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return ctt; }
+            get { return val; }
             // please keep the NoInlining to ease debugging
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { ctt = value; }
+            set { val = value; }
         }
 
         public string ValueString

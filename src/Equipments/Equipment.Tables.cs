@@ -41,27 +41,27 @@ namespace ZalmeMex.Equipments {
                 return _equipmentConfig;
             }
         }
-        private CollectionOfElements<ElementDescription> iu;
-        private CollectionOfElements<ElementAlarm> iv;
-        private CollectionOfElements<ElementData> iw;
-        private CollectionOfElements<ElementConfig> ix;
-        private CollectionOfElements<ElementControl> iy;
-        private string iz;
-        private string ja;
+        private CollectionOfElements<ElementDescription> _tableDescription;
+        private CollectionOfElements<ElementAlarm> _tableAlarm;
+        private CollectionOfElements<ElementData> _tableData;
+        private CollectionOfElements<ElementConfig> _tableConfig;
+        private CollectionOfElements<ElementControl> _tableControl;
+        private string _parentPath;
+        private string _parentXPath;
         public CollectionOfElements<ElementDescription> TableDescription 
         { 
-            get { return iu;  }
-            set { iu = value; }
+            get { return _tableDescription;  }
+            set { _tableDescription = value; }
         }
         public CollectionOfElements<ElementAlarm> TableAlarm 
         { 
-            get { return iv;  }
-            set { iv = value; }
+            get { return _tableAlarm;  }
+            set { _tableAlarm = value; }
         }
         public CollectionOfElements<ElementData> TableData 
         { 
-            get { return iw;  }
-            set { iw = value; }
+            get { return _tableData;  }
+            set { _tableData = value; }
         }
         public CollectionOfElements<ElementEvent> TableEvent 
         { 
@@ -74,23 +74,23 @@ namespace ZalmeMex.Equipments {
         }
         public CollectionOfElements<ElementConfig> TableConfig 
         { 
-            get { return ix;  }
-            set { ix = value; }
+            get { return _tableConfig;  }
+            set { _tableConfig = value; }
         }
         public CollectionOfElements<ElementControl> TableControl 
         { 
-            get { return iy;  }
-            set { iy = value; }
+            get { return _tableControl;  }
+            set { _tableControl = value; }
         }
         public string ParentPath
         { 
-            get { return iz;  }
-            set { iz = value; }
+            get { return _parentPath;  }
+            set { _parentPath = value; }
         }
         public string ParentXPath 
         { 
-            get { return ja;  }
-            set { ja = value; }
+            get { return _parentXPath;  }
+            set { _parentXPath = value; }
         }
 
         public Elements.SomeEnum.Status Status { 

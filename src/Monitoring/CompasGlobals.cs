@@ -303,12 +303,12 @@ namespace ZalmeMex.Monitoring
         public DateTime RecordsLastShiftHours = new DateTime(0);
         public DateTime RecordsLastShiftDays = new DateTime(0);
 
-        private List<PlcVariable> aqp;
+        private List<PlcVariable> _tablePlcVariable;
 
         public List<PlcVariable> TablePlcVariable
         {
-            get { return aqp; }
-            set { aqp = value; }
+            get { return _tablePlcVariable; }
+            set { _tablePlcVariable = value; }
         }
 
 

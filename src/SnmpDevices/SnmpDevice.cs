@@ -173,11 +173,11 @@ namespace ZalmeMex.SnmpDevices{
         #region IDeviceOfDeviceRTD members
 
         public DeviceInfo Info {
-            get { return ir; }
-            set { ir = value; }
+            get { return info; }
+            set { info = value; }
         }
 
-        private DeviceInfo ir;
+        private DeviceInfo info;
 
         public Dictionary<string, IEntry> Entries {
             get { return DicoEntries; }

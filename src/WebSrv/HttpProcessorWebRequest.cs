@@ -30,7 +30,7 @@ namespace ZalmeMex.WebSrv
 
         private readonly int _authID;
 
-        private Request bvs;
+        private Request _myRequest;
 
         private static readonly System.Collections.Generic.Dictionary<string, long> UsedDigests = new System.Collections.Generic.Dictionary<string, long>();
 
@@ -46,8 +46,8 @@ namespace ZalmeMex.WebSrv
 
         public Request MyRequest
         {
-            get { return bvs; }
-            set { bvs = value; }
+            get { return _myRequest; }
+            set { _myRequest = value; }
         }
 
         public SocketManager WorkingSocketManager

@@ -43,7 +43,7 @@ namespace ZalmeMex.WebSrv
         public Dictionary<string, MemoryStreamFromInfoDelegate> MemStreamBuilderDelegates;
         public Dictionary<string, XmlDocumentFromInfoDelegate> XmlDocBuilderDelegates;
 
-        private HttpRequestExtractor hre;
+        private HttpRequestExtractor _httpRequestExtractor;
 
         public CompasGlobals CompasMonitoringGlobals;
 
@@ -155,10 +155,10 @@ namespace ZalmeMex.WebSrv
         {
             try
             {
-                hre = new HttpRequestExtractor(this.CompasMonitoringGlobals);
-                hre.OnProcessCompletion +=
+                _httpRequestExtractor = new HttpRequestExtractor(this.CompasMonitoringGlobals);
+                _httpRequestExtractor.OnProcessCompletion +=
                     new CompleteRequestDelegate(ProcessData);
-                hre.Activate(this.Port);
+                _httpRequestExtractor.Activate(this.Port);
             }
             catch (Exception e)
             {
@@ -171,7 +171,7 @@ namespace ZalmeMex.WebSrv
         public void Restart()
         {
             // Restart does nothing until Activate has run at least once.
-            if (hre != null)
+            if (_httpRequestExtractor != null)
             {
                 Terminate();
                 Activate();
@@ -346,9 +346,9 @@ namespace ZalmeMex.WebSrv
 
         public void Terminate()
         {
-            if (hre != null)
+            if (_httpRequestExtractor != null)
             {
-                hre.Terminate();
+                _httpRequestExtractor.Terminate();
             }
         }
 

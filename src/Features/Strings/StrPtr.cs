@@ -68,10 +68,10 @@ namespace ZalmeMex.Features.Strings
             Web,
         }
 
-        private UInt32 emd;
+        private UInt32 _usageCounter;
 	    public EEntState EntState { get { return EEntState.Valid; } }
 	    public void IncrementUsageCounter() { ++UsageCounter; }
-	    public UInt32 UsageCounter { get { return emd; } private set { emd = value; } }
+	    public UInt32 UsageCounter { get { return _usageCounter; } private set { _usageCounter = value; } }
 
         /// <summary>Returns a dictionary orderer per I18 of all web string & our translation</summary>
         public static Dictionary<string, string> GetAllWebStringForLang(string lang)

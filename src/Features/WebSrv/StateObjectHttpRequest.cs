@@ -26,7 +26,7 @@ namespace ZalmeMex.Features.WebSrv
         private int _contentLength = -1;
         public int IndexContent = -1;
 
-        private CompasSocket epg;
+        private CompasSocket _compasSocket;
 
         public StateObjectHttpRequest(WebServer webServer, HttpRequestProcessor httpRequestProcessor)
         {
@@ -81,8 +81,8 @@ namespace ZalmeMex.Features.WebSrv
 
         public CompasSocket CompasSocket
         {
-            get { return epg; }
-            set { epg = value; }
+            get { return _compasSocket; }
+            set { _compasSocket = value; }
         }
 
         public int BufferSize

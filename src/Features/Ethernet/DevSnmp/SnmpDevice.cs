@@ -27,7 +27,7 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
         public List<EntrySNMP> EntriesToUpdate = new List<EntrySNMP>();
         private SnmpRequest _snmpRequest;
         public int GlobalNextTick;
-        private DeviceInfo cvn;
+        private DeviceInfo _info;
         private Equipment _equipmentSimpleLink;
         private readonly List<LinkableElements> _collectionOfLinkable = new List<LinkableElements>();
 
@@ -165,8 +165,8 @@ namespace ZalmeMex.Features.Ethernet.DevSnmp
 
         public DeviceInfo Info
         {
-            get { return (this.cvn); }
-            set { this.cvn = value; }
+            get { return (this._info); }
+            set { this._info = value; }
         }
 
         public CollectionIEntry<IEntryK> Entries
