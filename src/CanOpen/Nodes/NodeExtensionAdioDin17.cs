@@ -5,8 +5,8 @@ namespace ZalmeMex.CanOpen.Nodes
 {
     /// <summary>
     /// The DIN17 ADIO extension that the DC system proxy looks for as the remote NTC module of a
-    /// NiMH battery (ProxyDcSystemCar.5). No file of the tree gives its object dictionary, and the
-    /// running discovery creates none, so it holds only the entries that check reads and
+    /// NiMH battery (ProxyDcSystemCar.McuSync). No file of the tree gives its object dictionary,
+    /// and the running discovery creates none, so it holds only the entries that check reads and
     /// configures (status, NTC used, NTC mandatory).
     /// </summary>
     public class NodeExtensionAdioDin17 : CanOpenNode
