@@ -4,10 +4,10 @@ namespace ZalmeMex.CanOpen.Nodes
 
     /// <summary>
     /// Digital inputs 1 to 8 of a slave MCU board, as the DC system proxy shows them for each slave
-    /// (ProxyDcSystemCar.6: text and value of each input). They are read from the board's digital
-    /// inputs word (CoDigitalInputs, 0x2005 sub 1), where Dig09 to Dig11 are bits 20 to 22: input N
-    /// is bit N + 11 (bits 13 and 14 give CfgValue, bit 18 the back panel). No file of the tree
-    /// gives another object for them.
+    /// (ProxyDcSystemCar.McuSlaveTables: text and value of each input). They are read from the
+    /// board's digital inputs word (CoDigitalInputs, 0x2005 sub 1), where Dig09 to Dig11 are bits
+    /// 20 to 22: input N is bit N + 11 (bits 13 and 14 give CfgValue, bit 18 the back panel). No
+    /// file of the tree gives another object for them.
     /// </summary>
     public partial class NodeMcu
     {
