@@ -36,7 +36,7 @@ namespace ZalmeMex.Can
 
         public readonly Dictionary<uint, CanOpenNode> DicoCanOpenNode;
 
-        private Boolean dtr;
+        private Boolean m_SameChannelAndNodeID;
 
         public List<CANOpen> CANOpenChannels
         {
@@ -89,8 +89,8 @@ namespace ZalmeMex.Can
 
         public Boolean SameChannelAndNodeID
         {
-            get { return dtr; }
-            set { dtr = value; }
+            get { return m_SameChannelAndNodeID; }
+            set { m_SameChannelAndNodeID = value; }
         }
 
         public void AddPhysicalCANChannelForCANOpen(PhysicalCANChannel newPhysicalCANChannel)

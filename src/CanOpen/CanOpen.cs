@@ -350,18 +350,18 @@ namespace ZalmeMex.CanOpen
         {
             lock (DicoCanOpenNode)
             {
-                uint[] tmp = new uint[1];
+                uint[] nodeIds = new uint[1];
                 if (DicoCanOpenNode.Count > 0)
                 {
                     int cpt = 0;
-                    tmp = new uint[DicoCanOpenNode.Count];
+                    nodeIds = new uint[DicoCanOpenNode.Count];
                     foreach (UInt32 key in DicoCanOpenNode.Keys)
                     {
-                        tmp[cpt] = key;
+                        nodeIds[cpt] = key;
                         cpt++;
                     }
-                    Array.Sort(tmp);
-                    return tmp;
+                    Array.Sort(nodeIds);
+                    return nodeIds;
                 }
                 else
                     return null;
@@ -903,7 +903,7 @@ namespace ZalmeMex.CanOpen
         {
             try
             {
-                List<CanOpenNode> tmp = new List<CanOpenNode>();
+                List<CanOpenNode> newNodes = new List<CanOpenNode>();
                 lock (DicoCanOpenNode)
                 {
                     foreach (uint key in DicoCanOpenNode.Keys)
@@ -915,19 +915,19 @@ namespace ZalmeMex.CanOpen
                                 CanOpenNode nodeToModify = DicoCanOpenNode[key];
                                 object newNode = nodeToModify.GetNodeExtensionFullObject(this);
                                 if (newNode != null)
-                                    tmp.Add((CanOpenNode)newNode);
+                                    newNodes.Add((CanOpenNode)newNode);
                             }
                             catch { }
                         }
                     }
-                    for (int i = 0; i < tmp.Count; i++)
+                    for (int i = 0; i < newNodes.Count; i++)
                     {
-                        RemoveCanOpenNode(tmp[i].MyNodeId);
-                        AddCanOpenNode(tmp[i]);
+                        RemoveCanOpenNode(newNodes[i].MyNodeId);
+                        AddCanOpenNode(newNodes[i]);
                     }
 
                     //Si un node a été créer on arrete le noeaud fictif.
-                    if ((tmp.Count > 0) && (_Bootloader.WaitBeforeBeingDetectedByLss))
+                    if ((newNodes.Count > 0) && (_Bootloader.WaitBeforeBeingDetectedByLss))
                     {
                         _Bootloader.WaitBeforeBeingDetectedByLss = false;
                         _Bootloader.State = Bootloader.States.DetectedThroughLss;

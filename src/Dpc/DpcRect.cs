@@ -602,13 +602,13 @@ namespace ZalmeMex.Dpc
             set { this.info = value; }
         }
 
-        private Dictionary<string, IEntry> cie;
+        private Dictionary<string, IEntry> entries;
         public Dictionary<string, IEntry> Entries
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return cie; }
+            get { return entries; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { this.cie = value; }
+            set { this.entries = value; }
         }
 
         private List<Elements.LinkableElements> linkableElements;

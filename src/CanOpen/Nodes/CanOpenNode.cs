@@ -315,8 +315,8 @@ namespace ZalmeMex.CanOpen.Nodes {
 		}
 
 		                public ZalmeMex.Inventory.DeviceInfoCanOpenNode InfoCO {
-			get { return ahm; }
-			set { ahm = value; }
+			get { return _infoCo; }
+			set { _infoCo = value; }
 		}
 
 		public ZalmeMex.Inventory.DeviceInfo Info {
@@ -334,7 +334,7 @@ namespace ZalmeMex.CanOpen.Nodes {
 			get { return InfoCO.DriverId * 1000 + InfoCO.NodeId; }
 		}
 		
-		private ZalmeMex.Inventory.DeviceInfoCanOpenNode ahm;
+		private ZalmeMex.Inventory.DeviceInfoCanOpenNode _infoCo;
 		
 		
 		/// <summary>

@@ -92,9 +92,9 @@ namespace ZalmeMex.CanOpen.Nodes
             {
                 linkableOutputRelays = new LinkableOutputRelay[numberRelay];
                 // Each DO register holds 8 relays, so 6 relays need 1 register and 12 need 2.
-                var m = (uint)Math.Ceiling(numberRelay / 8f);
-                odGpo = new OdEntUInt[m];
-                for (int i = 0; i < m; i++)
+                var numberOfRelayStatus = (uint)Math.Ceiling(numberRelay / 8f);
+                odGpo = new OdEntUInt[numberOfRelayStatus];
+                for (int i = 0; i < numberOfRelayStatus; i++)
                 {
                     // DO registers use subindexes starting at 1, so register i sits at subindex
                     // i+1.
@@ -190,8 +190,8 @@ namespace ZalmeMex.CanOpen.Nodes
                 {
                     linkableOutputRelays[j] = new LinkableOutputRelay(equipment, j + 1, CStr.Sensact.Relays);
                     // Relay ids step by 2 from 0x79, so relay 1 is 0x79 and relay 2 is 0x7B.
-                    var jj = (uint)0x79 + (j * 2);
-                    linkableOutputRelays[j].InitAndGetCollection(CollectionOfLinkable, jj, jj, jj, jj, jj).LinkWithEquipment(equipment);
+                    var idOd = (uint)0x79 + (j * 2);
+                    linkableOutputRelays[j].InitAndGetCollection(CollectionOfLinkable, idOd, idOd, idOd, idOd, idOd).LinkWithEquipment(equipment);
                 }
             }
            
@@ -256,8 +256,8 @@ namespace ZalmeMex.CanOpen.Nodes
             // Voltage element ids start at 0x5A+1, so V1 is 0x5B.
             var n = 0x5A + voltageId;
             StrPtrWithParams nPlusParams = StrPtrWithParams.New(CStr.Sensact.VoltageX, voltageId);
-            var a = new ElementData(equipmentProxy, (uint)n, nPlusParams, CStr.Sensact.VoltageSensors, null, SomeEnum.Unit.Volt, odVoltage, RecordMode.DisabledByDefault, "Voltage Measurement Calibrated and filtred from ADIO");
-            a.DataType = CStr.DataTypes.Voltage60;
+            var elementData = new ElementData(equipmentProxy, (uint)n, nPlusParams, CStr.Sensact.VoltageSensors, null, SomeEnum.Unit.Volt, odVoltage, RecordMode.DisabledByDefault, "Voltage Measurement Calibrated and filtred from ADIO");
+            elementData.DataType = CStr.DataTypes.Voltage60;
         }
         
 

@@ -301,26 +301,26 @@ namespace ZalmeMex.CanOpen.Nodes
 		{
 			// Control ids 1 to 8 map to R1..R8. The control key comes from the bool entry key,
 			// "R1" to "R8".
-			uint jj = 1;
+			uint controlId = 1;
 			for (int i = R1; i <= R8; i++)
 			{
 				//bit mask of the relay, used in the lambda-expression
-				uint a = (uint)(1 << ((int)i - R1));
+				uint relayMask = (uint)(1 << ((int)i - R1));
 		
 				new ElementControl(
-					equ, jj++, 
+					equ, controlId++, 
 					BoolDelegateEntries[i].Key.Str, "Change Relay State", "", 
 						ints => 
 							{
-							    uint ia = 0;
+							    uint relayState = 0;
 							    // Only 0 or 1 is accepted. Anything else returns BadArgument
 							    // without writing.
-							    if (!SomeFunctions.TryParseAndWriteUInt(ints, ref ia, 0, 1)) return SomeEnum.SetValueCode.BadArgument;
+							    if (!SomeFunctions.TryParseAndWriteUInt(ints, ref relayState, 0, 1)) return SomeEnum.SetValueCode.BadArgument;
 							
 							    // Read-modify-write of the whole relay byte, so the other seven
 							    // relays keep their last cached state. It builds on the cached
 							    // value, not a fresh read.
-							    CheckAndUpdateIfNecessary(ia == 1 ? UIntOdEntries[OdRelayState].Value | a : UIntOdEntries[OdRelayState].Value & ~(a), UIntOdEntries[OdRelayState]);
+							    CheckAndUpdateIfNecessary(relayState == 1 ? UIntOdEntries[OdRelayState].Value | relayMask : UIntOdEntries[OdRelayState].Value & ~(relayMask), UIntOdEntries[OdRelayState]);
 							    return SomeEnum.SetValueCode.CommandExecuted;
 							},
 					"Set the relay state.  Write a 1 to energize the relay, 0 to de-energize.", true, 

@@ -213,16 +213,16 @@ namespace ZalmeMex.CanOpen.Nodes
             this.AddToConfigTable(equipment);
             this.AddToControlTable(equipment);
 
-            var a = new LinkableElements();
+            var linkableElements = new LinkableElements();
             for (uint alarmId = 0; alarmId <= 7; alarmId++)
             {
                 // Dictionary keys run from 1 to 8, so the zero-based loop index is shifted by one.
                 var digitalInput = new DigitalInput(alarmId + 1, this._digitalInputsEntries[alarmId + 1]);
 
                 // Data ids run from 71 to 78 and config ids step by two from 71.
-                digitalInput.AddTableEntriesTo(a, (uint)(71 + alarmId), (uint)(71 + alarmId * 2), "Digital Inputs");
+                digitalInput.AddTableEntriesTo(linkableElements, (uint)(71 + alarmId), (uint)(71 + alarmId * 2), "Digital Inputs");
             }
-            a.LinkWithEquipment(equipment);
+            linkableElements.LinkWithEquipment(equipment);
         }
 
         public LinkableElements GetLinkableElementsForDcSystem(DcSystem dcSystem, uint moduleId, string group, uint startAlarmId, uint startDataId, uint startConfigId, uint startControlId)

@@ -131,7 +131,7 @@ namespace ZalmeMex.CanOpen.Nodes
             AddToDataTable(equipment);
             AddToControlTable(equipment);
 
-            var templ = new LinkableElements();
+            var linkableElements = new LinkableElements();
 
             for (uint i = 1; i <= 8; i++)
             {
@@ -140,12 +140,12 @@ namespace ZalmeMex.CanOpen.Nodes
                 var LinkableDigitalInput = new DigitalInput(i, _digitalInputsEntries[i]);
                 // For input i the two row arguments are 71 + (i - 1) and 71 + (i - 1) * 2. For i =
                 // 1 that is 71 and 71, for i = 3 it is 73 and 75, and for i = 8 it is 78 and 85.
-                LinkableDigitalInput.AddTableEntriesTo(templ, 71 + (i - 1), 71 + (i - 1) * 2, "Digital Inputs");
+                LinkableDigitalInput.AddTableEntriesTo(linkableElements, 71 + (i - 1), 71 + (i - 1) * 2, "Digital Inputs");
             }
 
-            // Linking happens only after all eight inputs have been added to the template, so the
+            // Linking happens only after all eight inputs have been added to the collection, so the
             // equipment receives them as one set.
-            templ.LinkWithEquipment(equipment);
+            linkableElements.LinkWithEquipment(equipment);
         }
         public void AddToDescriptionTable(Equipment equ)
         {
@@ -184,17 +184,17 @@ namespace ZalmeMex.CanOpen.Nodes
         {
             new ElementControl(equ, 101, "Set Pulse Counter 1", "Pulse Counters", "", (string value) =>
             {
-                UInt32 templ = 0;
+                UInt32 argVal = 0;
                 try
                 {
                     // Accepts the whole UInt32 range, 0 to 0xFFFFFFFF, so the only rejections are
                     // text that does not parse as an unsigned number.
-                    if (SomeFunctions.TryParseAndWriteUInt(value, ref templ, 0, 0xFFFFFFFF))
+                    if (SomeFunctions.TryParseAndWriteUInt(value, ref argVal, 0, 0xFFFFFFFF))
                     {
                         // The value goes to the 0x2040 set entry, while the readback lambda below
                         // shows the 0x6402 counter. The displayed value therefore changes only
                         // once the device reports the new count.
-                        this.OdSetCounter1.WriteDirectly(templ);
+                        this.OdSetCounter1.WriteDirectly(argVal);
                         return SomeEnum.SetValueCode.CommandExecuted;
                     }
                     return SomeEnum.SetValueCode.BadArgument;
@@ -205,12 +205,12 @@ namespace ZalmeMex.CanOpen.Nodes
 
             new ElementControl(equ, 102, "Set Pulse Counter 2", "Pulse Counters", "", (string value) =>
             {
-                UInt32 templ = 0;
+                UInt32 argVal = 0;
                 try
                 {
-                    if (SomeFunctions.TryParseAndWriteUInt(value, ref templ, 0, 0xFFFFFFFF))
+                    if (SomeFunctions.TryParseAndWriteUInt(value, ref argVal, 0, 0xFFFFFFFF))
                     {
-                        this.OdSetCounter2.WriteDirectly(templ);
+                        this.OdSetCounter2.WriteDirectly(argVal);
                         return SomeEnum.SetValueCode.CommandExecuted;
                     }
                     return SomeEnum.SetValueCode.BadArgument;
@@ -221,12 +221,12 @@ namespace ZalmeMex.CanOpen.Nodes
 
             new ElementControl(equ, 103, "Set Pulse Counter 3", "Pulse Counters", "", (string value) =>
             {
-                UInt32 templ = 0;
+                UInt32 argVal = 0;
                 try
                 {
-                    if (SomeFunctions.TryParseAndWriteUInt(value, ref templ, 0, 0xFFFFFFFF))
+                    if (SomeFunctions.TryParseAndWriteUInt(value, ref argVal, 0, 0xFFFFFFFF))
                     {
-                        this.OdSetCounter3.WriteDirectly(templ);
+                        this.OdSetCounter3.WriteDirectly(argVal);
                         return SomeEnum.SetValueCode.CommandExecuted;
                     }
                     return SomeEnum.SetValueCode.BadArgument;
@@ -237,12 +237,12 @@ namespace ZalmeMex.CanOpen.Nodes
 
             new ElementControl(equ, 104, "Set Pulse Counter 4", "Pulse Counters", "", (string value) =>
             {
-                UInt32 templ = 0;
+                UInt32 argVal = 0;
                 try
                 {
-                    if (SomeFunctions.TryParseAndWriteUInt(value, ref templ, 0, 0xFFFFFFFF))
+                    if (SomeFunctions.TryParseAndWriteUInt(value, ref argVal, 0, 0xFFFFFFFF))
                     {
-                        this.OdSetCounter4.WriteDirectly(templ);
+                        this.OdSetCounter4.WriteDirectly(argVal);
                         return SomeEnum.SetValueCode.CommandExecuted;
                     }
                     return SomeEnum.SetValueCode.BadArgument;

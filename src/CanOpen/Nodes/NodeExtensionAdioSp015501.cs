@@ -124,8 +124,8 @@ namespace ZalmeMex.CanOpen.Nodes
             {
                 LinkableOutputRelays[i] = new LinkableOutputRelay(equipment, i + 1, CStr.Sensact.Relays);
                 // Relay ids step by 2 from 0x12D, so relay 8 is 0x13B.
-                uint a = 0x12D + (i * 2);
-                LinkableOutputRelays[i].InitAndGetCollection(CollectionOfLinkable, a, a, a, a, a).LinkWithEquipment(equipment);
+                uint idOd = 0x12D + (i * 2);
+                LinkableOutputRelays[i].InitAndGetCollection(CollectionOfLinkable, idOd, idOd, idOd, idOd, idOd).LinkWithEquipment(equipment);
             }
 
             new ElementConfig(equipment, 0xC8, CStr.Sensact.DefaultOutputRelayBinaryVector, CStr.Sensact.Relays, null, SomeEnum.Unit.NoneString,

@@ -668,21 +668,21 @@ namespace ZalmeMex.CanOpen.Nodes
         {
             // Bit 0 is unlock, bit 1 is open and bit 2 is commit. For example, open plus unlock
             // gives 3, and all three flags give 7. Setting no flag stores 0.
-            uint simek = 0;
+            uint lockCommand = 0;
             if (mustOpenLvd)
             {
-                simek += 2;
+                lockCommand += 2;
             }
 
             if (mustUnlockLvd)
             {
-                simek += 1;
+                lockCommand += 1;
             }
             if (mustComPld)
             {
-                simek += 4;
+                lockCommand += 4;
             }
-            CoLvdComUnLock.Value = simek;
+            CoLvdComUnLock.Value = lockCommand;
         }
 
         // bit 0 

@@ -366,30 +366,30 @@ namespace ZalmeMex.CanOpen.Nodes
             // active.
             new ElementData(BindedEqu, id0, "Alarm Id List", "Error list", "", Unit.None, delegate
             {
-                string toto = "";
+                string list = "";
                 for (int i = 0; i < SystemAlarmIdActive.Count; i++)
                 {
-                    toto += SystemAlarmIdActive[i];
-                    if (i != SystemAlarmIdActive.Count - 1) toto += ", ";
+                    list += SystemAlarmIdActive[i];
+                    if (i != SystemAlarmIdActive.Count - 1) list += ", ";
                 }
-                return toto;
+                return list;
             }, delegate() { return 0; }, false, "List of active manufacturer specific alarms", LicOptions.Basic);
 
             // Ids missing from DicoAlarms are left out here, so this list can be shorter than the
             // id list at 701.
             new ElementData(BindedEqu, id0+1, "Alarm Name List", "Error list", "", Unit.None, delegate
             {
-                string toto = "";
+                string list = "";
                 for (int i = 0; i < SystemAlarmIdActive.Count; i++)
                 {
                     var alarmId = SystemAlarmIdActive[i];
                     if (T2SAlarmDescriptions.DicoAlarms.ContainsKey(alarmId))
                     {
-                        if (toto.Length > 0) toto += ", ";
-                        toto += (T2SAlarmDescriptions.DicoAlarms[alarmId]).StringId;
+                        if (list.Length > 0) list += ", ";
+                        list += (T2SAlarmDescriptions.DicoAlarms[alarmId]).StringId;
                     }
                 }
-                return toto;
+                return list;
             }, delegate() { return 0; }, false, "List of active manufacturer specific alarms", LicOptions.Basic);
         }
 

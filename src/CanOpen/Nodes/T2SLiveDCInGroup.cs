@@ -71,11 +71,11 @@ namespace ZalmeMex.CanOpen.Nodes
 		public void AddToDataTable(Equipment equ, string groupToAdd, uint startID)
 		{
 			// The two data points take consecutive ids, startID and startID + 1.
-			uint a = startID;
-			EdInputCurrent = new ElementData(equ, a++, "Input Current", groupToAdd, "",
+			uint currentID = startID;
+			EdInputCurrent = new ElementData(equ, currentID++, "Input Current", groupToAdd, "",
 					SomeEnum.Unit.Ampere, () => (OdLiveDCGroup01WIinDC.Value.ToString("F2", CompasStaticVars.TheNumberFormat)),
 					() => (OdLiveDCGroup01WIinDC.Value), false, "DC input current value in amperes group " + _id, SomeEnum.LicOptions.Basic);
-			EdInputPower = new ElementData(equ, a++, "Input Power", groupToAdd, "",
+			EdInputPower = new ElementData(equ, currentID++, "Input Power", groupToAdd, "",
 					SomeEnum.Unit.Watt, () => (OdLiveDCGroup01LPinDC.Value.ToString(CompasStaticVars.TheCultureInfo)),
 					() => (OdLiveDCGroup01LPinDC.Value), false, "DC input power value in watts group " + _id, SomeEnum.LicOptions.Basic);
 		}

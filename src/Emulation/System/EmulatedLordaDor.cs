@@ -51,7 +51,7 @@ namespace ZalmeMex.Emulation.System
         /// <summary>
         /// Refresh counter driving the periodic rectifier on/off cycle.
         /// </summary>
-        private int _i;
+        private int _refreshCount;
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -85,14 +85,14 @@ namespace ZalmeMex.Emulation.System
 
             // Indexes 21 to 32 cover the last three rectifiers of the second bank and the first
             // nine of the third; they go off on count 2 and back on at count 8.
-            if (_i == 2)
+            if (_refreshCount == 2)
             {
                 for (var i = 21; i < 33; i++)
                 {
                     rect850Ws[i].Enabled = false;
                 }
             }
-            if (_i == 8)
+            if (_refreshCount == 8)
             {
                 for (var i = 21; i < 33; i++)
                 {
@@ -102,11 +102,11 @@ namespace ZalmeMex.Emulation.System
 
             // Once the count passes 16 it is reset then incremented, so it cycles 1 to 17 and the
             // off/on steps repeat every 17 refreshes.
-            if (_i > 16)
+            if (_refreshCount > 16)
             {
-                _i = 0;
+                _refreshCount = 0;
             }
-            _i++;
+            _refreshCount++;
         }
     }
 }

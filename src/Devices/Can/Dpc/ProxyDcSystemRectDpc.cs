@@ -428,12 +428,12 @@ namespace ZalmeMex.Devices.Can.Dpc
             this.MyBattery.Power.Value = this.MyDcOutput.Voltage.Value * this.MyBattery.Current.Value;
 
             // For ADIO 1.0
-            float tmp = this.MyDcOutput.Current.Value - this.MyBattery.Current.Value;
+            float loadCurrent = this.MyDcOutput.Current.Value - this.MyBattery.Current.Value;
 
-            if (tmp < 0.0f)
-                tmp = 0.0f;
+            if (loadCurrent < 0.0f)
+                loadCurrent = 0.0f;
 
-            this.MyDcOutput.CurrentLoad.Value = tmp;
+            this.MyDcOutput.CurrentLoad.Value = loadCurrent;
             this.MyDcOutput.PowerLoad.Value = this.MyDcOutput.Voltage.Value * this.MyDcOutput.CurrentLoad.Value;
 
             // Guards the division. With less than 0.1 W of available power, both load ratios read
@@ -479,9 +479,9 @@ namespace ZalmeMex.Devices.Can.Dpc
             uint numberBatteryModuleEntryId;
             uint numberMpcEntryBatIndex;
 
-            foreach (uint nmb in this.MyDcSystem.DicoOfBattery.Keys)
+            foreach (uint batteryNumber in this.MyDcSystem.DicoOfBattery.Keys)
             {
-                numberBatteryModuleEntryId = nmb;
+                numberBatteryModuleEntryId = batteryNumber;
 
                 // Two battery modules share one measure node: the index is ceil(id/2 - 0.5). Id 1
                 // gives 0, ids 2 and 3 give 1, ids 4 and 5 give 2. Even ids read Currents[1] and

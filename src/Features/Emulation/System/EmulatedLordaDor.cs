@@ -63,7 +63,7 @@ namespace ZalmeMex.Features.Emulation.System
 
             // Indexes 21-32 hold ids 30-32 and 41-49, so the outage covers the end of the second
             // bank and most of the third.
-            if (_i == 2)
+            if (_refreshCount == 2)
             {
                 for (int j = 21; j < 33; j++)
                 {
@@ -71,8 +71,9 @@ namespace ZalmeMex.Features.Emulation.System
                 }
             }
 
-            // Rectifiers come back six refreshes after the outage began, when _i goes from 2 to 8.
-            if (_i == 8)
+            // Rectifiers come back six refreshes after the outage began, when _refreshCount goes
+            // from 2 to 8.
+            if (_refreshCount == 8)
             {
                 for (int j = 21; j < 33; j++)
                 {
@@ -80,15 +81,15 @@ namespace ZalmeMex.Features.Emulation.System
                 }
             }
 
-            // _i reaches 17, is reset and then incremented to 1, so after the first pass the cycle
-            // repeats every 17 refreshes.
-            if (_i > 16)
+            // _refreshCount reaches 17, is reset and then incremented to 1, so after the first pass
+            // the cycle repeats every 17 refreshes.
+            if (_refreshCount > 16)
             {
-                _i = 0;
+                _refreshCount = 0;
             }
-            _i++;
+            _refreshCount++;
         }
 
-        private int _i;
+        private int _refreshCount;
     }
 }
