@@ -219,11 +219,11 @@ namespace ZalmeMex.EquLinkables.Ixdefen
         {
             try
             {
-                uint inp1 = 0;
+                uint duration = 0;
                 // Durations are accepted from 0 to 3600; 0 cancels an inversion that is still
                 // running.
-                if (!SomeFunctions.TryParseAndWriteUInt(value, ref inp1, 0, 3600)) return SomeEnum.SetValueCode.InvalidData;
-                _counterPulse = inp1;
+                if (!SomeFunctions.TryParseAndWriteUInt(value, ref duration, 0, 3600)) return SomeEnum.SetValueCode.InvalidData;
+                _counterPulse = duration;
                 // CommandExecuting is returned because the inversion continues over later reads
                 // after this call returns.
                 return SomeEnum.SetValueCode.CommandExecuting;

@@ -11,8 +11,8 @@ namespace ZalmeMex.Equipments.Parts {
         /// from the equipment.
         /// </summary>
         private CompasGlobals m_Globals;
-        private PartsCollectionGlobal it;
-        public PartsCollectionGlobal PartInventory { get { return it; } private set { it = value; } }
+        private PartsCollectionGlobal m_PartInventory;
+        public PartsCollectionGlobal PartInventory { get { return m_PartInventory; } private set { m_PartInventory = value; } }
 
         public PartFactory(CompasGlobals globals, PartsCollectionGlobal partInventory) {
             

@@ -113,11 +113,11 @@ namespace ZalmeMex.Features.Cydazo
 
         }
 
-        private Equipment dte;
+        private Equipment _equipmentSimpleLink;
         public Equipment EquipmentSimpleLink
         {
-            get { return dte; }
-            set { dte = value;}
+            get { return _equipmentSimpleLink; }
+            set { _equipmentSimpleLink = value;}
         }
 
         public bool IsAvailable { get { return true; } }

@@ -517,24 +517,24 @@ namespace ZalmeMex.Features.LuaScripting
                 return true;
             }
 
-            var params1 = string.Empty;
-            var params2 = string.Empty;
+            var script = string.Empty;
+            var activeScript = string.Empty;
             // Keys are clean names without extension, so both file names are built by appending
             // the suffixes.
             if (value.Substring(Math.Max(0, value.Length - 4)) != ".lua")
             {
-                params1 = value + ".lua";
-                params2 = value + "_active.lua";
+                script = value + ".lua";
+                activeScript = value + "_active.lua";
             }
 
-            params1 = _fileSystem.Path.GetFileName(params1);
-            params2 = _fileSystem.Path.GetFileName(params2);
+            script = _fileSystem.Path.GetFileName(script);
+            activeScript = _fileSystem.Path.GetFileName(activeScript);
 
-            var fileName1 = _scriptingDirectory + FileMgr.FolderSeparator + params1;
-            var fileName2 = _scriptingDirectory + FileMgr.FolderSeparator + params2;
+            var scriptPath = _scriptingDirectory + FileMgr.FolderSeparator + script;
+            var activeScriptPath = _scriptingDirectory + FileMgr.FolderSeparator + activeScript;
             // The "_active" file must exist and the plain name must be free, because File.Move
             // throws when the destination already exists.
-            if (!_fileSystem.File.Exists(fileName2) || _fileSystem.File.Exists(fileName1))
+            if (!_fileSystem.File.Exists(activeScriptPath) || _fileSystem.File.Exists(scriptPath))
             {
                 return false;
             }
@@ -544,7 +544,7 @@ namespace ZalmeMex.Features.LuaScripting
             {
                 Scripts[value].Disable();
             }
-            _fileSystem.File.Move(fileName2, fileName1);
+            _fileSystem.File.Move(activeScriptPath, scriptPath);
             // Reset so a later re-enable starts counting from zero.
             Scripts[value].NumberOfErrors = 0;
             UpdateStringList();
@@ -576,26 +576,26 @@ namespace ZalmeMex.Features.LuaScripting
             {
                 return true;
             }
-            var params1 = string.Empty;
-            var params2 = string.Empty;
+            var script = string.Empty;
+            var activeScript = string.Empty;
             if (value.Substring(Math.Max(0, value.Length - 4)) != ".lua")
             {
-                params1 = value + ".lua";
-                params2 = value + "_active.lua";
+                script = value + ".lua";
+                activeScript = value + "_active.lua";
             }
 
-            params1 = _fileSystem.Path.GetFileName(params1);
-            params2 = _fileSystem.Path.GetFileName(params2);
+            script = _fileSystem.Path.GetFileName(script);
+            activeScript = _fileSystem.Path.GetFileName(activeScript);
 
-            var fileName1 = _scriptingDirectory + FileMgr.FolderSeparator + params1;
-            var fileName2 = _scriptingDirectory + FileMgr.FolderSeparator + params2;
+            var scriptPath = _scriptingDirectory + FileMgr.FolderSeparator + script;
+            var activeScriptPath = _scriptingDirectory + FileMgr.FolderSeparator + activeScript;
             // The mirror of DisableScript: the plain file must exist and the "_active" name must
             // be free.
-            if (_fileSystem.File.Exists(fileName2) || !_fileSystem.File.Exists(fileName1))
+            if (_fileSystem.File.Exists(activeScriptPath) || !_fileSystem.File.Exists(scriptPath))
             {
                 return false;
             }
-            _fileSystem.File.Move(fileName1, fileName2);
+            _fileSystem.File.Move(scriptPath, activeScriptPath);
             Scripts[value].Enable();
             UpdateStringList();
             return true;

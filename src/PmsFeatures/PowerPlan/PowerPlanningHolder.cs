@@ -52,7 +52,7 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
         public PowerPlanEntry EntryMotor1;
         public LinkablePlanning LkPlanning;
         private uint _planId;
-        private EPlanType era;
+        private EPlanType _planType;
 
         private bool MeasurementFailure()
         {
@@ -61,8 +61,8 @@ namespace ZalmeMex.PmsFeatures.PowerPlan
 
         public EPlanType PlanType
         {
-            get { return era; }
-            private set { era = value; }
+            get { return _planType; }
+            private set { _planType = value; }
         }
 
         public PowerPlanningHolder(
