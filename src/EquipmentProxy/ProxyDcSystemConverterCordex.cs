@@ -646,9 +646,9 @@ namespace ZalmeMex.EquipmentProxy
             {
             // Returns the lowest id, starting at 1, that is not yet a key. For example, keys {1,
             // 2, 4} give 3, and an empty dictionary gives 1.
-            uint test = 1;
-            while (DicoOfConverters.ContainsKey(test)) test++;
-            return test;
+            uint id = 1;
+            while (DicoOfConverters.ContainsKey(id)) id++;
+            return id;
             }
         #endregion
         #region PROXYNODE ADDING / REMOVE NODES AND CONVERTERS

@@ -824,57 +824,57 @@ namespace ZalmeMex.EquipmentProxy
 
             // Only present rectifiers are counted. Present ones without a DPC proxy count as
             // present but add nothing to active, current, power or averages.
-            foreach (var rrr in DicoOfRectifiers.Values)
+            foreach (var rectifier in DicoOfRectifiers.Values)
             {
-                if (rrr.Present)
+                if (rectifier.Present)
                 {
                     numberRectPresent += 1;
-                    if (rrr.ProxyRectifierDpc != null)
+                    if (rectifier.ProxyRectifierDpc != null)
                     {
                         // A rectifier counts as active once it is present and has a DPC proxy.
                         // MainsFailureAlarm fires when this count is 0.
                         numberRectActive += 1;
-                        currentMax += rrr.ProxyRectifierDpc.OutputCurrentMax;
-                        powerMax += rrr.ProxyRectifierDpc.OutputPowerMax;
-                        totalOfRectifierCurrentOutput += rrr.ProxyRectifierDpc.OutputCurrent;
-                        currentMaxNominal += rrr.ProxyRectifierDpc.OutputCurrentMaxNominal;
-                        powerMaxNominal += rrr.ProxyRectifierDpc.OutputPowerMaxNominal;
+                        currentMax += rectifier.ProxyRectifierDpc.OutputCurrentMax;
+                        powerMax += rectifier.ProxyRectifierDpc.OutputPowerMax;
+                        totalOfRectifierCurrentOutput += rectifier.ProxyRectifierDpc.OutputCurrent;
+                        currentMaxNominal += rectifier.ProxyRectifierDpc.OutputCurrentMaxNominal;
+                        powerMaxNominal += rectifier.ProxyRectifierDpc.OutputPowerMaxNominal;
                     }
 
-                    if (rrr.ProxyRectifierDpc == null)
+                    if (rectifier.ProxyRectifierDpc == null)
                     {
                         continue;
                     }
 
-                    if (rrr.ProxyRectifierDpc.InAlarm)
+                    if (rectifier.ProxyRectifierDpc.InAlarm)
                     {
                         numberRectMinorAlarm += 1;
                     }
 
-                    if (rrr.ProxyRectifierDpc.MyDpcRectifier.StatusOnOff)
+                    if (rectifier.ProxyRectifierDpc.MyDpcRectifier.StatusOnOff)
                     {
                         numberRectRemoteOff += 1;
                     }
 
-                    if (rrr.ProxyRectifierDpc.MyDpcRectifier.StatusTempLimitPower)
+                    if (rectifier.ProxyRectifierDpc.MyDpcRectifier.StatusTempLimitPower)
                     {
                         numberRectOvt += 1;
                     }
 
-                    if (rrr.ProxyRectifierDpc.MyDpcRectifier.StatusModulePowerLimit)
+                    if (rectifier.ProxyRectifierDpc.MyDpcRectifier.StatusModulePowerLimit)
                     {
                         numberRectInPowerLimitation += 1;
                     }
 
-                    if (rrr.ProxyRectifierDpc.MyDpcRectifier.AlarmFanFailure)
+                    if (rectifier.ProxyRectifierDpc.MyDpcRectifier.AlarmFanFailure)
                     {
                         numberRectFanFail += 1;
                     }
 
-                    aveOutputVolt += rrr.ProxyRectifierDpc.OutputVoltage;
+                    aveOutputVolt += rectifier.ProxyRectifierDpc.OutputVoltage;
                     aveOutputVoltCount += 1;
 
-                    aveInputVolt += rrr.ProxyRectifierDpc.ACInputVoltage;
+                    aveInputVolt += rectifier.ProxyRectifierDpc.ACInputVoltage;
                     aveInputVoltCount += 1;
 
                 }
@@ -1181,8 +1181,8 @@ namespace ZalmeMex.EquipmentProxy
                 {
                     // Outside a test the start is 1900-01-01, so the analyser uses the whole
                     // recorded history instead of a test window.
-                    DateTime ddd = new DateTime(1900, 1, 1);
-                    UpdateCurrentIntegrationInfo(ddd);
+                    DateTime startTime = new DateTime(1900, 1, 1);
+                    UpdateCurrentIntegrationInfo(startTime);
                 }
             }
 
