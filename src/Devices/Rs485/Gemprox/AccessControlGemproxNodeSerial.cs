@@ -352,9 +352,9 @@ namespace ZalmeMex.Devices.Rs485.Gemprox
 			// The file is deleted and written again in full. The list order is kept, and an empty
 			// list gives an empty file.
 			File.Delete(FileAllowedUidAccess());
-			using (StreamWriter eb = new StreamWriter(FileAllowedUidAccess(), false, new UTF8Encoding(false)))
+			using (StreamWriter textWriter = new StreamWriter(FileAllowedUidAccess(), false, new UTF8Encoding(false)))
 			{
-				eb.Write(result.ToString());
+				textWriter.Write(result.ToString());
 			}
 			// The new file time is recorded so that this class's own write does not trigger a
 			// reload.
@@ -393,15 +393,15 @@ namespace ZalmeMex.Devices.Rs485.Gemprox
 
 		private void UidFileAppend(uint uid)
 		{
-			using (StreamWriter eb = File.AppendText(FileAllowedUidAccess()))
+			using (StreamWriter textWriter = File.AppendText(FileAllowedUidAccess()))
 			{
 				// The uid is already in the list when this runs, so a count of one means the file
 				// holds no entry yet and needs no leading comma.
 				if (_listOfAutorizedId.Count != 1)
 				{
-					eb.Write(",");
+					textWriter.Write(",");
 				}
-				eb.Write(uid);
+				textWriter.Write(uid);
 			}
 			_lastWriteTimeUtc = File.GetLastWriteTime(FileAllowedUidAccess());
 		}
