@@ -475,12 +475,12 @@ namespace ZalmeMex.CanOpen
             if (size <= 4)
             {
                 CanMsg msg = new CanMsg();
-                msg.Id = (UInt32)(1536 + nodeID);
+                msg.Id = 1536 + nodeID;
                 msg.Length = (byte)(4 + size);
                 msg.Data[0] = (byte)(0x23 + ((4 - size) << 2));
                 msg.Data[1] = (byte)(index & 0xFF);
                 msg.Data[2] = (byte)(index >> 8);
-                msg.Data[3] = (byte)subIndex;
+                msg.Data[3] = subIndex;
                 if (size > 0)
                     msg.Data[4] = (byte)(data & 0xFF);
                 if (size > 1)
@@ -505,12 +505,12 @@ namespace ZalmeMex.CanOpen
                 return;
 
             CanMsg msg = new CanMsg();
-            msg.Id = (UInt32)(1408 + nodeID);
+            msg.Id = 1408 + nodeID;
             msg.Length = 4;
             msg.Data[0] = (byte)0x60;
             msg.Data[1] = (byte)(index & 0xFF);
             msg.Data[2] = (byte)(index >> 8);
-            msg.Data[3] = (byte)subIndex;
+            msg.Data[3] = subIndex;
 
             physicalCANChannel.AddToSendMessageQueueIfNotExist(msg, false);
         }
@@ -526,12 +526,12 @@ namespace ZalmeMex.CanOpen
             if (size <= 4)
             {
                 CanMsg msg = new CanMsg();
-                msg.Id = (UInt32)(1408 + nodeID);
+                msg.Id = 1408 + nodeID;
                 msg.Length = (byte)(4 + size);
                 msg.Data[0] = (byte)(0x43 | ((4 - size) << 2));
                 msg.Data[1] = (byte)(index & 0xFF);
                 msg.Data[2] = (byte)(index >> 8);
-                msg.Data[3] = (byte)subIndex;
+                msg.Data[3] = subIndex;
 
                 if (size > 0)
                     msg.Data[4] = (byte)(data & 0xFF);
@@ -578,7 +578,7 @@ namespace ZalmeMex.CanOpen
         {
             byte[] message = new byte[2];
             message[0] = 0x02;
-            message[1] = (byte)nodeid;
+            message[1] = nodeid;
             physicalCANChannel.AddToPrioritySendMessageQueue(0x0000, 0x02, message);
         }
         /// <summary>
@@ -588,7 +588,7 @@ namespace ZalmeMex.CanOpen
         {
             byte[] message = new byte[2];
             message[0] = 0x01;
-            message[1] = (byte)nodeid;
+            message[1] = nodeid;
             physicalCANChannel.AddToPrioritySendMessageQueue(0x0000, 0x02, message);
         }
         #endregion
@@ -676,7 +676,7 @@ namespace ZalmeMex.CanOpen
                 byte ccs = (byte)((msg.Data[0] & 0xE0) >> 5);
                 // Index and subindex are packed into one value: high index byte, low index byte,
                 // then subindex. For example, bytes 1-3 = 00 10 01 give 0x100001.
-                Int32 index = (int)(msg.Data[2] << 16);
+                Int32 index = msg.Data[2] << 16;
                 index += msg.Data[1] << 8;
                 index += msg.Data[3];
                 // The size comes from bits 2-3 of the command byte. For example, 0x4F gives 4-3 =
@@ -963,12 +963,12 @@ namespace ZalmeMex.CanOpen
             if (size <= 4)
             {
                 CanMsg msg = new CanMsg();
-                msg.Id = (UInt32)(1536 + nodeID);
+                msg.Id = 1536 + nodeID;
                 msg.Length = (byte)(4 + size);
                 msg.Data[0] = (byte)(0x21 + ((4 - size) << 2));
                 msg.Data[1] = (byte)(index & 0xFF);
                 msg.Data[2] = (byte)(index >> 8);
-                msg.Data[3] = (byte)subIndex;
+                msg.Data[3] = subIndex;
                 if (size > 0)
                     msg.Data[4] = (byte)(data & 0xFF);
                 if (size > 1)

@@ -126,15 +126,15 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = value;
-                float valueFloat = (float)valueSigned / 100;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 100;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 // float rounding in value * 100 can land just below a whole number, and the
                 // truncation then drops one count.
                 UInt32 valueUnsigned = (UInt32)(value * 100);
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
         /// <summary>
@@ -145,12 +145,12 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueFloat = (float)value;
-                return (float)valueFloat;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 UInt32 valueUnsigned = (UInt32)value;
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
 
@@ -162,13 +162,13 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = value;
-                float valueFloat = (float)valueSigned / 1000;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 1000;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 UInt32 valueUnsigned = (UInt32)(value * 1000);
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
         /// <summary>
@@ -179,15 +179,15 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = (Int16)value;
-                float valueFloat = (float)valueSigned / 100;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 100;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 // Going through UInt16 keeps a negative result in 16 bits; -1.00 gives -100,
                 // stored as 65436, not a 32-bit pattern.
                 UInt32 valueUnsigned = (UInt32)(UInt16)(Int16)(value * 100);
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
         /// <summary>
@@ -198,13 +198,13 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = value;
-                float valueFloat = (float)valueSigned / 10;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 10;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 UInt32 valueUnsigned = (UInt32)(value * 10);
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
         /// <summary>
@@ -216,13 +216,13 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = value;
-                float valueFloat = (float)valueSigned / 100;
-                return (float)valueFloat - 60;
+                float valueFloat = valueSigned / 100;
+                return valueFloat - 60;
             },
 	        // Set delegate
             delegate(float value) {
                 UInt32 valueUnsigned = (UInt32)((value + 60) * 100);
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
         /// <summary>
@@ -234,14 +234,14 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = (Int16)value;
-                float valueFloat = (float)valueSigned / 10;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 10;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 Int16 valueShortSigned = (Int16)(value * 10);
                 UInt32 valueUnsigned = (UInt32)(UInt16)valueShortSigned;
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
 
@@ -254,14 +254,14 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = (SByte)value;
-                float valueFloat = (float)valueSigned / 1.0f;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 1.0f;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 Int16 valueShortSigned = (Int16)(value * 1);
                 UInt32 valueUnsigned = (UInt32)(byte)valueShortSigned;
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
 
@@ -273,14 +273,14 @@ namespace ZalmeMex.CanOpen {
             // Get delegate
             delegate(UInt32 value) {
                 float valueSigned = (Int16)value;
-                float valueFloat = (float)valueSigned / 100.0f;
-                return (float)valueFloat;
+                float valueFloat = valueSigned / 100.0f;
+                return valueFloat;
             },
 	        // Set delegate
             delegate(float value) {
                 Int16 valueShortSigned = (Int16)(value * 100);
                 UInt32 valueUnsigned = (UInt32)(UInt16)valueShortSigned;
-                return (UInt32)valueUnsigned;
+                return valueUnsigned;
             }
         );
 

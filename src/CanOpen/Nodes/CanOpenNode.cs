@@ -880,13 +880,13 @@ if(OneMessageAtTheTime)  SendNextMessages(1);
 			ZalmeMex.Features.CanBus.CanMsg canMsg = new ZalmeMex.Features.CanBus.CanMsg();
 			// 0x580 plus the node id is the SDO response identifier for that node, so the emulated
 			// reply looks as if the device sent it.
-			canMsg.Id = (uint) (MyNodeId + 0x580);
+			canMsg.Id = MyNodeId + 0x580;
 			// Expedited upload response: 0x43 with the count of unused bytes in bits 2 and 3, e.g.
 			// Length 2 gives 0x43 | (2<<2) = 0x4B.
 			canMsg.Data[0] = (byte)(0x43 | ((4-anEntry.Length)<<2));
 			canMsg.Data[1] = (byte)(anEntry.Index);
 			canMsg.Data[2] = (byte)(anEntry.Index>>8);
-			canMsg.Data[3] = (byte)(anEntry.SubIndex);
+			canMsg.Data[3] = anEntry.SubIndex;
 			canMsg.Length = (byte)(4+anEntry.Length);
 			for(int i = 0; i<anEntry.Length; i++) {
 				// Data is little-endian: byte i holds bits i*8 up to i*8+7.

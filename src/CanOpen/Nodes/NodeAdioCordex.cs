@@ -212,7 +212,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 {
                     // Temperatures are rebuilt on each bind with fixed conversion constants for
                     // this sensor type.
-                    linkableAnalogTemparatures[i] = new LinkableAnalogTemperature(100f, 273f, 2.33f, 3.83f, true, (int)i + 1, odAnalogInput[w]);
+                    linkableAnalogTemparatures[i] = new LinkableAnalogTemperature(100f, 273f, 2.33f, 3.83f, true, i + 1, odAnalogInput[w]);
                     linkableAnalogTemparatures[i].InitAndGetCollection(CollectionOfLinkable, 0, (ushort)(i + 1), (ushort)(i + 1), 0, 0).LinkWithEquipment(equipment);
                     w++;
                 }
@@ -323,8 +323,7 @@ namespace ZalmeMex.CanOpen.Nodes
             lvdOverridedPresent = false;
             
 
-            var r = adioRevisionNumber;
-                switch (r)
+                switch (adioRevisionNumber)
                 {
                     case 39: // 39
                         currentNumber = 6;

@@ -305,7 +305,7 @@ namespace ZalmeMex.CanOpen.Nodes
 			for (int i = R1; i <= R8; i++)
 			{
 				//bit mask of the relay, used in the lambda-expression
-				uint relayMask = (uint)(1 << ((int)i - R1));
+				uint relayMask = (uint)(1 << (i - R1));
 		
 				new ElementControl(
 					equ, controlId++, 

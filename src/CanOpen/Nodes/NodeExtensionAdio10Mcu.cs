@@ -220,7 +220,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 var digitalInput = new DigitalInput(alarmId + 1, this._digitalInputsEntries[alarmId + 1]);
 
                 // Data ids run from 71 to 78 and config ids step by two from 71.
-                digitalInput.AddTableEntriesTo(linkableElements, (uint)(71 + alarmId), (uint)(71 + alarmId * 2), "Digital Inputs");
+                digitalInput.AddTableEntriesTo(linkableElements, 71 + alarmId, 71 + alarmId * 2, "Digital Inputs");
             }
             linkableElements.LinkWithEquipment(equipment);
         }
@@ -235,7 +235,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 var digitalInput = new DigitalInput(i, this._digitalInputsEntries[i]);
                 // Config ids 0 and 1 hold the two shunt ratings, so inputs start at +2 and take
                 // two ids each (+2 to +17).
-                digitalInput.AddTableEntriesTo(linkableElements, (uint)(startAlarmId + i - 1), (uint)(startConfigId + 2 + (i - 1) * 2), group);
+                digitalInput.AddTableEntriesTo(linkableElements, startAlarmId + i - 1, startConfigId + 2 + (i - 1) * 2, group);
             }
 
             // Data
@@ -412,7 +412,7 @@ namespace ZalmeMex.CanOpen.Nodes
             for (uint i = 0; i < 8; i++)
             {
                 // Relay config ids are 121, 123 … 135, two per relay.
-                this.OutputRelays[i].AddTableEntriesTo(bindedEqu, (uint)(121 + i * 2), "Digital Outputs");
+                this.OutputRelays[i].AddTableEntriesTo(bindedEqu, 121 + i * 2, "Digital Outputs");
             }
 
             new ElementConfig(bindedEqu, 0x0089, "Default Digital Output Binary Vector", "Digital Outputs", "", SomeEnum.Unit.None,

@@ -116,7 +116,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 LinkableDigitalInput lkd = new LinkableDigitalInput(i, CStr.Sensact.DigitalInputs, _digitalInputsEntries[i]);
                 // Input ids are 100+i, with a third id of 100+2i-1, so DI1 gives 101 and 101, DI2
                 // gives 102 and 103.
-                lkd.InitAndGetCollection(CollectionOfLinkable, 0, (ushort)(100 + i), (ushort)(100 + i), (uint)(100 + (i * 2) - 1), 0).LinkWithEquipment(equipment);
+                lkd.InitAndGetCollection(CollectionOfLinkable, 0, (ushort)(100 + i), (ushort)(100 + i), 100 + (i * 2) - 1, 0).LinkWithEquipment(equipment);
             }
 
             const uint numberOfRelay = 8;

@@ -49,10 +49,10 @@ namespace ZalmeMex.CanOpen.Nodes
                 // The lambda reads the current Value at call time, so each entry reflects the
                 // latest poll; mask is declared inside the loop, so each closure keeps its own
                 // bit.
-                EntLocal01 = new EntBoolDelegate(cnd: this, name: "DI" + i, readCallBack: () => (SomeFunctions.ByteToBool(((uint)this.OdGpi01.Value & mask))),
+                EntLocal01 = new EntBoolDelegate(cnd: this, name: "DI" + i, readCallBack: () => (SomeFunctions.ByteToBool((this.OdGpi01.Value & mask))),
                                                  writeCallBack: null);
                 _digitalInputsEntries.Add(i, EntLocal01);
-                EntLocal02 = new EntBoolDelegate(cnd: this, name: "DI" + (32 + i), readCallBack: () => (SomeFunctions.ByteToBool(((uint)this.OdGpi02.Value & mask))),
+                EntLocal02 = new EntBoolDelegate(cnd: this, name: "DI" + (32 + i), readCallBack: () => (SomeFunctions.ByteToBool((this.OdGpi02.Value & mask))),
                                                  writeCallBack: null);
                 _digitalInputsEntries.Add((32 + i), EntLocal02);
             }

@@ -43,8 +43,7 @@ namespace ZalmeMex.CanOpen.Nodes
         /// </summary>
         public static string EStatusACOutToString(uint value)
         {
-            uint val = (uint) value;
-            switch (val)
+            switch (value)
             {
                 case 0:
                     return "Standby Running";
@@ -61,8 +60,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
         public static string EStatusACInToString(uint value)
         {
-            uint val = (uint) value;
-            switch (val)
+            switch (value)
             {
                 case 0:
                     return "OK";
@@ -79,8 +77,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
         public static string EStatusDCInToString(uint value)
         {
-            uint val = (uint) value;
-            switch (val)
+            switch (value)
             {
                 case 0:
                     return "OK";
@@ -346,7 +343,7 @@ namespace ZalmeMex.CanOpen.Nodes
             for (phase = 0; phase < 8; phase++)
             {
                 T2SOutputPhaseInfo[phase].AddToDataTable(BindedEqu, "AC Output Phase " + (phase + 1),
-                    (uint)(id0 + 50 * phase));
+                    id0 + 50 * phase);
             }
             id0 = 401;
             for (phase = 0; phase < 4; phase++)
@@ -356,7 +353,7 @@ namespace ZalmeMex.CanOpen.Nodes
             id0 = 501;
             for (phase = 0; phase < 8; phase++)
             {
-                T2SdcGroup[phase].AddToDataTable(BindedEqu, "DC Input Phase " + (phase + 1), (uint)(id0 + 25 * phase));
+                T2SdcGroup[phase].AddToDataTable(BindedEqu, "DC Input Phase " + (phase + 1), id0 + 25 * phase);
             }
 
 

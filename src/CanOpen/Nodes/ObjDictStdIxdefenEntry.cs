@@ -124,10 +124,10 @@ namespace ZalmeMex.CanOpen.Nodes
             // Each record takes four consecutive buffer characters. For example, "AB" fills the
             // first record from 'A', 'B', '\0', '\0', and the other three records from four '\0'
             // each. An empty string makes all four records from '\0' only.
-            OdSw12Nc0.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3])));
-            OdSw12Nc1.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7])));
-            OdSw12Nc2.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[8], destination[9], destination[10], destination[11])));
-            OdSw12Nc3.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[12], destination[13], destination[14], destination[15])));
+            OdSw12Nc0.EmulValue((uint)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3]));
+            OdSw12Nc1.EmulValue((uint)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7]));
+            OdSw12Nc2.EmulValue((uint)SomeFunctions.Convert4Chars(destination[8], destination[9], destination[10], destination[11]));
+            OdSw12Nc3.EmulValue((uint)SomeFunctions.Convert4Chars(destination[12], destination[13], destination[14], destination[15]));
         }
 
         public void EmulateHardware12NC(string hwcode)
@@ -140,10 +140,10 @@ namespace ZalmeMex.CanOpen.Nodes
             char[] destination = new char[0x10];
             hwcode.ToCharArray().CopyTo(destination, 0);
             destination[length] = '\0';
-            OdHw12Nc0.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3])));
-            OdHw12Nc1.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7])));
-            OdHw12Nc2.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[8], destination[9], destination[10], destination[11])));
-            OdHw12Nc3.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[12], destination[13], destination[14], destination[15])));
+            OdHw12Nc0.EmulValue((uint)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3]));
+            OdHw12Nc1.EmulValue((uint)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7]));
+            OdHw12Nc2.EmulValue((uint)SomeFunctions.Convert4Chars(destination[8], destination[9], destination[10], destination[11]));
+            OdHw12Nc3.EmulValue((uint)SomeFunctions.Convert4Chars(destination[12], destination[13], destination[14], destination[15]));
         }
 
         /// <summary>
@@ -163,14 +163,14 @@ namespace ZalmeMex.CanOpen.Nodes
             char[] destination = new char[0x20];
             productName.ToCharArray().CopyTo(destination, 0);
             destination[length] = '\0';
-            OdProductname0.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3])));
-            OdProductname1.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7])));
-            OdProductname2.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[8], destination[9], destination[10], destination[11])));
-            OdProductname3.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[12], destination[13], destination[14], destination[15])));
-            OdProductname4.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[16], destination[17], destination[18], destination[0x13])));
-            OdProductname5.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[20], destination[0x15], destination[0x16], destination[0x17])));
-            OdProductname6.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[0x18], destination[0x19], destination[0x1a], destination[0x1b])));
-            OdProductname7.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[0x1c], destination[0x1d], destination[0x1e], destination[0x1f])));
+            OdProductname0.EmulValue((uint)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3]));
+            OdProductname1.EmulValue((uint)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7]));
+            OdProductname2.EmulValue((uint)SomeFunctions.Convert4Chars(destination[8], destination[9], destination[10], destination[11]));
+            OdProductname3.EmulValue((uint)SomeFunctions.Convert4Chars(destination[12], destination[13], destination[14], destination[15]));
+            OdProductname4.EmulValue((uint)SomeFunctions.Convert4Chars(destination[16], destination[17], destination[18], destination[0x13]));
+            OdProductname5.EmulValue((uint)SomeFunctions.Convert4Chars(destination[20], destination[0x15], destination[0x16], destination[0x17]));
+            OdProductname6.EmulValue((uint)SomeFunctions.Convert4Chars(destination[0x18], destination[0x19], destination[0x1a], destination[0x1b]));
+            OdProductname7.EmulValue((uint)SomeFunctions.Convert4Chars(destination[0x1c], destination[0x1d], destination[0x1e], destination[0x1f]));
         }
 
         public void EmulatedMfgDate(string hwcode)
@@ -185,8 +185,8 @@ namespace ZalmeMex.CanOpen.Nodes
             char[] destination = new char[8];
             hwcode.ToCharArray().CopyTo(destination, 0);
             destination[length] = '\0';
-            OdMfgDate0.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3])));
-            OdMfgDate1.EmulValue((uint)((int)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7])));
+            OdMfgDate0.EmulValue((uint)SomeFunctions.Convert4Chars(destination[0], destination[1], destination[2], destination[3]));
+            OdMfgDate1.EmulValue((uint)SomeFunctions.Convert4Chars(destination[4], destination[5], destination[6], destination[7]));
         }
     }
 }

@@ -82,7 +82,7 @@ namespace ZalmeMex.Emulation.Nodes
                 // Only bit 5 of the alarm vector is raised during mains failure; it is also sent
                 // as a PDO so the monitor sees it as a received message.
                 MyNode.CoAlarmStateVector.EmulValue((1 << 5));
-                EmulatePdo2((uint)MyNode.CoAlarmStateVector.Value);
+                EmulatePdo2(MyNode.CoAlarmStateVector.Value);
                 MyNode.CodcMode.EmulValue((uint)NodeMcu.OmcDefinitions.DcMode.Psu);
                 MyNode.CoPreviousDcMode.EmulValue((uint)NodeMcu.OmcDefinitions.DcMode.Float);
                 // The PDO carries the current mode first and the previous mode second, so the
@@ -98,7 +98,7 @@ namespace ZalmeMex.Emulation.Nodes
                 MyNode.CoIBat.EmulValue(Batload * 8.5f / MyNode.CoConfVbusFloat25.Value * NumberOfRect);
                 MyNode.CoVbus.EmulValue(MyNode.CoConfVbusFloat25.Value);
                 MyNode.CoAlarmStateVector.EmulValue(0);
-                EmulatePdo2((uint)MyNode.CoAlarmStateVector.Value);
+                EmulatePdo2(MyNode.CoAlarmStateVector.Value);
                 MyNode.CodcMode.EmulValue((uint)NodeMcu.OmcDefinitions.DcMode.Float);
                 MyNode.CoPreviousDcMode.EmulValue((uint)NodeMcu.OmcDefinitions.DcMode.Psu);
                 EmulatePdo1((byte)MyNode.CodcMode.Value, (byte)MyNode.CoPreviousDcMode.Value);
@@ -148,7 +148,7 @@ namespace ZalmeMex.Emulation.Nodes
         {
             CanMsg newCanMessage = new CanMsg();
 
-            newCanMessage.Id = (uint)(0x180 + NodeID);
+            newCanMessage.Id = 0x180 + NodeID;
             newCanMessage.Data[0] = value1;
             newCanMessage.Data[1] = value2;
             newCanMessage.Length = 2;
@@ -162,7 +162,7 @@ namespace ZalmeMex.Emulation.Nodes
         {
             CanMsg newCanMessage = new CanMsg();
 
-            newCanMessage.Id = (uint)(0x280 + NodeID);
+            newCanMessage.Id = 0x280 + NodeID;
             newCanMessage.Data[0] = (byte)(value & 0xFF);
             newCanMessage.Data[1] = (byte)((value >> 8) & 0xFF);
             newCanMessage.Data[2] = (byte)((value >> 16) & 0xFF);

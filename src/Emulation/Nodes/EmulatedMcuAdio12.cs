@@ -44,7 +44,7 @@ namespace ZalmeMex.Emulation.Nodes
         {
             CanMsg newCanMessage = new CanMsg();
 
-            newCanMessage.Id = (uint)(0x180 + NodeID);
+            newCanMessage.Id = 0x180 + NodeID;
             newCanMessage.Data[0] = value1;
             newCanMessage.Data[1] = value2;
             newCanMessage.Length = 2;
@@ -58,7 +58,7 @@ namespace ZalmeMex.Emulation.Nodes
         {
             CanMsg newCanMessage = new CanMsg();
 
-            newCanMessage.Id = (uint)(0x280 + NodeID);
+            newCanMessage.Id = 0x280 + NodeID;
             newCanMessage.Data[0] = (byte)(value & 0xFF);
             newCanMessage.Data[1] = (byte)((value >> 8) & 0xFF);
             newCanMessage.Data[2] = (byte)((value >> 16) & 0xFF);

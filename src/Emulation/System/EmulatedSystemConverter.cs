@@ -20,7 +20,7 @@ namespace ZalmeMex.Emulation.System
             {
                 // Converters are numbered from one, so the converter at index 0 gets number 1. All
                 // of them share the first CanOpenList entry and the same node list.
-                m_ConvertersCordex[index] = new EmulatedConverterCordex(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, (uint)(index + 1));
+                m_ConvertersCordex[index] = new EmulatedConverterCordex(_compasMonitoringGlobals, CanOpenList[0], ListOfCanOpenNodes, index + 1);
             }
 
         }

@@ -190,8 +190,8 @@ namespace ZalmeMex.Features.Emulation.Nodes
         {
             CanMsg msg1 = CanMsg.CreateFactory();
             msg1.Id = 0x180 + NodeId;
-            msg1.Data[0] = (byte)value1;
-            msg1.Data[1] = (byte)value2;
+            msg1.Data[0] = value1;
+            msg1.Data[1] = value2;
             msg1.Length = 2;
 
             CanOpenMgr.AddSimulatedReceivedMsg(msg1);    

@@ -150,8 +150,8 @@ namespace ZalmeMex.Features.Emulation.Nodes
         private void EmulatePdo1(byte value1 , byte value2)
         {
             CanMsg msg1 = CanMsg.CreateFactory(0x180 + NodeId, 2);
-            msg1.Data[0] = (byte)value1;
-            msg1.Data[1] = (byte)value2;
+            msg1.Data[0] = value1;
+            msg1.Data[1] = value2;
             CanOpenMgr.AddSimulatedReceivedMsg(msg1);    
         }
 

@@ -155,8 +155,8 @@ namespace ZalmeMex.Features.Emulation.Nodes
             // Length is already given to the factory; the explicit assignment below sets the same
             // value.
             CanMsg msg1 = CanMsg.CreateFactory(0x180 + NodeId, 2);
-            msg1.Data[0] = (byte)value1;
-            msg1.Data[1] = (byte)value2;
+            msg1.Data[0] = value1;
+            msg1.Data[1] = value2;
             msg1.Length = 2;
 
             CanOpenMgr.AddSimulatedReceivedMsg(msg1);    

@@ -46,10 +46,10 @@ namespace ZalmeMex.Features.Emulation.Nodes
             // The device info is kept in a field because its product id is emulated again in
             // UpdateSystemValues.
             dic = LssT2S.GetRandomDeviceInfo(CANDriverId, NodeId, 3);
-            ((DeviceInfoCanNode)dic).Emulated = true;
+            dic.Emulated = true;
             // The node is built from the emulated device info so it does not try to reach real
             // hardware.
-            this._myT2S = new NodeT2S(this.CompasGlobals, this.CanOpenMgr, (DeviceInfoCanNode)dic);
+            this._myT2S = new NodeT2S(this.CompasGlobals, this.CanOpenMgr, dic);
 
             this.MyCanOpenNode = this._myT2S;
 
