@@ -178,7 +178,7 @@ namespace ZalmeMex.EquipmentProxy
                 new ElementConfig(BindedEqu, 12, CStrGeneric.CurrentLimit, CStrGeneric.Battery, CStrGeneric.Charge,
                     Unit.Ampere, MyGet, MySet,
                     "The maximal battery current when the battery is charging. The monitoring regulates the bus voltage in order to satisfy this condition. This parameter is often equal to the nominal battery capacity divided by 10.",
-                    SomeFunctions.Range(0, (int)10000, 10000));
+                    SomeFunctions.Range(0, 10000, 10000));
                 // ReSharper restore ObjectCreationAsStatement
             }
         }
@@ -199,7 +199,7 @@ namespace ZalmeMex.EquipmentProxy
         /// </summary>
         private SomeEnum.SetValueCode MySet(string value)
         {
-            return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref ChLimit, 0, (int)10000));
+            return TrySet(SomeFunctions.TryParseAndWriteFloat(value, ref ChLimit, 0, 10000));
         }
         #endregion
     }

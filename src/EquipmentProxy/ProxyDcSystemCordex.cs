@@ -383,7 +383,7 @@ namespace ZalmeMex.EquipmentProxy
         {
             if (MyUccNodesMcus.ContainsKey(adio10Number))
             {
-                return MyUccNodesMcus[adio10Number].GetLinkableElementsForDcSystem(MyDcSystem, adio10Number + 1, StrPtrWithParams.New(CStr.DcSyst.AdioX, adio10Number + 1), (uint)(30 + (adio10Number * 10)), (uint)((adio10Number * 50) + 201), (uint)((adio10Number * 50) + 201), (uint)((adio10Number * 50) + 201));
+                return MyUccNodesMcus[adio10Number].GetLinkableElementsForDcSystem(MyDcSystem, adio10Number + 1, StrPtrWithParams.New(CStr.DcSyst.AdioX, adio10Number + 1), 30 + (adio10Number * 10), (adio10Number * 50) + 201, (adio10Number * 50) + 201, (adio10Number * 50) + 201);
             }
 
             return null;

@@ -340,7 +340,7 @@ namespace ZalmeMex.EquipmentProxy
         public bool LinkWithCentralNodeIfMatch(NodeCentral node)
         {
             uint macNumber = (uint)_myUpConverterSystem.MyParentConverterSystem.ProxyRfs._theconfig.NumberOfCem03ByShelf.Obj;
-            uint firstNodeId = (uint)(100 - (_myUpConverterSystem.Id * macNumber - macNumber));
+            uint firstNodeId = 100 - (_myUpConverterSystem.Id * macNumber - macNumber);
             if (node.MyNodeId == firstNodeId)
             {
                 MyCoNodeCentralMaster = node;
