@@ -162,7 +162,7 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static StatusOut StatusOutFromInt(int a)
 		{
-			return (StatusOut)(int)a;
+			return (StatusOut)a;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -142,8 +142,8 @@ namespace ZalmeMex.Devices.Rs485.Outback
 				{
 					// A single value uses the single-register write; longer arrays use the
 					// multiple-register write.
-					if (_nextModbusRequestData.Length == 1) ModbusDriver.WriteSingleRegister((byte)DeviceAddress, _nextModbusRequestRegister, _nextModbusRequestData[0]);
-					else ModbusDriver.WriteMultipleRegisters((byte)DeviceAddress, _nextModbusRequestRegister, _nextModbusRequestData);
+					if (_nextModbusRequestData.Length == 1) ModbusDriver.WriteSingleRegister(DeviceAddress, _nextModbusRequestRegister, _nextModbusRequestData[0]);
+					else ModbusDriver.WriteMultipleRegisters(DeviceAddress, _nextModbusRequestRegister, _nextModbusRequestData);
 
 					_nextModbusRequestRegister = 0;
 					_nextModbusRequestData = null;

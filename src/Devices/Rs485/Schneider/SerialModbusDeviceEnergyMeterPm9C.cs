@@ -44,12 +44,12 @@ namespace ZalmeMex.Devices.Rs485.Schneider
                 {2, Elements.SomeEnum.MeterMode.TriphaseLLL2i}
             };
             // A one-register table for the wiring mode alone.
-            ModbusHoldingRegTable regTree = new ModbusHoldingRegTable(this, 102, 1, (uint)MeterEntries.RefreshSpeedMsSlow);
+            ModbusHoldingRegTable regTree = new ModbusHoldingRegTable(this, 102, 1, MeterEntries.RefreshSpeedMsSlow);
             MeterEntries.Mode = regTree.RegisterEntryUint(102, 1, Entry.SomeDelegatesBytesToUint.UintNothingFromUshort);
 
             // This block covers registers 1000 to 1059. The highest entry, 1054, spans 1054 and
             // 1055, so it fits. An entry past 1059 would need a larger count.
-            regTree = new ModbusHoldingRegTable(this, (ushort)1000, 60, (uint)MeterEntries.RefreshSpeedMsSlow);
+            regTree = new ModbusHoldingRegTable(this, (ushort)1000, 60, MeterEntries.RefreshSpeedMsSlow);
             // Float values take two registers each, so their addresses step by 2. They need not be
             // registered in address order.
             MeterEntries.I1 = regTree.RegisterEntryFloat(1000, 2, Entry.SomeDelegatesBytesToFloat.FloatDivideBy1000FromUint);
@@ -80,7 +80,7 @@ namespace ZalmeMex.Devices.Rs485.Schneider
             MeterEntries.OperatingTime = regTree.RegisterEntryFloat(1036, 2, Entry.SomeDelegatesBytesToFloat.FloatDivideBy100FromUint);
 
             // Registers 100 and 101 hold the two transformer ratios, one register each.
-            regTree = new ModbusHoldingRegTable(this, (ushort)100, 2, (uint)MeterEntries.RefreshSpeedMsSlow);
+            regTree = new ModbusHoldingRegTable(this, (ushort)100, 2, MeterEntries.RefreshSpeedMsSlow);
             ModbusHoldingRegEntFloat  buff = regTree.RegisterEntryFloat(100, 1, Entry.SomeDelegatesBytesToFloat.FloatNothingFromUshort);
             // "F0" shows the current ratio as a whole number, so 150.0 is displayed as "150".
             buff.FormatString = "F0";
