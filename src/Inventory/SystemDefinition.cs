@@ -183,7 +183,7 @@ namespace ZalmeMex.Inventory
                 Equipment newParent = CompasMonitoringGlobals.Site;
                 // These defaults are kept when the path is empty, does not match, or names an SA
                 // id that already exists. For example, node 120 gives id 10 under the site.
-                uint newId = (uint)nodeid - 110;
+                uint newId = nodeid - 110;
 
                 string[] levels = parentstring.Split('_');
                 if (levels.Length > 0 && levels[0] != "")

@@ -25,7 +25,7 @@ namespace ZalmeMex.Equipments.Parts
         private readonly uint _firstElementId;
         private readonly string _kind;
 
-        public uint MyElementIdStartNumber { get { return (uint)(_firstElementId + (this.Id - 1) * MaxElementCount); } }
+        public uint MyElementIdStartNumber { get { return _firstElementId + (this.Id - 1) * MaxElementCount; } }
 
         protected PartNameAndDescription(CompasGlobals globals, PartInformation partInfo, uint uniquePartId, uint firstElementId, string kind)
             : base(globals, partInfo, uniquePartId)
