@@ -65,7 +65,7 @@ namespace ZalmeMex.Can
             DicoCanOpenNode = new Dictionary<uint, CanOpenNode>();
             m_CompasMonitoringGlobals = compasMonitoringGlobals;
 
-            SameChannelAndNodeID = true;
+            SameChannelAndNodeID = UseSameDeviceAndNodeID;
             m_ChannelID = newChannelID;
             m_Bootloader = new Bootloader.Bootloader(m_CompasMonitoringGlobals);
             EmulationOfNodes = new EmulationOfNodes(m_CompasMonitoringGlobals, m_CANOpens);
@@ -100,7 +100,7 @@ namespace ZalmeMex.Can
             SubscribToCANOpenEvents(newCanOpen);
             m_CANOpens.Add(newCanOpen);
             // Adding a second bus clears the flag, and nothing in this class sets it back to true.
-            if (m_CANOpens.Count > 1) SameChannelAndNodeID = false;
+            if (m_CANOpens.Count > 1) SameChannelAndNodeID = UseDifferentDeviceAndNodeID;
         }
 
         private void SubscribToCANOpenEvents(CANOpen localCANOpen)

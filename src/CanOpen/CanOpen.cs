@@ -393,7 +393,7 @@ namespace ZalmeMex.CanOpen
                 sdoMsg.Id = (ushort)(nodeId + (128 * 4) + ((rpodId - 1) * 0x100));
                 sdoMsg.Length = (byte)(array.Length);
                 sdoMsg.Data = array;
-                sdoMsg.MsgType = 0;
+                sdoMsg.MsgType = CanMsg.MsgtypeStandard;
                 //Asservissement sur la queue trame
                 physicalCANChannel.AddToSendMessageQueueIfNotExist(sdoMsg, true);
             }
@@ -412,7 +412,7 @@ namespace ZalmeMex.CanOpen
             {
                 sdoMsg.Id = (ushort)((id + (128 * 3)) + ((tpdoID - 1) * 0x100));
                 sdoMsg.Length = 0; // RTR, no data
-                sdoMsg.MsgType = 1;											// Enable RTR in message object
+                sdoMsg.MsgType = CanMsg.MsgtypeRtr;											// Enable RTR in message object
                 //Asservissement sur la queue trame
                 physicalCANChannel.AddToSendMessageQueueIfNotExist(sdoMsg, false);
             }

@@ -270,7 +270,7 @@ namespace ZalmeMex.Dpc
             byte[] vbytess = BitConverter.GetBytes(volt);
             CanMsg msg = new CanMsg()
             {
-                MsgType = 2,
+                MsgType = CanMsg.MsgtypeExtended,
                 Id = (uint)ProtocolType.MNP,
                 Length = 8,
                 Data = new byte[] { 0xF0, 0x20, 0, 0x58, 0, 0, 0, 0 }
@@ -288,7 +288,7 @@ namespace ZalmeMex.Dpc
             byte[] vbytess = BitConverter.GetBytes(volt);
             CanMsg msg = new CanMsg()
             {
-                MsgType = 2,
+                MsgType = CanMsg.MsgtypeExtended,
                 Id = (uint)ProtocolType.MRP,
                 Length = 8,
                 Data = new byte[] { 0xF0, 0x20, 0, 0x58, 0, 0, 0, 0 }
@@ -304,7 +304,7 @@ namespace ZalmeMex.Dpc
         {
             CanMsg cm1 = new CanMsg
             {
-                MsgType = 2,
+                MsgType = CanMsg.MsgtypeExtended,
                 Id = (uint)ProtocolType.MRP,
                 Length = 8,
                 Data = new byte[] { 0xf0, 0x04, 0, 0, 0x40, 0, 0, 0 }
@@ -319,7 +319,7 @@ namespace ZalmeMex.Dpc
             id--;
             CanMsg cm1 = new CanMsg
             {
-                MsgType = 2,
+                MsgType = CanMsg.MsgtypeExtended,
                 Id = 0x102800F0 + (id << 8), //1028XXF0 -> XX = rectifier ID
                 Length = 8,
                 Data = new byte[] { 0xf0, 0x04, 0x40, 0x40, 0x40, 00, 00, 00 }
@@ -334,7 +334,7 @@ namespace ZalmeMex.Dpc
                 data = 0x80;
             CanMsg cm1 = new CanMsg
             {
-                MsgType = 2,
+                MsgType = CanMsg.MsgtypeExtended,
                 Id = 0x102800F0 + ((id - 1) << 8), //1028XXF0 -> XX = rectifier ID
                 Length = 8,
                 Data = new byte[] { 0xf0, 0x01, 0, 0, 0x80, 00, 00, 00 }
@@ -362,7 +362,7 @@ namespace ZalmeMex.Dpc
         {
             CanMsg msg = new CanMsg()
             {
-                MsgType = 2,
+                MsgType = CanMsg.MsgtypeExtended,
                 Id = (uint)pt,
                 Length = 8,
                 Data = new byte[]

@@ -188,7 +188,7 @@ namespace ZalmeMex.Emulation
                 if (emNode.Enabled)
                 {
                     // put a new received message in tge CanOpenNode beeing emulated
-                    CanMsg sr = new CanMsg(0x700 + emNode.nodeID, 0, new Byte[8], 0);
+                    CanMsg sr = new CanMsg(0x700 + emNode.nodeID, 0, new Byte[8], CanMsg.MsgtypeStandard);
                     // The heartbeat COB-ID is 0x700 plus the node ID, e.g. node 3 sends on 0x703,
                     // with eight zero data bytes.
                     emNode.MyCanOpenNode.CANOpen.AddSimulatedReceivedMsg(sr);

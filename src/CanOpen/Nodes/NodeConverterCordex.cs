@@ -83,273 +83,273 @@ namespace ZalmeMex.CanOpen.Nodes
 		{
 			get
 			{
-				return GetModeValueFromStatusField() == 1;
+				return GetModeValueFromStatusField() == RunConst;
 			}
 		}
 		public bool IsInSoftStartMode
 		{
 			get
 			{
-				return GetModeValueFromStatusField() == 5;
+				return GetModeValueFromStatusField() == SoftStartConst;
 			}
 		}
 		public bool IsInSystemStartDelayMode
 		{
 			get
 			{
-				return GetModeValueFromStatusField() == 6;
+				return GetModeValueFromStatusField() == SystemStartDelayConst;
 			}
 		}
 		public bool IsInOffMode
 		{
 			get
 			{
-				return GetModeValueFromStatusField() == 8;
+				return GetModeValueFromStatusField() == OffConst;
 			}
 		}
 		public bool IsDiagnosticModeActive
 		{
 			get
 			{
-				return (OdStatus.Value & 16) != 0;
+				return (OdStatus.Value & DiagnosticModeMask) != 0;
 			}
 		}
 		public bool IsLocateModuleActive
 		{
 			get
 			{
-				return (OdStatus.Value & 128) != 0;
+				return (OdStatus.Value & LocateModuleMask) != 0;
 			}
 		}
 		public bool IsAlarmChanged
 		{
 			get
 			{
-				return (OdStatus.Value & 512) != 0;
+				return (OdStatus.Value & AlarmChangedMask) != 0;
 			}
 		}
 		public bool IsInCurrentLimit
 		{
 			get
 			{
-				return (OdStatus.Value & 1024) != 0;
+				return (OdStatus.Value & CurrentLimitStatusMask) != 0;
 			}
 		}
 		public bool IsBalanceBusy
 		{
 			get
 			{
-				return (OdStatus.Value & 4096) != 0;
+				return (OdStatus.Value & BalanceBusyMask) != 0;
 			}
 		}
 		public bool IsBalanceBlocked
 		{
 			get
 			{
-				return (OdStatus.Value & 8192) != 0;
+				return (OdStatus.Value & BalanceBlockedMask) != 0;
 			}
 		}
 		public bool IsFoldbackActive
 		{
 			get
 			{
-				return (OdStatus.Value & 16384) != 0;
+				return (OdStatus.Value & FoldbackActiveMask) != 0;
 			}
 		}
 		public bool InMinorAlarm
 		{
 			get
 			{
-				return (AlarmByte1.Value & 1) == 1;
+				return (AlarmByte1.Value & MinorAlarmMask) == MinorAlarmMask;
 			}
 		}
 		public bool InFailAlarm
 		{
 			get
 			{
-				return (AlarmByte1.Value & 2) == 2;
+				return (AlarmByte1.Value & FailAlarmMask) == FailAlarmMask;
 			}
 		}
 		public bool InInputVoltageHighAlarm
 		{
 			get
 			{
-				return (AlarmByte1.Value & 8) == 8;
+				return (AlarmByte1.Value & InputVoltageHighMask) == InputVoltageHighMask;
 			}
 		}
 		public bool InInputVoltageLowAlarm
 		{
 			get
 			{
-				return (AlarmByte1.Value & 16) == 16;
+				return (AlarmByte1.Value & InputVoltageLowMask) == InputVoltageLowMask;
 			}
 		}
 		public bool InFanFailAlarm
 		{
 			get
 			{
-				return (AlarmByte1.Value & 64) == 64;
+				return (AlarmByte1.Value & FanFailMask) == FanFailMask;
 			}
 		}
 		public bool InCurrentLimitAlarm
 		{
 			get
 			{
-				return (AlarmByte2.Value & 4) == 4;
+				return (AlarmByte2.Value & CurrentLimitMask) == CurrentLimitMask;
 			}
 		}
 		public bool InOverTempFoldBackAlarm
 		{
 			get
 			{
-				return (AlarmByte2.Value & 16) == 16;
+				return (AlarmByte2.Value & OverTempFoldbackMask) == OverTempFoldbackMask;
 			}
 		}
 		public bool InTempSensorFailAlarm
 		{
 			get
 			{
-				return (AlarmByte2.Value & 32) == 32;
+				return (AlarmByte2.Value & TempSensorFailMask) == TempSensorFailMask;
 			}
 		}
 		public bool InSoftstartAlarm
 		{
 			get
 			{
-				return (AlarmByte2.Value & 128) == 128;
+				return (AlarmByte2.Value & SoftstartMask) == SoftstartMask;
 			}
 		}
 		public bool InOutputCurrentLowAlarm
 		{
 			get
 			{
-				return (AlarmByte3.Value & 64) == 64;
+				return (AlarmByte3.Value & OutputCurrentLowMask) == OutputCurrentLowMask;
 			}
 		}
 		public bool InCommsLostAlarm
 		{
 			get
 			{
-				return (AlarmByte3.Value & 128) == 128;
+				return (AlarmByte3.Value & CommsLostMask) == CommsLostMask;
 			}
 		}
 		public bool InOutputFuseOpenAlarm
 		{
 			get
 			{
-				return (AlarmByte4.Value & 1) == 1;
+				return (AlarmByte4.Value & OutputFuseOpenMask) == OutputFuseOpenMask;
 			}
 		}
 		public bool InInputVoltageFailAlarm
 		{
 			get
 			{
-				return (AlarmByte4.Value & 4) == 4;
+				return (AlarmByte4.Value & InputVoltageFailMask) == InputVoltageFailMask;
 			}
 		}
 		public bool InModuleFailAlarm
 		{
 			get
 			{
-				return (AlarmByte4.Value & 8) == 8;
+				return (AlarmByte4.Value & ModuleFailMask) == ModuleFailMask;
 			}
 		}
 		public bool InOvpShutdownAlarm
 		{
 			get
 			{
-				return (AlarmByte4.Value & 16) == 16;
+				return (AlarmByte4.Value & OvpShutDownMask) == OvpShutDownMask;
 			}
 		}
 		public bool InThermalShutdownAlarm
 		{
 			get
 			{
-				return (AlarmByte4.Value & 32) == 32;
+				return (AlarmByte4.Value & ThermalShutdownMask) == ThermalShutdownMask;
 			}
 		}
 		public bool InNoOutputPowerAlarm
 		{
 			get
 			{
-				return (AlarmByte5.Value & 1) == 1;
+				return (AlarmByte5.Value & NoOutputPowerMask) == NoOutputPowerMask;
 			}
 		}
 		public bool InStartupPendingAlarm
 		{
 			get
 			{
-				return (AlarmByte5.Value & 4) == 4;
+				return (AlarmByte5.Value & StartupPendingMask) == StartupPendingMask;
 			}
 		}
 		public bool InFuseVoltageInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 1) == 1;
+				return (AlarmByte6.Value & InFuseVoltageInvalidMask) == InFuseVoltageInvalidMask;
 			}
 		}
 		public bool InAmbientTempInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 2) == 2;
+				return (AlarmByte6.Value & InAmbientTempInvalidMask) == InAmbientTempInvalidMask;
 			}
 		}
 		public bool InOutputCurrentInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 4) == 4;
+				return (AlarmByte6.Value & InOutputCurrentInvalidMask) == InOutputCurrentInvalidMask;
 			}
 		}
 		public bool InAuxVoltageInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 8) == 8;
+				return (AlarmByte6.Value & InAuxVoltageInvalidMask) == InAuxVoltageInvalidMask;
 			}
 		}
 		public bool InHeatsinkTempInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 16) == 16;
+				return (AlarmByte6.Value & InHeatsinkTempInvalidMask) == InHeatsinkTempInvalidMask;
 			}
 		}
 		public bool InInputVoltageInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 32) == 32;
+				return (AlarmByte6.Value & InInputVoltageInvalidMask) == InInputVoltageInvalidMask;
 			}
 		}
 		public bool InOutputVoltageInvalidAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 64) == 64;
+				return (AlarmByte6.Value & InOutputVoltageInvalidMask) == InOutputVoltageInvalidMask;
 			}
 		}
 		public bool InFanFailShutdownAlarm
 		{
 			get
 			{
-				return (AlarmByte6.Value & 128) == 128;
+				return (AlarmByte6.Value & InFanFailShutdownMask) == InFanFailShutdownMask;
 			}
 		}
 		public bool OutputVoltageFoldbackAlarm
 		{
 			get
 			{
-				return (AlarmByte7.Value & 2) == 2;
+				return (AlarmByte7.Value & OutputVoltageFoldbackMask) == OutputVoltageFoldbackMask;
 			}
 		}
 		public bool ScNFailedAlarm
 		{
 			get
 			{
-				return (AlarmByte7.Value & 4) == 4;
+				return (AlarmByte7.Value & ScNFailedMask) == ScNFailedMask;
 			}
 		}
 		public float OutputPower
@@ -465,7 +465,7 @@ namespace ZalmeMex.CanOpen.Nodes
 		}
 		private int GetModeValueFromStatusField()
 		{
-			return this.OdStatus.Value & 15;
+			return this.OdStatus.Value & ModeMask;
 		}
 	}
 }

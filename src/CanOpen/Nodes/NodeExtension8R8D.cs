@@ -117,22 +117,22 @@ namespace ZalmeMex.CanOpen.Nodes
 			// Order matters: positions 0 to 4 are read by the description elements and by
 			// ProductName, HwInfo and SwInfo. The last argument is 1000*60*24 = 1,440,000, which
 			// is 24 minutes if the unit is ms, unlike the 1000*60*60*24 used for the UInt entries.
-			SegmentedOdEntries.Insert(0, new OdEntSegmented(this, 0x1008, 0, (1 << 5), 1000 * 60 * 24));
-			SegmentedOdEntries.Insert(1, new OdEntSegmented(this, 0x1009, 0, (1 << 5), 1000 * 60 * 24));
-			SegmentedOdEntries.Insert(2, new OdEntSegmented(this, 0x100A, 0, (1 << 5), 1000 * 60 * 24));
-			SegmentedOdEntries.Insert(3, new OdEntSegmented(this, 0x2004, 0, (1 << 5), 1000 * 60 * 24));
-			SegmentedOdEntries.Insert(4, new OdEntSegmented(this, 0x2006, 0, (1 << 5), 1000 * 60 * 24));
+			SegmentedOdEntries.Insert(OdManufacturerDeviceName, new OdEntSegmented(this, 0x1008, 0, (1 << 5), 1000 * 60 * 24));
+			SegmentedOdEntries.Insert(OdManufacturerHardwareVersion, new OdEntSegmented(this, 0x1009, 0, (1 << 5), 1000 * 60 * 24));
+			SegmentedOdEntries.Insert(OdManufacturerSoftwareVersion, new OdEntSegmented(this, 0x100A, 0, (1 << 5), 1000 * 60 * 24));
+			SegmentedOdEntries.Insert(OdTextSerialNumber, new OdEntSegmented(this, 0x2004, 0, (1 << 5), 1000 * 60 * 24));
+			SegmentedOdEntries.Insert(OdDateOfManufacture, new OdEntSegmented(this, 0x2006, 0, (1 << 5), 1000 * 60 * 24));
 
-			UIntOdEntries.Insert(0, new OdEntUInt(this, "", 0x2007, 0, 4, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
-			UIntOdEntries.Insert(1, new OdEntUInt(this, "", 0x200A, 0, 4, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdSupportedFeatures, new OdEntUInt(this, "", 0x2007, 0, 4, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdHardwareBoardID, new OdEntUInt(this, "", 0x200A, 0, 4, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
 			// Period 0 differs from every other entry here.
-			UIntOdEntries.Insert(2, new OdEntUInt(this, "", 0x2020, 0, 4, 0, SomeDelegates.OdUIntDelegateNothing));
-			UIntOdEntries.Insert(3, new OdEntUInt(this, "", 0x6020, 0, 1, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
-			UIntOdEntries.Insert(4, new OdEntUInt(this, "", 0x6022, 0, 1, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdStatus, new OdEntUInt(this, "", 0x2020, 0, 4, 0, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdNumberOfDigitalInputs, new OdEntUInt(this, "", 0x6020, 0, 1, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdNumberOfRelays, new OdEntUInt(this, "", 0x6022, 0, 1, 1000 * 60 * 60 * 24, SomeDelegates.OdUIntDelegateNothing));
 			// The input and relay states are refreshed every 2000, far more often than the
 			// identity entries, because they change at runtime. Both read subindex 1 with size 1.
-			UIntOdEntries.Insert(5, new OdEntUInt(this, "", 0x6000, 1, 1, 2000, SomeDelegates.OdUIntDelegateNothing));
-			UIntOdEntries.Insert(6, new OdEntUInt(this, "", 0x6200, 1, 1, 2000, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdDigitalInputState, new OdEntUInt(this, "", 0x6000, 1, 1, 2000, SomeDelegates.OdUIntDelegateNothing));
+			UIntOdEntries.Insert(OdRelayState, new OdEntUInt(this, "", 0x6200, 1, 1, 2000, SomeDelegates.OdUIntDelegateNothing));
 
 			// Each lambda re-reads the cached byte on every call, so the bool tracks the latest
 			// polled value. Example: a value of 0x05 gives DI1 and DI3 true.
@@ -183,11 +183,11 @@ namespace ZalmeMex.CanOpen.Nodes
 		{
 			//Manufacturer Device Name, Hardware Version, Firmware Version, Serial number, manufacturing date 
 			//NON EDITABLE
-			new ElementDescription(equ, 1, "Product Name", "Product Info", "", () => SegmentedOdEntries[0].GetEntryAsString(), null, "The device product name", SomeEnum.LicOptions.Asset);
-			new ElementDescription(equ, 2, "Hardware Revision", "Product Info", "", () => SegmentedOdEntries[1].GetEntryAsString(), null, "The device hardware revision code.", SomeEnum.LicOptions.Asset);
-			new ElementDescription(equ, 3, "Firmware Version", "Product Info", "", () => SegmentedOdEntries[2].GetEntryAsString(), null, "The version of the firmware running on the device.", SomeEnum.LicOptions.Asset);
-			new ElementDescription(equ, 4, "Serial Number", "Product Info", "", () => SegmentedOdEntries[3].GetEntryAsString(), null, "The manufacturer serial number of the device.", SomeEnum.LicOptions.Asset);
-			new ElementDescription(equ, 5, "Manufacturing Date", "Product Info", "", () => SegmentedOdEntries[4].GetEntryAsString(), null, "The date of manufacture of the device.", SomeEnum.LicOptions.Asset);
+			new ElementDescription(equ, 1, "Product Name", "Product Info", "", () => SegmentedOdEntries[OdManufacturerDeviceName].GetEntryAsString(), null, "The device product name", SomeEnum.LicOptions.Asset);
+			new ElementDescription(equ, 2, "Hardware Revision", "Product Info", "", () => SegmentedOdEntries[OdManufacturerHardwareVersion].GetEntryAsString(), null, "The device hardware revision code.", SomeEnum.LicOptions.Asset);
+			new ElementDescription(equ, 3, "Firmware Version", "Product Info", "", () => SegmentedOdEntries[OdManufacturerSoftwareVersion].GetEntryAsString(), null, "The version of the firmware running on the device.", SomeEnum.LicOptions.Asset);
+			new ElementDescription(equ, 4, "Serial Number", "Product Info", "", () => SegmentedOdEntries[OdTextSerialNumber].GetEntryAsString(), null, "The manufacturer serial number of the device.", SomeEnum.LicOptions.Asset);
+			new ElementDescription(equ, 5, "Manufacturing Date", "Product Info", "", () => SegmentedOdEntries[OdDateOfManufacture].GetEntryAsString(), null, "The date of manufacture of the device.", SomeEnum.LicOptions.Asset);
 
 			new ElementDescription(equ, 21, "CAN Node Id", "CAN Bus", "", () => MyNodeId.ToString(CompasStaticVars.TheCultureInfo), null, "The CAN Bus Node ID", SomeEnum.LicOptions.Basic);
 		}
@@ -335,17 +335,17 @@ namespace ZalmeMex.CanOpen.Nodes
 		public override string HwInfo
 		{
 			// The getter falls back to the default when the entry cannot be read as a string.
-			get { try	{ return SegmentedOdEntries[1].GetEntryAsString();}	catch	{return HwInfoDefault;}	}
+			get { try	{ return SegmentedOdEntries[OdManufacturerHardwareVersion].GetEntryAsString();}	catch	{return HwInfoDefault;}	}
 		}
 
 		public override string SwInfo
 		{
-			get { try	{ return SegmentedOdEntries[2].GetEntryAsString();}	catch	{ return SwInfoDefault;}	}
+			get { try	{ return SegmentedOdEntries[OdManufacturerSoftwareVersion].GetEntryAsString();}	catch	{ return SwInfoDefault;}	}
 		}
 
 		public override string ProductName
 		{
-			get { try	{ return SegmentedOdEntries[0].GetEntryAsString(); } catch { return ProductNameDefault; } }
+			get { try	{ return SegmentedOdEntries[OdManufacturerDeviceName].GetEntryAsString(); } catch { return ProductNameDefault; } }
 		}
 
 

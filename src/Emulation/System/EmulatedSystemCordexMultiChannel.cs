@@ -12,7 +12,7 @@ namespace ZalmeMex.Emulation.System
 		{
 			// Node ids are numbered per channel here, so the same id can appear on different CAN
 			// channels.
-			_compasMonitoringGlobals.CANChannels [0].SameChannelAndNodeID = false;
+			_compasMonitoringGlobals.CANChannels [0].SameChannelAndNodeID = LogicalCANChannel.UseDifferentDeviceAndNodeID;
 			// The first channel gets 3 rectifiers plus two extension nodes with ids 111 and 112.
 			AddEmulatedNodeWithCONodeToFirstCANChannel (3,111,112);
 			// Adds 3 rectifiers on channel 1, the second channel.
