@@ -213,16 +213,16 @@ namespace ZalmeMex.CanOpen.Nodes
             this.AddToConfigTable(equipment);
             this.AddToControlTable(equipment);
 
-            var a = new LinkableElements();
+            var linkableElements = new LinkableElements();
             for (uint alarmId = 0; alarmId <= 7; alarmId++)
             {
                 // Dictionary keys run from 1 to 8, so the zero-based loop index is shifted by one.
                 var digitalInput = new DigitalInput(alarmId + 1, this._digitalInputsEntries[alarmId + 1]);
 
                 // Data ids run from 71 to 78 and config ids step by two from 71.
-                digitalInput.AddTableEntriesTo(a, (uint)(71 + alarmId), (uint)(71 + alarmId * 2), "Digital Inputs");
+                digitalInput.AddTableEntriesTo(linkableElements, 71 + alarmId, 71 + alarmId * 2, "Digital Inputs");
             }
-            a.LinkWithEquipment(equipment);
+            linkableElements.LinkWithEquipment(equipment);
         }
 
         public LinkableElements GetLinkableElementsForDcSystem(DcSystem dcSystem, uint moduleId, string group, uint startAlarmId, uint startDataId, uint startConfigId, uint startControlId)
@@ -235,7 +235,7 @@ namespace ZalmeMex.CanOpen.Nodes
                 var digitalInput = new DigitalInput(i, this._digitalInputsEntries[i]);
                 // Config ids 0 and 1 hold the two shunt ratings, so inputs start at +2 and take
                 // two ids each (+2 to +17).
-                digitalInput.AddTableEntriesTo(linkableElements, (uint)(startAlarmId + i - 1), (uint)(startConfigId + 2 + (i - 1) * 2), group);
+                digitalInput.AddTableEntriesTo(linkableElements, startAlarmId + i - 1, startConfigId + 2 + (i - 1) * 2, group);
             }
 
             // Data
@@ -412,7 +412,7 @@ namespace ZalmeMex.CanOpen.Nodes
             for (uint i = 0; i < 8; i++)
             {
                 // Relay config ids are 121, 123 … 135, two per relay.
-                this.OutputRelays[i].AddTableEntriesTo(bindedEqu, (uint)(121 + i * 2), "Digital Outputs");
+                this.OutputRelays[i].AddTableEntriesTo(bindedEqu, 121 + i * 2, "Digital Outputs");
             }
 
             new ElementConfig(bindedEqu, 0x0089, "Default Digital Output Binary Vector", "Digital Outputs", "", SomeEnum.Unit.None,

@@ -43,8 +43,7 @@ namespace ZalmeMex.CanOpen.Nodes
         /// </summary>
         public static string EStatusACOutToString(uint value)
         {
-            uint val = (uint) value;
-            switch (val)
+            switch (value)
             {
                 case 0:
                     return "Standby Running";
@@ -61,8 +60,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
         public static string EStatusACInToString(uint value)
         {
-            uint val = (uint) value;
-            switch (val)
+            switch (value)
             {
                 case 0:
                     return "OK";
@@ -79,8 +77,7 @@ namespace ZalmeMex.CanOpen.Nodes
 
         public static string EStatusDCInToString(uint value)
         {
-            uint val = (uint) value;
-            switch (val)
+            switch (value)
             {
                 case 0:
                     return "OK";
@@ -346,7 +343,7 @@ namespace ZalmeMex.CanOpen.Nodes
             for (phase = 0; phase < 8; phase++)
             {
                 T2SOutputPhaseInfo[phase].AddToDataTable(BindedEqu, "AC Output Phase " + (phase + 1),
-                    (uint)(id0 + 50 * phase));
+                    id0 + 50 * phase);
             }
             id0 = 401;
             for (phase = 0; phase < 4; phase++)
@@ -356,7 +353,7 @@ namespace ZalmeMex.CanOpen.Nodes
             id0 = 501;
             for (phase = 0; phase < 8; phase++)
             {
-                T2SdcGroup[phase].AddToDataTable(BindedEqu, "DC Input Phase " + (phase + 1), (uint)(id0 + 25 * phase));
+                T2SdcGroup[phase].AddToDataTable(BindedEqu, "DC Input Phase " + (phase + 1), id0 + 25 * phase);
             }
 
 
@@ -366,30 +363,30 @@ namespace ZalmeMex.CanOpen.Nodes
             // active.
             new ElementData(BindedEqu, id0, "Alarm Id List", "Error list", "", Unit.None, delegate
             {
-                string toto = "";
+                string list = "";
                 for (int i = 0; i < SystemAlarmIdActive.Count; i++)
                 {
-                    toto += SystemAlarmIdActive[i];
-                    if (i != SystemAlarmIdActive.Count - 1) toto += ", ";
+                    list += SystemAlarmIdActive[i];
+                    if (i != SystemAlarmIdActive.Count - 1) list += ", ";
                 }
-                return toto;
+                return list;
             }, delegate() { return 0; }, false, "List of active manufacturer specific alarms", LicOptions.Basic);
 
             // Ids missing from DicoAlarms are left out here, so this list can be shorter than the
             // id list at 701.
             new ElementData(BindedEqu, id0+1, "Alarm Name List", "Error list", "", Unit.None, delegate
             {
-                string toto = "";
+                string list = "";
                 for (int i = 0; i < SystemAlarmIdActive.Count; i++)
                 {
                     var alarmId = SystemAlarmIdActive[i];
                     if (T2SAlarmDescriptions.DicoAlarms.ContainsKey(alarmId))
                     {
-                        if (toto.Length > 0) toto += ", ";
-                        toto += (T2SAlarmDescriptions.DicoAlarms[alarmId]).StringId;
+                        if (list.Length > 0) list += ", ";
+                        list += (T2SAlarmDescriptions.DicoAlarms[alarmId]).StringId;
                     }
                 }
-                return toto;
+                return list;
             }, delegate() { return 0; }, false, "List of active manufacturer specific alarms", LicOptions.Basic);
         }
 
