@@ -18,7 +18,7 @@ namespace ZalmeMex.EquipmentProxy
         #region Commands
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amm(string value)
+        private SomeEnum.SetValueCode SetTerminationTime(string value)
         {
             // Boost termination time is written only within the configured boost min..max; TrySet
             // maps parse failure to an error code.
@@ -26,14 +26,14 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amn()
+        private string GetDeclaredRescueBranchRectifiers()
         {
             // Serialized with the same helper format that the setter parses back.
             return UintListToString(ListRectifierRescueBranchDeclared);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amo(string value)
+        private SomeEnum.SetValueCode SetDeclaredRescueBranchRectifiers(string value)
         {
             // The declared rescue-branch list is replaced from the text and Ok is always returned;
             // the text is not checked here for bad or duplicate entries.
@@ -193,13 +193,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ani()
+        private string GetDigitalInput1Name()
         {
             return Ea25DigitalInput1.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anj(string value)
+        private SomeEnum.SetValueCode SetDigitalInput1Name(string value)
         {
             // The name pointer is swapped only when the text differs, keeping the current pointer
             // for an unchanged name. The same pattern repeats for each of the eleven digital
@@ -209,143 +209,143 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ank()
+        private string GetDigitalInput2Name()
         {
             return Ea26DigitalInput2.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anl(string value)
+        private SomeEnum.SetValueCode SetDigitalInput2Name(string value)
         {
             Ea26DigitalInput2.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea26DigitalInput2.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anm()
+        private string GetDigitalInput3Name()
         {
             return Ea27DigitalInput3.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ann(string value)
+        private SomeEnum.SetValueCode SetDigitalInput3Name(string value)
         {
             Ea27DigitalInput3.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea27DigitalInput3.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ano()
+        private string GetDigitalInput4Name()
         {
             return Ea28DigitalInput4.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anp(string value)
+        private SomeEnum.SetValueCode SetDigitalInput4Name(string value)
         {
             Ea28DigitalInput4.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea28DigitalInput4.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anq()
+        private string GetDigitalInput5Name()
         {
             return Ea29DigitalInput5.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anr(string value)
+        private SomeEnum.SetValueCode SetDigitalInput5Name(string value)
         {
             Ea29DigitalInput5.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea29DigitalInput5.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ans()
+        private string GetDigitalInput6Name()
         {
             return Ea30DigitalInput6.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ant(string value)
+        private SomeEnum.SetValueCode SetDigitalInput6Name(string value)
         {
             Ea30DigitalInput6.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea30DigitalInput6.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anu()
+        private string GetDigitalInput7Name()
         {
             return Ea31DigitalInput7.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anv(string value)
+        private SomeEnum.SetValueCode SetDigitalInput7Name(string value)
         {
             Ea31DigitalInput7.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea31DigitalInput7.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anw()
+        private string GetDigitalInput8Name()
         {
             return Ea32DigitalInput8.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anx(string value)
+        private SomeEnum.SetValueCode SetDigitalInput8Name(string value)
         {
             Ea32DigitalInput8.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea32DigitalInput8.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string any()
+        private string GetDigitalInput9Name()
         {
             return Ea33DigitalInput9.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anz(string value)
+        private SomeEnum.SetValueCode SetDigitalInput9Name(string value)
         {
             Ea33DigitalInput9.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea33DigitalInput9.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoa()
+        private string GetDigitalInput10Name()
         {
             return Ea34DigitalInput10.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aob(string value)
+        private SomeEnum.SetValueCode SetDigitalInput10Name(string value)
         {
             Ea34DigitalInput10.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea34DigitalInput10.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoc()
+        private string GetDigitalInput11Name()
         {
             return Ea35DigitalInput11.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aod(string value)
+        private SomeEnum.SetValueCode SetDigitalInput11Name(string value)
         {
             Ea35DigitalInput11.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea35DigitalInput11.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoe()
+        private string GetAmbientTemperatureLow()
         {
             return _temperatureAmbientConfLow.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aof(string value)
+        private SomeEnum.SetValueCode SetAmbientTemperatureLow(string value)
         {
             // The low limit accepts -50..20 and the high limit 5..100, so the two ranges overlap
             // from 5 to 20; low and high are not compared with each other.
@@ -353,13 +353,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aog()
+        private string GetAmbientTemperatureHigh()
         {
             return _temperatureAmbientConfHigh.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoh(string value)
+        private SomeEnum.SetValueCode SetAmbientTemperatureHigh(string value)
         {
             // Text that fails or falls outside 5..100 leaves the high limit unchanged and is
             // reported through TrySet.
@@ -367,26 +367,26 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoi()
+        private string GetAmbientTemperatureHysteresis()
         {
             return _temperatureAmbientConfHysteresis.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoj(string value)
+        private SomeEnum.SetValueCode SetTemperatureAmbientConfHysteresis(string value)
         {
             // Hysteresis accepted in 0..10; a failed parse is reported through TrySet.
             return TrySet(value.TryParseAndWriteFloat(ref _temperatureAmbientConfHysteresis, 0, 10)); 
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aok()
+        private string GetMaxHumidity()
         {
             return _maxHumidity.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aol(string value)
+        private SomeEnum.SetValueCode SetMaxHumidity(string value)
         {
             // Failure is not reported here either: out-of-range or unparsable text keeps the
             // previous maximum humidity and returns Ok. Nothing ties it to the minimum humidity.
@@ -395,13 +395,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aom()
+        private string GetMinHumidity()
         {
             return _minHumidity.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aon(string value)
+        private SomeEnum.SetValueCode SetMinHumidity(string value)
         {
             // Same as the maximum: 0..100 accepted, any other input silently ignored with Ok. The
             // minimum is not checked against the maximum.
@@ -410,13 +410,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoo()
+        private string GetTableEventMaxLengthByRectifier()
         {
             return MyDcSystem.TableEventMaxLengthByRectifier.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aop(string value)
+        private SomeEnum.SetValueCode SetTableEventMaxLengthByRectifier(string value)
         {
             // Stores the new per-rectifier event-table size only when the text parses and lies in
             // 10..1000; otherwise the old size is kept, yet Ok is still returned.

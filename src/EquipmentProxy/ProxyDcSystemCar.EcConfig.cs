@@ -327,7 +327,7 @@ namespace ZalmeMex.EquipmentProxy
                                                                     SomeFunctions.Range(_sysModel.MyConfigBoostMin.TerminationCurrentThreshold, _sysModel.MyConfigBoostMax.TerminationCurrentThreshold, _sysModel.MyConfigBoost.TerminationCurrentThreshold), LicInfo.Battery);
                 this._ecBoostTerminationTime = new ElementConfig(BindedEqu, 55, CStr.DcSyst.BoostTerminationTime, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.minute,
                                                                    GetTerminationTime,
-                                                                   amm,
+                                                                   SetTerminationTime,
                                                                  "The time in minute after which the system must go back in floating mode.",
                                                                  SomeFunctions.Range(_sysModel.MyConfigBoostMin.TerminationTime, _sysModel.MyConfigBoostMax.TerminationTime, _sysModel.MyConfigBoost.TerminationTime), LicInfo.Battery);
             }
@@ -337,8 +337,8 @@ namespace ZalmeMex.EquipmentProxy
 
                 new ElementConfig(BindedEqu, 61, CStr.DcSyst.RescueBranchRectifierIdsDeclared, CStr.DcSyst.RescueBranchRectifiers, null,
                                                                                   SomeEnum.Unit.NoneString,
-                                                                                  amn,
-                                                                                  amo, "", "");
+                                                                                  GetDeclaredRescueBranchRectifiers,
+                                                                                  SetDeclaredRescueBranchRectifiers, "", "");
             }
 
             // The battery test parameters (69 to 77) form a third McuManageBattery block. Every
@@ -472,8 +472,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 91, CStr.Sensact.DigitalInput1Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput1,
                                                  SomeEnum.Unit.NoneString,
-                                                 ani,
-                                                 anj, "The name of the digital input 1", Ea25DigitalInput1.NamePtr.Str);
+                                                 GetDigitalInput1Name,
+                                                 SetDigitalInput1Name, "The name of the digital input 1", Ea25DigitalInput1.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 92, CStr.Sensact.DigitalInput1NormallyClosed, CStr.Sensact.DigitalInputs,
@@ -486,8 +486,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 93, CStr.Sensact.DigitalInput2Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput2,
                                                  SomeEnum.Unit.NoneString,
-                                                 ank,
-                                                 anl, "The name of the digital input 2", Ea26DigitalInput2.NamePtr.Str);
+                                                 GetDigitalInput2Name,
+                                                 SetDigitalInput2Name, "The name of the digital input 2", Ea26DigitalInput2.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 94, CStr.Sensact.DigitalInput2NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput2,
@@ -499,8 +499,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 95, CStr.Sensact.DigitalInput3Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput3,
                                                  SomeEnum.Unit.NoneString,
-                                                 anm,
-                                                 ann, "The name of the digital input 3", Ea27DigitalInput3.NamePtr.Str);
+                                                 GetDigitalInput3Name,
+                                                 SetDigitalInput3Name, "The name of the digital input 3", Ea27DigitalInput3.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 96, CStr.Sensact.DigitalInput3NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput3,
                                                          SomeEnum.Unit.NoneBool,
@@ -511,8 +511,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 97, CStr.Sensact.DigitalInput4Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput4,
                                                  SomeEnum.Unit.NoneString,
-                                                 ano,
-                                                 anp, "The name of the digital input 4", Ea28DigitalInput4.NamePtr.Str);
+                                                 GetDigitalInput4Name,
+                                                 SetDigitalInput4Name, "The name of the digital input 4", Ea28DigitalInput4.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 98, CStr.Sensact.DigitalInput4NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput4,
@@ -524,8 +524,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 99, CStr.Sensact.DigitalInput5Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput5,
                                                  SomeEnum.Unit.NoneString,
-                                                 anq,
-                                                 anr, "The name of the digital input 5", Ea29DigitalInput5.NamePtr.Str);
+                                                 GetDigitalInput5Name,
+                                                 SetDigitalInput5Name, "The name of the digital input 5", Ea29DigitalInput5.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 100, CStr.Sensact.DigitalInput5NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput5,
                                                          SomeEnum.Unit.NoneBool,
@@ -536,8 +536,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 101, CStr.Sensact.DigitalInput6Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput6,
                                                  SomeEnum.Unit.NoneString,
-                                                 ans,
-                                                 ant
+                                                 GetDigitalInput6Name,
+                                                 SetDigitalInput6Name
                                                , "The name of the digital input 6", Ea30DigitalInput6.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 102, CStr.Sensact.DigitalInput6NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput6,
@@ -549,8 +549,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 103, CStr.Sensact.DigitalInput7Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput7,
                                                  SomeEnum.Unit.NoneString,
-                                                 anu,
-                                                 anv, "The name of the digital input 7", Ea31DigitalInput7.NamePtr.Str);
+                                                 GetDigitalInput7Name,
+                                                 SetDigitalInput7Name, "The name of the digital input 7", Ea31DigitalInput7.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 104, CStr.Sensact.DigitalInput7NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput7,
                                                          SomeEnum.Unit.NoneBool,
@@ -561,8 +561,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 105, CStr.Sensact.DigitalInput8Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput8,
                                                  SomeEnum.Unit.NoneString,
-                                                 anw,
-                                                 anx, "The name of the digital input 8", Ea32DigitalInput8.NamePtr.Str);
+                                                 GetDigitalInput8Name,
+                                                 SetDigitalInput8Name, "The name of the digital input 8", Ea32DigitalInput8.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 106, CStr.Sensact.DigitalInput8NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput8,
                                                          SomeEnum.Unit.NoneBool,
@@ -573,8 +573,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 107, CStr.Sensact.DigitalInput9Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput9,
                                                  SomeEnum.Unit.NoneString,
-                                                 any,
-                                                 anz, "The name of the digital input 9", Ea33DigitalInput9.NamePtr.Str);
+                                                 GetDigitalInput9Name,
+                                                 SetDigitalInput9Name, "The name of the digital input 9", Ea33DigitalInput9.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 108, CStr.Sensact.DigitalInput9NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput9,
                                                          SomeEnum.Unit.NoneBool,
@@ -585,8 +585,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 109, CStr.Sensact.DigitalInput10Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput10,
                                                   SomeEnum.Unit.NoneString,
-                                                  aoa,
-                                                  aob, "The name of the digital input 10", Ea34DigitalInput10.NamePtr.Str);
+                                                  GetDigitalInput10Name,
+                                                  SetDigitalInput10Name, "The name of the digital input 10", Ea34DigitalInput10.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 110, CStr.Sensact.DigitalInput10NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput10,
                                                           SomeEnum.Unit.NoneBool,
@@ -629,8 +629,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 121, CStr.Sensact.DigitalInput11Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput11,
                                                   SomeEnum.Unit.NoneString,
-                                                  aoc,
-                                                  aod, "The name of the digital input 11", Ea35DigitalInput11.NamePtr.Str);
+                                                  GetDigitalInput11Name,
+                                                  SetDigitalInput11Name, "The name of the digital input 11", Ea35DigitalInput11.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 122, CStr.Sensact.DigitalInput11NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput11,
                                                           SomeEnum.Unit.NoneBool,
@@ -643,20 +643,20 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 131, CStr.DcSyst.AmbientTemperatureLow, CStr.Sensact.Sensors, CStr.Sensact.Temperature,
                                                                         SomeEnum.Unit.DegreeCelcius,
-                                                                        aoe,
-                                                                        aof,
+                                                                        GetAmbientTemperatureLow,
+                                                                        SetAmbientTemperatureLow,
                                                                       "The temperature under which the alarm 'Ambiant Temperature Too Low' must be set.", "");
 
                 new ElementConfig(BindedEqu, 132, CStr.DcSyst.AmbientTemperatureHigh, CStr.Sensact.Sensors, CStr.Sensact.Temperature,
                                                                          SomeEnum.Unit.DegreeCelcius,
-                                                                         aog,
-                                                                         aoh,
+                                                                         GetAmbientTemperatureHigh,
+                                                                         SetAmbientTemperatureHigh,
                                                                        "The temperature under which the alarm 'Ambiant Temperature Too Low' must be set.", "");
                 new ElementConfig(BindedEqu, 133, CStr.DcSyst.AmbientTemperatureHysteresis, CStr.Sensact.Sensors,
                                                                       CStr.Sensact.Temperature,
                                                                       SomeEnum.Unit.DegreeCelcius,
-                                                                      aoi,
-                                                                      aoj,
+                                                                      GetAmbientTemperatureHysteresis,
+                                                                      SetTemperatureAmbientConfHysteresis,
                                                                     "The hysteresis on the 'Battery Temperature Too High' and 'Battery Temperature Too Low' alarms.", "");
             }
 
@@ -666,15 +666,15 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 135, CStr.Sensact.CabinetHumidityHigh, CStr.Sensact.Sensors, CStr.Sensact.HumiditySensor,
                                                                          SomeEnum.Unit.percent,
-                                                                         aok,
-                                                                         aol,
+                                                                         GetMaxHumidity,
+                                                                         SetMaxHumidity,
                                                                        "The relative humidity over which the cabinet humidity is too high",
                                                                        SomeFunctions.Range(0, 100, _maxHumidity));
 
                 new ElementConfig(BindedEqu, 136, CStr.Sensact.CabinetHumidityLow, CStr.Sensact.Sensors, CStr.Sensact.HumiditySensor,
                                                                        SomeEnum.Unit.percent,
-                                                                       aom,
-                                                                       aon,
+                                                                       GetMinHumidity,
+                                                                       SetMinHumidity,
                                                                      "The relative humidity over which the cabinet humidity is too low",
                                                                       SomeFunctions.Range(0, 100, _minHumidity));
             }
@@ -731,8 +731,8 @@ namespace ZalmeMex.EquipmentProxy
             MyDcSystem.AddStandardEquipmentConfig();
 
             new ElementConfig(BindedEqu, 602, CStr.Gen.EventTableLengthByRectifier, CStr.Gen.Generic, CStr.Gen.Events, SomeEnum.Unit.NoneNumber,
-                                         aoo,
-                                         aop,
+                                         GetTableEventMaxLengthByRectifier,
+                                         SetTableEventMaxLengthByRectifier,
                                        "The maximum length of the table. The value must be comprised between 10 and 4000",
                                        SomeFunctions.Range(10, 4000, this.MyDcSystem.TableEventMaxLengthByRectifier));
         }
