@@ -42,7 +42,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amp()
+        private string GetTestType()
         {
 
             // Returns the text of the test type's string pointer, which the setter compares
@@ -51,7 +51,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amq(string value)
+        private SomeEnum.SetValueCode SetTestType(string value)
         {
             // Only the exact Capacity or Time strings are accepted; matching is case-sensitive and
             // anything else, including empty text, is BadArgument with the type left unchanged.
@@ -71,7 +71,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amr()
+        private string GetTestEndVoltage()
         {
             // Floats are always written with two decimals in the shared number format, so the
             // setters can parse the same text back.
@@ -79,7 +79,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ams(string value)
+        private SomeEnum.SetValueCode SetTestEndVoltage(string value)
         {
 
             // The lower bound is the larger of the configured test minimum and the LVD disconnect
@@ -90,13 +90,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amt()
+        private string GetTestDischargeRatioCapacity()
         {
             return _sysModel.MyConfigTestBat.DischargeRatioCapacity.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amu(string value)
+        private SomeEnum.SetValueCode SetTestDischargeRatioCapacity(string value)
         {
             // Discharge capacity ratio is limited to the configured test min..max, like the other
             // battery-test parameters below.
@@ -107,13 +107,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amv()
+        private string GetTestDaysPeriod()
         {
             return _sysModel.MyConfigTestBat.DaysPeriod.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amw(string value)
+        private SomeEnum.SetValueCode SetTestDaysPeriod(string value)
         {
             return TrySet(
                 value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.DaysPeriod,
@@ -121,13 +121,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amx()
+        private string GetTestDischargeCurrent()
         {
             return _sysModel.MyConfigTestBat.DischargeCurrent.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amy(string value)
+        private SomeEnum.SetValueCode SetTestDischargeCurrent(string value)
         {
             return TrySet(
                 value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeCurrent,
@@ -135,13 +135,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amz()
+        private string GetTestDischargeCurrentMin()
         {
             return _sysModel.MyConfigTestBat.DischargeCurrentMin.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ana(string value)
+        private SomeEnum.SetValueCode SetTestDischargeCurrentMin(string value)
         {
             return TrySet(
                 value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeCurrentMin,
@@ -150,26 +150,26 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anb()
+        private string GetTestTimeOutInMinutes()
         {
             return _sysModel.MyConfigTestBat.TimeOutInMinutes.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anc(string value)
+        private SomeEnum.SetValueCode SetTestTimeOutInMinutes(string value)
         {
             return TrySet(
                 value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.TimeOutInMinutes, _sysModel.MyConfigTestBatMin.TimeOutInMinutes, _sysModel.MyConfigTestBatMax.TimeOutInMinutes));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ane()
+        private string GetTestOnlyAfterNoAcFailMinutes()
         {
             return _sysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anf(string value)
+        private SomeEnum.SetValueCode SetTestOnlyAfterNoAcFailMinutes(string value)
         {
             return TrySet(
                 value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes,
@@ -178,13 +178,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ang()
+        private string GetTestCronRule()
         {
             return _sysModel.MyConfigTestBat.CronRule;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anh(string value)
+        private SomeEnum.SetValueCode SetTestCronRule(string value)
         {
             // The cron rule is validated by SetCronRule; a rejected rule gives InvalidData.
             return !_sysModel.MyConfigTestBat.SetCronRule(value)

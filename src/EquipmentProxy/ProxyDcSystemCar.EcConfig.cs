@@ -346,8 +346,8 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.McuManageBattery)
             {
                 this._ecBatteryTestType = new ElementConfig(BindedEqu, 69, CStr.DcSyst.BatteryTestType, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.None,
-                                                              amp,
-                                                              amq,
+                                                              GetTestType,
+                                                              SetTestType,
                                                             "Type of the battery test: <br> Capacity based: The battery must give the requested capacity before falling lower than a value <br>Time Based: The battery must sustain a defined load during a defined time.", null, LicInfo.Battery)
                 {
                     GetArrayOfChoices = ArraysOfChoices.BatteryTestType
@@ -355,10 +355,11 @@ namespace ZalmeMex.EquipmentProxy
 
 
                 // The help texts of ids 10 and 70 state that the end voltage should stay above the
-                // LVD disconnect voltage; the end voltage's setter (ams) takes it as its lower bound.
+                // LVD disconnect voltage; the end voltage's setter (SetTestEndVoltage) takes it as its
+                // lower bound.
                 this._ecBatteryTestEndVoltage = new ElementConfig(BindedEqu, 70, CStr.DcSyst.BatteryTestEndVoltage, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Volt,
-                                                                    amr,
-                                                                    ams,
+                                                                    GetTestEndVoltage,
+                                                                    SetTestEndVoltage,
                                                                   "The voltage at which any battery test must be stopped. This value has to be higher than the LVD Disconnect voltage (CF10)",
                                                                   SomeFunctions.Range(_sysModel.MyConfigTestBatMin.EndVoltage,
                                                                                                _sysModel.MyConfigTestBatMax.EndVoltage,
@@ -366,16 +367,16 @@ namespace ZalmeMex.EquipmentProxy
                     LicInfo.Battery);
                 this._ecBatteryTestDischargeRatio = new ElementConfig(BindedEqu, 71, CStr.DcSyst.BatteryTestDischargeRatio, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                         SomeEnum.Unit.percent,
-                                                                        amt,
-                                                                        amu,
+                                                                        GetTestDischargeRatioCapacity,
+                                                                        SetTestDischargeRatioCapacity,
                                                                       "The ratio of the battery capacity to discharge. If 30 is set, 30% of the battery will be discharged during the test",
                                                                       SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeRatioCapacity,
                                                                                                    _sysModel.MyConfigTestBatMax.DischargeRatioCapacity,
                                                                                                    _sysModel.MyConfigTestBat.DischargeRatioCapacity),
                     LicInfo.Battery);
                 this._ecBatteryTestInterval = new ElementConfig(BindedEqu, 72, CStr.DcSyst.BatteryTestInterval, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.days,
-                                                                  amv,
-                                                                  amw,
+                                                                  GetTestDaysPeriod,
+                                                                  SetTestDaysPeriod,
                                                                 "The number of days between two automatically started battery test. If this parameter is set to 0, the battery test is not started automatically. The user can remotely or locally start or force this test.",
                                                                 SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DaysPeriod,
                                                                                              _sysModel.MyConfigTestBatMax.DaysPeriod,
@@ -383,8 +384,8 @@ namespace ZalmeMex.EquipmentProxy
                     LicInfo.Battery);
                 this._ecBatteryTestDischargeCurrent = new ElementConfig(BindedEqu, 73, CStr.DcSyst.BatteryTestDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                           SomeEnum.Unit.DcAmps,
-                                                                          amx,
-                                                                          amy,
+                                                                          GetTestDischargeCurrent,
+                                                                          SetTestDischargeCurrent,
                                                                         "The current at which the battery must be discharged during a battery test. The monitoring regulates the bus voltage in order to satisfy this condition. The load current must be of course higher than this parameter.",
                                                                         SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeCurrent,
                                                                                                      _sysModel.MyConfigTestBatMax.DischargeCurrent,
@@ -393,15 +394,15 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecBatteryTestMinimalDischargeCurrent = new ElementConfig(BindedEqu, 74, CStr.DcSyst.BatteryTestMinimalDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                                  SomeEnum.Unit.DcAmps,
-                                                                                 amz,
-                                                                                 ana,
+                                                                                 GetTestDischargeCurrentMin,
+                                                                                 SetTestDischargeCurrentMin,
                                                                                "The battery current under which the battery test must be stopped because the load is too low.",
                                                                                SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeCurrentMin,
                                                                                                             _sysModel.MyConfigTestBatMax.DischargeCurrentMin,
                                                                                                             _sysModel.MyConfigTestBat.DischargeCurrentMin), LicInfo.Battery);
                 this._ecBatteryTestTimeOut = new ElementConfig(BindedEqu, 75, CStr.DcSyst.BatteryTestDuration, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.minute,
-                                                                 anb,
-                                                                 anc,
+                                                                 GetTestTimeOutInMinutes,
+                                                                 SetTestTimeOutInMinutes,
                                                                "The timeout in minute after which the battery test must be stopped.",
                                                                SomeFunctions.Range(_sysModel.MyConfigTestBatMin.TimeOutInMinutes,
                                                                                             _sysModel.MyConfigTestBatMax.TimeOutInMinutes,
@@ -411,8 +412,8 @@ namespace ZalmeMex.EquipmentProxy
                 this._ecBatteryTestRequiredMinutesWithoutMainsFailure = new ElementConfig(BindedEqu, 76, CStr.DcSyst.BatteryTestRequestedMinutesWithoutMainsFailure, CStr.DcSyst.Battery,
                                                                                             CStr.DcSyst.BatteryTest,
                                                                                             SomeEnum.Unit.minute,
-                                                                                            ane,
-                                                                                            anf,
+                                                                                            GetTestOnlyAfterNoAcFailMinutes,
+                                                                                            SetTestOnlyAfterNoAcFailMinutes,
                                                                                           "The minimal time in minute without mains failure in order to allow a battery start. This parameter is not taken into account when the battery test is forced.",
                                                                                           SomeFunctions.Range(
                                                                                                   _sysModel.
@@ -428,8 +429,8 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecBatteryTestScheduler = new ElementConfig(BindedEqu, 77, CStr.DcSyst.BatteryTestSchedulerCronRule, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                    SomeEnum.Unit.NoneString,
-                                                                   ang,
-                                                                   anh,
+                                                                   GetTestCronRule,
+                                                                   SetTestCronRule,
                                                                  "", ""
                                                                  );
                 // The link is built from the element's Id under MyDcSystem's path plus
