@@ -428,7 +428,7 @@ namespace ZalmeMex.EquipmentProxy
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoq(string value)
+        private SomeEnum.SetValueCode SetBackToFloat(string value)
         {
             // Every command below refuses to act with CommandCanceled until the application
             // reports it is ready.
@@ -441,19 +441,19 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string aor()
+        private static string GetStringName1()
         {
             return "String 1";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string aos()
+        private static string GetStringName2()
         {
             return "String 1";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aot(string value)
+        private SomeEnum.SetValueCode SetStartBoost(string value)
         {
             if (!ApplicationOk)
             {
@@ -464,7 +464,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aou(string value)
+        private SomeEnum.SetValueCode SetOpenLvd(string value)
         {
             if (!ApplicationOk)
             {
@@ -478,7 +478,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aov(string value)
+        private SomeEnum.SetValueCode SetRearmLvd(string value)
         {
             if (!ApplicationOk)
             {
@@ -492,7 +492,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aow(string value)
+        private SomeEnum.SetValueCode SetCorrectIbatOffset(string value)
         {
             if (!ApplicationOk)
             {
@@ -503,7 +503,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aox(string value)
+        private SomeEnum.SetValueCode SetResetBatCurrentIntegration(string value)
         {
             if (!ApplicationOk)
             {
@@ -514,7 +514,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoy(string value)
+        private SomeEnum.SetValueCode SetResetLastBatTestState(string value)
         {
             if (!ApplicationOk)
             {
@@ -525,7 +525,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoz(string value)
+        private SomeEnum.SetValueCode SetSaveConfig(string value)
         {
 
             // Distinguishes a refused command (not ready) from a failed save (CommandError).
@@ -534,7 +534,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode apa(string value)
+        private SomeEnum.SetValueCode SetSoftSpecificId(string value)
         {
             try
             {
@@ -574,7 +574,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string apb()
+        private string GetSoftSpecificId()
         {
             // Without a master node the ID reads as "0", invariant culture so the digits never
             // take a locale format.
@@ -582,7 +582,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode apc(string value)
+        private SomeEnum.SetValueCode SetCounterDig4(string value)
         {
             if (!ApplicationOk)
             {
@@ -603,7 +603,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string apd()
+        private string GetCounterDig4()
         {
             // Returns an empty string, not "0", when there is no master node.
             return MyNodeMcuMaster != null
@@ -613,7 +613,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ape(string value)
+        private SomeEnum.SetValueCode SetCounterPulse1(string value)
         {
             try
             {
@@ -642,7 +642,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string apf()
+        private static string GetCounterPulse1()
         {
             return "5";
         }

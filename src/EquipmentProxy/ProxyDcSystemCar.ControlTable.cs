@@ -25,7 +25,7 @@ namespace ZalmeMex.EquipmentProxy
             {
                 /// backtofloat
                 ECO_BackToFloat = new EC(BindedEqu, 1, CS.DcSyst.BackToFloat,
-                                        CS.Gen.System, null, aoq, 
+                                        CS.Gen.System, null, SetBackToFloat, 
                                         "The dc system must go back in floating mode.", false, null) {AccessibleFromModbus = true};
                 /// StartBattTest
                 ECO_StartBattTest = new EC(BindedEqu, 2, CS.DcSyst.StartBatteryTest,
@@ -39,7 +39,7 @@ namespace ZalmeMex.EquipmentProxy
                 {
 		            ECO_StartBattTest.MyEcType = ES.ECType.Custom;
 		            ECO_StartBattTest.Arguments = true;
-		            ECO_StartBattTest.MyGetArgument = aor;
+		            ECO_StartBattTest.MyGetArgument = GetStringName1;
                     ECO_StartBattTest.MyGetArrayOfAvailableArguments = BatteryTestOptions;
                 }
                 /// ForceBattTest
@@ -54,42 +54,42 @@ namespace ZalmeMex.EquipmentProxy
                 {
                     ECO_ForceBattTest.MyEcType = ES.ECType.Custom;
                     ECO_ForceBattTest.Arguments = true;
-                    ECO_ForceBattTest.MyGetArgument = aos;
+                    ECO_ForceBattTest.MyGetArgument = GetStringName2;
                     ECO_ForceBattTest.MyGetArrayOfAvailableArguments = BatteryTestOptions;
                 }
                 /// StartBoost
                 if (ProxyOptions.McuCanManageBoost)
                     ECO_StartBoostMode = new EC(BindedEqu, 4, CS.DcSyst.StartBoostMode,
-                                              CS.Gen.System, null, aot,
+                                              CS.Gen.System, null, SetStartBoost,
                                               "The dc system must go in boost mode.", false, null, LicInfo.Battery)
                                             {AccessibleFromModbus = true};
 
                 
                 /// OpenTheLVD
                 ECO_OpenTheLVD = new EC(BindedEqu, 11, CS.DcSyst.OpenTheLVD, CS.DcSyst.LVD, null,
-                                       aou,
+                                       SetOpenLvd,
                                        "Try to open the LVD. It could not work if the LVD is electronic, and the request will be canceled after 15 sec.",
                                        false, null) {AccessibleFromModbus = true};
                 
                 /// CloseTheLVD
                 ECO_CloseTheLVD = new EC(BindedEqu, 12, CS.DcSyst.CloseTheLVD, CS.DcSyst.LVD,
-                                        null, aov, "The LVD must be closed", false, null)
+                                        null, SetRearmLvd, "The LVD must be closed", false, null)
                                       {AccessibleFromModbus = true};
                 
                 /// CorrectBatteryCurrentOffset
                 EC Ec;
-                Ec = new EC(BindedEqu, 21, CS.DcSyst.CorrectBatteryCurrentOffset, CS.DcSyst.Battery, null, aow, "", false, null);
+                Ec = new EC(BindedEqu, 21, CS.DcSyst.CorrectBatteryCurrentOffset, CS.DcSyst.Battery, null, SetCorrectIbatOffset, "", false, null);
                 Ec.AccessibleFromModbus = true;
                 // The null check comes first because McuModel may be unset when IsIn is called.
                 if (McuModel != null && McuModel.IsIn(PellaNors.Adio12Mcu))
                 {
                     /// ResetCrg_BatteryCurrentIntegration
-                    Ec = new EC(BindedEqu, 31, CS.DcSyst.ResetBatteryCurrentIntegration, CS.DcSyst.Battery, null, aox, "Reset the integration of the battery current.", false, null);
+                    Ec = new EC(BindedEqu, 31, CS.DcSyst.ResetBatteryCurrentIntegration, CS.DcSyst.Battery, null, SetResetBatCurrentIntegration, "Reset the integration of the battery current.", false, null);
                     Ec.AccessibleFromModbus = true;
                 }
                 /// ResetLastBatTestState
                 ECO_ResetLastBatTestState = new EC(BindedEqu, 41,CS.DcSyst.ResetLastBatteryTestState,
-                    CS.DcSyst.Battery, null, aoy, "Reset the state of the last battery test. If an alarm 'Battery Last Test Failed' is set, the alarm will be cleared.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
+                    CS.DcSyst.Battery, null, SetResetLastBatTestState, "Reset the state of the last battery test. If an alarm 'Battery Last Test Failed' is set, the alarm will be cleared.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
 
                 // Per-string commands 47 to 50 exist only in the two-string configuration; the
                 // generic commands 2 and 3 stay available alongside them.
@@ -100,24 +100,24 @@ namespace ZalmeMex.EquipmentProxy
                     ECO_ForceBattTest1 = new EC(BindedEqu, 49, StrPtrWithParams.New(CS.DcSyst.ForceBatteryStringXTest, 1), CS.DcSyst.Battery, null, ForceBatTest1, "The dc system must start a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
                     ECO_ForceBattTest2 = new EC(BindedEqu, 50, StrPtrWithParams.New(CS.DcSyst.ForceBatteryStringXTest, 2), CS.DcSyst.Battery, null, ForceBatTest2, "The dc system must start a battery test.", false, null, LicInfo.Battery) { AccessibleFromModbus = true };
                 }
-                ECO_SaveConfigurationInMCU = new EC(BindedEqu, 51, CS.DcSyst.SaveConfigurationInMCU, CS._site.Save, null, aoz, "Save configuration parameters in the MCU microcontroller. If comp@s is not present, the system will be correctly managed.", false, null) { AccessibleFromModbus = true };
+                ECO_SaveConfigurationInMCU = new EC(BindedEqu, 51, CS.DcSyst.SaveConfigurationInMCU, CS._site.Save, null, SetSaveConfig, "Save configuration parameters in the MCU microcontroller. If comp@s is not present, the system will be correctly managed.", false, null) { AccessibleFromModbus = true };
                 
                 /// SetMCUSpecificConfigurationId Control
-                Ec = new EC(BindedEqu, 55, CS.DcSyst.SetMCUSpecificConfigurationId, CS.Gen.Advanced, CS.DcSyst.Factory, apa, "This control allows to reconfigure the MCU to support specific hardware configuration, with embedded distribution for example", true, apb );
+                Ec = new EC(BindedEqu, 55, CS.DcSyst.SetMCUSpecificConfigurationId, CS.Gen.Advanced, CS.DcSyst.Factory, SetSoftSpecificId, "This control allows to reconfigure the MCU to support specific hardware configuration, with embedded distribution for example", true, GetSoftSpecificId );
                 // This factory reconfiguration control takes an argument and is kept off Modbus.
                 Ec.AccessibleFromModbus = false;
                 if (ProxyOptions.McuHasCounter4)
-                    ECO_SetCounterValue = new EC(BindedEqu, 61, StrPtrWithParams.New(CS.DcSyst.SetDigitalInputXCounterValue, 4), CS.Sensact.DigitalInputs, CS.Sensact.DigitalInput4, apc, "Set Counter Value", true, apd ) { AccessibleFromModbus = false };
+                    ECO_SetCounterValue = new EC(BindedEqu, 61, StrPtrWithParams.New(CS.DcSyst.SetDigitalInputXCounterValue, 4), CS.Sensact.DigitalInputs, CS.Sensact.DigitalInput4, SetCounterDig4, "Set Counter Value", true, GetCounterDig4 ) { AccessibleFromModbus = false };
 
 							
 				ECO_GeneratePulseForXSecondsOnDryAlarm1 = new EC ( BindedEqu , 111
 													, StrPtrWithParams.New( CS.Sensact.InvertRelayYStateForXSeconds , 1 )
 													, CS.Sensact.Relays
 													, CS.Sensact.Relay1
-													, ape
+													, SetCounterPulse1
 													, "Generate Pulse on relay 1"
 													, true 
-													, apf ) { AccessibleFromModbus = false } ;
+													, GetCounterPulse1 ) { AccessibleFromModbus = false } ;
 
 				ECO_GeneratePulseForXSecondsOnDryAlarm2 = new EC ( BindedEqu , 112
 													, StrPtrWithParams.New( CS.Sensact.InvertRelayYStateForXSeconds , 2 )
