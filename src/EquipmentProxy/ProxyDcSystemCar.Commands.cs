@@ -18,7 +18,7 @@ namespace ZalmeMex.EquipmentProxy
         #region Commands
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amm(string value)
+        private SomeEnum.SetValueCode SetTerminationTime(string value)
         {
             // Boost termination time is written only within the configured boost min..max; TrySet
             // maps parse failure to an error code.
@@ -26,14 +26,14 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amn()
+        private string GetDeclaredRescueBranchRectifiers()
         {
             // Serialized with the same helper format that the setter parses back.
             return UintListToString(ListRectifierRescueBranchDeclared);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amo(string value)
+        private SomeEnum.SetValueCode SetDeclaredRescueBranchRectifiers(string value)
         {
             // The declared rescue-branch list is replaced from the text and Ok is always returned;
             // the text is not checked here for bad or duplicate entries.
@@ -42,7 +42,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amp()
+        private string GetTestType()
         {
 
             // Returns the text of the test type's string pointer, which the setter compares
@@ -51,7 +51,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amq(string value)
+        private SomeEnum.SetValueCode SetTestType(string value)
         {
             // Only the exact Capacity or Time strings are accepted; matching is case-sensitive and
             // anything else, including empty text, is BadArgument with the type left unchanged.
@@ -71,7 +71,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amr()
+        private string GetTestEndVoltage()
         {
             // Floats are always written with two decimals in the shared number format, so the
             // setters can parse the same text back.
@@ -79,7 +79,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ams(string value)
+        private SomeEnum.SetValueCode SetTestEndVoltage(string value)
         {
 
             // The lower bound is the larger of the configured test minimum and the LVD disconnect
@@ -90,13 +90,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amt()
+        private string GetTestDischargeRatioCapacity()
         {
             return _sysModel.MyConfigTestBat.DischargeRatioCapacity.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amu(string value)
+        private SomeEnum.SetValueCode SetTestDischargeRatioCapacity(string value)
         {
             // Discharge capacity ratio is limited to the configured test min..max, like the other
             // battery-test parameters below.
@@ -107,13 +107,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amv()
+        private string GetTestDaysPeriod()
         {
             return _sysModel.MyConfigTestBat.DaysPeriod.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amw(string value)
+        private SomeEnum.SetValueCode SetTestDaysPeriod(string value)
         {
             return TrySet(
                 value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.DaysPeriod,
@@ -121,13 +121,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amx()
+        private string GetTestDischargeCurrent()
         {
             return _sysModel.MyConfigTestBat.DischargeCurrent.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode amy(string value)
+        private SomeEnum.SetValueCode SetTestDischargeCurrent(string value)
         {
             return TrySet(
                 value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeCurrent,
@@ -135,13 +135,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string amz()
+        private string GetTestDischargeCurrentMin()
         {
             return _sysModel.MyConfigTestBat.DischargeCurrentMin.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ana(string value)
+        private SomeEnum.SetValueCode SetTestDischargeCurrentMin(string value)
         {
             return TrySet(
                 value.TryParseAndWriteFloat(ref _sysModel.MyConfigTestBat.DischargeCurrentMin,
@@ -150,26 +150,26 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anb()
+        private string GetTestTimeOutInMinutes()
         {
             return _sysModel.MyConfigTestBat.TimeOutInMinutes.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anc(string value)
+        private SomeEnum.SetValueCode SetTestTimeOutInMinutes(string value)
         {
             return TrySet(
                 value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.TimeOutInMinutes, _sysModel.MyConfigTestBatMin.TimeOutInMinutes, _sysModel.MyConfigTestBatMax.TimeOutInMinutes));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ane()
+        private string GetTestOnlyAfterNoAcFailMinutes()
         {
             return _sysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anf(string value)
+        private SomeEnum.SetValueCode SetTestOnlyAfterNoAcFailMinutes(string value)
         {
             return TrySet(
                 value.TryParseAndWriteUInt(ref _sysModel.MyConfigTestBat.OnlyAfterNoACfailMinutes,
@@ -178,13 +178,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ang()
+        private string GetTestCronRule()
         {
             return _sysModel.MyConfigTestBat.CronRule;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anh(string value)
+        private SomeEnum.SetValueCode SetTestCronRule(string value)
         {
             // The cron rule is validated by SetCronRule; a rejected rule gives InvalidData.
             return !_sysModel.MyConfigTestBat.SetCronRule(value)
@@ -193,13 +193,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ani()
+        private string GetDigitalInput1Name()
         {
             return Ea25DigitalInput1.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anj(string value)
+        private SomeEnum.SetValueCode SetDigitalInput1Name(string value)
         {
             // The name pointer is swapped only when the text differs, keeping the current pointer
             // for an unchanged name. The same pattern repeats for each of the eleven digital
@@ -209,143 +209,143 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ank()
+        private string GetDigitalInput2Name()
         {
             return Ea26DigitalInput2.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anl(string value)
+        private SomeEnum.SetValueCode SetDigitalInput2Name(string value)
         {
             Ea26DigitalInput2.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea26DigitalInput2.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anm()
+        private string GetDigitalInput3Name()
         {
             return Ea27DigitalInput3.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ann(string value)
+        private SomeEnum.SetValueCode SetDigitalInput3Name(string value)
         {
             Ea27DigitalInput3.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea27DigitalInput3.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ano()
+        private string GetDigitalInput4Name()
         {
             return Ea28DigitalInput4.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anp(string value)
+        private SomeEnum.SetValueCode SetDigitalInput4Name(string value)
         {
             Ea28DigitalInput4.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea28DigitalInput4.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anq()
+        private string GetDigitalInput5Name()
         {
             return Ea29DigitalInput5.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anr(string value)
+        private SomeEnum.SetValueCode SetDigitalInput5Name(string value)
         {
             Ea29DigitalInput5.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea29DigitalInput5.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string ans()
+        private string GetDigitalInput6Name()
         {
             return Ea30DigitalInput6.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ant(string value)
+        private SomeEnum.SetValueCode SetDigitalInput6Name(string value)
         {
             Ea30DigitalInput6.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea30DigitalInput6.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anu()
+        private string GetDigitalInput7Name()
         {
             return Ea31DigitalInput7.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anv(string value)
+        private SomeEnum.SetValueCode SetDigitalInput7Name(string value)
         {
             Ea31DigitalInput7.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea31DigitalInput7.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string anw()
+        private string GetDigitalInput8Name()
         {
             return Ea32DigitalInput8.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anx(string value)
+        private SomeEnum.SetValueCode SetDigitalInput8Name(string value)
         {
             Ea32DigitalInput8.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea32DigitalInput8.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string any()
+        private string GetDigitalInput9Name()
         {
             return Ea33DigitalInput9.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode anz(string value)
+        private SomeEnum.SetValueCode SetDigitalInput9Name(string value)
         {
             Ea33DigitalInput9.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea33DigitalInput9.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoa()
+        private string GetDigitalInput10Name()
         {
             return Ea34DigitalInput10.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aob(string value)
+        private SomeEnum.SetValueCode SetDigitalInput10Name(string value)
         {
             Ea34DigitalInput10.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea34DigitalInput10.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoc()
+        private string GetDigitalInput11Name()
         {
             return Ea35DigitalInput11.NamePtr.Str;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aod(string value)
+        private SomeEnum.SetValueCode SetDigitalInput11Name(string value)
         {
             Ea35DigitalInput11.NamePtr = StrPtr.GetUpdatedIfDifferent(value, Ea35DigitalInput11.NamePtr);
             return SomeEnum.SetValueCode.Ok;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoe()
+        private string GetAmbientTemperatureLow()
         {
             return _temperatureAmbientConfLow.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aof(string value)
+        private SomeEnum.SetValueCode SetAmbientTemperatureLow(string value)
         {
             // The low limit accepts -50..20 and the high limit 5..100, so the two ranges overlap
             // from 5 to 20; low and high are not compared with each other.
@@ -353,13 +353,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aog()
+        private string GetAmbientTemperatureHigh()
         {
             return _temperatureAmbientConfHigh.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoh(string value)
+        private SomeEnum.SetValueCode SetAmbientTemperatureHigh(string value)
         {
             // Text that fails or falls outside 5..100 leaves the high limit unchanged and is
             // reported through TrySet.
@@ -367,26 +367,26 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoi()
+        private string GetAmbientTemperatureHysteresis()
         {
             return _temperatureAmbientConfHysteresis.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoj(string value)
+        private SomeEnum.SetValueCode SetTemperatureAmbientConfHysteresis(string value)
         {
             // Hysteresis accepted in 0..10; a failed parse is reported through TrySet.
             return TrySet(value.TryParseAndWriteFloat(ref _temperatureAmbientConfHysteresis, 0, 10)); 
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aok()
+        private string GetMaxHumidity()
         {
             return _maxHumidity.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aol(string value)
+        private SomeEnum.SetValueCode SetMaxHumidity(string value)
         {
             // Failure is not reported here either: out-of-range or unparsable text keeps the
             // previous maximum humidity and returns Ok. Nothing ties it to the minimum humidity.
@@ -395,13 +395,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aom()
+        private string GetMinHumidity()
         {
             return _minHumidity.ToString("F2", CompasStaticVars.TheNumberFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aon(string value)
+        private SomeEnum.SetValueCode SetMinHumidity(string value)
         {
             // Same as the maximum: 0..100 accepted, any other input silently ignored with Ok. The
             // minimum is not checked against the maximum.
@@ -410,13 +410,13 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string aoo()
+        private string GetTableEventMaxLengthByRectifier()
         {
             return MyDcSystem.TableEventMaxLengthByRectifier.ToString(CompasStaticVars.TheCultureInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aop(string value)
+        private SomeEnum.SetValueCode SetTableEventMaxLengthByRectifier(string value)
         {
             // Stores the new per-rectifier event-table size only when the text parses and lies in
             // 10..1000; otherwise the old size is kept, yet Ok is still returned.
@@ -428,7 +428,7 @@ namespace ZalmeMex.EquipmentProxy
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoq(string value)
+        private SomeEnum.SetValueCode SetBackToFloat(string value)
         {
             // Every command below refuses to act with CommandCanceled until the application
             // reports it is ready.
@@ -441,19 +441,19 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string aor()
+        private static string GetStringName1()
         {
             return "String 1";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string aos()
+        private static string GetStringName2()
         {
             return "String 1";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aot(string value)
+        private SomeEnum.SetValueCode SetStartBoost(string value)
         {
             if (!ApplicationOk)
             {
@@ -464,7 +464,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aou(string value)
+        private SomeEnum.SetValueCode SetOpenLvd(string value)
         {
             if (!ApplicationOk)
             {
@@ -478,7 +478,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aov(string value)
+        private SomeEnum.SetValueCode SetRearmLvd(string value)
         {
             if (!ApplicationOk)
             {
@@ -492,7 +492,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aow(string value)
+        private SomeEnum.SetValueCode SetCorrectIbatOffset(string value)
         {
             if (!ApplicationOk)
             {
@@ -503,7 +503,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aox(string value)
+        private SomeEnum.SetValueCode SetResetBatCurrentIntegration(string value)
         {
             if (!ApplicationOk)
             {
@@ -514,7 +514,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoy(string value)
+        private SomeEnum.SetValueCode SetResetLastBatTestState(string value)
         {
             if (!ApplicationOk)
             {
@@ -525,7 +525,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode aoz(string value)
+        private SomeEnum.SetValueCode SetSaveConfig(string value)
         {
 
             // Distinguishes a refused command (not ready) from a failed save (CommandError).
@@ -534,7 +534,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode apa(string value)
+        private SomeEnum.SetValueCode SetSoftSpecificId(string value)
         {
             try
             {
@@ -574,7 +574,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string apb()
+        private string GetSoftSpecificId()
         {
             // Without a master node the ID reads as "0", invariant culture so the digits never
             // take a locale format.
@@ -582,7 +582,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode apc(string value)
+        private SomeEnum.SetValueCode SetCounterDig4(string value)
         {
             if (!ApplicationOk)
             {
@@ -603,7 +603,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string apd()
+        private string GetCounterDig4()
         {
             // Returns an empty string, not "0", when there is no master node.
             return MyNodeMcuMaster != null
@@ -613,7 +613,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SomeEnum.SetValueCode ape(string value)
+        private SomeEnum.SetValueCode SetCounterPulse1(string value)
         {
             try
             {
@@ -642,7 +642,7 @@ namespace ZalmeMex.EquipmentProxy
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string apf()
+        private static string GetCounterPulse1()
         {
             return "5";
         }

@@ -327,7 +327,7 @@ namespace ZalmeMex.EquipmentProxy
                                                                     SomeFunctions.Range(_sysModel.MyConfigBoostMin.TerminationCurrentThreshold, _sysModel.MyConfigBoostMax.TerminationCurrentThreshold, _sysModel.MyConfigBoost.TerminationCurrentThreshold), LicInfo.Battery);
                 this._ecBoostTerminationTime = new ElementConfig(BindedEqu, 55, CStr.DcSyst.BoostTerminationTime, CStr.DcSyst.Battery, CStr._enum.Boost, SomeEnum.Unit.minute,
                                                                    GetTerminationTime,
-                                                                   amm,
+                                                                   SetTerminationTime,
                                                                  "The time in minute after which the system must go back in floating mode.",
                                                                  SomeFunctions.Range(_sysModel.MyConfigBoostMin.TerminationTime, _sysModel.MyConfigBoostMax.TerminationTime, _sysModel.MyConfigBoost.TerminationTime), LicInfo.Battery);
             }
@@ -337,8 +337,8 @@ namespace ZalmeMex.EquipmentProxy
 
                 new ElementConfig(BindedEqu, 61, CStr.DcSyst.RescueBranchRectifierIdsDeclared, CStr.DcSyst.RescueBranchRectifiers, null,
                                                                                   SomeEnum.Unit.NoneString,
-                                                                                  amn,
-                                                                                  amo, "", "");
+                                                                                  GetDeclaredRescueBranchRectifiers,
+                                                                                  SetDeclaredRescueBranchRectifiers, "", "");
             }
 
             // The battery test parameters (69 to 77) form a third McuManageBattery block. Every
@@ -346,8 +346,8 @@ namespace ZalmeMex.EquipmentProxy
             if (ProxyOptions.McuManageBattery)
             {
                 this._ecBatteryTestType = new ElementConfig(BindedEqu, 69, CStr.DcSyst.BatteryTestType, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.None,
-                                                              amp,
-                                                              amq,
+                                                              GetTestType,
+                                                              SetTestType,
                                                             "Type of the battery test: <br> Capacity based: The battery must give the requested capacity before falling lower than a value <br>Time Based: The battery must sustain a defined load during a defined time.", null, LicInfo.Battery)
                 {
                     GetArrayOfChoices = ArraysOfChoices.BatteryTestType
@@ -355,10 +355,11 @@ namespace ZalmeMex.EquipmentProxy
 
 
                 // The help texts of ids 10 and 70 state that the end voltage should stay above the
-                // LVD disconnect voltage; the end voltage's setter (ams) takes it as its lower bound.
+                // LVD disconnect voltage; the end voltage's setter (SetTestEndVoltage) takes it as its
+                // lower bound.
                 this._ecBatteryTestEndVoltage = new ElementConfig(BindedEqu, 70, CStr.DcSyst.BatteryTestEndVoltage, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Volt,
-                                                                    amr,
-                                                                    ams,
+                                                                    GetTestEndVoltage,
+                                                                    SetTestEndVoltage,
                                                                   "The voltage at which any battery test must be stopped. This value has to be higher than the LVD Disconnect voltage (CF10)",
                                                                   SomeFunctions.Range(_sysModel.MyConfigTestBatMin.EndVoltage,
                                                                                                _sysModel.MyConfigTestBatMax.EndVoltage,
@@ -366,16 +367,16 @@ namespace ZalmeMex.EquipmentProxy
                     LicInfo.Battery);
                 this._ecBatteryTestDischargeRatio = new ElementConfig(BindedEqu, 71, CStr.DcSyst.BatteryTestDischargeRatio, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                         SomeEnum.Unit.percent,
-                                                                        amt,
-                                                                        amu,
+                                                                        GetTestDischargeRatioCapacity,
+                                                                        SetTestDischargeRatioCapacity,
                                                                       "The ratio of the battery capacity to discharge. If 30 is set, 30% of the battery will be discharged during the test",
                                                                       SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeRatioCapacity,
                                                                                                    _sysModel.MyConfigTestBatMax.DischargeRatioCapacity,
                                                                                                    _sysModel.MyConfigTestBat.DischargeRatioCapacity),
                     LicInfo.Battery);
                 this._ecBatteryTestInterval = new ElementConfig(BindedEqu, 72, CStr.DcSyst.BatteryTestInterval, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.days,
-                                                                  amv,
-                                                                  amw,
+                                                                  GetTestDaysPeriod,
+                                                                  SetTestDaysPeriod,
                                                                 "The number of days between two automatically started battery test. If this parameter is set to 0, the battery test is not started automatically. The user can remotely or locally start or force this test.",
                                                                 SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DaysPeriod,
                                                                                              _sysModel.MyConfigTestBatMax.DaysPeriod,
@@ -383,8 +384,8 @@ namespace ZalmeMex.EquipmentProxy
                     LicInfo.Battery);
                 this._ecBatteryTestDischargeCurrent = new ElementConfig(BindedEqu, 73, CStr.DcSyst.BatteryTestDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                           SomeEnum.Unit.DcAmps,
-                                                                          amx,
-                                                                          amy,
+                                                                          GetTestDischargeCurrent,
+                                                                          SetTestDischargeCurrent,
                                                                         "The current at which the battery must be discharged during a battery test. The monitoring regulates the bus voltage in order to satisfy this condition. The load current must be of course higher than this parameter.",
                                                                         SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeCurrent,
                                                                                                      _sysModel.MyConfigTestBatMax.DischargeCurrent,
@@ -393,15 +394,15 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecBatteryTestMinimalDischargeCurrent = new ElementConfig(BindedEqu, 74, CStr.DcSyst.BatteryTestMinimalDischargeCurrent, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                                  SomeEnum.Unit.DcAmps,
-                                                                                 amz,
-                                                                                 ana,
+                                                                                 GetTestDischargeCurrentMin,
+                                                                                 SetTestDischargeCurrentMin,
                                                                                "The battery current under which the battery test must be stopped because the load is too low.",
                                                                                SomeFunctions.Range(_sysModel.MyConfigTestBatMin.DischargeCurrentMin,
                                                                                                             _sysModel.MyConfigTestBatMax.DischargeCurrentMin,
                                                                                                             _sysModel.MyConfigTestBat.DischargeCurrentMin), LicInfo.Battery);
                 this._ecBatteryTestTimeOut = new ElementConfig(BindedEqu, 75, CStr.DcSyst.BatteryTestDuration, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.minute,
-                                                                 anb,
-                                                                 anc,
+                                                                 GetTestTimeOutInMinutes,
+                                                                 SetTestTimeOutInMinutes,
                                                                "The timeout in minute after which the battery test must be stopped.",
                                                                SomeFunctions.Range(_sysModel.MyConfigTestBatMin.TimeOutInMinutes,
                                                                                             _sysModel.MyConfigTestBatMax.TimeOutInMinutes,
@@ -411,8 +412,8 @@ namespace ZalmeMex.EquipmentProxy
                 this._ecBatteryTestRequiredMinutesWithoutMainsFailure = new ElementConfig(BindedEqu, 76, CStr.DcSyst.BatteryTestRequestedMinutesWithoutMainsFailure, CStr.DcSyst.Battery,
                                                                                             CStr.DcSyst.BatteryTest,
                                                                                             SomeEnum.Unit.minute,
-                                                                                            ane,
-                                                                                            anf,
+                                                                                            GetTestOnlyAfterNoAcFailMinutes,
+                                                                                            SetTestOnlyAfterNoAcFailMinutes,
                                                                                           "The minimal time in minute without mains failure in order to allow a battery start. This parameter is not taken into account when the battery test is forced.",
                                                                                           SomeFunctions.Range(
                                                                                                   _sysModel.
@@ -428,8 +429,8 @@ namespace ZalmeMex.EquipmentProxy
 
                 this._ecBatteryTestScheduler = new ElementConfig(BindedEqu, 77, CStr.DcSyst.BatteryTestSchedulerCronRule, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest,
                                                                    SomeEnum.Unit.NoneString,
-                                                                   ang,
-                                                                   anh,
+                                                                   GetTestCronRule,
+                                                                   SetTestCronRule,
                                                                  "", ""
                                                                  );
                 // The link is built from the element's Id under MyDcSystem's path plus
@@ -472,8 +473,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 91, CStr.Sensact.DigitalInput1Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput1,
                                                  SomeEnum.Unit.NoneString,
-                                                 ani,
-                                                 anj, "The name of the digital input 1", Ea25DigitalInput1.NamePtr.Str);
+                                                 GetDigitalInput1Name,
+                                                 SetDigitalInput1Name, "The name of the digital input 1", Ea25DigitalInput1.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 92, CStr.Sensact.DigitalInput1NormallyClosed, CStr.Sensact.DigitalInputs,
@@ -486,8 +487,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 93, CStr.Sensact.DigitalInput2Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput2,
                                                  SomeEnum.Unit.NoneString,
-                                                 ank,
-                                                 anl, "The name of the digital input 2", Ea26DigitalInput2.NamePtr.Str);
+                                                 GetDigitalInput2Name,
+                                                 SetDigitalInput2Name, "The name of the digital input 2", Ea26DigitalInput2.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 94, CStr.Sensact.DigitalInput2NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput2,
@@ -499,8 +500,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 95, CStr.Sensact.DigitalInput3Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput3,
                                                  SomeEnum.Unit.NoneString,
-                                                 anm,
-                                                 ann, "The name of the digital input 3", Ea27DigitalInput3.NamePtr.Str);
+                                                 GetDigitalInput3Name,
+                                                 SetDigitalInput3Name, "The name of the digital input 3", Ea27DigitalInput3.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 96, CStr.Sensact.DigitalInput3NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput3,
                                                          SomeEnum.Unit.NoneBool,
@@ -511,8 +512,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 97, CStr.Sensact.DigitalInput4Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput4,
                                                  SomeEnum.Unit.NoneString,
-                                                 ano,
-                                                 anp, "The name of the digital input 4", Ea28DigitalInput4.NamePtr.Str);
+                                                 GetDigitalInput4Name,
+                                                 SetDigitalInput4Name, "The name of the digital input 4", Ea28DigitalInput4.NamePtr.Str);
 
 
                 new ElementConfig(BindedEqu, 98, CStr.Sensact.DigitalInput4NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput4,
@@ -524,8 +525,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 99, CStr.Sensact.DigitalInput5Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput5,
                                                  SomeEnum.Unit.NoneString,
-                                                 anq,
-                                                 anr, "The name of the digital input 5", Ea29DigitalInput5.NamePtr.Str);
+                                                 GetDigitalInput5Name,
+                                                 SetDigitalInput5Name, "The name of the digital input 5", Ea29DigitalInput5.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 100, CStr.Sensact.DigitalInput5NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput5,
                                                          SomeEnum.Unit.NoneBool,
@@ -536,8 +537,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 101, CStr.Sensact.DigitalInput6Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput6,
                                                  SomeEnum.Unit.NoneString,
-                                                 ans,
-                                                 ant
+                                                 GetDigitalInput6Name,
+                                                 SetDigitalInput6Name
                                                , "The name of the digital input 6", Ea30DigitalInput6.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 102, CStr.Sensact.DigitalInput6NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput6,
@@ -549,8 +550,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 103, CStr.Sensact.DigitalInput7Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput7,
                                                  SomeEnum.Unit.NoneString,
-                                                 anu,
-                                                 anv, "The name of the digital input 7", Ea31DigitalInput7.NamePtr.Str);
+                                                 GetDigitalInput7Name,
+                                                 SetDigitalInput7Name, "The name of the digital input 7", Ea31DigitalInput7.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 104, CStr.Sensact.DigitalInput7NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput7,
                                                          SomeEnum.Unit.NoneBool,
@@ -561,8 +562,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 105, CStr.Sensact.DigitalInput8Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput8,
                                                  SomeEnum.Unit.NoneString,
-                                                 anw,
-                                                 anx, "The name of the digital input 8", Ea32DigitalInput8.NamePtr.Str);
+                                                 GetDigitalInput8Name,
+                                                 SetDigitalInput8Name, "The name of the digital input 8", Ea32DigitalInput8.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 106, CStr.Sensact.DigitalInput8NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput8,
                                                          SomeEnum.Unit.NoneBool,
@@ -573,8 +574,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 107, CStr.Sensact.DigitalInput9Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput9,
                                                  SomeEnum.Unit.NoneString,
-                                                 any,
-                                                 anz, "The name of the digital input 9", Ea33DigitalInput9.NamePtr.Str);
+                                                 GetDigitalInput9Name,
+                                                 SetDigitalInput9Name, "The name of the digital input 9", Ea33DigitalInput9.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 108, CStr.Sensact.DigitalInput9NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput9,
                                                          SomeEnum.Unit.NoneBool,
@@ -585,8 +586,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 109, CStr.Sensact.DigitalInput10Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput10,
                                                   SomeEnum.Unit.NoneString,
-                                                  aoa,
-                                                  aob, "The name of the digital input 10", Ea34DigitalInput10.NamePtr.Str);
+                                                  GetDigitalInput10Name,
+                                                  SetDigitalInput10Name, "The name of the digital input 10", Ea34DigitalInput10.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 110, CStr.Sensact.DigitalInput10NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput10,
                                                           SomeEnum.Unit.NoneBool,
@@ -629,8 +630,8 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 121, CStr.Sensact.DigitalInput11Name, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput11,
                                                   SomeEnum.Unit.NoneString,
-                                                  aoc,
-                                                  aod, "The name of the digital input 11", Ea35DigitalInput11.NamePtr.Str);
+                                                  GetDigitalInput11Name,
+                                                  SetDigitalInput11Name, "The name of the digital input 11", Ea35DigitalInput11.NamePtr.Str);
 
                 new ElementConfig(BindedEqu, 122, CStr.Sensact.DigitalInput11NormallyClosed, CStr.Sensact.DigitalInputs, CStr.Sensact.DigitalInput11,
                                                           SomeEnum.Unit.NoneBool,
@@ -643,20 +644,20 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 131, CStr.DcSyst.AmbientTemperatureLow, CStr.Sensact.Sensors, CStr.Sensact.Temperature,
                                                                         SomeEnum.Unit.DegreeCelcius,
-                                                                        aoe,
-                                                                        aof,
+                                                                        GetAmbientTemperatureLow,
+                                                                        SetAmbientTemperatureLow,
                                                                       "The temperature under which the alarm 'Ambiant Temperature Too Low' must be set.", "");
 
                 new ElementConfig(BindedEqu, 132, CStr.DcSyst.AmbientTemperatureHigh, CStr.Sensact.Sensors, CStr.Sensact.Temperature,
                                                                          SomeEnum.Unit.DegreeCelcius,
-                                                                         aog,
-                                                                         aoh,
+                                                                         GetAmbientTemperatureHigh,
+                                                                         SetAmbientTemperatureHigh,
                                                                        "The temperature under which the alarm 'Ambiant Temperature Too Low' must be set.", "");
                 new ElementConfig(BindedEqu, 133, CStr.DcSyst.AmbientTemperatureHysteresis, CStr.Sensact.Sensors,
                                                                       CStr.Sensact.Temperature,
                                                                       SomeEnum.Unit.DegreeCelcius,
-                                                                      aoi,
-                                                                      aoj,
+                                                                      GetAmbientTemperatureHysteresis,
+                                                                      SetTemperatureAmbientConfHysteresis,
                                                                     "The hysteresis on the 'Battery Temperature Too High' and 'Battery Temperature Too Low' alarms.", "");
             }
 
@@ -666,15 +667,15 @@ namespace ZalmeMex.EquipmentProxy
             {
                 new ElementConfig(BindedEqu, 135, CStr.Sensact.CabinetHumidityHigh, CStr.Sensact.Sensors, CStr.Sensact.HumiditySensor,
                                                                          SomeEnum.Unit.percent,
-                                                                         aok,
-                                                                         aol,
+                                                                         GetMaxHumidity,
+                                                                         SetMaxHumidity,
                                                                        "The relative humidity over which the cabinet humidity is too high",
                                                                        SomeFunctions.Range(0, 100, _maxHumidity));
 
                 new ElementConfig(BindedEqu, 136, CStr.Sensact.CabinetHumidityLow, CStr.Sensact.Sensors, CStr.Sensact.HumiditySensor,
                                                                        SomeEnum.Unit.percent,
-                                                                       aom,
-                                                                       aon,
+                                                                       GetMinHumidity,
+                                                                       SetMinHumidity,
                                                                      "The relative humidity over which the cabinet humidity is too low",
                                                                       SomeFunctions.Range(0, 100, _minHumidity));
             }
@@ -731,8 +732,8 @@ namespace ZalmeMex.EquipmentProxy
             MyDcSystem.AddStandardEquipmentConfig();
 
             new ElementConfig(BindedEqu, 602, CStr.Gen.EventTableLengthByRectifier, CStr.Gen.Generic, CStr.Gen.Events, SomeEnum.Unit.NoneNumber,
-                                         aoo,
-                                         aop,
+                                         GetTableEventMaxLengthByRectifier,
+                                         SetTableEventMaxLengthByRectifier,
                                        "The maximum length of the table. The value must be comprised between 10 and 4000",
                                        SomeFunctions.Range(10, 4000, this.MyDcSystem.TableEventMaxLengthByRectifier));
         }
