@@ -109,10 +109,10 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 		public override void InitTableDescription() {
 			// The element ids 1, 4, 5 and 21 identify the description entries, so changing one
 			// changes which entry is addressed.
-			new ElementDescription( BindedEqu, 1, CStrGeneric.ProductName, CStrGeneric.ProductInfo, null, cej, null, CStrConverterTelletia.ProductNameHelp.Str );
-			new ElementDescription( BindedEqu, 4, CStrGeneric.SoftwareVersion, CStrGeneric.ProductInfo, null, cek, null, CStrConverterTelletia.SoftwareVersionHelp.Str );
-			new ElementDescription( BindedEqu, 5, CStrGeneric.SerialNumber, CStrGeneric.ProductInfo, null, cel, null, CStrGeneric.SerialNumber.Str );
-			new ElementDescription( BindedEqu, 21, CStrGeneric.CanOpenNodeId, CStrGeneric.CanBus, null, cem, null, CStrHelp.CanNodeIdHelp.Str, LicInfo.Basic );
+			new ElementDescription( BindedEqu, 1, CStrGeneric.ProductName, CStrGeneric.ProductInfo, null, GetProductName, null, CStrConverterTelletia.ProductNameHelp.Str );
+			new ElementDescription( BindedEqu, 4, CStrGeneric.SoftwareVersion, CStrGeneric.ProductInfo, null, GetSoftwareVersion, null, CStrConverterTelletia.SoftwareVersionHelp.Str );
+			new ElementDescription( BindedEqu, 5, CStrGeneric.SerialNumber, CStrGeneric.ProductInfo, null, GetSerialNumberText, null, CStrGeneric.SerialNumber.Str );
+			new ElementDescription( BindedEqu, 21, CStrGeneric.CanOpenNodeId, CStrGeneric.CanBus, null, GetNodeIdText, null, CStrHelp.CanNodeIdHelp.Str, LicInfo.Basic );
 		}
 		#endregion
 		// ---------------------------------------------------------------------
@@ -122,18 +122,18 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 			// entry after the change.
 			UInt32 cpt = 1;
 			new ElementData( BindedEqu, cpt++, CStrGeneric.Current, CStrGeneric.DCOutput,
-				null, Unit.Ampere, cen, ceo, RecordMode.DisabledByDefault, "The current delivered by the converter" );
+				null, Unit.Ampere, GetOutputCurrentText, GetOutputCurrentValue, RecordMode.DisabledByDefault, "The current delivered by the converter" );
 			new ElementData( BindedEqu, cpt++, CStrGeneric.Voltage, CStrGeneric.DCOutput,
-				null, Unit.Volt, cep, ceq, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
+				null, Unit.Volt, GetOutputVoltageText, GetOutputVoltageValue, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
 			new ElementData( BindedEqu, cpt++, CStrConverterTelletia.CapturedOutputCurrent, CStrGeneric.DCOutput,
-				null, Unit.Ampere, cer, ces, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
+				null, Unit.Ampere, GetCapturedOutputCurrentText, GetCapturedOutputCurrentValue, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
 			new ElementData( BindedEqu, cpt++, CStrGeneric.Voltage, CStrGeneric.DCInput,
-				null, Unit.Volt, gardera, ceu, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
+				null, Unit.Volt, GetInputVoltageText, GetInputVoltageValue, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
 			new ElementData( BindedEqu, cpt++, CStrConverterTelletia.IntakeTemperature, CStrGeneric.Converter, CStrGeneric.Temperature,
-				Unit.Volt, cev, cew, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
+				Unit.Volt, GetIntakeTemperatureText, GetIntakeTemperatureValue, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
 			// This is the last entry, so the counter is not advanced.
 			new ElementData( BindedEqu, cpt, CStrConverterTelletia.IntakeTemperature, CStrGeneric.Converter, CStrGeneric.Temperature,
-				Unit.Volt, cex, cey, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
+				Unit.Volt, GetExhaustTemperatureText, GetExhaustTemperatureValue, RecordMode.DisabledByDefault, "The voltage delivered by the converter" );
 		}
 		#endregion
 		// ---------------------------------------------------------------------
@@ -270,121 +270,121 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 			// Clearing first makes repeated initialisation replace the alarms instead of adding to
 			// them.
 			TableAlarm.Clear();
-			ConverterFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Converter Fail"), SomeEnum.SeverityType.Major, 0, cfa,
+			ConverterFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Converter Fail"), SomeEnum.SeverityType.Major, 0, IsConverterFailActive,
 				"The converter must be replaced because of a DC Failure." );
-			ConverterMinorAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Minor Problem"), SomeEnum.SeverityType.Minor, 0, cfb,
+			ConverterMinorAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Minor Problem"), SomeEnum.SeverityType.Minor, 0, IsConverterMinorActive,
 				"" );
-			VoltageInputHighAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Voltage Input High"), SomeEnum.SeverityType.Minor, 0, cfc,
+			VoltageInputHighAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Voltage Input High"), SomeEnum.SeverityType.Minor, 0, IsVoltageInputHighActive,
 				"" );
-			VoltageInputLowAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Voltage Input Low"), SomeEnum.SeverityType.Minor, 0, cfd,
+			VoltageInputLowAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Voltage Input Low"), SomeEnum.SeverityType.Minor, 0, IsVoltageInputLowActive,
 				"" );
-			FanFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Fan Fail"), SomeEnum.SeverityType.Minor, 0, cfe,
+			FanFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Fan Fail"), SomeEnum.SeverityType.Minor, 0, IsFanFailActive,
 				"" );
-			CurrentLimitAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Current Limit"), SomeEnum.SeverityType.Minor, 0, cff,
+			CurrentLimitAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Current Limit"), SomeEnum.SeverityType.Minor, 0, IsCurrentLimitActive,
 				"" );
-			OverTemperatureAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Over Temperature"), SomeEnum.SeverityType.Minor, 0, cfg,
+			OverTemperatureAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Over Temperature"), SomeEnum.SeverityType.Minor, 0, IsOverTemperatureActive,
 				"" );
-			TemperatureSensorFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Temperature Sensor Fail"), SomeEnum.SeverityType.Minor, 0, cfh,
+			TemperatureSensorFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Temperature Sensor Fail"), SomeEnum.SeverityType.Minor, 0, IsTemperatureSensorFailActive,
 				"" );
-			SoftstartAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Soft Start"), SomeEnum.SeverityType.Minor, 0, cfi,
+			SoftstartAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Soft Start"), SomeEnum.SeverityType.Minor, 0, IsSoftstartActive,
 				"" );
-			OutputCurrentLowAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Current Low"), SomeEnum.SeverityType.Minor, 0, cfj,
+			OutputCurrentLowAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Current Low"), SomeEnum.SeverityType.Minor, 0, IsOutputCurrentLowActive,
 				"" );
-			CommsLostAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Comms Lost"), SomeEnum.SeverityType.Minor, 0, cfk,
+			CommsLostAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Comms Lost"), SomeEnum.SeverityType.Minor, 0, IsCommsLostActive,
 				"" );
-			OutputFuseOpenAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Fuse Open"), SomeEnum.SeverityType.Major, 0, cfl,
+			OutputFuseOpenAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Fuse Open"), SomeEnum.SeverityType.Major, 0, IsOutputFuseOpenActive,
 				"" );
-			VoltageInputFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Voltage Input Fail"), SomeEnum.SeverityType.Minor, 0, cfm,
+			VoltageInputFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Voltage Input Fail"), SomeEnum.SeverityType.Minor, 0, IsVoltageInputFailActive,
 				"");
-			ModuleFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Module Fail"), SomeEnum.SeverityType.Minor, 0, cfn,
+			ModuleFailAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Module Fail"), SomeEnum.SeverityType.Minor, 0, IsModuleFailActive,
 				"");
-			OvpShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("OVP Shutdown"), SomeEnum.SeverityType.Major, 0, cfo,
+			OvpShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("OVP Shutdown"), SomeEnum.SeverityType.Major, 0, IsOvpShutdownActive,
 				"");
-			ThermalShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Thermal Shutdown"), SomeEnum.SeverityType.Major, 0, cfp,
+			ThermalShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Thermal Shutdown"), SomeEnum.SeverityType.Major, 0, IsThermalShutdownActive,
 				"");
-			InputVoltageShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Input Voltage Shutdown"), SomeEnum.SeverityType.Major, 0, cfq,
+			InputVoltageShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Input Voltage Shutdown"), SomeEnum.SeverityType.Major, 0, IsInputVoltageShutdownActive,
 				"");
-			NoOutputPowerAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("No Output Power"), SomeEnum.SeverityType.Major, 0, cfr,
+			NoOutputPowerAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("No Output Power"), SomeEnum.SeverityType.Major, 0, IsNoOutputPowerActive,
 				"");
-			StartupPendingAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Startup Pending"), SomeEnum.SeverityType.Minor, 0, cfs,
+			StartupPendingAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Startup Pending"), SomeEnum.SeverityType.Minor, 0, IsStartupPendingActive,
 				"");
-			FuseVoltageInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Fuse Voltage Invalid"), SomeEnum.SeverityType.Minor, 0, cft,
+			FuseVoltageInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Fuse Voltage Invalid"), SomeEnum.SeverityType.Minor, 0, IsFuseVoltageInvalidActive,
 				"");
-			AmbientTemperatureInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Ambient Temperature Invalid"), SomeEnum.SeverityType.Minor, 0, cfu,
+			AmbientTemperatureInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Ambient Temperature Invalid"), SomeEnum.SeverityType.Minor, 0, IsAmbientTemperatureInvalidActive,
 				"");
-			OutputCurrentInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Current Invalid"), SomeEnum.SeverityType.Minor, 0, cfv,
+			OutputCurrentInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Current Invalid"), SomeEnum.SeverityType.Minor, 0, IsOutputCurrentInvalidActive,
 				"");
-			AuxillaryInputAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Auxilary Input"), SomeEnum.SeverityType.Minor, 0, cfw,
+			AuxillaryInputAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Auxilary Input"), SomeEnum.SeverityType.Minor, 0, IsAuxiliaryInputActive,
 				"");
-			HeatsinkTemperatureInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Heatsink Temperature Invalid"), SomeEnum.SeverityType.Minor, 0, cfx,
+			HeatsinkTemperatureInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Heatsink Temperature Invalid"), SomeEnum.SeverityType.Minor, 0, IsHeatsinkTemperatureInvalidActive,
 				"");
-			InputVoltageInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Input Voltage Invalid"), SomeEnum.SeverityType.Minor, 0, cfy,
+			InputVoltageInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Input Voltage Invalid"), SomeEnum.SeverityType.Minor, 0, IsInputVoltageInvalidActive,
 				"");
-			OutputVoltageInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Voltage Invalid"), SomeEnum.SeverityType.Minor, 0, cfz,
+			OutputVoltageInvalidAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Voltage Invalid"), SomeEnum.SeverityType.Minor, 0, IsOutputVoltageInvalidActive,
 				"");
-			FanFailShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Fan Fail Shutdown"), SomeEnum.SeverityType.Major, 0, cga,
+			FanFailShutdownAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Fan Fail Shutdown"), SomeEnum.SeverityType.Major, 0, IsFanFailShutdownActive,
 				"");
-			OutputVoltageFoldbackAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Voltage Foldback"), SomeEnum.SeverityType.Minor, 0, cgb,
+			OutputVoltageFoldbackAlarm = new ElementAlarm( BindedEqu, cpt++, InternalStr.New("Output Voltage Foldback"), SomeEnum.SeverityType.Minor, 0, IsOutputVoltageFoldbackActive,
 				"");
 			// This is the last alarm, so the counter is not advanced.
-			SubConverterNFailedAlarm = new ElementAlarm( BindedEqu, cpt, InternalStr.New("Sub Converter N Fail"), SomeEnum.SeverityType.Minor, 0, cgc,
+			SubConverterNFailedAlarm = new ElementAlarm( BindedEqu, cpt, InternalStr.New("Sub Converter N Fail"), SomeEnum.SeverityType.Minor, 0, IsSubConverterNFailedActive,
 				"");
 		}
 		#endregion
 
 		#region InitTableData
 
-		private string cej() {
+		private string GetProductName() {
 			return MyCANConverter.DeviceName.GetEntryAsString();
 		}
-		private string cek() {
+		private string GetSoftwareVersion() {
 			return MyCANConverter.SoftwareVersion.GetEntryAsString();
 		}
-		private string cel() {
+		private string GetSerialNumberText() {
 			// When the LSS info is absent, the serial number shows as Unknown instead of reading
 			// the text entry.
 			return (MyCANConverter.InfoCo.LssInfo == null ? CStrApi.Unknown.Str : MyCANConverter.TextSerialNumber.GetEntryAsString());
 		}
-		private string cem() {
+		private string GetNodeIdText() {
 			// The node id is formatted with the application culture so it displays consistently.
 			return MyCANConverter.MyNodeIdMulti.ToString( StringMgr.TheCultureInfo );
 		}
-		private string cen() {
+		private string GetOutputCurrentText() {
 			// Readings are shown with one decimal. For example, 12.345 displays as "12.3". The
 			// paired object getter returns the raw value for recording.
 			return MyCANConverter.OutputCurrent.Value.ToString( "F1", StringMgr.TheNumberFormat );
 		}
-		private object ceo() {
+		private object GetOutputCurrentValue() {
 			return MyCANConverter.OutputCurrent.Value;
 		}
-		private string cep() {
+		private string GetOutputVoltageText() {
 			return MyCANConverter.OutputVoltage.Value.ToString( "F1", StringMgr.TheNumberFormat );
 		}
-		private object ceq() {
+		private object GetOutputVoltageValue() {
 			return MyCANConverter.OutputVoltage.Value;
 		}
-		private string cer() {
+		private string GetCapturedOutputCurrentText() {
 			return MyCANConverter.CapturedOutputCurrent.Value.ToString( "F1", StringMgr.TheNumberFormat );
 		}
-		private object ces() {
+		private object GetCapturedOutputCurrentValue() {
 			return MyCANConverter.CapturedOutputCurrent.Value;
 		}
-		private string gardera() {
+		private string GetInputVoltageText() {
 			return MyCANConverter.InputVoltage.Value.ToString( "F1", StringMgr.TheNumberFormat );
 		}
-		private object ceu() {
+		private object GetInputVoltageValue() {
 			return MyCANConverter.InputVoltage.Value;
 		}
-		private string cev() {
+		private string GetIntakeTemperatureText() {
 			return MyCANConverter.IntakeTemperature.Value.ToString( "F1", StringMgr.TheNumberFormat );
 		}
-		private object cew() {
+		private object GetIntakeTemperatureValue() {
 			return MyCANConverter.IntakeTemperature.Value;
 		}
-		private string cex() {
+		private string GetExhaustTemperatureText() {
 			return MyCANConverter.ExhauseTemperature.Value.ToString( "F1",StringMgr.TheNumberFormat );
 		}
-		private object cey() {
+		private object GetExhaustTemperatureValue() {
 			return MyCANConverter.ExhauseTemperature.Value;
 		}
 
@@ -402,91 +402,91 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 		#endregion
 
 		#region InitTableAlarm
-		private bool cfa() {
+		private bool IsConverterFailActive() {
 			return MyCANConverter.InModuleFailAlarm;
 		}
-		private bool cfb() {
+		private bool IsConverterMinorActive() {
 			return MyCANConverter.InMinorAlarm;
 		}
-		private bool cfc() {
+		private bool IsVoltageInputHighActive() {
 			return MyCANConverter.InInputVoltageHighAlarm;
 		}
-		private bool cfd() {
+		private bool IsVoltageInputLowActive() {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
-		private bool cfe() {
+		private bool IsFanFailActive() {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
-		private bool cff() {
+		private bool IsCurrentLimitActive() {
 			return MyCANConverter.InCurrentLimitAlarm;
 		}
-		private bool cfg() {
+		private bool IsOverTemperatureActive() {
 			return MyCANConverter.InOverTempFoldBackAlarm;
 		}
-		private bool cfh() {
+		private bool IsTemperatureSensorFailActive() {
 			return MyCANConverter.InTempSensorFailAlarm;
 		}
-		private bool cfi() {
+		private bool IsSoftstartActive() {
 			return MyCANConverter.InSoftstartAlarm;
 		}
-		private bool cfj() {
+		private bool IsOutputCurrentLowActive() {
 			return MyCANConverter.InOutputCurrentLowAlarm;
 		}
-		private bool cfk() {
+		private bool IsCommsLostActive() {
 			return MyCANConverter.InCommsLostAlarm;
 		}
-		private bool cfl() {
+		private bool IsOutputFuseOpenActive() {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
-		private bool cfm() {
+		private bool IsVoltageInputFailActive() {
 			return MyCANConverter.InInputVoltageFailAlarm;
 		}
-		private bool cfn() {
+		private bool IsModuleFailActive() {
 			return MyCANConverter.InModuleFailAlarm;
 		}
-		private bool cfo() {
+		private bool IsOvpShutdownActive() {
 			return MyCANConverter.InOvpShutdownAlarm;
 		}
-		private bool cfp() {
+		private bool IsThermalShutdownActive() {
 			return MyCANConverter.InThermalShutdownAlarm;
 		}
-		private bool cfq() {
+		private bool IsInputVoltageShutdownActive() {
 			return MyCANConverter.InInputVoltageFailAlarm;
 		}
-		private bool cfr() {
+		private bool IsNoOutputPowerActive() {
 			return MyCANConverter.InNoOutputPowerAlarm;
 		}
-		private bool cfs() {
+		private bool IsStartupPendingActive() {
 			return MyCANConverter.InStartupPendingAlarm;
 		}
-		private bool cft() {
+		private bool IsFuseVoltageInvalidActive() {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
-		private bool cfu() {
+		private bool IsAmbientTemperatureInvalidActive() {
 			return MyCANConverter.InAmbientTempInvalidAlarm;
 		}
-		private bool cfv() {
+		private bool IsOutputCurrentInvalidActive() {
 			return MyCANConverter.InOutputCurrentInvalidAlarm;
 		}
-		private bool cfw() {
+		private bool IsAuxiliaryInputActive() {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
-		private bool cfx() {
+		private bool IsHeatsinkTemperatureInvalidActive() {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
-		private bool cfy() {
+		private bool IsInputVoltageInvalidActive() {
 			return MyCANConverter.InInputVoltageInvalidAlarm;
 		}
-		private bool cfz() {
+		private bool IsOutputVoltageInvalidActive() {
 			return MyCANConverter.InOutputVoltageInvalidAlarm;
 		}
-		private bool cga() {
+		private bool IsFanFailShutdownActive() {
 			return MyCANConverter.InFanFailShutdownAlarm;
 		}
-		private bool cgb() {
+		private bool IsOutputVoltageFoldbackActive() {
 			return MyCANConverter.OutputVoltageFoldbackAlarm;
 		}
-		private bool cgc() {
+		private bool IsSubConverterNFailedActive() {
 			return MyCANConverter.ScNFailedAlarm; 
 		}
 		#endregion
