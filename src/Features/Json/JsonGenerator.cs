@@ -57,11 +57,11 @@ namespace ZalmeMex.Features.Json {
     public void RegisterContent() {
       // Each feed name maps to a generator that rebuilds its content into the supplied
       // StringBuilder.
-      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("records.json", dus);
-      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("active_alarms.json", dut);
-      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("equipments.json", duu);
-      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("elementsByEquGroupSubgroupType.json", duv);
-      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("icons.json", duw);
+      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("records.json", AppendRecordsJsonFile);
+      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("active_alarms.json", AppendActiveAlarmsJsonFile);
+      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("equipments.json", AppendEquipmentsJsonFile);
+      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("elementsByEquGroupSubgroupType.json", AppendElementsByEquGroupSubgroupTypeJsonFile);
+      CompasGlobals.ContentMgr.AddVirtualFileStringBuilder("icons.json", AppendIconsJsonFile);
 
     }
     /// <summary>
@@ -628,27 +628,27 @@ namespace ZalmeMex.Features.Json {
 
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void dus(ref StringBuilder strB, RequestInfo info) {
+    private void AppendRecordsJsonFile(ref StringBuilder strB, RequestInfo info) {
       AppendRecordsJson(ref strB, info);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void dut(ref StringBuilder strB, RequestInfo info) {
+    private void AppendActiveAlarmsJsonFile(ref StringBuilder strB, RequestInfo info) {
       AppendActiveAlarms(ref strB);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void duu(ref StringBuilder strB, RequestInfo info) {
+    private void AppendEquipmentsJsonFile(ref StringBuilder strB, RequestInfo info) {
       AppendEquipmentsJson(ref strB, info, OrderByOptions.None);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void duv(ref StringBuilder strB, RequestInfo info) {
+    private void AppendElementsByEquGroupSubgroupTypeJsonFile(ref StringBuilder strB, RequestInfo info) {
       AppendEquipmentsJson(ref strB, info, OrderByOptions.EquGroupSubgroupType);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void duw(ref StringBuilder strB, RequestInfo info) {
+    private void AppendIconsJsonFile(ref StringBuilder strB, RequestInfo info) {
       AppendIcons(ref strB);
     }
   }
