@@ -72,10 +72,10 @@ namespace ZalmeMex.Devices.CanOpen.Gardera
         public override void InitTableControl()
         {
             this.BindedEqu.TableControl.Clear();
-            BindedEqu.ElementControl(1, CStrGeneric.LoadConfigurationFromGateway, CStrGeneric.InverterSystem, NodeT2S.StrT2S, crq, "This control will reload the configuration of the T2S inside the Configuration Element of the Inverter System. It returns 'command canceled' if all the information is not yet read");
-            BindedEqu.ElementControl(2, CStrGeneric.SaveConfigurationToGateway, CStrGeneric.InverterSystem, NodeT2S.StrT2S, crr, "Save Configuration To T2S");
-            BindedEqu.ElementControl(11, CStrGeneric.TurnAllConvertersOff, CStrGeneric.InverterSystem, null, crs, "Turn All Modules Off");
-            BindedEqu.ElementControl(12, CStrGeneric.TurnAllConvertersOn, CStrGeneric.InverterSystem, null, crt, "Turn All Modules On");
+            BindedEqu.ElementControl(1, CStrGeneric.LoadConfigurationFromGateway, CStrGeneric.InverterSystem, NodeT2S.StrT2S, ControlConfigReload, "This control will reload the configuration of the T2S inside the Configuration Element of the Inverter System. It returns 'command canceled' if all the information is not yet read");
+            BindedEqu.ElementControl(2, CStrGeneric.SaveConfigurationToGateway, CStrGeneric.InverterSystem, NodeT2S.StrT2S, ControlConfigSave, "Save Configuration To T2S");
+            BindedEqu.ElementControl(11, CStrGeneric.TurnAllConvertersOff, CStrGeneric.InverterSystem, null, ControlTurnOffAllModules, "Turn All Modules Off");
+            BindedEqu.ElementControl(12, CStrGeneric.TurnAllConvertersOn, CStrGeneric.InverterSystem, null, ControlTurnOnAllModules, "Turn All Modules On");
             BindedEqu.AddStandardEquipmentControl();
         }
 
@@ -330,7 +330,7 @@ namespace ZalmeMex.Devices.CanOpen.Gardera
             }
         }
 
-        SomeEnum.SetValueCode crq(string s)
+        SomeEnum.SetValueCode ControlConfigReload(string s)
         {
             if (AskConfigReload() == true)
                 return SomeEnum.SetValueCode.CommandExecuting;
@@ -338,21 +338,21 @@ namespace ZalmeMex.Devices.CanOpen.Gardera
                 return SomeEnum.SetValueCode.CommandCanceled;
         }
 
-        SomeEnum.SetValueCode crr(string s)
+        SomeEnum.SetValueCode ControlConfigSave(string s)
         {
             if (AskConfigSave() == true)
                 return SomeEnum.SetValueCode.CommandExecuting;
             else
                 return SomeEnum.SetValueCode.CommandCanceled;
         }
-        SomeEnum.SetValueCode crs(string s)
+        SomeEnum.SetValueCode ControlTurnOffAllModules(string s)
         {
             // Returns CommandExecuting as soon as the request is issued, without waiting for the
             // modules to change state.
             MyNodeT2S.TurnOffAllModules();
             return SomeEnum.SetValueCode.CommandExecuting;
         }
-        SomeEnum.SetValueCode crt(string s)
+        SomeEnum.SetValueCode ControlTurnOnAllModules(string s)
         {
             MyNodeT2S.TurnOnAllModules();
             return SomeEnum.SetValueCode.CommandExecuting;
