@@ -378,8 +378,8 @@ namespace ZalmeMex.Features.CanBus
 
         public void BindAl1(Equipment bindedEqu)
 		{
-			// Alarm 1 stays active while dnr reports a bus problem on any channel.
-			ElementAlarm alarm = new ElementAlarm(bindedEqu, 1, CStrGeneric.Failure, CStrGeneric.Inventory, CStrGeneric.CanBus, SomeEnum.SeverityType.Major, 0, dnr, "This alarm is active when there is a problem with the CAN Bus.");
+			// Alarm 1 stays active while HasCanBusProblem reports a bus problem on any channel.
+			ElementAlarm alarm = new ElementAlarm(bindedEqu, 1, CStrGeneric.Failure, CStrGeneric.Inventory, CStrGeneric.CanBus, SomeEnum.SeverityType.Major, 0, HasCanBusProblem, "This alarm is active when there is a problem with the CAN Bus.");
             alarm.Fixing = "Check CAN Bus connection";
 		}
 
@@ -398,7 +398,7 @@ namespace ZalmeMex.Features.CanBus
 		}
 
 
-		private bool dnr()
+		private bool HasCanBusProblem()
 		{
 			return CompasGlobals.CanMgr.CanBusProblem;
 		}
