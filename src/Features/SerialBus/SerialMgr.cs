@@ -512,7 +512,7 @@ namespace ZalmeMex.Features.SerialBus
 
       new ElementConfig(bindedEqu, cfStartId + 10, CStrSite.ExtensionsConfiguration,
         CStrGeneric.Inventory, pageName.Str, Unit.None,
-        GetConfigString, eie,
+        GetConfigString, SetConfigString,
         "The configuration string for RS485 Extensions. For enabling modbus RTU, set MODBUS_RTU_SLAVE. This mode do no allow monitoring and control of other devices.", "IEM3150(1)");
 
       // To have RS485 Connex port alarm
@@ -627,7 +627,7 @@ namespace ZalmeMex.Features.SerialBus
     /// Maps the configuration result onto the set-value code: false, including partial failure,
     /// becomes BadArgument.
     /// </summary>
-    private SomeEnum.SetValueCode eie(string value)
+    private SomeEnum.SetValueCode SetConfigString(string value)
     {
       return UpdateRs485Configuration(value) ? SomeEnum.SetValueCode.Ok : SomeEnum.SetValueCode.BadArgument;
     }
