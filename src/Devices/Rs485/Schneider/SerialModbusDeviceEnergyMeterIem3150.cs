@@ -53,11 +53,11 @@ namespace ZalmeMex.Devices.Rs485.Schneider
 
 		protected override void AddDeviceSpecificTables()
 		{
-			// Adds the control that resets the partial active-energy counter. cxt runs when the
-			// control is triggered.
-			LinkableElements.ElementControl(10, InternalStr.New("Reset Active Energy Partial Counter") , CStrEnergyMeter.GroupConfigReset, null, cxt, "Reset active energy partial counter");
+			// Adds the control that resets the partial active-energy counter.
+			// ResetActiveEnergyPartialCounter runs when the control is triggered.
+			LinkableElements.ElementControl(10, InternalStr.New("Reset Active Energy Partial Counter") , CStrEnergyMeter.GroupConfigReset, null, ResetActiveEnergyPartialCounter, "Reset active energy partial counter");
 		}
-		SetValueCode cxt(string eventText)
+		SetValueCode ResetActiveEnergyPartialCounter(string eventText)
 		{
 			// A command word and a zero parameter are written starting at 0x1481. The write is
 			// queued for the next poll cycle, so the reset is not applied by the time this
