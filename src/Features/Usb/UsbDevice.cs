@@ -59,12 +59,12 @@ namespace ZalmeMex.Features.Usb
 
         #region IDevice Members
 
-        private DeviceInfoUsb _enu;
+        private DeviceInfoUsb _infoUsb;
 
         public DeviceInfoUsb InfoUsb
         {
-            get { return _enu; }
-            private set { _enu = value; }
+            get { return _infoUsb; }
+            private set { _infoUsb = value; }
         }
 
         public DeviceInfo Info
