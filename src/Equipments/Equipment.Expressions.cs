@@ -610,10 +610,10 @@ namespace ZalmeMex.Equipments
             {
                 // The elapsed time is measured but not used. KeepAlive only keeps the value from
                 // being discarded.
-                int aa = Environment.TickCount;
+                int startTicks = Environment.TickCount;
 				UpdateConfigurationFromBase(startEquipmentConfig, true, true, true, true, true, recursive, 0);
-                int bb = Environment.TickCount - aa;
-                GC.KeepAlive(bb);
+                int elapsedTicks = Environment.TickCount - startTicks;
+                GC.KeepAlive(elapsedTicks);
 			}
 			catch(Exception e)
 			{
