@@ -12,7 +12,7 @@ namespace ZalmeMex.Models
     /// the proxies deriving from it bind them to their config elements (each value an entry with its
     /// Min and Max). Inside DcSystemConfiguration they take the place of the float Config* classes of
     /// DcSystemModel, which the running ProxyDcSystemCar keeps.
-    /// Defaults: the built DcSystemModel preset of the nominal voltage (value, Min, Max of its Config*
+    /// Defaults: the DcSystemModel preset of the nominal voltage (value, Min, Max of its Config*
     /// groups); a nominal voltage without a preset takes the 48 V one scaled through DcConfigExtender.
     /// Currents are scaled through DcConfigExtender against its 100 A reference.
     /// </summary>
@@ -176,7 +176,7 @@ namespace ZalmeMex.Models
             public readonly EntUintCf DischargeCurrentMinTimeoutSecond = new EntUintCf(300, 0, uint.MaxValue);
 
             /// <summary>
-            /// The schedule of the tests: the built ConfigTestBat keeps the cron rule.
+            /// The schedule of the tests: DcSystemModel's ConfigTestBat keeps the cron rule.
             /// </summary>
             private readonly ZalmeMex.Models.ConfigTestBat _schedule;
 

@@ -5,7 +5,7 @@ namespace ZalmeMex.CanOpen.Nodes
 {
     /// <summary>
     /// The DIN17 ADIO extension that the DC system proxy looks for as the remote NTC module of a
-    /// NiMH battery (ProxyDcSystemCar.McuSync). No file of the tree gives its object dictionary,
+    /// NiMH battery (ProxyDcSystemCar.McuSync). Its object dictionary is not known,
     /// and the running discovery creates none, so it holds only the entries that check reads and
     /// configures (status, NTC used, NTC mandatory).
     /// </summary>

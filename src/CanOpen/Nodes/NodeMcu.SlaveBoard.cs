@@ -7,7 +7,7 @@ namespace ZalmeMex.CanOpen.Nodes
     /// (ProxyDcSystemCar.McuSlaveTables: text and value of each input). They are read from the
     /// board's digital inputs word (CoDigitalInputs, 0x2005 sub 1), where Dig09 to Dig11 are bits
     /// 20 to 22: input N is bit N + 11 (bits 13 and 14 give CfgValue, bit 18 the back panel). No
-    /// file of the tree gives another object for them.
+    /// other object is known for them.
     /// </summary>
     public partial class NodeMcu
     {

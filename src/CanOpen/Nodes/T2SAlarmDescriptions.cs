@@ -8,7 +8,7 @@ namespace ZalmeMex.CanOpen.Nodes
     /// <summary>
     /// The T2S alarm codes the node and its inverter modules name, each registered in DicoAlarms
     /// under its code (the T2SAlarm constructor adds it), where the error lists look up its text.
-    /// No file of the tree gives their texts, severities or help: each text is its field name,
+    /// Their texts, severities and help are not known: each text is its field name,
     /// with the severity (Minor, level 4) and empty help of the grouped alarms the callers build
     /// (AddT2SAlarms). The group is the one the callers put it in; AlType Module for the
     /// per-module alarms of T2SInverterModule, System for the system list of NodeT2S.

@@ -588,7 +588,7 @@ namespace ZalmeMex.Features.Html
         }
 
         /// <summary>
-        /// The request as the built site page reads it: its parameters, file, login and user id (0, full
+        /// The request as the site page reads it: its parameters, file, login and user id (0, full
         /// access, where the request carries no user, as the running server when web security is off).
         /// </summary>
         private static InfoForResponseGeneration ToResponseInfo(RequestInfo info)

@@ -1,5 +1,5 @@
 // The struct T2SAlarm, moved verbatim out of T2S_UI.cs: the old CanOpen/Nodes/NodeT2S and
-// T2SInverterModule use it, while the newer proxies of T2S_UI.cs stay out of the build.
+// T2SInverterModule use it as well as the newer proxies of T2S_UI.cs.
 using System;
 using System.Collections.Generic;
 using ZalmeMex.Elements;
