@@ -60,7 +60,7 @@ namespace ZalmeMex.Features.Cydazo
         {
             CanMsg m = CanMsg.CreateFactory();
 
-             m.MsgType = 0x02;//Remote msg
+             m.MsgType = CanMsg.MsgtypeExtended;
                 // For example, with Index 3 the id is (5<<24)+(1<<14)+(2<<10)+(3<<2) = 83904524.
                 m.Id = CydazoId.GetId(0,1,2, _info.Index);
                 // The array is shared with the message that created the module rather than copied.

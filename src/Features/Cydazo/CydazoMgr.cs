@@ -150,7 +150,7 @@ namespace ZalmeMex.Features.Cydazo
         {
             CanMsg m = CanMsg.CreateFactory();
 
-            m.MsgType = 0x02;//Remote msg
+            m.MsgType = CanMsg.MsgtypeExtended;
             // Rect id 0xff addresses every module.
             m.Id = CydazoId.GetId(0xff, 1, 0, 1);
             m.Length = 8;
