@@ -447,8 +447,8 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
                         if (cat.Count == 2)
                         {
                             int catIntType = cat[0].AsInt32();
-                            CBORObject ccc = cat[1];
-                            catMod = ccc.AsInt32();
+                            CBORObject catModObject = cat[1];
+                            catMod = catModObject.AsInt32();
                             // A module is created the first time it shows up, with the type from
                             // its first update. That type is what GetTypeOfSystem reads.
                             if (!DicoConverters.ContainsKey(catMod)) DicoConverters.Add(catMod, new GarderaConverter(this, catMod, catIntType));

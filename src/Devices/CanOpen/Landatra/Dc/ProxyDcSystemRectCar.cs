@@ -781,8 +781,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 						rec.AutoRemoveIfAbsent = false;
 					}
 
-					ProxyRectifierCar ui = rec.Proxy as ProxyRectifierCar;
-					if (ui != null) ui.LinkWithCANNodeRectifier(node);
+					ProxyRectifierCar proxyCar = rec.Proxy as ProxyRectifierCar;
+					if (proxyCar != null) proxyCar.LinkWithCANNodeRectifier(node);
 					_needToDetectRectifierModel = true;
 				}
 				else
