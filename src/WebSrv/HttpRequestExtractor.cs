@@ -12,8 +12,6 @@ namespace ZalmeMex.WebSrv
 	{
 		private const int DefBufSize = 32768;
 
-		private ExtractorEventArgs _eea;
-
 		private readonly RequestListener _aRequestListener;
 
 		private readonly CompasGlobals _compasMonitoringGlobals;
@@ -93,13 +91,13 @@ namespace ZalmeMex.WebSrv
 					if (wSrr.Headers.Contains("method"))
 					{
 						sLogText = sLogText + " : " + wSrr.Headers["method"];
-						_eea = new ExtractorEventArgs
+						var eea = new ExtractorEventArgs
 						{
 							ProcessorWebRequest = new HttpProcessorWebRequest(wSrr, wsm, _compasMonitoringGlobals)
 						};
 						if (this.OnProcessCompletion != null)
 						{
-							this.OnProcessCompletion(this, _eea);
+							this.OnProcessCompletion(this, eea);
 						}
 					}
 					_compasMonitoringGlobals.Debug.AddToListWebLogHistory(sLogText);
