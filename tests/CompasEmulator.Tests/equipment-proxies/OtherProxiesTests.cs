@@ -72,7 +72,7 @@ namespace CompasEmulator.Tests
                 RemotePowerFeedingSystem feeding = null;
                 RemoteSite remote = null;
                 Assert.True(EmulatedSite.Until(() => (feeding = site.Globals.Site.EnergySystem1.MyRemotePowerFeedingSystem) != null
-                    && (remote = feeding.DicoRemoteSite.Values.FirstOrDefault(r => r.ProxyRS.RemoteType == 1 && r.TableAlarm.Contains(25))) != null));
+                    && (remote = feeding.DicoRemoteSite.Values.FirstOrDefault(r => r.ProxyRS != null && r.ProxyRS.RemoteType == 1 && r.TableAlarm.Contains(25))) != null));
                 ElementAlarm digitalInput1 = remote.TableAlarm.GetByKeyNullIfNotFound(25);
                 Assert.False(digitalInput1.Disabled);
 
