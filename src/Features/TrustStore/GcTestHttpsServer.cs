@@ -31,10 +31,10 @@ namespace ZalmeMex.Features.TrustStore
                 if (rep)
                 {
                     // A successful test with an empty certificate cache is reported as a warning,
-                    // since no CA validation took place. Failures still return CommandExecuted,
-                    // with an ERROR text.
+                    // since the platform's CAs, not the trust store, validated it. Failures still
+                    // return CommandExecuted, with an ERROR text.
                     if (cg.TrustStoreMgr.CertificatesCache.Count == 0)
-                        return SetValueCode.CommandExecuted.WithInfo("WARNING: No trusted CA defined - skipping validation");
+                        return SetValueCode.CommandExecuted.WithInfo("WARNING: No trusted CA defined - validated by the platform's CAs");
                     return SetValueCode.CommandExecuted.WithInfo("OK: " + result);
                 }
                 return SetValueCode.CommandExecuted.WithInfo("ERROR: " + result);

@@ -53,8 +53,7 @@ namespace ZalmeMex.Features.TrustStore
         {
             if (_trustStoreMgr.CertificatesCache.Count == 0)
             {
-                Logger.Debug(_serverName+" : Skipping validation as no CA configured");
-                return;
+                Logger.Debug(_serverName+" : No CA configured, the platform's trusted CAs are used");
             }
             if (serverCertificate == null || serverCertificate.Certificate == null ||
                 serverCertificate.Certificate.IsEmpty)
@@ -122,7 +121,7 @@ namespace ZalmeMex.Features.TrustStore
                 }
             }
             {
-                var found = _trustStoreMgr.FindMatchingCaTrusted(chain);
+                var found = _trustStoreMgr.CertificatesCache.Count == 0 ? TrustStoreMgr.PlatformTrusts(chain) : _trustStoreMgr.FindMatchingCaTrusted(chain);
                 if (found == false)
                 {
                     Logger.Error(_serverName + " : Unknow CA");
@@ -286,6 +285,20 @@ namespace ZalmeMex.Features.TrustStore
         {
            var fingerPrint= CertificatesCache.FindRelatedCA(chain);
             return fingerPrint != null;
+        }
+
+        /// <summary>
+        /// The platform's standard validation of the chain (its trusted root CAs, no revocation check).
+        /// </summary>
+        public static bool PlatformTrusts(TlsCertificate[] chain)
+        {
+            using (var x509Chain = new System.Security.Cryptography.X509Certificates.X509Chain())
+            {
+                x509Chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+                for (var i = 1; i < chain.Length; i++)
+                    x509Chain.ChainPolicy.ExtraStore.Add(new System.Security.Cryptography.X509Certificates.X509Certificate2(chain[i].GetEncoded()));
+                return x509Chain.Build(new System.Security.Cryptography.X509Certificates.X509Certificate2(chain[0].GetEncoded()));
+            }
         }
 
         public void RegisterContent()

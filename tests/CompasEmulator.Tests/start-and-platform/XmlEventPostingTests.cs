@@ -1,11 +1,23 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Xunit;
+using ZalmeMex.Features.TrustStore;
 using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
@@ -38,6 +50,67 @@ namespace CompasEmulator.Tests
                 poster.PostIfNecessay();
                 Assert.True(server.Received(5000));
                 Assert.Equal("<events/>", server.Body);
+            }
+        }
+
+        [Fact]
+        public void WithAnEmptyTrustStoreASelfSignedServerIsNotTakenAsSecured()
+        {
+            // The HTTPS posting's TLS client (ManagedTlsClient), as the command TEST_HTTPS_SERVER tries it, on a server of
+            // 127.0.0.1 whose certificate signs itself: no CA in the trust store, and none of the platform's.
+            var globals = (CompasGlobals)FormatterServices.GetUninitializedObject(typeof(CompasGlobals));
+            globals.TrustStoreMgr = new TrustStoreMgr(globals);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var certificate = SelfSignedCertificate("127.0.0.1");
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    using (var tcp = listener.AcceptTcpClient())
+                    using (var ssl = new SslStream(tcp.GetStream()))
+                    {
+                        ssl.AuthenticateAsServer(certificate);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true };
+            server.Start();
+            try
+            {
+                string result;
+                Assert.False(globals.TrustStoreMgr.TestServer("https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/", out result));
+                Assert.Contains("unknown_ca", result);
+            }
+            finally
+            {
+                listener.Stop();
+                server.Join(5000);
+            }
+        }
+
+        static X509Certificate2 SelfSignedCertificate(string name)
+        {
+            var random = new SecureRandom();
+            var keyGenerator = new RsaKeyPairGenerator();
+            keyGenerator.Init(new KeyGenerationParameters(random, 2048));
+            AsymmetricCipherKeyPair keys = keyGenerator.GenerateKeyPair();
+            var generator = new X509V3CertificateGenerator();
+            generator.SetSerialNumber(BigInteger.One);
+            generator.SetIssuerDN(new X509Name("CN=" + name));
+            generator.SetSubjectDN(new X509Name("CN=" + name));
+            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            generator.SetPublicKey(keys.Public);
+            var certificate = generator.Generate(new Asn1SignatureFactory("SHA256WithRSA", keys.Private, random));
+            var store = new Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry(name, new AsymmetricKeyEntry(keys.Private), new[] { new X509CertificateEntry(certificate) });
+            using (var pfx = new MemoryStream())
+            {
+                store.Save(pfx, "pfx".ToCharArray(), random);
+                return new X509Certificate2(pfx.ToArray(), "pfx");
             }
         }
     }
