@@ -23,7 +23,7 @@ namespace ZalmeMex.WebSrv
         private readonly CompasGlobals _compasMonitoringGlobals;
 
         /// <summary>
-        /// The folder that a request's ?custom_storage= names, which the custom2 pages read from
+        /// The folder that a request's ?custom_storage= names (C:\test or a folder under it), which the custom2 pages read from
         /// (set by the Features HttpReq, read by HtmlV2Site).
         /// </summary>
         public static string CustomStorage = @"C:\test";
@@ -43,7 +43,7 @@ namespace ZalmeMex.WebSrv
         /// <param name="baseFolder">The folder the file must stay in.</param>
         /// <param name="pathFile">The file path.</param>
         /// <returns>true if the file lies inside the folder.</returns>
-        private static bool IsInsideFolder(string baseFolder, string pathFile)
+        internal static bool IsInsideFolder(string baseFolder, string pathFile)
         {
             try
             {

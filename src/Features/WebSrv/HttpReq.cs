@@ -972,13 +972,15 @@ namespace ZalmeMex.Features.WebSrv
 
         /// <summary>
         /// Check the URL to see if a custom storage path should be used. It must be available using the name "custom_storage".
-        /// The storage is set in the FileMgr.
+        /// The storage is set in the HttpFileProcessor, and only to C:\test (its default) or a folder under it.
         /// </summary>
         public void CheckCustomStorage()
         {
             if (QueryHash.ContainsKey("custom_storage"))
             {
-                HttpFileProcessor.CustomStorage = ((string)QueryHash["custom_storage"]).Replace("/", @"\"); ;
+                string customStorage = ((string)QueryHash["custom_storage"]).Replace("/", @"\");
+                if (HttpFileProcessor.IsInsideFolder(@"C:\test", customStorage + @"\"))
+                    HttpFileProcessor.CustomStorage = customStorage;
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Threading;
 using Xunit;
+using ZalmeMex.Features.WebSrv;
 using ZalmeMex.Monitoring;
 using ZalmeMex.WebSrv;
 
@@ -19,6 +20,26 @@ namespace CompasEmulator.Tests
             {
                 var answer = WebServerFixture.Send(WebServerFixture.Request(site.Globals.Webserver.Port, "/data_record.csv"));
                 Assert.Equal(HttpStatusCode.NotFound, answer.Status);
+            }
+        }
+
+        [Fact]
+        public void CustomStorageIsTakenOnlyUnderItsFolder()
+        {
+            // ?custom_storage= names the folder the custom2 pages are read from, a folder under C:\test.
+            try
+            {
+                foreach (var storage in new[] { "C:/test/site55", "D:/pages" })
+                {
+                    var request = new HttpReq(null);
+                    request.ModifyRequestedFile("/custom2/view.html?custom_storage=" + storage);
+                    request.CheckCustomStorage();
+                }
+                Assert.Equal(@"C:\test\site55", HttpFileProcessor.CustomStorage);
+            }
+            finally
+            {
+                HttpFileProcessor.CustomStorage = @"C:\test";
             }
         }
 
