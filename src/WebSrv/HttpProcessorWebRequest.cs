@@ -172,7 +172,8 @@ namespace ZalmeMex.WebSrv
                     var preHash = hashA1 + ":" + DigestNonce + ":" + DigestNc + ":" + DigestCnonce + ":" + DigestQop + ":" + hashA2;
                     var byteHash = Md5.ComputeHash(Authenticator.Encoding.GetBytes(preHash));
                     var hash = Authenticator.BytesToHex(byteHash).ToLower();
-                    if (DigestResponse == hash)
+                    // The answer holds for the uri it names, which must be this request's own.
+                    if (DigestResponse == hash && DigestUri == (string)MyRequest.Headers["url"])
                     {
                         if (DigestNonce.Length == 16)
                         {

@@ -153,7 +153,8 @@ namespace ZalmeMex.Features.WebSrv
 						byte[] myresponsebytes = Md5.ComputeHash(AuthenticationMgr.Encoding.GetBytes(myh1 + ":" + DigestNonce + ":" + DigestNc + ":" + DigestCnonce + ":" + DigestQop + ":" + myh2));
 						string myresponse = UserInfo.BytesToHex(myresponsebytes).ToLower();
 
-						if ((DigestResponse == myresponse) && (DigestNonce.Length == 16))
+						// The answer holds for the uri it names, which must be this request's own.
+						if ((DigestResponse == myresponse) && (DigestUri == (string)MyRequest.Headers["url"]) && (DigestNonce.Length == 16))
 						{
 							DigestOk = true;
 

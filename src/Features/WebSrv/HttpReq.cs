@@ -419,7 +419,8 @@ namespace ZalmeMex.Features.WebSrv
                         compute = UserInfo.BytesToHex(mdp4).ToLower();
                     }
 
-                    if (DigestResponse == compute &&
+                    // The answer holds for the uri it names, which must be this request's own.
+                    if (DigestResponse == compute && DigestUri == (string)Headers["url"] &&
                         DigestNonce.Length == 16)
                     {
                         DigestOk = true;

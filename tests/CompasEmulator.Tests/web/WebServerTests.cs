@@ -144,6 +144,10 @@ namespace CompasEmulator.Tests
                 Assert.Equal(HttpStatusCode.OK, answer.Status);
                 Assert.Contains("lefttree", answer.Text);
                 Assert.Equal(HttpStatusCode.Unauthorized, WebServerFixture.Send(DigestRequest("/index.html", "GET", "wrong")).Status);
+                // The answer holds for the uri it names only: sent for another page it is refused.
+                var other = _web.Request("/head.html", user: null);
+                other.Headers["Authorization"] = DigestRequest("/index.html", "GET", WebServerFixture.Password).Headers["Authorization"];
+                Assert.Equal(HttpStatusCode.Unauthorized, WebServerFixture.Send(other).Status);
             }
             finally
             {
