@@ -140,6 +140,22 @@ namespace ZalmeMex.Features.WebSrv
             }
         }
 
+        /// <summary>
+        /// Takes the last count bytes of the content back out (the CRLF of a boundary found only in the next chunk).
+        /// </summary>
+        internal void TakeBack(int count)
+        {
+            if (IsFile)
+            {
+                _binaryWriter.Flush();
+                _binaryWriter.BaseStream.SetLength(Math.Max(0, _binaryWriter.BaseStream.Length - count));
+            }
+            else if (Value != null)
+            {
+                Value = Value.Substring(0, Math.Max(0, Value.Length - count));
+            }
+        }
+
         public void Complete()
         {
             if (_binaryWriter != null)

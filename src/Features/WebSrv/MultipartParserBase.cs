@@ -47,6 +47,11 @@ namespace ZalmeMex.Features.WebSrv
             }
             if (_actualEntry != null)
             {
+                // A boundary at the start of this chunk: the CRLF before it ended the previous chunk and is in the entry already.
+                if (boundaryIndex - start < 2)
+                {
+                    _actualEntry.TakeBack(2 - (boundaryIndex - start));
+                }
                 _actualEntry.Write(data, start, boundaryIndex - start - 2);
                 CompleteEntry();
             }
