@@ -31,20 +31,20 @@ namespace ZalmeMex.Helpers
 
 		private void Increment() {
 			var tp = GetType();
-            if (!TypeCounts.ContainsKey(tp))
+            lock (Locker)
             {
-                lock (Locker)
+                if (!TypeCounts.ContainsKey(tp))
                 {
                     TypeCounts[tp] = new Cobj();
                 }
+                // Counts are keyed by the runtime type, so each subclass is tallied separately.
+                ++TypeCounts[tp].Value;
             }
-			// Counts are keyed by the runtime type, so each subclass is tallied separately.
-			++TypeCounts[tp].Value;
 		}
 
 		private void Decrement() {
 			var tp = GetType();
-			--TypeCounts[tp].Value;
+			lock (Locker) --TypeCounts[tp].Value;
 		}
 
 		/// <summary>

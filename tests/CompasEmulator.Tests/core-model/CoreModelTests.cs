@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
+using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 
@@ -76,5 +79,24 @@ namespace CompasEmulator.Tests
                 if (Directory.Exists(flash)) Directory.Delete(flash, true);
             }
         }
+
+        // CountObject tallies the objects of each class; objects made on several threads at once are all counted.
+        [Fact]
+        public void ObjectsMadeOnSeveralThreadsAtOnceAreAllCounted()
+        {
+            var made = new Counted[4][];
+            var threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                made[t] = new Counted[50000];
+                for (int i = 0; i < made[t].Length; i++) made[t][i] = new Counted();
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Equal(200000, CountObject.GetCount<Counted>());
+            GC.KeepAlive(made);
+        }
+
+        private class Counted : CountObject { }
+
     }
 }
