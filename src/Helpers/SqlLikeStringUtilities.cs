@@ -38,8 +38,8 @@ namespace ZalmeMex.Helpers
             {
                 var strLetter = str[strPos];
 
-                // Once the pattern is used up, patternLetter keeps its last value and remaining
-                // characters are only compared against it.
+                // Once the pattern is used up, a remaining character is a mismatch: it goes back to
+                // the last % and is tried there again, or the match fails.
                 isPosOutOfBound = patternPos >= pattern.Length;
 
                 if (isPosOutOfBound == false)
@@ -160,7 +160,7 @@ namespace ZalmeMex.Helpers
 
                     isNotInListTest = isInListTest = false;
                 }
-                else if (char.ToUpper(strLetter) == char.ToUpper(patternLetter))
+                else if (isPosOutOfBound == false && char.ToUpper(strLetter) == char.ToUpper(patternLetter))
                 {
                     patternPos++;
                 }
@@ -170,6 +170,7 @@ namespace ZalmeMex.Helpers
                     if (InManyCharSearchPosOnPattern >= 0)
                     {
                         patternPos = InManyCharSearchPosOnPattern;
+                        if (isPosOutOfBound) strPos--;
                     }
                     else
                     {

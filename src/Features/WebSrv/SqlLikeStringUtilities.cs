@@ -33,8 +33,8 @@ namespace ZalmeMex.Features.WebSrv
             for (int strIdx = 0; strIdx < str.Length; strIdx++)
             {
                 char strChar = str[strIdx];
-                // Once the pattern is used up, patternChar keeps its last value, and the checks
-                // below still run against it.
+                // Once the pattern is used up, a remaining character is a mismatch: it goes back
+                // to the last '%' and is tried there again, or the match fails.
                 endOfPattern = ( patIdx >= pattern.Length );
                 if( !endOfPattern )
                 {
@@ -171,7 +171,7 @@ namespace ZalmeMex.Features.WebSrv
                     isNotCharListOn = isCharListOn = false;
                 }
                 // Do the char comparison
-                else if (Char.ToUpper(strChar) == Char.ToUpper(patternChar))
+                else if (!endOfPattern && Char.ToUpper(strChar) == Char.ToUpper(patternChar))
                 {
                     patIdx++;
                 }
@@ -180,6 +180,7 @@ namespace ZalmeMex.Features.WebSrv
                 else if (lastWildcard >= 0)
                 {
                     patIdx = lastWildcard;
+                    if (endOfPattern) strIdx--;
                 }
                 else
                 {

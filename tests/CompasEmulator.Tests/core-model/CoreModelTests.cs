@@ -98,5 +98,12 @@ namespace CompasEmulator.Tests
 
         private class Counted : CountObject { }
 
+        // The web's name filter (name_pattern, SQL LIKE): a pattern without % does not match a longer name.
+        [Fact]
+        public void LikePatternMatchesNoNameLongerThanItself()
+        {
+            Assert.False(SqlLikeStringUtilities.SqlLike("Rectifier 1", "Rectifier 11"));
+            Assert.True(SqlLikeStringUtilities.SqlLike("%1", "Rectifier 11"));
+        }
     }
 }
