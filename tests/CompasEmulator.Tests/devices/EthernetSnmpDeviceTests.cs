@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using ZalmeMex.Devices.Ethernet.Outback.Blocks;
+using ZalmeMex.Devices.Ethernet.Sunspec;
 using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Monitoring;
@@ -101,6 +103,18 @@ namespace CompasEmulator.Tests
         {
             if (globals != null && globals.SnmpTrapManager.trapmgr1 != null)
                 globals.SnmpTrapManager.trapmgr1.Active = false;
+        }
+
+        // The SunSpec charge controller block (model 64111) of an Ethernet Modbus device scales its lifetime kAh by
+        // the block's AH_SF, as today's Ah, not by its KWH_SF.
+        [Fact]
+        public void TheChargeControllerBlockScalesItsLifetimeAmpHoursByTheAmpHourScaleFactor()
+        {
+            var block = (BlockBasicChargeController)SunSpecTypeInfos.GetBlockForDid(64111, 0);
+            block.CcAhSf.LastRead = new ushort[] { 0 };
+            block.CcKwhSf.LastRead = new ushort[] { unchecked((ushort)-1) };
+            block.CcLifetimeKAmpHours.LastRead = new ushort[] { 123 };
+            Assert.Equal(123f, block.CcLifetimeKAmpHours.AsFloatWithScale);
         }
     }
 }

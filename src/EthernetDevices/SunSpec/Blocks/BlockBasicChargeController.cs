@@ -169,11 +169,11 @@ namespace ZalmeMex.EthernetDevices.SunSpec.Blocks
                 ScaleFactor = CC_KWH_SF,
             };
 
-            // This kAh field takes the kWh scale factor, not the AH one.
+            // This kAh field takes the AH scale factor, as today's AH does.
             CC_Lifetime_kAmp_Hours = new SsUint16("Lifetime_kAmp_Hours", 21, SomeEnum.Unit.kAh, SsPerm.RO)
             {
                 InList = this,
-                ScaleFactor = CC_KWH_SF,
+                ScaleFactor = CC_AH_SF,
             };
 
             CC_Lifetime_Max_Watts = new SsUint16("Lifetime_Max_Watts", 22, SomeEnum.Unit.Watt, SsPerm.RO)

@@ -222,11 +222,11 @@ namespace ZalmeMex.Devices.Ethernet.Outback.Blocks
                 { InList = this, ScaleFactor = CcKwhSf };
             CcTodaysAh = new SsUint16("Todays_AH", 19, SomeEnum.Unit.AmpereHour, SsPerm.RO)
                 { InList = this, ScaleFactor = CcAhSf };
-            // Lifetime_kAmp_Hours below uses the kWh scale factor and not the Ah one.
+            // Lifetime_kAmp_Hours below uses the Ah scale factor, as Todays_AH does.
             CcLifetimeKWhHours = new SsUint16("Lifetime_kWH_Hours", 20, SomeEnum.Unit.kWh, SsPerm.RO)
                 { InList = this, ScaleFactor = CcKwhSf };
             CcLifetimeKAmpHours = new SsUint16("Lifetime_kAmp_Hours", 21, SomeEnum.Unit.kAh, SsPerm.RO)
-                { InList = this, ScaleFactor = CcKwhSf };
+                { InList = this, ScaleFactor = CcAhSf };
             CcLifetimeMaxWatts = new SsUint16("Lifetime_Max_Watts", 22, SomeEnum.Unit.Watt, SsPerm.RO)
                 { InList = this, ScaleFactor = CcPowerSf };
             CcLifetimeMaxBatteryVolts = new SsUint16("Lifetime_Max_Battery_Volts", 23, SomeEnum.Unit.Volt, SsPerm.RO)
