@@ -85,9 +85,8 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
 			[cm.MethodImpl(cm.MethodImplOptions.NoInlining)]
 			set
 			{
-				// Writes only when no value is held yet, so the first value set or received wins
-				// and later writes are ignored.
-				if (CborObject == null) CborObject = CBORObject.FromObject((Int64)value);
+				// Each write replaces the value held, as a received value does.
+				CborObject = CBORObject.FromObject((Int64)value);
 			}
 		}
 		public override string GetString {
