@@ -11,7 +11,7 @@ public partial class EquipmentNodeEmulator : Equipment
 	/// </summary>
 	public static EquipmentNodeEmulator CreateOrGetFromDeviceInventory(CompasGlobals compasGlobal, Equipment parent, uint anId,uint equUid)
 	{
-		EquipmentNodeEmulator equNodeEmulator = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoBattery, anId,equUid) as EquipmentNodeEmulator;
+		EquipmentNodeEmulator equNodeEmulator = FindEquipmentInDeviceInventory(compasGlobal, parent, EquStdInfo.InfoNodeEmulator, anId,equUid) as EquipmentNodeEmulator;
 		if (equNodeEmulator == null)
 		{
 			Site site = parent as Site;
