@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
+using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
 
@@ -75,6 +78,32 @@ namespace CompasEmulator.Tests
                 Directory.Delete(folder, true);
                 if (Directory.Exists(flash)) Directory.Delete(flash, true);
             }
+        }
+
+        // CountObject tallies the objects of each class; objects made on several threads at once are all counted.
+        [Fact]
+        public void ObjectsMadeOnSeveralThreadsAtOnceAreAllCounted()
+        {
+            var made = new Counted[4][];
+            var threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                made[t] = new Counted[50000];
+                for (int i = 0; i < made[t].Length; i++) made[t][i] = new Counted();
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Equal(200000, CountObject.GetCount<Counted>());
+            GC.KeepAlive(made);
+        }
+
+        private class Counted : CountObject { }
+
+        // The web's name filter (name_pattern, SQL LIKE): a pattern without % does not match a longer name.
+        [Fact]
+        public void LikePatternMatchesNoNameLongerThanItself()
+        {
+            Assert.False(SqlLikeStringUtilities.SqlLike("Rectifier 1", "Rectifier 11"));
+            Assert.True(SqlLikeStringUtilities.SqlLike("%1", "Rectifier 11"));
         }
     }
 }
