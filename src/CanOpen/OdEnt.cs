@@ -97,12 +97,13 @@ namespace ZalmeMex.CanOpen
         public void UnLinkWithCoNode()
         {
             if (TheCanOpenNode == null) return;
-            if (TheCanOpenNode.EntriesGlobalDico.ContainsKey(IndexSubIndex))
+            // Only this entry's own mappings go: an entry that replaced it keeps its place.
+            if (TheCanOpenNode.EntriesGlobalDico.ContainsKey(IndexSubIndex) && TheCanOpenNode.EntriesGlobalDico[IndexSubIndex] == this)
             {
                 TheCanOpenNode.EntriesGlobalDico.Remove(IndexSubIndex);
             }
             lock (TheCanOpenNode.DicoEntries)
-            if (TheCanOpenNode.DicoEntries.ContainsKey(Key))
+            if (TheCanOpenNode.DicoEntries.ContainsKey(Key) && TheCanOpenNode.DicoEntries[Key] == this)
             {
                 TheCanOpenNode.DicoEntries.Remove(Key);
             }

@@ -1,11 +1,17 @@
+using System.Collections.Generic;
 using Xunit;
 using ZalmeMex.CanOpen;
+using ZalmeMex.CanOpen.Nodes;
+using ZalmeMex.Features.CanBus;
+using ZalmeMex.Inventory;
+using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
 {
     /// <summary>
     /// The raw values an emulated node serves are written with an entry's set converter and read
-    /// back by the monitor with its get converter.
+    /// back by the monitor with its get converter. The entries stand in their node's maps by index
+    /// and sub-index and by key.
     /// </summary>
     public class CanOpenValueConversionTests
     {
@@ -28,6 +34,17 @@ namespace CompasEmulator.Tests
             Assert.Equal(8500u, temperature.SetDelegate(25f));
             Assert.Equal(25f, temperature.GetDelegate(8500u));
             Assert.Equal(-60f, temperature.GetDelegate(0u));
+        }
+
+        [Fact]
+        public void UnlinkingAReplacedEntryKeepsTheEntryThatReplacedIt()
+        {
+            var node = new CanOpenNode(new CompasGlobals(new List<ICanDriverPhy>()), null, new DeviceInfoCanOpenNode()) { NodeFullyCreated = true };
+            var replaced = new OdEntUInt(node, "CfgTest", 0x2002, 6, 2, 1000);
+            var replacing = new OdEntUInt(node, "CfgTest", 0x2002, 6, 2, 1000);
+            replaced.UnLinkWithCoNode();
+            Assert.Same(replacing, node.EntriesGlobalDico[0x200206]);
+            Assert.Same(replacing, node.DicoEntries["CfgTest"]);
         }
     }
 }

@@ -136,11 +136,12 @@ namespace ZalmeMex.Features.CanOpen.OdEntries
 			{
 				return;
 			}
-			if (this.TheCanOpenNode.EntriesGlobalDico.ContainsKey(this.IndexSubIndex))
+			// Only this entry's own mappings go: an entry that replaced it keeps its place.
+			if (this.TheCanOpenNode.EntriesGlobalDico.ContainsKey(this.IndexSubIndex) && this.TheCanOpenNode.EntriesGlobalDico[this.IndexSubIndex] == this)
 			{
 				this.TheCanOpenNode.EntriesGlobalDico.Remove(this.IndexSubIndex);
 			}
-			if (this.TheCanOpenNode.Entries.Contains(this.Key))
+			if (this.TheCanOpenNode.Entries.Contains(this.Key) && (object)this.TheCanOpenNode.Entries[this.Key] == this)
 			{
 				this.TheCanOpenNode.Entries.Remove(this.Key);
 			}
