@@ -135,5 +135,29 @@ namespace CompasEmulator.Tests
                 Assert.Equal("50", EmulatedSite.Data(system, 5));               // output frequency
             }
         }
+
+        [Fact]
+        public void ConverterAlarmsFollowTheirOwnBitsAndNotTheInputVoltageLowBitOfSite22()
+        {
+            using (var site = new EmulatedSite("22"))
+            {
+                DCSystemConverter system = site.Equipment<DCSystemConverter>();
+                ZalmeMex.EquipmentProxy.ProxyConverterCordex proxy = null;
+                Assert.True(EmulatedSite.Until(() => (proxy = system.DicoOfConverters[1].ProxyConverterCordex).MyCANConverter != null && proxy.FanFailAlarm != null));
+                ZalmeMex.CanOpen.Nodes.NodeConverterCordex node = proxy.MyCANConverter;
+                ElementAlarm[] alarms = { proxy.FanFailAlarm, proxy.OutputFuseOpenAlarm, proxy.FuseVoltageInvalidAlarm, proxy.AuxillaryInputAlarm, proxy.HeatsinkTemperatureInvalidAlarm };
+
+                // The converter's alarm bytes: input voltage low (byte 1, 16) alone raises none of these.
+                node.AlarmByte1.NewRefresh(16);
+                Assert.True(proxy.VoltageInputLowAlarm.MyActivationRules());
+                Assert.Equal(new[] { false, false, false, false, false }, alarms.Select(a => a.MyActivationRules()));
+
+                // Fan fail (byte 1, 64), output fuse open (byte 4, 1), fuse voltage, aux voltage and heatsink temperature invalid (byte 6, 1, 8, 16).
+                node.AlarmByte1.NewRefresh(64);
+                node.AlarmByte4.NewRefresh(1);
+                node.AlarmByte6.NewRefresh(1 | 8 | 16);
+                Assert.Equal(new[] { true, true, true, true, true }, alarms.Select(a => a.MyActivationRules()));
+            }
+        }
     }
 }

@@ -415,7 +415,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 			return MyCANConverter.InInputVoltageLowAlarm;
 		}
 		private bool IsFanFailActive() {
-			return MyCANConverter.InInputVoltageLowAlarm;
+			return MyCANConverter.InFanFailAlarm;
 		}
 		private bool IsCurrentLimitActive() {
 			return MyCANConverter.InCurrentLimitAlarm;
@@ -436,7 +436,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 			return MyCANConverter.InCommsLostAlarm;
 		}
 		private bool IsOutputFuseOpenActive() {
-			return MyCANConverter.InInputVoltageLowAlarm;
+			return MyCANConverter.InOutputFuseOpenAlarm;
 		}
 		private bool IsVoltageInputFailActive() {
 			return MyCANConverter.InInputVoltageFailAlarm;
@@ -460,7 +460,7 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 			return MyCANConverter.InStartupPendingAlarm;
 		}
 		private bool IsFuseVoltageInvalidActive() {
-			return MyCANConverter.InInputVoltageLowAlarm;
+			return MyCANConverter.InFuseVoltageInvalidAlarm;
 		}
 		private bool IsAmbientTemperatureInvalidActive() {
 			return MyCANConverter.InAmbientTempInvalidAlarm;
@@ -469,10 +469,10 @@ namespace ZalmeMex.Devices.CanOpen.Telletia {
 			return MyCANConverter.InOutputCurrentInvalidAlarm;
 		}
 		private bool IsAuxiliaryInputActive() {
-			return MyCANConverter.InInputVoltageLowAlarm;
+			return MyCANConverter.InAuxVoltageInvalidAlarm;
 		}
 		private bool IsHeatsinkTemperatureInvalidActive() {
-			return MyCANConverter.InInputVoltageLowAlarm;
+			return MyCANConverter.InHeatsinkTempInvalidAlarm;
 		}
 		private bool IsInputVoltageInvalidActive() {
 			return MyCANConverter.InInputVoltageInvalidAlarm;
