@@ -360,14 +360,14 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                 {
                     #region Delegate
                     ec = ErrCode.OK;
-                    return DcSysModel.MyConfigBattery.Capacity.InterOfCf;
+                    return DcSysModel.MyConfigBattery.Capacity2.InterOfCf;
                     #endregion
                 }, delegate(float val)
                 {
                     #region Delegate
                     string sError;
-                    DcSysModel.MyConfigBattery.Capacity.UserWanted = val;
-                    DcSysModel.MyConfigBattery.Capacity.Control(out sError);
+                    DcSysModel.MyConfigBattery.Capacity2.UserWanted = val;
+                    DcSysModel.MyConfigBattery.Capacity2.Control(out sError);
                     return true;
                     #endregion
                 }, "The battery capacity in Ah.", SomeFunctions.Range(DcSysModel.MyConfigBatteryMin.Capacity, DcSysModel.MyConfigBatteryMax.Capacity, DcSysModel.MyConfigBattery.Capacity));
@@ -422,14 +422,14 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                     {
                         #region Delegate
                         ec = ErrCode.OK;
-                        return DcSysModel.MyConfigBattery.Capacity.InterOfCf;
+                        return DcSysModel.MyConfigBattery.Capacity3.InterOfCf;
                         #endregion
                     }, delegate(float val)
                     {
                         #region Delegate
                         string sError;
-                        DcSysModel.MyConfigBattery.Capacity.UserWanted = val;
-                        DcSysModel.MyConfigBattery.Capacity.Control(out sError);
+                        DcSysModel.MyConfigBattery.Capacity3.UserWanted = val;
+                        DcSysModel.MyConfigBattery.Capacity3.Control(out sError);
                         return true;
                         #endregion
                     }, "The battery capacity in Ah.", SomeFunctions.Range(DcSysModel.MyConfigBatteryMin.Capacity, DcSysModel.MyConfigBatteryMax.Capacity, DcSysModel.MyConfigBattery.Capacity));
