@@ -363,9 +363,9 @@ namespace ZalmeMex.EquipmentProxy
                 _sysModel = DcSystemModel.DcSystem6X1800W;
                 ManageRemoteWithAnalog = true;
             }
-            else if (McuModel == PellaNors.MCU_1X6 || McuModel == PellaNors.MCU_1X6M3)
+            else if (McuModel == PellaNors.MCU_1X6)
             {
-                // On these controllers CfgValue 1 selects the 24 V rectifier; any other value
+                // On this controller CfgValue 1 selects the 24 V rectifier; any other value
                 // selects the 48 V one.
                 if (MyNodeMcuMaster.CfgValue == 1)
                 {

@@ -7,6 +7,7 @@ using ZalmeMex.Features.Emulation.Nodes;
 using ZalmeMex.CanOpen.Nodes;
 using ZalmeMex.EquipmentProxy;
 using ZalmeMex.Equipments;
+using ZalmeMex.Models;
 
 namespace CompasEmulator.Tests
 {
@@ -200,6 +201,21 @@ namespace CompasEmulator.Tests
                 _dc.TableConfig.GetByKeyNullIfNotFound(27).Set("");
             }
             Assert.True(EmulatedSite.Until(() => !remoteOff.IsOn));
+        }
+
+        [Fact]
+        public void RackOf3X1800WControllerIsSetUpWithItsOwn48VRectifiers()
+        {
+            // An MCU1X6M3 master with its configuration inputs at 1, the 24 V choice of the MCU1X6 only, taken by
+            // the DC system of the manual page: its rack takes 1800 W 48 V rectifiers whatever the inputs read.
+            PellaNorMCU product = PellaNors.MCU_1X6M3;
+            DcSystem dc = (DcSystem)product.GetFakeEquipment();
+            NodeMcu mcu = new NodeMcu(dc.CompasMonitoringGlobals, null, ZalmeMex.Inventory.DeviceInfoCanOpenNode.DevDefault(101, false));
+            mcu.TheObjDictStdIxdefenEntry.EmulateInfo(product.SoftwareReference, product.HardwareReference, product.Name);
+            mcu.CoDigitalInputs.EmulValue(0x2000);
+            dc.ProxyDCSystemCar.InitWithNodeMcu(mcu);
+            Assert.Same(product, dc.ProxyDCSystemCar.McuModel);
+            Assert.Same(RectifierModel.CAR1848TN, dc.ProxyDCSystemCar.TheRectifierModel);
         }
     }
 }

@@ -159,7 +159,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra
                 DcSysModel = DcSystemModel.DcSystem6X1800W;
                 ManageRemoteWithAnalog = true;
             }
-            else if (McuModel == PellaNors.MCU1X6 || McuModel == PellaNors.MCU1X6M3)
+            else if (McuModel == PellaNors.MCU1X6)
             {
                 // CfgValue 1 selects the 24 V rectifier and plant. Any other value selects the
                 // 1848 set.

@@ -190,7 +190,7 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
 				DcSysConfiguration = new DcSystemConfiguration(48, 200);
 				ManageRemoteWithAnalog = true;
 			}
-			else if (McuModel == CompatibleProducts.Mcu1X6 || McuModel == CompatibleProducts.Mcu1X6M3)
+			else if (McuModel == CompatibleProducts.Mcu1X6)
 			{
 				if (McuModelWithDipSwitchConfig == EMcuDipSwitchConfig.MCU1x6_24V)
 				{
