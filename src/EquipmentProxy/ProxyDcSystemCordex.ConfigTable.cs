@@ -420,12 +420,12 @@ namespace ZalmeMex.EquipmentProxy
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.SystemStartDelay,
 					CStr.DcSyst.SystemStartDelay, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.second,
 					new ElementConfig.MyGetDelegate(getCordexSystemStartDelay), new ElementConfig.MySetDelegate(setCordexSystemStartDelay),
-					"", SomeFunctions.Range(0, 300, SysModel.CordexModuleStartDelay));
+					"", SomeFunctions.Range(0, 300, SysModel.CordexSystemStartDelay));
 
 				new ElementConfig(BindedEqu, (uint)DcSystTableColumns.ModuleStartDelay,
 					CStr.DcSyst.ModuleStartDelay, CStr.DcSyst.Rectifiers, null, SomeEnum.Unit.second,
 					new ElementConfig.MyGetDelegate(GetModuleStartDelay), new ElementConfig.MySetDelegate(SetModuleStartDelay),
-					"", SomeFunctions.Range(0, 300, SysModel.CordexSystemStartDelay));
+					"", SomeFunctions.Range(0, 300, SysModel.CordexModuleStartDelay));
 
 				// The safe voltage bounds and default come from the Vbus models, the same source
 				// as the bus alarm thresholds.

@@ -135,5 +135,21 @@ namespace CompasEmulator.Tests
                 Assert.Equal("50", EmulatedSite.Data(system, 5));               // output frequency
             }
         }
+
+        [Fact]
+        public void CordexStartDelaysEachShowTheirOwnDefault()
+        {
+            using (var site = new EmulatedSite("21"))
+            {
+                DcSystem dc = null;
+                Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null));
+                // System start delay (16) at 5 s, module start delay (17) left at 1 s: the table built then offers each
+                // one's own value as its default.
+                Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(16).SetIfLicenceIsOkAndLog("5", dc, site.Globals.MyLicense));
+                dc.ProxyDCSystemCor.InitTableConfig();
+                Assert.Equal("0/300 (5)", dc.TableConfig.GetByKeyNullIfNotFound(16).HelpRange);
+                Assert.Equal("0/300 (1)", dc.TableConfig.GetByKeyNullIfNotFound(17).HelpRange);
+            }
+        }
     }
 }
