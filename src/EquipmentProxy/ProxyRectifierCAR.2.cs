@@ -62,7 +62,8 @@ namespace ZalmeMex.EquipmentProxy
     }
     /// <summary>
     /// The five alarms are created only on the first call, so relinking keeps the same alarm
-    /// objects. The CAN node's own alarms are added on every call made while a node is linked.
+    /// objects. The CAN node's own alarms (ids 10 to 15) are taken out on every call, so none
+    /// stays from a node no longer linked, and added again while a node is linked.
     /// </summary>
     public override void InitTableAlarm()
     {
@@ -97,6 +98,7 @@ namespace ZalmeMex.EquipmentProxy
         );
         EaCommError.Fixing = "Check rectifier communication, or replace it";
       }
+      for (uint id = 10; id <= 15; id++) TableAlarm.RemoveIfExist(id);
       if (MyCANRectifier != null)
       {
         MyCANRectifier.AddToAlarmTable(BindedEqu);

@@ -125,7 +125,9 @@ namespace ZalmeMex.EquipmentProxy {
 				}, "The Communication With the rectifier has been lost.") { Fixing = "Check rectifier communication, or replace it" };
 			}
 
-			// CAN-specific alarms are added by the node itself, on every call.
+			// CAN-specific alarms (ids 10 to 15) are taken out, so none stays from a node no longer
+			// linked, and added by the linked node itself, on every call.
+			for (uint id = 10; id <= 15; id++) TableAlarm.RemoveIfExist(id);
 			if (MyCANRectifier != null) {
 				MyCANRectifier.AddToAlarmTable(BindedEqu);
 			}

@@ -217,5 +217,27 @@ namespace CompasEmulator.Tests
             Assert.Same(product, dc.ProxyDCSystemCar.McuModel);
             Assert.Same(RectifierModel.CAR1848TN, dc.ProxyDCSystemCar.TheRectifierModel);
         }
+
+        [Fact]
+        public void RectifierUnlinkedFromItsCanNodeKeepsNoAlarmOfTheNode()
+        {
+            Rectifier first = null;
+            Assert.True(EmulatedSite.Until(() => (first = _dc.ListOfSubEquipment.OfType<Rectifier>().FirstOrDefault(r => r.Id == 1)) != null
+                && first.ProxyRectifierCar.MyCANRectifier != null));
+            ProxyRectifierCar proxy = first.ProxyRectifierCar;
+            NodeRectifierCar node = proxy.MyCANRectifier;
+            Assert.NotNull(first.TableAlarm.GetByKeyNullIfNotFound(11));         // Short Error, the node's
+            proxy.UnlinkWithCANNodeRectifier(node);
+            try
+            {
+                Assert.Null(first.TableAlarm.GetByKeyNullIfNotFound(11));
+                Assert.Same(proxy.EaAcFail, first.TableAlarm.GetByKeyNullIfNotFound(1));
+            }
+            finally
+            {
+                proxy.LinkWithCANNodeRectifier(node);
+            }
+            Assert.NotNull(first.TableAlarm.GetByKeyNullIfNotFound(11));
+        }
     }
 }
