@@ -509,19 +509,18 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
                     float delta;
                     if (dc > 0)
                     {
-                        // The step is 0.4 V for errors over 1 V and 0.5 V for errors between 0.1
-                        // and 1 V. The small-error step is larger than the large-error one. Errors
-                        // of 0.1 V or less give no step, which acts as a dead band.
+                        // The step is 0.5 V for errors over 1 V and 0.4 V for errors between 0.1
+                        // and 1 V. Errors of 0.1 V or less give no step, which acts as a dead band.
                         if (dc > 1)
-                            delta = 0.4f;
-                        else if (dc > 0.1f)
                             delta = 0.5f;
+                        else if (dc > 0.1f)
+                            delta = 0.4f;
                         else
                             delta = 0f;
 
                         // The voltage path always moves relative to the inverters' live set point,
                         // not the measured bus, and is clamped to 40..60 V. Example: set point
-                        // 53.9, target 54.5, bus 54.0 gives a 0.5 error, a step of 0.5 and 54.4.
+                        // 53.9, target 54.5, bus 54.0 gives a 0.5 error, a step of 0.4 and 54.3.
                         if (currentSetPoint + delta < 60)
                             vRegulation = currentSetPoint + delta;
                         else
@@ -530,9 +529,9 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
                     else
                     {
                         if (dc < -1)
-                            delta = 0.4f;
-                        else if (dc < -0.1f)
                             delta = 0.5f;
+                        else if (dc < -0.1f)
+                            delta = 0.4f;
                         else
                             delta = 0f;
 
