@@ -76,6 +76,7 @@ namespace ZalmeMex.Devices.Ethernet.Telletia
 						{
 							// create proxy and bind it to inverter system.
 							ProxyInverterSystemCxc.BindWithInverterSystem(inverterSystem, this);
+							break;
 						}
 					}
 				}

@@ -60,6 +60,7 @@ namespace ZalmeMex.Devices.Ethernet.Telletia
                         if(inverterSystem.Proxy == null) //to avoid creating a second proxy for one inverter system
                         {
                             ProxyInverterSystemCxc.BindWithInverterSystem(inverterSystem,this);
+                            break;
                         }
                     }
 
