@@ -701,11 +701,12 @@ namespace ZalmeMex.Features.Specific.Galrotec
 
         #endregion
 
-        public LinkableTcGalrotec(CompasGlobals compasGlobalsCi)
+        public LinkableTcGalrotec(CompasGlobals compasGlobalsCi, uint id)
         {
             _compasGlobals = compasGlobalsCi;
+            Id = id;
 
-            // Keyed by Id; at construction Id still holds its default value.
+            // Keyed by Id, which the creator gives, as it is known before construction.
             DiPointer = entrySite.SyBoolCfDictWithFunc.GetEntPointer(GalrotecKey.TcInput(Id), EntryPointerMode.CreateNew, () => false);
 
             // The sub-index is Id - 1, so Id 1 maps to sub-index 0; with Id 0 the byte cast wraps
