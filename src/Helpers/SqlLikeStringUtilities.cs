@@ -27,6 +27,9 @@ namespace ZalmeMex.Helpers
             // Pattern index of the most recent %; a mismatch rewinds the pattern here instead of
             // failing, so "%b" still matches "aab".
             int InManyCharSearchPosOnPattern = -1;
+            // String index where that % last handed over to the pattern after it; a mismatch rewinds
+            // the string to just past it, so "%ab" still matches "aab".
+            int InManyCharSearchPosOnStr = -1;
 
             int patternPos = 0;
             bool isPosOutOfBound = false;
@@ -39,7 +42,7 @@ namespace ZalmeMex.Helpers
                 var strLetter = str[strPos];
 
                 // Once the pattern is used up, a remaining character is a mismatch: it goes back to
-                // the last % and is tried there again, or the match fails.
+                // the last % and the string to just past where that % stopped, or the match fails.
                 isPosOutOfBound = patternPos >= pattern.Length;
 
                 if (isPosOutOfBound == false)
@@ -47,7 +50,8 @@ namespace ZalmeMex.Helpers
                     patternLetter = pattern[patternPos];
 
                     // Consecutive % are collapsed, so "%%a" behaves like "%a". patternLetter
-                    // becomes the literal to search for, or '\0' when the pattern ends in %.
+                    // becomes the literal to search for, or '\0' when the pattern ends in %; a _ or
+                    // [ after the % is no literal: the % takes nothing here and it is matched below.
                     if (isManyCharSearch == false && patternLetter == '%')
                     {
                         InManyCharSearchPosOnPattern = patternPos;
@@ -65,9 +69,15 @@ namespace ZalmeMex.Helpers
                         else
                         {
                             patternLetter = pattern[patternPos];
+                            if (patternLetter == '_' || patternLetter == '[')
+                            {
+                                isManyCharSearch = false;
+                                InManyCharSearchPosOnStr = strPos;
+                            }
                         }
                     }
-                    else if (patternLetter == '_')
+
+                    if (patternLetter == '_')
                     {
                         isOneCharSearch = true;
                         patternPos++;
@@ -133,6 +143,7 @@ namespace ZalmeMex.Helpers
                     if (char.ToUpper(strLetter) == char.ToUpper(patternLetter))
                     {
                         isManyCharSearch = false;
+                        InManyCharSearchPosOnStr = strPos;
                         patternPos++;
                     }
                 }
@@ -150,6 +161,7 @@ namespace ZalmeMex.Helpers
                         if (InManyCharSearchPosOnPattern >= 0)
                         {
                             patternPos = InManyCharSearchPosOnPattern;
+                            strPos = InManyCharSearchPosOnStr;
                         }
                         else
                         {
@@ -170,7 +182,7 @@ namespace ZalmeMex.Helpers
                     if (InManyCharSearchPosOnPattern >= 0)
                     {
                         patternPos = InManyCharSearchPosOnPattern;
-                        if (isPosOutOfBound) strPos--;
+                        strPos = InManyCharSearchPosOnStr;
                     }
                     else
                     {

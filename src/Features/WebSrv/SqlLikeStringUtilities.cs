@@ -26,6 +26,9 @@ namespace ZalmeMex.Features.WebSrv
             // Index of the last '%' seen; a mismatch restarts the pattern from here, so
             // backtracking only goes back to the latest wildcard.
             int  lastWildcard = -1;
+            // Index in str where that '%' last handed over to the pattern after it; a mismatch
+            // restarts the string just past it, so "%ab" still matches "aab".
+            int  lastWildcardStrIdx = -1;
             int  patIdx = 0;
             var  charList = new List<char>();
             char patternChar = '\0';
@@ -34,7 +37,8 @@ namespace ZalmeMex.Features.WebSrv
             {
                 char strChar = str[strIdx];
                 // Once the pattern is used up, a remaining character is a mismatch: it goes back
-                // to the last '%' and is tried there again, or the match fails.
+                // to the last '%' and the string to just past where that '%' stopped, or the match
+                // fails.
                 endOfPattern = ( patIdx >= pattern.Length );
                 if( !endOfPattern )
                 {
@@ -62,9 +66,17 @@ namespace ZalmeMex.Features.WebSrv
                         else
                         {
                             patternChar = pattern[patIdx];
+                            // A '_' or '[' after the '%' is no literal: the '%' takes nothing here
+                            // and it is matched below.
+                            if (patternChar == '_' || patternChar == '[')
+                            {
+                                isWildcardOn = false;
+                                lastWildcardStrIdx = strIdx;
+                            }
                         }
                     }
-                    else if (patternChar == '_')
+
+                    if (patternChar == '_')
                     {
                         // Single character match Wildcard on, meanining we should
                         // match any single character that comes along.
@@ -140,6 +152,7 @@ namespace ZalmeMex.Features.WebSrv
                     if (Char.ToUpper(strChar) == Char.ToUpper(patternChar)) 
                     {
                         isWildcardOn = false;
+                        lastWildcardStrIdx = strIdx;
                         patIdx++;
                     }
                 }
@@ -159,7 +172,10 @@ namespace ZalmeMex.Features.WebSrv
                         (isCharListOn && !isCharInList))
                     {
                         if (lastWildcard >= 0)
+                        {
                             patIdx = lastWildcard;
+                            strIdx = lastWildcardStrIdx;
+                        }
                         else
                         {
                             isMatch = false;
@@ -180,7 +196,7 @@ namespace ZalmeMex.Features.WebSrv
                 else if (lastWildcard >= 0)
                 {
                     patIdx = lastWildcard;
-                    if (endOfPattern) strIdx--;
+                    strIdx = lastWildcardStrIdx;
                 }
                 else
                 {

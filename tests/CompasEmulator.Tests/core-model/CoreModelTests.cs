@@ -105,5 +105,16 @@ namespace CompasEmulator.Tests
             Assert.False(SqlLikeStringUtilities.SqlLike("Rectifier 1", "Rectifier 11"));
             Assert.True(SqlLikeStringUtilities.SqlLike("%1", "Rectifier 11"));
         }
+
+        [Theory]
+        [InlineData("%ab", "aab", true)]
+        [InlineData("%aab", "aaab", true)]
+        [InlineData("%_b", "ab", true)]
+        [InlineData("%[0-9]", "Rectifier 1", true)]
+        [InlineData("%[0-9]", "Rectifier A", false)]
+        public void LikePatternAfterAPercentMatchesLikeSql(string pattern, string name, bool matches)
+        {
+            Assert.Equal(matches, SqlLikeStringUtilities.SqlLike(pattern, name));
+        }
     }
 }
