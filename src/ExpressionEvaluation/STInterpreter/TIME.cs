@@ -57,8 +57,8 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
         }
         
         /// <summary>
-        /// Builds text such as t#1d2h3m4.5s; 93784005 ms gives t#1d2h3m4.5s. Milliseconds are not
-        /// zero-padded, so 4005 ms gives t#4.5s, and zero gives just t#.
+        /// Builds text such as t#1d2h3m4.005s; 93784005 ms gives t#1d2h3m4.005s. Milliseconds are
+        /// written as three decimals, so 1050 ms gives t#1.050s, and zero gives just t#.
         /// </summary>
         public static bool GetTimeFromUInt32(uint source, ref string target)
         {
@@ -77,11 +77,11 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
             if (s != 0)
             {
                 if (ms != 0)
-                { target = target + s + "." + ms + "s"; }
+                { target = target + s + "." + ms.ToString("000") + "s"; }
                 else
                 { target = target + s + "s"; }
             }
-            else if (ms != 0) target = target + "0." + ms + "s";
+            else if (ms != 0) target = target + "0." + ms.ToString("000") + "s";
 
             return true;
         }
@@ -121,15 +121,20 @@ namespace ZalmeMex.ExpressionEvaluation.STInterpreter
                         SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         target += (uint)(myInt * 60 * 1000);
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
-                    // The '.' takes the whole seconds; the digits after it are added later as raw
-                    // milliseconds at 's', so "1.5s" gives 1005, not 1500.
+                    // The '.' takes the whole seconds; the digits after it up to 's' are the
+                    // fraction, read as three decimals, so "1.5s" gives 1500 and "4.005s" 4005.
                     case '.':
                         SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
                         target += (uint)(myInt * 1000);
-                        return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
+                        var fractionEnd = source.IndexOf('s', i);
+                        if (fractionEnd == -1) return false;
+                        var fraction = 0;
+                        SomeFunctions.TryParseAndWriteInt(source.Substring(i + 1, fractionEnd - i - 1).PadRight(3, '0').Substring(0, 3), ref fraction, false, 0, int.MaxValue);
+                        target += (uint)fraction;
+                        return GetUInt32FromTimeString(source.Substring(fractionEnd + 1), ref target);
                     case 's':
                         SomeFunctions.TryParseAndWriteInt(source.Substring(0, i), ref myInt, false, 0, int.MaxValue);
-                        target += (uint)myInt;
+                        target += (uint)(myInt * 1000);
                         return GetUInt32FromTimeString(source.Substring(i + 1, source.Length - i - 1), ref target);
                 }
             }

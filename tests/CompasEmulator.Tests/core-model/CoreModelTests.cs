@@ -6,6 +6,7 @@ using System.Threading;
 using Xunit;
 using ZalmeMex.Elements;
 using ZalmeMex.Entry;
+using ZalmeMex.ExpressionEvaluation.STInterpreter;
 using ZalmeMex.Helpers;
 using ZalmeMex.Monitoring;
 using ZalmeMex.Strings;
@@ -115,6 +116,21 @@ namespace CompasEmulator.Tests
         public void LikePatternAfterAPercentMatchesLikeSql(string pattern, string name, bool matches)
         {
             Assert.Equal(matches, SqlLikeStringUtilities.SqlLike(pattern, name));
+        }
+
+        [Theory]
+        [InlineData(4005u, "t#4.005s")]
+        [InlineData(1050u, "t#1.050s")]
+        [InlineData(4000u, "t#4s")]
+        public void TimeTextShowsAndReadsBackTheSameMilliseconds(uint milliseconds, string text)
+        {
+            var written = "";
+            TIME.GetTimeFromUInt32(milliseconds, ref written);
+            Assert.Equal(text, written);
+
+            uint read = 0;
+            Assert.True(TIME.GetUInt32FromTimeString(written, ref read));
+            Assert.Equal(milliseconds, read);
         }
     }
 }
