@@ -278,7 +278,7 @@ namespace ZalmeMex.EquipmentBase
         {
             return new List<EquStdInfo>()
             {
-                InfoDCSystem, InfoConverterSystem, InfoInverterSystem, 
+                InfoDCSystem, InfoDCSystemConverter, InfoConverterSystem, InfoInverterSystem, 
                 InfoSolarPowerSystem, InfoAirConditioningSystem, InfoEnergyMeter
             };
 
@@ -296,15 +296,16 @@ namespace ZalmeMex.EquipmentBase
         }
 
         /// <summary>
-        /// The match is by prefix only. Any path that starts with one of these short names counts,
-        /// for example a path starting with "dc".
+        /// The first segment must be one of these short names followed by the equipment id: "dc1_"
+        /// counts by "dc" and "dcdc1_" by "dcdc", but "emul1_", an emulator, does not count by
+        /// "em".
         /// </summary>
         public static bool ShortPathIsUnderEnergySystem(string shortPath)
         {
             var shortNames = GetListOfShortNamesUnderEnergySystem();
             foreach (var shortname in shortNames)
             {
-                if (shortPath.StartsWith(shortname)) return true;
+                if (shortPath.StartsWith(shortname) && shortPath.Length > shortname.Length && char.IsDigit(shortPath[shortname.Length])) return true;
             }
             return false;
         }

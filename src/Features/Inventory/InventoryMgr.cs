@@ -857,9 +857,9 @@ namespace ZalmeMex.Features.Inventory
       var allPath = EquStdInfo.GetListOfShortNamesUnderEnergySystem();
       foreach (var item in allPath)
       {
-        // A short path that starts with a name under the energy system is rooted at energy system
-        // 1.
-        if (shortPath.StartsWith(item))
+        // A short path whose first segment is a name under the energy system and an id is rooted
+        // at energy system 1.
+        if (shortPath.StartsWith(item) && shortPath.Length > item.Length && Char.IsDigit(shortPath[item.Length]))
         {
           strFull += "/site/energy_system/1";
           break;
