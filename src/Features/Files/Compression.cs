@@ -76,8 +76,7 @@ namespace ZalmeMex.Features.Files
                                 try
                                 {
                                     // Both the target and any leftover copy under the original
-                                    // name are removed, otherwise the extraction guard below would
-                                    // skip the entry.
+                                    // name are removed.
                                     File.Delete(newfileName);
                                     if (entry.FileName != nameToConsider)
                                         if (File.Exists(tempFileName))
@@ -90,9 +89,9 @@ namespace ZalmeMex.Features.Files
                                     continue;
                                 }
                             }
-                            // If a file already sits under the entry's own name, nothing is
-                            // extracted even when a renamed target is wanted.
-                            if (!File.Exists(tempFileName))
+                            // Only a missing target is extracted; a file left under the entry's own
+                            // name is replaced on the way to a renamed target.
+                            if (!File.Exists(newfileName))
                             {
                                 // Entry names holding subfolders land in matching subfolders under
                                 // the chosen folder.

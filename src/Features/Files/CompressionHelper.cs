@@ -73,7 +73,8 @@ namespace ZalmeMex.Features.Files
 
                     var destFile = destinationFolder + "\\" + destinationName;
                     // Extraction always uses the entry's own name, then renames to destFile. A
-                    // leftover temp file is deleted only on overwrite.
+                    // leftover temp file is deleted on overwrite, or replaced when destFile is
+                    // missing.
                     var tempFile = destinationFolder + "\\" + zipEntry.FileName;
 
                     if (File.Exists(destFile))
@@ -96,13 +97,12 @@ namespace ZalmeMex.Features.Files
                     }
 
                     // Only trigger copy if destination file doesn't exist or overwrite
-                    if (!File.Exists(tempFile))
+                    if (!File.Exists(destFile))
                     {
                         zipEntry.Extract(destinationFolder, ExtractExistingFileAction.OverwriteSilently);
                         if (zipEntry.FileName != destinationName)
                         {
-                            // File.Move throws if destFile exists, which can happen when overWrite
-                            // is false and only tempFile was missing.
+                            // destFile is missing here, so the move does not collide with it.
                             File.Move(tempFile, destFile);
                         }
                     }
