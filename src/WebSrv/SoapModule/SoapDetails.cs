@@ -207,8 +207,9 @@ namespace ZalmeMex.WebSrv.SoapModule
 				returnedParam.paramValue = new string[separatedParams.Length];
 				for (int s = 0; s < separatedParams.Length; s++)
 				{
-					// Pieces with no "=" or starting with "=" leave null entries in both arrays.
-					// The arrays keep the length of the split.
+					// A piece with no "=" (the empty one after a trailing "&" too) or starting with
+					// "=" is taken whole as a name with an empty value, as the POST form data takes
+					// a piece with no "=". The arrays keep the length of the split.
 					if (separatedParams[s].IndexOf("=") > 0)
 					{
 						if (!isWSDL)
@@ -218,6 +219,11 @@ namespace ZalmeMex.WebSrv.SoapModule
 							returnedParam.paramName[s] = separatedParams[s].Substring(0, separatedParams[s].Length - (separatedParams[s].Length - separatedParams[s].IndexOf("=")));
 							returnedParam.paramValue[s] = separatedParams[s].Substring(separatedParams[s].IndexOf("=") + 1);
 						}
+					}
+					else
+					{
+						returnedParam.paramName[s] = separatedParams[s];
+						returnedParam.paramValue[s] = "";
 					}
 				}
 			}

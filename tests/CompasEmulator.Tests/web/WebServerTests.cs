@@ -229,6 +229,13 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void SoapMethodCalledByAddressWithATrailingAmpersandAnswers()
+        {
+            // The empty piece after the "&" is a name with no value, not a null name that fails the request.
+            Assert.Contains("Hello World !", _web.Get("/MonitoringWs.asmx/HelloWorld?_=1.5&").Text);
+        }
+
+        [Fact]
         public void DataRecordCsvAnswersAgain()
         {
             // Without a path it shows DC system 1, which the emulated CAN nodes bring in soon
