@@ -74,7 +74,7 @@ namespace ZalmeMex.ModbusDevices
         {
             // RefreshSpeedMs is read here, so it must be set before this runs; a later change does
             // not reach these entries.
-            U12 = new ModbusInputRegisterEntryUint(DeviceAddress, 123, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.UintNothing);
+            U12 = new ModbusInputRegisterEntryFloat(DeviceAddress, 123, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.FloatNothing);
             U23 = new ModbusInputRegisterEntryFloat(DeviceAddress, 125, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.FloatNothing);
             U31 = new ModbusInputRegisterEntryFloat(DeviceAddress, 127, 2, 1, RefreshSpeedMs, ZalmeMex.Entry.SomeDelegatesBytes.FloatNothing);
             // Raw value is scaled by 1/100 when decoded.

@@ -105,7 +105,7 @@ namespace ZalmeMex.Devices.Rs485.Outback
 		{
             // Polls 10 registers from 123 at the refresh period of 10000 ms.
             ModbusHoldingRegTable reqTableMeasures = new ModbusHoldingRegTable(this, 123, 10, (uint)RefreshSpeedMs);
-            U12 = reqTableMeasures.RegisterEntryUint(123, 2, SomeDelegatesBytesToUint.UintNothingFromUint);   //Rs485_OutbackFlex12_U12
+            U12 = reqTableMeasures.RegisterEntryFloat(123, 2, SomeDelegatesBytesToFloat.FloatNothing);   //Rs485_OutbackFlex12_U12
             U23 = reqTableMeasures.RegisterEntryFloat(125, 2, SomeDelegatesBytesToFloat.FloatNothing);   // Rs485_OutbackFlex12_U23
             U31 = reqTableMeasures.RegisterEntryFloat(127, 2, SomeDelegatesBytesToFloat.FloatNothing);   // Rs485_OutbackFlex12_U31
             Ptoti = reqTableMeasures.RegisterEntryFloat(129, 2, SomeDelegatesBytesToFloat.FloatDivideBy100FromUint);     // Rs485_OutbackFlex12_ATotal
