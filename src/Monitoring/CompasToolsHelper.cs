@@ -53,8 +53,13 @@ namespace ZalmeMex.Monitoring
 
                 compasGlobals.FeatureMgr.StopRegisteredFeatures();
 
-                // SUCCESS is printed once the bootloader stops being active; its final result is
-                // not checked here.
+                // Once the bootloader stops being active, a cancelled or failed bootload (state
+                // 99) prints ERROR and returns -1; any other end prints SUCCESS.
+                if (compasGlobals.CANChannels[0].m_Bootloader.State == 99)
+                {
+                    Console.WriteLine("ERROR bootload failed");
+                    return -1;
+                }
                 Console.WriteLine("SUCCESS");
 
                 return 0;

@@ -41,8 +41,8 @@ namespace ZalmeMex.Can.Bootloader
 
         /// <summary>
         /// States set by the CANopen side around a bootload (after the download's own 0 to 10, 99
-        /// being a cancelled one): the last command is sent, the node's bootloader is awaited, the
-        /// node is seen again through LSS.
+        /// being a cancelled or failed one): the last command is sent, the node's bootloader is
+        /// awaited, the node is seen again through LSS.
         /// </summary>
         public static class States
         {
@@ -566,9 +566,11 @@ namespace ZalmeMex.Can.Bootloader
                             SendResetDevice();
                             SendResetDevice();
                             EndTheBootload();
+                            // A bootload finalized with errors ends in 99, as a cancelled one; a
+                            // finalized one keeps EndTheBootload's 10.
+                            State = 99;
                         }
 
-                        State = 99;
                         TheNodeId = 0;
                         IsActive = false;
                     }
