@@ -42,12 +42,14 @@ namespace ZalmeMex.Inventory.Physical
 				wsTg.ConformanceLevel = ConformanceLevel.Fragment;
 				wsTg.IgnoreWhitespace = true;
 				wsTg.IgnoreComments = true;
+				wsTg.CloseInput = true;
 				XmlReader wfr = XmlReader.Create(System.IO.File.OpenRead(wFilePath), wsTg);
 				while (wfr.ReadToFollowing(ChassisInformation.Prefix))
 				{
 					ChassisInformation wsi = LoadSpecificInfoFromXMLNode(wfr);
 					m_PhysicalInventory.Add(wsi);
 				}
+				wfr.Close();
 			}
 			catch (Exception e)
 			{
@@ -63,27 +65,27 @@ namespace ZalmeMex.Inventory.Physical
 			string wId = xmlReader.GetAttribute("Id");
 			if (wType == null || wTag == null || wId == null)
 			{
-				new ApplicationException("Error parsing inventory xml file.");
+				throw new ApplicationException("Error parsing inventory xml file.");
 			}
 			uint iType = 0u;
-			if (!SomeFunctions.TryParseAndWriteUInt(wType, ref iType, 1u, 10000u))
+			if (!SomeFunctions.TryParseAndWriteUInt(wType, ref iType, 0u, 10000u))
 			{
-				new ApplicationException("Error parsing inventory xml file.");
+				throw new ApplicationException("Error parsing inventory xml file.");
 			}
 			uint iParentId = 0u;
 			if (wParentId != null && !SomeFunctions.TryParseAndWriteUInt(wParentId, ref iParentId, 0u, 10000u))
 			{
-				new ApplicationException("Error parsing inventory xml file.");
+				throw new ApplicationException("Error parsing inventory xml file.");
 			}
 			uint iId = 0u;
 			if (!SomeFunctions.TryParseAndWriteUInt(wId, ref iId, 1u, 10000u))
 			{
-				new ApplicationException("Error parsing inventory xml file.");
+				throw new ApplicationException("Error parsing inventory xml file.");
 			}
 			object parsedEnumObj = Enum.Parse(typeof(ChassisInformation.ChassisType), wTag, true);
 			if (parsedEnumObj.GetType() != typeof(ChassisInformation.ChassisType))
 			{
-				new ApplicationException("Error parsing inventory xml file.");
+				throw new ApplicationException("Error parsing inventory xml file.");
 			}
 			ChassisInformation.ChassisType parsedEnum = (ChassisInformation.ChassisType)parsedEnumObj;
 			return new ChassisInformation(parsedEnum, iId, iType, iParentId);

@@ -7,6 +7,7 @@ using ZalmeMex.Elements;
 using ZalmeMex.Equipments;
 using ZalmeMex.Features.CanBus;
 using ZalmeMex.Features.Platform;
+using ZalmeMex.Inventory.Physical;
 using ZalmeMex.Monitoring;
 
 namespace CompasEmulator.Tests
@@ -82,6 +83,28 @@ namespace CompasEmulator.Tests
             var globals = StartFilesAndInventory();
             Assert.Equal(SomeEnum.SetValueCode.CommandExecuted, globals.Site.SetValue("site/control_table/control/60", "1", 0));
             Assert.Contains("DriverId=\"1\" NodeId=\"51\"", File.ReadAllText(CompasStaticVars.FlashPath + @"\User\devices.xml"));
+        }
+
+        // The chassis (Physical.LoadInventory): those of the devices.xml the web server gives, put back on flash, come
+        // back and the file can be saved again, and an entry without its Id is refused; it was added as chassis 0.
+        [Fact]
+        public void ChassisOfTheWebDevicesXmlComeBackAndOneWithoutItsIdIsRefused()
+        {
+            var first = StartFilesAndInventory();
+            var factory = new ChassisFactory(first);
+            var rack = factory.CreateRack(5);
+            factory.CreateShelf(6).ParentId = rack.Id;
+            File.WriteAllBytes(CompasStaticVars.FlashPath + @"\User\devices.xml", first.XMLGenerator.GetXmlTextWriterDevices().ToArray());
+            var second = StartFilesAndInventory();
+            second.Physical.LoadInventory();
+            Assert.Equal(new[] { "5/0", "6/5" }, second.Physical.Collection.GetAll().Select(c => c.Id + "/" + c.ParentId));
+            Assert.True(second.Devices.SaveInventory()); // the file read was left open, so its save failed
+
+            File.WriteAllText(CompasStaticVars.FlashPath + @"\User\devices.xml",
+                "<Devices><PhysicalTable><Chassis Index=\"0\" ParentIndex=\"0\" Tag=\"Rack\" /></PhysicalTable></Devices>");
+            var third = new CompasGlobals(new List<ICanDriverPhy>());
+            Assert.Throws<ApplicationException>(() => third.Physical.LoadInventory());
+            Assert.Equal(0, third.Physical.Collection.Count);
         }
     }
 }
