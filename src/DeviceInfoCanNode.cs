@@ -30,6 +30,7 @@ namespace ZalmeMex . Features . CanBus
 				NodeId = nodeId ,
 				Assignment = assignment
 			} ;
+			if ( assignment == EAssignment . LSS ) dnode . LssInfo = new LssDeviceInfo ( driverId , 0 , 0 , 0 , 0 , nodeId , dnode . CustomId ) ;
 			return dnode ;
 		}
 		#endregion

@@ -232,6 +232,7 @@ namespace ZalmeMex.Inventory
 			DeviceInfoCanOpenNode res = new DeviceInfoCanOpenNode();
 			res.NodeId = nodeid;
 			res.IsLss = IsLss;
+			if (IsLss) res.LssInfo = new LssDeviceInfo((byte) res.DriverId, 0, 0, 0, 0, (byte) nodeid, res.Phase);
 			return res;
 		}
 

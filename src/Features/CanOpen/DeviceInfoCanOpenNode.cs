@@ -63,6 +63,7 @@ namespace ZalmeMex.Features.CanOpen
     public static DeviceInfoCanOpenNode DevDefault(byte driverId, byte nodeId, bool isLss)
     {
       var ret = new DeviceInfoCanOpenNode {DriverId = driverId, NodeId = nodeId, IsLss = isLss};
+      if (isLss) ret.LssInfo = new LssDeviceInfo(driverId, 0, 0, 0, 0, nodeId, ret.AdditionalInformation);
       return ret;
     }
 

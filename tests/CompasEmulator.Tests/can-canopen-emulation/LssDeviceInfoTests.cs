@@ -28,5 +28,14 @@ namespace CompasEmulator.Tests
             Assert.Equal(2u, definition.GetDCConfigWithSaNodeId(111, ref position).DCSystemID);
             Assert.Equal(0u, position);
         }
+
+        [Fact]
+        public void ANodeFoundInTheLssRangeIsCopiedWithItsLssInfo()
+        {
+            // A node booting in the LSS cabling range is made with DevDefault(nodeId, true); its LssInfo was null, so
+            // its copy (and its save in devices.xml) stopped on a NullReferenceException.
+            var copy = ZalmeMex.Inventory.DeviceInfoCanOpenNode.DevDefault(51, true).GetCopy();
+            Assert.Equal(51, copy.LssInfo.NodeId);
+        }
     }
 }
