@@ -213,33 +213,33 @@ namespace ZalmeMex.Elements
                             reader.Close();
                         }
                     }
+                }
 
-                    // RAM points are exported only when the file exists, because this block sits
-                    // inside the file check.
-                    lock (_lastRecordsRam)
+                // RAM points are newer than the file, so they follow it; they are exported even
+                // when no file exists.
+                lock (_lastRecordsRam)
+                {
+                    foreach (DateVal record in _lastRecordsRam)
                     {
-                        foreach (DateVal record in _lastRecordsRam)
+                        if (count >= max) break;
+                        if (from.HasValue && !(record.Time > from)) continue;
+
+                        if (!first)
                         {
-                            if (count >= max) break;
-                            if (from.HasValue && !(record.Time > from)) continue;
-
-                            if (!first)
-                            {
-                                strbTimes.Append(";");
-                                strbValues.Append(";");
-                            }
-
-                            DateTimeOptimized.AppendKindUtcToIso(record.Time, strbTimes, timeZone, DateTimeOptimized.EIsoAccuracy.Second);
-
-                            int length = Ryu.FloatToCharsWithDecimalFormatIfRelevant(record.Value, dest, digits);
-                            for (int i = 0; i < length; i++)
-                            {
-                                strbValues.Append(dest.Ptr[i]);
-                            }
-
-                            count++;
-                            first = false;
+                            strbTimes.Append(";");
+                            strbValues.Append(";");
                         }
+
+                        DateTimeOptimized.AppendKindUtcToIso(record.Time, strbTimes, timeZone, DateTimeOptimized.EIsoAccuracy.Second);
+
+                        int length = Ryu.FloatToCharsWithDecimalFormatIfRelevant(record.Value, dest, digits);
+                        for (int i = 0; i < length; i++)
+                        {
+                            strbValues.Append(dest.Ptr[i]);
+                        }
+
+                        count++;
+                        first = false;
                     }
                 }
             }
@@ -475,21 +475,21 @@ namespace ZalmeMex.Elements
                             reader.Close();
                         }
                     }
+                }
 
-                    lock (_lastRecordsRam)
+                lock (_lastRecordsRam)
+                {
+                    foreach (DateVal record in _lastRecordsRam)
                     {
-                        foreach (DateVal record in _lastRecordsRam)
+                        DateTimeOptimized.AppendKindUtcToIso(record.Time, strb, timeZone, DateTimeOptimized.EIsoAccuracy.Second);
+                        strb.Append(';');
+                        int length = Ryu.FloatToCharsWithDecimalFormatIfRelevant(record.Value, dest, digits);
+                        for (int i = 0; i < length; i++)
                         {
-                            DateTimeOptimized.AppendKindUtcToIso(record.Time, strb, timeZone, DateTimeOptimized.EIsoAccuracy.Second);
-                            strb.Append(';');
-                            int length = Ryu.FloatToCharsWithDecimalFormatIfRelevant(record.Value, dest, digits);
-                            for (int i = 0; i < length; i++)
-                            {
-                                strb.Append(dest.Ptr[i]);
-                            }
-
-                            strb.Append("\r\n");
+                            strb.Append(dest.Ptr[i]);
                         }
+
+                        strb.Append("\r\n");
                     }
                 }
             }
