@@ -833,10 +833,10 @@ namespace ZalmeMex.EquipmentProxy
             List<uint> myListOfRectifierToBeOff = _smartRectOn ? ListAutomaticRectifierOffId : ListForcedOffRectifierWithCondition;
             foreach (uint id in myListOfRectifierToBeOff)
             {
-                if (DicoOfRectifiers.ContainsKey(id))
+                // With a per-rack size of 0 no rack slot can be computed (as in
+                // UpdateRectifierPresence), so no rectifier's bit is set.
+                if (DicoOfRectifiers.ContainsKey(id) && NumberRectMaxByRack != 0)
                 {
-                    // This divides by NumberRectMaxByRack without the zero check used in
-                    // UpdateRectifierPresence.
                     int rackId = (int)((id - 1)/ NumberRectMaxByRack);
                     int rectIdInRack = (int) (id - NumberRectMaxByRack * rackId);
                     

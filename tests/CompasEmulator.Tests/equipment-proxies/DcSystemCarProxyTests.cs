@@ -204,6 +204,32 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void RemoteOffListWithAnMcuGivingNoRackSizeLeavesTheRefreshGoing()
+        {
+            // The MCU gives 0 rectifiers per rack while rectifier 2 is in the forced remote-off list: no rack slot,
+            // so no bit is sent, and the rest of the pass (here the settings written to the MCU) still runs.
+            EmulatedMcu0948 mcu = EmulatedMcu();
+            ElementConfig offList = _dc.TableConfig.GetByKeyNullIfNotFound(27);
+            ElementConfig extraLow = _dc.TableConfig.GetByKeyNullIfNotFound(2);
+            string before = extraLow.ValueString;
+            mcu.NumberOfRectMax = 0;
+            try
+            {
+                Assert.True(EmulatedSite.Until(() => _dc.ProxyDCSystemCar.NumberRectMaxByRack == 0));
+                Assert.Equal(SomeEnum.SetValueCode.Ok, offList.SetIfLicenceIsOkAndLog("2", _dc, _site.Globals.MyLicense));
+                Assert.Equal(SomeEnum.SetValueCode.Ok, extraLow.SetIfLicenceIsOkAndLog("43.00", _dc, _site.Globals.MyLicense));
+                Assert.True(EmulatedSite.Until(() => ((NodeMcu)mcu.MyCanOpenNode).CoConfVbusExtraLow.Value == 43f));
+            }
+            finally
+            {
+                mcu.NumberOfRectMax = 4;
+                offList.Set("");
+                extraLow.Set(before);
+            }
+            Assert.True(EmulatedSite.Until(() => _dc.ProxyDCSystemCar.NumberRectMaxByRack == 4));
+        }
+
+        [Fact]
         public void RackOf3X1800WControllerIsSetUpWithItsOwn48VRectifiers()
         {
             // An MCU1X6M3 master with its configuration inputs at 1, the 24 V choice of the MCU1X6 only, taken by

@@ -382,7 +382,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra {
 			// not merged in.
 			List<uint> toSend = (_smartRectOn ? ListAutomaticRectifierOffId : ListForcedOffRectifierWithCondition);
 			foreach(uint rectId in toSend) {
-				if (DicoOfRectifiers.ContainsKey(rectId)) {
+				// With a per-rack size of 0 no rack can be computed, so no bit is set.
+				if (DicoOfRectifiers.ContainsKey(rectId) && NumberRectMaxByRack != 0) {
 					// Rectifier ids are 1-based and numbered rack by rack. For example, with
 					// NumberRectMaxByRack = 6, id 8 gives rack 1 and position 2, so bit 1 (value
 					// 2) is set in that rack's mask. A repeated id adds its bit twice, which

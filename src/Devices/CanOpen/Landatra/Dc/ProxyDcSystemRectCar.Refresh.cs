@@ -558,7 +558,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
             List<uint> listRemoteOffApply =  _smartRectOn ? ListAutomaticRectifierOffId : ListForcedOffRectifierWithCondition;
             foreach (uint curIdRectOffAutom in listRemoteOffApply)
             {
-                if (DicoOfRectifiers.ContainsKey(curIdRectOffAutom))
+                // With a per-rack size of 0 no rack can be computed, so no bit is set.
+                if (DicoOfRectifiers.ContainsKey(curIdRectOffAutom) && NumberRectMaxByRack != 0)
                 {
                     // Rectifier IDs are 1-based. Each ID maps to a rack index and a 1-based place
                     // in that rack. With 12 per rack, ID 14 gives index 1, place 2, bit 1 (value
