@@ -580,10 +580,10 @@ namespace ZalmeMex.EquipmentProxy
 
 			foreach (var idx in MyDcSystem.DicoOfBattery.Keys)
 			{
-				// This maps battery index to MCU: 1 maps to 0, 2 and 3 map to 1, and 4 and 5 map
-				// to 2. An even index reads shunt 2 and an odd index reads shunt 1. Batteries with
-				// no matching MCU keep their previous current.
-				uint idxMcu = (uint)(Math.Ceiling((float)idx / 2 - 0.5));
+				// This maps battery index to MCU, two strings an MCU: 1 and 2 map to 0, 3 and 4
+				// map to 1. An even index reads shunt 2 and an odd index reads shunt 1. Batteries
+				// with no matching MCU keep their previous current.
+				uint idxMcu = (idx - 1) / 2;
 				if (MyUccNodesMcus.ContainsKey(idxMcu))
 				{
 					MyDcSystem.DicoOfBattery[idx].ProxyBs.Current = ((idx % 2) == 0) ? MyUccNodesMcus[idxMcu].OdShunt2.Value : MyUccNodesMcus[idxMcu].OdShunt1.Value;

@@ -965,11 +965,11 @@ namespace ZalmeMex.EquipmentProxy
             uint adio10Number;
             foreach (uint batteryNumber in MyDcSystem.DicoOfBattery.Keys)
             {
-                // Maps battery string numbers to measurement nodes and shunts. 1 goes to node 0
-                // (1/2-0.5=0), 2 to node 1 (ceil 0.5), 3 to node 1 (ceil 1.0) and 4 to node 2
-                // (ceil 1.5). Even numbers read shunt 2 and odd numbers read shunt 1. A string
-                // whose node is not registered keeps the current it last had.
-                adio10Number = (uint)Math.Ceiling((float)batteryNumber / 2 - 0.5);
+                // Maps battery string numbers to measurement nodes and shunts, two strings a
+                // node: 1 and 2 go to node 0, 3 and 4 to node 1. Even numbers read shunt 2 and
+                // odd numbers read shunt 1. A string whose node is not registered keeps the
+                // current it last had.
+                adio10Number = (batteryNumber - 1) / 2;
                 if (MyUccNodesMcus.ContainsKey(adio10Number))
                 {
                     MyDcSystem.DicoOfBattery[batteryNumber].ProxyBs.Current = batteryNumber % 2 == 0 ? MyUccNodesMcus[adio10Number].OdShunt2.Value : MyUccNodesMcus[adio10Number].OdShunt1.Value;

@@ -161,6 +161,24 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
+        public void SecondBatteryStringReadsTheSecondShuntOfTheFirstMeasurementNodeOfSite21()
+        {
+            using (var site = new EmulatedSite("21"))
+            {
+                DcSystem dc = null;
+                Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null));
+                // The DC system takes the measurement node 111 (as a system definition listing it gives it), its one
+                // node: two strings a node, string 2 is its shunt 2 (-104 A on the emulated node).
+                ZalmeMex.CanOpen.Nodes.NodeExtensionAdio10Mcu node = null;
+                Assert.True(EmulatedSite.Until(() => (node = site.Globals.Devices.DicoCanOpenNode.Values
+                    .OfType<ZalmeMex.CanOpen.Nodes.NodeExtensionAdio10Mcu>().FirstOrDefault(n => n.MyNodeId == 111)) != null && node.OdShunt2.Value == -104f));
+                Assert.True(dc.NotifyNewIDevice(node));
+                Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(40).SetIfLicenceIsOkAndLog("2", dc, site.Globals.MyLicense));
+                Assert.True(EmulatedSite.Until(() => dc.DicoOfBattery[2].ProxyBs.Current == -104f));
+            }
+        }
+
+        [Fact]
         public void CordexStartDelaysEachShowTheirOwnDefault()
         {
             using (var site = new EmulatedSite("21"))

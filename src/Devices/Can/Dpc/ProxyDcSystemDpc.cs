@@ -561,10 +561,10 @@ namespace ZalmeMex.Devices.Can.Dpc
       uint nodeIdMcu;
       foreach (uint batteryNodeId in MyDcSystem.DicoOfBattery.Keys)
       {
-        // Maps a battery node id to the MCU node id: ceil(id/2 - 0.5) gives 1->0, 2->1, 3->1,
-        // 4->2, 5->2. Odd ids read OdShunt1 and even ids read OdShunt2 of that MCU; ids with no
+        // Maps a battery node id to the MCU node id: (id - 1) / 2 gives 1->0, 2->0, 3->1,
+        // 4->1, 5->2. Odd ids read OdShunt1 and even ids read OdShunt2 of that MCU; ids with no
         // matching MCU keep their previous current.
-        nodeIdMcu = (uint)Math.Ceiling((float)batteryNodeId / 2 - 0.5);
+        nodeIdMcu = (batteryNodeId - 1) / 2;
         if (MyUccNodesMcus.ContainsKey(nodeIdMcu))
         {
           // Even node id selects shunt 2 and odd selects shunt 1, so each MCU serves two battery

@@ -483,11 +483,11 @@ namespace ZalmeMex.Devices.Can.Dpc
             {
                 numberBatteryModuleEntryId = batteryNumber;
 
-                // Two battery modules share one measure node: the index is ceil(id/2 - 0.5). Id 1
-                // gives 0, ids 2 and 3 give 1, ids 4 and 5 give 2. Even ids read Currents[1] and
-                // odd ids read Currents[0]. So id 2 is node 1 current 1, and id 3 is node 1
-                // current 0. A battery whose node is missing keeps its old current.
-                numberMpcEntryBatIndex = (uint)Math.Ceiling(((float)numberBatteryModuleEntryId / 2.0) - 0.5);
+                // Two battery modules share one measure node: the index is (id - 1) / 2. Ids 1
+                // and 2 give 0, ids 3 and 4 give 1. Even ids read Currents[1] and odd ids read
+                // Currents[0]. So id 2 is node 0 current 1, and id 3 is node 1 current 0. A
+                // battery whose node is missing keeps its old current.
+                numberMpcEntryBatIndex = (numberBatteryModuleEntryId - 1) / 2;
 
                 if (this.DcSystemMeasures.ContainsKey(numberMpcEntryBatIndex))
                 {

@@ -744,9 +744,9 @@ namespace ZalmeMex.Devices.Ethernet.Gardera
             foreach (uint coord in MyDcSystem.DicoOfBattery.Keys)
             {
                 // This maps battery coordinates to node ids in pairs: coordinates 1 and 2 go to
-                // node 1, and 3 and 4 go to node 2. Odd coordinates read shunt 1 and even
+                // node 0, and 3 and 4 go to node 1. Odd coordinates read shunt 1 and even
                 // coordinates read shunt 2.
-                uint ucid = (uint)Math.Ceiling(coord / 2f - 0.5);
+                uint ucid = (coord - 1) / 2;
                 if (MyUccNodesMcus.ContainsKey(ucid))
                 {
                     MyDcSystem.DicoOfBattery[coord].ProxyBs.Current = coord % 2 == 0 ? MyUccNodesMcus[ucid].OdShunt2.Value : MyUccNodesMcus[ucid].OdShunt1.Value;
