@@ -303,7 +303,7 @@ namespace ZalmeMex.EquipmentProxy
 					CStr.DcSyst.EqualizeTerminationCurrentDuration, CStr.DcSyst.Equalize, null, SomeEnum.Unit.minute, new ElementConfig.MyGetDelegate(GetTimeAfterTerminationCurrentThreshold),
 					new ElementConfig.MySetDelegate(SetTimeAfterTerminationCurrentThreshold), "The timeout in minute after " +
 					"which a system in equalize mode must go back in floating mode after the Battery Curent Terminated is achieved",
-					SomeFunctions.Range(5, 1000, SysModel.MyConfigBoostMin.TimeAfterTerminationCurrentThreshold), LicInfo.Battery);
+					SomeFunctions.Range(5, 1000, SysModel.MyConfigBoost.TimeAfterTerminationCurrentThreshold), LicInfo.Battery);
 
 				_ecBatteryTestEndVoltage = new ElementConfig(BindedEqu, (uint)DcSystTableColumns.BatteryTestEndVoltage,
 					CStr.DcSyst.BatteryTestEndVoltage, CStr.DcSyst.Battery, CStr.DcSyst.BatteryTest, SomeEnum.Unit.Volt,

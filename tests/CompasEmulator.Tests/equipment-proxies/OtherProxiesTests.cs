@@ -179,18 +179,21 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void CordexStartDelaysEachShowTheirOwnDefault()
+        public void CordexSettingsEachShowTheirOwnValueAsDefault()
         {
             using (var site = new EmulatedSite("21"))
             {
                 DcSystem dc = null;
                 Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null));
-                // System start delay (16) at 5 s, module start delay (17) left at 1 s: the table built then offers each
-                // one's own value as its default.
+                // System start delay (16) at 5 s, module start delay (17) left at 1 s, equalize current terminated
+                // duration (60) at 30 min (its minimum model's is 20): the table built then offers each one's own value
+                // as its default.
                 Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(16).SetIfLicenceIsOkAndLog("5", dc, site.Globals.MyLicense));
+                Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(60).SetIfLicenceIsOkAndLog("30", dc, site.Globals.MyLicense));
                 dc.ProxyDCSystemCor.InitTableConfig();
                 Assert.Equal("0/300 (5)", dc.TableConfig.GetByKeyNullIfNotFound(16).HelpRange);
                 Assert.Equal("0/300 (1)", dc.TableConfig.GetByKeyNullIfNotFound(17).HelpRange);
+                Assert.Equal("5/1000 (30)", dc.TableConfig.GetByKeyNullIfNotFound(60).HelpRange);
             }
         }
     }
