@@ -215,6 +215,10 @@ namespace ZalmeMex.EquipmentProxy
 
                     MyPreviousBatteryTestState.Value = MyBatteryTestState.Value;
                     MyBatteryTestState.Value = BatteryTestState.OnGoing;
+                    // The last test's capacities go to the Previous slots before this test's
+                    // Test passes (RefreshSlowStandard) overwrite them.
+                    PreviousBatTestDischargedCapacity.Value = LastBatTestDischargedCapacity.Value;
+                    PreviousBatTestDischargedCapacityAh.Value = LastBatTestDischargedCapacityAh.Value;
                     break;
                 case EDcOperatingMode.Boost:
                     // We decided to start an equalization
@@ -263,11 +267,9 @@ namespace ZalmeMex.EquipmentProxy
                 var ebdr = new ElementBatteryDischargingRecord(EdBatteryCurrent.TheElementDataRecord,
                     EdBusVoltage.TheElementDataRecord, EdTempBat.TheElementDataRecord, TimeLastBatTestStart);
 
-                // Shift the last results into the Previous slots before overwriting them.
-                // LastBatTestDischargedCapacity and its Ah value are not written here;
-                // RefreshSlowStandard updates them on every Test pass.
-                PreviousBatTestDischargedCapacity.Value = LastBatTestDischargedCapacity.Value;
-                PreviousBatTestDischargedCapacityAh.Value = LastBatTestDischargedCapacityAh.Value;
+                // Shift the last final voltage into its Previous slot before overwriting it.
+                // The capacities were shifted when the test started: RefreshSlowStandard
+                // updates LastBatTestDischargedCapacity and its Ah value on every Test pass.
                 PreviousBatTestFinalVoltage.Value = LastBatTestFinalVoltage.Value;
 
                 LastBatTestFinalVoltage.Value = MyDcOutput.Voltage.Value;

@@ -189,6 +189,10 @@ namespace ZalmeMex.EquipmentProxy
                     // The previous result is kept before it is overwritten with OnGoing.
                     MyPreviousBatteryTestState = MyBatteryTestState;
                     MyBatteryTestState = SomeEnum.BatteryTestState.OnGoing;
+                    // The last test's capacities are copied (by value) before this test's passes
+                    // in RefreshSlowStandard overwrite them.
+                    PreviousBatTestDischargedCapacity.Value = LastBatTestDischargedCapacity.Value;
+                    PreviousBatTestDischargedCapacityAh.Value = LastBatTestDischargedCapacityAh.Value;
                     break;
                 case SomeEnum.DCMode.Equalize:
                     // Clearing the crossing state on entry stops a crossing left over from an
@@ -238,12 +242,9 @@ namespace ZalmeMex.EquipmentProxy
                     EdBusVoltage.TheElementDataRecord,
                     EdTempBat.TheElementDataRecord,
                     TimeLastBatTestStart);
-                // These lines copy the reference, not the value, assuming the capacity types are
-                // reference types, as the use of .Value suggests. Previous and Last then share one
-                // object unless Last is replaced elsewhere.
-                PreviousBatTestDischargedCapacity = LastBatTestDischargedCapacity;
-                PreviousBatTestDischargedCapacityAh = LastBatTestDischargedCapacityAh;
-                PreviousBatTestFinalVoltage = LastBatTestFinalVoltage;
+                // The final voltage is copied by value before it is overwritten; the capacities
+                // were shifted when the test started.
+                PreviousBatTestFinalVoltage.Value = LastBatTestFinalVoltage.Value;
                 LastBatTestFinalVoltage.Value = MyDcOutput.Voltage;
                 record.SaveAsCsv(MyDcSystem.Id, BindedEqu.CompasMonitoringGlobals);
             }
