@@ -161,18 +161,39 @@ namespace CompasEmulator.Tests
         }
 
         [Fact]
-        public void CordexStartDelaysEachShowTheirOwnDefault()
+        public void SecondBatteryStringReadsTheSecondShuntOfTheFirstMeasurementNodeOfSite21()
         {
             using (var site = new EmulatedSite("21"))
             {
                 DcSystem dc = null;
                 Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null));
-                // System start delay (16) at 5 s, module start delay (17) left at 1 s: the table built then offers each
-                // one's own value as its default.
+                // The DC system takes the measurement node 111 (as a system definition listing it gives it), its one
+                // node: two strings a node, string 2 is its shunt 2 (-104 A on the emulated node).
+                ZalmeMex.CanOpen.Nodes.NodeExtensionAdio10Mcu node = null;
+                Assert.True(EmulatedSite.Until(() => (node = site.Globals.Devices.DicoCanOpenNode.Values
+                    .OfType<ZalmeMex.CanOpen.Nodes.NodeExtensionAdio10Mcu>().FirstOrDefault(n => n.MyNodeId == 111)) != null && node.OdShunt2.Value == -104f));
+                Assert.True(dc.NotifyNewIDevice(node));
+                Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(40).SetIfLicenceIsOkAndLog("2", dc, site.Globals.MyLicense));
+                Assert.True(EmulatedSite.Until(() => dc.DicoOfBattery[2].ProxyBs.Current == -104f));
+            }
+        }
+
+        [Fact]
+        public void CordexSettingsEachShowTheirOwnValueAsDefault()
+        {
+            using (var site = new EmulatedSite("21"))
+            {
+                DcSystem dc = null;
+                Assert.True(EmulatedSite.Until(() => (dc = site.Equipment<DcSystem>()) != null && dc.ProxyDCSystemCor != null));
+                // System start delay (16) at 5 s, module start delay (17) left at 1 s, equalize current terminated
+                // duration (60) at 30 min (its minimum model's is 20): the table built then offers each one's own value
+                // as its default.
                 Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(16).SetIfLicenceIsOkAndLog("5", dc, site.Globals.MyLicense));
+                Assert.Equal(SomeEnum.SetValueCode.Ok, dc.TableConfig.GetByKeyNullIfNotFound(60).SetIfLicenceIsOkAndLog("30", dc, site.Globals.MyLicense));
                 dc.ProxyDCSystemCor.InitTableConfig();
                 Assert.Equal("0/300 (5)", dc.TableConfig.GetByKeyNullIfNotFound(16).HelpRange);
                 Assert.Equal("0/300 (1)", dc.TableConfig.GetByKeyNullIfNotFound(17).HelpRange);
+                Assert.Equal("5/1000 (30)", dc.TableConfig.GetByKeyNullIfNotFound(60).HelpRange);
             }
         }
     }
