@@ -275,6 +275,8 @@ namespace ZalmeMex.EquipmentBase
 					}
 					return;
 				}
+				// The path has led here, so the children are written with none.
+				ei.Path = "";
 				// ListOfSubEquipment is array so thread-safe enufh
 				Equipment[] subs = equ.ListOfSubEquipment.ItemsCopyCached;
 				foreach (Equipment eq in subs)

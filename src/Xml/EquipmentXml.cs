@@ -296,7 +296,9 @@ namespace ZalmeMex.Xml
                     return;
                 } // if min level
 
-                // fills subequipment info, recursively
+                // fills subequipment info, recursively; the path has led here, so the children
+                // are written with none
+                ei.Path = "";
                 for (int i = 0; i < equ.ListOfSubEquipment.Count; i++)
                 {
                     lock (equ.ListOfSubEquipment)
