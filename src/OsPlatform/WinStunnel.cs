@@ -186,12 +186,13 @@ namespace ZalmeMex.OsPlatform
 
         public void Dispose()
         {
-            // Asks the process to close instead of killing it; any error is ignored during
-            // dispose.
+            // A zero HTTPS port stops the loop in Https, which then exits after this kill; any
+            // error is ignored during dispose.
+            _httpsPort = 0;
             if (_procHttps != null)
                 try
                 {
-                    _procHttps.CloseMainWindow();
+                    _procHttps.Kill();
                 }
                 catch (Exception)
                 {
