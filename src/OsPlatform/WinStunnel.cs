@@ -105,7 +105,7 @@ namespace ZalmeMex.OsPlatform
             // In Pc mode the files are prepared but no process is started or supervised here.
             if(CompasStaticVars.CompasMode == CompasMode.Pc)
                 return;
-            var info = new ProcessStartInfo {Arguments = _runningFolder + @"\compas_https.conf", FileName = _runningFolder + @"\compas_https.exe"};
+            var info = new ProcessStartInfo {Arguments = "\"" + _runningFolder + @"\compas_https.conf" + "\"", FileName = _runningFolder + @"\compas_https.exe"};
             // Restarts the process each time it exits, with a 500 ms pause, until the HTTPS port
             // is set to 0.
             while (_httpsPort != 0)

@@ -198,7 +198,7 @@ namespace ZalmeMex.WebSrv
             // Built after setup so that it uses the final RunningFolder.
             ProcessStartInfo startInfo = new ProcessStartInfo
                 {
-                    Arguments = RunningFolder + "\\compas_https.conf",
+                    Arguments = "\"" + RunningFolder + "\\compas_https.conf\"",
                     FileName = RunningFolder + "\\compas_https.exe"
                 };
 
