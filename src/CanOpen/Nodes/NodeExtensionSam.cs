@@ -161,8 +161,8 @@ namespace ZalmeMex.CanOpen.Nodes
             OdAccessGpiValue2 = new OdEntUInt(this, "", 8192, 11, 2, 10000, SomeDelegates.OdUIntDelegateNothing);
 
             OdTempCab = new OdEntFloat(this, "T1", 8194, 2, 2, 2000, SomeDelegates.FloatDivideBy100FromSint16);
-            OdTiltX = new OdEntFloat(this, "TiltX", 8194, 6, 1, 2000, SomeDelegates.FloatFromSint16DivBy10);
-            OdTiltY = new OdEntFloat(this, "TiltY", 8194, 7, 1, 2000, SomeDelegates.FloatFromSint16DivBy10);
+            OdTiltX = new OdEntFloat(this, "TiltX", 8194, 6, 2, 2000, SomeDelegates.FloatFromSint16DivBy10);
+            OdTiltY = new OdEntFloat(this, "TiltY", 8194, 7, 2, 2000, SomeDelegates.FloatFromSint16DivBy10);
             OdRelHumidity = new OdEntFloat(this, "H1", 8194, 9, 2, 2000, SomeDelegates.FloatDivideBy10FromUint16);
             OdAshock = new OdEntUInt(this, "", 8194, 10, 4, 2000, SomeDelegates.OdUIntDelegateNothing);
             OdAssertLock = new OdEntUInt(this, "", 8200, 2, 1, 0, SomeDelegates.OdUIntDelegateNothing);

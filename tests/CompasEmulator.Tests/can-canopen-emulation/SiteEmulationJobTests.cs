@@ -196,6 +196,21 @@ namespace CompasEmulator.Tests
             // Discovery raised its event for the nodes.
             Assert.Contains(_site.Globals.Site.GetLastEvents(1000), e => e.Name.StartsWith("CAN Bus Node Detected : CAN0:101"));
         }
+
+        /// <summary>
+        /// The SAM's cabinet tilt X (0x2002 sub 6, signed tenths of a degree) below zero: the emulated SAM is tilted by -2.5
+        /// degrees (again on each pass, as the site's emulation cycle puts its 5 degrees back); the monitor reads it by SDO
+        /// into the SAM's data 21.
+        /// </summary>
+        [Fact]
+        public void SamTiltBelowZeroIsReadAsSent()
+        {
+            var emulated = (EmulatedExtensionSam)_site.Globals.CANChannels[0].EmulationOfNodes.ListOfNodes[new ListOfNodesKey(0, 111)];
+            Func<Equipment> sam = () => _site.Nodes().OfType<NodeExtensionSam>().Select(x => x.EquipmentSimpleLink).FirstOrDefault(x => x != null);
+            Assert.True(EmulatedSiteFixture.WaitFor(() => sam() != null && sam().TableData.Contains(21)), _site.Describe());
+            Assert.True(EmulatedSite.Until(() => { emulated.MyNode.OdTiltX.EmulValue(-2.5f); return EmulatedSite.Data(sam(), 21) == "-2.5"; }),
+                EmulatedSite.Data(sam(), 21));
+        }
     }
 
     /// <summary>

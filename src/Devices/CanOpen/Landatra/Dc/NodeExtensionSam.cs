@@ -724,8 +724,8 @@ namespace ZalmeMex.Devices.CanOpen.Landatra.Dc
             this.OdAccessGpiValue2 = new OdEntUInt(this, "", 0x2000, 11, DataSize.UShort, 10000, SomeDelegates.OdUIntDelegateNothing);
             this.OdLockConfig = new OdEntUInt(this, "LockCfg", 0x2000, 12, DataSize.Byte, 10000, SomeDelegates.OdUIntDelegateNothing);
             this.OdTempCab = new OdEntFloat(this, "T1", 0x2002, 2, DataSize.UShort, 2000, SomeDelegates.FloatDivideBy100FromSint16);
-            this.OdTiltX = new OdEntFloat(this, "TiltX", 0x2002, 6, DataSize.Byte, 2000, SomeDelegates.FloatFromSint16DivBy10);
-            this.OdTiltY = new OdEntFloat(this, "TiltY", 0x2002, 7, DataSize.Byte, 2000, SomeDelegates.FloatFromSint16DivBy10);
+            this.OdTiltX = new OdEntFloat(this, "TiltX", 0x2002, 6, DataSize.UShort, 2000, SomeDelegates.FloatFromSint16DivBy10);
+            this.OdTiltY = new OdEntFloat(this, "TiltY", 0x2002, 7, DataSize.UShort, 2000, SomeDelegates.FloatFromSint16DivBy10);
             this.OdRelHumidity = new OdEntFloat(this, "H1", 0x2002, 9, DataSize.UShort, 2000, SomeDelegates.FloatDivideBy10FromUint16);
             this.OdAshock = new OdEntUInt(this, "", 0x2002, 10, DataSize.UInt, 2000, SomeDelegates.OdUIntDelegateNothing);
             this.OdAssertLock = new OdEntUInt(this, "", 0x2008, 2, DataSize.Byte, 0, SomeDelegates.OdUIntDelegateNothing);
