@@ -695,7 +695,11 @@ namespace ZalmeMex.WebSrv
                     if (paths.Length == 2 && values.Length == 2 &&
                         paths[0] == "path" && values[0] == "value")
                     {
-                        _compasMonitoringGlobals.Site.SetValue(paths[1], values[1], httpReq.AuthID);
+                        SomeEnum.SetValueCode result = _compasMonitoringGlobals.Site.SetValue(paths[1], values[1], httpReq.AuthID);
+                        if (result == SomeEnum.SetValueCode.CommandExecuted)
+                        {
+                            _compasMonitoringGlobals.ConfigurationMustBeSaved = true;
+                        }
 
                         string referer = "";
                         if (httpReq.MyRequest.Headers.Contains("referer"))

@@ -26,6 +26,21 @@ namespace CompasEmulator.Tests
             }
         }
 
+        [Fact]
+        public void ControlFormMarksTheConfigurationForSaving()
+        {
+            // A command executed from the page's form marks the configuration for saving, as SetValue.cgi does.
+            using (var site = new EmulatedSite("1"))
+            {
+                int port = site.Globals.Webserver.Port;
+                string path = "/site/1/energy_system/1/dc_system/1/control_table/control/1";
+                Assert.True(EmulatedSite.Until(() => Read(port, "/get.txt?path=" + path + "/name") == "Back To Float"), "no DC system");
+                site.Globals.ConfigurationMustBeSaved = false;
+                Post(port, "/SetValueAndRefresh.cgi", "path=" + path + "/value\r\nvalue=1\r\n", "http://127.0.0.1:" + port + "/index2.html");
+                Assert.True(site.Globals.ConfigurationMustBeSaved);
+            }
+        }
+
         private static string Read(int port, string pathAndQuery)
         {
             try
