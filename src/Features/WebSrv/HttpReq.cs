@@ -615,7 +615,7 @@ namespace ZalmeMex.Features.WebSrv
         void DecodePath()
         {
             _directorySplit = null;
-            _ressource = Uri.UnescapeDataString((string)Headers["url"]);
+            _ressource = (string)Headers["url"];
             if (_ressource.EndsWith("/"))
             {
                 _ressource = _ressource.Substring(0, _ressource.Length - 1);
@@ -637,12 +637,12 @@ namespace ZalmeMex.Features.WebSrv
                 {
                     _queryString = "";
                 }
-                _path = _ressource.Substring(0, questionMarkPosition);
+                _path = Uri.UnescapeDataString(_ressource.Substring(0, questionMarkPosition));
             }
             else
             {
                 _queryString = "";
-                _path = _ressource;
+                _path = Uri.UnescapeDataString(_ressource);
             }
             var posMinusOne = _path.LastIndexOf("/", StringComparison.Ordinal);
             var pos = posMinusOne + 1;
@@ -869,7 +869,7 @@ namespace ZalmeMex.Features.WebSrv
                             int indexOfEqual = t[i].IndexOf('=');
                             if (indexOfEqual > -1)
                             {
-                                string key = t[i].Substring(0, indexOfEqual);
+                                string key = HttpUtility.UrlDecode(t[i].Substring(0, indexOfEqual));
                                 if (!_queryHash.Contains(key))
                                 {
                                     _queryHash.Add(key, HttpUtility.UrlDecode(t[i].Substring(indexOfEqual + 1)));
@@ -877,7 +877,7 @@ namespace ZalmeMex.Features.WebSrv
                             }
                             else
                             {
-                                string key = t[i];
+                                string key = HttpUtility.UrlDecode(t[i]);
                                 if (!_queryHash.Contains(key))
                                 {
                                     _queryHash.Add(key, string.Empty);
